@@ -1,0 +1,31 @@
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Refit;
+using LorroTix.Models.Reports.Parameters;
+
+namespace LorroTix.Api.Interface
+{
+    /// <summary>
+    /// Same layout as the account ledger report: one parameter object is posted to a plain, a Pdf
+    /// and an Excel route, each returning the raw response.
+    /// </summary>
+    public interface IAgedAccountReceivableReportEndPoint
+    {
+        [Post("/api/{company}/{branchId}/Reports/AgedAccountReceivableReport")]
+        Task<HttpResponseMessage> AgedAccountReceivableReport([Body] AgedAccountReceivableParams request, [AliasAs("company")] string company, [AliasAs("branchId")] int branchId, CancellationToken cancellationToken);
+
+        /// <summary>
+        /// Parameters bind by alias name, not by position. Reordering them leaves the URL unchanged
+        /// but breaks callers that pass arguments positionally.
+        /// </summary>
+        [Post("/api/{company}/{branchId}/Reports/AgedAccountReceivableReport/Pdf")]
+        Task<HttpResponseMessage> AgedAccountReceivableReportPdf([Body] AgedAccountReceivableParams request, [AliasAs("company")] string company, [AliasAs("branchId")] int branchId, CancellationToken cancellationToken);
+
+
+        [Post("/api/{company}/{branchId}/Reports/AgedAccountReceivableReport/Excel")]
+        Task<HttpResponseMessage> AgedAccountReceivableReportExcel([Body] AgedAccountReceivableParams request, [AliasAs("company")] string company, [AliasAs("branchId")] int branchId, CancellationToken cancellationToken);
+    }
+
+
+}

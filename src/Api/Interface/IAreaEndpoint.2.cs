@@ -1,0 +1,16 @@
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Refit;
+
+namespace LorroTix.Api.Interface
+{
+    public interface IAreaEndPoint
+    {
+        /// <summary>
+        /// Areas are listed per company only; this route takes no branchId.
+        /// </summary>
+        [Get("/api/{company}/Areas")]
+        Task<HttpResponseMessage> GetAreas([AliasAs("company")] string company, CancellationToken cancellationToken);
+    }
+}

@@ -1,0 +1,26 @@
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Refit;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+
+namespace LorroTix.Api.Interface
+{
+    /// <summary>
+    /// No JSON Content-Type here; the multipart upload sets its own boundary content type.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    public interface IAttachmentEndPoint
+    {
+        [Multipart]
+        [Post("/api/{company}/attachments/{branchId}/{source}/{sourceId}")]
+        Task<HttpResponseMessage> AddAttachment(string company, int branchId, string source, int? sourceId, [AliasAs("files")]IEnumerable<StreamPart> files, CancellationToken cancellationToken = default);
+
+        /// <summary>
+        /// Refit binds route values by name, so id and branchId need not follow route order.
+        /// </summary>
+        [Delete("/api/{company}/attachments/delete/{id}/{branchId}")]
+        Task<HttpResponseMessage> DeleteAttachment(string company, int branchId, int id, CancellationToken cancellationToken = default);
+    }
+}

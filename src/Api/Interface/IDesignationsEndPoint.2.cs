@@ -1,0 +1,59 @@
+using Refit;
+using LorroTix.Models;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace LorroTix.Api.Interface
+{
+    /// <summary>
+    /// Designations are company-scoped like departments, so no branch segment appears in these
+    /// routes.
+    /// </summary>
+    public interface IDesignationsEndPoint
+    {
+        /// <summary>
+        /// The AliasAs names must match the template placeholders. sorting fills the ascending key
+        /// and pageSize fills size.
+        /// </summary>
+        [Get("/api/{company}/Designations?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
+        Task<HttpResponseMessage> GetDesignationsPaginated([AliasAs("page")] int page,
+                                                             [AliasAs("pageSize")] int pageSize,
+                                                             [AliasAs("orderBy")] string orderBy,
+                                                             [AliasAs("sorting")] bool sorting,
+                                                             [AliasAs("company")] string company,
+                                                             [AliasAs("filter")] string filter,
+                                                             CancellationToken cancellationToken);
+        /// <summary>
+        /// Full list without paging, for the same company.
+        /// </summary>
+        [Get("/api/{company}/Designations")]
+        Task<HttpResponseMessage> GetDesignations([AliasAs("company")] string company,
+                                                CancellationToken cancellationToken);
+        [Get("/api/{company}/Designations/{id}")]
+        Task<HttpResponseMessage> GetDesignation([AliasAs("company")] string company,
+                                                 [AliasAs("id")] int id,
+                                                 CancellationToken cancellationToken);
+        [Post("/api/{company}/Designations")]
+        Task<HttpResponseMessage> AddDesignation([Body] Designation request,
+                                                   [AliasAs("company")] string company,
+                                                   CancellationToken cancellationToken);
+        /// <summary>
+        /// The route id picks the designation to replace, and the body holds the replacement
+        /// values.
+        /// </summary>
+        [Put("/api/{company}/Designations/{id}")]
+        Task<HttpResponseMessage> EditDesignation([Body] Designation request,
+                                                [AliasAs("id")] int id,
+                                                [AliasAs("company")] string company,
+                                                 CancellationToken cancellationToken);
+        /// <summary>
+        /// Argument order is company then id, the reverse of EditDesignation, which takes id before
+        /// company.
+        /// </summary>
+        [Delete("/api/{company}/Designations/{id}")]
+        Task<HttpResponseMessage> DeleteDesignations([AliasAs("company")] string company,
+                                                     [AliasAs("id")] int id,
+                                                     CancellationToken cancellationToken);
+    }
+}

@@ -1,0 +1,17 @@
+using Refit;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace LorroTix.Api.Interface
+{
+    /// <summary>
+    /// Lists salespeople for the whole company; the branch-scoped list under the same route is in
+    /// ISalesmanEndPoint.
+    /// </summary>
+    public interface ISalesPersonEndPoint
+    {
+        [Get("/api/{company}/salesPersons")]
+        Task<HttpResponseMessage> GetSalesPerson([AliasAs("company")] string company, CancellationToken cancellationToken);
+    }
+}

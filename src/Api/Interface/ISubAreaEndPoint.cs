@@ -1,0 +1,16 @@
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Refit;
+
+namespace LorroTix.Api.Interface
+{
+    /// <summary>
+    /// Scoped by company and branch, both sent as query values.
+    /// </summary>
+    public interface ISubAreaEndPoint
+    {
+        [Get("/SubArea")]
+        Task<HttpResponseMessage> GetSubAreas(string company, int branchId, CancellationToken cancellationToken);
+    }
+}

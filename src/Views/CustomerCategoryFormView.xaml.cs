@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LorroTix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomerCategoryFormView : ContentPage
+    {
+        /// <summary>
+        /// BindingContext is set by the caller; otherwise the bindings stay empty.
+        /// </summary>
+        public CustomerCategoryFormView()
+        {
+            // EntryStyle and sftextInputLayoutStyle must come from application resources.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using LorroTix.Client;
+using LorroTix.Constants;
+using LorroTix.Helpers;
+using LorroTix.Interfaces;
+using LorroTix.ViewModels;
+using LorroTix.ViewModels.Reports;
+using Syncfusion.SfDataGrid.XForms;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LorroTix.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class CustomerDeliveryReportFormView : ContentPage
+	{
+		public CustomerDeliveryReportFormView()
+		{
+			InitializeComponent();
+		}
+	}
+
+	/// <summary>
+	/// Changes only the alternating row background from the default grid style.
+	/// </summary>
+	public class GridStyles : Syncfusion.SfDataGrid.XForms.DataGridStyle
+    {
+        /// <summary>
+        /// SfDataGrid uses this colour for alternating rows; light gray matches the search panel
+        /// and record count bar.
+        /// </summary>
+        public override Color GetAlternatingRowBackgroundColor()
+        {
+            return Color.LightGray;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+namespace LorroTix.Views
+{
+    public partial class CustomerPaymentPostView : ContentPage
+    {
+        /// <summary>
+        /// Created from another view, which passes itself in as _parent.
+        /// </summary>
+        public CustomerPaymentPostView(View _parent)
+        {
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Syncfusion.DataSource;
+using Syncfusion.DataSource.Extensions;
+using Syncfusion.ListView.XForms;
+using Syncfusion.ListView.XForms.Control.Helper;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LorroTix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomerSettlementListView : ContentPage
+    {        
+        public CustomerSettlementListView()
+        {
+            InitializeComponent();
+            
+            // Must follow InitializeComponent, which creates listView; sorting the view keeps
+            // loaded and refreshed entries newest first.
+            listView.DataSource.SortDescriptors.Add(new SortDescriptor{
+                PropertyName = "Date",
+                Direction = ListSortDirection.Descending
+            });
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using LorroTix.Models;
+using LorroTix.ViewModels.Departments;
+using Syncfusion.XForms.PopupLayout;
+using Xamarin.Forms.Xaml;
+
+namespace LorroTix.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class DepartmentsFormView
+	{
+		/// <summary>
+		/// Bindings resolve only once a BindingContext supplies PageTitle, SaveCommand and
+		/// Department.
+		/// </summary>
+		public DepartmentsFormView()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using Xamarin.Forms.Xaml;
+using Xamarin.Forms;
+
+namespace LorroTix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [XamlFilePath("Views\\PurchaseReceipt\\PurchaseReceiptDetailFormView.xaml")]
+    public partial class PurchaseReceiptDetailFormView : ContentPage
+    {
+        public PurchaseReceiptDetailFormView()
+        {
+            // Builds the page from XAML; bindings stay unresolved until a BindingContext is
+            // assigned.
+            InitializeComponent();
+        }
+    }
+}

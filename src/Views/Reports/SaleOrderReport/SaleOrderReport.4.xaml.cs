@@ -1,0 +1,114 @@
+using ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using LorroTix.Controls;
+using LorroTix.Models;
+using LorroTix.ViewModels.Reports.SaleOrderReport;
+using Syncfusion.SfDataGrid.XForms;
+using Autofac;
+using LorroTix.Common;
+using LorroTix.Services;
+
+namespace LorroTix.Views.Reports.SaleOrderReport
+{ 
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SaleOrderReport : ContentPage
+    { 
+        public SaleOrderReport()
+        {
+            // Columns appear left to right in the order they are added, and each MappingName must
+            // match a property name on the row objects or the column has nothing to show.
+            DataGridSaleOrderReport.Columns.Add(new GridSwitchColumn()
+            {
+                MappingName = "DelayDelivery",
+                HeaderText = "Delay Delivery",
+                HeaderCaptionTextAlignment = Xamarin.Forms.TextAlignment.Start,
+                TextAlignment = TextAlignment.Center,
+                VerticalContentAlignment = TextAlignment.Center,
+            });
+
+                DataGridSaleOrderReport.Columns.Add(new GridCheckBoxColumn()
+                {
+                    MappingName = "Close",
+                    HeaderText = "Close",
+                    HeaderCaptionTextAlignment = Xamarin.Forms.TextAlignment.Start
+                });
+
+            DataGridSaleOrderReport.Columns.Add(new GridNumericColumn()
+            {
+                MappingName = "OrderNumber",
+                HeaderText = "Order No.",
+                HeaderCaptionTextAlignment = Xamarin.Forms.TextAlignment.Start
+            });
+
+            DataGridSaleOrderReport.Columns.Add(new GridTextColumn()
+            {
+                MappingName = "Name",
+                HeaderText = "Name",
+                HeaderCaptionTextAlignment = Xamarin.Forms.TextAlignment.Start
+            });
+
+            DataGridSaleOrderReport.Columns.Add(new GridTextColumn()
+            {
+                MappingName = "SalesStage",
+                HeaderText = "Sales Stage",
+                HeaderCaptionTextAlignment = Xamarin.Forms.TextAlignment.Start
+            });
+
+            DataGridSaleOrderReport.Columns.Add(new GridDateColumn()
+            {
+                MappingName = "DateEntered",
+                HeaderText = "Date Entered",
+                HeaderCaptionTextAlignment = Xamarin.Forms.TextAlignment.Start,
+            });
+        }
+
+        private static DataTemplate CreateNameItemTemplate()
+        {
+            // The factory runs once for each displayed item, so every item gets its own label and
+            // layout rather than sharing one.
+            return new DataTemplate(() =>
+            {
+                var nameLabel = new Label
+                {
+                    Margin = new Thickness(10, 0, 0, 0),
+                    FontSize = 18,
+                    TextColor = Color.Black,
+                    VerticalOptions = LayoutOptions.Center,
+                    WidthRequest = 500
+                };
+                // The binding resolves against each item's binding context, so bound items need a
+                // Name property.
+                nameLabel.SetBinding(Label.TextProperty, "Name");
+
+                var itemLayout = new StackLayout
+                {
+                    Padding = new Thickness(2, 0, 0, 2),
+                    Orientation = StackOrientation.Horizontal
+                };
+                itemLayout.Children.Add(nameLabel);
+
+                return itemLayout;
+            });
+        }
+    }
+
+    /// <summary>
+    /// Grid style whose only change from the default is the alternate-row shade.
+    /// </summary>
+    public class CustomStyle : DataGridStyle
+    {
+        public CustomStyle()
+        {
+            
+        }
+
+        /// <summary>
+        /// Only alternate rows take this colour; the other rows keep the default background.
+        /// </summary>
+        public override Xamarin.Forms.Color GetAlternatingRowBackgroundColor()
+        {
+            return Xamarin.Forms.Color.LightGray;
+        }
+    }
+}

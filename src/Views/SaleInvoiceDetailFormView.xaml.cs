@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LorroTix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SaleInvoiceDetailFormView : ContentPage
+    {
+        public SaleInvoiceDetailFormView()
+        {
+            // Builds the XAML layout; named controls stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}

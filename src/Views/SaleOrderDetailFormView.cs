@@ -1,0 +1,5 @@
+namespace LorroTix.Views {
+
+    public partial class SaleOrderDetailFormView : global::Xamarin.Forms.ContentPage {
+    }
+}

@@ -1,0 +1,91 @@
+using LorroTix.ViewModels.SaleOrder;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using LorroTix.Helpers;
+using LorroTix.ViewModels;
+using LorroTix.ViewModels.Base;
+using LorroTix.Behaviors;
+using Syncfusion.ListView.XForms;
+
+namespace LorroTix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SaleOrderFormView : ContentPage
+    {
+        private SaleOrderFormView SaleOrderForm;
+        private SfListView listView;
+        private DataTemplate RightSwipeTemplate;
+
+        public SaleOrderFormView()
+        {
+            BindingContextChanged += (sender, args) =>
+            {
+                // The binding context must be a ViewModelBase.
+                ViewModelBase _viewModelBase = BindingContext as ViewModelBase;
+                _viewModelBase.ActivityIndicatorVisible = true;
+                // The layout is built here rather than in the constructor, so it only exists once
+                // a binding context is set, and it is rebuilt each time the context changes.
+                InitializeComponent();
+                // Only the first validation error is shown.
+                if (_viewModelBase.CRIS.ErrorMessages.Count > 0)
+                {
+                    DisplayAlert(Application.LanguageService.GetLanguage("Common"), _viewModelBase.CRIS.ErrorMessages[0].ErrorText, Application.LanguageService.GetLanguage("Common_OK"));
+                }
+                _viewModelBase.ActivityIndicatorVisible = false;
+            };
+        }
+
+        /// <summary>
+        /// Each call replaces Content with a new list view.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            SaleOrderForm = this;
+            SetBinding(TitleProperty, new Binding("PageTitle"));
+            NavigationPage.SetBackButtonTitle(this, "Back");
+
+            listView = new SfListView
+            {
+                Padding = new Thickness(10, 10, 10, 10),
+                AllowSwiping = true,
+                AutoFitMode = AutoFitMode.DynamicHeight,
+                FocusBorderThickness = new Thickness(0),
+                IsScrollBarVisible = false,
+                IsStickyHeader = false,
+                ItemSize = Device.Idiom == TargetIdiom.Desktop ? 110 : 100,
+                ItemSpacing = new Thickness(0),
+                SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple,
+                SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200,
+                SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100
+            };
+            listView.SetBinding(SfListView.ItemsSourceProperty, new Binding("SaleOrder.SaleOrderDetails"));
+
+            listView.HeaderTemplate = new DataTemplate(CreateHeaderView);
+
+            var listConverter = (IValueConverter)Xamarin.Forms.Application.Current.Resources["LocalSyncfusionListConverter"];
+
+            var swipingBehavior = new EventToCommandBehavior
+            {
+                EventArgsConverter = listConverter,
+                EventName = "Swiping"
+            };
+            swipingBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("SwipeCommand"));
+            listView.Behaviors.Add(swipingBehavior);
+
+            var itemTappedBehavior = new EventToCommandBehavior
+            {
+                EventArgsConverter = listConverter,
+                EventName = "ItemTapped"
+            };
+            itemTappedBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("SaleOrderDetailCommand"));
+            listView.Behaviors.Add(itemTappedBehavior);
+
+            RightSwipeTemplate = new DataTemplate(CreateRightSwipeView);
+            listView.RightSwipeTemplate = RightSwipeTemplate;
+            listView.ItemTemplate = new DataTemplate(CreateItemView);
+            listView.FooterTemplate = new DataTemplate(CreateFooterView);
+
+            Content = listView;
+        }
+    }
+}

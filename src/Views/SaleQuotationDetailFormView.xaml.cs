@@ -1,0 +1,29 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Resources;
+
+using Syncfusion.SfAutoComplete.XForms;
+
+namespace LorroTix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SaleQuotationDetailFormView : ContentPage
+    {
+        public SaleQuotationDetailFormView ()
+        {
+            // Builds the controls declared in XAML; fields for named elements stay null until this
+            // call returns.
+            InitializeComponent ();
+        }
+
+        private void AutoCompleteLableFont_SelectionChanging(object sender, SelectionChangingEventArgs e)
+        {
+
+        }
+
+        private void AutoCompleteLableFont_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+
+        }
+    }
+}

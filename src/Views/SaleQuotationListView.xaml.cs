@@ -1,0 +1,26 @@
+using Syncfusion.DataSource;
+using Syncfusion.DataSource.Extensions;
+using Syncfusion.ListView.XForms;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LorroTix.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class SaleQuotationListView : ContentPage
+	{
+		public SaleQuotationListView()
+		{
+			// Runs first, since it creates listView.
+			InitializeComponent();
+			// Newest first; "Date" must name a property on the bound items.
+			listView.DataSource.SortDescriptors.Add(new SortDescriptor
+			{
+				PropertyName = "Date",
+				Direction = ListSortDirection.Descending
+			});
+		}
+	}
+}
