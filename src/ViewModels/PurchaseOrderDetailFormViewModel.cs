@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using Polly.TimeoutPolicy;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.PopupLayout;
 using LorroTix.Constants;

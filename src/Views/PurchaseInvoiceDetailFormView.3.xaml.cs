@@ -1,4 +1,3 @@
-using Punchclock;
 using Acr.UserDialogs;
 using LorroTix.Services;
 using LorroTix.Services.HttpClient;

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using ImageCircle.Forms.Plugin.Abstractions;
-using Punchclock;
 using LorroTix.Database;
 using LorroTix.Helpers;
 using LorroTix.Models;
