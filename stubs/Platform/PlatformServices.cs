@@ -1,0 +1,151 @@
+// Stand-in for the phone's Xamarin.Forms platform: no renderer and no screen. It gives Xamarin.Forms
+// what a platform head gives it (IPlatformServices with a main-thread queue, timers, named sizes and
+// the runtime platform; ISystemResourcesProvider) so that the app, its pages, bindings and navigation
+// run on this machine. The thread that calls Run... is the main thread.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace LorroTix.Platform
+{
+    public class PlatformServices : IPlatformServices
+    {
+        static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        static Thread mainThread;
+        static bool initialized;
+        static readonly HttpClient http = new HttpClient();
+
+        /// <summary>Sets up Xamarin.Forms on the calling thread, which becomes the main thread.</summary>
+        public static void Init(string runtimePlatform = Device.Android)
+        {
+            mainThread = Thread.CurrentThread;
+            SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
+            if (initialized)
+            {
+                return;
+            }
+            initialized = true;
+            Device.PlatformServices = new PlatformServices(runtimePlatform);
+            Device.SetIdiom(TargetIdiom.Phone);
+            DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+        }
+
+        /// <summary>Runs the main-thread queue until done() is true or the timeout passes; returns done().</summary>
+        public static bool RunUntil(Func<bool> done, TimeSpan timeout)
+        {
+            var end = DateTime.UtcNow + timeout;
+            while (!done())
+            {
+                var left = end - DateTime.UtcNow;
+                if (left <= TimeSpan.Zero)
+                {
+                    return done();
+                }
+                if (queue.TryTake(out var action, left < TimeSpan.FromMilliseconds(50) ? left : TimeSpan.FromMilliseconds(50)))
+                {
+                    action();
+                }
+            }
+            return true;
+        }
+
+        /// <summary>Runs the main-thread queue until the application quits.</summary>
+        public static void Run()
+        {
+            while (!quit)
+            {
+                RunUntil(() => quit, TimeSpan.FromSeconds(1));
+            }
+        }
+
+        static volatile bool quit;
+
+        public PlatformServices(string runtimePlatform) => RuntimePlatform = runtimePlatform;
+
+        public bool IsInvokeRequired => Thread.CurrentThread != mainThread;
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public string RuntimePlatform { get; }
+
+        public void BeginInvokeOnMainThread(Action action) => queue.Add(action);
+
+        public Ticker CreateTicker() => new TimerTicker();
+
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+
+        public string GetHash(string input) => GetMD5Hash(input);
+
+        public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input)));
+
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        {
+            switch (size)
+            {
+                case NamedSize.Micro: return 10;
+                case NamedSize.Small: return 12;
+                case NamedSize.Medium: return 16;
+                case NamedSize.Large: return 20;
+                case NamedSize.Body: return 14;
+                case NamedSize.Caption: return 12;
+                case NamedSize.Header: return 24;
+                case NamedSize.Subtitle: return 16;
+                case NamedSize.Title: return 22;
+                default: return 14;
+            }
+        }
+
+        public Color GetNamedColor(string name) => Color.Default;
+
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
+
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the stand-in platform");
+
+        public void OpenUriAction(Uri uri) => Console.WriteLine("open " + uri);
+
+        public void QuitApplication() => quit = true;
+
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            Timer timer = null;
+            timer = new Timer(_ => BeginInvokeOnMainThread(() =>
+            {
+                if (!callback())
+                {
+                    timer.Dispose();
+                }
+            }), null, interval, interval);
+        }
+
+        class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
+
+        class TimerTicker : Ticker
+        {
+            Timer timer;
+
+            protected override void EnableTimer() => timer = new Timer(_ => queue.Add(() => SendSignals()), null, 16, 16);
+
+            protected override void DisableTimer() => timer?.Dispose();
+        }
+
+        public class SystemResourcesProvider : ISystemResourcesProvider
+        {
+            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+    }
+}
