@@ -1,0 +1,32 @@
+namespace LorroTix.Enumerations
+{
+    /// <summary>
+    /// The entries of the menu and of the report list.
+    /// </summary>
+    public enum MenuItemType
+    {
+        Setup,
+        MasterGroup,
+        DetailAGroup,
+        DetailBGroup,
+        AccountLedgerReport,
+        AgedAccountReceivableReport,
+        ConsolidatedLedgerReport,
+        CustomerBalancesReport,
+        CustomerDeliveryReport,
+        CustomerInvoiceReport,
+        CustomerLedgerReport,
+        CustomerPaymentReport,
+        CustomerRefundReport,
+        DueInvoiceReport,
+        ExpenseDetailReport,
+        InventoryDetailReport,
+        InventoryDetailWithValueReport,
+        ProductLedgerReport,
+        ProductWiseProfitReport,
+        ProfitOrLossReport,
+        SaleOrderReport,
+        SaleReturnReport,
+        VendorLedgerReport
+    }
+}

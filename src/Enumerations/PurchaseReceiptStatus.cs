@@ -1,0 +1,15 @@
+namespace LorroTix.Enumerations
+{
+    /// <summary>
+    /// Status of a purchase receipt. View models compare the numbers: below Pending (10) is a draft and
+    /// from Pending up it is saved on the server.
+    /// </summary>
+    public enum PurchaseReceiptStatus
+    {
+        Draft = 0,
+        Pending = 10,
+        Approved = 20,
+        Invoiced = 30,
+        Void = 50
+    }
+}

@@ -1,0 +1,15 @@
+namespace LorroTix.Enumerations
+{
+    /// <summary>
+    /// Status of a purchase return. View models compare the numbers: below Pending (10) is a draft and
+    /// from Pending up it is saved on the server.
+    /// </summary>
+    public enum PurchaseReturnStatus
+    {
+        Draft = 0,
+        Pending = 10,
+        Approved = 20,
+        Completed = 30,
+        Void = 50
+    }
+}

@@ -1,0 +1,18 @@
+using System.ComponentModel;
+
+namespace LorroTix.Enumerations
+{
+    /// <summary>
+    /// The amount a sale tax is worked out on; Compound taxes go on top of the taxes before them.
+    /// </summary>
+    public enum SaleTaxAppliedOn
+    {
+        [Description("Sale Price")]
+        SalePrice = 1,
+        [Description("Purchase Price")]
+        PurchasePrice = 2,
+        [Description("Maximum Retail Price")]
+        MaximumRetailPrice = 3,
+        Compound = 4
+    }
+}

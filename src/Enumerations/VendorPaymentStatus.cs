@@ -1,0 +1,14 @@
+namespace LorroTix.Enumerations
+{
+    /// <summary>
+    /// Status of a vendor payment. View models compare the numbers: below Pending (10) is a draft and
+    /// from Pending up it is saved on the server.
+    /// </summary>
+    public enum VendorPaymentStatus
+    {
+        Draft = 0,
+        Pending = 10,
+        Approved = 20,
+        Void = 50
+    }
+}
