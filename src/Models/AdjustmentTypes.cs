@@ -1,0 +1,47 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class AdjustmentTypes : BaseModel
+    {
+        private Account account;
+
+        public Account Account
+        {
+            get { return account; }
+            set { SetProperty(ref account, value); }
+        }
+
+        private int accountId;
+
+        public int AccountId
+        {
+            get { return accountId; }
+            set { SetProperty(ref accountId, value); }
+        }
+
+        private bool addToInventory;
+
+        public bool AddToInventory
+        {
+            get { return addToInventory; }
+            set { SetProperty(ref addToInventory, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
+        private string name;
+
+        public string Name
+        {
+            get { return name; }
+            set { SetProperty(ref name, value); }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class AgedARColumnConfigItem
+    {
+        public string ColumnNames { get; set; }
+    }
+}

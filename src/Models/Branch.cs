@@ -1,0 +1,8 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class Branch : LorroTix.SQLLIteDB.Entity.Branch
+    {
+    }
+}

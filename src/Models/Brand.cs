@@ -1,0 +1,9 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class Brand
+    {
+        public int? Id { get; set; }
+    }
+}

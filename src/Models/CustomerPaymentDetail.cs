@@ -1,0 +1,128 @@
+using System;
+using LorroTix.Enumerations;
+
+namespace LorroTix.Models
+{
+    public class CustomerPaymentDetail : BaseModel
+    {
+        private Account account;
+
+        public Account Account
+        {
+            get { return account; }
+            set { SetProperty(ref account, value); }
+        }
+
+        private int accountId;
+
+        public int AccountId
+        {
+            get { return accountId; }
+            set { SetProperty(ref accountId, value); }
+        }
+
+        private decimal amount;
+
+        public decimal Amount
+        {
+            get { return amount; }
+            set { SetProperty(ref amount, value); }
+        }
+
+        private string bankName;
+
+        public string BankName
+        {
+            get { return bankName; }
+            set { SetProperty(ref bankName, value); }
+        }
+
+        private string borderColor;
+
+        public string BorderColor
+        {
+            get { return borderColor; }
+            set { SetProperty(ref borderColor, value); }
+        }
+
+        private Guid? customerPaymentDetailGuid;
+
+        public Guid? CustomerPaymentDetailGuid
+        {
+            get { return customerPaymentDetailGuid; }
+            set { SetProperty(ref customerPaymentDetailGuid, value); }
+        }
+
+        private DetailAGroup detailAGroup;
+
+        public DetailAGroup DetailAGroup
+        {
+            get { return detailAGroup; }
+            set { SetProperty(ref detailAGroup, value); }
+        }
+
+        private int detailAGroupId;
+
+        public int DetailAGroupId
+        {
+            get { return detailAGroupId; }
+            set { SetProperty(ref detailAGroupId, value); }
+        }
+
+        private DetailBGroup detailBGroup;
+
+        public DetailBGroup DetailBGroup
+        {
+            get { return detailBGroup; }
+            set { SetProperty(ref detailBGroup, value); }
+        }
+
+        private int detailBGroupId;
+
+        public int DetailBGroupId
+        {
+            get { return detailBGroupId; }
+            set { SetProperty(ref detailBGroupId, value); }
+        }
+
+        private bool displayError;
+
+        public bool DisplayError
+        {
+            get { return displayError; }
+            set { SetProperty(ref displayError, value); }
+        }
+
+        private DateTime instrumentDate;
+
+        public DateTime InstrumentDate
+        {
+            get { return instrumentDate; }
+            set { SetProperty(ref instrumentDate, value); }
+        }
+
+        private string instrumentNumber;
+
+        public string InstrumentNumber
+        {
+            get { return instrumentNumber; }
+            set { SetProperty(ref instrumentNumber, value); }
+        }
+
+        private PaymentModes paymentMode;
+
+        public PaymentModes PaymentMode
+        {
+            get { return paymentMode; }
+            set { SetProperty(ref paymentMode, value); }
+        }
+
+        private string reference;
+
+        public string Reference
+        {
+            get { return reference; }
+            set { SetProperty(ref reference, value); }
+        }
+    }
+}

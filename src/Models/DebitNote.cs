@@ -1,0 +1,9 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class DebitNote
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class DetailAGroup : LorroTix.SQLLIteDB.Entity.DetailAGroup
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class Discount
+    {
+        public int Id { get; set; }
+
+        public bool IsDefault { get; set; }
+
+        public string Name { get; set; }
+    }
+}

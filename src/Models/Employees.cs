@@ -1,0 +1,87 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class Employees : BaseModel
+    {
+        private Country country;
+
+        public Country Country
+        {
+            get { return country; }
+            set { SetProperty(ref country, value); }
+        }
+
+        private int countryId;
+
+        public int CountryId
+        {
+            get { return countryId; }
+            set { SetProperty(ref countryId, value); }
+        }
+
+        private Currency currency;
+
+        public Currency Currency
+        {
+            get { return currency; }
+            set { SetProperty(ref currency, value); }
+        }
+
+        private int currencyId;
+
+        public int CurrencyId
+        {
+            get { return currencyId; }
+            set { SetProperty(ref currencyId, value); }
+        }
+
+        private DateTime dateOfBirth;
+
+        public DateTime DateOfBirth
+        {
+            get { return dateOfBirth; }
+            set { SetProperty(ref dateOfBirth, value); }
+        }
+
+        private Department department;
+
+        public Department Department
+        {
+            get { return department; }
+            set { SetProperty(ref department, value); }
+        }
+
+        private int departmentId;
+
+        public int DepartmentId
+        {
+            get { return departmentId; }
+            set { SetProperty(ref departmentId, value); }
+        }
+
+        private Designation designation;
+
+        public Designation Designation
+        {
+            get { return designation; }
+            set { SetProperty(ref designation, value); }
+        }
+
+        private int designationId;
+
+        public int DesignationId
+        {
+            get { return designationId; }
+            set { SetProperty(ref designationId, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class FilterRange<T>
+    {
+        public T From { get; set; }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+
+namespace LorroTix.Models
+{
+    public class JournalEntry : BaseModel
+    {
+        private Currency currency;
+
+        public Currency Currency
+        {
+            get { return currency; }
+            set { SetProperty(ref currency, value); }
+        }
+
+        private int currencyId;
+
+        public int CurrencyId
+        {
+            get { return currencyId; }
+            set { SetProperty(ref currencyId, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
+        private List<JournalEntryDetail> journalEntryDetails;
+
+        public List<JournalEntryDetail> JournalEntryDetails
+        {
+            get { return journalEntryDetails; }
+            set { SetProperty(ref journalEntryDetails, value); }
+        }
+
+        private MasterGroup masterGroup;
+
+        public MasterGroup MasterGroup
+        {
+            get { return masterGroup; }
+            set { SetProperty(ref masterGroup, value); }
+        }
+
+        private int masterGroupId;
+
+        public int MasterGroupId
+        {
+            get { return masterGroupId; }
+            set { SetProperty(ref masterGroupId, value); }
+        }
+
+        private string number;
+
+        public string Number
+        {
+            get { return number; }
+            set { SetProperty(ref number, value); }
+        }
+    }
+}

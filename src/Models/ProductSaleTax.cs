@@ -1,0 +1,9 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class ProductSaleTax : LorroTix.SQLLIteDB.Entity.ProductSaleTax
+    {
+        public Tax Tax { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class ProductStock
+    {
+        public decimal QuantityInHand { get; set; }
+    }
+}

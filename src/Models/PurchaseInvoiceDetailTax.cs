@@ -1,0 +1,22 @@
+using System;
+using LorroTix.Enumerations;
+
+namespace LorroTix.Models
+{
+    public class PurchaseInvoiceDetailTax
+    {
+        public PurchaseTaxAppliedOn AppliedOn { get; set; }
+
+        public int Sort { get; set; }
+
+        public string SortIcon { get; set; }
+
+        public Tax Tax { get; set; }
+
+        public decimal? TaxAmount { get; set; }
+
+        public int TaxId { get; set; }
+
+        public decimal? TaxRate { get; set; }
+    }
+}

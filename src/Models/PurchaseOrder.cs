@@ -1,0 +1,241 @@
+using System;
+using System.Collections.ObjectModel;
+using LorroTix.Enumerations;
+
+namespace LorroTix.Models
+{
+    public class PurchaseOrder : BaseModel
+    {
+        private ObservableCollection<Attachment> attachments;
+
+        public ObservableCollection<Attachment> Attachments
+        {
+            get { return attachments; }
+            set { SetProperty(ref attachments, value); }
+        }
+
+        private string comments;
+
+        public string Comments
+        {
+            get { return comments; }
+            set { SetProperty(ref comments, value); }
+        }
+
+        private Currency currency;
+
+        public Currency Currency
+        {
+            get { return currency; }
+            set { SetProperty(ref currency, value); }
+        }
+
+        private string currencyCode;
+
+        public string CurrencyCode
+        {
+            get { return currencyCode; }
+            set { SetProperty(ref currencyCode, value); }
+        }
+
+        private int currencyId;
+
+        public int CurrencyId
+        {
+            get { return currencyId; }
+            set { SetProperty(ref currencyId, value); }
+        }
+
+        private DateTime date;
+
+        public DateTime Date
+        {
+            get { return date; }
+            set { SetProperty(ref date, value); }
+        }
+
+        private decimal discountAmount;
+
+        public decimal DiscountAmount
+        {
+            get { return discountAmount; }
+            set { SetProperty(ref discountAmount, value); }
+        }
+
+        private int? discountPercent;
+
+        public int? DiscountPercent
+        {
+            get { return discountPercent; }
+            set { SetProperty(ref discountPercent, value); }
+        }
+
+        private decimal exchangeRate;
+
+        public decimal ExchangeRate
+        {
+            get { return exchangeRate; }
+            set { SetProperty(ref exchangeRate, value); }
+        }
+
+        private string exchangeRateMessage;
+
+        public string ExchangeRateMessage
+        {
+            get { return exchangeRateMessage; }
+            set { SetProperty(ref exchangeRateMessage, value); }
+        }
+
+        private decimal grossAmount;
+
+        public decimal GrossAmount
+        {
+            get { return grossAmount; }
+            set { SetProperty(ref grossAmount, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
+        private int invoicesCount;
+
+        public int InvoicesCount
+        {
+            get { return invoicesCount; }
+            set { SetProperty(ref invoicesCount, value); }
+        }
+
+        private MasterGroup masterGroup;
+
+        public MasterGroup MasterGroup
+        {
+            get { return masterGroup; }
+            set { SetProperty(ref masterGroup, value); }
+        }
+
+        private int masterGroupId;
+
+        public int MasterGroupId
+        {
+            get { return masterGroupId; }
+            set { SetProperty(ref masterGroupId, value); }
+        }
+
+        private decimal netAmount;
+
+        public decimal NetAmount
+        {
+            get { return netAmount; }
+            set { SetProperty(ref netAmount, value); }
+        }
+
+        private decimal netInForgienCurrency;
+
+        public decimal NetInForgienCurrency
+        {
+            get { return netInForgienCurrency; }
+            set { SetProperty(ref netInForgienCurrency, value); }
+        }
+
+        private string number;
+
+        public string Number
+        {
+            get { return number; }
+            set { SetProperty(ref number, value); }
+        }
+
+        private ObservableCollection<PurchaseOrderDetail> purchaseOrderDetails;
+
+        public ObservableCollection<PurchaseOrderDetail> PurchaseOrderDetails
+        {
+            get { return purchaseOrderDetails; }
+            set { SetProperty(ref purchaseOrderDetails, value); }
+        }
+
+        private int receiptCount;
+
+        public int ReceiptCount
+        {
+            get { return receiptCount; }
+            set { SetProperty(ref receiptCount, value); }
+        }
+
+        private DateTime receiptDate;
+
+        public DateTime ReceiptDate
+        {
+            get { return receiptDate; }
+            set { SetProperty(ref receiptDate, value); }
+        }
+
+        private string reference;
+
+        public string Reference
+        {
+            get { return reference; }
+            set { SetProperty(ref reference, value); }
+        }
+
+        private int saleOrderId;
+
+        public int SaleOrderId
+        {
+            get { return saleOrderId; }
+            set { SetProperty(ref saleOrderId, value); }
+        }
+
+        private string saleOrderNumber;
+
+        public string SaleOrderNumber
+        {
+            get { return saleOrderNumber; }
+            set { SetProperty(ref saleOrderNumber, value); }
+        }
+
+        private string series;
+
+        public string Series
+        {
+            get { return series; }
+            set { SetProperty(ref series, value); }
+        }
+
+        private PurchaseOrderStatus status;
+
+        public PurchaseOrderStatus Status
+        {
+            get { return status; }
+            set { SetProperty(ref status, value); }
+        }
+
+        private decimal taxAmount;
+
+        public decimal TaxAmount
+        {
+            get { return taxAmount; }
+            set { SetProperty(ref taxAmount, value); }
+        }
+
+        private Contact vendor;
+
+        public Contact Vendor
+        {
+            get { return vendor; }
+            set { SetProperty(ref vendor, value); }
+        }
+
+        private int vendorId;
+
+        public int VendorId
+        {
+            get { return vendorId; }
+            set { SetProperty(ref vendorId, value); }
+        }
+    }
+}

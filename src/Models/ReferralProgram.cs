@@ -1,0 +1,9 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class ReferralProgram
+    {
+        public decimal CurrencyValueInPkr { get; set; }
+    }
+}

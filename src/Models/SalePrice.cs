@@ -1,0 +1,9 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class SalePrice
+    {
+        public decimal Price { get; set; }
+    }
+}

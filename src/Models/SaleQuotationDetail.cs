@@ -1,0 +1,248 @@
+using System;
+using System.Collections.ObjectModel;
+
+namespace LorroTix.Models
+{
+    public class SaleQuotationDetail : BaseModel
+    {
+        private int accountId;
+
+        public int AccountId
+        {
+            get { return accountId; }
+            set { SetProperty(ref accountId, value); }
+        }
+
+        private string borderColor;
+
+        public string BorderColor
+        {
+            get { return borderColor; }
+            set { SetProperty(ref borderColor, value); }
+        }
+
+        private string description;
+
+        public string Description
+        {
+            get { return description; }
+            set { SetProperty(ref description, value); }
+        }
+
+        private DetailAGroup detailAGroup;
+
+        public DetailAGroup DetailAGroup
+        {
+            get { return detailAGroup; }
+            set { SetProperty(ref detailAGroup, value); }
+        }
+
+        private int? detailAGroupId;
+
+        public int? DetailAGroupId
+        {
+            get { return detailAGroupId; }
+            set { SetProperty(ref detailAGroupId, value); }
+        }
+
+        private DetailBGroup detailBGroup;
+
+        public DetailBGroup DetailBGroup
+        {
+            get { return detailBGroup; }
+            set { SetProperty(ref detailBGroup, value); }
+        }
+
+        private int? detailBGroupId;
+
+        public int? DetailBGroupId
+        {
+            get { return detailBGroupId; }
+            set { SetProperty(ref detailBGroupId, value); }
+        }
+
+        private decimal discountAmount;
+
+        public decimal DiscountAmount
+        {
+            get { return discountAmount; }
+            set { SetProperty(ref discountAmount, value); }
+        }
+
+        private decimal discountInAmount;
+
+        public decimal DiscountInAmount
+        {
+            get { return discountInAmount; }
+            set { SetProperty(ref discountInAmount, value); }
+        }
+
+        private decimal discountInPercent;
+
+        public decimal DiscountInPercent
+        {
+            get { return discountInPercent; }
+            set { SetProperty(ref discountInPercent, value); }
+        }
+
+        private decimal discountInPrice;
+
+        public decimal DiscountInPrice
+        {
+            get { return discountInPrice; }
+            set { SetProperty(ref discountInPrice, value); }
+        }
+
+        private ObservableCollection<SaleQuotationDetailDiscount> discounts;
+
+        public ObservableCollection<SaleQuotationDetailDiscount> Discounts
+        {
+            get { return discounts; }
+            set { SetProperty(ref discounts, value); }
+        }
+
+        private string _discountType;
+
+        public string discountType
+        {
+            get { return _discountType; }
+            set { SetProperty(ref _discountType, value); }
+        }
+
+        private bool displayError;
+
+        public bool DisplayError
+        {
+            get { return displayError; }
+            set { SetProperty(ref displayError, value); }
+        }
+
+        private decimal grossAmount;
+
+        public decimal GrossAmount
+        {
+            get { return grossAmount; }
+            set { SetProperty(ref grossAmount, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
+        private bool isMRPExclusiveTax;
+
+        public bool IsMRPExclusiveTax
+        {
+            get { return isMRPExclusiveTax; }
+            set { SetProperty(ref isMRPExclusiveTax, value); }
+        }
+
+        private decimal maximumRetailPrice;
+
+        public decimal MaximumRetailPrice
+        {
+            get { return maximumRetailPrice; }
+            set { SetProperty(ref maximumRetailPrice, value); }
+        }
+
+        private decimal myQuantity;
+
+        public decimal MyQuantity
+        {
+            get { return myQuantity; }
+            set { SetProperty(ref myQuantity, value); }
+        }
+
+        private decimal? netAmount;
+
+        public decimal? NetAmount
+        {
+            get { return netAmount; }
+            set { SetProperty(ref netAmount, value); }
+        }
+
+        private decimal? price;
+
+        public decimal? Price
+        {
+            get { return price; }
+            set { SetProperty(ref price, value); }
+        }
+
+        private Product product;
+
+        public Product Product
+        {
+            get { return product; }
+            set { SetProperty(ref product, value); }
+        }
+
+        private int productId;
+
+        public int ProductId
+        {
+            get { return productId; }
+            set { SetProperty(ref productId, value); }
+        }
+
+        private decimal purchasePrice;
+
+        public decimal PurchasePrice
+        {
+            get { return purchasePrice; }
+            set { SetProperty(ref purchasePrice, value); }
+        }
+
+        private decimal? quantity;
+
+        public decimal? Quantity
+        {
+            get { return quantity; }
+            set { SetProperty(ref quantity, value); }
+        }
+
+        private string quantityCalculation;
+
+        public string QuantityCalculation
+        {
+            get { return quantityCalculation; }
+            set { SetProperty(ref quantityCalculation, value); }
+        }
+
+        private Guid? saleQuotationDetialGUID;
+
+        public Guid? SaleQuotationDetialGUID
+        {
+            get { return saleQuotationDetialGUID; }
+            set { SetProperty(ref saleQuotationDetialGUID, value); }
+        }
+
+        private int saleQuotationId;
+
+        public int SaleQuotationId
+        {
+            get { return saleQuotationId; }
+            set { SetProperty(ref saleQuotationId, value); }
+        }
+
+        private decimal taxAmount;
+
+        public decimal TaxAmount
+        {
+            get { return taxAmount; }
+            set { SetProperty(ref taxAmount, value); }
+        }
+
+        private ObservableCollection<SaleQuotationDetailTax> taxes;
+
+        public ObservableCollection<SaleQuotationDetailTax> Taxes
+        {
+            get { return taxes; }
+            set { SetProperty(ref taxes, value); }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using LorroTix.Enumerations;
+
+namespace LorroTix.Models
+{
+    public class SaleReturnDetailDiscount
+    {
+        public DiscountAppliedOn AppliedOn { get; set; }
+
+        public Discount Discount { get; set; }
+
+        public decimal DiscountAmount { get; set; }
+
+        public int DiscountId { get; set; }
+
+        public decimal DiscountInAmount { get; set; }
+
+        public int? DiscountInPercent { get; set; }
+
+        public decimal DiscountInPrice { get; set; }
+
+        public DiscountType discountType { get; set; }
+
+        public int SaleReturnDetailId { get; set; }
+
+        public int Sort { get; set; }
+    }
+}

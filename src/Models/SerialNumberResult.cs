@@ -1,0 +1,9 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class SerialNumberResult
+    {
+        public decimal QuantityInHand { get; set; }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.ObjectModel;
+
+namespace LorroTix.Models
+{
+    public class StockMovement : BaseModel
+    {
+        private DateTime date;
+
+        public DateTime Date
+        {
+            get { return date; }
+            set { SetProperty(ref date, value); }
+        }
+
+        private Warehouse from;
+
+        public Warehouse From
+        {
+            get { return from; }
+            set { SetProperty(ref from, value); }
+        }
+
+        private int fromId;
+
+        public int FromId
+        {
+            get { return fromId; }
+            set { SetProperty(ref fromId, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
+        private string number;
+
+        public string Number
+        {
+            get { return number; }
+            set { SetProperty(ref number, value); }
+        }
+
+        private ObservableCollection<StockMovementDetail> stockMovementDetails;
+
+        public ObservableCollection<StockMovementDetail> StockMovementDetails
+        {
+            get { return stockMovementDetails; }
+            set { SetProperty(ref stockMovementDetails, value); }
+        }
+
+        private Warehouse to;
+
+        public Warehouse To
+        {
+            get { return to; }
+            set { SetProperty(ref to, value); }
+        }
+
+        private int toId;
+
+        public int ToId
+        {
+            get { return toId; }
+            set { SetProperty(ref toId, value); }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class StockMovementDetail : BaseModel
+    {
+        private Product product;
+
+        public Product Product
+        {
+            get { return product; }
+            set { SetProperty(ref product, value); }
+        }
+
+        private int productId;
+
+        public int ProductId
+        {
+            get { return productId; }
+            set { SetProperty(ref productId, value); }
+        }
+
+        private int quantity;
+
+        public int Quantity
+        {
+            get { return quantity; }
+            set { SetProperty(ref quantity, value); }
+        }
+
+        private Guid? stockMovementDetialGUID;
+
+        public Guid? StockMovementDetialGUID
+        {
+            get { return stockMovementDetialGUID; }
+            set { SetProperty(ref stockMovementDetialGUID, value); }
+        }
+    }
+}

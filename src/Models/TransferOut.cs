@@ -1,0 +1,113 @@
+using System;
+using System.Collections.ObjectModel;
+using LorroTix.Enumerations;
+
+namespace LorroTix.Models
+{
+    public class TransferOut : BaseModel
+    {
+        private string comments;
+
+        public string Comments
+        {
+            get { return comments; }
+            set { SetProperty(ref comments, value); }
+        }
+
+        private string currencyCode;
+
+        public string CurrencyCode
+        {
+            get { return currencyCode; }
+            set { SetProperty(ref currencyCode, value); }
+        }
+
+        private DateTime date;
+
+        public DateTime Date
+        {
+            get { return date; }
+            set { SetProperty(ref date, value); }
+        }
+
+        private Warehouse from;
+
+        public Warehouse From
+        {
+            get { return from; }
+            set { SetProperty(ref from, value); }
+        }
+
+        private int fromId;
+
+        public int FromId
+        {
+            get { return fromId; }
+            set { SetProperty(ref fromId, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
+        private string number;
+
+        public string Number
+        {
+            get { return number; }
+            set { SetProperty(ref number, value); }
+        }
+
+        private string reference;
+
+        public string Reference
+        {
+            get { return reference; }
+            set { SetProperty(ref reference, value); }
+        }
+
+        private string series;
+
+        public string Series
+        {
+            get { return series; }
+            set { SetProperty(ref series, value); }
+        }
+
+        private TransferOutStatus status;
+
+        public TransferOutStatus Status
+        {
+            get { return status; }
+            set { SetProperty(ref status, value); }
+        }
+
+        private Warehouse to;
+
+        public Warehouse To
+        {
+            get { return to; }
+            set { SetProperty(ref to, value); }
+        }
+
+        private int toId;
+
+        public int ToId
+        {
+            get { return toId; }
+            set { SetProperty(ref toId, value); }
+        }
+
+        private ObservableCollection<TransferOutDetail> transferOutDetails;
+
+        public ObservableCollection<TransferOutDetail> TransferOutDetails
+        {
+            get { return transferOutDetails; }
+            set { SetProperty(ref transferOutDetails, value); }
+        }
+    }
+}
