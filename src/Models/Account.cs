@@ -1,31 +1,18 @@
 using System;
+using LorroTix.Enumerations;
 
 namespace LorroTix.Models
 {
     public class Account : LorroTix.SQLLIteDB.Entity.Account
     {
-        private BankAccount bankAccount;
+        public new AccountClasses AccountClass { get; set; }
 
-        public BankAccount BankAccount
-        {
-            get { return bankAccount; }
-            set { SetProperty(ref bankAccount, value); }
-        }
+        public BankAccount BankAccount { get; set; }
 
-        private int[] branchIds;
+        public int[] BranchIds { get; set; }
 
-        public int[] BranchIds
-        {
-            get { return branchIds; }
-            set { SetProperty(ref branchIds, value); }
-        }
+        public string CurrencyCode { get; set; }
 
-        private int parentAccountId;
-
-        public int ParentAccountId
-        {
-            get { return parentAccountId; }
-            set { SetProperty(ref parentAccountId, value); }
-        }
+        public int ParentAccountId { get; set; }
     }
 }

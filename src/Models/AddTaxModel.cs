@@ -6,9 +6,9 @@ namespace LorroTix.Models
     {
         public string Abbreviation { get; set; }
 
-        public int accountInId { get; set; }
+        public int? accountInId { get; set; }
 
-        public int accountOutId { get; set; }
+        public int? accountOutId { get; set; }
 
         public bool In { get; set; }
 

@@ -1,6 +1,6 @@
 using System;
-using Refit;
 using System.Collections.Generic;
+using Refit;
 
 namespace LorroTix.Models
 {
@@ -8,7 +8,7 @@ namespace LorroTix.Models
     {
         public List<StreamPart> Files { get; set; }
 
-        public string Id { get; set; }
+        public int Id { get; set; }
 
         public string Name { get; set; }
 

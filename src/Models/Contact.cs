@@ -17,7 +17,7 @@ namespace LorroTix.Models
 
         public string CurrencyCode { get; set; }
 
-        public int CurrencyId { get; set; }
+        public int? CurrencyId { get; set; }
 
         public string CurrencySymbol { get; set; }
 

@@ -4,76 +4,22 @@ namespace LorroTix.Models
 {
     public class Customer : LorroTix.SQLLIteDB.Entity.Customer
     {
-        private string currencyCode;
+        public string CurrencyCode { get; set; }
 
-        public string CurrencyCode
-        {
-            get { return currencyCode; }
-            set { SetProperty(ref currencyCode, value); }
-        }
+        public string CurrencySymbol { get; set; }
 
-        private string currencySymbol;
+        public ContactCategory CustomerCategory { get; set; }
 
-        public string CurrencySymbol
-        {
-            get { return currencySymbol; }
-            set { SetProperty(ref currencySymbol, value); }
-        }
+        public int? CustomerCategoryId { get; set; }
 
-        private ContactCategory customerCategory;
+        public string Series { get; set; }
 
-        public ContactCategory CustomerCategory
-        {
-            get { return customerCategory; }
-            set { SetProperty(ref customerCategory, value); }
-        }
+        public SubArea SubArea { get; set; }
 
-        private int? customerCategoryId;
+        public int SubAreaId { get; set; }
 
-        public int? CustomerCategoryId
-        {
-            get { return customerCategoryId; }
-            set { SetProperty(ref customerCategoryId, value); }
-        }
+        public string TextField1Caption { get; set; }
 
-        private string series;
-
-        public string Series
-        {
-            get { return series; }
-            set { SetProperty(ref series, value); }
-        }
-
-        private SubArea subArea;
-
-        public SubArea SubArea
-        {
-            get { return subArea; }
-            set { SetProperty(ref subArea, value); }
-        }
-
-        private int subAreaId;
-
-        public int SubAreaId
-        {
-            get { return subAreaId; }
-            set { SetProperty(ref subAreaId, value); }
-        }
-
-        private string textField1Caption;
-
-        public string TextField1Caption
-        {
-            get { return textField1Caption; }
-            set { SetProperty(ref textField1Caption, value); }
-        }
-
-        private string textField2Caption;
-
-        public string TextField2Caption
-        {
-            get { return textField2Caption; }
-            set { SetProperty(ref textField2Caption, value); }
-        }
+        public string TextField2Caption { get; set; }
     }
 }

@@ -13,9 +13,9 @@ namespace LorroTix.Models
             set { SetProperty(ref account, value); }
         }
 
-        private int accountId;
+        private int? accountId;
 
-        public int AccountId
+        public int? AccountId
         {
             get { return accountId; }
             set { SetProperty(ref accountId, value); }
@@ -61,9 +61,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailAGroup, value); }
         }
 
-        private int detailAGroupId;
+        private int? detailAGroupId;
 
-        public int DetailAGroupId
+        public int? DetailAGroupId
         {
             get { return detailAGroupId; }
             set { SetProperty(ref detailAGroupId, value); }
@@ -77,9 +77,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailBGroup, value); }
         }
 
-        private int detailBGroupId;
+        private int? detailBGroupId;
 
-        public int DetailBGroupId
+        public int? DetailBGroupId
         {
             get { return detailBGroupId; }
             set { SetProperty(ref detailBGroupId, value); }
@@ -93,9 +93,9 @@ namespace LorroTix.Models
             set { SetProperty(ref displayError, value); }
         }
 
-        private DateTime instrumentDate;
+        private DateTime? instrumentDate;
 
-        public DateTime InstrumentDate
+        public DateTime? InstrumentDate
         {
             get { return instrumentDate; }
             set { SetProperty(ref instrumentDate, value); }

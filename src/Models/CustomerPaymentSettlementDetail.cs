@@ -4,7 +4,7 @@ namespace LorroTix.Models
 {
     public class CustomerPaymentSettlementDetail
     {
-        public decimal AdjustedAmount { get; set; }
+        public decimal? AdjustedAmount { get; set; }
 
         public string Source { get; set; }
 

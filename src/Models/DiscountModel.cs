@@ -11,9 +11,9 @@ namespace LorroTix.Models
 
         public decimal DiscountAmount { get; set; }
 
-        public decimal DiscountInAmount { get; set; }
+        public decimal? DiscountInAmount { get; set; }
 
-        public decimal DiscountInPercent { get; set; }
+        public decimal? DiscountInPercent { get; set; }
 
         public decimal DiscountInPrice { get; set; }
 

@@ -38,9 +38,9 @@ namespace LorroTix.Models
             set { SetProperty(ref contact, value); }
         }
 
-        private int contactId;
+        private int? contactId;
 
-        public int ContactId
+        public int? ContactId
         {
             get { return contactId; }
             set { SetProperty(ref contactId, value); }
@@ -126,9 +126,9 @@ namespace LorroTix.Models
             set { SetProperty(ref masterGroup, value); }
         }
 
-        private int masterGroupId;
+        private int? masterGroupId;
 
-        public int MasterGroupId
+        public int? MasterGroupId
         {
             get { return masterGroupId; }
             set { SetProperty(ref masterGroupId, value); }

@@ -37,9 +37,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailAGroup, value); }
         }
 
-        private int detailAGroupId;
+        private int? detailAGroupId;
 
-        public int DetailAGroupId
+        public int? DetailAGroupId
         {
             get { return detailAGroupId; }
             set { SetProperty(ref detailAGroupId, value); }
@@ -53,9 +53,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailBGroup, value); }
         }
 
-        private int detailBGroupId;
+        private int? detailBGroupId;
 
-        public int DetailBGroupId
+        public int? DetailBGroupId
         {
             get { return detailBGroupId; }
             set { SetProperty(ref detailBGroupId, value); }
@@ -77,9 +77,9 @@ namespace LorroTix.Models
             set { SetProperty(ref expenseDetialGUID, value); }
         }
 
-        private decimal grossAmount;
+        private decimal? grossAmount;
 
-        public decimal GrossAmount
+        public decimal? GrossAmount
         {
             get { return grossAmount; }
             set { SetProperty(ref grossAmount, value); }

@@ -62,9 +62,9 @@ namespace LorroTix.Models
             set { SetProperty(ref masterGroup, value); }
         }
 
-        private int masterGroupId;
+        private int? masterGroupId;
 
-        public int MasterGroupId
+        public int? MasterGroupId
         {
             get { return masterGroupId; }
             set { SetProperty(ref masterGroupId, value); }

@@ -44,9 +44,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailAGroup, value); }
         }
 
-        private int detailAGroupId;
+        private int? detailAGroupId;
 
-        public int DetailAGroupId
+        public int? DetailAGroupId
         {
             get { return detailAGroupId; }
             set { SetProperty(ref detailAGroupId, value); }
@@ -60,9 +60,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailBGroup, value); }
         }
 
-        private int detailBGroupId;
+        private int? detailBGroupId;
 
-        public int DetailBGroupId
+        public int? DetailBGroupId
         {
             get { return detailBGroupId; }
             set { SetProperty(ref detailBGroupId, value); }
@@ -92,9 +92,9 @@ namespace LorroTix.Models
             set { SetProperty(ref inventoryAdjustmentDetialGUID, value); }
         }
 
-        private decimal myQuantity;
+        private string myQuantity;
 
-        public decimal MyQuantity
+        public string MyQuantity
         {
             get { return myQuantity; }
             set { SetProperty(ref myQuantity, value); }
@@ -148,9 +148,9 @@ namespace LorroTix.Models
             set { SetProperty(ref warehouse, value); }
         }
 
-        private int? warehouseId;
+        private int warehouseId;
 
-        public int? WarehouseId
+        public int WarehouseId
         {
             get { return warehouseId; }
             set { SetProperty(ref warehouseId, value); }

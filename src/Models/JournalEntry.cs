@@ -21,6 +21,14 @@ namespace LorroTix.Models
             set { SetProperty(ref currencyId, value); }
         }
 
+        private DateTime date;
+
+        public DateTime Date
+        {
+            get { return date; }
+            set { SetProperty(ref date, value); }
+        }
+
         private int id;
 
         public int Id
@@ -45,9 +53,9 @@ namespace LorroTix.Models
             set { SetProperty(ref masterGroup, value); }
         }
 
-        private int masterGroupId;
+        private int? masterGroupId;
 
-        public int MasterGroupId
+        public int? MasterGroupId
         {
             get { return masterGroupId; }
             set { SetProperty(ref masterGroupId, value); }

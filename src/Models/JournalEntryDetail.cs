@@ -28,9 +28,9 @@ namespace LorroTix.Models
             set { SetProperty(ref contact, value); }
         }
 
-        private int contactId;
+        private int? contactId;
 
-        public int ContactId
+        public int? ContactId
         {
             get { return contactId; }
             set { SetProperty(ref contactId, value); }
@@ -44,9 +44,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailAGroup, value); }
         }
 
-        private int detailAGroupId;
+        private int? detailAGroupId;
 
-        public int DetailAGroupId
+        public int? DetailAGroupId
         {
             get { return detailAGroupId; }
             set { SetProperty(ref detailAGroupId, value); }
@@ -60,9 +60,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailBGroup, value); }
         }
 
-        private int detailBGroupId;
+        private int? detailBGroupId;
 
-        public int DetailBGroupId
+        public int? DetailBGroupId
         {
             get { return detailBGroupId; }
             set { SetProperty(ref detailBGroupId, value); }

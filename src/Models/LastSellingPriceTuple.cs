@@ -4,5 +4,6 @@ namespace LorroTix.Models
 {
     public class LastSellingPriceTuple
     {
+        public decimal Price { get; set; }
     }
 }

@@ -6,148 +6,40 @@ namespace LorroTix.Models
 {
     public class Product : LorroTix.SQLLIteDB.Entity.Product
     {
-        private decimal averageCost;
+        public decimal AverageCost { get; set; }
 
-        public decimal AverageCost
-        {
-            get { return averageCost; }
-            set { SetProperty(ref averageCost, value); }
-        }
+        public Brand Brand { get; set; }
 
-        private Brand brand;
+        public string CurrencySymbol { get; set; }
 
-        public Brand Brand
-        {
-            get { return brand; }
-            set { SetProperty(ref brand, value); }
-        }
+        public List<CustomFieldValue> CustomFieldValues { get; set; }
 
-        private string currencySymbol;
+        public Account ExpenseAccount { get; set; }
 
-        public string CurrencySymbol
-        {
-            get { return currencySymbol; }
-            set { SetProperty(ref currencySymbol, value); }
-        }
+        public int? ExpenseAccountId { get; set; }
 
-        private List<CustomFieldValue> customFieldValues;
+        public string HsCode { get; set; }
 
-        public List<CustomFieldValue> CustomFieldValues
-        {
-            get { return customFieldValues; }
-            set { SetProperty(ref customFieldValues, value); }
-        }
+        public Account InventoryAccount { get; set; }
 
-        private Account expenseAccount;
+        public bool IsMrpExclusiveTax { get; set; }
 
-        public Account ExpenseAccount
-        {
-            get { return expenseAccount; }
-            set { SetProperty(ref expenseAccount, value); }
-        }
+        public decimal? MinimumStockLevel { get; set; }
 
-        private int expenseAccountId;
+        public ProductCategory ProductCategory { get; set; }
 
-        public int ExpenseAccountId
-        {
-            get { return expenseAccountId; }
-            set { SetProperty(ref expenseAccountId, value); }
-        }
+        public List<ProductImage> ProductImages { get; set; }
 
-        private string hsCode;
+        public Account PurchaseDiscountAccount { get; set; }
 
-        public string HsCode
-        {
-            get { return hsCode; }
-            set { SetProperty(ref hsCode, value); }
-        }
+        public ObservableCollection<ProductPurchaseTax> PurchaseTaxes { get; set; }
 
-        private Account inventoryAccount;
+        public Account SalesAccount { get; set; }
 
-        public Account InventoryAccount
-        {
-            get { return inventoryAccount; }
-            set { SetProperty(ref inventoryAccount, value); }
-        }
+        public Account SalesDiscountAccount { get; set; }
 
-        private bool isMrpExclusiveTax;
+        public ObservableCollection<ProductSaleTax> SaleTaxes { get; set; }
 
-        public bool IsMrpExclusiveTax
-        {
-            get { return isMrpExclusiveTax; }
-            set { SetProperty(ref isMrpExclusiveTax, value); }
-        }
-
-        private decimal? minimumStockLevel;
-
-        public decimal? MinimumStockLevel
-        {
-            get { return minimumStockLevel; }
-            set { SetProperty(ref minimumStockLevel, value); }
-        }
-
-        private ProductCategory productCategory;
-
-        public ProductCategory ProductCategory
-        {
-            get { return productCategory; }
-            set { SetProperty(ref productCategory, value); }
-        }
-
-        private List<ProductImage> productImages;
-
-        public List<ProductImage> ProductImages
-        {
-            get { return productImages; }
-            set { SetProperty(ref productImages, value); }
-        }
-
-        private Account purchaseDiscountAccount;
-
-        public Account PurchaseDiscountAccount
-        {
-            get { return purchaseDiscountAccount; }
-            set { SetProperty(ref purchaseDiscountAccount, value); }
-        }
-
-        private ObservableCollection<ProductPurchaseTax> purchaseTaxes;
-
-        public ObservableCollection<ProductPurchaseTax> PurchaseTaxes
-        {
-            get { return purchaseTaxes; }
-            set { SetProperty(ref purchaseTaxes, value); }
-        }
-
-        private Account salesAccount;
-
-        public Account SalesAccount
-        {
-            get { return salesAccount; }
-            set { SetProperty(ref salesAccount, value); }
-        }
-
-        private Account salesDiscountAccount;
-
-        public Account SalesDiscountAccount
-        {
-            get { return salesDiscountAccount; }
-            set { SetProperty(ref salesDiscountAccount, value); }
-        }
-
-        private ObservableCollection<ProductSaleTax> saleTaxes;
-
-        public ObservableCollection<ProductSaleTax> SaleTaxes
-        {
-            get { return saleTaxes; }
-            set { SetProperty(ref saleTaxes, value); }
-        }
-
-        private string series;
-
-        public string Series
-        {
-            get { return series; }
-            set { SetProperty(ref series, value); }
-        }
+        public string Series { get; set; }
     }
 }

@@ -86,9 +86,9 @@ namespace LorroTix.Models
             set { SetProperty(ref dueDate, value); }
         }
 
-        private decimal? exchangeRate;
+        private decimal exchangeRate;
 
-        public decimal? ExchangeRate
+        public decimal ExchangeRate
         {
             get { return exchangeRate; }
             set { SetProperty(ref exchangeRate, value); }
@@ -142,17 +142,17 @@ namespace LorroTix.Models
             set { SetProperty(ref masterGroupId, value); }
         }
 
-        private decimal netAmount;
+        private decimal? netAmount;
 
-        public decimal NetAmount
+        public decimal? NetAmount
         {
             get { return netAmount; }
             set { SetProperty(ref netAmount, value); }
         }
 
-        private decimal netInForgienCurrency;
+        private decimal? netInForgienCurrency;
 
-        public decimal NetInForgienCurrency
+        public decimal? NetInForgienCurrency
         {
             get { return netInForgienCurrency; }
             set { SetProperty(ref netInForgienCurrency, value); }

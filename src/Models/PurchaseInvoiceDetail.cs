@@ -5,9 +5,9 @@ namespace LorroTix.Models
 {
     public class PurchaseInvoiceDetail : BaseModel
     {
-        private int accountId;
+        private int? accountId;
 
-        public int AccountId
+        public int? AccountId
         {
             get { return accountId; }
             set { SetProperty(ref accountId, value); }
@@ -53,9 +53,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailAGroup, value); }
         }
 
-        private int detailAGroupId;
+        private int? detailAGroupId;
 
-        public int DetailAGroupId
+        public int? DetailAGroupId
         {
             get { return detailAGroupId; }
             set { SetProperty(ref detailAGroupId, value); }
@@ -69,9 +69,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailBGroup, value); }
         }
 
-        private int detailBGroupId;
+        private int? detailBGroupId;
 
-        public int DetailBGroupId
+        public int? DetailBGroupId
         {
             get { return detailBGroupId; }
             set { SetProperty(ref detailBGroupId, value); }
@@ -85,17 +85,17 @@ namespace LorroTix.Models
             set { SetProperty(ref discountAmount, value); }
         }
 
-        private decimal discountInAmount;
+        private decimal? discountInAmount;
 
-        public decimal DiscountInAmount
+        public decimal? DiscountInAmount
         {
             get { return discountInAmount; }
             set { SetProperty(ref discountInAmount, value); }
         }
 
-        private decimal discountInPercent;
+        private decimal? discountInPercent;
 
-        public decimal DiscountInPercent
+        public decimal? DiscountInPercent
         {
             get { return discountInPercent; }
             set { SetProperty(ref discountInPercent, value); }
@@ -133,9 +133,9 @@ namespace LorroTix.Models
             set { SetProperty(ref displayError, value); }
         }
 
-        private decimal? grossAmount;
+        private decimal grossAmount;
 
-        public decimal? GrossAmount
+        public decimal GrossAmount
         {
             get { return grossAmount; }
             set { SetProperty(ref grossAmount, value); }
@@ -165,9 +165,9 @@ namespace LorroTix.Models
             set { SetProperty(ref maximumRetailPrice, value); }
         }
 
-        private decimal myQuantity;
+        private string myQuantity;
 
-        public decimal MyQuantity
+        public string MyQuantity
         {
             get { return myQuantity; }
             set { SetProperty(ref myQuantity, value); }

@@ -54,17 +54,17 @@ namespace LorroTix.Models
             set { SetProperty(ref date, value); }
         }
 
-        private decimal discountAmount;
+        private decimal? discountAmount;
 
-        public decimal DiscountAmount
+        public decimal? DiscountAmount
         {
             get { return discountAmount; }
             set { SetProperty(ref discountAmount, value); }
         }
 
-        private int? discountPercent;
+        private decimal? discountPercent;
 
-        public int? DiscountPercent
+        public decimal? DiscountPercent
         {
             get { return discountPercent; }
             set { SetProperty(ref discountPercent, value); }
@@ -118,9 +118,9 @@ namespace LorroTix.Models
             set { SetProperty(ref masterGroup, value); }
         }
 
-        private int masterGroupId;
+        private int? masterGroupId;
 
-        public int MasterGroupId
+        public int? MasterGroupId
         {
             get { return masterGroupId; }
             set { SetProperty(ref masterGroupId, value); }
@@ -214,9 +214,9 @@ namespace LorroTix.Models
             set { SetProperty(ref status, value); }
         }
 
-        private decimal taxAmount;
+        private decimal? taxAmount;
 
-        public decimal TaxAmount
+        public decimal? TaxAmount
         {
             get { return taxAmount; }
             set { SetProperty(ref taxAmount, value); }

@@ -37,9 +37,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailAGroup, value); }
         }
 
-        private int detailAGroupId;
+        private int? detailAGroupId;
 
-        public int DetailAGroupId
+        public int? DetailAGroupId
         {
             get { return detailAGroupId; }
             set { SetProperty(ref detailAGroupId, value); }
@@ -53,41 +53,41 @@ namespace LorroTix.Models
             set { SetProperty(ref detailBGroup, value); }
         }
 
-        private int detailBGroupId;
+        private int? detailBGroupId;
 
-        public int DetailBGroupId
+        public int? DetailBGroupId
         {
             get { return detailBGroupId; }
             set { SetProperty(ref detailBGroupId, value); }
         }
 
-        private decimal discountAmount;
+        private decimal? discountAmount;
 
-        public decimal DiscountAmount
+        public decimal? DiscountAmount
         {
             get { return discountAmount; }
             set { SetProperty(ref discountAmount, value); }
         }
 
-        private decimal discountInAmount;
+        private decimal? discountInAmount;
 
-        public decimal DiscountInAmount
+        public decimal? DiscountInAmount
         {
             get { return discountInAmount; }
             set { SetProperty(ref discountInAmount, value); }
         }
 
-        private int discountInPercent;
+        private decimal? discountInPercent;
 
-        public int DiscountInPercent
+        public decimal? DiscountInPercent
         {
             get { return discountInPercent; }
             set { SetProperty(ref discountInPercent, value); }
         }
 
-        private decimal discountInPrice;
+        private decimal? discountInPrice;
 
-        public decimal DiscountInPrice
+        public decimal? DiscountInPrice
         {
             get { return discountInPrice; }
             set { SetProperty(ref discountInPrice, value); }
@@ -149,9 +149,9 @@ namespace LorroTix.Models
             set { SetProperty(ref maximumRetailPrice, value); }
         }
 
-        private decimal myQuantity;
+        private string myQuantity;
 
-        public decimal MyQuantity
+        public string MyQuantity
         {
             get { return myQuantity; }
             set { SetProperty(ref myQuantity, value); }
@@ -189,9 +189,9 @@ namespace LorroTix.Models
             set { SetProperty(ref productId, value); }
         }
 
-        private Guid purchaseOrderDetialGUID;
+        private Guid? purchaseOrderDetialGUID;
 
-        public Guid PurchaseOrderDetialGUID
+        public Guid? PurchaseOrderDetialGUID
         {
             get { return purchaseOrderDetialGUID; }
             set { SetProperty(ref purchaseOrderDetialGUID, value); }
@@ -221,9 +221,9 @@ namespace LorroTix.Models
             set { SetProperty(ref quantityCalculation, value); }
         }
 
-        private decimal salePrice;
+        private decimal? salePrice;
 
-        public decimal SalePrice
+        public decimal? SalePrice
         {
             get { return salePrice; }
             set { SetProperty(ref salePrice, value); }

@@ -86,9 +86,9 @@ namespace LorroTix.Models
             set { SetProperty(ref exchangeRateMessage, value); }
         }
 
-        private decimal grossAmount;
+        private decimal? grossAmount;
 
-        public decimal GrossAmount
+        public decimal? GrossAmount
         {
             get { return grossAmount; }
             set { SetProperty(ref grossAmount, value); }
@@ -110,25 +110,25 @@ namespace LorroTix.Models
             set { SetProperty(ref manualRoundOff, value); }
         }
 
-        private int masterGroupId;
+        private int? masterGroupId;
 
-        public int MasterGroupId
+        public int? MasterGroupId
         {
             get { return masterGroupId; }
             set { SetProperty(ref masterGroupId, value); }
         }
 
-        private decimal netAmount;
+        private decimal? netAmount;
 
-        public decimal NetAmount
+        public decimal? NetAmount
         {
             get { return netAmount; }
             set { SetProperty(ref netAmount, value); }
         }
 
-        private decimal netInForgienCurrency;
+        private decimal? netInForgienCurrency;
 
-        public decimal NetInForgienCurrency
+        public decimal? NetInForgienCurrency
         {
             get { return netInForgienCurrency; }
             set { SetProperty(ref netInForgienCurrency, value); }
@@ -150,9 +150,9 @@ namespace LorroTix.Models
             set { SetProperty(ref purchaseInvoiceId, value); }
         }
 
-        private int purchaseReceiptId;
+        private int? purchaseReceiptId;
 
-        public int PurchaseReceiptId
+        public int? PurchaseReceiptId
         {
             get { return purchaseReceiptId; }
             set { SetProperty(ref purchaseReceiptId, value); }

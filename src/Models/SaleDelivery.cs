@@ -70,9 +70,9 @@ namespace LorroTix.Models
             set { SetProperty(ref masterGroup, value); }
         }
 
-        private int masterGroupId;
+        private int? masterGroupId;
 
-        public int MasterGroupId
+        public int? MasterGroupId
         {
             get { return masterGroupId; }
             set { SetProperty(ref masterGroupId, value); }
@@ -100,6 +100,14 @@ namespace LorroTix.Models
         {
             get { return saleDeliveryDetails; }
             set { SetProperty(ref saleDeliveryDetails, value); }
+        }
+
+        private int saleInvoiceId;
+
+        public int SaleInvoiceId
+        {
+            get { return saleInvoiceId; }
+            set { SetProperty(ref saleInvoiceId, value); }
         }
 
         private int saleOrderId;
@@ -150,9 +158,9 @@ namespace LorroTix.Models
             set { SetProperty(ref warehouse, value); }
         }
 
-        private int warehouseId;
+        private int? warehouseId;
 
-        public int WarehouseId
+        public int? WarehouseId
         {
             get { return warehouseId; }
             set { SetProperty(ref warehouseId, value); }

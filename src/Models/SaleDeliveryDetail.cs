@@ -52,9 +52,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailAGroup, value); }
         }
 
-        private int detailAGroupId;
+        private int? detailAGroupId;
 
-        public int DetailAGroupId
+        public int? DetailAGroupId
         {
             get { return detailAGroupId; }
             set { SetProperty(ref detailAGroupId, value); }
@@ -68,9 +68,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailBGroup, value); }
         }
 
-        private int detailBGroupId;
+        private int? detailBGroupId;
 
-        public int DetailBGroupId
+        public int? DetailBGroupId
         {
             get { return detailBGroupId; }
             set { SetProperty(ref detailBGroupId, value); }
@@ -92,9 +92,9 @@ namespace LorroTix.Models
             set { SetProperty(ref id, value); }
         }
 
-        private decimal myQuantity;
+        private string myQuantity;
 
-        public decimal MyQuantity
+        public string MyQuantity
         {
             get { return myQuantity; }
             set { SetProperty(ref myQuantity, value); }

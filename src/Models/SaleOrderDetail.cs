@@ -37,9 +37,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailAGroup, value); }
         }
 
-        private int detailAGroupId;
+        private int? detailAGroupId;
 
-        public int DetailAGroupId
+        public int? DetailAGroupId
         {
             get { return detailAGroupId; }
             set { SetProperty(ref detailAGroupId, value); }
@@ -53,41 +53,41 @@ namespace LorroTix.Models
             set { SetProperty(ref detailBGroup, value); }
         }
 
-        private int detailBGroupId;
+        private int? detailBGroupId;
 
-        public int DetailBGroupId
+        public int? DetailBGroupId
         {
             get { return detailBGroupId; }
             set { SetProperty(ref detailBGroupId, value); }
         }
 
-        private decimal discountAmount;
+        private decimal? discountAmount;
 
-        public decimal DiscountAmount
+        public decimal? DiscountAmount
         {
             get { return discountAmount; }
             set { SetProperty(ref discountAmount, value); }
         }
 
-        private decimal discountInAmount;
+        private decimal? discountInAmount;
 
-        public decimal DiscountInAmount
+        public decimal? DiscountInAmount
         {
             get { return discountInAmount; }
             set { SetProperty(ref discountInAmount, value); }
         }
 
-        private decimal discountInPercent;
+        private decimal? discountInPercent;
 
-        public decimal DiscountInPercent
+        public decimal? DiscountInPercent
         {
             get { return discountInPercent; }
             set { SetProperty(ref discountInPercent, value); }
         }
 
-        private decimal discountInPrice;
+        private decimal? discountInPrice;
 
-        public decimal DiscountInPrice
+        public decimal? DiscountInPrice
         {
             get { return discountInPrice; }
             set { SetProperty(ref discountInPrice, value); }
@@ -117,9 +117,9 @@ namespace LorroTix.Models
             set { SetProperty(ref displayError, value); }
         }
 
-        private decimal? grossAmount;
+        private decimal grossAmount;
 
-        public decimal? GrossAmount
+        public decimal GrossAmount
         {
             get { return grossAmount; }
             set { SetProperty(ref grossAmount, value); }
@@ -149,9 +149,9 @@ namespace LorroTix.Models
             set { SetProperty(ref maximumRetailPrice, value); }
         }
 
-        private decimal myQuantity;
+        private string myQuantity;
 
-        public decimal MyQuantity
+        public string MyQuantity
         {
             get { return myQuantity; }
             set { SetProperty(ref myQuantity, value); }
@@ -189,9 +189,9 @@ namespace LorroTix.Models
             set { SetProperty(ref productId, value); }
         }
 
-        private decimal purchasePrice;
+        private decimal? purchasePrice;
 
-        public decimal PurchasePrice
+        public decimal? PurchasePrice
         {
             get { return purchasePrice; }
             set { SetProperty(ref purchasePrice, value); }
@@ -229,9 +229,9 @@ namespace LorroTix.Models
             set { SetProperty(ref saleOrderId, value); }
         }
 
-        private decimal taxAmount;
+        private decimal? taxAmount;
 
-        public decimal TaxAmount
+        public decimal? TaxAmount
         {
             get { return taxAmount; }
             set { SetProperty(ref taxAmount, value); }

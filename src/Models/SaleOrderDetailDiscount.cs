@@ -9,15 +9,15 @@ namespace LorroTix.Models
 
         public Discount Discount { get; set; }
 
-        public decimal DiscountAmount { get; set; }
+        public decimal? DiscountAmount { get; set; }
 
         public int DiscountId { get; set; }
 
-        public decimal DiscountInAmount { get; set; }
+        public decimal? DiscountInAmount { get; set; }
 
         public decimal? DiscountInPercent { get; set; }
 
-        public decimal DiscountInPrice { get; set; }
+        public decimal? DiscountInPrice { get; set; }
 
         public DiscountType discountType { get; set; }
 

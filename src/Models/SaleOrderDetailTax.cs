@@ -13,10 +13,10 @@ namespace LorroTix.Models
 
         public Tax Tax { get; set; }
 
-        public decimal TaxAmount { get; set; }
+        public decimal? TaxAmount { get; set; }
 
         public int TaxId { get; set; }
 
-        public decimal TaxRate { get; set; }
+        public decimal? TaxRate { get; set; }
     }
 }

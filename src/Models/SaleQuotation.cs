@@ -62,17 +62,17 @@ namespace LorroTix.Models
             set { SetProperty(ref date, value); }
         }
 
-        private decimal discountAmount;
+        private decimal? discountAmount;
 
-        public decimal DiscountAmount
+        public decimal? DiscountAmount
         {
             get { return discountAmount; }
             set { SetProperty(ref discountAmount, value); }
         }
 
-        private int? discountPercent;
+        private decimal? discountPercent;
 
-        public int? DiscountPercent
+        public decimal? DiscountPercent
         {
             get { return discountPercent; }
             set { SetProperty(ref discountPercent, value); }
@@ -102,9 +102,9 @@ namespace LorroTix.Models
             set { SetProperty(ref expiryDate, value); }
         }
 
-        private decimal grossAmount;
+        private decimal? grossAmount;
 
-        public decimal GrossAmount
+        public decimal? GrossAmount
         {
             get { return grossAmount; }
             set { SetProperty(ref grossAmount, value); }
@@ -142,17 +142,17 @@ namespace LorroTix.Models
             set { SetProperty(ref myStatus, value); }
         }
 
-        private decimal netAmount;
+        private decimal? netAmount;
 
-        public decimal NetAmount
+        public decimal? NetAmount
         {
             get { return netAmount; }
             set { SetProperty(ref netAmount, value); }
         }
 
-        private decimal netInForgienCurrency;
+        private decimal? netInForgienCurrency;
 
-        public decimal NetInForgienCurrency
+        public decimal? NetInForgienCurrency
         {
             get { return netInForgienCurrency; }
             set { SetProperty(ref netInForgienCurrency, value); }

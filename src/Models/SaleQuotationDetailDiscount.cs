@@ -13,11 +13,11 @@ namespace LorroTix.Models
 
         public int DiscountId { get; set; }
 
-        public decimal DiscountInAmount { get; set; }
+        public decimal? DiscountInAmount { get; set; }
 
         public decimal? DiscountInPercent { get; set; }
 
-        public decimal DiscountInPrice { get; set; }
+        public decimal? DiscountInPrice { get; set; }
 
         public DiscountType discountType { get; set; }
 

@@ -17,6 +17,6 @@ namespace LorroTix.Models
 
         public int TaxId { get; set; }
 
-        public decimal TaxRate { get; set; }
+        public decimal? TaxRate { get; set; }
     }
 }

@@ -5,9 +5,9 @@ namespace LorroTix.Models
 {
     public class SaleReturnDetail : BaseModel
     {
-        private int accountId;
+        private int? accountId;
 
-        public int AccountId
+        public int? AccountId
         {
             get { return accountId; }
             set { SetProperty(ref accountId, value); }
@@ -21,9 +21,9 @@ namespace LorroTix.Models
             set { SetProperty(ref batch, value); }
         }
 
-        private int batchId;
+        private int? batchId;
 
-        public int BatchId
+        public int? BatchId
         {
             get { return batchId; }
             set { SetProperty(ref batchId, value); }
@@ -53,9 +53,9 @@ namespace LorroTix.Models
             set { SetProperty(ref detailAGroup, value); }
         }
 
-        private int detailAGroupId;
+        private int? detailAGroupId;
 
-        public int DetailAGroupId
+        public int? DetailAGroupId
         {
             get { return detailAGroupId; }
             set { SetProperty(ref detailAGroupId, value); }
@@ -69,41 +69,41 @@ namespace LorroTix.Models
             set { SetProperty(ref detailBGroup, value); }
         }
 
-        private int detailBGroupId;
+        private int? detailBGroupId;
 
-        public int DetailBGroupId
+        public int? DetailBGroupId
         {
             get { return detailBGroupId; }
             set { SetProperty(ref detailBGroupId, value); }
         }
 
-        private decimal discountAmount;
+        private decimal? discountAmount;
 
-        public decimal DiscountAmount
+        public decimal? DiscountAmount
         {
             get { return discountAmount; }
             set { SetProperty(ref discountAmount, value); }
         }
 
-        private decimal discountInAmount;
+        private decimal? discountInAmount;
 
-        public decimal DiscountInAmount
+        public decimal? DiscountInAmount
         {
             get { return discountInAmount; }
             set { SetProperty(ref discountInAmount, value); }
         }
 
-        private int discountInPercent;
+        private decimal? discountInPercent;
 
-        public int DiscountInPercent
+        public decimal? DiscountInPercent
         {
             get { return discountInPercent; }
             set { SetProperty(ref discountInPercent, value); }
         }
 
-        private decimal discountInPrice;
+        private decimal? discountInPrice;
 
-        public decimal DiscountInPrice
+        public decimal? DiscountInPrice
         {
             get { return discountInPrice; }
             set { SetProperty(ref discountInPrice, value); }
@@ -165,9 +165,9 @@ namespace LorroTix.Models
             set { SetProperty(ref maximumRetailPrice, value); }
         }
 
-        private decimal myQuantity;
+        private string myQuantity;
 
-        public decimal MyQuantity
+        public string MyQuantity
         {
             get { return myQuantity; }
             set { SetProperty(ref myQuantity, value); }
@@ -205,9 +205,9 @@ namespace LorroTix.Models
             set { SetProperty(ref productId, value); }
         }
 
-        private decimal purchasePrice;
+        private decimal? purchasePrice;
 
-        public decimal PurchasePrice
+        public decimal? PurchasePrice
         {
             get { return purchasePrice; }
             set { SetProperty(ref purchasePrice, value); }
@@ -253,9 +253,9 @@ namespace LorroTix.Models
             set { SetProperty(ref serialNumber, value); }
         }
 
-        private decimal taxAmount;
+        private decimal? taxAmount;
 
-        public decimal TaxAmount
+        public decimal? TaxAmount
         {
             get { return taxAmount; }
             set { SetProperty(ref taxAmount, value); }

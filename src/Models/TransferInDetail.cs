@@ -12,9 +12,9 @@ namespace LorroTix.Models
             set { SetProperty(ref batch, value); }
         }
 
-        private int batchId;
+        private int? batchId;
 
-        public int BatchId
+        public int? BatchId
         {
             get { return batchId; }
             set { SetProperty(ref batchId, value); }
@@ -84,25 +84,25 @@ namespace LorroTix.Models
             set { SetProperty(ref id, value); }
         }
 
-        private decimal myQuantity;
+        private string myQuantity;
 
-        public decimal MyQuantity
+        public string MyQuantity
         {
             get { return myQuantity; }
             set { SetProperty(ref myQuantity, value); }
         }
 
-        private decimal netAmount;
+        private decimal? netAmount;
 
-        public decimal NetAmount
+        public decimal? NetAmount
         {
             get { return netAmount; }
             set { SetProperty(ref netAmount, value); }
         }
 
-        private decimal outQuantity;
+        private decimal? outQuantity;
 
-        public decimal OutQuantity
+        public decimal? OutQuantity
         {
             get { return outQuantity; }
             set { SetProperty(ref outQuantity, value); }
@@ -164,9 +164,9 @@ namespace LorroTix.Models
             set { SetProperty(ref serialNumber, value); }
         }
 
-        private Guid transferInDetialGUID;
+        private Guid? transferInDetialGUID;
 
-        public Guid TransferInDetialGUID
+        public Guid? TransferInDetialGUID
         {
             get { return transferInDetialGUID; }
             set { SetProperty(ref transferInDetialGUID, value); }

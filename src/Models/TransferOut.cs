@@ -38,9 +38,9 @@ namespace LorroTix.Models
             set { SetProperty(ref from, value); }
         }
 
-        private int fromId;
+        private int? fromId;
 
-        public int FromId
+        public int? FromId
         {
             get { return fromId; }
             set { SetProperty(ref fromId, value); }
@@ -94,9 +94,9 @@ namespace LorroTix.Models
             set { SetProperty(ref to, value); }
         }
 
-        private int toId;
+        private int? toId;
 
-        public int ToId
+        public int? ToId
         {
             get { return toId; }
             set { SetProperty(ref toId, value); }

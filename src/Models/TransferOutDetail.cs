@@ -12,9 +12,9 @@ namespace LorroTix.Models
             set { SetProperty(ref batch, value); }
         }
 
-        private int batchId;
+        private int? batchId;
 
-        public int BatchId
+        public int? BatchId
         {
             get { return batchId; }
             set { SetProperty(ref batchId, value); }
@@ -84,17 +84,17 @@ namespace LorroTix.Models
             set { SetProperty(ref id, value); }
         }
 
-        private decimal myQuantity;
+        private string myQuantity;
 
-        public decimal MyQuantity
+        public string MyQuantity
         {
             get { return myQuantity; }
             set { SetProperty(ref myQuantity, value); }
         }
 
-        private decimal netAmount;
+        private decimal? netAmount;
 
-        public decimal NetAmount
+        public decimal? NetAmount
         {
             get { return netAmount; }
             set { SetProperty(ref netAmount, value); }

@@ -1,9 +1,0 @@
-using System;
-
-namespace LorroTix.Models
-{
-    public class MainMenuItemList
-    {
-        public object Parent { get; set; }
-    }
-}

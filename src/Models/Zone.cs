@@ -1,0 +1,8 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class Zone : LorroTix.SQLLIteDB.Entity.Zone
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using SQLite;
+using System;
+
+namespace LorroTix.SQLLIteDB.Entity
+{
+    [Table("Zone")]
+    public class Zone
+    {
+        [PrimaryKey]
+        public int Id { get; set; }
+        public string Name { get; set; }
+
+        public Guid CompanyId { get; set; }
+
+        public bool IsSync { get; set; }
+        public DateTime? SyncDate { get; set; }
+    }
+}
