@@ -13,7 +13,8 @@ namespace LorroTix.Models
     /// <summary>
     /// Base of the app's models: change notification through SetProperty, the currency the
     /// CurrencyConverter shows, and validation of the DataAnnotations attributes through
-    /// ValidateProperties, with the errors in ValidationErrors for the pages to bind.
+    /// ValidateProperties, with the errors in ValidationErrors for the pages to bind. Entities that
+    /// forms validate derive from it too, so its own members are no SQLite columns.
     /// </summary>
     public class BaseModel : INotifyPropertyChanged, IValidatableBase
     {
@@ -29,6 +30,7 @@ namespace LorroTix.Models
 
         private string currencyCode;
 
+        [SQLite.Ignore]
         public string CurrencyCode
         {
             get { return currencyCode; }
@@ -37,20 +39,21 @@ namespace LorroTix.Models
 
         private string currencySymbol;
 
+        [SQLite.Ignore]
         public string CurrencySymbol
         {
             get { return currencySymbol; }
             set { SetProperty(ref currencySymbol, value); }
         }
 
-        [JsonIgnore]
+        [JsonIgnore, SQLite.Ignore]
         public bool IsValidationEnabled
         {
             get { return ValidationErrors.IsValidationEnabled; }
             set { ValidationErrors.IsValidationEnabled = value; }
         }
 
-        [JsonIgnore]
+        [JsonIgnore, SQLite.Ignore]
         public Validator ValidationErrors
         {
             get { return validationErrors ?? (validationErrors = new Validator(this)); }

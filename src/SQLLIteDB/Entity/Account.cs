@@ -10,7 +10,7 @@ namespace LorroTix.SQLLIteDB.Entity
     /// constraint error, while InsertOrReplace overwrites that row.
     /// </summary>
     [Table("Account")]
-    public class Account
+    public class Account : LorroTix.Models.BaseModel
     {
         // <summary>
         /// Gets or sets the Id.

@@ -20,7 +20,7 @@ namespace LorroTix.SQLLIteDB.Entity
     /// names as written, such as selectedMonths.
     /// </summary>
     [Table("Company")]
-    public class Company
+    public class Company : LorroTix.Models.BaseModel
     {
         // <summary>
         /// Gets or sets the Id.

@@ -11,7 +11,7 @@ namespace LorroTix.SQLLIteDB.Entity
     /// rather than null, unlike CountryId and ContactCategoryId. SQLite does not enforce MaxLength.
     /// </summary>
     [Table("Customer")]
-    public class Customer
+    public class Customer : LorroTix.Models.BaseModel
     {
         /// <summary>
         /// SQLite-net creates each row object through a public parameterless constructor. Keep this

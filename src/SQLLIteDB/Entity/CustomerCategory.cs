@@ -8,7 +8,7 @@ namespace LorroTix.SQLLIteDB.Entity
     /// "CustomerCategoryId" here, or the subclass name for a subclass.
     /// </summary>
     [Table("CustomerCategory")]
-    public class CustomerCategory
+    public class CustomerCategory : LorroTix.Models.BaseModel
     {
         // <summary>
         /// Gets or sets the Id.

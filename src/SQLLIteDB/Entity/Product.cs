@@ -13,7 +13,7 @@ namespace LorroTix.SQLLIteDB.Entity
     /// match.
     /// </summary>
     [Table("Product")]
-    public class Product
+    public class Product : LorroTix.Models.BaseModel
     {
         // <summary>
         /// Gets or sets the Id.

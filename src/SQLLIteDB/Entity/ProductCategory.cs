@@ -8,7 +8,7 @@ namespace LorroTix.SQLLIteDB.Entity
     /// raises a constraint error even for another company.
     /// </summary>
     [Table("ProductCategory")]
-    public class ProductCategory
+    public class ProductCategory : LorroTix.Models.BaseModel
     {
         // <summary>
         /// Gets or sets the Id.

@@ -9,7 +9,7 @@ namespace LorroTix.SQLLIteDB.Entity
     /// point.
     /// </summary>
     [Table("Tax")]
-    public class Tax
+    public class Tax : LorroTix.Models.BaseModel
     {
         // <summary>
         /// Gets or sets the Id.
