@@ -13,6 +13,7 @@ namespace LorroTix.ViewModels
     using Syncfusion.SfPullToRefresh.XForms;
     using Xamarin.Forms;
     using Xamarin.Forms.Extended;
+    using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
     /// <summary>
     /// class to represent adjustment types list view model

@@ -15,6 +15,7 @@ namespace LorroTix.ViewModels
     using LorroTix.ViewModels.Base;
     using Syncfusion.XForms.ComboBox;
     using Xamarin.Forms;
+    using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 
     /// <summary>
     /// class to represent bank account form view model

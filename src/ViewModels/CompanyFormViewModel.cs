@@ -7,11 +7,9 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using ImageCircle.Forms.Plugin.Abstractions;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
 using Xamarin.Forms;
-using static LorroTix.Helpers.Enums;
 
 namespace LorroTix.ViewModels
 {

@@ -1,11 +1,8 @@
 using LorroTix.Extensions;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Services.Helper;
 using LorroTix.Services.Interface;
-using LorroTix.Validators;
 using LorroTix.ViewModels.Base;
-using LorroTix.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,4 @@
 using LorroTix.Extensions;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
@@ -14,6 +13,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Task = System.Threading.Tasks.Task;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.ViewModels
 {

@@ -9,6 +9,7 @@ using LorroTix.ViewModels.Base;
 using LorroTix.Models;
 using Syncfusion.XForms.ComboBox;
 using Xamarin.Forms;
+using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 
 namespace LorroTix.ViewModels
 {

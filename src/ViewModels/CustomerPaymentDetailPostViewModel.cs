@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
-using LorroTix.Models.Sales;
 using System.Linq.Expressions;
 using LorroTix.Constants;
 using LorroTix.Models;

@@ -1,11 +1,9 @@
 using Acr.UserDialogs;
 using LorroTix.Constants;
 using LorroTix.Extensions;
-using LorroTix.Helpers.Services;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
-using LorroTix.Views;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using System;

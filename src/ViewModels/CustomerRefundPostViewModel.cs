@@ -20,11 +20,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using LorroTix.Constants;
-using LorroTix.Extensions.ExtendedXaml;
-using Syncfusion.SfMaskedEdit.XForms;
-using LorroTix.Views;
 using Switch = Xamarin.Forms.Switch;
-using LorroTix.Models.Sales;
 using Syncfusion.SfAutoComplete.XForms;
 
 namespace LorroTix.ViewModels

@@ -1,9 +1,7 @@
 using Acr.UserDialogs;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
-using LorroTix.Views;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using System;

@@ -1,13 +1,11 @@
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
-using Syncfusion.DataSource.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Syncfusion.SfPopupLayout.XForms;
 using Xamarin.Forms;
 
 namespace LorroTix.ViewModels

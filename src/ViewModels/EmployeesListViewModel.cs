@@ -1,12 +1,8 @@
 using Acr.UserDialogs;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
-using LorroTix.Themes;
 using LorroTix.ViewModels.Base;
-using LorroTix.Views;
-using LorroTix.Views.Navigation;
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Control.Helpers;
 using Syncfusion.SfPullToRefresh.XForms;
 using System;
 using System.Collections.Generic;

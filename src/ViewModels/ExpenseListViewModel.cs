@@ -11,6 +11,7 @@ using LorroTix.Constants;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.ViewModels
 {

@@ -17,7 +17,6 @@ using Acr.UserDialogs;
 
 using LorroTix.Models;
 using LorroTix.Services;
-using LorroTix.Views;
 using LorroTix.Enumerations;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;

@@ -1,11 +1,9 @@
 using Autofac;
 using Newtonsoft.Json;
 using LorroTix.Constants;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Services;
 using LorroTix.Services.Interface;
-using LorroTix.Utilities;
 using LorroTix.ViewModels.Base;
 using Syncfusion.Licensing;
 using System;

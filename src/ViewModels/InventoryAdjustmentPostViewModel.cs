@@ -10,7 +10,6 @@ using LorroTix.Extensions;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
-using LorroTix.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

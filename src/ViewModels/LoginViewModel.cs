@@ -1,9 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using LorroTix.Helpers;
 using LorroTix.Models;
-using LorroTix.Resx;
 using LorroTix.Services.Interface;
 using LorroTix.Services.Helper;
 using LorroTix.ViewModels.Base;

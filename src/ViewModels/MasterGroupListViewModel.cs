@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Input;
-using LorroTix.Helpers;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
 using Xamarin.Forms;

@@ -10,10 +10,7 @@ using LorroTix.Extensions;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.SQLLIteDB;
-using LorroTix.SQLLIteDB.Entity;
 using LorroTix.ViewModels.Base;
-using LorroTix.Utilities;
-using LorroTix.Views;
 using Xamarin.Forms;
 using LorroTix.Services.Helper;
 

@@ -1,7 +1,4 @@
 using Acr.UserDialogs;
-using LorroTix.Api;
-using LorroTix.Api.Apps;
-using LorroTix.Api.ExternalAPI;
 using LorroTix.Models;
 using LorroTix.ViewModels.Base;
 using System;

@@ -7,27 +7,19 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using LorroTix.Dialog;
 using LorroTix.Enumerations;
 using LorroTix.Extensions;
 using LorroTix.Models;
-using LorroTix.Resx;
 using LorroTix.Services.Interface;
 using LorroTix.Services;
 using LorroTix.ViewModels.Base;
-using LorroTix.Views;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using System.Collections.Generic;
-using LorroTix.Storage;
-using LorroTix.Helpers;
 using System.Linq.Expressions;
-using LorroTix.Extensions.ExpressionBuilder;
-using LorroTix.Extensions.ExpressionBuilder.Attributes;
 using Syncfusion.ListView.XForms;
 using System.Runtime.CompilerServices;
-using Syncfusion.DataSource.Extensions;
 
 namespace LorroTix.ViewModels
 {

@@ -5,7 +5,6 @@ namespace LorroTix.ViewModels
     using LorroTix.Constants;
     using LorroTix.Enumerations;
     using LorroTix.Extensions;
-    using LorroTix.Helpers;
     using LorroTix.Models;
     using LorroTix.Services.Interface;
     using LorroTix.ViewModels.Base;

@@ -6,11 +6,11 @@ using Acr.UserDialogs;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
-using LorroTix.Views;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.ViewModels
 {

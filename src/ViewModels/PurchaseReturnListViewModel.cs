@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using LorroTix.Api;
 using LorroTix.Models;
 using LorroTix.ViewModels.Base;
 using Syncfusion.ListView.XForms;
@@ -10,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.ViewModels
 {

@@ -1,4 +1,3 @@
-using LorroTix.Api;
 using LorroTix.Models;
 using LorroTix.ViewModels.Base;
 using System;

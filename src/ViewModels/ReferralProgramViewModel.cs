@@ -1,7 +1,4 @@
 using Acr.UserDialogs;
-using LorroTix.Api;
-using LorroTix.Api.Apps;
-using LorroTix.Api.ExternalAPI;
 using LorroTix.Models;
 using LorroTix.ViewModels.Base;
 using System;
@@ -10,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static LorroTix.ViewModels.InvoiceFormViewModel;
 
 namespace LorroTix.ViewModels
 {

@@ -1,4 +1,3 @@
-using LorroTix.Api;
 using LorroTix.Models;
 using LorroTix.ViewModels.Base;
 using System;
@@ -7,7 +6,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Windows.Input;
 using Xamarin.Forms;
-using static LorroTix.ViewModels.CategoryListViewModel;
 
 namespace LorroTix.ViewModels
 {

@@ -3,7 +3,6 @@ using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.ComboBox;
 using LorroTix.Constants;
 using LorroTix.Converters;
-using LorroTix.Exceptions;
 using LorroTix.Extensions;
 using LorroTix.Models;
 using LorroTix.Services.Interface;

@@ -12,6 +12,7 @@ using Xamarin.Forms.Extended;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using Acr.UserDialogs;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.ViewModels
 {

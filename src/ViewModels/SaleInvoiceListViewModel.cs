@@ -13,11 +13,10 @@ using System.Linq;
 using System.ComponentModel.DataAnnotations;
 using Xamarin.Forms.Extended;
 using System.IO;
-using LorroTix.Services.Implementation;
 using LorroTix.Extensions;
 using LorroTix.Enumerations;
-using LorroTix.Resources;
 using Syncfusion.SfPullToRefresh.XForms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.ViewModels
 {

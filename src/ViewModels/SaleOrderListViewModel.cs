@@ -1,9 +1,7 @@
 using Acr.UserDialogs;
 using Newtonsoft.Json;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
-using LorroTix.Users;
 using LorroTix.ViewModels.Base;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
@@ -17,6 +15,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using XForm = Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.ViewModels
 {

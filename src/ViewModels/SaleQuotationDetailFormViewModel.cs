@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Control.Helpers;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.PopupLayout;
@@ -8,7 +7,6 @@ using LorroTix.Constants;
 using LorroTix.Enumerations;
 using LorroTix.Extensions;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
 using System;

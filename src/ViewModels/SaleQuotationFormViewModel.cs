@@ -6,7 +6,6 @@ using Refit;
 using LorroTix.Enumerations;
 using LorroTix.Extensions;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 using LorroTix.Services.Interface;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.ComboBox;

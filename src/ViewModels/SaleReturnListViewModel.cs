@@ -8,7 +8,6 @@ using LorroTix.Services;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
 using Syncfusion.ListView.XForms;
-using Syncfusion.XForms.TabView;
 using System;
 using System.Collections.Generic;
 using System.Linq;

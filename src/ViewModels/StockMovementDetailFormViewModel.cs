@@ -1,13 +1,11 @@
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
-using LorroTix.Helpers;
 using System.Threading.Tasks;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
 using Acr.UserDialogs;
 using LorroTix.Constants;
-using LorroTix.Models.Inventory;
 using System.Collections.Generic;
 using Syncfusion.XForms.ComboBox;
 using LorroTix.Models;

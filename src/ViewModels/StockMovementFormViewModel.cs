@@ -1,6 +1,5 @@
 using LorroTix.Constants;
 using LorroTix.Models;
-using LorroTix.Models.Inventory;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
 using System;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using LorroTix.Enumerations;
 using LorroTix.Extensions;
-using LorroTix.Resources.Strings;
 using LorroTix.Services.Interface;
 using LorroTix.SQLLIteDB;
 using LorroTix.SQLLIteDB.Entity;

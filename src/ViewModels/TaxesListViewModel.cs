@@ -4,7 +4,6 @@ using Syncfusion.SfPullToRefresh.XForms;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
-using LorroTix.Views;
 using System;
 using System.Linq;
 using System.Net;

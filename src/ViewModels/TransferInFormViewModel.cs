@@ -18,6 +18,8 @@ using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 
 namespace LorroTix.ViewModels
 {

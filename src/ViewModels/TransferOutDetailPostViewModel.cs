@@ -12,6 +12,8 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using System.ComponentModel.DataAnnotations;
 using Syncfusion.SfAutoComplete.XForms;
+using ValueChangedEventArgs = Syncfusion.SfAutoComplete.XForms.ValueChangedEventArgs;
+using SelectionChangedEventArgs = Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs;
 
 namespace LorroTix.ViewModels
 {

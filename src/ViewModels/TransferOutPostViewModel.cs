@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using LorroTix.Services.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Xamarin.Forms.Xaml;
@@ -22,7 +21,6 @@ using LorroTix.Extensions;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.PopupLayout;
-using Syncfusion.XForms.TabView;
 
 namespace LorroTix.ViewModels
 {

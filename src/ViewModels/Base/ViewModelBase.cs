@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using LorroTix.Extensions;
 using LorroTix.Models;
-using LorroTix.Models.Advance;
 using LorroTix.Services.Interface;
 using Xamarin.Forms;
 

@@ -6,7 +6,6 @@ using LorroTix.Models;
 using LorroTix.Models.Reports;
 using LorroTix.Models.Reports.Parameters;
 using LorroTix.Services.Interface;
-using LorroTix.Utils.Language;
 using LorroTix.ViewModels.Base;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.PopupLayout;

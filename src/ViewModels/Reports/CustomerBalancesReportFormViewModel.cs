@@ -1,6 +1,4 @@
 using Acr.UserDialogs;
-using LorroTix.Common;
-using LorroTix.Enums;
 using LorroTix.Extensions;
 using LorroTix.Models;
 using LorroTix.Models.Reports;

@@ -4,8 +4,6 @@ using LorroTix.Extensions;
 using LorroTix.Models;
 using LorroTix.Models.Reports;
 using LorroTix.Models.Reports.Parameters;
-using LorroTix.Pages.Reports.Sale;
-using LorroTix.Pages.Reports.SaleOrders;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
 using System;

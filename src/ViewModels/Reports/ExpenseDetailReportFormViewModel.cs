@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using LorroTix.Enumerations;
 using LorroTix.Extensions;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Models.Reports;
 using LorroTix.Models.Reports.Parameters;
@@ -17,6 +16,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 
 namespace LorroTix.ViewModels.Reports
 {

@@ -15,6 +15,7 @@ using LorroTix.Models.Reports.Parameters;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
 using Xamarin.Forms;
+using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 
 namespace LorroTix.ViewModels.Reports
 {

@@ -2,7 +2,6 @@ namespace LorroTix.ViewModels.Reports
 {
     using Acr.UserDialogs;
     using Extensions;
-    using Helpers;
     using Models;
     using Models.Reports;
     using Models.Reports.Parameters;

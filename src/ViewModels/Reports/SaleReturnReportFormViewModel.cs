@@ -4,27 +4,19 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Windows.Input;
-using LorroTix.Models.Common;
 using LorroTix.Models;
 using System.Collections.ObjectModel;
 using LorroTix.ViewModels.Base;
 using LorroTix.Models.Reports.Parameters;
-using LorroTix.Services.Interface.ReportCommon;
 using LorroTix.Models.Reports;
 using LorroTix.Services.Interface;
-using LorroTix.ViewModels.Account;
-using LorroTix.Helpers;
 using LorroTix.Extensions;
-using Syncfusion.SfChart.XForms;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.XForms.Buttons;
 using System.Net.Http;
 using Syncfusion.SfAutoComplete.XForms;
 using LorroTix.Enumerations;
-using LorroTix.Views.OnlineSalesOrder;
-using LorroTix.Views.Reports;
 using Acr.UserDialogs;
-using LorroTix.Views.SaleReturn;
 
 namespace LorroTix.ViewModels.Reports
 {

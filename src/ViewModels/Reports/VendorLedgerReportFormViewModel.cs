@@ -17,7 +17,6 @@ using Acr.UserDialogs;
 using LorroTix.Models.Reports.Parameters;
 using LorroTix.Extensions;
 using Syncfusion.XForms.Buttons;
-using LorroTix.Views.Reports;
 using Syncfusion.XForms.PopupLayout;
 using System.Net.Http;
 
