@@ -108,7 +108,11 @@ public static partial class Crud
         var req = http.Request;
         if (req.HasFormContentType) c.Form = await req.ReadFormAsync();
         else if (req.ContentLength > 0 || req.Headers.TransferEncoding.Count > 0)
-            c.Body = Json.Parse(await new StreamReader(req.Body).ReadToEndAsync()) as JsonObject;
+        {
+            var text = await new StreamReader(req.Body).ReadToEndAsync();
+            c.Body = Json.Parse(text) as JsonObject;
+            if (c.Body == null && !string.IsNullOrWhiteSpace(text)) return Http.Error(400, "The body is not a JSON object");
+        }
         c.Body ??= new JsonObject(Json.Options);
         lock (s.Gate)
         {
@@ -259,7 +263,8 @@ public static partial class Crud
             if (Checks.Refusal(c, res, row) is { } refused) return refused;
         }
         Json.Set(row, "UpdatedOn", DateTime.Now);
-        if (old == null) { Json.Set(row, "CreatedOn", DateTime.Now); c.S.Add(t, row); }
+        Json.Set(row, "CreatedOn", old == null ? DateTime.Now : Json.Get(old, "CreatedOn")?.DeepClone());
+        if (old == null) c.S.Add(t, row);
         else c.S.Replace(t, id.Value, row);
         return Http.Json(Shown(c, res, row), old == null ? 201 : 200);
     }

@@ -6,8 +6,11 @@ namespace LorroTix.Server;
 
 public static class Http
 {
+    static readonly System.Text.Json.JsonSerializerOptions Write =
+        new() { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
     public static IResult Json(JsonNode node, int status = 200) =>
-        Results.Text(node?.ToJsonString() ?? "null", "application/json", System.Text.Encoding.UTF8, status);
+        Results.Text(node?.ToJsonString(Write) ?? "null", "application/json", System.Text.Encoding.UTF8, status);
 
     public static IResult Error(int status, string message) =>
         Results.Text(message, "text/plain", System.Text.Encoding.UTF8, status);

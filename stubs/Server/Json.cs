@@ -10,8 +10,11 @@ public static class Json
 {
     public static readonly JsonNodeOptions Options = new() { PropertyNameCaseInsensitive = true };
 
-    public static JsonNode Parse(string text) =>
-        string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text, Options);
+    public static JsonNode Parse(string text)
+    {
+        try { return string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text, Options); }
+        catch (JsonException) { return null; }
+    }
 
     public static JsonObject Obj(params (string Name, JsonNode Value)[] props)
     {
