@@ -39,14 +39,14 @@ public static partial class Crud
             && (batchId is null or 0 || m.BatchId == batchId)).Sum(m => m.Quantity);
 
     // What a customer or vendor owes: posted invoices less payments and returns, plus refunds and the opening.
-    public static decimal Balance(Ctx c, string contactField, int id)
+    public static decimal Balance(Ctx c, string contactField, int id, DateTime? asOf = null)
     {
         (string Res, int Sign)[] parts = contactField == "CustomerId"
             ? new[] { ("SaleInvoices", 1), ("CustomerPayments", -1), ("SaleReturns", -1), ("CustomerRefunds", 1), ("CreditNotes", -1) }
             : new[] { ("PurchaseInvoices", 1), ("VendorPayments", -1), ("PurchaseReturns", -1), ("VendorRefunds", 1), ("DebitNotes", -1) };
         var contact = c.T(contactField == "CustomerId" ? "customers" : "vendors").Rows.FirstOrDefault(r => Json.Int(r, "Id") == id);
         return Json.Dec(contact, "Opening") + parts.Sum(p => p.Sign * c.T(p.Res).Rows
-            .Where(d => Json.Int(d, contactField) == id && (Json.Get(d, "Status") == null || Posted(d)))
+            .Where(d => Json.Int(d, contactField) == id && (Json.Get(d, "Status") == null || Posted(d)) && !(Json.Date(d, "Date") > asOf))
             .Sum(d => Json.Dec(d, Json.Key(d, "NetAmount") != null ? "NetAmount" : "TotalAmount")));
     }
 
@@ -55,6 +55,34 @@ public static partial class Crud
         if (!c.Flag("showOutstanding")) return rows;
         var field = c.Cap.TryGetValue("res", out var res) && res.Equals("vendors", StringComparison.OrdinalIgnoreCase) ? "VendorId" : "CustomerId";
         return rows.Select(r => { var x = Json.Clone(r); Json.Set(x, "OutstandingBalance", Balance(c, field, Json.Int(r, "Id") ?? 0)); return x; }).ToList();
+    }
+
+    static string NameOf(Ctx c, string res, int? id) => Json.Str(c.T(res).Rows.FirstOrDefault(r => Json.Int(r, "Id") == id), "Name");
+
+    static bool Wanted(JsonObject body, string field, int? value) => (Json.Int(body, field) ?? 0) == 0 || Json.Int(body, field) == value;
+
+    static IResult CustomerBalancesReport(Ctx c)
+    {
+        var asOf = Json.Date(c.Body, "AsOfDate");
+        var rows = c.T("customers").Rows.Where(r => Wanted(c.Body, "CustomerCategoryId", Json.Int(r, "CustomerCategoryId")) && Wanted(c.Body, "MasterGroupId", Json.Int(r, "MasterGroupId")))
+            .Select(r => Json.Obj(("CustomerId", Json.Int(r, "Id")), ("CustomerCode", Json.Str(r, "Code")), ("CustomerName", Json.Str(r, "Name")),
+                ("Balance", Balance(c, "CustomerId", Json.Int(r, "Id") ?? 0, asOf)), ("BranchId", c.Branch)))
+            .Where(x => Json.Bool(c.Body, "ShowZero") || Json.Dec(x, "Balance") != 0);
+        return Http.Json(Http.Array(rows));
+    }
+
+    static IResult InventoryDetailReport(Ctx c)
+    {
+        var asOf = Json.Date(c.Body, "AsOfDate");
+        var rows = Moves(c).Where(m => !(Json.Date(m.Doc, "Date") > asOf) && Wanted(c.Body, "ProductId", m.ProductId) && Wanted(c.Body, "WarehouseId", m.WarehouseId))
+            .GroupBy(m => (m.ProductId, m.WarehouseId))
+            .Select(g => (g.Key, Product: c.T("products").Rows.FirstOrDefault(p => Json.Int(p, "Id") == g.Key.ProductId), Quantity: g.Sum(m => m.Quantity)))
+            .Where(x => Wanted(c.Body, "ProductCategoryId", Json.Int(x.Product, "ProductCategoryId")) && Wanted(c.Body, "BrandId", Json.Int(x.Product, "BrandId")))
+            .Select(x => Json.Obj(("ProductId", x.Key.ProductId), ("Code", Json.Str(x.Product, "Code")), ("ProductName", Json.Str(x.Product, "Name")),
+                ("ProductCategoryName", NameOf(c, "ProductCategories", Json.Int(x.Product, "ProductCategoryId"))), ("BrandName", NameOf(c, "Brands", Json.Int(x.Product, "BrandId"))),
+                ("WarehouseId", x.Key.WarehouseId), ("WarehouseName", NameOf(c, "warehouses", x.Key.WarehouseId)), ("Quantity", x.Quantity),
+                ("StockValue", x.Quantity * Json.Dec(x.Product, "PurchasePrice")), ("BranchId", c.Branch)));
+        return Http.Json(Http.Array(rows));
     }
 
     static IResult ProductStock(Ctx c) =>
