@@ -53,6 +53,7 @@ namespace LorroTix.Helper
         private const string CurrencySymbolEnable = "CurrencySymbolEnable";
         private const string MutipleCurrencyEnable = "MutipleCurrencyEnable";
         private const string UserEmail = "UserEmail";
+        private const string ServerAddress = "ServerAddress";
 
         /// <summary>
         /// These template keys are public, unlike the others, so code outside this class can refer
@@ -154,6 +155,21 @@ namespace LorroTix.Helper
             set
             {
                 _settings.AddOrUpdateValue(UserName, value);
+            }
+        }
+
+        /// <summary>
+        /// Set by the start; Clear leaves it as it is.
+        /// </summary>
+        public string ServerAddressSetting
+        {
+            get
+            {
+                return _settings.GetValueOrDefault(ServerAddress, "http://127.0.0.1:5000/");
+            }
+            set
+            {
+                _settings.AddOrUpdateValue(ServerAddress, value);
             }
         }
 

@@ -254,7 +254,7 @@ namespace LorroTix.SQLLIteDB
         /// </summary>
         public async Task<bool> IsInternetConnectedAsync()
         {
-            IsReachable = await _connectivity.IsRemoteReachable("https://app.ledgerhost.example/", 80, 5000);
+            IsReachable = await _connectivity.IsRemoteReachable(_settingsService.ServerAddressSetting, 80, 5000);
             if (!IsReachable)
             {
                 return false;

@@ -602,7 +602,7 @@ namespace LorroTix.ViewModels
                 {
                     // The URL is the company id, the branch id, then the attachment Id. The JWT
                     // goes with the request, and the outcome arrives through OnFileDownloaded.
-                    var url = "https://app.ledger.example/" + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id;
+                    var url = _settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id;
                     downloader.DownloadFile(url, attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }

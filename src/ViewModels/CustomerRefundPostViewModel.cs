@@ -652,7 +652,7 @@ namespace LorroTix.ViewModels
                     // authenticated with the stored JWT. The outcome is reported through
                     // OnFileDownloaded.
                     _downloader.DownloadFile(
-                    "https://app.ledger-host.example/" +
+                    _settingsService.ServerAddressSetting +
                         string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) +
                             attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting
                         );

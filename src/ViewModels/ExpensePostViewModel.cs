@@ -1637,7 +1637,7 @@ namespace LorroTix.ViewModels
                 {
                     // The JWT setting is passed to the downloader. The outcome is reported through
                     // OnFileDownloaded, which is subscribed in the constructor.
-                    downloader.DownloadFile($"https://app.accounts.example/" + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
+                    downloader.DownloadFile(_settingsService.ServerAddressSetting + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }
         }

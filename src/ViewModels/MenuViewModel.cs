@@ -539,7 +539,7 @@ namespace LorroTix.ViewModels
                     // placeholder image, and any other value becomes a full address on the remote
                     // host. companies and AllCompanies are the same collection at this point, so
                     // both see the change.
-                    company.Logo = company.Logo == null ? "download.png" : "https://app.accounts.example/" + company.Logo;
+                    company.Logo = company.Logo == null ? "download.png" : _settingsService.ServerAddressSetting + company.Logo;
                 }
                 var selectedCompany = companies.FirstOrDefault();
                 if (!string.IsNullOrEmpty(_settingsService.ActiveCompanySetting))

@@ -1473,7 +1473,7 @@ namespace LorroTix.ViewModels
                     // The download needs the active company, the branch and the JWT token.
                     // Completion is reported through OnFileDownloaded, which the constructor
                     // subscribes to.
-                    this.downloader.DownloadFile("https://app.accounts.example/" + string.Format("api/{0}/{1}/attachments/doc/", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, this._settingsService.JWTTokenSetting);
+                    this.downloader.DownloadFile(this._settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, this._settingsService.JWTTokenSetting);
                 }
             }
         }

@@ -885,7 +885,7 @@ namespace LorroTix.ViewModels
             {
                 if (obj is Attachment attachment)
                 {
-                    var downloadUrl = "https://app.ledger.example/" + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString();
+                    var downloadUrl = _settingsService.ServerAddressSetting + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString();
                     downloader.DownloadFile(downloadUrl, attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }

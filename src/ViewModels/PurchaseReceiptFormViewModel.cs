@@ -1121,7 +1121,7 @@ namespace LorroTix.ViewModels
                     // the JWT token is passed along for authorization. The call is not awaited, so
                     // the loading dialog closes as soon as it returns. The result arrives through
                     // OnFileDownloaded.
-                    downloader.DownloadFile("https://app.example/" + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachmentToDownload.Id.ToString(),
+                    downloader.DownloadFile(_settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachmentToDownload.Id.ToString(),
                                                 attachmentToDownload.Name, _settingsService.JWTTokenSetting);
                 }
             }

@@ -1447,7 +1447,7 @@ namespace LorroTix.ViewModels
                 var attachment = obj as Attachment;
                 if (attachment != null)
                 {
-                    downloader.DownloadFile("https://app.ledgerbook.example/" + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id, attachment.Name, _settingsService.JWTTokenSetting);
+                    downloader.DownloadFile(_settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id, attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }
         }

@@ -752,7 +752,7 @@ namespace LorroTix.ViewModels
                 {
                     // The address is built from the active company, branch and attachment id, and
                     // the JWT is passed along. The result arrives later through OnFileDownloaded.
-                    downloader.DownloadFile("https://app.ledgerhost.example/" + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
+                    downloader.DownloadFile(_settingsService.ServerAddressSetting + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }
         }

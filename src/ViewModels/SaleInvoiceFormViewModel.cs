@@ -1280,7 +1280,7 @@ namespace LorroTix.ViewModels
                 {
                     // The result is reported asynchronously through OnFileDownloaded. The JWT is
                     // passed so that the download is authorised.
-                    downloader.DownloadFile("https://app.ledger.example/" + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
+                    downloader.DownloadFile(_settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }
         }

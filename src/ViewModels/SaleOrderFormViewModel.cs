@@ -1062,7 +1062,7 @@ namespace LorroTix.ViewModels
                 {
                     // The JWT token setting is passed to the downloader, and the result arrives in
                     // OnFileDownloaded.
-                    downloader.DownloadFile("https://erp.example/" + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + item.Id.ToString(), item.Name, _settingsService.JWTTokenSetting);
+                    downloader.DownloadFile(_settingsService.ServerAddressSetting + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + item.Id.ToString(), item.Name, _settingsService.JWTTokenSetting);
                 }
             }
         }

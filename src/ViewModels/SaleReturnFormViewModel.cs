@@ -1249,7 +1249,7 @@ namespace LorroTix.ViewModels
                 Attachment attachment = obj as Attachment;
                 if (attachment != null)
                 {
-                    var URI = "https://app.accounting.example/";
+                    var URI = _settingsService.ServerAddressSetting;
                     // DownloadFile is not awaited, so the loader closes at once. The outcome
                     // arrives through OnFileDownloaded.
                     downloader.DownloadFile(URI + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);

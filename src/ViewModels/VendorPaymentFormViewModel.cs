@@ -554,7 +554,7 @@ namespace LorroTix.ViewModels
             {
                 if (obj is Attachment attachment)
                 {
-                    string url = "https://app.ledger.example/" + "api/" + this._settingsService.ActiveCompanySetting +
+                    string url = this._settingsService.ServerAddressSetting + "api/" + this._settingsService.ActiveCompanySetting +
                                     "/" + this._settingsService.BranchIdSetting + "/attachments/doc/" + attachment.Id.ToString();
                     downloader.DownloadFile(url, attachment.Name, this._settingsService.JWTTokenSetting);
                 }

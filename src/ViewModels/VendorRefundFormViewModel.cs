@@ -593,7 +593,7 @@ namespace LorroTix.ViewModels
                 var attachment = obj as Attachment;
                 if (attachment != null)
                 {
-                    string fileUrl = "https://app.dorlefens.com/" + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + attachment.Id.ToString();
+                    string fileUrl = _settingsService.ServerAddressSetting + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + attachment.Id.ToString();
                     downloader.DownloadFile(fileUrl, attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }

@@ -9,6 +9,10 @@ namespace LorroTix.Services.Interface
         /// </summary>
         void Clear();
         string UserNameSetting { get; set; }
+        /// <summary>
+        /// The REST server every call and download goes to, e.g. "http://127.0.0.1:5000/".
+        /// </summary>
+        string ServerAddressSetting { get; set; }
         int UserIdSetting { get; set; }
         string JWTTokenSetting { get; set; }
         string ActiveCompanySetting { get; set; }

@@ -1293,7 +1293,7 @@ namespace LorroTix.ViewModels.Base
 
 				var httpClient = new HttpClient()
 				{
-					BaseAddress = new Uri("https://app.ledgerbooks.example/")
+					BaseAddress = new Uri(_settingsService.ServerAddressSetting)
 				};
 				// The authorization header and the extra headers are sent only when a token is
 				// stored. Without a token, requests go out with none of them.
