@@ -249,12 +249,12 @@ namespace LorroTix.SQLLIteDB
         }
 
         /// <summary>
-        /// Sets IsReachable as a side effect. It checks a fixed host on port 80 and waits up to
-        /// 5000 ms.
+        /// Sets IsReachable as a side effect. It checks the server address setting on its port
+        /// and waits up to 5000 ms.
         /// </summary>
         public async Task<bool> IsInternetConnectedAsync()
         {
-            IsReachable = await _connectivity.IsRemoteReachable(_settingsService.ServerAddressSetting, 80, 5000);
+            IsReachable = await _connectivity.IsRemoteReachable(_settingsService.ServerAddressSetting, new Uri(_settingsService.ServerAddressSetting).Port, 5000);
             if (!IsReachable)
             {
                 return false;
