@@ -10,7 +10,6 @@ using LorroTix.Enumerations;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
 using Acr.UserDialogs;
-using static LorroTix.Helpers.Constants;
 
 namespace LorroTix.SQLLIteDB
 {
