@@ -8,23 +8,24 @@ using LorroTix.Models.Reports.Parameters;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// All three post the same parameters; only the path segment picks data, PDF or Excel. Company
-    /// and branchId fill the path.
+    /// All three routes post the same parameter object; the Pdf and Excel variants differ only by
+    /// route suffix. Each returns the raw HttpResponseMessage, so callers check the status and read
+    /// the content themselves.
     /// </summary>
     [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IAccountLedgerReportEndPoint
     {
-        [Post("/api/{company}/account-ledger-report/{branchId}")]
-        Task<HttpResponseMessage> AccountLedgerReport(AccountLedgerReportParams request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/Reports/AccountLedgerReport")]
+        Task<HttpResponseMessage> AccountLedgerReport([Body] AccountLedgerReportParams request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// PDF and Excel responses are files; read the content as bytes.
         /// </summary>
-        [Post("/api/{company}/account-ledger-report/pdf/{branchId}")]
-        Task<HttpResponseMessage> AccountLedgerReportPdf(AccountLedgerReportParams request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/Reports/AccountLedgerReport/Pdf")]
+        Task<HttpResponseMessage> AccountLedgerReportPdf([Body] AccountLedgerReportParams request, string company, int branchId, CancellationToken cancellationToken = default);
 
-        [Post("/api/{company}/account-ledger-report/excel/{branchId}")]
-        Task<HttpResponseMessage> AccountLedgerReportExcel(AccountLedgerReportParams request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/Reports/AccountLedgerReport/Excel")]
+        Task<HttpResponseMessage> AccountLedgerReportExcel([Body] AccountLedgerReportParams request, string company, int branchId, CancellationToken cancellationToken = default);
     }
 }

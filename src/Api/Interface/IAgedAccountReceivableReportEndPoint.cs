@@ -8,23 +8,24 @@ using LorroTix.Models.Reports.Parameters;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Same parameters posted to data, PDF and Excel paths, scoped by company and branchId in the
-    /// path.
+    /// Same layout as the account ledger report: one parameter object is posted to a plain, a Pdf
+    /// and an Excel route, each returning the raw response.
     /// </summary>
     [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IAgedAccountReceivableReportEndPoint
     {
-        [Post("/api/{company}/aged-accounts-receivable-report/{branchId}")]
-        Task<HttpResponseMessage> AgedAccountReceivableReport(AgedAccountReceivableParams request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/Reports/AgedAccountReceivableReport")]
+        Task<HttpResponseMessage> AgedAccountReceivableReport([Body] AgedAccountReceivableParams request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// PDF and Excel bodies are files, to be read as bytes rather than parsed as JSON.
+        /// Parameters bind by alias name, not by position. Reordering them leaves the URL unchanged
+        /// but breaks callers that pass arguments positionally.
         /// </summary>
-        [Post("/api/{company}/aged-accounts-receivable-report/pdf/{branchId}")]
-        Task<HttpResponseMessage> AgedAccountReceivableReportPdf(AgedAccountReceivableParams request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/Reports/AgedAccountReceivableReport/Pdf")]
+        Task<HttpResponseMessage> AgedAccountReceivableReportPdf([Body] AgedAccountReceivableParams request, string company, int branchId, CancellationToken cancellationToken = default);
 
-        [Post("/api/{company}/aged-accounts-receivable-report/excel/{branchId}")]
-        Task<HttpResponseMessage> AgedAccountReceivableReportExcel(AgedAccountReceivableParams request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/Reports/AgedAccountReceivableReport/Excel")]
+        Task<HttpResponseMessage> AgedAccountReceivableReportExcel([Body] AgedAccountReceivableParams request, string company, int branchId, CancellationToken cancellationToken = default);
     }
 }

@@ -11,9 +11,9 @@ namespace LorroTix.Api.Interface
     public interface IAreaEndPoint
     {
         /// <summary>
-        /// Areas are listed per company, with no paging, filter or branch parameter.
+        /// Areas are listed per company only; this route takes no branchId.
         /// </summary>
-        [Get("/api/{company}/areas")]
+        [Get("/api/{company}/Areas")]
         Task<HttpResponseMessage> GetAreas(string company, CancellationToken cancellationToken = default);
     }
 }

@@ -13,14 +13,18 @@ namespace LorroTix.Api.Interface
     [ExcludeFromCodeCoverage]
     public interface IAttachmentEndPoint
     {
-        [Multipart]
-        [Post("/api/{company}/attachments/{branchId}/{source}/{sourceId}")]
+        /// <summary>
+        /// Each StreamPart becomes one multipart section, separated by this boundary string. All
+        /// the given files go up in a single request.
+        /// </summary>
+        [MultipartAttribute("----MyGreatBoundary")]
+        [Post("/api/{company}/{branchId}/attachments/{source}/{sourceId}")]
         Task<HttpResponseMessage> AddAttachment(string company, int branchId, string source, int? sourceId, [AliasAs("files")]IEnumerable<StreamPart> files, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// Refit binds route values by name, so id and branchId need not follow route order.
         /// </summary>
-        [Delete("/api/{company}/attachments/delete/{id}/{branchId}")]
+        [Delete("/api/{company}/{branchId}/attachments/{id}")]
         Task<HttpResponseMessage> DeleteAttachment(string company, int branchId, int id, CancellationToken cancellationToken = default);
     }
 }

@@ -7,25 +7,23 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace LorroTix.Api.Interface
 {
-    /// <summary>
-    /// Sign-up and password recovery declare no Authorization header, unlike login.
-    /// </summary>
     [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IAuthenticateEndPoint
     {
         /// <summary>
-        /// Returns the raw response, so a rejected login does not throw; check the status code
-        /// before reading content.
+        /// Only login and register send the Mobile and X-APP-ID headers; ForgotPassword goes out
+        /// without them. None of these auth routes has a company segment.
         /// </summary>
-        [Post("/api/auth/login")]
-        [Headers("Authorization: Bearer")]
-        Task<HttpResponseMessage> AuthLogin(AuthenticationRequest request, CancellationToken cancellationToken = default);
+        [Post("/api/auth/Login")]
+        [Headers("Mobile: true", "X-APP-ID: YOUR-APP-ID")]
+        Task<HttpResponseMessage> AuthLogin([Body] AuthenticationRequest request, CancellationToken cancellationToken = default);
 
-        [Post("/api/auth/signup")]
-        Task<HttpResponseMessage> AuthSignup(Registration request, CancellationToken cancellationToken = default);
+        [Post("/api/auth/Register")]
+        [Headers("Mobile: true", "X-APP-ID: YOUR-APP-ID")]
+        Task<HttpResponseMessage> AuthSignup([Body] Registration request, CancellationToken cancellationToken = default);
 
-        [Post("/api/account/forgot-password")]
-        Task<HttpResponseMessage> ForgotPassword(ForgotPaswordModel request, CancellationToken cancellationToken = default);
+        [Post("/api/auth/RequestPassword")]
+        Task<HttpResponseMessage> ForgotPassword([Body] ForgotPaswordModel request, CancellationToken cancellationToken = default);
     }
 }

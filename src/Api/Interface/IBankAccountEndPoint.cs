@@ -8,38 +8,40 @@ using System.Diagnostics.CodeAnalysis;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Every route carries company and branchId, so accounts are listed and changed within one
-    /// branch.
+    /// Every bank account route is scoped by both company and branchId.
     /// </summary>
     [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IBankAccountEndPoint
     {
         /// <summary>
-        /// Page, pageSize, orderBy, sorting and filter are not in the route and go in the query
+        /// pageSize fills the size key and sorting fills ascending. filter comes last in the query
         /// string.
         /// </summary>
-        [Get("/api/{company}/bank-account/paginated/{branchId}")]
+        [Get("/api/{company}/{branchId}/BankAccounts?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetBankAccountPaginated(int page, int pageSize, string orderBy, bool sorting, string company, int branchId,
             string filter, CancellationToken cancellationToken = default);
 
-        [Delete("/api/{company}/bank-account/{id}/{branchId}")]
+        [Delete("/api/{company}/{branchId}/BankAccounts/{id}")]
         Task<HttpResponseMessage> DeleteBankAccount(string company, int branchId, int id, CancellationToken cancellationToken = default);
 
-        [Post("/api/{company}/bank-account/add/{branchId}")]
-        Task<HttpResponseMessage> AddBankAccount(BankAccount request, string company, int branchId, CancellationToken cancellationToken = default);
-
-        [Get("/api/{company}/bank-account/{branchId}")]
-        Task<HttpResponseMessage> GetBankAccounts(string company, int branchId, CancellationToken cancellationToken = default);
-
-        [Put("/api/{company}/bank-account/{id}/{branchId}")]
-        Task<HttpResponseMessage> EditBankAccount(BankAccount request, int id, string company, int branchId,
-            CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/BankAccounts")]
+        Task<HttpResponseMessage> AddBankAccount([Body] BankAccount request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// The single fetch sits under get-by-id; plain bank-account/{branchId} is the list route.
+        /// This is the unpaginated list for the branch, sent with no query parameters.
         /// </summary>
-        [Get("/api/{company}/bank-account/get-by-id/{id}/{branchId}")]
+        [Get("/api/{company}/{branchId}/BankAccounts")]
+        Task<HttpResponseMessage> GetBankAccounts(string company, int branchId, CancellationToken cancellationToken = default);
+
+        /// <summary>
+        /// The id argument, not the body, decides which record the PUT targets.
+        /// </summary>
+        [Put("/api/{company}/{branchId}/BankAccounts/{id}")]
+        Task<HttpResponseMessage> EditBankAccount([Body] BankAccount request, int id, string company, int branchId,
+            CancellationToken cancellationToken = default);
+
+        [Get("/api/{company}/{branchId}/BankAccounts/{id}")]
         Task<HttpResponseMessage> GetBankAccountById(string company, int branchId, int id, CancellationToken cancellationToken = default);
     }
 }

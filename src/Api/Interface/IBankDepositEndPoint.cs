@@ -12,30 +12,30 @@ namespace LorroTix.Api.Interface
     public interface IBankDepositEndPoint
     {
         /// <summary>
-        /// Unlike the bank-account list, branchId is not in this route, so Refit sends it as a
-        /// query-string value with paging and filter.
+        /// Uses the same paging template as bank accounts: pageSize becomes size and sorting
+        /// becomes ascending.
         /// </summary>
-        [Get("/api/{company}/bank-deposit/paginated")]
+        [Get("/api/{company}/{branchId}/BankDeposits?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetBankDepositPaginated(int page, int pageSize, string orderBy, bool sorting, string company, int branchId,
             string filter, CancellationToken cancellationToken = default);
 
-        [Post("/api/{company}/bank-deposit/add/{branchId}")]
-        Task<HttpResponseMessage> AddBankDeposit(BankDeposit request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/BankDeposits")]
+        Task<HttpResponseMessage> AddBankDeposit([Body] BankDeposit request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// Arguments bind to route values by name, not position.
+        /// The id argument fills the route; the body object's fields do not affect the URL.
         /// </summary>
-        [Put("/api/{company}/bank-deposit/{id}/{branchId}")]
-        Task<HttpResponseMessage> EditBankDeposit(BankDeposit request, int id, string company, int branchId,
+        [Put("/api/{company}/{branchId}/BankDeposits/{id}")]
+        Task<HttpResponseMessage> EditBankDeposit([Body] BankDeposit request, int id, string company, int branchId,
             CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// Returns the server's proposed number for a new deposit in this branch.
+        /// The request carries only company and branchId, with no body.
         /// </summary>
-        [Get("/api/{company}/bank-deposit/get-proposed-number/{branchId}")]
+        [Get("/api/{company}/{branchId}/BankDeposits/GetProposedNumber")]
         Task<HttpResponseMessage> GetProposedNumber(string company, int branchId, CancellationToken cancellationToken = default);
 
-        [Delete("/api/{company}/bank-deposit/{id}/{branchId}")]
+        [Delete("/api/{company}/{branchId}/BankDeposits/{id}")]
         Task<HttpResponseMessage> DeleteBankDeposit(string company, int branchId, int id, CancellationToken cancellationToken = default);
     }
 }

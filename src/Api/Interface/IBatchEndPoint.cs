@@ -11,19 +11,19 @@ namespace LorroTix.Api.Interface
     public interface IBatchEndPoint
     {
         /// <summary>
-        /// filter is not in the route, so it goes in the query string; warehouseId precedes
-        /// productId in the path.
+        /// filter has no placeholder or alias, so Refit appends it as a query parameter named
+        /// filter.
         /// </summary>
-        [Get("/api/{company}/batches/get-by-product-warehouse/{warehouseId}/{productId}")]
+        [Get("/api/{company}/batches/{warehouseId}/{productId}/ByProductWarehouse")]
         Task<HttpResponseMessage> GetByProductWarehouse(string company, int warehouseId, int productId, string filter, CancellationToken cancellationToken = default);
 
-        [Get("/api/{company}/batches/get-by-product/{productId}")]
+        [Get("/api/{company}/batches/{productId}/BatchesByProductId")]
         Task<HttpResponseMessage> GetBatchesByProductId(string company, int productId, string filter, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// Default batches take no filter; only company and productId are sent.
+        /// Unlike the two batch lookups above, this one takes no filter.
         /// </summary>
-        [Get("/api/{company}/batches/get-default-by-product/{productId}")]
+        [Get("/api/{company}/batches/{productId}/DefaultAllBatchesByProductId")]
         Task<HttpResponseMessage> GetDefaultBatchesByProductId(string company, int productId, CancellationToken cancellationToken = default);
     }
 }

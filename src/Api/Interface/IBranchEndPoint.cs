@@ -11,9 +11,9 @@ namespace LorroTix.Api.Interface
     public interface IBranchEndPoint
     {
         /// <summary>
-        /// Branches are listed per company only, with no paging or filter.
+        /// Lists branches per company; this route takes no branchId itself.
         /// </summary>
-        [Get("/api/{company}/branch")]
+        [Get("/api/{company}/branches")]
         Task<HttpResponseMessage> GetAllBranch(string company, CancellationToken cancellationToken = default);
     }
 }

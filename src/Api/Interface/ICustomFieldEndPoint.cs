@@ -13,20 +13,20 @@ namespace LorroTix.Api.Interface
     public interface ICustomFieldEndPoint
     {
         /// <summary>
-        /// Each placeholder is filled from the parameter of the same name. company goes only into
-        /// the Company header, and the token only cancels the call and is never sent.
+        /// pageSize fills the size key and sorting fills ascending.
         /// </summary>
-        [Get("/CustomField/GetAllPaginated?Page={page}&PageSize={pageSize}&OrderBy={orderBy}&Sorting={sorting}&Filter={filter}")]
+        [Get("/api/{company}/CustomFields?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetAllCustomFieldsPaginated(int page, int pageSize,
-                                                 string orderBy, bool sorting, [Header("Company")]string company, string filter, CancellationToken cancellationToken);
-
-        [Get("/CustomField/GetAllCustomFields")]
-        Task<HttpResponseMessage> GetAllCustomFields([Header("Company")]string company, CancellationToken cancellationToken);
+                                                 string orderBy, bool sorting, string company, string filter, CancellationToken cancellationToken);
 
         /// <summary>
-        /// The id is sent in the query string of a GET request.
+        /// Reads from the vendors/CustomFields route, while the paginated and delete calls use
+        /// CustomFields directly.
         /// </summary>
-        [Get("/CustomField/DeleteCustomFieldById?id={id}")]
-        Task<HttpResponseMessage> DeleteCustomFieldById([Header("Company")] string company, int id, CancellationToken cancellationToken);
+        [Get("/api/{company}/vendors/CustomFields")]
+        Task<HttpResponseMessage> GetAllCustomFields(string company, CancellationToken cancellationToken);
+
+        [Delete("/api/{company}/CustomFields/{id}")]
+        Task<HttpResponseMessage> DeleteCustomFieldById(string company, int id, CancellationToken cancellationToken);
     }
 }

@@ -9,18 +9,17 @@ using static LorroTix.Api.CustomerPaymentEndPoint;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Refit supplies the implementation of this interface, so there is no code here to measure for
-    /// coverage.
+    /// Every call returns the raw response without a status check. The MarkAs routes are PATCH
+    /// requests with no body, so the id in the path is their only reference to the record.
     /// </summary>
     [ExcludeFromCodeCoverage]
     public interface ICustomerPaymentEndPoint
     {
         /// <summary>
-        /// Every placeholder is a required path segment, filter included. Refit binds them by name,
-        /// not position, and escapes each value, so a filter containing '/' still stays one
-        /// segment.
+        /// Refit binds query placeholders by name, so sorting is sent as "ascending" and pageSize
+        /// as "size". Renaming either parameter silently breaks the query.
         /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/GetCustomerPaymentPaginated/{page}/{pageSize}/{orderBy}/{sorting}/{filter}")]
+        [Get("/api/{company}/{branchId}/CustomerPayments?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetCustomerPaymentPaginated(int page, int pageSize, string orderBy, bool sorting, string company, int branchId,
             string filter, CancellationToken cancellationToken = default);
 
@@ -28,59 +27,60 @@ namespace LorroTix.Api.Interface
         /// The route has no slot for request, so it is not sent as a path segment. Every method
         /// returns the raw HttpResponseMessage, and callers must check its status code themselves.
         /// </summary>
-        [Post("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/AddCustomerPayment")]
-        Task<HttpResponseMessage> AddCustomerPayment(CustomerPayment request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/CustomerPayments")]
+        Task<HttpResponseMessage> AddCustomerPayment([Body] CustomerPayment request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// This creates and approves in one call, so no Pending step happens between the two.
+        /// Saves and approves in one request, unlike AddCustomerPayment followed by
+        /// MarkAsApprovedCustomerPayment.
         /// </summary>
-        [Post("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/AddAndApproveCustomerPayment")]
-        Task<HttpResponseMessage> AddAndApproveCustomerPayment(CustomerPayment request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/CustomerPayments/SaveAndApprove")]
+        Task<HttpResponseMessage> AddAndApproveCustomerPayment([Body] CustomerPayment request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// Here id comes before company in the method, the reverse of the route order. This works
-        /// because binding is by name, so the parameters can be reordered safely.
+        /// Here id comes before company and branchId, while the MarkAs, Get and Delete calls take
+        /// it last. id and branchId are both int, so a swap compiles and targets the wrong record.
         /// </summary>
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/EditCustomerPayment/{id}")]
-        Task<HttpResponseMessage> EditCustomerPayment(CustomerPayment request, int id, string company, int branchId, CancellationToken cancellationToken = default);
+        [Put("/api/{company}/{branchId}/CustomerPayments/{id}")]
+        Task<HttpResponseMessage> EditCustomerPayment([Body] CustomerPayment request, int id, string company, int branchId, CancellationToken cancellationToken = default);
 
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/UpdateAndApproveCustomerPayment/{id}")]
-        Task<HttpResponseMessage> UpdateAndApproveCustomerPayment(CustomerPayment request, int id, string company, int branchId, CancellationToken cancellationToken = default);
+        [Put("/api/{company}/{branchId}/CustomerPayments/{id}/UpdateAndApprove")]
+        Task<HttpResponseMessage> UpdateAndApproveCustomerPayment([Body] CustomerPayment request, int id, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// Unlike Edit, the route carries no id, so nothing in the URL says which payment is
-        /// revised.
+        /// Revise has no id in its route, so the record it changes is identified only by what the
+        /// CustomerPayment body carries.
         /// </summary>
-        [Post("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/ReviseCustomerPayment")]
-        Task<HttpResponseMessage> ReviseCustomerPayment(CustomerPayment request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Put("/api/{company}/{branchId}/CustomerPayments/Revise")]
+        Task<HttpResponseMessage> ReviseCustomerPayment([Body] CustomerPayment request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// The three state changes send no body and differ only in the route segment. Only company,
         /// branchId and id identify the target.
         /// </summary>
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/MarkAsPendingCustomerPayment/{id}")]
+        [Patch("/api/{company}/{branchId}/CustomerPayments/{id}/MarkAsPending")]
         Task<HttpResponseMessage> MarkAsPendingCustomerPayment(string company, int branchId, int id, CancellationToken cancellationToken = default);
 
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/MarkAsApprovedCustomerPayment/{id}")]
+        [Patch("/api/{company}/{branchId}/CustomerPayments/{id}/MarkAsApproved")]
         Task<HttpResponseMessage> MarkAsApprovedCustomerPayment(string company, int branchId, int id, CancellationToken cancellationToken = default);
 
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/MarkAsVoidCustomerPayment/{id}")]
+        [Patch("/api/{company}/{branchId}/CustomerPayments/{id}/MarkAsVoid")]
         Task<HttpResponseMessage> MarkAsVoidCustomerPayment(string company, int branchId, int id, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// This gives the number a new payment would take. Creating one afterward does not reserve
         /// it.
         /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/GetProposedNumber")]
+        [Get("/api/{company}/{branchId}/CustomerPayments/GetProposedNumber")]
         Task<HttpResponseMessage> GetProposedNumber(string company, int branchId, CancellationToken cancellationToken = default);
 
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/Series")]
+        [Get("/api/{company}/{branchId}/CustomerPayments/GetSeries")]
         Task<HttpResponseMessage> GetSeries(string company, int branchId, CancellationToken cancellationToken = default);
 
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/GetCustomerPayment/{id}")]
+        [Get("/api/{company}/{branchId}/CustomerPayments/{id}")]
         Task<HttpResponseMessage> GetCustomerPayment(string company, int branchId, int id, CancellationToken cancellationToken = default);
 
-        [Delete("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/DeleteCustomerPayment/{id}")]
+        [Delete("/api/{company}/{branchId}/CustomerPayments/{id}")]
         Task<HttpResponseMessage> DeleteCustomerPayment(string company, int branchId, int id, CancellationToken cancellationToken = default);
     }
 }

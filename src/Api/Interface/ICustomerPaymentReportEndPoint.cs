@@ -10,30 +10,30 @@ using static LorroTix.Api.CustomerPaymentReportEndPoint;
 
 namespace LorroTix.Api.Interface
 {
+    /// <summary>
+    /// The data, PDF and spreadsheet forms of the payment report all POST the same parameters as
+    /// JSON. The raw response is returned, so status and content are read by the caller.
+    /// </summary>
     [ExcludeFromCodeCoverage]
     public interface ICustomerPaymentReportEndPoint
     {
-        /// <summary>
-        /// request is not a path placeholder, so on a GET Refit flattens its properties into the
-        /// query string. Adding a property to CustomerPaymentParams changes the query sent.
-        /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/CustomerPaymentReport")]
-        Task<HttpResponseMessage> CustomerPaymentReport(CustomerPaymentParams request, string company, int branchId,
+        [Post("/api/{company}/{branchId}/Reports/CustomerPaymentReport")]
+        Task<HttpResponseMessage> CustomerPaymentReport([Body] CustomerPaymentParams request, string company, int branchId,
             CancellationToken cancellationToken = default);
 
         /// <summary>
         /// This returns a binary PDF. Read the content as bytes or a stream, not as text.
         /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/CustomerPaymentReportPdf")]
-        Task<HttpResponseMessage> CustomerPaymentReportPdf(CustomerPaymentParams request, string company, int branchId,
+        [Post("/api/{company}/{branchId}/Reports/CustomerPaymentReport/Pdf")]
+        Task<HttpResponseMessage> CustomerPaymentReportPdf([Body] CustomerPaymentParams request, string company, int branchId,
             CancellationToken cancellationToken = default);
 
         /// <summary>
         /// This takes the same parameters as the data report, so all three formats stay
         /// interchangeable.
         /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerPayment/CustomerPaymentReportExcel")]
-        Task<HttpResponseMessage> CustomerPaymentReportExcel(CustomerPaymentParams request, string company, int branchId,
+        [Post("/api/{company}/{branchId}/Reports/CustomerPaymentReport/Excel")]
+        Task<HttpResponseMessage> CustomerPaymentReportExcel([Body] CustomerPaymentParams request, string company, int branchId,
             CancellationToken cancellationToken = default);
     }
 }

@@ -8,16 +8,17 @@ using System.Threading.Tasks;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Refit supplies the implementation, so there is no code here to measure for coverage.
+    /// Every call returns the raw response, and the caller checks its status. The MarkAs routes are
+    /// PATCH requests with no body, so the path id is their only reference to the refund.
     /// </summary>
     [ExcludeFromCodeCoverage]
     public interface ICustomerRefundEndPoint
     {
         /// <summary>
-        /// All segments, filter included, must be supplied. Values are bound by name and escaped,
-        /// so a filter containing '/' cannot split the path.
+        /// Query placeholders bind by parameter name, so sorting becomes "ascending" and pageSize
+        /// becomes "size". Renaming either parameter breaks the request.
         /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/GetCustomerRefundPaginated/{page}/{pageSize}/{orderBy}/{sorting}/{filter}")]
+        [Get("/api/{company}/{branchId}/CustomerRefunds?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetCustomerRefundPaginated(int page, int pageSize, string orderBy, bool sorting, string company, int branchId,
             string filter, CancellationToken cancellationToken = default);
 
@@ -25,57 +26,59 @@ namespace LorroTix.Api.Interface
         /// request has no route placeholder, so it is not sent as a path segment. The raw
         /// HttpResponseMessage comes back even on failure, so callers check the status.
         /// </summary>
-        [Post("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/AddCustomerRefund")]
-        Task<HttpResponseMessage> AddCustomerRefund(CustomerRefund request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/CustomerRefunds")]
+        Task<HttpResponseMessage> AddCustomerRefund([Body] CustomerRefund request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// This adds and approves in one request, so the refund never sits in Pending between them.
+        /// Saves and approves in one request instead of an add followed by
+        /// MarkAsApprovedCustomerRefund.
         /// </summary>
-        [Post("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/AddAndApproveCustomerRefund")]
-        Task<HttpResponseMessage> AddAndApproveCustomerRefund(CustomerRefund request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Post("/api/{company}/{branchId}/CustomerRefunds/SaveAndApprove")]
+        Task<HttpResponseMessage> AddAndApproveCustomerRefund([Body] CustomerRefund request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// id comes before company here, the reverse of the route order. This is harmless because
-        /// Refit matches placeholders by name.
+        /// id comes before company and branchId here, but last in the MarkAs, Get and Delete calls.
+        /// Both id and branchId are int, so swapped arguments compile and hit the wrong refund.
         /// </summary>
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/EditCustomerRefund/{id}")]
-        Task<HttpResponseMessage> EditCustomerRefund(CustomerRefund request, int id, string company, int branchId, CancellationToken cancellationToken = default);
+        [Put("/api/{company}/{branchId}/CustomerRefunds/{id}")]
+        Task<HttpResponseMessage> EditCustomerRefund([Body] CustomerRefund request, int id, string company, int branchId, CancellationToken cancellationToken = default);
 
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/UpdateAndApproveCustomerRefund/{id}")]
-        Task<HttpResponseMessage> UpdateAndApproveCustomerRefund(CustomerRefund request, int id, string company, int branchId, CancellationToken cancellationToken = default);
+        [Put("/api/{company}/{branchId}/CustomerRefunds/{id}/UpdateAndApprove")]
+        Task<HttpResponseMessage> UpdateAndApproveCustomerRefund([Body] CustomerRefund request, int id, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
-        /// The route has no id. This differs from Edit, which puts the id in the URL.
+        /// No id appears in this route, so the refund being revised is identified only by the
+        /// CustomerRefund body.
         /// </summary>
-        [Post("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/ReviseCustomerRefund")]
-        Task<HttpResponseMessage> ReviseCustomerRefund(CustomerRefund request, string company, int branchId, CancellationToken cancellationToken = default);
+        [Put("/api/{company}/{branchId}/CustomerRefunds/Revise")]
+        Task<HttpResponseMessage> ReviseCustomerRefund([Body] CustomerRefund request, string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// The state changes send no body. Only company, branchId and id pick the refund.
         /// </summary>
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/MarkAsPendingCustomerRefund/{id}")]
+        [Patch("/api/{company}/{branchId}/CustomerRefunds/{id}/MarkAsPending")]
         Task<HttpResponseMessage> MarkAsPendingCustomerRefund(string company, int branchId, int id, CancellationToken cancellationToken = default);
 
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/MarkAsApprovedCustomerRefund/{id}")]
+        [Patch("/api/{company}/{branchId}/CustomerRefunds/{id}/MarkAsApproved")]
         Task<HttpResponseMessage> MarkAsApprovedCustomerRefund(string company, int branchId, int id, CancellationToken cancellationToken = default);
 
-        [Put("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/MarkAsVoidCustomerRefund/{id}")]
+        [Patch("/api/{company}/{branchId}/CustomerRefunds/{id}/MarkAsVoid")]
         Task<HttpResponseMessage> MarkAsVoidCustomerRefund(string company, int branchId, int id, CancellationToken cancellationToken = default);
 
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/GetProposedNumber")]
+        [Get("/api/{company}/{branchId}/CustomerRefunds/GetProposedNumber")]
         Task<HttpResponseMessage> GetProposedNumber(string company, int branchId, CancellationToken cancellationToken = default);
 
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/Series")]
+        [Get("/api/{company}/{branchId}/CustomerRefunds/GetSeries")]
         Task<HttpResponseMessage> GetSeries(string company, int branchId, CancellationToken cancellationToken = default);
 
         /// <summary>
         /// id is last here but sits at the end of the route as well. The order does not matter,
         /// since binding is by name.
         /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/GetCustomerRefund/{id}")]
+        [Get("/api/{company}/{branchId}/CustomerRefunds/{id}")]
         Task<HttpResponseMessage> GetCustomerRefund(string company, int branchId ,int id, CancellationToken cancellationToken = default);
 
-        [Delete("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/DeleteCustomerRefund/{id}")]
+        [Delete("/api/{company}/{branchId}/CustomerRefunds/{id}")]
         Task<HttpResponseMessage> DeleteCustomerRefund(string company, int branchId, int id, CancellationToken cancellationToken = default);
     }
 }

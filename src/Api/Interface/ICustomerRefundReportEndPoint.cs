@@ -10,29 +10,29 @@ using static LorroTix.Api.CustomerRefundReportEndPoint;
 
 namespace LorroTix.Api.Interface
 {
+    /// <summary>
+    /// The three refund report routes differ only in their suffix. All POST the same parameters as
+    /// JSON, and the raw response is left for the caller to check and read.
+    /// </summary>
     [ExcludeFromCodeCoverage]
     public interface ICustomerRefundReportEndPoint
     {
-        /// <summary>
-        /// On this GET, Refit writes the properties of CustomerRefundReportParams into the query
-        /// string, so new properties become new query keys.
-        /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/CustomerRefundReport")]
-        Task<HttpResponseMessage> CustomerRefundReport(CustomerRefundReportParams request, string company, int branchId,
+        [Post("/api/{company}/{branchId}/Reports/CustomerRefundReport")]
+        Task<HttpResponseMessage> CustomerRefundReport([Body] CustomerRefundReportParams request, string company, int branchId,
             CancellationToken cancellationToken = default);
 
         /// <summary>
         /// The response body is a PDF file. Read it as bytes or a stream.
         /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/CustomerRefundReportPdf")]
-        Task<HttpResponseMessage> CustomerRefundReportPdf(CustomerRefundReportParams request, string company, int branchId,
+        [Post("/api/{company}/{branchId}/Reports/CustomerRefundReport/Pdf")]
+        Task<HttpResponseMessage> CustomerRefundReportPdf([Body] CustomerRefundReportParams request, string company, int branchId,
             CancellationToken cancellationToken = default);
 
         /// <summary>
         /// The Excel output takes the same parameters as the data and PDF variants.
         /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerRefund/CustomerRefundReportExcel")]
-        Task<HttpResponseMessage> CustomerRefundReportExcel(CustomerRefundReportParams request, string company, int branchId,
+        [Post("/api/{company}/{branchId}/Reports/CustomerRefundReport/Excel")]
+        Task<HttpResponseMessage> CustomerRefundReportExcel([Body] CustomerRefundReportParams request, string company, int branchId,
             CancellationToken cancellationToken = default);
     }
 }

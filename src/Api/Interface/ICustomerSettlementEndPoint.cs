@@ -9,19 +9,19 @@ using static LorroTix.Api.CustomerSettlementEndPoint;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Refit supplies the implementation, so coverage has nothing to measure here.
+    /// Only listing and deletion are exposed for settlements. The list query sends sorting as
+    /// "ascending" and pageSize as "size".
     /// </summary>
     [ExcludeFromCodeCoverage]
     public interface ICustomerSettlementEndPoint
     {
         /// <summary>
-        /// Settlements can only be listed and deleted through this interface. Filter is a required,
-        /// escaped path segment like the other paginated routes.
+        /// Settlements can only be listed and deleted through this interface.
         /// </summary>
-        [Get("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerSettlement/GetCustomerSettlementPaginated/{page}/{pageSize}/{orderBy}/{sorting}/{filter}")]
+        [Get("/api/{company}/{branchId}/CustomerSettlements?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetCustomerSettlementPaginated(int page, int pageSize, string orderBy, bool sorting, string company, int branchId,
             string filter, CancellationToken cancellationToken = default);
-        [Delete("/v1/SplendidCashManagement/Company/{company}/Branch/{branchId}/CustomerSettlement/DeleteCustomerSettlement/{id}")]
+        [Delete("/api/{company}/{branchId}/CustomerSettlements/{id}")]
         Task<HttpResponseMessage> DeleteCustomerSettlement(string company, int branchId, int id, CancellationToken cancellationToken = default);
     }
 }

@@ -10,51 +10,50 @@ using LorroTix.Enumerations;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Definitions of all methods will give rest service client code async method
+    /// Every route is scoped by company and branch and returns the raw response, so the caller
+    /// checks the status and deserializes each figure.
     /// </summary>
     public interface IDashboardEndPoint
     {
-        /// <summary>
-        /// branchId is marked [Query] and appears in no template, so Refit appends it to the query
-        /// string under the key branchId.
-        /// </summary>
-        [Get("/Dashboard/GetSaleInvoiceKpi")]
-        Task<HttpResponseMessage> GetSaleInvoiceKpi([Header("Company")] string company,[Query]int branchId, CancellationToken cancellationToken);
-
-        [Get("/Dashboard/GetRevenueAndExpense?id={id}")]
-        Task<HttpResponseMessage> GetRevenueAndExpense([Header("Company")] string company, [Query]int branchId, int id, CancellationToken cancellationToken);
-
-        [Get("/Dashboard/GetIncome?id={id}")]
-        Task<HttpResponseMessage> GetIncome([Header("Company")] string company, [Query]int branchId, int id, CancellationToken cancellationToken);
-
-        [Get("/Dashboard/GetTopProducts?id={id}")]
-        Task<HttpResponseMessage> GetTopProducts([Header("Company")] string company, [Query]int branchId, int id, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/Dashboard/SaleInvoiceKpi")]
+        Task<HttpResponseMessage> GetSaleInvoiceKpi(string company,int branchId, CancellationToken cancellationToken);
 
         /// <summary>
-        /// agingType fills the AgingType placeholder as text through Refit's URL formatter, so
-        /// renaming an AgingType member changes the request.
+        /// id is placed in the path unchanged. The client applies no range check to it.
         /// </summary>
-        [Get("/Dashboard/GetAgedARColumnConfig?AgingType={agingType}")]
-        Task<HttpResponseMessage> GetAgedARColumnConfig([Header("Company")] string company,[Query]int branchId, AgingType agingType, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/Dashboard/RevenueAndExpense/{id}")]
+        Task<HttpResponseMessage> GetRevenueAndExpense(string company, int branchId, int id, CancellationToken cancellationToken);
+
+        [Get("/api/{company}/{branchId}/Dashboard/Income/{id}")]
+        Task<HttpResponseMessage> GetIncome(string company, int branchId, int id, CancellationToken cancellationToken);
+
+        [Get("/api/{company}/{branchId}/Dashboard/TopProducts/{id}")]
+        Task<HttpResponseMessage> GetTopProducts(string company, int branchId, int id, CancellationToken cancellationToken);
 
         /// <summary>
-        /// Here branchId fills the BranchId placeholder instead of being a [Query] parameter. Both
-        /// forms end up in the query string, but the key casing differs.
+        /// This route sits under Reports, not Dashboard. Refit's URL parameter formatter turns the
+        /// AgingType value into text in the path, so renaming an enum member changes the URL.
         /// </summary>
-        [Get("/Dashboard/GetAccountReceivableAging?BranchId={branchId}")]
-        Task<HttpResponseMessage> GetAccountReceivableAging([Header("Company")] string company,int branchId, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/Reports/AgedARColumnConfig/{agingType}")]
+        Task<HttpResponseMessage> GetAgedARColumnConfig(string company,int branchId, AgingType agingType, CancellationToken cancellationToken);
 
-        [Get("/Dashboard/GetTopCustomers?id={id}")]
-        Task<HttpResponseMessage> GetTopCustomers([Header("Company")] string company, [Query]int branchId, int id, CancellationToken cancellationToken);
+        /// <summary>
+        /// Unlike most dashboard routes here, this one takes no id.
+        /// </summary>
+        [Get("/api/{company}/{branchId}/Dashboard/AccountReceivableAging")]
+        Task<HttpResponseMessage> GetAccountReceivableAging(string company,int branchId, CancellationToken cancellationToken);
 
-        [Get("/Dashboard/GetMoneyInHand?BranchId={branchId}")]
-        Task<HttpResponseMessage> GetMoneyInHand([Header("Company")] string company,int branchId,  CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/Dashboard/TopCustomers/{id}")]
+        Task<HttpResponseMessage> GetTopCustomers(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Get("/Dashboard/GetProfitAndLoss?id={id}")]
-        Task<HttpResponseMessage> GetProfitAndLoss([Header("Company")] string company, [Query]int branchId, int id, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/Dashboard/MoneyInHand")]
+        Task<HttpResponseMessage> GetMoneyInHand(string company,int branchId,  CancellationToken cancellationToken);
 
-        [Get("/Dashboard/GetExpenses?id={id}")]
-        Task<HttpResponseMessage> GetExpenses([Header("Company")] string company, [Query]int branchId, int id, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/Dashboard/ProfitAndLoss/{id}")]
+        Task<HttpResponseMessage> GetProfitAndLoss(string company, int branchId, int id, CancellationToken cancellationToken);
+
+        [Get("/api/{company}/{branchId}/Dashboard/Expenses/{id}")]
+        Task<HttpResponseMessage> GetExpenses(string company, int branchId, int id, CancellationToken cancellationToken);
 
     }
 }

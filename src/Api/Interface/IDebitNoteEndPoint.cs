@@ -9,37 +9,45 @@ using System.Threading.Tasks;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Definitions of all methods will give rest service client code async method
+    /// Refit builds each call from its attributes. Every route is scoped by company and branch.
+    /// The raw HttpResponseMessage comes back without throwing on an error status, so callers
+    /// must check the status themselves.
     /// </summary>
     public interface IDebitNoteEndPoint
     {
         /// <summary>
-        /// Every query value except company comes from the template. The order of the method
-        /// parameters does not have to match the order in the URL.
+        /// Placeholders bind by the AliasAs name, not by argument position. pageSize fills the
+        /// size query key and sorting fills ascending.
         /// </summary>
-        [Get("/DebitNote/GetDebitNotePaginated?Page={page}&PageSize={pageSize}&OrderBy={orderBy}&Sorting={sorting}&BranchId={branchId}&Filter={filter}")]
+        [Get("/api/{company}/{branchId}/DebitNotes?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetDebitNotePaginated(int page, int pageSize,
                                                  string orderBy, bool sorting, 
-                                                 [Header("Company")]string company, int branchId, string filter, CancellationToken cancellationToken);
+                                                 string company, int branchId, string filter, CancellationToken cancellationToken);
 
         /// <summary>
-        /// request is the only complex parameter, so it becomes the body. branchId matches no
-        /// placeholder and is sent as a query value.
+        /// request is the only complex parameter, so it becomes the body.
         /// </summary>
-        [Post("/DebitNote/DefineNewDebitNote")]
-        Task<HttpResponseMessage> AddDebitNote(DebitNote request, [Header("Company")] string company, int branchId, CancellationToken cancellationToken);
+        [Post("/api/{company}/{branchId}/DebitNotes")]
+        Task<HttpResponseMessage> AddDebitNote([Body] DebitNote request, string company, int branchId, CancellationToken cancellationToken);
 
         /// <summary>
-        /// id fills the template, the DebitNote goes in the body, and branchId is appended to the
-        /// query.
+        /// id fills the template and the DebitNote goes in the body.
         /// </summary>
-        [Post("/DebitNote/UpdateDebitNote?id={id}")]
-        Task<HttpResponseMessage> EditDebitNote(DebitNote request, int id, [Header("Company")] string company, int branchId, CancellationToken cancellationToken);
+        [Put("/api/{company}/{branchId}/DebitNotes/{id}")]
+        Task<HttpResponseMessage> EditDebitNote([Body] DebitNote request, int id, string company, int branchId, CancellationToken cancellationToken);
         
-        [Get("/DebitNote/GetProposedNumber")]
-        Task<HttpResponseMessage> GetProposedNumber([Header("Company")] string company, int branchId, CancellationToken cancellationToken);
+        /// <summary>
+        /// This only reads a proposed number for a new debit note in this branch. The GET sends
+        /// nothing about the note being written.
+        /// </summary>
+        [Get("/api/{company}/{branchId}/DebitNotes/GetProposedNumber")]
+        Task<HttpResponseMessage> GetProposedNumber(string company, int branchId, CancellationToken cancellationToken);
 
-        [Get("/DebitNote/DeleteDebitNoteById?id={id}")]
-        Task<HttpResponseMessage> DeleteDebitNote([Header("Company")] string company, int branchId, int id, CancellationToken cancellationToken);
+        /// <summary>
+        /// Here the order is company, branchId, id, but EditDebitNote puts id first. Both are
+        /// ints, so swapping them at a call site still compiles.
+        /// </summary>
+        [Delete("/api/{company}/{branchId}/DebitNotes/{id}")]
+        Task<HttpResponseMessage> DeleteDebitNote(string company, int branchId, int id, CancellationToken cancellationToken);
     }
 }

@@ -8,14 +8,12 @@ using System.Threading.Tasks;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Definitions of all methods will give rest service client code async method
+    /// Delivery persons are read from the salesPersons resource, so the route is under that path
+    /// and not a deliveryPersons one.
     /// </summary>
     public interface IDeliveryPersonEndPoint
     {
-        /// <summary>
-        /// branchId is not in the path and has no attribute, so Refit appends it as a query value.
-        /// </summary>
-        [Get("/DeliveryPerson/GetDeliveryPersons")]
-        Task<HttpResponseMessage> GetDeliveryPerson([Header("Company")] string company, int branchId, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/salesPersons/GetDeliveryPersons")]
+        Task<HttpResponseMessage> GetDeliveryPerson(string company, int branchId, CancellationToken cancellationToken);
     }
 }

@@ -8,39 +8,45 @@ using System.Threading.Tasks;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Definitions of all methods will give rest service client code async method
+    /// Departments are scoped by company only. Unlike the branch-scoped documents, no route here
+    /// has a branch segment.
     /// </summary>
     public interface IDepartmentsEndPoint
     {
         /// <summary>
-        /// No branch is passed. The Company header alone tells the server which company's
-        /// departments to page through.
+        /// Same paging contract as the branch lists, minus the branch: size, orderBy, ascending and
+        /// filter go out as query keys, and Refit URL-encodes the string values.
         /// </summary>
-        [Get("/Department/GetDepartmentsPaginated?Page={page}&PageSize={pageSize}&OrderBy={orderBy}&Sorting={sorting}&Filter={filter}")]
+        [Get("/api/{company}/Departments?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetDepartmentsPaginated(int page, int pageSize,
-                                                 string orderBy, bool sorting, [Header("Company")]string company, string filter, CancellationToken cancellationToken);
-
-        [Get("/Department/GetDepartments")]
-        Task<HttpResponseMessage> GetDepartments([Header("Company")] string company, CancellationToken cancellationToken);
-
-        [Get("/Department/GetDepartment?id={id}")]
-        Task<HttpResponseMessage> GetDepartment([Header("Company")] string company, int id, CancellationToken cancellationToken);
+                                                 string orderBy, bool sorting, string company, string filter, CancellationToken cancellationToken);
 
         /// <summary>
-        /// The Department is sent as the request body. Only the Company header accompanies it, and
-        /// no branch is passed.
+        /// Unpaged list of every department in the company, beside the paged call above.
         /// </summary>
-        [Post("/Department/Define")]
-        Task<HttpResponseMessage> AddDepartment(Department request, [Header("Company")] string company, CancellationToken cancellationToken);
+        [Get("/api/{company}/Departments")]
+        Task<HttpResponseMessage> GetDepartments(string company, CancellationToken cancellationToken);
+
+        [Get("/api/{company}/Departments/{id}")]
+        Task<HttpResponseMessage> GetDepartment(string company, int id, CancellationToken cancellationToken);
 
         /// <summary>
-        /// id goes in the query string and the edited Department in the body, so both must refer to
-        /// the same record.
+        /// The Department is sent as the request body, and no branch is passed.
         /// </summary>
-        [Post("/Department/Edit?id={id}")]
-        Task<HttpResponseMessage> EditDepartment(Department request, int id, [Header("Company")] string company, CancellationToken cancellationToken);
+        [Post("/api/{company}/Departments")]
+        Task<HttpResponseMessage> AddDepartment([Body] Department request, string company, CancellationToken cancellationToken);
 
-        [Get("/Department/DeleteDepartmentById?id={id}")]
-        Task<HttpResponseMessage> DeleteDepartments([Header("Company")] string company, int id, CancellationToken cancellationToken);
+        /// <summary>
+        /// The route id names the department to replace, and the body carries its new values.
+        /// </summary>
+        [Put("/api/{company}/Departments/{id}")]
+        Task<HttpResponseMessage> EditDepartment([Body] Department request, int id, string company, CancellationToken cancellationToken);
+
+        /// <summary>
+        /// Here id follows company, while EditDepartment takes id before company. Callers must keep
+        /// each order.
+        /// </summary>
+        [Delete("/api/{company}/Departments/{id}")]
+        Task<HttpResponseMessage> DeleteDepartments(string company, int id, CancellationToken cancellationToken);
     }
 }

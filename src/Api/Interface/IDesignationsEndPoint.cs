@@ -8,39 +8,46 @@ using System.Threading.Tasks;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Definitions of all methods will give rest service client code async method
+    /// Designations are company-scoped like departments, so no branch segment appears in these
+    /// routes.
     /// </summary>
     public interface IDesignationsEndPoint
     {
         /// <summary>
-        /// The paging and sorting values go in the URL, while company travels only as a header and
-        /// never in the query.
+        /// The AliasAs names must match the template placeholders. sorting fills the ascending key
+        /// and pageSize fills size.
         /// </summary>
-        [Get("/Designation/GetDesignationsPaginated?Page={page}&PageSize={pageSize}&OrderBy={orderBy}&Sorting={sorting}&Filter={filter}")]
+        [Get("/api/{company}/Designations?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetDesignationsPaginated(int page, int pageSize,
-                                                 string orderBy, bool sorting, [Header("Company")]string company, string filter, CancellationToken cancellationToken);
-
-        [Get("/Designation/GetDesignations")]
-        Task<HttpResponseMessage> GetDesignations([Header("Company")] string company, CancellationToken cancellationToken);
-
-        [Get("/Designation/GetDesignation?id={id}")]
-        Task<HttpResponseMessage> GetDesignation([Header("Company")] string company, int id, CancellationToken cancellationToken);
+                                                 string orderBy, bool sorting, string company, string filter, CancellationToken cancellationToken);
 
         /// <summary>
-        /// The Designation is sent as the request body, and the Company header is the only other
-        /// value.
+        /// Full list without paging, for the same company.
         /// </summary>
-        [Post("/Designation/Define")]
-        Task<HttpResponseMessage> AddDesignation(Designation request, [Header("Company")] string company, CancellationToken cancellationToken);
+        [Get("/api/{company}/Designations")]
+        Task<HttpResponseMessage> GetDesignations(string company, CancellationToken cancellationToken);
+
+        [Get("/api/{company}/Designations/{id}")]
+        Task<HttpResponseMessage> GetDesignation(string company, int id, CancellationToken cancellationToken);
 
         /// <summary>
-        /// id is taken from the template, not from the Designation body. The two are sent
-        /// separately.
+        /// The Designation is sent as the request body, and company is the only other value.
         /// </summary>
-        [Post("/Designation/Edit?id={id}")]
-        Task<HttpResponseMessage> EditDesignation(Designation request, int id, [Header("Company")] string company, CancellationToken cancellationToken);
+        [Post("/api/{company}/Designations")]
+        Task<HttpResponseMessage> AddDesignation([Body] Designation request, string company, CancellationToken cancellationToken);
 
-        [Get("/Designation/DeleteDesignationById?id={id}")]
-        Task<HttpResponseMessage> DeleteDesignations([Header("Company")] string company, int id, CancellationToken cancellationToken);
+        /// <summary>
+        /// The route id picks the designation to replace, and the body holds the replacement
+        /// values.
+        /// </summary>
+        [Put("/api/{company}/Designations/{id}")]
+        Task<HttpResponseMessage> EditDesignation([Body] Designation request, int id, string company, CancellationToken cancellationToken);
+
+        /// <summary>
+        /// Argument order is company then id, the reverse of EditDesignation, which takes id before
+        /// company.
+        /// </summary>
+        [Delete("/api/{company}/Designations/{id}")]
+        Task<HttpResponseMessage> DeleteDesignations(string company, int id, CancellationToken cancellationToken);
     }
 }

@@ -14,11 +14,11 @@ namespace LorroTix.Api.Interface
     public interface IDetailAGroupEndPoint
     {
         /// <summary>
-        /// branchId has no attribute and no placeholder, so Refit appends it to the query string as
-        /// branchId.
+        /// Lists detail A groups for one branch. The raw response is returned, so a non-success
+        /// status does not throw.
         /// </summary>
-        [Get("/DetailAGroup/GetDetailAGrouplist")]
-        Task<HttpResponseMessage> GetDetailAGroup([Header("Company")] string company, int branchId, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchid}/entities/detailAGroups")]
+        Task<HttpResponseMessage> GetDetailAGroup(string company, int branchId, CancellationToken cancellationToken);
 
         
     }

@@ -13,10 +13,11 @@ namespace LorroTix.Api.Interface
     public interface IDetailBGroupEndPoint
     {
         /// <summary>
-        /// As with the A group list, branchId goes to the query and company to the header.
+        /// Lists detail B groups for one branch. Callers read the status and content from the raw
+        /// response.
         /// </summary>
-        [Get("/DetailBGroup/GetDetailBGrouplist")]
-        Task<HttpResponseMessage> GetDetailBGroup([Header("Company")] string company, int branchId, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchid}/entities/detailbgroups")]
+        Task<HttpResponseMessage> GetDetailBGroup(string company, int branchId, CancellationToken cancellationToken);
 
         
     }

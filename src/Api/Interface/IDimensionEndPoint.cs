@@ -8,28 +8,27 @@ using System.Threading.Tasks;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Definitions of all methods will give rest service client code async method
+    /// Each call asks one resource under the company and branch for its active records only.
     /// </summary>
     public interface IDimensionEndPoint
     {
         /// <summary>
-        /// filter and branchId appear in no template, so both become query values named after their
-        /// parameters.
+        /// The route has no filter placeholder, so Refit appends filter as a query parameter.
         /// </summary>
-        [Get("/Dimension/GetAllActiveDimension")]
-        Task<HttpResponseMessage> GetAllActiveDimension(string filter, [Header("Company")]string company, int branchId, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/dimensions/GetActive")]
+        Task<HttpResponseMessage> GetAllActiveDimension(string filter, string company, int branchId, CancellationToken cancellationToken);
 
         /// <summary>
         /// The token is passed through to cancel the request and is never sent to the server.
         /// </summary>
-        [Get("/Dimension/GetDetailGroupAList")]
-        Task<HttpResponseMessage> GetDetailGroupA([Header("Company")]string company, int branchId, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/detailAGroups/GetActive")]
+        Task<HttpResponseMessage> GetDetailGroupA(string company, int branchId, CancellationToken cancellationToken);
 
-        [Get("/Dimension/GetMasterGroupsList")]
-        Task<HttpResponseMessage> GetMasterGroups([Header("Company")]string company, int branchId, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/masterGroups/GetActive")]
+        Task<HttpResponseMessage> GetMasterGroups(string company, int branchId, CancellationToken cancellationToken);
 
-        [Get("/Dimension/GetDetailGroupBList")]
-        Task<HttpResponseMessage> GetDetailGroupB([Header("Company")]string company, int branchId, CancellationToken cancellationToken);
+        [Get("/api/{company}/{branchId}/detailbgroups/GetActive")]
+        Task<HttpResponseMessage> GetDetailGroupB(string company, int branchId, CancellationToken cancellationToken);
            
     }
 }

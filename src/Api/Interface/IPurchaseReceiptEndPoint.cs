@@ -8,86 +8,84 @@ using System.Threading;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Refit builds the client from this interface. Every parameter except the receipt body and the
-    /// token becomes a query key named after the parameter, so renaming a parameter changes the
-    /// request. Calls return the raw HttpResponseMessage, so the caller must check the status code.
+    /// Receipts follow the invoice lifecycle (pending, approved, sent, void), but no call carries
+    /// stock or credit-limit overrides. Callers get the raw response and must check its status.
     /// </summary>
     public interface IPurchaseReceiptEndPoint
     {
         /// <summary>
-        /// This call has no QueryUriFormat, so Refit escapes orderBy and filter as usual.
+        /// Paging: pageSize travels as "size" and sorting as "ascending". Renaming an alias without
+        /// its matching placeholder makes Refit reject the interface.
         /// </summary>
-        [Get("/api/PurchaseReceipt/GetPurchaseReceiptPaginated")]
+        [Get("/api/{company}/{branchId}/PurchaseReceipts?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetPurchaseReceiptPaginated(int page, int pageSize, string orderBy, bool sorting, string company, int branchId, string filter, CancellationToken cancellationToken);
 
-        /// <summary>
-        /// The receipt is the only complex parameter, so Refit sends it as the body and puts
-        /// company and branchId in the query. Plain add uses PUT and add-and-approve uses POST.
-        /// </summary>
-        [Put("/api/PurchaseReceipt/AddPurchaseReceipt")]
-        Task<HttpResponseMessage> AddPurchaseReceipt(PurchaseReceipt request, string company, int branchId, CancellationToken cancellationToken);
+        [Post("/api/{company}/{branchId}/PurchaseReceipts")]
+        Task<HttpResponseMessage> AddPurchaseReceipt([Body] PurchaseReceipt request, string company, int branchId, CancellationToken cancellationToken);
 
-        /// <summary>
-        /// Unescaped means company and the other query values are written into the URI exactly as
-        /// passed.
-        /// </summary>
-        [Delete("/api/PurchaseReceipt/DeletePurchaseReceipt")]
+        [Delete("/api/{company}/{branchId}/PurchaseReceipts/{id}")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> DeletePurchaseReceipt(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Get("/api/PurchaseReceipt/GetProposedNumber")]
+        [Get("/api/{company}/{branchId}/PurchaseReceipts/GetProposedNumber")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetProposedNumber(string company, int branchId, CancellationToken cancellationToken);
 
-        [Get("/api/PurchaseReceipt/GetSeries")]
+        [Get("/api/{company}/{branchId}/PurchaseReceipts/GetSeries")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetSeries(string company, int branchId, CancellationToken cancellationToken);
 
-        [Get("/api/PurchaseReceipt/GetPurchaseReceiptById")]
+        [Get("/api/{company}/{branchId}/PurchaseReceipts/{id}")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetPurchaseReceiptById(string company, int branchId,int id, CancellationToken cancellationToken);
         
+        [Put("/api/{company}/{branchId}/PurchaseReceipts/{id}")]
+        [QueryUriFormat(UriFormat.Unescaped)]
+        Task<HttpResponseMessage> EditPurchaseReceipt([Body] PurchaseReceipt request, int id, string company, int branchId, CancellationToken cancellationToken);
+
+        [Post("/api/{company}/{branchId}/PurchaseReceipts/SaveAndApprove")]
+        Task<HttpResponseMessage> AddAndApprovePurchaseReceipt([Body] PurchaseReceipt request, string company, int branchId, CancellationToken cancellationToken);
+
+        [Put("/api/{company}/{branchId}/PurchaseReceipts/{id}/UpdateAndApprove")]
+        [QueryUriFormat(UriFormat.Unescaped)]
+        Task<HttpResponseMessage> UpdateAndApprovePurchaseReceipt([Body] PurchaseReceipt request, int id, string company, int branchId, CancellationToken cancellationToken);
+
         /// <summary>
-        /// id goes in the query alongside the body.
+        /// The route has no id, so the receipt being revised is identified only by what the body
+        /// carries.
         /// </summary>
-        [Put("/api/PurchaseReceipt/EditPurchaseReceipt")]
-        [QueryUriFormat(UriFormat.Unescaped)]
-        Task<HttpResponseMessage> EditPurchaseReceipt(PurchaseReceipt request, int id, string company, int branchId, CancellationToken cancellationToken);
+        [Put("/api/{company}/{branchId}/PurchaseReceipts/Revise")]
+        Task<HttpResponseMessage> RevisePurchaseReceipt([Body] PurchaseReceipt request, string company, int branchId, CancellationToken cancellationToken);
 
-        [Post("/api/PurchaseReceipt/AddAndApprovePurchaseReceipt")]
-        Task<HttpResponseMessage> AddAndApprovePurchaseReceipt(PurchaseReceipt request, string company, int branchId, CancellationToken cancellationToken);
-
-        [Put("/api/PurchaseReceipt/UpdateAndApprovePurchaseReceipt")]
-        [QueryUriFormat(UriFormat.Unescaped)]
-        Task<HttpResponseMessage> UpdateAndApprovePurchaseReceipt(PurchaseReceipt request, int id, string company, int branchId, CancellationToken cancellationToken);
-
-        [Post("/api/PurchaseReceipt/RevisePurchaseReceipt")]
-        Task<HttpResponseMessage> RevisePurchaseReceipt(PurchaseReceipt request, string company, int branchId, CancellationToken cancellationToken);
-
-        [Put("/api/PurchaseReceipt/MarkAsPendingPurchaseReceipt")]
+        [Patch("/api/{company}/{branchId}/PurchaseReceipts/{id}/MarkAsPending")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> MarkAsPendingPurchaseReceipt(string company, int branchId, int id, CancellationToken cancellationToken);
         
-        [Put("/api/PurchaseReceipt/MarkAsApprovedPurchaseReceipt")]
+        [Patch("/api/{company}/{branchId}/PurchaseReceipts/{id}/MarkAsApproved")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> MarkAsApprovedPurchaseReceipt(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Put("/api/PurchaseReceipt/MarkAsSentPurchaseReceipt")]
+        [Patch("/api/{company}/{branchId}/PurchaseReceipts/{id}/MarkAsSent")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> MarkAsSentPurchaseReceipt(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Post("/api/PurchaseReceipt/CreatePurchaseInvoiceFromInvoice")]
+        /// <summary>
+        /// POST with no body. The id in the path is a receipt id, and the invoice is built from
+        /// that receipt on the server.
+        /// </summary>
+        [Post("/api/{company}/{branchId}/PurchaseReceipts/{id}/PurchaseInvoice")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> CreatePurchaseInvoiceFromInvoice(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Put("/api/PurchaseReceipt/MarkAsVoidPurchaseReceipt")]
+        [Patch("/api/{company}/{branchId}/PurchaseReceipts/{id}/MarkAsVoid")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> MarkAsVoidPurchaseReceipt(string company, int branchId, int id, CancellationToken cancellationToken);
 
         /// <summary>
-        /// The PDF arrives as the response content for the caller to read.
+        /// The request sends no layout options, unlike the invoice PDF call. The caller owns the
+        /// response holding the file and must dispose it.
         /// </summary>
-        [Get("/api/PurchaseReceipt/GetPurchaseReceiptPdf")]
+        [Get("/api/{company}/{branchId}/PurchaseReceipts/{id}/Pdf")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetPurchaseReceiptPdf(string company, int branchId, int id, CancellationToken cancellationToken);
 

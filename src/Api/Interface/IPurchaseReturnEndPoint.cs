@@ -8,76 +8,86 @@ using System.Threading;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Same Refit rules as the receipt calls: parameter names are the query keys, the return body
-    /// is the request body, and responses come back raw for status checks.
+    /// Returns take only allowOutOfStock, never allowCreditLimit, on save-and-approve,
+    /// update-and-approve, revise and approve. Responses are raw, so check the status before
+    /// reading.
     /// </summary>
     public interface IPurchaseReturnEndPoint
     {
-        [Get("/api/PurchaseReturn/GetPurchaseReturnPaginated")]
+        /// <summary>
+        /// pageSize is sent as "size" and sorting as "ascending". The aliases must stay in step
+        /// with the template placeholders.
+        /// </summary>
+        [Get("/api/{company}/{branchId}/PurchaseReturns?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetPurchaseReturnPaginated(int page, int pageSize, string orderBy, bool sorting, string company, int branchId, string filter, CancellationToken cancellationToken);
 
-        [Put("/api/PurchaseReturn/AddPurchaseReturn")]
-        Task<HttpResponseMessage> AddPurchaseReturn(PurchaseReturn request, string company, int branchId, CancellationToken cancellationToken);
+        [Post("/api/{company}/{branchId}/PurchaseReturns")]
+        Task<HttpResponseMessage> AddPurchaseReturn([Body] PurchaseReturn request, string company, int branchId, CancellationToken cancellationToken);
 
-        [Delete("/api/PurchaseReturn/DeletePurchaseReturn")]
+        [Delete("/api/{company}/{branchId}/PurchaseReturns/{id}")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> DeletePurchaseReturn(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Get("/api/PurchaseReturn/GetProposedNumber")]
+        [Get("/api/{company}/{branchId}/PurchaseReturns/GetProposedNumber")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetProposedNumber(string company, int branchId, CancellationToken cancellationToken);
 
-        [Get("/api/PurchaseReturn/GetSeries")]
+        [Get("/api/{company}/{branchId}/PurchaseReturns/GetSeries")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetSeries(string company, int branchId, CancellationToken cancellationToken);
 
-        [Get("/api/PurchaseReturn/GetPurchaseReturnById")]
+        [Get("/api/{company}/{branchId}/PurchaseReturns/{id}")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetPurchaseReturnById(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Put("/api/PurchaseReturn/EditPurchaseReturn")]
+        [Put("/api/{company}/{branchId}/PurchaseReturns/{id}")]
         [QueryUriFormat(UriFormat.Unescaped)]
-        Task<HttpResponseMessage> EditPurchaseReturn(PurchaseReturn request, int id, string company, int branchId, CancellationToken cancellationToken);
+        Task<HttpResponseMessage> EditPurchaseReturn([Body] PurchaseReturn request, int id, string company, int branchId, CancellationToken cancellationToken);
 
         /// <summary>
-        /// allowOutOfStock is a query value sent beside the body. It appears on add-and-approve,
-        /// update-and-approve, revise and mark-approved, but not on plain add, edit or the other
-        /// status changes.
+        /// allowOutOfStock has no placeholder or Body attribute, so Refit sends it as a query
+        /// parameter of that name.
         /// </summary>
-        [Post("/api/PurchaseReturn/AddAndApprovePurchaseReturn")]
+        [Post("/api/{company}/{branchId}/PurchaseReturns/SaveAndApprove")]
         [QueryUriFormat(UriFormat.Unescaped)]
-        Task<HttpResponseMessage> AddAndApprovePurchaseReturn(PurchaseReturn request, bool allowOutOfStock, string company, int branchId, CancellationToken cancellationToken);
+        Task<HttpResponseMessage> AddAndApprovePurchaseReturn([Body] PurchaseReturn request, bool allowOutOfStock, string company, int branchId, CancellationToken cancellationToken);
       
-        [Put("/api/PurchaseReturn/UpdateAndApprovePurchaseReturn")]
+        [Put("/api/{company}/{branchId}/PurchaseReturns/{id}/UpdateAndApprove")]
         [QueryUriFormat(UriFormat.Unescaped)]
-        Task<HttpResponseMessage> UpdateAndApprovePurchaseReturn(PurchaseReturn request, int id, bool allowOutOfStock, string company, int branchId, CancellationToken cancellationToken);
+        Task<HttpResponseMessage> UpdateAndApprovePurchaseReturn([Body] PurchaseReturn request, int id, bool allowOutOfStock, string company, int branchId, CancellationToken cancellationToken);
         
-        [Post("/api/PurchaseReturn/RevisePurchaseReturn")]
+        /// <summary>
+        /// There is no id segment, so the return to revise is identified by the body.
+        /// </summary>
+        [Put("/api/{company}/{branchId}/PurchaseReturns/Revise")]
         [QueryUriFormat(UriFormat.Unescaped)]
-        Task<HttpResponseMessage> RevisePurchaseReturn(PurchaseReturn request, bool allowOutOfStock, string company, int branchId, CancellationToken cancellationToken);
+        Task<HttpResponseMessage> RevisePurchaseReturn([Body] PurchaseReturn request, bool allowOutOfStock, string company, int branchId, CancellationToken cancellationToken);
 
 
-        [Put("/api/PurchaseReturn/MarkAsPendingPurchaseReturn")]
+        [Patch("/api/{company}/{branchId}/PurchaseReturns/{id}/MarkAsPending")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> MarkAsPendingPurchaseReturn(string company, int branchId, int id, CancellationToken cancellationToken);
 
         /// <summary>
-        /// Here allowOutOfStock follows id. Query values are matched by name, so this order does
-        /// not change how the server reads them.
+        /// The override flag is a query parameter on a PATCH that otherwise sends no body.
         /// </summary>
-        [Put("/api/PurchaseReturn/MarkAsApprovedPurchaseReturn")]
+        [Patch("/api/{company}/{branchId}/PurchaseReturns/{id}/MarkAsApproved")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> MarkAsApprovedPurchaseReturn(string company, int branchId, int id, bool allowOutOfStock, CancellationToken cancellationToken);
 
-        [Put("/api/PurchaseReturn/MarkAsSentPurchaseReturn")]
+        [Patch("/api/{company}/{branchId}/PurchaseReturns/{id}/MarkAsSent")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> MarkAsSentPurchaseReturn(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Put("/api/PurchaseReturn/MarkAsVoidPurchaseReturn")]
+        [Patch("/api/{company}/{branchId}/PurchaseReturns/{id}/MarkAsVoid")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> MarkAsVoidPurchaseReturn(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Get("/api/PurchaseReturn/GetPurchaseReturnPdf")]
+        /// <summary>
+        /// There are no print options in the route. The caller disposes the response carrying the
+        /// file.
+        /// </summary>
+        [Get("/api/{company}/{branchId}/PurchaseReturns/{id}/Pdf")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetPurchaseReturnPdf(string company, int branchId, int id, CancellationToken cancellationToken);
 

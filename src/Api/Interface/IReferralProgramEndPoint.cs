@@ -7,19 +7,22 @@ using System.Threading;
 
 namespace LorroTix.Api.Interface
 {
+    /// <summary>
+    /// These routes take no company or branch segment, unlike the document endpoints.
+    /// </summary>
     public interface IReferralProgramEndPoint
     {
-        [Get("/api/ReferralProgram/GetCurrentPointsInfo")]
+        [Get("/api/UserProfile/CurrentPointsInfo")]
         Task<HttpResponseMessage> GetCurrentPointsInfo(CancellationToken cancellationToken);
 
-        [Get("/api/ReferralProgram/GetCurrentLoggedInUser")]
+        [Post("/api/companies/GetCurrentLoggedInUser")]
         Task<HttpResponseMessage> GetCurrentLoggedInUser(CancellationToken cancellationToken);
 
         /// <summary>
-        /// Refit leaves a null page out of the query entirely, while size and ascending are always
-        /// sent.
+        /// page is nullable, unlike the other paged calls. Here size and ascending are sent under
+        /// their own names.
         /// </summary>
-        [Get("/api/ReferralProgram/GetPointsLogs")]
+        [Get("/api/UserProfile/GetPointLogs?page={page}&size={size}&filter={filter}&orderBy={orderBy}&ascending={ascending}")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetPointsLogs(int? page, int size, string filter, string orderBy, bool ascending, CancellationToken cancellationToken);
 

@@ -10,9 +10,9 @@ namespace LorroTix.Api.Interface
     public interface IRegionEndPoint
     {
         /// <summary>
-        /// company goes into the query without escaping.
+        /// Scoped by company only; the route has no branch segment.
         /// </summary>
-        [Get("/api/Region/GetRegions")]
+        [Get("/api/{company}/Regions")]
         [QueryUriFormat(UriFormat.Unescaped)]
         Task<HttpResponseMessage> GetRegions(string company, CancellationToken cancellationToken);
 

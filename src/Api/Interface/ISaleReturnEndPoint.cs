@@ -6,65 +6,74 @@ using Refit;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Sale return routes. Parameters not named in a route template, such as company and branchId,
-    /// go out as query-string values. Every call returns the raw response, so callers check the
-    /// status code and read the body themselves.
+    /// Sale return routes for one company and branch. As with quotations, calls return the raw
+    /// response, so a failed status does not throw.
     /// </summary>
     public interface ISaleReturnEndPoint
     {
-        [Get("/SaleReturn/paginated")]
+        /// <summary>
+        /// Through their aliases, pageSize and sorting are sent as the "size" and "ascending" query
+        /// keys.
+        /// </summary>
+        [Get("/api/{company}/{branchId}/SaleReturns?page={page}&size={pageSize}&orderBy={orderBy}&ascending={sorting}&filter={filter}")]
         Task<HttpResponseMessage> GetSaleReturnPaginated(int page, int pageSize, string orderBy, bool sorting, string company, int branchId, string filter, CancellationToken cancellationToken);
 
-        [Post("/SaleReturn")]
-        Task<HttpResponseMessage> AddSaleReturn(Models.SaleReturn request, string company, int branchId, CancellationToken cancellationToken);
+        [Post("/api/{company}/{branchId}/SaleReturns")]
+        Task<HttpResponseMessage> AddSaleReturn([Body] Models.SaleReturn request, string company, int branchId, CancellationToken cancellationToken);
 
-        [Delete("/SaleReturn/{id}")]
+        [Delete("/api/{company}/{branchId}/SaleReturns/{id}")]
         Task<HttpResponseMessage> DeleteSaleReturn(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Get("/SaleReturn/proposedNumber")]
+        [Get("/api/{company}/{branchId}/SaleReturns/GetProposedNumber")]
         Task<HttpResponseMessage> GetProposedNumber(string company, int branchId, CancellationToken cancellationToken);
 
-        [Get("/SaleReturn/series")]
+        [Get("/api/{company}/{branchId}/SaleReturns/GetSeries")]
         Task<HttpResponseMessage> GetSeries(string company, int branchId, CancellationToken cancellationToken);
 
-        [Get("/SaleReturn/{id}")]
+        [Get("/api/{company}/{branchId}/SaleReturns/{id}")]
         Task<HttpResponseMessage> GetSaleReturnById(string company, int branchId, int id, CancellationToken cancellationToken);
 
         /// <summary>
-        /// The id parameter fills {id} by name, and the [Body] request is serialized into the
-        /// request body.
+        /// Here id comes before company and branchId, but in the get, delete and mark calls it
+        /// comes after them. Both are int, so mixing up positions still compiles.
         /// </summary>
-        [Put("/SaleReturn/{id}")]
+        [Put("/api/{company}/{branchId}/SaleReturns/{id}")]
         Task<HttpResponseMessage> EditSaleReturn([Body]Models.SaleReturn request, int id, string company, int branchId, CancellationToken cancellationToken);
 
-        [Post("/SaleReturn/addAndApproveSaleReturn")]
-        Task<HttpResponseMessage> AddAndApproveSaleReturn(Models.SaleReturn request, string company, int branchId, CancellationToken cancellationToken);
+        #region Approval
+        [Post("/api/{company}/{branchId}/SaleReturns/SaveAndApprove")]
+        Task<HttpResponseMessage> AddAndApproveSaleReturn([Body] Models.SaleReturn request, string company, int branchId, CancellationToken cancellationToken);
 
-        [Put("/SaleReturn/updateAndApproveSaleReturn/{id}")]
-        Task<HttpResponseMessage> UpdateAndApproveSaleReturn(Models.SaleReturn request, int id, string company, int branchId, CancellationToken cancellationToken);
+        [Put("/api/{company}/{branchId}/SaleReturns/{id}/UpdateAndApprove")]
+        Task<HttpResponseMessage> UpdateAndApproveSaleReturn([Body] Models.SaleReturn request, int id, string company, int branchId, CancellationToken cancellationToken);
 
         /// <summary>
-        /// Unlike edit, no id is sent in the route or in the query string.
+        /// There is no id in the route, so the body alone identifies the return being revised.
         /// </summary>
-        [Put("/SaleReturn/reviseSaleReturn")]
-        Task<HttpResponseMessage> ReviseSaleReturn(Models.SaleReturn request, string company, int branchId, CancellationToken cancellationToken);
+        [Put("/api/{company}/{branchId}/SaleReturns/Revise")]
+        Task<HttpResponseMessage> ReviseSaleReturn([Body] Models.SaleReturn request, string company, int branchId, CancellationToken cancellationToken);
 
         /// <summary>
         /// The four status calls send no body; only the route id selects the return.
         /// </summary>
-        [Patch("/SaleReturn/markAsPendingSaleReturn/{id}")]
+        [Patch("/api/{company}/{branchId}/SaleReturns/{id}/MarkAsPending")]
         Task<HttpResponseMessage> MarkAsPendingSaleReturn(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Patch("/SaleReturn/markAsApprovedSaleReturn/{id}")]
+        [Patch("/api/{company}/{branchId}/SaleReturns/{id}/MarkAsApproved")]
         Task<HttpResponseMessage> MarkAsApprovedSaleReturn(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Patch("/SaleReturn/markAsSentSaleReturn/{id}")]
+        /// <summary>
+        /// Returns can be marked as sent, which quotations cannot. Unlike quotations, returns have
+        /// no declined or accepted step.
+        /// </summary>
+        [Patch("/api/{company}/{branchId}/SaleReturns/{id}/MarkAsSent")]
         Task<HttpResponseMessage> MarkAsSentSaleReturn(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Patch("/SaleReturn/markAsVoidSaleReturn/{id}")]
+        [Patch("/api/{company}/{branchId}/SaleReturns/{id}/MarkAsVoid")]
         Task<HttpResponseMessage> MarkAsVoidSaleReturn(string company, int branchId, int id, CancellationToken cancellationToken);
 
-        [Get("/SaleReturn/pdf/{id}")]
+        #endregion
+        [Get("/api/{company}/{branchId}/SaleReturns/{id}/Pdf")]
         Task<HttpResponseMessage> GetSaleReturnPdf(string company, int branchId, int id, CancellationToken cancellationToken);
     }
 }

@@ -6,18 +6,18 @@ using Refit;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// The three report calls post the same parameters and differ only in route, which picks data,
-    /// PDF or Excel output.
+    /// Builds the customer return report in three forms from one parameter object. Because these
+    /// are POST calls, the parameters travel as the serialized body, not as query keys.
     /// </summary>
     public interface ISaleReturnReportEndPoint
     {
-        [Post("/SaleReturnReport")]
-        Task<HttpResponseMessage> SaleReturnReport(Models.Reports.Parameters.SaleReturnReportParams request, string company, int branchId, CancellationToken cancellationToken);
+        [Post("/api/{company}/{branchId}/Reports/CustomerReturnReport")]
+        Task<HttpResponseMessage> SaleReturnReport([Body] Models.Reports.Parameters.SaleReturnReportParams request, string company, int branchId, CancellationToken cancellationToken);
 
-        [Post("/SaleReturnReport/pdf")]
-        Task<HttpResponseMessage> SaleReturnReportPdf(Models.Reports.Parameters.SaleReturnReportParams request, string company, int branchId, CancellationToken cancellationToken);
+        [Post("/api/{company}/{branchId}/Reports/CustomerReturnReport/Pdf")]
+        Task<HttpResponseMessage> SaleReturnReportPdf([Body] Models.Reports.Parameters.SaleReturnReportParams request, string company, int branchId, CancellationToken cancellationToken);
 
-        [Post("/SaleReturnReport/excel")]
-        Task<HttpResponseMessage> SaleReturnReportExcel(Models.Reports.Parameters.SaleReturnReportParams request, string company, int branchId, CancellationToken cancellationToken);
+        [Post("/api/{company}/{branchId}/Reports/CustomerReturnReport/Excel")]
+        Task<HttpResponseMessage> SaleReturnReportExcel([Body] Models.Reports.Parameters.SaleReturnReportParams request, string company, int branchId, CancellationToken cancellationToken);
     }
 }

@@ -6,11 +6,12 @@ using Refit;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Scoped by company only; unlike salesmen, no branch is sent.
+    /// Lists salespeople for the whole company; the branch-scoped list under the same route is in
+    /// ISalesmanEndPoint.
     /// </summary>
     public interface ISalesPersonEndPoint
     {
-        [Get("/SalesPerson")]
+        [Get("/api/{company}/salesPersons")]
         Task<HttpResponseMessage> GetSalesPerson(string company, CancellationToken cancellationToken);
     }
 }

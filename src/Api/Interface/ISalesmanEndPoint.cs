@@ -6,11 +6,11 @@ using Refit;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Scoped by company and branch, both sent as query values.
+    /// Branch-scoped counterpart of ISalesPersonEndPoint, under the same salesPersons route.
     /// </summary>
     public interface ISalesmanEndPoint
     {
-        [Get("/Salesman")]
+        [Get("/api/{company}/{branchId}/salesPersons/GetSalesmans")]
         Task<HttpResponseMessage> GetSalesman(string company, int branchId, CancellationToken cancellationToken);
     }
 }

@@ -6,11 +6,11 @@ using Refit;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Scoped by company and branch, both sent as query values.
+    /// Sub-areas are read under the entities segment, once per company and branch.
     /// </summary>
     public interface ISubAreaEndPoint
     {
-        [Get("/SubArea")]
+        [Get("/api/{company}/{branchid}/entities/SubAreas")]
         Task<HttpResponseMessage> GetSubAreas(string company, int branchId, CancellationToken cancellationToken);
     }
 }

@@ -6,32 +6,37 @@ using Refit;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Tax routes are scoped by company only; no branch is sent.
+    /// Taxes are company-wide: no route in this interface takes a branch.
     /// </summary>
     public interface ITaxesEndPoint
     {
-        [Get("/Taxes/paginated")]
+        /// <summary>
+        /// The query keys come in a different order here than in the other paginated calls. The
+        /// aliases bind by name, so only the key names matter.
+        /// </summary>
+        [Get("/api/{company}/taxes?page={page}&size={pageSize}&filter={filter}&orderBy={orderBy}&ascending={sorting}")]
         Task<HttpResponseMessage> GetTaxesPaginated(int page, int pageSize, string orderBy, bool sorting, string company, string filter, CancellationToken cancellationToken);
-        [Get("/Taxes/outputsales")]
+        [Get("/api/{company}/taxes/Out")]
         Task<HttpResponseMessage> GetTaxesOutForPurchase(string company, CancellationToken cancellationToken);
 
-        [Get("/Taxes/inputsales")]
+        [Get("/api/{company}/taxes/In")]
         Task<HttpResponseMessage> GetTaxesInForSale(string company, CancellationToken cancellationToken);
 
 
-        /// <summary>
-        /// In delete, get and edit, id travels as a query value rather than in the route.
-        /// </summary>
-        [Delete("/Taxes/delete")]
+        [Delete("/api/{company}/taxes/{id}")]
         Task<HttpResponseMessage> DeleteTax(string company, int id, CancellationToken cancellationToken);
 
-        [Get("/Taxes/get")]
+        [Get("/api/{company}/taxes/{id}")]
         Task<HttpResponseMessage> GetTax(string company, int id, CancellationToken cancellationToken);
 
-        [Post("/Taxes/create")]
-        Task<HttpResponseMessage> AddTax(Models.AddTaxModel request, string company, CancellationToken cancellationToken);
+        /// <summary>
+        /// Adding posts an AddTaxModel while editing puts a Tax, so the two bodies can differ in
+        /// shape.
+        /// </summary>
+        [Post("/api/{company}/taxes")]
+        Task<HttpResponseMessage> AddTax([Body] Models.AddTaxModel request, string company, CancellationToken cancellationToken);
 
-        [Put("/Taxes/edit")]
-        Task<HttpResponseMessage> EditTax(Models.Tax request, int id, string company, CancellationToken cancellationToken);
+        [Put("/api/{company}/taxes/{id}")]
+        Task<HttpResponseMessage> EditTax([Body] Models.Tax request, int id, string company, CancellationToken cancellationToken);
     }
 }

@@ -6,11 +6,11 @@ using Refit;
 namespace LorroTix.Api.Interface
 {
     /// <summary>
-    /// Scoped by company only; no branch is sent.
+    /// Territories are listed per company only, with no branch, paging or filter.
     /// </summary>
     public interface ITerritoryEndPoint
     {
-        [Get("/Territory")]
+        [Get("/api/{company}/Territories")]
         Task<HttpResponseMessage> GetTerritories(string company, CancellationToken cancellationToken);
     }
 }
