@@ -30,7 +30,7 @@ namespace LorroTix.Api.Core
         {
             refitSettings = new RefitSettings(new NewtonsoftJsonContentSerializer(new JsonSerializerSettings()))
             {
-                AuthorizationHeaderValueGetter = (request, cancellationToken) => Task.FromResult(_settingsService.JWTTokenSetting)
+                AuthorizationHeaderValueGetter = (request, cancellationToken) => new ValueTask<string>(_settingsService.JWTTokenSetting)
             };
         }
 
