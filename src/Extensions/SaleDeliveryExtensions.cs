@@ -1,6 +1,5 @@
 using LorroTix.Enumerations;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 using System;
 using System.Collections.ObjectModel;
 

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using LorroTix.Enumerations;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 
 namespace LorroTix.Extensions
 {

@@ -4,7 +4,6 @@ using LorroTix.Models;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System;
-using LorroTix.Models.Sales;
 
 namespace LorroTix.Extensions
 {

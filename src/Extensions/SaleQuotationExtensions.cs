@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LorroTix.Enumerations;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System;

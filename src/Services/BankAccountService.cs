@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static LorroTix.Helpers.EnumStatus;
 using LorroTix.Api.Core;
 using LorroTix.Api.Interface;
 using LorroTix.Enumerations;

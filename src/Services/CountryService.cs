@@ -12,7 +12,6 @@ using LorroTix.Api.Interface;
 using LorroTix.SQLLIteDB;
 using System.Linq;
 using LorroTix.SQLLIteDB.Entity;
-using LorroTix.Models.Sales;
 using Country = LorroTix.Models.Country;
 
 namespace LorroTix.Services

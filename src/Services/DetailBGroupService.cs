@@ -3,8 +3,6 @@ using LorroTix.Api.Core;
 using LorroTix.Api.Interface;
 using LorroTix.Enumerations;
 using LorroTix.Models;
-using LorroTix.Applications.Base.Extensions;
-using LorroTix.Repository;
 using LorroTix.Services.Interface;
 using DL = LorroTix.SQLLIteDB.Entity;
 using Xamarin.Forms;

@@ -3,8 +3,6 @@ using Newtonsoft.Json;
 using LorroTix.Api.Core;
 using LorroTix.Api.Interface;
 using LorroTix.Models;
-using LorroTix.Models.Get;
-using LorroTix.Models.Save;
 using LorroTix.Services.Interface;
 using System.Net.Http;
 using System.Threading;

@@ -4,7 +4,6 @@ using LorroTix.Api.Core;
 using LorroTix.Api.Interface;
 using LorroTix.Enumerations;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 using LorroTix.Services.Interface;
 using LorroTix.SQLLIteDB;
 using SQLite;

@@ -2,7 +2,6 @@ using System;
 using LorroTix.Api.Core;
 using LorroTix.Api.Interface;
 using LorroTix.Models;
-using LorroTix.Models.Common;
 using LorroTix.Enumerations;
 using System.Threading.Tasks;
 using System.Threading;

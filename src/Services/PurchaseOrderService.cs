@@ -1,6 +1,5 @@
 using LorroTix.Api.Core;
 using LorroTix.Api.Interface;
-using LorroTix.Exceptions;
 using LorroTix.Extensions;
 using LorroTix.Models;
 using LorroTix.Services.Interface;

@@ -5,7 +5,6 @@ using LorroTix.Enumerations;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using System.Threading.Tasks;
-using static LorroTix.Tools.Utilities.Enums;
 namespace LorroTix.Services
 {
     /// <summary>

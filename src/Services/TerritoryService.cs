@@ -1,8 +1,6 @@
 using SQLite;
 using LorroTix.Api.Core;
-using LorroTix.Api.EndPoint;
 using LorroTix.Api.Interface;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.SQLLIteDB;

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 namespace LorroTix.Services.Interface
 {
     public interface ICountryService

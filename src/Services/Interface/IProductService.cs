@@ -1,5 +1,4 @@
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 using System;
 using System.Threading.Tasks;
 
