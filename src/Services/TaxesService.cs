@@ -16,6 +16,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Tax = LorroTix.Models.Tax;
 
 namespace LorroTix.Services
 {
