@@ -1,0 +1,11 @@
+using System;
+
+namespace LorroTix.Models
+{
+    public class Tax : LorroTix.SQLLIteDB.Entity.Tax
+    {
+        public Account AccountIn { get; set; }
+
+        public Account AccountOut { get; set; }
+    }
+}
