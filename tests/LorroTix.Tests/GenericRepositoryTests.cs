@@ -58,7 +58,7 @@ namespace LorroTix.Tests
         public async Task PaginatedAnswerGivesThePageAndTheTotal()
         {
             var result = await new GenericRepository().GetAsyncPaginatedList<Row>(
-                Answer(HttpStatusCode.OK, "{\"results\":[{\"id\":1,\"name\":\"A\"},{\"id\":2,\"name\":\"B\"}],\"rowCount\":7}"));
+                Answer(HttpStatusCode.OK, "{\"ModelList\":[{\"id\":1,\"name\":\"A\"},{\"id\":2,\"name\":\"B\"}],\"RecordCount\":7}"));
             Assert.Equal(HttpStatusCode.OK, result.StatusCode);
             Assert.Equal(new[] { "A", "B" }, result.ModelList.Select(x => x.Name));
             Assert.Equal(7, result.RecordCount);

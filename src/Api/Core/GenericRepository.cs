@@ -16,7 +16,7 @@ namespace LorroTix.Api.Core
     /// ResponseError (null when empty) and the reason phrase in Errors. A request that fails
     /// before an answer (no server, refused, timed out) or a body that can't be read lands in
     /// Errors with StatusCode 0; nothing is thrown.
-    /// A paginated answer is {"results": [...], "rowCount": total}; a plain array is taken as
+    /// A paginated answer is {"ModelList": [...], "RecordCount": total}; a plain array is taken as
     /// one page holding every row.
     /// </summary>
     public class GenericRepository : IGenericRepository
@@ -43,8 +43,8 @@ namespace LorroTix.Api.Core
                 }
                 else
                 {
-                    model.ModelList = token["results"]?.ToObject<List<T>>() ?? new List<T>();
-                    model.RecordCount = token["rowCount"]?.ToObject<int>() ?? model.ModelList.Count;
+                    model.ModelList = token["ModelList"]?.ToObject<List<T>>() ?? new List<T>();
+                    model.RecordCount = token["RecordCount"]?.ToObject<int>() ?? model.ModelList.Count;
                 }
             });
         }
