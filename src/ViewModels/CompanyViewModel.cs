@@ -3,6 +3,7 @@ using LorroTix.Models;
 using LorroTix.Services.Helper;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
+using LorroTix.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -11,6 +11,9 @@ using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.SQLLIteDB;
 using LorroTix.ViewModels.Base;
+using LorroTix.Utilities;
+using LorroTix.Views;
+using MainMenuItem = LorroTix.Utilities.MainMenuItem;
 using Xamarin.Forms;
 using LorroTix.Services.Helper;
 

@@ -71,38 +71,38 @@ namespace LorroTix.ViewModels
             _saleQuotationService = saleQuotationService;
             // Unsubscribing first keeps this instance at one handler per message. Any of the six
             // messages below reloads page 1; the sent quotation is ignored.
-            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.AddSaleQuotation);
-            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.AddSaleQuotation, async (sender, arg) =>
+            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.AddSaleQuotation);
+            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.AddSaleQuotation, async (sender, arg) =>
             {
                 await GetSaleQuotation();
             });
 
-            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.UpdateSaleQuotation);
-            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.UpdateSaleQuotation, async (sender, arg) =>
+            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.UpdateSaleQuotation);
+            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.UpdateSaleQuotation, async (sender, arg) =>
             {
                 await GetSaleQuotation();
             });
 
-            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.ReviseSaleQuotation);
-            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.ReviseSaleQuotation, async (sender, arg) =>
+            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.ReviseSaleQuotation);
+            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.ReviseSaleQuotation, async (sender, arg) =>
             {
                 await GetSaleQuotation();
             });
 
-            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.MarkAsPendingSaleQuotation);
-            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.MarkAsPendingSaleQuotation, async (sender, arg) =>
+            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.MarkAsPendingSaleQuotation);
+            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.MarkAsPendingSaleQuotation, async (sender, arg) =>
             {
                 await GetSaleQuotation();
             });
 
-            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.MarkAsApprovedSaleQuotation);
-            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.MarkAsApprovedSaleQuotation, async (sender, arg) =>
+            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.MarkAsApprovedSaleQuotation);
+            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.MarkAsApprovedSaleQuotation, async (sender, arg) =>
             {
                 await GetSaleQuotation();
             });
 
-            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.MarkAsVoidSaleQuotation);
-            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessengerConstants.MarkAsVoidSaleQuotation, async (sender, arg) =>
+            MessagingCenter.Unsubscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.MarkAsVoidSaleQuotation);
+            MessagingCenter.Subscribe<SaleQuotationFormViewModel, SaleQuotation>(this, Constants.MessagingConstants.MarkAsVoidSaleQuotation, async (sender, arg) =>
             {
                 await GetSaleQuotation();
             });
