@@ -108,4 +108,16 @@ namespace LorroTix.Models
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
+
+    /// <summary>
+    /// ValidateProperties(a =&gt; a.ExchangeRate) on a model, T taken from the model itself, as
+    /// the view models call it.
+    /// </summary>
+    public static class BaseModelExtensions
+    {
+        public static bool ValidateProperties<T>(this T model, params Expression<Func<T, object>>[] skipped) where T : BaseModel
+        {
+            return model.ValidateProperties<T>(skipped);
+        }
+    }
 }

@@ -9,7 +9,7 @@ namespace LorroTix.SQLLIteDB.Entity
     /// filled from CurrencyId only on a WithChildren read.
     /// </summary>
     [Table("Vendor")]
-    public class Vendor
+    public class Vendor : LorroTix.Models.BaseModel
     {
         [PrimaryKey]
         public int Id { get; set; }

@@ -4,7 +4,7 @@ using System;
 namespace LorroTix.SQLLIteDB.Entity
 {
     [Table("VendorCategory")]
-    public class VendorCategory
+    public class VendorCategory : LorroTix.Models.BaseModel
     {
         [PrimaryKey]
         public int Id { get; set; }

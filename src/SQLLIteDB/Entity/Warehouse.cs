@@ -4,7 +4,7 @@ using System;
 namespace LorroTix.SQLLIteDB.Entity
 {
     [Table("Warehouse")]
-    public class Warehouse
+    public class Warehouse : LorroTix.Models.BaseModel
     {
         [PrimaryKey]
         public int Id { get; set; }
