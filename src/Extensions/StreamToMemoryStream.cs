@@ -2,13 +2,13 @@ using System.IO;
 
 namespace LorroTix.Extensions
 {
-    class StreamToMemoryStream
+    static class StreamToMemoryStream
     {
         /// <summary>
         /// Copies from the input's current position until Read returns 0. Neither stream is
         /// rewound, flushed or closed.
         /// </summary>
-        public static void CopyStream(Stream input, Stream output)
+        public static void CopyStream(this Stream input, Stream output)
         {
             byte[] buffer = new byte[16 * 1024];
             int read;
