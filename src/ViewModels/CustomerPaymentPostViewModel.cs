@@ -855,7 +855,7 @@ namespace LorroTix.ViewModels
         {
             // Runs on every value change, with the typed text as the search term. The term is null
             // when no event arrives.
-            var result = await _customerService.GetAllCustomers(skip: null, term: e?.Value);
+            var result = await _customerService.GetAllCustomers(null, e?.Value);
             CustomerList = result?.ModelList?.ToObservableCollection();
         }
 
@@ -1303,7 +1303,7 @@ namespace LorroTix.ViewModels
                 Height = 0;
 
                 // Customer List
-                CustomerList = (await _customerService.GetAllCustomers(skip: null))?.ModelList?.ToObservableCollection();
+                CustomerList = (await _customerService.GetAllCustomers(null))?.ModelList?.ToObservableCollection();
  
                 if (MasterGroupEnable)
                 {

@@ -1289,7 +1289,7 @@ namespace LorroTix.ViewModels
             {
                 PageTitle = "Add Customer Refund";
                 Height = 0;
-                var responseModel = await _customerService.GetAllCustomers();
+                var responseModel = await _customerService.GetAllCustomers(null);
                 CustomerList = responseModel == null ? null : responseModel.ModelList.ToObservableCollection();
 
                 if (MasterGroupEnable)

@@ -140,7 +140,7 @@ namespace LorroTix.ViewModels
         private async Task GetDebitNoteData()
         {
             IsBusy = true;
-            var DebitNoteDetails = await _DebitNoteService.GetAllDebitNote(pageNumber: 1, pageSize: PageSize, orderBy: OrderBy, ascending: ascSorting, filter: filter);
+            var DebitNoteDetails = await _DebitNoteService.GetAllDebitNote(1, PageSize, OrderBy, ascSorting, filter);
 
             // NoRecordExist is used to show the no record label in the list, when no record is found.
             NoRecordExist = (TotalRecordCount = DebitNoteDetails.RecordCount) == 0;
@@ -255,7 +255,7 @@ namespace LorroTix.ViewModels
             var pageNumber = (DebitNote.Count / PageSize) + 1;
 
             //GetDebitNote
-            var DebitNoteDetails = await _DebitNoteService.GetAllDebitNote(pageNumber: pageNumber, pageSize: PageSize, orderBy: OrderBy, ascending: ascSorting, filter: filter);
+            var DebitNoteDetails = await _DebitNoteService.GetAllDebitNote(pageNumber, PageSize, OrderBy, ascSorting, filter);
             // A null page leaves the list as it is.
             if (DebitNoteDetails?.ModelList != null)
             {

@@ -163,7 +163,7 @@ namespace LorroTix.ViewModels
         /// <summary>To get the data from the pagination querying service.</summary>
         private async Task GetDepartmentsData()
         {
-            var DepartmentsDetails = await _departmentsService.GetAllDepartment(pageNumber: 1, pageSize: PageSize, orderBy: OrderBy, ascending: ascSorting, filter: filter);
+            var DepartmentsDetails = await _departmentsService.GetAllDepartment(1, PageSize, OrderBy, ascSorting, filter);
 
             // NoRecordExist is used to show the no record label in the list, when no record is found.
             NoRecordExist = (TotalRecordCount = DepartmentsDetails.RecordCount) == 0;
@@ -260,7 +260,7 @@ namespace LorroTix.ViewModels
             var pageNumber = (Departments.Count / PageSize) + 1;
 
             //GetDepartments
-            var DepartmentsDetails = await _departmentsService.GetAllDepartment(pageNumber: pageNumber, pageSize: PageSize, orderBy: OrderBy, ascending: ascSorting, filter: filter);
+            var DepartmentsDetails = await _departmentsService.GetAllDepartment(pageNumber, PageSize, OrderBy, ascSorting, filter);
             // A null page leaves the list as it is.
             if (DepartmentsDetails?.ModelList != null)
             {

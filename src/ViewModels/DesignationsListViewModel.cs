@@ -110,7 +110,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnDesignationTapped(ItemTappedEventArgs e)
         {
-            using (var dlg = _dialogService.Loading())
+            using (var dlg = _dialogService.Loading("Loading"))
             {
                 dlg.Show();
                 IsBusy = true;
@@ -127,7 +127,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnAddDesignation()
         {
-            using (var dlg = _dialogService.Loading())
+            using (var dlg = _dialogService.Loading("Loading"))
             {
                 dlg.Show();
                 IsBusy = true;
@@ -144,7 +144,7 @@ namespace LorroTix.ViewModels
         {
             await Task.Delay(1000);
 
-            using (_dialogService.Loading())
+            using (_dialogService.Loading("Loading"))
             {
                 await GetDesignationData();
             }
@@ -176,7 +176,7 @@ namespace LorroTix.ViewModels
                 var designation = Designations.FirstOrDefault(a => a.Id == ItemIndex);
                 if (designation != null)
                 {
-                    using (var dlg = _dialogService.Loading())
+                    using (var dlg = _dialogService.Loading("Loading"))
                     {
                         dlg.Show();
                         IsBusy = true;

@@ -145,7 +145,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnCancelEmployee()
         {
-            using (_dialogService.Loading())
+            using (_dialogService.Loading("Loading"))
             {
                 await _navigationService.NavigateBackAsync();
             }
@@ -156,7 +156,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnSaveEmployee()
         {
-            var dialog = _dialogService.Loading();
+            var dialog = _dialogService.Loading("Loading");
             dialog.Show();
             IsBusy = true;
             if (Employee.ValidateProperties())
@@ -206,7 +206,7 @@ namespace LorroTix.ViewModels
             CurrencyList = (await _currencyService.GetAllCurrency())?.ModelList;
             DepartmentList = (await _departmentsService.GetDepartments())?.ModelList;
 
-            using (var dlg = _dialogService.Loading())
+            using (var dlg = _dialogService.Loading("Loading"))
             {
                 ShowEntry = true;
                 showCurrency = true;

@@ -1344,7 +1344,7 @@ namespace LorroTix.ViewModels
                     var masterGroupResponse = await _masterGroupService.GetAllMasterGroup();
                     this.MasterGroupsList = masterGroupResponse?.ModelList;
                 }
-                var contactResponse = await _customerService.GetAllContacts();
+                var contactResponse = await _customerService.GetAllContacts(null);
                 // A null response leaves ContactList null, and the contact lookup below then finds
                 // nothing.
                 this.ContactList = contactResponse != null ? new ObservableCollection<Contact>(contactResponse.ModelList) : null;

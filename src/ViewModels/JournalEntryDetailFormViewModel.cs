@@ -215,7 +215,7 @@ namespace LorroTix.ViewModels
         {
             using (_dialogService.Loading("Loading"))
             {
-                var accountListResponse = await _accountService.GetDefaultAccounts();
+                var accountListResponse = await _accountService.GetDefaultAccounts(null, true, true);
                 AccountList = accountListResponse?.ModelList;
 
                 PageTitle = "Add Journal Entry Detail";

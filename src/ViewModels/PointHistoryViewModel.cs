@@ -76,7 +76,7 @@ namespace LorroTix.ViewModels
 			{
 				PageTitle = "Points History";
 				// First page only: 10 records, newest first by CreatedOn, unfiltered.
-				var result = await _referralProgramService.GetPointsLogs(page:1,recordPerPage:10,orderBy:"CreatedOn", filter:null, ascSorting:false);
+				var result = await _referralProgramService.GetPointsLogs(page:1,size:10,orderBy:"CreatedOn", filter:null, ascending:false);
 				// A null result leaves PointHistoryResult null rather than throwing.
 				PointHistoryResult = result?.Model;
 				// The local list is replaced by the server's collection and may be null.

@@ -577,7 +577,7 @@ namespace LorroTix.ViewModels
                 // product's values.
                 CustomFieldValue = Product.CustomFieldValues;
 
-                var hscodeList = await _productService.GetHSCode();
+                var hscodeList = await _productService.GetHSCode(null);
                 HSCodeList = hscodeList?.ModelList;
 
                 // Prefixes each description with its code so the picker shows both. The edit
@@ -1114,7 +1114,7 @@ namespace LorroTix.ViewModels
         private async Task GetProductVariantData(int Id)
         {
             IsBusy = true;
-            var response = await _productService.GetAllProductsVaraiant(Id, 1, PageSize, OrderBy, ascSorting);
+            var response = await _productService.GetAllProductsVaraiant(Id, 1, PageSize, OrderBy, ascSorting, null);
 
             try
             {

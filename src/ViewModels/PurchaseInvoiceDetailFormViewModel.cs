@@ -718,7 +718,7 @@ namespace LorroTix.ViewModels
 
             // Tax is the rate as a percentage of the net. Example: net 90 at 5 gives 90 / 100 × 5
             // = 4.5. The next CalculateNetAmount replaces it with the sum of the tax rows.
-            PurchaseInvoiceDetail.TaxAmount = (PurchaseInvoiceDetail.NetAmount / 100) * SelectedTax.Rate.Value;
+            PurchaseInvoiceDetail.TaxAmount = (PurchaseInvoiceDetail.NetAmount / 100) * SelectedTax.Rate.Value ?? 0;
         }
 
         public ICommand EntryChangeCommand => new Command(CalculateNetAmount);

@@ -1974,7 +1974,7 @@ namespace LorroTix.ViewModels
             {
                 // The header gross is the sum of line nets, so line discounts are already taken
                 // off before any header discount.
-                this.PurchaseInvoice.GrossAmount += item2.NetAmount;
+                this.PurchaseInvoice.GrossAmount += item2.NetAmount ?? 0;
             }
             this.PurchaseInvoice.TaxAmount = this.PurchaseInvoice.PurchaseInvoiceDetails.Sum((PurchaseInvoiceDetail x) => x.TaxAmount);
             // A header percent greater than zero overrides any typed discount amount. For example,

@@ -810,7 +810,7 @@ namespace LorroTix.ViewModels
             else
             {
                 // Tax is a percent of net. For example, a net of 200 at rate 5 gives 10.
-                PurchaseOrderDetail.TaxAmount = (PurchaseOrderDetail.NetAmount / 100) * SelectedTax.Rate.Value;
+                PurchaseOrderDetail.TaxAmount = (PurchaseOrderDetail.NetAmount / 100) * SelectedTax.Rate.Value ?? 0;
             }
         }
         private void OnDetailAGroupChange(SelectionChangedEventArgs e)

@@ -1976,7 +1976,7 @@ namespace LorroTix.ViewModels
                 }
                 // The order gross is the sum of each line's NetAmount as the line already holds
                 // it; this method never sets line NetAmount.
-                PurchaseOrder.GrossAmount += item.NetAmount;
+                PurchaseOrder.GrossAmount += item.NetAmount ?? 0;
             }
             PurchaseOrder.TaxAmount = PurchaseOrder.PurchaseOrderDetails.Sum(x => x.TaxAmount);
 

@@ -1387,7 +1387,7 @@ namespace LorroTix.ViewModels
                 ResponseModel<Warehouse> warehouseResponse = await _warehouseService.GetWarehouses();
 
                 WarehouseList = warehouseResponse?.ModelList;
-                ResponseModel<Vendor> vendorResponse = await _vendorService.GetAllVendors();
+                ResponseModel<Vendor> vendorResponse = await _vendorService.GetAllVendors(null);
 
                 VendorList = vendorResponse != null ? vendorResponse?.ModelList.ToObservableCollection() : null;
                 ResponseModel<string> seriesResponse = await _purchaseReceiptService.GetSeries();

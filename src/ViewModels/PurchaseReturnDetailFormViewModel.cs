@@ -335,7 +335,7 @@ namespace LorroTix.ViewModels
             else
             {
                 // Tax is a percent of net. Example: net 135 at rate 18 gives 24.3.
-                PurchaseReturnDetail.TaxAmount = (PurchaseReturnDetail.NetAmount / 100) * SelectedTax.Rate.Value;
+                PurchaseReturnDetail.TaxAmount = (PurchaseReturnDetail.NetAmount / 100) * SelectedTax.Rate.Value ?? 0;
             }
         }
 

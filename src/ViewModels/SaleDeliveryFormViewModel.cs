@@ -527,7 +527,7 @@ namespace LorroTix.ViewModels
                             SelectedCustomer = null;
                             SelectedMasterGroup = null;
                             // Reload the full customer list, since searching may have narrowed it.
-                            CustomerList = (await _customerService.GetAllCustomers())?.ModelList.ToObservableCollection();
+                            CustomerList = (await _customerService.GetAllCustomers(null))?.ModelList.ToObservableCollection();
                             if (WarehouseList != null && WarehouseList.Count > 0)
                             {
                                 SelectedWarehouse = WarehouseList.Find(x => x.IsDefault);
@@ -974,7 +974,7 @@ namespace LorroTix.ViewModels
                 var WarehouseData = await _warehouseService.GetWarehouses();
                 WarehouseList = WarehouseData?.ModelList;
 
-                CustomerList = (await _customerService.GetAllCustomers())?.ModelList.ToObservableCollection();
+                CustomerList = (await _customerService.GetAllCustomers(null))?.ModelList.ToObservableCollection();
                 var SeriesData = await _saleDeliveryService.GetSeries();
                 SeriesList = SeriesData?.ModelList;
 

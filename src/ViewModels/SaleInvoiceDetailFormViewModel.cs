@@ -1474,9 +1474,9 @@ namespace LorroTix.ViewModels
                     SelectedWarehouse = this.WarehouseList.Find(x => x.IsDefault == true);
                     ShowWarehouse = WarehouseList.Count > 1;
                 }
-                var data = await _productService.GetProductForSale(null).ConfigureAwait(true);
+                var data1 = await _productService.GetProductForSale(null).ConfigureAwait(true);
 
-                ProductList = data != null ? data.ModelList.ToObservableCollection() : null;
+                ProductList = data1 != null ? data1.ModelList.ToObservableCollection() : null;
                 if (sdetail.Item1 == null)
                 {
                     SaleInvoiceDetail.discountType = "%";

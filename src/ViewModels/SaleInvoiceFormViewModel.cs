@@ -374,7 +374,7 @@ namespace LorroTix.ViewModels
                 IsDetailEnabled = true;
                 IsCustomerEnabled = true;
                 Height = 0;
-                CustomerList = (await _customerService.GetAllCustomers())?.ModelList?.ToObservableCollection();
+                CustomerList = (await _customerService.GetAllCustomers(null))?.ModelList?.ToObservableCollection();
                 CurrencyList = (await _currencyService.GetAllCurrency())?.ModelList;
                 SeriesList = (await _saleInvoiceService.GetSeries())?.ModelList;
                 if (MasterGroupEnable)

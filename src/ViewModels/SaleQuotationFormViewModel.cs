@@ -1132,7 +1132,7 @@ namespace LorroTix.ViewModels
         {
             // The customer list is reloaded from the server on every value change, filtered by the
             // typed text.
-            var response = await _customerService.GetAllCustomers(searchString: e?.Value);
+            var response = await _customerService.GetAllCustomers(null, e?.Value);
             CustomerList = response?.ModelList.ToObservableCollection();
         }
 
@@ -1667,7 +1667,7 @@ namespace LorroTix.ViewModels
                 IsEnabled = true;
                 IsCustomerEnabled = true;
                 Height = 0;
-                var customersResponse = await _customerService.GetAllCustomers(searchString: null);
+                var customersResponse = await _customerService.GetAllCustomers(null, null);
                 CustomerList = customersResponse?.ModelList.ToObservableCollection();
                 var currencyResponse = await _currencyService.GetAllCurrency();
                 CurrencyList = currencyResponse?.ModelList;

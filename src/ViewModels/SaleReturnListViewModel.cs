@@ -172,7 +172,7 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // Always asks for page 1 with the current filter. The result replaces the whole list,
             // so pages already loaded by scrolling are dropped.
-            var responsecount = await _SaleReturnService.GetAllSaleReturn(PageIndex: 1, PageSize, OrderBy: OrderBy, Asc: ascSorting, filter: filter);
+            var responsecount = await _SaleReturnService.GetAllSaleReturn(1, PageSize, OrderBy, ascSorting, filter);
             
             try
             {
@@ -333,7 +333,7 @@ namespace LorroTix.ViewModels
             // 50 + 1 gives page 2; with 100, page 3.
             int page = (this.SaleReturn.Count / PageSize);
             ++page;
-            var SaleReturnResponse = await _SaleReturnService.GetAllSaleReturn(PageIndex: page, PageSize, OrderBy: OrderBy, Asc: ascSorting, filter: filter);
+            var SaleReturnResponse = await _SaleReturnService.GetAllSaleReturn(page, PageSize, OrderBy, ascSorting, filter);
 
 
             try {

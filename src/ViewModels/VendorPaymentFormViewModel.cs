@@ -1401,7 +1401,7 @@ namespace LorroTix.ViewModels
             {
                 PageTitle = "Add Make Payment";
                 this.Height = 0;
-                var vendors = await this._vendorService.GetAllVendors();
+                var vendors = await this._vendorService.GetAllVendors(null);
                 this.VendorList = vendors?.ModelList?.ToObservableCollection();
                 if (MasterGroupEnable)
                 {

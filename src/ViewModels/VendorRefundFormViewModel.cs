@@ -1288,7 +1288,7 @@ namespace LorroTix.ViewModels
             {
                 PageTitle = "Add Vendor Refund";
                 Height = 0;
-                var vendor = await _vendorService.GetAllVendors();
+                var vendor = await _vendorService.GetAllVendors(null);
                 VendorList = vendor?.ModelList?.ToObservableCollection();
                 if (MasterGroupEnable)
                 {

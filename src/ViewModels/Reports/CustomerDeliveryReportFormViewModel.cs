@@ -413,7 +413,7 @@ namespace LorroTix.ViewModels.Reports
         {
             // Every change of the typed text refetches customers matching that text and replaces
             // the whole list. A null response leaves CustomerList null.
-            var customers = await _customerService.GetAllCustomers(value: e?.Value);
+            var customers = await _customerService.GetAllCustomers(null, e?.Value);
 
             CustomerList = customers?.ModelList.ToObservableCollection();
         }
@@ -577,7 +577,7 @@ namespace LorroTix.ViewModels.Reports
                         item.QuantityWithSymbol = $"{Math.Round(item.Quantity, base.DecimalPlaces, MidpointRounding.AwayFromZero)} {item.Symbol}";
                     }
                 }
-                var customers = await _customerService.GetAllCustomers();
+                var customers = await _customerService.GetAllCustomers(null);
                 CustomerList = customers?.ModelList.ToObservableCollection();
                 var warehouses = await _warehouseService.GetWarehouses();
                 WarehouseList = warehouses?.ModelList;

@@ -189,7 +189,7 @@ namespace LorroTix.ViewModels.Reports
         {
             // The list is fetched again using the typed text as the CustomerType argument. A null
             // result leaves CustomerList null.
-            var result = await _customerService.GetAllCustomers(CustomerType: e?.Value);
+            var result = await _customerService.GetAllCustomers(null, e?.Value);
             CustomerList = result?.ModelList.ToObservableCollection();
         }
 
@@ -332,7 +332,7 @@ namespace LorroTix.ViewModels.Reports
                         Balance = DueInvoiceReportItems.Sum(x => x.NetAmountHome) - DueInvoiceReportItems.Sum(x => x.PaidAmountHome)
                     });
                 }
-                var result_customer = await _customerService.GetAllCustomers();
+                var result_customer = await _customerService.GetAllCustomers(null);
                 CustomerList = result_customer?.ModelList.ToObservableCollection();
                 if (MasterGroupEnable)
                 {

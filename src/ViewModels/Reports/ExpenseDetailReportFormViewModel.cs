@@ -436,7 +436,7 @@ namespace LorroTix.ViewModels.Reports
                 acctResponse = await _accountService.GetAllExpenseAccounts();
                 ExpenseAccountList = acctResponse?.ModelList;
 
-                var contactResponse = await _customerService.GetAllContacts();
+                var contactResponse = await _customerService.GetAllContacts(null);
                 ContactList = contactResponse?.ModelList?.ToObservableCollection();
                 // Only statuses whose numeric value is above 10 are offered. Unboxing through
                 // object to int only works while ExpenseStatus has int as its underlying type;

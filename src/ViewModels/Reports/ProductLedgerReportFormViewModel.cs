@@ -86,7 +86,7 @@ namespace LorroTix.ViewModels.Reports
             { 
                 SetProperty(ref selectedBatch, value);
                 if (selectedBatch != null)
-                    ProductLedgerReportParams.BatchId = selectedBatch?.Id != null ? selectedBatch.Id : 0;
+                    ProductLedgerReportParams.BatchId = selectedBatch?.Id != null ? selectedBatch.Id.Value : 0;
                 else
                     ProductLedgerReportParams.BatchId = 0;
             }

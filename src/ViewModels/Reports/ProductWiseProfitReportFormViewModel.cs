@@ -185,7 +185,7 @@ namespace LorroTix.ViewModels.Reports
             IDialogService dialogService,
             ISettingsService settingService,
             IProductService productService,
-            IProductWiseProfitReportService productWiseProfitReportService) : base(connectionService:connectionService, navigationService: navigationService, dialogService: dialogService, settingService: settingService)
+            IProductWiseProfitReportService productWiseProfitReportService) : base(connectionService:connectionService, navigationService: navigationService, dialogService: dialogService, settingsService: settingService)
         {
             // The params must exist before any filter setter runs, because those setters write
             // straight into them. To is today at midnight and From is the same day of the previous

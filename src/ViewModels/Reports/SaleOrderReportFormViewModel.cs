@@ -603,7 +603,7 @@ namespace LorroTix.ViewModels.Reports
             RecordExist = SaleOrderReportItems != null && SaleOrderReportItems.Count > 0;
             // The full, unfiltered customer list is loaded once here. Typing in the box narrows it
             // later through OnCustomerValueChange.
-            var customer = await _customerService.GetAllCustomers();
+            var customer = await _customerService.GetAllCustomers(null);
             CustomerList = customer?.ModelList.ToObservableCollection();
 
             // Only status values above 10 are offered. A value of 10 is left out and 11 is kept.

@@ -270,7 +270,7 @@ namespace LorroTix.ViewModels.Reports
                 // Before any report is run the collection is null, so the empty state shows.
                 NoRecordExist = VendorLedgerReportItems == null || VendorLedgerReportItems.Count == 0;
                 RecordExist = VendorLedgerReportItems != null && VendorLedgerReportItems.Count > 0;
-                var response = await _vendorService.GetAllVendors();
+                var response = await _vendorService.GetAllVendors(null);
                 VendorList = response?.ModelList?.ToObservableCollection();
                 if (EnableBranch)
                 {
