@@ -210,7 +210,7 @@ namespace LorroTix.ViewModels
             {
                 // Both dates are today's local date with the time part removed.
                 Company.StartDate = DateTime.Now.Date;
-                Company.RegistrationDate = DateTime.Now.Date;
+                Company.CreatedOn = DateTime.Now.Date;
                 var CompanyResponse = await _companyService.AddNewCompany(Company);
                 // Both Created and OK count as success.
                 if (CompanyResponse.StatusCode == HttpStatusCode.Created || CompanyResponse.StatusCode == HttpStatusCode.OK)

@@ -1444,7 +1444,7 @@ namespace LorroTix.ViewModels
                 if (attachment != null)
                 {
                     dlg.Show();
-                    ResponseModel<bool> response = await this._mediaAttachmentService.DeleteAttachment(attachment.Id);
+                    ResponseModel<Attachment> response = await this._mediaAttachmentService.DeleteAttachment(attachment.Id);
                     if (response.StatusCode == HttpStatusCode.NoContent)
                     {
                         // The attachment is removed locally only after the server answers 204 No

@@ -742,7 +742,7 @@ namespace LorroTix.ViewModels
             {
                 dialog.Show();
                 IsBusy = true;
-                int? saleDeliveryId = SaleInvoice?.SaleDeliveries?.Where(x => x.SaleInvoiceId == SaleInvoice.Id).Select(x => x.SaleDeliveryId).FirstOrDefault();
+                int? saleDeliveryId = SaleInvoice?.SaleDeliveries?.Where(x => x.SaleInvoiceId == SaleInvoice.Id).Select(x => x.Id).FirstOrDefault();
                 var detail = Detail?.ItemData as SaleInvoiceDetail ?? null;
                 // A missing or zero rate is passed as 1.
                 var Exchange = SaleInvoice?.ExchangeRate > 0 ? SaleInvoice?.ExchangeRate : 1;

@@ -1,5 +1,6 @@
 using Acr.UserDialogs;
 using LorroTix.Constants;
+using LorroTix.Enumerations;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using System;

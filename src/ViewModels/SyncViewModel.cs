@@ -15,6 +15,8 @@ using LorroTix.ViewModels.Base;
 using Xamarin.Forms;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
+using static LorroTix.Models.EnumHelper;
+using Region = LorroTix.SQLLIteDB.Entity.Region;
 
 namespace LorroTix.ViewModels
 {
