@@ -212,26 +212,26 @@ namespace LorroTix.ViewModels
                 // Payment, so four rows give twelve points.
                 var observableCollection = new ObservableCollection<ChartDataModel>();
                 var hasSomeValue = false;
-                foreach (var data in result)
+                foreach (var income in result)
                 {
-                    if (data.InvoicedAmount != 0 || data.OverDueAmount != 0 || data.PaymentAmount != 0)
+                    if (income.InvoicedAmount != 0 || income.OverDueAmount != 0 || income.PaymentAmount != 0)
                     {
                         hasSomeValue = true;
                     }
                     observableCollection.Add(new ChartDataModel()
                     {
                         Name = "Invoiced",
-                        Value = data.InvoicedAmount
+                        Value = income.InvoicedAmount
                     });
                     observableCollection.Add(new ChartDataModel()
                     {
                         Name = "Over Due",
-                        Value = data.OverDueAmount
+                        Value = income.OverDueAmount
                     });
                     observableCollection.Add(new ChartDataModel()
                     {
                         Name = "Payment",
-                        Value = data.PaymentAmount
+                        Value = income.PaymentAmount
                     });
                 }
                 // When every amount is zero, the chart keeps its previous collection instead of

@@ -504,7 +504,7 @@ namespace LorroTix.ViewModels
                 // and the selector, runs with the new company already stored in settings.
                 _settingsService.CompanyIdSetting = selectedCompany.Id;
                 branches = await _branchService.GetAllBranches();
-                selectedCompany.Branches = branches.ModelList.ToList();
+                selectedCompany.Branches = branches.ModelList.ToList<LorroTix.SQLLIteDB.Entity.Branch>();
                 await _companySelector.SelectAsync(_settingsService, selectedCompany);
                 CompanyName = _settingsService.CompanyNameSetting;
                 CompanyLogo = selectedCompany.Logo;

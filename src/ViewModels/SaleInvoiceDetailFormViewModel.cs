@@ -1474,9 +1474,9 @@ namespace LorroTix.ViewModels
                     SelectedWarehouse = this.WarehouseList.Find(x => x.IsDefault == true);
                     ShowWarehouse = WarehouseList.Count > 1;
                 }
-                var data1 = await _productService.GetProductForSale(null).ConfigureAwait(true);
+                var productData = await _productService.GetProductForSale(null).ConfigureAwait(true);
 
-                ProductList = data1 != null ? data1.ModelList.ToObservableCollection() : null;
+                ProductList = productData != null ? productData.ModelList.ToObservableCollection() : null;
                 if (sdetail.Item1 == null)
                 {
                     SaleInvoiceDetail.discountType = "%";
