@@ -1,17 +1,14 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
-using LorroTix.UserControls;
 using LorroTix.ViewModels.Reports;
 using LorroTix.Interfaces;
 using LorroTix.Resx;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AgedAccountReceivableReportFormView : ContentPage
 	{
 		/// <summary>

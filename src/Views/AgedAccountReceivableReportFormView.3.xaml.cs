@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using LorroTix.Library;
 using LorroTix.Models;
 
 namespace LorroTix.Views

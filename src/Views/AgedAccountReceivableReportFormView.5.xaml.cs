@@ -3,7 +3,6 @@ using LorroTix;
 using LorroTix.ViewModels;
 using Acr.UserDialogs;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

@@ -1,12 +1,10 @@
 using ImageCircle.Forms.Plugin.Abstractions;
-using LorroTix.Services.Rest;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerDeliveryReportFormView : ContentPage
     {
         #region init form Component

@@ -1,4 +1,3 @@
-using LorroTix.Client;
 using LorroTix.Constants;
 using LorroTix.Helpers;
 using LorroTix.Interfaces;

@@ -2,9 +2,7 @@ using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.PopupLayout;
-using LorroTix.ViewModels.Reports.CustomerInvoiceReport;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

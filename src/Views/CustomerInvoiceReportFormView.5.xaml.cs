@@ -1,17 +1,13 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using Syncfusion.SfAutoComplete.XForms;
 
 using LorroTix.Behaviors;
-using LorroTix.Portable_Class;
-using LorroTix.ViewModels.Reports.CustomerInvoiceReport;
 
 
 namespace LorroTix.Views
 {
     // CustomerInvoiceReport
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CustomerInvoiceReportFormView : ContentPage
     {
         private static DataTemplate CreateIndentedNameItemTemplate()

@@ -1,11 +1,9 @@
 using System;
 using LorroTix.Behaviors;
-using LorroTix.DAL;
 using LorroTix.Extensions;
 using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Services;
-using LorroTix.Validation;
 using Syncfusion.SfAutoComplete.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

@@ -1,5 +1,4 @@
 using LorroTix.ViewModels;
-using static LorroTix.Utilities.PopupLayoutExtension;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.Buttons;

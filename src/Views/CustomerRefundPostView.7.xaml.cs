@@ -1,10 +1,8 @@
 using LorroTix.Behaviors;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerRefundPostView : ContentPage
     {
         /// <summary>

@@ -1,14 +1,11 @@
-using LorroTix.ViewModels.Dashboard;
 using Syncfusion.SfChart.XForms;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.Cards;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardView : ContentPage
     {
         /// <summary>

@@ -4,7 +4,6 @@ using LorroTix.Models;
 using Syncfusion.SfPullToRefresh.XForms;
 using ImageCircle.Forms.Plugin.Abstractions;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

@@ -2,7 +2,6 @@ using System;
 using Acr.UserDialogs;
 using ImageCircle.Forms.Plugin.Abstractions;
 using LorroTix.Behaviors;
-using LorroTix.Interfaces.Services;
 using LorroTix.ViewModels.Expense;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.Buttons;

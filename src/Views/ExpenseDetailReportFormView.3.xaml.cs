@@ -1,10 +1,8 @@
 using Xamarin.Forms;
 using LorroTix.ViewModels.Base;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation ( XamlCompilationOptions.Compile )]
 	public partial class ExpenseDetailReportFormView : ContentPage
 	{
 		// Header shown above the filter options in the full-screen popup.

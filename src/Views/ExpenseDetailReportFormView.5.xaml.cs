@@ -1,13 +1,7 @@
 using Acr.UserDialogs;
 using Plugin.Connectivity;
-using LorroTix.Behaviors.Interface;
-using LorroTix.Cache;
-using LorroTix.Cache.Interface;
-using LorroTix.Factory;
-using LorroTix.ViewModels.Interface;
 using System.ComponentModel.DataAnnotations;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.Buttons;
 

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using LorroTix.Services.Institution.InstitutionAccess;
 using LorroTix.Helpers;
 
 

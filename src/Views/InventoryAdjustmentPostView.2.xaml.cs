@@ -1,9 +1,7 @@
 using LorroTix.Behaviors;
-using LorroTix.Views.Base;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

@@ -7,12 +7,8 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Xaml.Diagnostics;
 using Syncfusion.ListView.XForms;
 
-using LorroTix.Data.Core;
 using LorroTix.Models;
 using LorroTix.Services;
-using LorroTix.Services.Providers;
-using LorroTix.SQLite;
-using LorroTix.ViewAdapters;
 using LorroTix.ViewModel;
 namespace LorroTix.Views
 {

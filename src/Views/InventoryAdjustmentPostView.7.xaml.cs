@@ -5,7 +5,6 @@ using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

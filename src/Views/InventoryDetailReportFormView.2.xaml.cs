@@ -11,12 +11,10 @@ using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using Xamarin.Forms.Xaml;
 using SyncfusionResources = Resources.SfDataGrid.SfDataGrid;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InventoryDetailReportFormView : ContentPage
     {
         private SfButton fullScreenPopupButton;

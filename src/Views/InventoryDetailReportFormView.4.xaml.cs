@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using Syncfusion.SfDataGrid.XForms;
 using LorroTix.ViewModels;

@@ -6,7 +6,6 @@ namespace LorroTix.Views{
 	using Syncfusion.SfDataGrid.XForms;
 	using Syncfusion.SfDataGrid.XForms.DataPager;
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	[XamlFilePathAttribute("Views\\Reports\\InventoryDetailWithValue\\InventoryDetailWithValueReportFormView.xaml")]
 	public partial class InventoryDetailWithValueReportFormView : Xamarin.Forms.ContentPage {
 		

@@ -4,7 +4,6 @@ using Syncfusion.SfDataGrid.XForms.DataPager;
 
 using LorroTix.Models;
 using LorroTix.ViewModels;
-using LorroTix.Dashboards;
 
 using Syncfusion.Licensing;
 using Syncfusion.XForms.Internals;

@@ -1,9 +1,7 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ProductFormView : ContentPage
 	{
 		/// <summary>

@@ -1,19 +1,16 @@
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.Buttons;
 using LorroTix.Behaviors;
 using LorroTix.Code;
 using LorroTix.Models;
-using LorroTix.Local;
 using LorroTix.Extensions;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PurchaseInvoiceDetailFormView : ContentPage
 	{
 		/// <summary>

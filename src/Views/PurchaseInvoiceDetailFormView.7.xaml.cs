@@ -1,14 +1,11 @@
 using Autofac;
 using Newtonsoft.Json;
-using LorroTix.MVVM.Lib;
 using LorroTix.Resx;
 using LorroTix.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseInvoiceDetailFormView : ContentPage
     {
         private static DataTemplate CreateNameItemTemplate()

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using LorroTix.Behaviors;
 using Syncfusion.ListView.XForms;
@@ -7,7 +6,6 @@ using Syncfusion.XForms.PopupLayout;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PurchaseInvoiceFormView : ContentPage
 	{
 		/// <summary>

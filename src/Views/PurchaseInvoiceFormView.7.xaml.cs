@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.TextInputLayout;
 using LorroTix.Behaviors;
 

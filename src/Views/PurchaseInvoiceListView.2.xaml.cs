@@ -3,11 +3,9 @@ using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseInvoiceListView : ContentPage
     {
         /// <summary>

@@ -1,10 +1,8 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
 	#region Design
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	#endregion
 	public partial class PurchaseOrderDetailFormView : ContentPage
 	{

@@ -2,11 +2,9 @@ using LorroTix.Behaviors;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class PurchaseOrderFormView : ContentPage
 	{
 		private sealed partial class ListTemplates

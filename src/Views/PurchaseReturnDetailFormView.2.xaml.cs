@@ -7,11 +7,9 @@ using SQLiteNetExtensions.Extensions;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseReturnDetailFormView : ContentPage
     {
         // Item row for the name/code pick-lists: name on the left, code right-aligned.

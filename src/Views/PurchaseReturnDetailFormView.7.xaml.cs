@@ -2,7 +2,6 @@ using LorroTix.Models;
 using LorroTix.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

@@ -1,12 +1,9 @@
 using Autofac;
-using LorroTix.Objects;
 using LorroTix.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseReturnFormView : ContentPage
     {
         private DataTemplate CreateDeleteSwipeTemplate()

@@ -5,7 +5,6 @@ using LorroTix.Resx;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

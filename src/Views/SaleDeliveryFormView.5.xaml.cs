@@ -4,7 +4,6 @@ using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

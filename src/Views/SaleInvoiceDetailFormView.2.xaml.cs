@@ -2,20 +2,16 @@ using Acr.UserDialogs;
 using LorroTix.Helpers;
 using LorroTix.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using LorroTix.Services;
 using Syncfusion.SfPopupLayout.XForms;
 using Syncfusion.ListView.XForms;
 using LorroTix.Views.Common;
-using LorroTix.Views.S_Image;
-using SplendidApp.Data.DataAccess;
 
 namespace LorroTix.Views
 {
     /// <summary>
     /// Sale invoice detail
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleInvoiceDetailFormView : ContentPage
     {
         /// <summary>

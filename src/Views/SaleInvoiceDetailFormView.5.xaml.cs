@@ -1,11 +1,9 @@
 using System;
 
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleInvoiceDetailFormView : ContentPage
     {
         // Header template of the taxes popup

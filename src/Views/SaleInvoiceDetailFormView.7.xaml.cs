@@ -2,21 +2,14 @@ using LorroTix.Behaviors;
 using LorroTix.Model;
 using LorroTix.Resources;
 using LorroTix.Services;
-using LorroTix.Services.Rest;
-using LorroTix.Views.BaseViews;
-using LorroTix.Views.Documents;
-using LorroTix.Views.RelatedModules.ProductTemplates;
-using LorroTix.Views.RelatedModules.TaxRate;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleInvoiceDetailFormView : ContentPage
     {
         /// <summary>

@@ -1,11 +1,6 @@
 using LorroTix.Helper;
-using LorroTix.Models.EntryPoint;
-using LorroTix.Models.SaleInvoice;
 using LorroTix.Repositories;
-using LorroTix.Repositories.EntryPoint;
-using LorroTix.Repositories.SaleInvoice;
 using LorroTix.ViewModels;
-using LorroTix.ViewModels.EntryPoint;
 using LorroTix.ViewModels.SaleInvoice;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;

@@ -1,13 +1,10 @@
 using LorroTix.Behaviors;
-using LorroTix.ModelDb;
 using LorroTix.ViewModels;
 using System.ComponentModel;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleInvoiceListView : ContentPage
     {
         /// <summary>

@@ -1,10 +1,8 @@
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleOrderDetailFormView : ContentPage
     {
         private DataTemplate CreateTaxesPopupHeaderTemplate()

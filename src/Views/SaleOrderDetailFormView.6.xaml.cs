@@ -1,10 +1,8 @@
 using System.ComponentModel;
-using LorroTix.DynamicRestProxy;
 using LorroTix.Data;
 using LorroTix.ViewModels;
 using Autofac;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using SQLite;
 using Acr.UserDialogs;
@@ -15,7 +13,6 @@ using Plugin.Connectivity;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SaleOrderDetailFormView : ContentPage
 	{
 		/// <summary>

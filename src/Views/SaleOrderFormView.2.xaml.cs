@@ -1,4 +1,3 @@
-using LorroTix.ViewModels.SaleOrder;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LorroTix.Helpers;

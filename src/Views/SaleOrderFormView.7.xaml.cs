@@ -7,7 +7,6 @@ using LorroTix.ViewModels;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

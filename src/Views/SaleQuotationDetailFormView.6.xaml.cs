@@ -1,10 +1,8 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleQuotationDetailFormView : ContentPage
     {
         private DataTemplate CreateAppliedTaxTemplate()

@@ -8,7 +8,6 @@ using Syncfusion.XForms.TextInputLayout;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.PopupLayout;
 using LorroTix.Controls;
-using HeaderButton = LorroTix.Controls.HeaderButton;
 using LorroTix.ViewModels;
 using LorroTix.Behaviors;
 

@@ -1,6 +1,5 @@
 using LorroTix.Models;
 using LorroTix.ViewModels;
-using LorroTix.ViewModels.SaleReturn;
 using Xamarin.Forms;
 
 namespace LorroTix.Views

@@ -1,16 +1,11 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Syncfusion.DataSource;
 using Syncfusion.ListView.XForms;
 using LorroTix.ViewModels;
 using LorroTix.Views.SaleInvoice;
 using LorroTix;
 using Acr.UserDialogs;
-using LorroTix.Data.Models;
 using LorroTix.Common;
-using LorroTix.DataAccess.Repositories;
-using LorroTix.Data.Services.Exception;
-using LorroTix.Data.Models.APIRequestParams;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.StyleSheets;
 

@@ -1,6 +1,4 @@
 using Refit;
-using Splendid.Accounts.Api.Core;
-using Splendid.Mobile.Logic.ViewModels;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.Buttons;

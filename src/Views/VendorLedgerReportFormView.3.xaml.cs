@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VendorLedgerReportFormView : ContentPage
     {
         void __InitComponentRuntime ()

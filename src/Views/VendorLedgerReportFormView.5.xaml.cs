@@ -1,8 +1,6 @@
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Syncfusion.SfAutoComplete.XForms;
-using LorroTix.View3D;
 using Acr.UserDialogs;
 using Syncfusion.XForms.PopupLayout;
 using LorroTix.Models;
@@ -11,7 +9,6 @@ using LorroTix.Services;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class VendorLedgerReportFormView : ContentPage
 	{
 		private static DataTemplate CreateNameItemTemplate()

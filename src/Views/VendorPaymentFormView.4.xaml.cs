@@ -1,6 +1,5 @@
 using LorroTix.Behaviors;
 using LorroTix.Common;
-using LorroTix.Common.Services;
 using LorroTix.ViewModels;
 using System;
 using Xamarin.Forms;

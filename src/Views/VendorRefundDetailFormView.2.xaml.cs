@@ -1,9 +1,7 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VendorRefundDetailFormView : ContentPage
     {
         private DataTemplate CreateNameItemTemplate()

@@ -7,9 +7,6 @@ using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.PopupLayout;
 using LorroTix.Behaviors;
-using LorroTix.Views.Components;
-using LorroTix.ViewModels.TransferIn;
-using LorroTix.Models.TransferIn;  
 using LorroTix.Models;
 using LorroTix;
 

@@ -1,15 +1,12 @@
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
-using Splendid.Data;
 using LorroTix.Util;
 using Syncfusion.XForms.Buttons;
 using Acr.UserDialogs;
 
 namespace LorroTix.Views.TransferIn
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TransferInFormView : ContentPage
 	{
 		private DataTemplate CreateDeleteSwipeTemplate()

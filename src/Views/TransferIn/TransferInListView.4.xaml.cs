@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using System.ComponentModel.DataAnnotations;
 using Syncfusion.ListView.XForms;
 using LorroTix.ViewModels;

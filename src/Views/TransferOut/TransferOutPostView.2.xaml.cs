@@ -6,10 +6,6 @@ using listview = Syncfusion.ListView.XForms;
 using popuplayout = Syncfusion.XForms.PopupLayout;
 
 using LorroTix.Behaviors;
-using LorroTix.Clients;
-using LorroTix.Clients.Restfull_Service.BOMobileClass;
-using LorroTix.Clients.Restfull_Service.controller;
-using LorroTix.Clients.Restfull_Service.core;
 
 namespace LorroTix.Views.TransferOut
 {

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views.Reports.CustomerRefundReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerRefundReport : ContentPage
     {
         #region Constructor

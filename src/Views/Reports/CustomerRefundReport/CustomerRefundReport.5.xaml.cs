@@ -1,26 +1,17 @@
 using Xamarin.Forms;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfAutoComplete.XForms;
-using LorroTix.ViewModels.ReportsViewModels.DemoviewModel;
-using Xamarin.Forms.Xaml;
 using System.Net.Http;
-using static DorleFen.ViewModels.Customers.CustomerHomeViewModel;
-using DorleFen.ViewModels.Customers;
 using LorroTix.Data;
 using Syncfusion.XForms.ComboBox;
-using static LorroTix.Views.Customers.NewCustomer;
-using LorroTix.Views.Customers;
 using Xamarin.Essentials;
 using LorroTix.ViewModels;
-using static LorroTix.JobManager.JobManager;
 using LorroTix.Services;
 using Syncfusion.XForms.Buttons;
-using LorroTix.Models.Leases;
 using LorroTix.Views.Reports.CustomerRefundReport;
 
 namespace LorroTix.Views.Reports.CustomerRefundReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerRefundReport : ContentPage
     {
     }

@@ -6,16 +6,13 @@ using LorroTix.Helpers;
 using LorroTix.Extensions;
 using LorroTix.Interfaces;
 using LorroTix.Models;
-using LorroTix.Services.Interfaces;
 using LorroTix.Themes;
-using LorroTix.Views.User;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms.Xaml.Internals;
 using SfColumn = Syncfusion.SfDataGrid.XForms.GridColumn;
 
 namespace LorroTix.Views.Reports.ProductLedgerReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductLedgerReport : ContentPage
     {
         // Item template shared by the page's drop-down lists: one row with the item's name.

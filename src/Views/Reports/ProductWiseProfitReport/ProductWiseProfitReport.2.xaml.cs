@@ -3,7 +3,6 @@ using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 namespace LorroTix.Views.Reports.ProductWiseProfitReport
 {    
     public partial class ProductWiseProfitReport : ContentPage    

@@ -1,4 +1,3 @@
-using LorroTix.ViewModels.RepoerViewModels.SaleOrderReportViewModel;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.Buttons;
