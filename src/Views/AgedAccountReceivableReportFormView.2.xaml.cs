@@ -11,6 +11,12 @@ namespace LorroTix.Views
 {
 	public partial class AgedAccountReceivableReportFormView : ContentPage
 	{
+		private AgedAccountReceivableReportFormView AgedAccountReceivableReportForm;
+		private SfButton fullScreenPopupButton;
+		private SfDataGrid dataGrid;
+		private SfDataPager dataPager;
+		private SfPopupLayout FullScreenDialog;
+
 		/// <summary>
 		/// Two decimals with thousands grouping, so 1234567.5 shows as 1,234,567.50. The final 0
 		/// forces a leading digit, so zero shows as 0.00.

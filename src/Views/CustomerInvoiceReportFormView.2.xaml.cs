@@ -8,6 +8,12 @@ namespace LorroTix.Views
 {
 	public partial class CustomerInvoiceReportFormView : ContentPage
     {
+		private CustomerInvoiceReportFormView CustomerInvoiceReportForm;
+		private SfButton fullScreenPopupButton;
+		private SfDataGrid dataGrid;
+		private SfDataPager dataPager;
+		private SfPopupLayout FullScreenDialog;
+
 		/// <summary>
 		/// Builds the page in code: a filter button, a notice shown when no records exist, the
 		/// table, its pager and the filter pop-up. Every binding path resolves against the page's

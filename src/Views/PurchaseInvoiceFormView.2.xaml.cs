@@ -8,6 +8,11 @@ namespace LorroTix.Views
 {
 	public partial class PurchaseInvoiceFormView : ContentPage
 	{
+		private PurchaseInvoiceFormView PurchaseInvoiceForm;
+		private SfListView listView;
+		private DataTemplate RightSwipeTemplate;
+		private SfPopupLayout Confirmation;
+
 		/// <summary>
 		/// Builds the page in code; bindings resolve against the page's BindingContext, which is
 		/// set elsewhere.

@@ -8,6 +8,10 @@ namespace LorroTix.Views
 {
     public partial class PurchaseInvoiceListView : ContentPage
     {
+        private SfPullToRefresh pullToRefresh;
+        private SfListView listView;
+        private DataTemplate RightSwipeTemplate;
+
         /// <summary>
         /// Builds the page in code; nested loaders get parent objects so their templates resolve
         /// bindings and names from this page.

@@ -7,6 +7,10 @@ namespace LorroTix.Views
 {
     public partial class SaleInvoiceListView : ContentPage
     {
+        private SfPullToRefresh pullToRefresh;
+        private SfListView listView;
+        private DataTemplate RightSwipeTemplate;
+
         /// <summary>
         /// Builds the page in code; bindings resolve against the page's BindingContext set
         /// elsewhere.

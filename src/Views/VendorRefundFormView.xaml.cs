@@ -4,6 +4,9 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using LorroTix.Controls;
 using Syncfusion.SfDataGrid.XForms;
+using Syncfusion.ListView.XForms;
+using LorroTix.Behaviors;
+using Xamarin.Forms.Internals;
 
 namespace LorroTix.Views
 {
@@ -121,6 +124,103 @@ namespace LorroTix.Views
                     ToolbarItems.Add(sendToolbarItem);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Holds this page itself; it is assigned in InitializeComponent.
+        /// </summary>
+        private VendorRefundFormView VendorRefundForm;
+
+        private SfListView listView;
+
+        private DataTemplate RightSwipeTemplate;
+
+        /// <summary>
+        /// Builds in code what XAML would declare. Each DataTemplate is filled lazily by its
+        /// loader, which gets the template, the list view and this page as its parent chain.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            VendorRefundForm = this;
+            listView = new SfListView();
+            RightSwipeTemplate = new DataTemplate();
+
+            SetBinding(TitleProperty, "PageTitle");
+            NavigationPage.SetBackButtonTitle(this, "Back");
+
+            listView.SetValue(Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
+            listView.AllowSwiping = true;
+            listView.AutoFitMode = AutoFitMode.DynamicHeight;
+            listView.FocusBorderThickness = new Thickness(0);
+            listView.IsScrollBarVisible = false;
+            listView.IsStickyHeader = false;
+            listView.ItemSize = Device.Idiom == TargetIdiom.Desktop ? 110 : 100;
+            listView.ItemSpacing = new Thickness(0);
+            listView.SetBinding(SfListView.ItemsSourceProperty, "VendorRefund.VendorRefundDetails");
+            listView.SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple;
+            listView.Style = (Style)FindStaticResource("SfListView");
+            listView.SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200;
+            listView.SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100;
+
+            var headerTemplate = new DataTemplate();
+            var headerLoader = new HeaderTemplateLoader();
+            headerLoader.parentValues = new object[] { headerTemplate, listView, this };
+            headerLoader.root = this;
+            ((IDataTemplate)headerTemplate).LoadTemplate = headerLoader.LoadDataTemplate;
+            listView.HeaderTemplate = headerTemplate;
+
+            listView.Behaviors.Add(CreateEventToCommandBehavior("Swiping", "SwipeCommand"));
+            listView.Behaviors.Add(CreateEventToCommandBehavior("ItemTapped", "VendorRefundDetailCommand"));
+
+            var rightSwipeLoader = new RightSwipeTemplateLoader();
+            rightSwipeLoader.parentValues = new object[] { RightSwipeTemplate, listView, this };
+            rightSwipeLoader.root = this;
+            ((IDataTemplate)RightSwipeTemplate).LoadTemplate = rightSwipeLoader.LoadDataTemplate;
+            listView.RightSwipeTemplate = RightSwipeTemplate;
+
+            var itemTemplate = new DataTemplate();
+            var itemLoader = new ItemTemplateLoader();
+            itemLoader.parentValues = new object[] { itemTemplate, listView, this };
+            itemLoader.root = this;
+            ((IDataTemplate)itemTemplate).LoadTemplate = itemLoader.LoadDataTemplate;
+            listView.ItemTemplate = itemTemplate;
+
+            var footerTemplate = new DataTemplate();
+            var footerLoader = new FooterTemplateLoader();
+            footerLoader.parentValues = new object[] { footerTemplate, listView, this };
+            footerLoader.root = this;
+            ((IDataTemplate)footerTemplate).LoadTemplate = footerLoader.LoadDataTemplate;
+            listView.FooterTemplate = footerTemplate;
+
+            Content = listView;
+        }
+
+        private EventToCommandBehavior CreateEventToCommandBehavior(string eventName, string commandPath)
+        {
+            var behavior = new EventToCommandBehavior();
+            // The binding has no explicit source, so the command resolves against this behavior's
+            // BindingContext.
+            behavior.SetBinding(EventToCommandBehavior.CommandProperty, commandPath);
+            behavior.EventArgsConverter = (IValueConverter)FindStaticResource("LocalSyncfusionListConverter");
+            behavior.SetValue(EventToCommandBehavior.EventNameProperty, eventName);
+            return behavior;
+        }
+
+        /// <summary>
+        /// Looks in page resources first, then application resources; returns null when the key is
+        /// in neither.
+        /// </summary>
+        private object FindStaticResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out object value))
+            {
+                return value;
+            }
+            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+            {
+                return value;
+            }
+            return null;
         }
     }
 }

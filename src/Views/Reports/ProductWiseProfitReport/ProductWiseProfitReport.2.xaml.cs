@@ -7,6 +7,12 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
 {    
     public partial class ProductWiseProfitReport : ContentPage    
     {
+        private ProductWiseProfitReport ProductWiseProfitForm;
+        private SfButton fullScreenPopupButton;
+        private SfDataGrid dataGrid;
+        private SfDataPager dataPager;
+        private SfPopupLayout FullScreenDialog;
+
         /// <summary>
         /// The grid binds to the pager's PagedSource rather than the report items, so it shows at
         /// most 10 rows at a time, and the pager must exist first.

@@ -10,6 +10,12 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 {
 	public partial class SaleReturnReport : global::Xamarin.Forms.ContentPage
 	{
+		private SaleReturnReport SaleReturnReportForm;
+		private SfButton fullScreenPopupButton;
+		private SfDataGrid dataGrid;
+		private SfDataPager dataPager;
+		private SfPopupLayout FullScreenDialog;
+
 		/// <summary>
 		/// Builds the report page: filter button, empty-data label, grid fed through the pager, and
 		/// the filter popup running ShowReportCommand.
