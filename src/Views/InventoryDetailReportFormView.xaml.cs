@@ -15,7 +15,7 @@ namespace LorroTix.Views
 			InitializeComponent();
 			// Every second row takes the alternate row style, so the grid shows striped rows.
 			this.dataGrid.AlternationCount = 2;
-			this.dataGrid.GridStyle = new Style();
+			this.dataGrid.GridStyle = new GridStyle();
 			BindableToolbarItem btnDisplayActionSheet = new BindableToolbarItem();
 			BindableToolbarItem btnPdf = new BindableToolbarItem();
 			BindableToolbarItem btnSend = new BindableToolbarItem();

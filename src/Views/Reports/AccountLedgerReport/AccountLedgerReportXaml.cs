@@ -3,11 +3,9 @@ using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views.Reports.AccountLedgerReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccountLedgerReport : ContentPage
     {
         private AccountLedgerReport AccountLedgerReportForm;
@@ -15,11 +13,6 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
         private SfDataGrid dataGrid;
         private SfDataPager dataPager;
         private SfPopupLayout FullScreenDialog;
-
-        public AccountLedgerReport()
-        {
-            this.InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the page in code; the pager must exist before the grid binds its ItemsSource to

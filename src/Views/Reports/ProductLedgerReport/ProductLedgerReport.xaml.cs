@@ -31,7 +31,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport
             // A count of 2 makes rows alternate between two styles, giving every second row the
             // alternate colour.
             this.dataGrid.AlternationCount = 2;
-            this.dataGrid.GridStyle = new Style();
+            this.dataGrid.GridStyle = new GridStyle();
             BindableToolbarItem toolbarItem = new BindableToolbarItem();
             BindableToolbarItem pdfbtn = new BindableToolbarItem();
             BindableToolbarItem sendbtn = new BindableToolbarItem();
