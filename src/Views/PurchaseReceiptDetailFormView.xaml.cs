@@ -4,7 +4,6 @@ using Xamarin.Forms;
 namespace LorroTix.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\PurchaseReceipt\\PurchaseReceiptDetailFormView.xaml")]
     public partial class PurchaseReceiptDetailFormView : ContentPage
     {
         public PurchaseReceiptDetailFormView()

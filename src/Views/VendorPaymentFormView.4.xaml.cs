@@ -7,7 +7,6 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views {
-    [XamlFilePath("Views\\VendorPayment\\VendorPaymentFormView.xaml")]
     public partial class VendorPaymentFormView : ContentPage {
         /// <summary>
         /// Builds the card shown for each payment row; every binding resolves against the cell's
