@@ -2,14 +2,18 @@ using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.PopupLayout;
-using LorroTix.ViewModels.Reports.CustomerInvoiceReport;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
 	public partial class CustomerInvoiceReportFormView : ContentPage
     {
+		private CustomerInvoiceReportFormView CustomerInvoiceReportForm;
+		private SfButton fullScreenPopupButton;
+		private SfDataGrid dataGrid;
+		private SfDataPager dataPager;
+		private SfPopupLayout FullScreenDialog;
+
 		/// <summary>
 		/// Builds the page in code: a filter button, a notice shown when no records exist, the
 		/// table, its pager and the filter pop-up. Every binding path resolves against the page's

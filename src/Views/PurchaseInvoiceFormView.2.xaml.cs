@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using LorroTix.Behaviors;
 using Syncfusion.ListView.XForms;
@@ -7,9 +6,13 @@ using Syncfusion.XForms.PopupLayout;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PurchaseInvoiceFormView : ContentPage
 	{
+		private PurchaseInvoiceFormView PurchaseInvoiceForm;
+		private SfListView listView;
+		private DataTemplate RightSwipeTemplate;
+		private SfPopupLayout Confirmation;
+
 		/// <summary>
 		/// Builds the page in code; bindings resolve against the page's BindingContext, which is
 		/// set elsewhere.
