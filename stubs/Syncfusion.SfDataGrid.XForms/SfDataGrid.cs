@@ -138,8 +138,6 @@ namespace Syncfusion.SfDataGrid.XForms
         /// <summary>Lays the grid out again from the items, columns and descriptions.</summary>
         void Refresh()
         {
-            if (Columns == null)
-                return; // a property set while the base class is being built
             var items = (ItemsSource as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
             var columns = VisibleColumns(items);
             var lines = gridStyle.GetGridLinesVisibility();
