@@ -1,5 +1,5 @@
 // Stand-in for the app's REST server: what the server works out from the stored documents (stock on hand,
-// prices, serial numbers, outstanding balances) and the refusals on approval (out of stock, credit limit).
+// prices, serial numbers, outstanding balances) and the refusals on approval (out of stock, credit limit, cash short).
 using System.Text.Json.Nodes;
 
 namespace LorroTix.Server;
@@ -61,28 +61,34 @@ public static partial class Crud
 
     static bool Wanted(JsonObject body, string field, int? value) => (Json.Int(body, field) ?? 0) == 0 || Json.Int(body, field) == value;
 
-    static IResult CustomerBalancesReport(Ctx c)
+    static JsonNode CustomerBalancesReport(Ctx c)
     {
         var asOf = Json.Date(c.Body, "AsOfDate");
         var rows = c.T("customers").Rows.Where(r => Wanted(c.Body, "CustomerCategoryId", Json.Int(r, "CustomerCategoryId")) && Wanted(c.Body, "MasterGroupId", Json.Int(r, "MasterGroupId")))
             .Select(r => Json.Obj(("CustomerId", Json.Int(r, "Id")), ("CustomerCode", Json.Str(r, "Code")), ("CustomerName", Json.Str(r, "Name")),
                 ("Balance", Balance(c, "CustomerId", Json.Int(r, "Id") ?? 0, asOf)), ("BranchId", c.Branch)))
             .Where(x => Json.Bool(c.Body, "ShowZero") || Json.Dec(x, "Balance") != 0);
-        return Http.Json(Http.Array(rows));
+        return Http.Array(rows);
     }
 
-    static IResult InventoryDetailReport(Ctx c)
+    // Stock value at the cost StockValueOn asks for: 1 average cost, 2 purchase price, 3 sale price.
+    static JsonNode InventoryDetailReport(Ctx c)
     {
-        var asOf = Json.Date(c.Body, "AsOfDate");
-        var rows = Moves(c).Where(m => !(Json.Date(m.Doc, "Date") > asOf) && Wanted(c.Body, "ProductId", m.ProductId) && Wanted(c.Body, "WarehouseId", m.WarehouseId))
+        var asOf = Day(c.Body, "AsOfDate");
+        decimal Cost(JsonObject p) => Json.Int(c.Body, "StockValueOn") switch
+        {
+            3 => Json.Dec(p, "SalePrice"), 2 => Json.Dec(p, "PurchasePrice"), _ => UnitCost(c, null, Json.Int(p, "Id") ?? 0)
+        };
+        var rows = Moves(c).Where(m => !(Day(m.Doc, "Date") > asOf) && InBranch(c, m.Doc) && Wanted(c.Body, "ProductId", m.ProductId) && Wanted(c.Body, "WarehouseId", m.WarehouseId))
             .GroupBy(m => (m.ProductId, m.WarehouseId))
             .Select(g => (g.Key, Product: c.T("products").Rows.FirstOrDefault(p => Json.Int(p, "Id") == g.Key.ProductId), Quantity: g.Sum(m => m.Quantity)))
             .Where(x => Wanted(c.Body, "ProductCategoryId", Json.Int(x.Product, "ProductCategoryId")) && Wanted(c.Body, "BrandId", Json.Int(x.Product, "BrandId")))
             .Select(x => Json.Obj(("ProductId", x.Key.ProductId), ("Code", Json.Str(x.Product, "Code")), ("ProductName", Json.Str(x.Product, "Name")),
                 ("ProductCategoryName", NameOf(c, "ProductCategories", Json.Int(x.Product, "ProductCategoryId"))), ("BrandName", NameOf(c, "Brands", Json.Int(x.Product, "BrandId"))),
                 ("WarehouseId", x.Key.WarehouseId), ("WarehouseName", NameOf(c, "warehouses", x.Key.WarehouseId)), ("Quantity", x.Quantity),
-                ("StockValue", x.Quantity * Json.Dec(x.Product, "PurchasePrice")), ("BranchId", c.Branch)));
-        return Http.Json(Http.Array(rows));
+                ("Symbol", Json.Str(x.Product, "Symbol")), ("QtyAndSymbol", (Num(x.Quantity) + " " + Json.Str(x.Product, "Symbol")).Trim()),
+                ("Cost", Cost(x.Product)), ("StockValue", x.Quantity * Cost(x.Product)), ("BranchId", c.Branch ?? 0), ("BranchName", BranchName(c, c.Branch))));
+        return Http.Array(rows);
     }
 
     static IResult ProductStock(Ctx c) =>
@@ -154,6 +160,15 @@ public static partial class Checks
             var others = Crud.Balance(c, field, cid) - (c.T(res).Rows.FirstOrDefault(d => Json.Int(d, "Id") == Json.Int(row, "Id")) is { } old && Crud.Posted(old) ? Json.Dec(old, "NetAmount") : 0);
             if (limit > 0 && others + Json.Dec(row, "NetAmount") > limit)
                 return Http.Error(400, $"Balance {others + Json.Dec(row, "NetAmount"):0.##} is greater than {who} credit limit {limit:0.##}");
+        }
+        // An expense paid from a cash or bank account holding less than its net amount: 417 until isAllowNegativeBalance.
+        if (res.Equals("Expenses", StringComparison.OrdinalIgnoreCase) && !c.Flag("isAllowNegativeBalance")
+            && c.T("accounts").Rows.FirstOrDefault(a => Json.Int(a, "Id") == Json.Int(row, "AccountId")) is { } account && Json.Int(account, "AccountTypeId") is 111 or 112)
+        {
+            var inHand = Crud.AccountEntries(c).Where(e => e.AccountId == Json.Int(account, "Id") && !(e.Res == "Expenses" && Json.Int(e.Doc, "Id") == Json.Int(row, "Id")))
+                .Sum(e => e.Debit - e.Credit);
+            if (inHand < Json.Dec(row, "NetAmount"))
+                return Http.Error(417, $"Balance of {Json.Str(account, "Name")} is {inHand:0.##}, less than net amount {Json.Dec(row, "NetAmount"):0.##}");
         }
         return null;
     }

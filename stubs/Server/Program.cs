@@ -61,7 +61,7 @@ app.MapPost("/api/auth/Register", async (HttpRequest r) =>
         };
         store.Users[email] = u;
         var referrer = store.Users.Values.FirstOrDefault(x => x != u && x.ReferralCode == u.ReferredBy);
-        referrer?.PointLogs.Add(Json.Obj(("Points", 100), ("Description", "Referral of " + email), ("CreatedOn", DateTime.Now)));
+        referrer?.PointLogs.Add(Json.Obj(("UserPoints", 100), ("Description", "Referral of " + email), ("PointsLogType", "Referral"), ("CreatedOn", DateTime.Now)));
         return Token(u);
     }
 });
@@ -126,7 +126,7 @@ app.MapGet("/api/UserProfile/CurrentPointsInfo", (HttpContext http) =>
 {
     lock (store.Gate)
     {
-        var points = Me(http).PointLogs.Sum(l => Json.Dec(l, "Points"));
+        var points = Me(http).PointLogs.Sum(l => Json.Dec(l, "UserPoints"));
         return Http.Json(Json.Obj(("Points", points), ("CurrencyValueInPkr", points), ("ReferralCode", Me(http).ReferralCode)));
     }
 });
