@@ -44,7 +44,7 @@ public static class Json
     public static string Str(JsonObject o, string name) => Text(Get(o, name));
 
     public static string Text(JsonNode n) => n is JsonValue v
-        ? (v.GetValueKind() == JsonValueKind.String ? v.GetValue<string>() : v.ToJsonString())
+        ? (v.GetValueKind() == JsonValueKind.String ? (v.TryGetValue<string>(out var s) ? s : v.ToJsonString().Trim('"')) : v.ToJsonString())
         : n?.ToJsonString();
 
     public static int? Int(JsonObject o, string name) =>

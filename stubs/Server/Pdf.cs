@@ -57,7 +57,7 @@ public static class Pdf
     public static string Cell(JsonNode n) => n switch
     {
         JsonValue v when v.GetValueKind() == JsonValueKind.Number => Json.Dec(v).ToString("#,##0.00", CultureInfo.InvariantCulture),
-        JsonValue v when v.GetValueKind() == JsonValueKind.String && Regex.IsMatch(v.GetValue<string>(), @"^\d{4}-\d\d-\d\dT") => v.GetValue<string>()[..10],
+        JsonValue v when Json.Text(v) is { } s && Regex.IsMatch(s, @"^\d{4}-\d\d-\d\dT") => s[..10],
         _ => Json.Text(n) ?? ""
     };
 
