@@ -2,7 +2,6 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Refit;
-using System.Diagnostics.CodeAnalysis;
 using LorroTix.Models.Reports.Parameters;
 
 namespace LorroTix.Api.Interface
@@ -12,7 +11,6 @@ namespace LorroTix.Api.Interface
     /// route suffix. Each returns the raw HttpResponseMessage, so callers check the status and read
     /// the content themselves.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IAccountLedgerReportEndPoint
     {

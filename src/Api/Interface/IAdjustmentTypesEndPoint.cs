@@ -2,7 +2,6 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Refit;
-using System.Diagnostics.CodeAnalysis;
 
 namespace LorroTix.Api.Interface
 {
@@ -10,7 +9,6 @@ namespace LorroTix.Api.Interface
     /// These routes are scoped by company only; none takes a branchId. Calls return the raw
     /// response, so a non-success status reaches the caller as a response, not an exception.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IAdjustmentTypesEndPoint
     {

@@ -2,7 +2,6 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Refit;
-using System.Diagnostics.CodeAnalysis;
 using LorroTix.Models.Reports.Parameters;
 
 namespace LorroTix.Api.Interface
@@ -11,7 +10,6 @@ namespace LorroTix.Api.Interface
     /// Same layout as the account ledger report: one parameter object is posted to a plain, a Pdf
     /// and an Excel route, each returning the raw response.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IAgedAccountReceivableReportEndPoint
     {

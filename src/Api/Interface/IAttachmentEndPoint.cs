@@ -3,14 +3,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using Refit;
 using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
 
 namespace LorroTix.Api.Interface
 {
     /// <summary>
     /// No JSON Content-Type here; the multipart upload sets its own boundary content type.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     public interface IAttachmentEndPoint
     {
         /// <summary>

@@ -3,11 +3,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Refit;
 using LorroTix.Models;
-using System.Diagnostics.CodeAnalysis;
 
 namespace LorroTix.Api.Interface
 {
-    [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IAuthenticateEndPoint
     {

@@ -3,14 +3,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using Refit;
 using LorroTix.Models;
-using System.Diagnostics.CodeAnalysis;
 
 namespace LorroTix.Api.Interface
 {
     /// <summary>
     /// Every bank account route is scoped by both company and branchId.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IBankAccountEndPoint
     {

@@ -2,11 +2,9 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Refit;
-using System.Diagnostics.CodeAnalysis;
 
 namespace LorroTix.Api.Interface
 {
-    [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IBatchEndPoint
     {

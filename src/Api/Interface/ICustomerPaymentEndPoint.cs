@@ -1,10 +1,8 @@
 using Refit;
 using LorroTix.Models;
-using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static LorroTix.Api.CustomerPaymentEndPoint;
 
 namespace LorroTix.Api.Interface
 {
@@ -12,7 +10,6 @@ namespace LorroTix.Api.Interface
     /// Every call returns the raw response without a status check. The MarkAs routes are PATCH
     /// requests with no body, so the id in the path is their only reference to the record.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     public interface ICustomerPaymentEndPoint
     {
         /// <summary>

@@ -1,11 +1,9 @@
 using Refit;
 using LorroTix.Models;
 using LorroTix.Models.Reports.Parameters;
-using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static LorroTix.Api.CustomerPaymentReportEndPoint;
 
 
 namespace LorroTix.Api.Interface
@@ -14,7 +12,6 @@ namespace LorroTix.Api.Interface
     /// The data, PDF and spreadsheet forms of the payment report all POST the same parameters as
     /// JSON. The raw response is returned, so status and content are read by the caller.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     public interface ICustomerPaymentReportEndPoint
     {
         [Post("/api/{company}/{branchId}/Reports/CustomerPaymentReport")]

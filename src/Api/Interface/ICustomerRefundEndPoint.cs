@@ -1,6 +1,5 @@
 using Refit;
 using LorroTix.Models;
-using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,7 +10,6 @@ namespace LorroTix.Api.Interface
     /// Every call returns the raw response, and the caller checks its status. The MarkAs routes are
     /// PATCH requests with no body, so the path id is their only reference to the refund.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     public interface ICustomerRefundEndPoint
     {
         /// <summary>

@@ -1,11 +1,9 @@
 using Refit;
 using LorroTix.Models;
 using LorroTix.Models.Reports.Parameters;
-using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static LorroTix.Api.CustomerRefundReportEndPoint;
 
 
 namespace LorroTix.Api.Interface
@@ -14,7 +12,6 @@ namespace LorroTix.Api.Interface
     /// The three refund report routes differ only in their suffix. All POST the same parameters as
     /// JSON, and the raw response is left for the caller to check and read.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     public interface ICustomerRefundReportEndPoint
     {
         [Post("/api/{company}/{branchId}/Reports/CustomerRefundReport")]

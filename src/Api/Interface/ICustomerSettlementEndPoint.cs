@@ -1,10 +1,8 @@
 using Refit;
 using LorroTix.Models;
-using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static LorroTix.Api.CustomerSettlementEndPoint;
 
 namespace LorroTix.Api.Interface
 {
@@ -12,7 +10,6 @@ namespace LorroTix.Api.Interface
     /// Only listing and deletion are exposed for settlements. The list query sends sorting as
     /// "ascending" and pageSize as "size".
     /// </summary>
-    [ExcludeFromCodeCoverage]
     public interface ICustomerSettlementEndPoint
     {
         /// <summary>
