@@ -1,6 +1,5 @@
 using Refit;
 using Newtonsoft.Json;
-using LorroTix.Dto;
 using LorroTix.Models;
 using System.Threading;
 using System.Net.Http;

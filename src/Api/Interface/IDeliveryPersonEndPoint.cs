@@ -1,6 +1,5 @@
 using Refit;
 using Newtonsoft.Json;
-using LorroTix.Dto;
 using System.Threading;
 using System.Net.Http;
 using System.Threading.Tasks;

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Refit;
 using LorroTix.Api.Interface;
-using LorroTix.Dto;
 using LorroTix.Models;
 using LorroTix.RefitInternalGenerated;
 using LorroTix.Enumerations;
