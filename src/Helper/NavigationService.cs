@@ -693,6 +693,7 @@ namespace LorroTix.Helper
 			  _mappings.Add(typeof(AccountLedgerReportFormViewModel), typeof(Views.Reports.AccountLedgerReport.AccountLedgerReport));
 			  
 			  _mappings.Add(typeof(SaleReturnReportFormViewModel), typeof(Views.Reports.SaleReturnReport.SaleReturnReport));
+			  _mappings.Add(typeof(RegionListViewModel), typeof(Views.Regions.RegionListView));
 
 
 		}
