@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LorroTix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class VendorFormView : ContentPage
+    {
+        /// <summary>
+        /// BindingContext is set by the caller; otherwise the bindings stay empty.
+        /// </summary>
+        public VendorFormView()
+        {
+            InitializeComponent();
+        }
+    }
+}
