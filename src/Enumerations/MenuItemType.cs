@@ -5,7 +5,16 @@ namespace LorroTix.Enumerations
     /// </summary>
     public enum MenuItemType
     {
+        Dashboard,
+        Sales,
+        Purchases,
+        Accounting,
+        Inventory,
+        Reports,
         Setup,
+        ReferralProgram,
+        Sync,
+        Logout,
         MasterGroup,
         DetailAGroup,
         DetailBGroup,
