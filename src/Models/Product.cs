@@ -28,7 +28,7 @@ namespace LorroTix.Models
 
         public ProductCategory ProductCategory { get; set; }
 
-        public List<ProductImage> ProductImages { get; set; }
+        public ObservableCollection<ProductImage> ProductImages { get; set; }
 
         public Account PurchaseDiscountAccount { get; set; }
 

@@ -7,5 +7,7 @@ namespace LorroTix.Models
         public Account AccountIn { get; set; }
 
         public Account AccountOut { get; set; }
+
+        public new decimal? Rate { get; set; }
     }
 }

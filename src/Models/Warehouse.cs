@@ -12,7 +12,5 @@ namespace LorroTix.Models
         public Country Country { get; set; }
 
         public int CountryId { get; set; }
-
-        public bool IsDefault { get; set; }
     }
 }

@@ -11,6 +11,7 @@ using LorroTix.SQLLIteDB;
 using LorroTix.SQLLIteDB.Entity;
 using Xamarin.Forms;
 using Account = LorroTix.Models.Account;
+using ReturnType = LorroTix.Enumerations.ReturnType;
 
 namespace LorroTix.Services
 {
@@ -51,7 +52,7 @@ namespace LorroTix.Services
             var task = _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().GetAccountById(
 				_settingsService.ActiveCompanySetting,
 				_settingsService.BranchIdSetting,
-				accountId
+				accountId, source.Token
             ));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsync<Account>(task);
@@ -211,7 +212,7 @@ namespace LorroTix.Services
                 _settingsService.CurrencyIdSetting,
                 true,
                 true,
-                113
+                113, source.Token
             ));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Account>(task);
@@ -224,7 +225,7 @@ namespace LorroTix.Services
                 _settingsService.ActiveCompanySetting,
                 _settingsService.BranchIdSetting,
                 AccountClasses.Expenses,
-                true));
+                true, source.Token));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Account>(task);
         }
@@ -232,7 +233,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Account>> GetAllSalesAccounts()
         {
             CancellationTokenSource source = new CancellationTokenSource();
-            var task = _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().GetTransactionalAccountsByClass(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, AccountClasses.Revenue, true));
+            var task = _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().GetTransactionalAccountsByClass(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, AccountClasses.Revenue, true, source.Token));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Account>(task);
         }
@@ -243,7 +244,7 @@ namespace LorroTix.Services
             var task = _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().GetDefaultAccounts(
                       _settingsService.ActiveCompanySetting,
                       _settingsService.BranchIdSetting,
-                      currencyId, includeHomeCurrency, isActive));
+                      currencyId, includeHomeCurrency, isActive, source.Token));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Account>(task);
         }
@@ -382,7 +383,7 @@ namespace LorroTix.Services
             CancellationTokenSource source = new CancellationTokenSource();
             var task = _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().Deleted(filter.Start,
                                                                                                  _settingsService.ActiveCompanySetting,
-                                                                                                 _settingsService.BranchIdSetting));
+                                                                                                 _settingsService.BranchIdSetting, source.Token));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<DeletedEntity>(task);
         }
@@ -396,7 +397,7 @@ namespace LorroTix.Services
             var task = _accountEndPoint.RemoteRequestAsync(
                 _accountEndPoint.api.GetApi().Updated(
                     filter.Start, _settingsService.ActiveCompanySetting,
-                    _settingsService.BranchIdSetting));
+                    _settingsService.BranchIdSetting, source.Token));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Account>(task);
         }
@@ -410,7 +411,7 @@ namespace LorroTix.Services
             CancellationTokenSource source = new CancellationTokenSource();
             var task =
                 _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().
-                GetCashAccounts(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, null));
+                GetCashAccounts(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, null, source.Token));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Account>(task);
         }
@@ -420,7 +421,7 @@ namespace LorroTix.Services
             CancellationTokenSource source = new CancellationTokenSource();
             var task =
                 _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().
-                GetBankAccounts(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, null));
+                GetBankAccounts(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, null, source.Token));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Account>(task);
         }
@@ -587,7 +588,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Account>> AddAccount(Account account)
         {
             CancellationTokenSource source = new CancellationTokenSource();
-            var task = _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().AddAccount(account, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().AddAccount(account, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.PostAsync<Account>(task, ReturnType.Model);
         }
@@ -598,7 +599,7 @@ namespace LorroTix.Services
             // Goes through the endpoint's EditCustomer call with the account and its Id. As with
             // AddAccount, the local copy is not touched.
             var task = _accountEndPoint.RemoteRequestAsync(_accountEndPoint.api.GetApi().EditCustomer(account,
-                account.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                account.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             _accountEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.PostAsync<Account>(task, ReturnType.Model);
         }

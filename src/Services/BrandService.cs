@@ -34,7 +34,7 @@ namespace LorroTix.Services
         {
             var tokenSource = new System.Threading.CancellationTokenSource();
             var taskResponse = BrandEndPoint.RemoteRequestAsync<System.Net.Http.HttpResponseMessage>(
-            BrandEndPoint.api.GetApi().GetAllPaginatedBrands(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter));
+            BrandEndPoint.api.GetApi().GetAllPaginatedBrands(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter, tokenSource.Token));
             BrandEndPoint.runningTasks.Add(taskResponse.Id, tokenSource);
             return await _genericRepository.GetAsyncPaginatedList<Brand>(taskResponse);
         }
@@ -43,7 +43,7 @@ namespace LorroTix.Services
         {
             var tokenSource = new System.Threading.CancellationTokenSource();
             var taskResponse = BrandEndPoint.RemoteRequestAsync<System.Net.Http.HttpResponseMessage>(
-            BrandEndPoint.api.GetApi().GetAllBrands(_settingsService.ActiveCompanySetting));
+            BrandEndPoint.api.GetApi().GetAllBrands(_settingsService.ActiveCompanySetting, tokenSource.Token));
             BrandEndPoint.runningTasks.Add(taskResponse.Id, tokenSource);
             return await _genericRepository.GetAsyncList<Brand>(taskResponse);
         }
@@ -56,7 +56,7 @@ namespace LorroTix.Services
         {
             var tokenSource = new System.Threading.CancellationTokenSource();
             var taskResponse = BrandEndPoint.RemoteRequestAsync<System.Net.Http.HttpResponseMessage>(
-            BrandEndPoint.api.GetApi().AddNewBrand(model, _settingsService.ActiveCompanySetting));
+            BrandEndPoint.api.GetApi().AddNewBrand(model, _settingsService.ActiveCompanySetting, tokenSource.Token));
             BrandEndPoint.runningTasks.Add(taskResponse.Id, tokenSource);
             var modelString = JsonConvert.SerializeObject(model);
 

@@ -28,7 +28,7 @@ namespace LorroTix.Services
         {
             var tokenSource = new System.Threading.CancellationTokenSource();
             var taskResponse = BusinessEndPoint.RemoteRequestAsync<System.Net.Http.HttpResponseMessage>(
-                BusinessEndPoint.api.GetApi().GetAllBusinesses());
+                BusinessEndPoint.api.GetApi().GetAllBusinesses(tokenSource.Token));
             BusinessEndPoint.runningTasks.Add(taskResponse.Id, tokenSource);
             return await _genericRepository.GetAsyncList<Business>(taskResponse);
         }

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Linq;
 using Formatting = Newtonsoft.Json.Formatting;
 using Xamarin.Forms;
+using ReturnType = LorroTix.Enumerations.ReturnType;
 
 namespace LorroTix.Services
 {
@@ -138,7 +139,7 @@ namespace LorroTix.Services
                 SaleReturnPdfTemplate = x.SaleReturnPdfTemplate,
                 VendorPaymentPdfTemplate = x.VendorPaymentPdfTemplate,
                 SaleQuotationPdfTemplate = x.SaleQuotationPdfTemplate,
-                Branches = GetBranches(x.Id)
+                Branches = GetBranches(x.Id).ToList<SQLLIteDB.Entity.Branch>()
             }).ToList();
             resp.ModelList = compList;
 

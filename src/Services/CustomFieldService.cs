@@ -30,7 +30,7 @@ namespace LorroTix.Services
             // The token source is stored in the ApiManager's runningTasks under the request task's
             // Id.
             var reqid = new CancellationTokenSource();
-            var request = customFieldEndPoint.RemoteRequestAsync(customFieldEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllCustomFieldsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter));
+            var request = customFieldEndPoint.RemoteRequestAsync(customFieldEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllCustomFieldsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter, reqid.Token));
             customFieldEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.GetAsyncPaginatedList<CustomField>(request);
             return response;
@@ -41,7 +41,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<CustomField>> GetAllCustomField()
         {
             var reqid = new CancellationTokenSource();
-            var request = customFieldEndPoint.RemoteRequestAsync(customFieldEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllCustomFields(_settingsService.ActiveCompanySetting));
+            var request = customFieldEndPoint.RemoteRequestAsync(customFieldEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllCustomFields(_settingsService.ActiveCompanySetting, reqid.Token));
             customFieldEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.GetAsyncList<CustomField>(request);
             return response;
@@ -53,7 +53,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<CustomField>> DeleteCustomField(int id)
         {
             var reqid = new CancellationTokenSource();
-            var request = customFieldEndPoint.RemoteRequestAsync(customFieldEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteCustomFieldById(_settingsService.ActiveCompanySetting, id));
+            var request = customFieldEndPoint.RemoteRequestAsync(customFieldEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteCustomFieldById(_settingsService.ActiveCompanySetting, id, reqid.Token));
             customFieldEndPoint.runningTasks.Add(request.Id, reqid);
 
             var response = await _genericRepository.DeleteAsync<CustomField>(request);

@@ -44,7 +44,7 @@ namespace LorroTix.Services
 		    public async Task<ResponseModel<CustomerCategory>> GetAllCustomerCategory(int page, int pageSize, string orderBy, bool ascsorting, string filter)
 		    {
 			      CancellationTokenSource tokenSource = new CancellationTokenSource();
-			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).GetCustomerPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter));
+			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).GetCustomerPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter, tokenSource.Token));
 			      // Each request is recorded in runningTasks under response.Id with its own token
 			      // source. Every call below follows the same pattern.
 			      customerCategoryEndPoint.runningTasks.Add(response.Id, tokenSource);
@@ -74,7 +74,7 @@ namespace LorroTix.Services
 		    public async Task<ResponseModel<ContactCategory>> GetCustomerCategoryAPI(FilterModel filter)
 		    {
 			      CancellationTokenSource tokenSource = new CancellationTokenSource();
-			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).GetAllCustomerCategories(_settingsService.ActiveCompanySetting));
+			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).GetAllCustomerCategories(_settingsService.ActiveCompanySetting, tokenSource.Token));
 			      customerCategoryEndPoint.runningTasks.Add(response.Id, tokenSource);
 			      return await _genericRepository.GetAsyncList<ContactCategory>(response);
 		    }
@@ -86,7 +86,7 @@ namespace LorroTix.Services
 		    public async Task<ResponseModel<DeletedEntity>> GetDeletedCategories(FilterModel filter)
 		    {
 			      CancellationTokenSource tokenSource = new CancellationTokenSource();
-			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).Deleted(filter.Start, _settingsService.ActiveCompanySetting));
+			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).Deleted(filter.Start, _settingsService.ActiveCompanySetting, tokenSource.Token));
 			      customerCategoryEndPoint.runningTasks.Add(response.Id, tokenSource);
 			      return await _genericRepository.GetAsyncList<DeletedEntity>(response);
 		    }
@@ -96,7 +96,7 @@ namespace LorroTix.Services
 			      var data = JsonConvert.SerializeObject(model);
 			      CancellationTokenSource tokenSource = new CancellationTokenSource();
 			      // POST
-			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).AddCustomerCategory(model, _settingsService.ActiveCompanySetting));
+			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).AddCustomerCategory(model, _settingsService.ActiveCompanySetting, tokenSource.Token));
 			      customerCategoryEndPoint.runningTasks.Add(response.Id, tokenSource);
 			      // ReturnType.Model: the reply is read as a single category, not a list.
 			      return await _genericRepository.PostAsync<CustomerCategory>(response, ReturnType.Model);
@@ -106,7 +106,7 @@ namespace LorroTix.Services
 		    {
 			      CancellationTokenSource tokenSource = new CancellationTokenSource();
 			      // PUT
-			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).EditCustomerCategory(model,model.Id, _settingsService.ActiveCompanySetting));
+			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).EditCustomerCategory(model,model.Id, _settingsService.ActiveCompanySetting, tokenSource.Token));
 			      customerCategoryEndPoint.runningTasks.Add(response.Id, tokenSource);
 			      return await _genericRepository.PutAsync<CustomerCategory>(response, ReturnType.Model);
 		    }
@@ -115,7 +115,7 @@ namespace LorroTix.Services
 		    {
 			      CancellationTokenSource tokenSource = new CancellationTokenSource();
 			      // DELETE
-			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).DeleteCustomerCategory(_settingsService.ActiveCompanySetting, id));
+			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).DeleteCustomerCategory(_settingsService.ActiveCompanySetting, id, tokenSource.Token));
 			      customerCategoryEndPoint.runningTasks.Add(response.Id, tokenSource);
 			      return await _genericRepository.DeleteAsync<CustomerCategory>(response);
 		    }
@@ -128,7 +128,7 @@ namespace LorroTix.Services
 		    {
 			      CancellationTokenSource tokenSource = new CancellationTokenSource();
 			      // GET BY ID
-			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).GetCustomerCategory(_settingsService.ActiveCompanySetting, id));
+			      var response = customerCategoryEndPoint.RemoteRequestAsync<HttpResponseMessage>(customerCategoryEndPoint.api.GetApi(Priority.Background).GetCustomerCategory(_settingsService.ActiveCompanySetting, id, tokenSource.Token));
 			      customerCategoryEndPoint.runningTasks.Add(response.Id, tokenSource);
 			      return await _genericRepository.GetAsync<CustomerCategory>(response);
 		    }

@@ -15,6 +15,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using EntityModel = LorroTix.SQLLIteDB.Entity;
+using ReturnType = LorroTix.Enumerations.ReturnType;
 
 namespace LorroTix.Services
 {
@@ -48,7 +49,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             // Remote calls use ActiveCompanySetting and BranchIdSetting. The local-table methods
             // further down filter on CompanyIdSetting instead.
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, showOutstanding));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, showOutstanding, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.GetAsyncPaginatedList<Customer>(request);
             return response;
@@ -57,7 +58,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Customer>> AddCustomer(Customer model)
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddCustomer(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddCustomer(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.PostAsync<Customer>(request, ReturnType.Model);
             return response;
@@ -66,7 +67,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Customer>> EditCustomer(Customer model)
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditCustomer(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditCustomer(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.PutAsync<Customer>(request, ReturnType.Model);
             return response;
@@ -75,7 +76,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Customer>> GetProposedNumber()
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.GetJsonResultAsync<Customer>(request);
             return response;
@@ -84,7 +85,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<string>> GetSeries()
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.PostAsync<string>(request, ReturnType.ModelList);
             return response;
@@ -93,7 +94,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Customer>> GetAllDefaultCustomers()
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllDefaultCustomers(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllDefaultCustomers(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.GetAsyncList<Customer>(request);
             return response;
@@ -102,7 +103,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Customer>> DeleteCustomers(int id)
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteCustomer(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteCustomer(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
 
             var response = await _genericRepository.DeleteAsync<Customer>(request);
@@ -112,7 +113,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Customer>> GetCustomerById(Customer model)
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.GetAsync<Customer>(request);
             return response;
@@ -121,7 +122,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Customer>> GetCustomerByDefault(int? currencyId)
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerDefault(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, currencyId));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerDefault(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, currencyId, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
 
             var response = await _genericRepository.GetAsyncList<Customer>(request);
@@ -131,7 +132,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Customer>> GetAllCustomersApi(int? currencyId)
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllCustomers(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, currencyId));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllCustomers(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, currencyId, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.GetAsyncList<Customer>(request);
             return response;
@@ -142,7 +143,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<DeletedEntity>> GetDeletedCustomers(FilterModel filter)
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).Deleted(filter.Start, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).Deleted(filter.Start, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.GetAsyncList<DeletedEntity>(request);
             return response;
@@ -154,7 +155,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Customer>> GetCustomersByDate(FilterModel filter)
         {
             var reqid = new CancellationTokenSource();
-            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).Updated(filter.Start, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).Updated(filter.Start, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
             var response = await _genericRepository.GetAsyncList<Customer>(request);
             return response;

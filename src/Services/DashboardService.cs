@@ -41,7 +41,7 @@ namespace LorroTix.Services
             // Priority.UserInitiated puts these calls in Fusillade's interactive queue, ahead of
             // background and speculative requests.
             var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetSaleInvoiceKpi(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetSaleInvoiceKpi(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, taskCancellation.Token));
 
             DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<SaleInvoiceKpiItem>(requestTask);
@@ -54,7 +54,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                 DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetRevenueAndExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                 DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetRevenueAndExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, taskCancellation.Token));
 
             DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<RevenueAndExpenseItem>(requestTask);
@@ -64,7 +64,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetIncome(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetIncome(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, taskCancellation.Token));
 
             DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<IncomeItem>(requestTask);
@@ -80,7 +80,7 @@ namespace LorroTix.Services
             {
                 CancellationTokenSource taskCancellation = new CancellationTokenSource();
                 var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                    DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetTopProducts(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                    DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetTopProducts(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, taskCancellation.Token));
 
                 DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
                 return await _genericRepository.GetAsyncList<TopProductsItem>(requestTask);
@@ -96,7 +96,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetAccountReceivableAging(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetAccountReceivableAging(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, taskCancellation.Token));
 
             DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<AccountReceivableAgingItem>(requestTask);
@@ -110,7 +110,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetAgedARColumnConfig(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, typeId));
+                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetAgedARColumnConfig(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, typeId, taskCancellation.Token));
 
             DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<AgedARColumnConfigItem>(requestTask);
@@ -120,7 +120,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetTopCustomers(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetTopCustomers(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, taskCancellation.Token));
 
             DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<TopCustomersItem>(requestTask);
@@ -133,7 +133,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetMoneyInHand(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetMoneyInHand(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, taskCancellation.Token));
 
             DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<MoneyInHandItem>(requestTask);
@@ -143,7 +143,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetProfitAndLoss(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetProfitAndLoss(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, taskCancellation.Token));
 
             DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<ProfitAndLossItem>(requestTask);
@@ -153,7 +153,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DashboardEndPoint.RemoteRequestAsync(
-                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetExpenses(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                DashboardEndPoint.api.GetApi(Priority.UserInitiated).GetExpenses(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, taskCancellation.Token));
 
             DashboardEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<ExpensesItem>(requestTask);

@@ -8,7 +8,6 @@ using System;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 namespace LorroTix.Services
 {
     /// <summary>
@@ -36,7 +35,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DebitNoteEndPoint.RemoteRequestAsync(
-                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).GetDebitNotePaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).GetDebitNotePaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, taskCancellation.Token));
 
             DebitNoteEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncPaginatedList<DebitNote>(requestTask);
@@ -46,7 +45,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DebitNoteEndPoint.RemoteRequestAsync(
-                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).AddDebitNote(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).AddDebitNote(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, taskCancellation.Token));
 
             DebitNoteEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.PostAsync<DebitNote>(requestTask, ReturnType.Model);
@@ -60,7 +59,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DebitNoteEndPoint.RemoteRequestAsync(
-                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).EditDebitNote(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).EditDebitNote(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, taskCancellation.Token));
 
             DebitNoteEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.PutAsync<DebitNote>(requestTask, ReturnType.Model);
@@ -73,7 +72,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DebitNoteEndPoint.RemoteRequestAsync(
-                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, taskCancellation.Token));
 
             DebitNoteEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetJsonResultAsync<DebitNote>(requestTask);
@@ -87,7 +86,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = DebitNoteEndPoint.RemoteRequestAsync(
-                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).DeleteDebitNote(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                DebitNoteEndPoint.api.GetApi(Priority.UserInitiated).DeleteDebitNote(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, taskCancellation.Token));
 
             DebitNoteEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.DeleteAsync<DebitNote>(requestTask);

@@ -43,7 +43,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = deliveryPersonEndPoint.RemoteRequestAsync(
-                deliveryPersonEndPoint.api.GetApi(Priority.UserInitiated).GetDeliveryPerson(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                deliveryPersonEndPoint.api.GetApi(Priority.UserInitiated).GetDeliveryPerson(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, taskCancellation.Token));
 
             deliveryPersonEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<DeliveryPerson>(requestTask);

@@ -35,7 +35,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = departmentsEndPoint.RemoteRequestAsync(
-                departmentsEndPoint.api.GetApi(Priority.UserInitiated).GetDepartmentsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter));
+                departmentsEndPoint.api.GetApi(Priority.UserInitiated).GetDepartmentsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter, taskCancellation.Token));
 
             departmentsEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncPaginatedList<Department>(requestTask);
@@ -45,7 +45,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = departmentsEndPoint.RemoteRequestAsync(
-                departmentsEndPoint.api.GetApi(Priority.UserInitiated).GetDepartments(_settingsService.ActiveCompanySetting));
+                departmentsEndPoint.api.GetApi(Priority.UserInitiated).GetDepartments(_settingsService.ActiveCompanySetting, taskCancellation.Token));
 
             departmentsEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsyncList<Department>(requestTask);
@@ -58,7 +58,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = departmentsEndPoint.RemoteRequestAsync(
-                departmentsEndPoint.api.GetApi(Priority.UserInitiated).GetDepartment(_settingsService.ActiveCompanySetting, id));
+                departmentsEndPoint.api.GetApi(Priority.UserInitiated).GetDepartment(_settingsService.ActiveCompanySetting, id, taskCancellation.Token));
 
             departmentsEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.GetAsync<Department>(requestTask);
@@ -71,7 +71,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = departmentsEndPoint.RemoteRequestAsync(
-                departmentsEndPoint.api.GetApi(Priority.UserInitiated).AddDepartment(model, _settingsService.ActiveCompanySetting));
+                departmentsEndPoint.api.GetApi(Priority.UserInitiated).AddDepartment(model, _settingsService.ActiveCompanySetting, taskCancellation.Token));
 
             departmentsEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.PostAsync<Department>(requestTask, ReturnType.Model);
@@ -84,7 +84,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = departmentsEndPoint.RemoteRequestAsync(
-                departmentsEndPoint.api.GetApi(Priority.UserInitiated).EditDepartment(model, model.Id, _settingsService.ActiveCompanySetting));
+                departmentsEndPoint.api.GetApi(Priority.UserInitiated).EditDepartment(model, model.Id, _settingsService.ActiveCompanySetting, taskCancellation.Token));
 
             departmentsEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.PutAsync<Department>(requestTask, ReturnType.Model);
@@ -98,7 +98,7 @@ namespace LorroTix.Services
         {
             CancellationTokenSource taskCancellation = new CancellationTokenSource();
             var requestTask = departmentsEndPoint.RemoteRequestAsync(
-                departmentsEndPoint.api.GetApi(Priority.UserInitiated).DeleteDepartments(_settingsService.ActiveCompanySetting, Id));
+                departmentsEndPoint.api.GetApi(Priority.UserInitiated).DeleteDepartments(_settingsService.ActiveCompanySetting, Id, taskCancellation.Token));
 
             departmentsEndPoint.runningTasks.Add(requestTask.Id, taskCancellation);
             return await _genericRepository.DeleteAsync<Department>(requestTask);

@@ -43,7 +43,7 @@ namespace LorroTix.Services
             // source is then stored in runningTasks under that task's Id, and the request call
             // itself takes no token.
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().GetDesignationsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter));
+            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().GetDesignationsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter, cancellationTokenSource.Token));
             designationsEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncPaginatedList<Designation>(httpResponse);
         }
@@ -54,7 +54,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Designation>> GetDesignations()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().GetDesignations(_settingsService.ActiveCompanySetting));
+            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().GetDesignations(_settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             designationsEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<Designation>(httpResponse);
         }
@@ -62,7 +62,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Designation>> GetDesignation(int id)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().GetDesignation(_settingsService.ActiveCompanySetting, id));
+            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().GetDesignation(_settingsService.ActiveCompanySetting, id, cancellationTokenSource.Token));
             designationsEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsync<Designation>(httpResponse);
         }
@@ -73,7 +73,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Designation>> AddDesignation(Designation model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().AddDesignation(model, _settingsService.ActiveCompanySetting));
+            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().AddDesignation(model, _settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             designationsEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.PostAsync<Designation>(httpResponse, ReturnType.Model);
         }
@@ -83,7 +83,7 @@ namespace LorroTix.Services
             var cancellationTokenSource = new CancellationTokenSource();
             // model.Id travels separately from the body, so the model must already hold its server
             // id. A null model throws at this line, before any request is sent.
-            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().EditDesignation(model,model.Id, _settingsService.ActiveCompanySetting));
+            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().EditDesignation(model,model.Id, _settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             designationsEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.PutAsync<Designation>(httpResponse, ReturnType.Model);
         }
@@ -94,7 +94,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Designation>> DeleteDesignations(int Id)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().DeleteDesignations(_settingsService.ActiveCompanySetting, Id));
+            var httpResponse = designationsEndPoint.RemoteRequestAsync<HttpResponseMessage>(designationsEndPoint.api.GetApi().DeleteDesignations(_settingsService.ActiveCompanySetting, Id, cancellationTokenSource.Token));
             designationsEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.DeleteAsync<Designation>(httpResponse);
         }

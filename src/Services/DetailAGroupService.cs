@@ -80,7 +80,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<DetailAGroup>> GetAllDetailAGroupAPI()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = detailAGroupEndPoint.RemoteRequestAsync<HttpResponseMessage>(detailAGroupEndPoint.api.GetApi().GetDetailAGroup(_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting));
+            var httpResponse = detailAGroupEndPoint.RemoteRequestAsync<HttpResponseMessage>(detailAGroupEndPoint.api.GetApi().GetDetailAGroup(_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting, cancellationTokenSource.Token));
             detailAGroupEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<DetailAGroup>(httpResponse);
         }

@@ -51,7 +51,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<DetailBGroup>> GetAllDetailBGroupAPI()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = detailBGroupEndPoint.RemoteRequestAsync<HttpResponseMessage>(detailBGroupEndPoint.api.GetApi().GetDetailBGroup(_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting));
+            var httpResponse = detailBGroupEndPoint.RemoteRequestAsync<HttpResponseMessage>(detailBGroupEndPoint.api.GetApi().GetDetailBGroup(_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting, cancellationTokenSource.Token));
             detailBGroupEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<DetailBGroup>(httpResponse);
         }

@@ -41,7 +41,7 @@ namespace LorroTix.Services
             // The token source goes into runningTasks under the request task's Id; the API call is
             // not given its token.
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = dimensionEndPoint.RemoteRequestAsync<HttpResponseMessage>(dimensionEndPoint.api.GetApi().GetAllActiveDimension(filter, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var httpResponse = dimensionEndPoint.RemoteRequestAsync<HttpResponseMessage>(dimensionEndPoint.api.GetApi().GetAllActiveDimension(filter, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             dimensionEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<Dimension>(httpResponse);
         }
@@ -53,7 +53,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Dimension>> GetDetailGroupA()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = dimensionEndPoint.RemoteRequestAsync<HttpResponseMessage>(dimensionEndPoint.api.GetApi().GetDetailGroupA(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var httpResponse = dimensionEndPoint.RemoteRequestAsync<HttpResponseMessage>(dimensionEndPoint.api.GetApi().GetDetailGroupA(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             dimensionEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<Dimension>(httpResponse);
         }
@@ -64,7 +64,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Dimension>> GetDetailGroupB()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = dimensionEndPoint.RemoteRequestAsync<HttpResponseMessage>(dimensionEndPoint.api.GetApi().GetDetailGroupB(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var httpResponse = dimensionEndPoint.RemoteRequestAsync<HttpResponseMessage>(dimensionEndPoint.api.GetApi().GetDetailGroupB(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             dimensionEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<Dimension>(httpResponse);
         }
@@ -75,7 +75,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Dimension>> GetMasterGroups()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = dimensionEndPoint.RemoteRequestAsync<HttpResponseMessage>(dimensionEndPoint.api.GetApi().GetMasterGroups(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var httpResponse = dimensionEndPoint.RemoteRequestAsync<HttpResponseMessage>(dimensionEndPoint.api.GetApi().GetMasterGroups(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             dimensionEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<Dimension>(httpResponse);
         }

@@ -45,7 +45,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Discount>> GetAllDiscounts()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = discountEndPoint.RemoteRequestAsync<HttpResponseMessage>(discountEndPoint.api.GetApi().GetDiscounts(_settingsService.ActiveCompanySetting));
+            var httpResponse = discountEndPoint.RemoteRequestAsync<HttpResponseMessage>(discountEndPoint.api.GetApi().GetDiscounts(_settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             discountEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<Discount>(httpResponse);
         }

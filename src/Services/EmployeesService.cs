@@ -39,7 +39,7 @@ namespace LorroTix.Services
             // RemoteRequestAsync starts the call at once. The token source is stored in
             // runningTasks under that task's Id and is not passed to the request.
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().DeleteEmployees(_settingsService.ActiveCompanySetting, Id));
+            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().DeleteEmployees(_settingsService.ActiveCompanySetting, Id, cancellationTokenSource.Token));
             employeesEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.DeleteAsync<Employees>(httpResponse);
         }
@@ -51,7 +51,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Employees>> GetAllEmployees(int page, int PageSize, string orderBy, bool ascsorting, string filter)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().GetEmployeesPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter));
+            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().GetEmployeesPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter, cancellationTokenSource.Token));
             employeesEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncPaginatedList<Employees>(httpResponse);
         }
@@ -62,7 +62,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Employees>> AddEmployee(Employees model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().AddEmployee(model,_settingsService.ActiveCompanySetting));
+            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().AddEmployee(model,_settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             employeesEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.PostAsync<Employees>(httpResponse, ReturnType.Model);
         }
@@ -74,7 +74,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Employees>> EditEmployee(Employees model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().EditEmployee(model,model.Id, _settingsService.ActiveCompanySetting));
+            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().EditEmployee(model,model.Id, _settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             employeesEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.PutAsync<Employees>(httpResponse, ReturnType.Model);
         }
@@ -85,7 +85,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Employees>> GetAllDefaultEmployees()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().GetAllDefaultEmployees(_settingsService.ActiveCompanySetting));
+            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().GetAllDefaultEmployees(_settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             employeesEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<Employees>(httpResponse);
         }
@@ -97,7 +97,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Employees>> GetEmployeeById(Employees model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().GetEmployeeById(_settingsService.ActiveCompanySetting,model.Id));
+            var httpResponse = employeesEndPoint.RemoteRequestAsync<HttpResponseMessage>(employeesEndPoint.api.GetApi().GetEmployeeById(_settingsService.ActiveCompanySetting,model.Id, cancellationTokenSource.Token));
             employeesEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
             return await _genericRepository.GetAsync<Employees>(httpResponse);
         }

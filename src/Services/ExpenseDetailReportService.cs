@@ -9,7 +9,7 @@ using LorroTix.Services.Interface;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static LorroTix.Enumerations;
+using LorroTix.Enumerations;
 
 namespace LorroTix.Services
 {
@@ -41,7 +41,7 @@ namespace LorroTix.Services
             var cancellationTokenSource = new CancellationTokenSource();
             // Company and branch are read from settings on every call, so switching either one
             // between calls changes which books the next report covers.
-            var task = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.UserInitiated).ExpenseDetailReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.UserInitiated).ExpenseDetailReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ReportEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             var json = JsonConvert.SerializeObject(model);
@@ -51,7 +51,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<ExpenseDetailReportItem>> ExpenseDetailReportPdf(ExpenseDetailParams model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.UserInitiated).ExpenseDetailReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.UserInitiated).ExpenseDetailReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ReportEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             var json = JsonConvert.SerializeObject(model);
@@ -62,7 +62,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<ExpenseDetailReportItem>> ExpenseDetailReportExcel(ExpenseDetailParams model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.UserInitiated).ExpenseDetailReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.UserInitiated).ExpenseDetailReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ReportEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             var json = JsonConvert.SerializeObject(model);

@@ -7,7 +7,7 @@ using LorroTix.Services.Interface;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static LorroTix.Enumerations;
+using LorroTix.Enumerations;
 
 namespace LorroTix.Services
 {
@@ -37,7 +37,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Expense>> GetAllExpense(int page, int pageSize, string orderBy, bool ascsorting, string filter)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).GetExpensePaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).GetExpensePaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cancellationTokenSource.Token));
             // The request is registered by task id, paired with its own CancellationTokenSource.
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
@@ -46,7 +46,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Expense>> AddExpense(Expense model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).AddExpense(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).AddExpense(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.PostAsync<Expense>(task, ReturnType.Model);
@@ -56,7 +56,7 @@ namespace LorroTix.Services
             var cancellationTokenSource = new CancellationTokenSource();
             // The route id comes from model.Id, so the model must carry the id of the expense
             // being edited. Whatever record that id names is the one changed.
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).EditExpense(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).EditExpense(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.PutAsync<Expense>(task, ReturnType.Model);
@@ -68,7 +68,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Expense>> GetProposedNumber()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.GetJsonResultAsync<Expense>(task);
@@ -80,7 +80,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<string>> GetSeries()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.PostAsync<string>(task, ReturnType.ModelList);
@@ -88,7 +88,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Expense>> GetExpense(int id)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).GetExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).GetExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.GetAsync<Expense>(task);
@@ -96,7 +96,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Expense>> DeleteExpense(int id)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).DeleteExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).DeleteExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.DeleteAsync<Expense>(task);
@@ -107,7 +107,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Expense>> AddAndApproveExpense(Expense model, bool isAllowNegativeBalance = false)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).AddAndApproveExpense(model, isAllowNegativeBalance, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).AddAndApproveExpense(model, isAllowNegativeBalance, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<Expense>(task, ReturnType.Model);
@@ -117,7 +117,7 @@ namespace LorroTix.Services
             var cancellationTokenSource = new CancellationTokenSource();
             // Argument order differs from EditExpense: the negative-balance flag comes before
             // model.Id in this endpoint call.
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).UpdateAndApproveExpense(model, isAllowNegativeBalance, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).UpdateAndApproveExpense(model, isAllowNegativeBalance, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<Expense>(task, ReturnType.Model);
@@ -126,7 +126,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Expense>> ReviseExpense(Expense model, bool isAllowNegativeBalance = false)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).ReviseExpense(model, isAllowNegativeBalance, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).ReviseExpense(model, isAllowNegativeBalance, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<Expense>(task, ReturnType.Model);
@@ -136,7 +136,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsPendingExpense(int id) 
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).MarkAsPendingExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).MarkAsPendingExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             // Pending and void read back an untyped response. Only approval parses an Expense.
@@ -148,7 +148,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Expense>> MarkAsApprovedExpense(int id, bool isAllowNegativeBalance = false)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).MarkAsApprovedExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, isAllowNegativeBalance));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).MarkAsApprovedExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, isAllowNegativeBalance, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.PatchAsync<Expense>(task);
@@ -156,7 +156,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsVoidExpense(int id)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).MarkAsVoidExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = ExpenseEndPoint.RemoteRequestAsync<HttpResponseMessage>(ExpenseEndPoint.api.GetApi(Priority.UserInitiated).MarkAsVoidExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancellationTokenSource.Token));
             ExpenseEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.PatchAsync<object>(task);

@@ -7,7 +7,7 @@ using LorroTix.Services.Interface;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static LorroTix.Enumerations;
+using LorroTix.Enumerations;
 
 namespace LorroTix.Services
 {
@@ -36,7 +36,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<FundTransfer>> GetAllFundTransfer(int page, int pageSize, string orderBy, bool ascsorting, string filter)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).GetFundTransferPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).GetFundTransferPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cancellationTokenSource.Token));
             FundTransferEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.GetAsyncPaginatedList<FundTransfer>(task);
@@ -44,7 +44,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<FundTransfer>> AddFundTransfer(FundTransfer model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).AddFundTransfer(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).AddFundTransfer(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             FundTransferEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             // The saved transfer comes back as a single model.
@@ -55,7 +55,7 @@ namespace LorroTix.Services
             var cancellationTokenSource = new CancellationTokenSource();
             // The route id comes from model.Id, so the model must carry the id of the transfer
             // being edited.
-            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).EditFundTransfer(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).EditFundTransfer(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             FundTransferEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.PutAsync<FundTransfer>(task, ReturnType.Model);
@@ -63,7 +63,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<FundTransfer>> GetProposedNumber()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             FundTransferEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             // The proposed number for a new transfer is parsed as a FundTransfer object, not a
@@ -78,7 +78,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<FundTransfer>> DeleteFundsTransfer(int id)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).DeleteFundTransfer(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = FundTransferEndPoint.RemoteRequestAsync<HttpResponseMessage>(FundTransferEndPoint.api.GetApi(Priority.UserInitiated).DeleteFundTransfer(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancellationTokenSource.Token));
             FundTransferEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.DeleteAsync<FundTransfer>(task);

@@ -44,7 +44,7 @@ namespace LorroTix.Services
             // of background and speculative fetches.
             var task = inventoryAdjustmentEndPoint
                 .RemoteRequestAsync(inventoryAdjustmentEndPoint
-                .api.GetApi(Priority.UserInitiated).DeleteInventoryAdjustments(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, Id));
+                .api.GetApi(Priority.UserInitiated).DeleteInventoryAdjustments(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, Id, cts.Token));
 
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.DeleteAsync<InventoryAdjustment>(task);
@@ -59,7 +59,7 @@ namespace LorroTix.Services
             var cts = new CancellationTokenSource();
             var task = inventoryAdjustmentEndPoint
                 .RemoteRequestAsync(inventoryAdjustmentEndPoint
-                .api.GetApi(Priority.UserInitiated).GetInventoryAdjustmentsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+                .api.GetApi(Priority.UserInitiated).GetInventoryAdjustmentsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cts.Token));
 
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsyncPaginatedList<InventoryAdjustment>(task);
@@ -74,7 +74,7 @@ namespace LorroTix.Services
 
             var cts = new CancellationTokenSource();
 
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetJsonResultAsync<InventoryAdjustment>(task);
@@ -86,7 +86,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<InventoryAdjustment>> AddInventoryAdjustment(InventoryAdjustment model)
         {
             var cts = new CancellationTokenSource();
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).AddInventoryAdjustment(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).AddInventoryAdjustment(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PostAsync<InventoryAdjustment>(task, ReturnType.Model);
 
@@ -98,14 +98,14 @@ namespace LorroTix.Services
         public async Task<ResponseModel<InventoryAdjustment>> EditInventoryAdjustment(InventoryAdjustment model)
         {
             var cts = new CancellationTokenSource();
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).EditInventoryAdjustment(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).EditInventoryAdjustment(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PutAsync<InventoryAdjustment>(task, ReturnType.Model);
         }
         public async Task<ResponseModel<InventoryAdjustment>> GetInventoryAdjustment(int id)
         {
             var cts = new CancellationTokenSource();
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).GetInventoryAdjustment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).GetInventoryAdjustment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsync<InventoryAdjustment>(task);
         }
@@ -118,7 +118,7 @@ namespace LorroTix.Services
         {
 
             var cts = new CancellationTokenSource();
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PostAsync<string>(task, ReturnType.ModelList);
 
@@ -132,7 +132,7 @@ namespace LorroTix.Services
         {
 
             var cts = new CancellationTokenSource();
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).AddAndApproveInventoryAdjustment(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).AddAndApproveInventoryAdjustment(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<InventoryAdjustment>(task, ReturnType.Model);
@@ -146,7 +146,7 @@ namespace LorroTix.Services
         {
 
             var cts = new CancellationTokenSource();
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).UpdateAndApproveInventoryAdjustment(model, allowOutOfStock, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).UpdateAndApproveInventoryAdjustment(model, allowOutOfStock, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<InventoryAdjustment>(task, ReturnType.Model);
@@ -160,7 +160,7 @@ namespace LorroTix.Services
         {
 
             var cts = new CancellationTokenSource();
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).ReviseInventoryAdjustment(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).ReviseInventoryAdjustment(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<InventoryAdjustment>(task, ReturnType.Model);
@@ -173,7 +173,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsPendingInventoryAdjustment(int id)
         {
             var cts = new CancellationTokenSource();
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).MarkAsPendingInventoryAdjustment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).MarkAsPendingInventoryAdjustment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<Object>(task);
 
@@ -185,7 +185,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsVoidInventoryAdjustment(int id)
         {
             var cts = new CancellationTokenSource();
-            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).MarkAsVoidInventoryAdjustment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = inventoryAdjustmentEndPoint.RemoteRequestAsync(inventoryAdjustmentEndPoint.api.GetApi(Priority.UserInitiated).MarkAsVoidInventoryAdjustment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             inventoryAdjustmentEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<Object>(task);
 

@@ -42,7 +42,7 @@ namespace LorroTix.Services
         {
 
             var cts = new CancellationTokenSource();
-            var task = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).InventoryDetailWithValueReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).InventoryDetailWithValueReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             ReportEndPoint.runningTasks.Add(task.Id, cts);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<InventoryDetailReportItem>(task, ReturnType.ModelList);
@@ -55,7 +55,7 @@ namespace LorroTix.Services
         {
 
             var cts = new CancellationTokenSource();
-            var task = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).InventoryDetailWithValueReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).InventoryDetailWithValueReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             ReportEndPoint.runningTasks.Add(task.Id, cts);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<InventoryDetailReportItem>(task, ReturnType.Model);
@@ -68,7 +68,7 @@ namespace LorroTix.Services
         {
 
             var cts = new CancellationTokenSource();
-            var task = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).InventoryDetailWithValueReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).InventoryDetailWithValueReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             ReportEndPoint.runningTasks.Add(task.Id, cts);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<InventoryDetailReportItem>(task, ReturnType.Model);

@@ -38,7 +38,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
             var task = JournalEntryEndPoint.RemoteRequestAsync(JournalEntryEndPoint.api.GetApi(Priority.UserInitiated).
-                                            GetJournalEntryPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+                                            GetJournalEntryPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cts.Token));
 
             JournalEntryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsyncPaginatedList<JournalEntry>(task);
@@ -54,7 +54,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
             var task = JournalEntryEndPoint.RemoteRequestAsync(JournalEntryEndPoint.api.GetApi(Priority.UserInitiated).
-                                                              DeleteJournalEntry(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                                                              DeleteJournalEntry(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             JournalEntryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.DeleteAsync<JournalEntry>(task);
@@ -67,7 +67,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
             var task = JournalEntryEndPoint.RemoteRequestAsync(JournalEntryEndPoint.api.GetApi(Priority.UserInitiated).
-                                                                AddJournalEntry(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                                                                AddJournalEntry(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             JournalEntryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PostAsync<JournalEntry>(task, ReturnType.Model);
@@ -81,7 +81,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
             var task = JournalEntryEndPoint.RemoteRequestAsync(JournalEntryEndPoint.api.GetApi(Priority.UserInitiated).
-                                                                GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                                                                GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             JournalEntryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetJsonResultAsync<JournalEntry>(task);
@@ -95,7 +95,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
             var task = JournalEntryEndPoint.RemoteRequestAsync(JournalEntryEndPoint.api.GetApi(Priority.UserInitiated).
-                                                                GetJournalEntryById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+                                                                GetJournalEntryById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
 
             JournalEntryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsync<JournalEntry>(task);
@@ -109,7 +109,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
             var task = JournalEntryEndPoint.RemoteRequestAsync(JournalEntryEndPoint.api.GetApi(Priority.UserInitiated).
-                                                               EditJournalEntry(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                                                               EditJournalEntry(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             JournalEntryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PutAsync<JournalEntry>(task, ReturnType.Model);

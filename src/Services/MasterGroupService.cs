@@ -44,7 +44,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
             // The server scopes the list by the active company and branch settings.
-            var request = masterGroupEndPoint.RemoteRequestAsync(masterGroupEndPoint.api.GetApi(Priority.UserInitiated).GetMasterGroups(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = masterGroupEndPoint.RemoteRequestAsync(masterGroupEndPoint.api.GetApi(Priority.UserInitiated).GetMasterGroups(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             masterGroupEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
 
             return await _genericRepository.GetAsyncList<MasterGroup>(request);

@@ -45,7 +45,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
             // The server list is scoped by the active company and branch settings.
-            var request = orderBookerEndPoint.RemoteRequestAsync(orderBookerEndPoint.api.GetApi(Priority.UserInitiated).GetOrderBooker(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = orderBookerEndPoint.RemoteRequestAsync(orderBookerEndPoint.api.GetApi(Priority.UserInitiated).GetOrderBooker(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             orderBookerEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
 
             return await _genericRepository.GetAsyncList<OrderBooker>(request);

@@ -32,7 +32,7 @@ namespace LorroTix.Services
             var cancellationTokenSource = new CancellationTokenSource();
             // Page, page size, sort column, direction and filter text go to the server unchanged,
             // with no range check here. The response is parsed as a paginated list.
-            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).GetProductPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter));
+            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).GetProductPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter, cancellationTokenSource.Token));
             productCategoryEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
 
             return await _genericRepository.GetAsyncPaginatedList<ProductCategory>(request);
@@ -41,7 +41,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<ProductCategory>> AddProductCategory(ProductCategory model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).AddProductCategory(model, _settingsService.ActiveCompanySetting));
+            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).AddProductCategory(model, _settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             productCategoryEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
 
             // Expects the created category back as a single model.
@@ -53,7 +53,7 @@ namespace LorroTix.Services
             var cancellationTokenSource = new CancellationTokenSource();
             // The Id is sent both inside the body and as its own argument, and both are taken from
             // model.
-            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).EditProductCategory(model, model.Id, _settingsService.ActiveCompanySetting));
+            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).EditProductCategory(model, model.Id, _settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             productCategoryEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
 
             return await _genericRepository.PutAsync<ProductCategory>(request, ReturnType.Model);
@@ -62,7 +62,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<ProductCategory>> GetProductCategories()
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).GetProductCategories(_settingsService.ActiveCompanySetting));
+            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).GetProductCategories(_settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             productCategoryEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
 
             return await _genericRepository.GetAsyncList<ProductCategory>(request);
@@ -70,7 +70,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<ProductCategory>> DeleteProductCategory(int id)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).DeleteProductCategory(_settingsService.ActiveCompanySetting, id));
+            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).DeleteProductCategory(_settingsService.ActiveCompanySetting, id, cancellationTokenSource.Token));
             productCategoryEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
 
             return await _genericRepository.DeleteAsync<ProductCategory>(request);
@@ -83,7 +83,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<ProductCategory>> GetProductCategory(int id)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).GetProductCategory(_settingsService.ActiveCompanySetting, id));
+            var request = productCategoryEndPoint.RemoteRequestAsync(productCategoryEndPoint.api.GetApi(Priority.UserInitiated).GetProductCategory(_settingsService.ActiveCompanySetting, id, cancellationTokenSource.Token));
             productCategoryEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
 
             return await _genericRepository.GetAsyncList<ProductCategory>(request);

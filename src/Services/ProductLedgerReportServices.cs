@@ -34,7 +34,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
             // The parameters are sent as given, and nothing in them is checked here.
-            var request = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).ProductLedgerReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).ProductLedgerReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ReportEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
             var json = JsonConvert.SerializeObject(model);
             // The report rows come back as a list.
@@ -43,7 +43,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<ProductLedgerReportItem>> ProductLedgerReportPdf(ProductLedgerReportParams model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var request = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).ProductLedgerReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).ProductLedgerReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ReportEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
             var json = JsonConvert.SerializeObject(model);
             // The export response is read as a single model, not a list.
@@ -52,7 +52,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<ProductLedgerReportItem>> ProductLedgerReportExcel(ProductLedgerReportParams model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var request = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).ProductLedgerReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi(Priority.UserInitiated).ProductLedgerReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ReportEndPoint.runningTasks.Add(request.Id, cancellationTokenSource);
             var json = JsonConvert.SerializeObject(model);
             // Read as a single model, the same way as the PDF export.

@@ -15,6 +15,7 @@ using System.Linq;
 using System.Net.Http;
 using LorroTix.Extensions;
 using System.Collections.Generic;
+using ReturnType = LorroTix.Enumerations.ReturnType;
 
 namespace LorroTix.Services
 {
@@ -52,7 +53,7 @@ namespace LorroTix.Services
             // CancellationTokenSource is recorded in runningTasks under the request task's Id.
             // Local rows are keyed by CompanyIdSetting, which is a separate setting.
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncPaginatedList<Product>(task);
         }
@@ -60,7 +61,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Product>> AddProduct(Product model)
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).AddProduct(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).AddProduct(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             var reqJson = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<Product>(task, ReturnType.Model);
@@ -69,7 +70,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Product>> EditProduct(Product model)
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).EditProduct(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).EditProduct(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             var reqJson = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<Product>(task, ReturnType.Model);
@@ -78,7 +79,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Product>> GetProposedNumber()
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetJsonResultAsync<Product>(task);
         }
@@ -86,7 +87,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<string>> GetSeries()
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.PostAsync<string>(task, ReturnType.ModelList);
         }
@@ -94,7 +95,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Product>> GetProduct(Product model)
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProduct(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProduct(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsync<Product>(task);
         }
@@ -105,7 +106,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SalePrice>> GetProductsSalePrice(int Id, int currencyId, DateTime date, int? customerId)
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductSalePrice(Id, currencyId, date, customerId, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductSalePrice(Id, currencyId, date, customerId, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsync<SalePrice>(task);
         }
@@ -113,7 +114,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Product>> GetPackingsBarcode(Product model)
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetPackingsBarcode(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetPackingsBarcode(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Product>(task);
         }
@@ -121,7 +122,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<HSCode>> GetHSCode(string filter)
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetHSCode(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, true, filter));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetHSCode(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, true, filter, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<HSCode>(task);
         }
@@ -130,7 +131,7 @@ namespace LorroTix.Services
 
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).DeleteProduct(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).DeleteProduct(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.DeleteAsync<Product>(task);
         }
@@ -138,7 +139,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Product>> GetProductAssembly(Product model)
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductAssemblies(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductAssemblies(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsync<Product>(task);
         }
@@ -147,7 +148,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Product>> GetProductAssemblyExpense(Product model)
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductAssemblyExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductAssemblyExpense(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsync<Product>(task);
         }
@@ -160,14 +161,14 @@ namespace LorroTix.Services
         {
             var source = new CancellationTokenSource();
             var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductVariants(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting,
-                    _settingsService.BranchIdSetting, id, filter));
+                    _settingsService.BranchIdSetting, id, filter, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncPaginatedList<Product>(task);
         }
         public async Task<ResponseModel<CustomField>> GetCustomFields()
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductCustomFields(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductCustomFields(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<CustomField>(task);
         }
@@ -176,7 +177,7 @@ namespace LorroTix.Services
         {
             var source = new CancellationTokenSource();
             var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductDefault(_settingsService.ActiveCompanySetting,
-                _settingsService.BranchIdSetting));
+                _settingsService.BranchIdSetting, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Product>(task);
         }
@@ -184,14 +185,14 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Product>> GetProductsForInventory()
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductsForInventory(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductsForInventory(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Product>(task);
         }
         public async Task<ResponseModel<LastSellingPriceTuple>> GetProductLastSellingPrice(int? productid, int customerid)
         {
             var source = new CancellationTokenSource();
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductLastSellingPrice(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, productid, customerid));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductLastSellingPrice(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, productid, customerid, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsync<LastSellingPriceTuple>(task);
         }
@@ -202,7 +203,7 @@ namespace LorroTix.Services
         {
             var source = new CancellationTokenSource();
             var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).GetProductStock(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, productid,
-                warehouseid, batchid));
+                warehouseid, batchid, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsync<ProductStock>(task);
         }
@@ -210,7 +211,7 @@ namespace LorroTix.Services
         {
             var source = new CancellationTokenSource();
             var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).ValidateSerialNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, productid,
-                warehouseid, serialNumber));
+                warehouseid, serialNumber, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsync<SerialNumberResult>(task);
         }
@@ -220,7 +221,7 @@ namespace LorroTix.Services
             var source = new CancellationTokenSource();
             // Only filter.Start is sent to the Updated endpoint. Any other bound in the model has
             // no effect on the result.
-            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).Updated(filter.Start, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = productEndPoint.RemoteRequestAsync(productEndPoint.api.GetApi(Priority.UserInitiated).Updated(filter.Start, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, source.Token));
             productEndPoint.runningTasks.Add(task.Id, source);
             return await _genericRepository.GetAsyncList<Product>(task);
         }

@@ -42,7 +42,7 @@ namespace LorroTix.Services
             // Speculative ones. Page, page size, sort column, sort direction and filter go to the
             // server as given, and the page that comes back is parsed by the repository's
             // paginated reader.
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseOrderPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseOrderPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cts.Token));
 
             // The request task exists only once RemoteRequestAsync has returned, so its Id is
             // recorded here, paired with this call's own token source. Every method below follows
@@ -58,7 +58,7 @@ namespace LorroTix.Services
             var cts = new CancellationTokenSource();
 
             // The order is looked up by id within the active company and branch, not globally.
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -74,7 +74,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -86,7 +86,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -103,7 +103,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeletePurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeletePurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -119,7 +119,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddPurchaseOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddPurchaseOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -135,7 +135,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditPurchaseOrder(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditPurchaseOrder(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -150,7 +150,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApprovePurchaseOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApprovePurchaseOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -167,7 +167,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApprovePurchaseOrder(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApprovePurchaseOrder(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -184,7 +184,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).CreatePurchaseReceiptFromOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).CreatePurchaseReceiptFromOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -199,7 +199,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).CreatePurchaseInvoiceFromOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).CreatePurchaseInvoiceFromOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -214,7 +214,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -226,7 +226,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -237,7 +237,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsCancelledPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsCancelledPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -248,7 +248,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsCompletedPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsCompletedPurchaseOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -263,7 +263,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).RevisePurchaseOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseOrder = PurchaseOrderEndPoint.RemoteRequestAsync(PurchaseOrderEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).RevisePurchaseOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseOrderEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 

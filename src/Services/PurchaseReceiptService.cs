@@ -37,7 +37,7 @@ namespace LorroTix.Services
 
             // Paging, sort and filter arguments go to the server unchanged. UserInitiated puts the
             // request ahead of Fusillade's Background and Speculative queues.
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReceiptPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReceiptPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cts.Token));
 
             // The task Id is available only after RemoteRequestAsync returns, so registration
             // follows it, with a fresh token source for each call.
@@ -54,7 +54,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddPurchaseReceipt(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddPurchaseReceipt(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseReceipt.Id, cts);
 
@@ -70,7 +70,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeletePurchaseReceipt(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeletePurchaseReceipt(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseReceipt.Id, cts);
 
@@ -81,7 +81,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseReceipt.Id, cts);
 
@@ -95,7 +95,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseReceipt.Id, cts);
 
@@ -112,7 +112,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReceiptById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReceiptById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseReceipt.Id, cts);
 
@@ -126,7 +126,7 @@ namespace LorroTix.Services
 
             // model.Id is passed apart from the body to name the receipt being changed, so it must
             // belong to an existing receipt in the active company and branch.
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditPurchaseReceipt(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditPurchaseReceipt(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseReceipt.Id, cts);
 
@@ -142,7 +142,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApprovePurchaseReceipt(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApprovePurchaseReceipt(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseReceipt.Id, cts);
 
@@ -157,7 +157,7 @@ namespace LorroTix.Services
 
             // Same rule as EditPurchaseReceipt: model.Id names the receipt, and a null model
             // throws before anything is sent.
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApprovePurchaseReceipt(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApprovePurchaseReceipt(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseReceipt.Id, cts);
 
             var json = JsonConvert.SerializeObject(model);
@@ -173,7 +173,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).RevisePurchaseReceipt(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var requestPurchaseReceipt = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).RevisePurchaseReceipt(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseReceipt.Id, cts);
 
@@ -187,7 +187,7 @@ namespace LorroTix.Services
             var cts = new CancellationTokenSource();
 
             // The id goes with company and branch, and the response is read as a PurchaseInvoice.
-            var requestPurchaseInvoice = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).CreatePurchaseInvoiceFromInvoice(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseInvoice = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).CreatePurchaseInvoiceFromInvoice(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseInvoice.Id, cts);
 
@@ -202,7 +202,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingPurchaseReceipt(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingPurchaseReceipt(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -214,7 +214,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedPurchaseReceipt(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedPurchaseReceipt(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -228,7 +228,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidPurchaseReceipt(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var requestPurchaseOrder = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidPurchaseReceipt(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 
@@ -243,7 +243,7 @@ namespace LorroTix.Services
         {
             var cts = new CancellationTokenSource();
 
-            var requestPurchaseOrder = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReceiptPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var requestPurchaseOrder = PurchaseReceiptEndPoint.RemoteRequestAsync(PurchaseReceiptEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReceiptPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
 
             PurchaseReceiptEndPoint.runningTasks.Add(requestPurchaseOrder.Id, cts);
 

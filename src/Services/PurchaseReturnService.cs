@@ -8,11 +8,9 @@ using LorroTix.Enumerations;
 using LorroTix.Models;
 using LorroTix.SQLLIteDB;
 using LorroTix.SQLLIteDB.Entity;
-using LorroTix.ViewModels;
 using Newtonsoft.Json;
 using LorroTix.Services.Interface;
 using SQLite;
-using Xamarin.Forms;
 
 namespace LorroTix.Services
 {
@@ -56,7 +54,7 @@ namespace LorroTix.Services
             var ctok = new CancellationTokenSource();
             // Page, size, sort and filter go to the server unchanged. The result is parsed as a
             // paginated list.
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReturnPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReturnPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.GetAsyncPaginatedList<PurchaseReturn>(task);
         }
@@ -71,7 +69,7 @@ namespace LorroTix.Services
             var ctok = new CancellationTokenSource();
             // This only creates the return. Approval is a separate call:
             // AddAndApprovePurchaseReturn, or MarkAsApprovedPurchaseReturn afterwards.
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddPurchaseReturn(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddPurchaseReturn(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             var data = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<PurchaseReturn>(task, ReturnType.Model);
@@ -82,7 +80,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<PurchaseReturn>> DeletePurchaseReturns(int id)
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeletePurchaseReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeletePurchaseReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.DeleteAsync<PurchaseReturn>(task);
         }
@@ -97,7 +95,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<PurchaseReturn>> GetProposedNumber()
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.GetJsonResultAsync<PurchaseReturn>(task);
         }
@@ -105,7 +103,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<string>> GetSeries()
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             // This is a read, but the response goes through PostAsync with ReturnType.ModelList,
             // so the series arrive in ModelList rather than Model.
@@ -118,7 +116,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<PurchaseReturn>> GetPurchaseReturnById(PurchaseReturn model)
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReturnById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReturnById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.GetAsync<PurchaseReturn>(task);
         }
@@ -133,7 +131,7 @@ namespace LorroTix.Services
         {
             var ctok = new CancellationTokenSource();
             var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditPurchaseReturn(model, model.Id,
-                _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             var data = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<PurchaseReturn>(task, ReturnType.Model);
@@ -149,7 +147,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<PurchaseReturn>> AddAndApprovePurchaseReturn(PurchaseReturn model, bool allowOutOfStock = false)
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApprovePurchaseReturn(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApprovePurchaseReturn(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             var data = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<PurchaseReturn>(task, ReturnType.Model);
@@ -162,7 +160,7 @@ namespace LorroTix.Services
         {
             var ctok = new CancellationTokenSource();
             var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApprovePurchaseReturn(model, model.Id, allowOutOfStock,
-                _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             var data = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<PurchaseReturn>(task, ReturnType.Model);
@@ -174,7 +172,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<PurchaseReturn>> RevisePurchaseReturn(PurchaseReturn model, bool allowOutOfStock = false)
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).RevisePurchaseReturn(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).RevisePurchaseReturn(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             var data = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<PurchaseReturn>(task, ReturnType.Model);
@@ -186,7 +184,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Object>> MarkAsPendingPurchaseReturn(int id)
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingPurchaseReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingPurchaseReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.PatchAsync<Object>(task);
         }
@@ -194,7 +192,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Object>> MarkAsApprovedPurchaseReturn(int id, bool allowOutOfStock = false)
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedPurchaseReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, allowOutOfStock));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedPurchaseReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, allowOutOfStock, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.PatchAsync<Object>(task);
         }
@@ -202,7 +200,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Object>> MarkAsVoidPurchaseReturn(int id)
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidPurchaseReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidPurchaseReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.PatchAsync<Object>(task);
         }
@@ -214,7 +212,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Object>> GetPurchaseReturnPdf(PurchaseReturn model)
         {
             var ctok = new CancellationTokenSource();
-            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReturnPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = PurchaseReturnEndPoint.RemoteRequestAsync(PurchaseReturnEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPurchaseReturnPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, ctok.Token));
             PurchaseReturnEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.GetAsync<Object>(task);
         }

@@ -43,7 +43,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<UserProfile>> GetCurrentLoggedInUser()
         {
             var ctok = new CancellationTokenSource();
-            var task = _referralProgramEndPoint.RemoteRequestAsync(_referralProgramEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCurrentLoggedInUser());
+            var task = _referralProgramEndPoint.RemoteRequestAsync(_referralProgramEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCurrentLoggedInUser(ctok.Token));
             _referralProgramEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.PostAsync<UserProfile>(task, ReturnType.Model);
         }
@@ -51,7 +51,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<ReferralProgram>> GetCurrentPointsInfo()
         {
             var ctok = new CancellationTokenSource();
-            var task = _referralProgramEndPoint.RemoteRequestAsync(_referralProgramEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCurrentPointsInfo());
+            var task = _referralProgramEndPoint.RemoteRequestAsync(_referralProgramEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCurrentPointsInfo(ctok.Token));
             _referralProgramEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.GetAsync<ReferralProgram>(task);
         }
@@ -63,7 +63,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<PointHistoryResult>> GetPointsLogs(int? page = 1, int size = 10, string filter = null, string orderBy = "CreatedOn", bool ascending = false)
         {
             var ctok = new CancellationTokenSource();
-            var task = _referralProgramEndPoint.RemoteRequestAsync(_referralProgramEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPointsLogs(page, size, orderBy, filter, ascending));
+            var task = _referralProgramEndPoint.RemoteRequestAsync(_referralProgramEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetPointsLogs(page, size, orderBy, filter, ascending, ctok.Token));
             _referralProgramEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.PostAsync<PointHistoryResult>(task, ReturnType.Model);
         }

@@ -10,11 +10,11 @@ using LorroTix.Enumerations;
 using LorroTix.Models;
 using LorroTix.SQLLIteDB;
 using LorroTix.SQLLIteDB.Entity;
-using LorroTix.ViewModels;
 using Newtonsoft.Json;
 using LorroTix.Services.Interface;
 using SQLite;
 using Xamarin.Forms;
+using Region = LorroTix.SQLLIteDB.Entity.Region;
 
 namespace LorroTix.Services
 {
@@ -55,7 +55,7 @@ namespace LorroTix.Services
             var ctok = new CancellationTokenSource();
             // Fetches for ActiveCompanySetting. Local reads filter on CompanyIdSetting, and Pull
             // stamps model.CompanyId. Pulled rows only show up when all three match.
-            var task = regionEndPoint.RemoteRequestAsync(regionEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetRegions(_settingsService.ActiveCompanySetting));
+            var task = regionEndPoint.RemoteRequestAsync(regionEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetRegions(_settingsService.ActiveCompanySetting, ctok.Token));
             regionEndPoint.runningTasks.Add(task.Id, ctok);
             return await _genericRepository.GetAsyncList<Regions>(task);
         }

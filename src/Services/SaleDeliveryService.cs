@@ -36,7 +36,7 @@ namespace LorroTix.Services
             // in Fusillade's queue for user-driven requests rather than background ones.
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSaleDeliveryPaginated
-                (page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+                (page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             // The paging, ordering and filter values are passed to the backend exactly as given.
             // This method neither checks nor adjusts them.
@@ -47,7 +47,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddSaleDelivery
-                (model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             // ReturnType.Model makes the repository read the response as one SaleDelivery, not a
             // list.
@@ -59,7 +59,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteSaleDelivery
-                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.DeleteAsync<SaleDelivery>(task);
         }
@@ -72,7 +72,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                              (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber
-                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var result = await _genericRepository.GetJsonResultAsync<SaleDelivery>(task);
             return result;
@@ -86,7 +86,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                              (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries
-                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var result = await _genericRepository.PostAsync<string>(task, Enumerations.ReturnType.ModelList);
             return result;
@@ -100,7 +100,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSaleDeliveryById
-                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var result = await _genericRepository.GetAsync<SaleDelivery>(task);
             return result;
@@ -112,7 +112,7 @@ namespace LorroTix.Services
             // two in agreement.
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                              (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditSaleDelivery
-                (model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var result = await _genericRepository.PutAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
             return result;
@@ -126,7 +126,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApproveSaleDelivery
-                (model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
             var result = await _genericRepository.PostAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
@@ -142,7 +142,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApproveSaleDelivery
-                (model, allowOutOfStock, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, allowOutOfStock, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
             var result = await _genericRepository.PutAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
@@ -157,7 +157,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).ReviseSaleDelivery
-                (model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
             var result = await _genericRepository.PutAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
@@ -171,7 +171,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                              (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).CreateSaleInvoiceFromInvoice
-                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PostAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
         }
@@ -188,7 +188,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingSaleDelivery
-                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<object>(task);
         }
@@ -201,7 +201,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleDeliveryEndPoint.RemoteRequestAsync
                                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidSaleDelivery
-                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<object>(task);
         }

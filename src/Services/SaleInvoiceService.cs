@@ -33,7 +33,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSaleInvoicePaginated
-                (page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+                (page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             // Page, size, ordering and filter are passed through unchecked. An empty or null
             // filter reaches the backend as given.
@@ -44,7 +44,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddSaleInvoice
-                (model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
             // The created invoice is read back as a single model, so the caller gets the values as
@@ -58,7 +58,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteSaleInvoice
-                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.DeleteAsync<SaleInvoice>(task);
         }
@@ -67,7 +67,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                              (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber
-                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             // The proposed number arrives inside a SaleInvoice read by GetJsonResultAsync, not as
             // a bare value.
@@ -79,7 +79,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                              (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries
-                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             // Read as a list of strings through PostAsync with ReturnType.ModelList.
             var result = await _genericRepository.PostAsync<string>(task, Enumerations.ReturnType.ModelList);
@@ -93,7 +93,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSaleInvoiceById
-                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var result = await _genericRepository.GetAsync<SaleInvoice>(task);
             return result;
@@ -105,7 +105,7 @@ namespace LorroTix.Services
             // always name the same invoice.
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                              (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditSaleInvoice
-                (model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
             var result = await _genericRepository.PutAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
@@ -120,7 +120,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApproveSaleInvoice
-                (model, allowOutOfStock, allowCreditLimit, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, allowOutOfStock, allowCreditLimit, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
             var result = await _genericRepository.PostAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
@@ -135,7 +135,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApproveSaleInvoice
-                (model, allowOutOfStock, allowCreditLimit, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, allowOutOfStock, allowCreditLimit, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
             var result = await _genericRepository.PutAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
@@ -150,7 +150,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).ReviseSaleInvoice
-                (model, allowOutOfStock, allowCreditLimit, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                (model, allowOutOfStock, allowCreditLimit, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
             var result = await _genericRepository.PutAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
@@ -170,7 +170,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingSaleInvoice
-                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<object>(task);
         }
@@ -183,7 +183,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedSaleInvoice
-                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, allowOutOfStock, allowCreditLimit));
+                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, allowOutOfStock, allowCreditLimit, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<SaleInvoice>(task);
         }
@@ -195,7 +195,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsSentSaleInvoice
-                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<SaleInvoice>(task);
         }
@@ -204,7 +204,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidSaleInvoice
-                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                                (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<object>(task);
         }
@@ -222,7 +222,7 @@ namespace LorroTix.Services
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSaleInvoicePdf
                                 (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting,
-                                model.Id, false, false, PageSize.A4));
+                                model.Id, false, false, PageSize.A4, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsync<object>(task);
         }
@@ -234,7 +234,7 @@ namespace LorroTix.Services
             var cts = new System.Threading.CancellationTokenSource();
             var task = SaleInvoiceEndPoint.RemoteRequestAsync
                              (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).CreateSalesReturnFromInvoice
-                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                             (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PostAsync<SaleReturn>(task, Enumerations.ReturnType.Model);
         }

@@ -38,7 +38,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleOrderReportItem>> SaleOrderReport(SaleOrderReportParams model)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi().SaleOrderReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi().SaleOrderReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             ReportEndPoint.runningTasks.Add(result.Id, cancelToken);
             var json = JsonConvert.SerializeObject(model);
 
@@ -50,7 +50,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleOrderReportItem>> SaleOrderReportPdf(SaleOrderReportParams model)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi().SaleOrderReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi().SaleOrderReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             ReportEndPoint.runningTasks.Add(result.Id, cancelToken);
             var json = JsonConvert.SerializeObject(model);
 
@@ -61,7 +61,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleOrderReportItem>> SaleOrderReportExcel(SaleOrderReportParams model)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi().SaleOrderReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = ReportEndPoint.RemoteRequestAsync(ReportEndPoint.api.GetApi().SaleOrderReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             ReportEndPoint.runningTasks.Add(result.Id, cancelToken);
             var json = JsonConvert.SerializeObject(model);
 

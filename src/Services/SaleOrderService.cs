@@ -39,7 +39,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleOrder>> GetAllSaleOrder(int page, int pageSize, string orderBy, bool ascsorting, string filter)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetSaleOrderPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetSaleOrderPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cancelToken.Token));
              SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.GetAsyncPaginatedList<SaleOrder>(result);
         }
@@ -47,7 +47,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleOrder>> GetSaleOrder(int id)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.GetAsync<SaleOrder>(result);
         }
@@ -55,7 +55,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleOrder>> GetProposedNumber()
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             // The proposed number is read through the JSON result path rather than as a plain
             // model.
@@ -65,7 +65,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<string>> GetSeries()
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             // The series come back as a list of strings.
             return await _genericRepository.PostAsync<string>(result, ReturnType.ModelList);
@@ -74,7 +74,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleOrder>> DeleteSaleOrders(int id)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().DeleteSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().DeleteSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.DeleteAsync<SaleOrder>(result);
         }
@@ -85,7 +85,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleOrder>> AddSaleOrder(SaleOrder model)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().AddSaleOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().AddSaleOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<SaleOrder>(result, ReturnType.Model);
@@ -96,7 +96,7 @@ namespace LorroTix.Services
             var cancelToken = new CancellationTokenSource();
             // The route id is taken from model.Id, so the model must carry the Id of the existing
             // order being edited.
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().EditSaleOrder(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().EditSaleOrder(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.PutAsync<SaleOrder>(result, ReturnType.Model);
         }
@@ -108,7 +108,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleOrder>> AddAndApproveSaleOrder(SaleOrder model)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().AddAndApproveSaleOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().AddAndApproveSaleOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<SaleOrder>(result, ReturnType.Model);
@@ -118,7 +118,7 @@ namespace LorroTix.Services
         {
             var cancelToken = new CancellationTokenSource();
             // As with EditSaleOrder, the target order is identified by model.Id.
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().UpdateAndApproveSaleOrder(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().UpdateAndApproveSaleOrder(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<SaleOrder>(result, ReturnType.Model);
@@ -129,7 +129,7 @@ namespace LorroTix.Services
             var cancelToken = new CancellationTokenSource();
             // Unlike edit and update-and-approve, no separate id is passed; the order is
             // identified only by what the model carries.
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().ReviseSaleOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().ReviseSaleOrder(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<SaleOrder>(result, ReturnType.Model);
@@ -142,7 +142,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsPendingSaleOrder(int id)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().MarkAsPendingSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().MarkAsPendingSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.PatchAsync<object>(result);
         }
@@ -150,7 +150,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsApprovedSaleOrder(int id)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().MarkAsApprovedSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().MarkAsApprovedSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.PatchAsync<object>(result);
         }
@@ -158,7 +158,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsCancelledSaleOrder(int id)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().MarkAsCancelledSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().MarkAsCancelledSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.PatchAsync<object>(result);
         }
@@ -166,7 +166,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsCompletedSaleOrder(int id)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().MarkAsCompletedSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().MarkAsCompletedSaleOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.PatchAsync<object>(result);
         }
@@ -178,7 +178,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleDelivery>> CreateSalesDeliveryFromOrder(int id)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().CreateSalesDeliveryFromOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().CreateSalesDeliveryFromOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.PostAsync<SaleDelivery>(result, ReturnType.Model);
         }
@@ -189,7 +189,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SaleInvoice>> CreateSalesInvoiceFromOrder(int id)
         {
             var cancelToken = new CancellationTokenSource();
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().CreateSalesInvoiceFromOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().CreateSalesInvoiceFromOrder(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.PostAsync<SaleInvoice>(result, ReturnType.Model);
         }
@@ -199,7 +199,7 @@ namespace LorroTix.Services
             var cancelToken = new CancellationTokenSource();
             // Only model.Id is sent, so model must be non-null and its other fields play no part.
             // The reply is read untyped as object.
-            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetSaleOrderPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var result = SaleOrderEndPoint.RemoteRequestAsync(SaleOrderEndPoint.api.GetApi().GetSaleOrderPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cancelToken.Token));
             SaleOrderEndPoint.runningTasks.Add(result.Id, cancelToken);
             return await _genericRepository.GetAsync<object>(result);
         }

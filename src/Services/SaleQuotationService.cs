@@ -47,7 +47,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .GetSaleQuotationPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+                .GetSaleQuotationPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cts.Token));
             // The task is registered before it is awaited, so it is tracked while the request is
             // still in flight.
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
@@ -60,7 +60,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .GetSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .GetSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.GetAsync<SaleQuotation>(SaleQuotationTask);
         }
@@ -75,7 +75,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                .GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.GetJsonResultAsync<SaleQuotation>(SaleQuotationTask);
         }
@@ -92,7 +92,7 @@ namespace LorroTix.Services
                 .GetApi(Priority.UserInitiated)
                 .GetSeries(
                     _settingsService.ActiveCompanySetting,
-                    _settingsService.BranchIdSetting
+                    _settingsService.BranchIdSetting, cts.Token
                 ));
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PostAsync<string>(SaleQuotationTask, ReturnType.ModelList);
@@ -108,7 +108,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .DeleteSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .DeleteSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.DeleteAsync<SaleQuotation>(SaleQuotationTask);
@@ -120,7 +120,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .AddSaleQuotation(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                .AddSaleQuotation(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PostAsync<SaleQuotation>(SaleQuotationTask, ReturnType.Model);
@@ -136,7 +136,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .EditSaleQuotation(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                .EditSaleQuotation(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PutAsync<SaleQuotation>(SaleQuotationTask, ReturnType.Model);
@@ -152,7 +152,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .AddAndApproveSaleQuotation(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                .AddAndApproveSaleQuotation(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             var obj = JsonConvert.SerializeObject(model);
@@ -169,7 +169,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .UpdateAndApproveSaleQuotation(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                .UpdateAndApproveSaleQuotation(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             var obj = JsonConvert.SerializeObject(model);
@@ -186,7 +186,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .ReviseSaleQuotation(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+                .ReviseSaleQuotation(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
 
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             var obj = JsonConvert.SerializeObject(model);
@@ -203,7 +203,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .MarkAsPendingSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .MarkAsPendingSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PatchAsync<object>(SaleQuotationTask);
         }
@@ -214,7 +214,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .MarkAsApprovedSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .MarkAsApprovedSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PatchAsync<object>(SaleQuotationTask);
         }
@@ -225,7 +225,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .MarkAsVoidSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .MarkAsVoidSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PatchAsync<object>(SaleQuotationTask);
         }
@@ -236,7 +236,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .MarkAsDeclinedSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .MarkAsDeclinedSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PatchAsync<object>(SaleQuotationTask);
         }
@@ -247,7 +247,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .MarkAsAcceptedSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .MarkAsAcceptedSaleQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PatchAsync<object>(SaleQuotationTask);
         }
@@ -262,7 +262,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .GetSaleQuotationPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+                .GetSaleQuotationPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.GetAsync<object>(SaleQuotationTask);
         }
@@ -277,7 +277,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .CreateSalesOrderFromQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .CreateSalesOrderFromQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PostAsync<SaleOrder>(SaleQuotationTask, ReturnType.Model);
@@ -292,7 +292,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .CreateSalesInvoiceFromQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .CreateSalesInvoiceFromQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PostAsync<SaleInvoice>(SaleQuotationTask, ReturnType.Model);
@@ -307,7 +307,7 @@ namespace LorroTix.Services
             var SaleQuotationTask = SaleQuotationEndPoint.RemoteRequestAsync(SaleQuotationEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-                .CreateSalesDeliveryFromQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+                .CreateSalesDeliveryFromQuotation(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
 
             SaleQuotationEndPoint.runningTasks.Add(SaleQuotationTask.Id, cts);
             return await _genericRepository.PostAsync<SaleDelivery>(SaleQuotationTask, ReturnType.Model);

@@ -40,7 +40,7 @@ namespace LorroTix.Services
             var ReportTask = ReportEndPoint.RemoteRequestAsync(ReportEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-               .SaleReturnReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+               .SaleReturnReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             ReportEndPoint.runningTasks.Add(ReportTask.Id, cts);
             var obj = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<SaleReturnReportItem>(ReportTask, ReturnType.ModelList);
@@ -56,7 +56,7 @@ namespace LorroTix.Services
             var ReportTask = ReportEndPoint.RemoteRequestAsync(ReportEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-               .SaleReturnReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+               .SaleReturnReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             ReportEndPoint.runningTasks.Add(ReportTask.Id, cts);
             var obj = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<SaleReturnReportItem>(ReportTask, ReturnType.Model);
@@ -72,7 +72,7 @@ namespace LorroTix.Services
             var ReportTask = ReportEndPoint.RemoteRequestAsync(ReportEndPoint
                 .api
                 .GetApi(Priority.UserInitiated)
-               .SaleReturnReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+               .SaleReturnReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             ReportEndPoint.runningTasks.Add(ReportTask.Id, cts);
             var obj = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<SaleReturnReportItem>(ReportTask, ReturnType.Model);

@@ -48,7 +48,7 @@ namespace LorroTix.Services
 
             // The request is started here and only awaited inside the repository call, so it is
             // already registered in runningTasks by then.
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetSaleReturnPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetSaleReturnPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncPaginatedList<SaleReturn>(task);
         }
@@ -61,7 +61,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).AddSaleReturn(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).AddSaleReturn(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             var json = JsonConvert.SerializeObject(model);
@@ -75,7 +75,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).DeleteSaleReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).DeleteSaleReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.DeleteAsync<SaleReturn>(task);
         }
@@ -86,7 +86,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.GetJsonResultAsync<SaleReturn>(task);
         }
@@ -100,7 +100,7 @@ namespace LorroTix.Services
 
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.PostAsync<string>(task, ReturnType.ModelList);
         }
@@ -113,7 +113,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetSaleReturnById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetSaleReturnById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.GetAsync<SaleReturn>(task);
         }
@@ -126,7 +126,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).EditSaleReturn(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).EditSaleReturn(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
 
@@ -140,7 +140,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).AddAndApproveSaleReturn(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).AddAndApproveSaleReturn(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             var json = JsonConvert.SerializeObject(model);
@@ -153,7 +153,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).UpdateAndApproveSaleReturn(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).UpdateAndApproveSaleReturn(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
 
@@ -168,7 +168,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).ReviseSaleReturn(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).ReviseSaleReturn(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             var json = JsonConvert.SerializeObject(model);
@@ -183,7 +183,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).MarkAsPendingSaleReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).MarkAsPendingSaleReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.PatchAsync<object>(task);
         }
@@ -191,7 +191,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).MarkAsApprovedSaleReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).MarkAsApprovedSaleReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.PatchAsync<object>(task);
         }
@@ -199,7 +199,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).MarkAsVoidSaleReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).MarkAsVoidSaleReturn(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.PatchAsync<object>(task);
         }
@@ -212,7 +212,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetSaleReturnPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = SaleReturnEndPoint.RemoteRequestAsync<HttpResponseMessage>((SaleReturnEndPoint.api.GetApi()).GetSaleReturnPdf(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cancellationTokenSource.Token));
             SaleReturnEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
 
             return await _genericRepository.GetAsync<object>(task);

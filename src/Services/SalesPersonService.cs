@@ -45,7 +45,7 @@ namespace LorroTix.Services
 
             // Unlike the salesman endpoint, only the active company is sent, with no branch, so
             // the list covers every branch of the company.
-            var task = salesPersonEndPoint.RemoteRequestAsync<HttpResponseMessage>((salesPersonEndPoint.api.GetApi()).GetSalesPerson(_settingsService.ActiveCompanySetting));
+            var task = salesPersonEndPoint.RemoteRequestAsync<HttpResponseMessage>((salesPersonEndPoint.api.GetApi()).GetSalesPerson(_settingsService.ActiveCompanySetting, cancellationTokenSource.Token));
             salesPersonEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<SalesPerson>(task);
         }

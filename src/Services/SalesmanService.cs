@@ -42,7 +42,7 @@ namespace LorroTix.Services
         {
             var cancellationTokenSource = new CancellationTokenSource();
 
-            var task = salesmanEndPoint.RemoteRequestAsync<HttpResponseMessage>((salesmanEndPoint.api.GetApi()).GetSalesman(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = salesmanEndPoint.RemoteRequestAsync<HttpResponseMessage>((salesmanEndPoint.api.GetApi()).GetSalesman(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cancellationTokenSource.Token));
             salesmanEndPoint.runningTasks.Add(task.Id, cancellationTokenSource);
             return await _genericRepository.GetAsyncList<Salesman>(task);
         }

@@ -39,7 +39,7 @@ namespace LorroTix.Services
             var tokenSource = new CancellationTokenSource();
             // Fusillade's UserInitiated priority puts these calls ahead of background and
             // speculative requests.
-            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).GetStockMovementPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting,filter));
+            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).GetStockMovementPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting,filter, null, tokenSource.Token));
             // The token source is stored under the request task's Id in the endpoint's running
             // task list.
             stockMovementEndPoint.runningTasks.Add(task.Id, tokenSource);
@@ -48,14 +48,14 @@ namespace LorroTix.Services
         public async Task<ResponseModel<StockMovement>> GetStockMovement(int id)
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).GetStockMovement(_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting,id));
+            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).GetStockMovement(_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting,id, tokenSource.Token));
             stockMovementEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.GetAsync<StockMovement>(task);
         }
         public async Task<ResponseModel<StockMovement>> GetProposedNumber()
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
             stockMovementEndPoint.runningTasks.Add(task.Id, tokenSource);
             // The proposed number comes back as a StockMovement model, read through the JSON
             // result path rather than GetAsync.
@@ -64,7 +64,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<StockMovement>> AddStockMovement(StockMovement model)
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).AddStockMovement(model, _settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting));
+            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).AddStockMovement(model, _settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting, tokenSource.Token));
             stockMovementEndPoint.runningTasks.Add(task.Id, tokenSource);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<StockMovement>(task, ReturnType.Model);
@@ -73,14 +73,14 @@ namespace LorroTix.Services
         {
             var tokenSource = new CancellationTokenSource();
             // model.Id is sent both as the route id and inside the request body.
-            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).EditStockMovement(model,model.Id, _settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting));
+            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).EditStockMovement(model,model.Id, _settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting, tokenSource.Token));
             stockMovementEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.PutAsync<StockMovement>(task, ReturnType.Model);
         }
         public async Task<ResponseModel<StockMovement>> DeleteStockMovement(int id)
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).DeleteStockMovement(_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting, id));
+            Task<HttpResponseMessage> task = stockMovementEndPoint.RemoteRequestAsync(stockMovementEndPoint.api.GetApi(Priority.UserInitiated).DeleteStockMovement(_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting, id, tokenSource.Token));
             stockMovementEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.DeleteAsync<StockMovement>(task);
         }

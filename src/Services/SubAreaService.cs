@@ -37,7 +37,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<SubArea>> GetAllSubAreaAPI()
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = subAreaEndPoint.RemoteRequestAsync(subAreaEndPoint.api.GetApi(Priority.UserInitiated).GetSubAreas(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            Task<HttpResponseMessage> task = subAreaEndPoint.RemoteRequestAsync(subAreaEndPoint.api.GetApi(Priority.UserInitiated).GetSubAreas(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
             subAreaEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.GetAsyncList<SubArea>(task);
         }

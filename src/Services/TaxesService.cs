@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Tax = LorroTix.Models.Tax;
+using ReturnType = LorroTix.Enumerations.ReturnType;
 
 namespace LorroTix.Services
 {
@@ -46,14 +47,14 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Tax>> GetAllTaxesPaginated(int page, int pageSize, string orderBy, bool ascsorting, string filter)
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).GetTaxesPaginated(page, pageSize,  orderBy, ascsorting, _settingsService.ActiveCompanySetting,filter));
+            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).GetTaxesPaginated(page, pageSize,  orderBy, ascsorting, _settingsService.ActiveCompanySetting,filter, tokenSource.Token));
             taxesEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.GetAsyncPaginatedList<Tax>(task);
         }
         public async Task<ResponseModel<Tax>> GetTaxesInForSaleAPI()
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).GetTaxesInForSale(_settingsService.ActiveCompanySetting));
+            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).GetTaxesInForSale(_settingsService.ActiveCompanySetting, tokenSource.Token));
             taxesEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.GetAsyncList<Tax>(task);
         }
@@ -284,14 +285,14 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Tax>> GetTaxesOutForPurchaseAPI()
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).GetTaxesOutForPurchase(_settingsService.ActiveCompanySetting));
+            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).GetTaxesOutForPurchase(_settingsService.ActiveCompanySetting, tokenSource.Token));
             taxesEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.GetAsyncList<Tax>(task);
         }
         public async Task<ResponseModel<Tax>> GetTaxes(int id)
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).GetTax(_settingsService.ActiveCompanySetting,id));
+            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).GetTax(_settingsService.ActiveCompanySetting,id, tokenSource.Token));
             taxesEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.GetAsync<Tax>(task);
         }
@@ -299,7 +300,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Tax>> DeleteTaxes(int id)
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).DeleteTax(_settingsService.ActiveCompanySetting,id));
+            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).DeleteTax(_settingsService.ActiveCompanySetting,id, tokenSource.Token));
             taxesEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.DeleteAsync<Tax>(task);
         }
@@ -309,7 +310,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Tax>> AddTax(AddTaxModel model)
         {
             var tokenSource = new CancellationTokenSource();
-            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).AddTax(model, _settingsService.ActiveCompanySetting));
+            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).AddTax(model, _settingsService.ActiveCompanySetting, tokenSource.Token));
             taxesEndPoint.runningTasks.Add(task.Id, tokenSource);
             var json = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<Tax>(task, ReturnType.Model);
@@ -318,7 +319,7 @@ namespace LorroTix.Services
         {
             var tokenSource = new CancellationTokenSource();
             // model.Id is sent both as the route id and inside the request body.
-            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).EditTax(model,model.Id, _settingsService.ActiveCompanySetting));
+            Task<HttpResponseMessage> task = taxesEndPoint.RemoteRequestAsync(taxesEndPoint.api.GetApi(Priority.UserInitiated).EditTax(model,model.Id, _settingsService.ActiveCompanySetting, tokenSource.Token));
             taxesEndPoint.runningTasks.Add(task.Id, tokenSource);
             return await _genericRepository.PutAsync<Tax>(task, ReturnType.Model);
         }

@@ -45,7 +45,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<Models.Territory>> GetAllTerritoriesAPI()
         {
             var cts = new CancellationTokenSource();
-            var task = territoryEndPoint.RemoteRequestAsync(territoryEndPoint.api.GetApi().GetTerritories(_settingsService.ActiveCompanySetting));
+            var task = territoryEndPoint.RemoteRequestAsync(territoryEndPoint.api.GetApi().GetTerritories(_settingsService.ActiveCompanySetting, cts.Token));
             territoryEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsyncList<Models.Territory>(task);
         }

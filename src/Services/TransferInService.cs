@@ -38,7 +38,7 @@ namespace LorroTix.Services
             // Every method creates its own token source and registers it in runningTasks under the
             // request task's Id before awaiting the result.
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().DeleteTransferIns(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, Id));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().DeleteTransferIns(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, Id, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.DeleteAsync<TransferIn>(task);
         }
@@ -51,7 +51,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferIn>> GetAllTransferIns(int page, int PageSize, string orderBy, bool ascsorting, string filter)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetTransferInsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetTransferInsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsyncPaginatedList<Models.TransferIn>(task);
         }
@@ -59,7 +59,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferIn>> GetProposedNumber()
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             // Read as a JSON result into a TransferIn, unlike the other single reads, which use
             // GetAsync.
@@ -73,7 +73,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<string>> GetSeries()
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PostAsync<string>(task, ReturnType.ModelList);
         }
@@ -81,7 +81,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferIn>> AddTransferIn(TransferIn model)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().AddTransferIns(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().AddTransferIns(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PostAsync<Models.TransferIn>(task, ReturnType.Model);
         }
@@ -93,7 +93,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferIn>> EditTransferIn(TransferIn model)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().EditTransferIns(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().EditTransferIns(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PutAsync<Models.TransferIn>(task, ReturnType.Model);
         }
@@ -104,7 +104,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferIn>> GetTransferIn(TransferIn model)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetTransferIns(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetTransferIns(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsync<Models.TransferIn>(task);
         }
@@ -116,7 +116,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferIn>> AddAndApproveTransferIn(TransferIn model, bool allowOutOfStock = false)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().AddAndApproveTransferIns(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().AddAndApproveTransferIns(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             var jsonStr = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<Models.TransferIn>(task, ReturnType.Model);
@@ -125,7 +125,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferIn>> UpdateAndApproveTransferIn(TransferIn model, bool allowOutOfStock = false)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().UpdateAndApproveTransferIns(model, allowOutOfStock, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().UpdateAndApproveTransferIns(model, allowOutOfStock, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             var jsonStr = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<Models.TransferIn>(task, ReturnType.Model);
@@ -138,7 +138,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferIn>> ReviseTransferIn(TransferIn model, bool allowOutOfStock = false)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().ReviseTransferIns(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().ReviseTransferIns(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             var jsonStr = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<Models.TransferIn>(task, ReturnType.Model);
@@ -150,7 +150,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsPendingTransferIn(int id)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().MarkAsPendingTransferIns(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().MarkAsPendingTransferIns(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<object>(task);
         }
@@ -158,7 +158,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsVoidTransferIn(int id)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().MarkAsVoidTransferIns(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().MarkAsVoidTransferIns(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<object>(task);
         }
@@ -170,7 +170,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> GetTransferOut(string filter, int? fromId, int? toId)
         {
             var cts = new CancellationTokenSource();
-            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetTransferOutFilter(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, fromId, toId));
+            var task = TransferInEndPoint.RemoteRequestAsync(TransferInEndPoint.api.GetApi().GetTransferOutFilter(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, fromId, toId, cts.Token));
             TransferInEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsyncList<Models.TransferOut>(task);
         }
@@ -181,7 +181,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> GetTransferOut(int id)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetTransferOut(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetTransferOut(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsync<Models.TransferOut>(task);
         }

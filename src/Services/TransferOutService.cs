@@ -32,7 +32,7 @@ namespace LorroTix.Services
             // Every method creates its own token source and registers it in runningTasks under the
             // request task's Id before awaiting the result.
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().DeleteTransferOuts(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, Id));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().DeleteTransferOuts(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, Id, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.DeleteAsync<TransferOut>(task);
         }
@@ -45,7 +45,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> GetAllTransferOuts(int page, int PageSize, string orderBy, bool ascsorting, string filter)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetTransferOutPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetTransferOutPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsyncPaginatedList<Models.TransferOut>(task);
         }
@@ -53,7 +53,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> GetProposedNumber()
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             // Read as a JSON result into a TransferOut, unlike GetTransferOut, which uses
             // GetAsync.
@@ -67,7 +67,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<string>> GetSeries()
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PostAsync<string>(task, ReturnType.ModelList);
         }
@@ -75,7 +75,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> AddTransferOut(TransferOut model)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().AddTransferOut(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().AddTransferOut(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PostAsync<Models.TransferOut>(task, ReturnType.Model);
         }
@@ -87,7 +87,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> EditTransferOut(TransferOut model)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().EditTransferOut(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().EditTransferOut(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PutAsync<Models.TransferOut>(task, ReturnType.Model);
         }
@@ -98,7 +98,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> GetTransferOut(TransferOut model)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetTransferOut(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().GetTransferOut(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.GetAsync<Models.TransferOut>(task);
         }
@@ -110,7 +110,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> AddAndApproveTransferOut(TransferOut model, bool allowOutOfStock = false)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().AddAndApproveTransferOut(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().AddAndApproveTransferOut(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             var jsonStr = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<Models.TransferOut>(task, ReturnType.Model);
@@ -119,7 +119,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> UpdateAndApproveTransferOut(TransferOut model, bool allowOutOfStock = false)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().UpdateAndApproveTransferOut(model, allowOutOfStock, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().UpdateAndApproveTransferOut(model, allowOutOfStock, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             var jsonStr = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<Models.TransferOut>(task, ReturnType.Model);
@@ -131,7 +131,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<TransferOut>> ReviseTransferOut(TransferOut model, bool allowOutOfStock = false)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().ReviseTransferOut(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().ReviseTransferOut(model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             var jsonStr = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<Models.TransferOut>(task, ReturnType.Model);
@@ -143,7 +143,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsPendingTransferOut(int id)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().MarkAsPendingTransferOut(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().MarkAsPendingTransferOut(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<object>(task);
         }
@@ -151,7 +151,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsVoidTransferOut(int id)
         {
             var cts = new CancellationTokenSource();
-            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().MarkAsVoidTransferOut(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var task = transferOutEndPoint.RemoteRequestAsync(transferOutEndPoint.api.GetApi().MarkAsVoidTransferOut(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, cts.Token));
             transferOutEndPoint.runningTasks.Add(task.Id, cts);
             return await _genericRepository.PatchAsync<object>(task);
         }

@@ -15,6 +15,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using System.Linq;
+using ReturnType = LorroTix.Enumerations.ReturnType;
 
 namespace LorroTix.Services
 {

@@ -42,7 +42,7 @@ namespace LorroTix.Services
             // The endpoint method is called while this argument is built, before
             // RemoteRequestAsync receives it. UserInitiated makes Fusillade schedule the request
             // ahead of background and speculative ones, since a user is waiting on the list.
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetVendorPaymentPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetVendorPaymentPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, token.Token));
             // This step has to come after the request is created, because the key is the request's
             // own Id.
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
@@ -53,7 +53,7 @@ namespace LorroTix.Services
         {
             var jsonToSend = JsonConvert.SerializeObject(model);
             var token = new CancellationTokenSource();
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddVendorPayment(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddVendorPayment(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PostAsync<VendorPayment>(request, ReturnType.Model);
         }
@@ -63,7 +63,7 @@ namespace LorroTix.Services
             var token = new CancellationTokenSource();
             // The record to change is chosen by model.Id in the call, so the model must carry the
             // id of an existing payment.
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditVendorPayment(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditVendorPayment(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PutAsync<VendorPayment>(request, ReturnType.Model);
         }
@@ -74,7 +74,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<VendorPayment>> AddAndApproveVendorPayment(VendorPayment model)
         {
             var token = new CancellationTokenSource();
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApproveVendorPayment(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApproveVendorPayment(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             var jsonToSend = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<VendorPayment>(request, ReturnType.Model);
@@ -83,7 +83,7 @@ namespace LorroTix.Services
         {
             var token = new CancellationTokenSource();
             // Works like the edit call but also approves, and model.Id again selects the record.
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApproveVendorPayment(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApproveVendorPayment(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             var jsonToSend = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<VendorPayment>(request, ReturnType.Model);
@@ -93,7 +93,7 @@ namespace LorroTix.Services
             var token = new CancellationTokenSource();
             // Unlike edit and update-and-approve, no separate id is passed here, only the model
             // and the company and branch scope.
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).ReviseVendorPayment(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).ReviseVendorPayment(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             var jsonToSend = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<VendorPayment>(request, ReturnType.Model);
@@ -105,7 +105,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsPendingVendorPayment(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PatchAsync<object>(request);
         }
@@ -113,14 +113,14 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsApprovedVendorPayment(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PatchAsync<object>(request);
         }
         public async Task<ResponseModel<object>> MarkAsVoidVendorPayment(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PatchAsync<object>(request);
         }
@@ -131,14 +131,14 @@ namespace LorroTix.Services
         public async Task<ResponseModel<VendorPayment>> GetProposedNumber()
         {
             var token = new CancellationTokenSource();
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.GetJsonResultAsync<VendorPayment>(request);
         }
         public async Task<ResponseModel<string>> GetSeries()
         {
             var token = new CancellationTokenSource();
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             // The series is read with ReturnType.ModelList, unlike the single-model add and edit
             // calls.
@@ -148,7 +148,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<VendorPayment>> GetVendorPayment(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.GetAsync<VendorPayment>(request);
         }
@@ -159,7 +159,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<VendorPayment>> DeleteVendorPayments(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorPaymentEndPoint.RemoteRequestAsync(vendorPaymentEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteVendorPayment(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorPaymentEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.DeleteAsync<VendorPayment>(request);
         }

@@ -42,7 +42,7 @@ namespace LorroTix.Services
             // The endpoint method is called while this argument is built, before
             // RemoteRequestAsync receives it. UserInitiated makes Fusillade schedule the request
             // ahead of background and speculative ones.
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetVendorRefundPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetVendorRefundPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, token.Token));
             // This step has to come after the request is created, because the key is the request's
             // own Id.
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
@@ -53,7 +53,7 @@ namespace LorroTix.Services
         {
             var jsonToSend = JsonConvert.SerializeObject(model);
             var token = new CancellationTokenSource();
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddVendorRefund(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddVendorRefund(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PostAsync<VendorRefund>(request, ReturnType.Model);
         }
@@ -63,7 +63,7 @@ namespace LorroTix.Services
             var token = new CancellationTokenSource();
             // The record to change is chosen by model.Id in the call, so the model must carry the
             // id of an existing refund.
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditVendorRefund(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditVendorRefund(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PutAsync<VendorRefund>(request, ReturnType.Model);
         }
@@ -74,7 +74,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<VendorRefund>> AddAndApproveVendorRefund(VendorRefund model)
         {
             var token = new CancellationTokenSource();
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApproveVendorRefund(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddAndApproveVendorRefund(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             var jsonToSend = JsonConvert.SerializeObject(model);
             return await _genericRepository.PostAsync<VendorRefund>(request, ReturnType.Model);
@@ -83,7 +83,7 @@ namespace LorroTix.Services
         {
             var token = new CancellationTokenSource();
             // Works like the edit call but also approves, and model.Id again selects the record.
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApproveVendorRefund(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).UpdateAndApproveVendorRefund(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             var jsonToSend = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<VendorRefund>(request, ReturnType.Model);
@@ -93,7 +93,7 @@ namespace LorroTix.Services
             var token = new CancellationTokenSource();
             // Unlike edit and update-and-approve, no separate id is passed here, only the model
             // and the company and branch scope.
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).ReviseVendorRefund(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).ReviseVendorRefund(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             var jsonToSend = JsonConvert.SerializeObject(model);
             return await _genericRepository.PutAsync<VendorRefund>(request, ReturnType.Model);
@@ -105,7 +105,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsPendingVendorRefund(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsPendingVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PatchAsync<object>(request);
         }
@@ -113,14 +113,14 @@ namespace LorroTix.Services
         public async Task<ResponseModel<object>> MarkAsApprovedVendorRefund(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsApprovedVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PatchAsync<object>(request);
         }
         public async Task<ResponseModel<object>> MarkAsVoidVendorRefund(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).MarkAsVoidVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.PatchAsync<object>(request);
         }
@@ -131,14 +131,14 @@ namespace LorroTix.Services
         public async Task<ResponseModel<VendorRefund>> GetProposedNumber()
         {
             var token = new CancellationTokenSource();
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.GetJsonResultAsync<VendorRefund>(request);
         }
         public async Task<ResponseModel<string>> GetSeries()
         {
             var token = new CancellationTokenSource();
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             // The series is read with ReturnType.ModelList, unlike the single-model add and edit
             // calls.
@@ -148,7 +148,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<VendorRefund>> GetVendorRefund(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.GetAsync<VendorRefund>(request);
         }
@@ -159,7 +159,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<VendorRefund>> DeleteVendorRefunds(int id)
         {
             var token = new CancellationTokenSource();
-            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
+            var request = vendorRefundEndPoint.RemoteRequestAsync(vendorRefundEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteVendorRefund(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, token.Token));
             vendorRefundEndPoint.runningTasks.Add(request.Id, token);
             return await _genericRepository.DeleteAsync<VendorRefund>(request);
         }

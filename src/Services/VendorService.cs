@@ -17,6 +17,7 @@ using LorroTix.SQLLIteDB;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
 using Xamarin.Forms;
+using ReturnType = LorroTix.Enumerations.ReturnType;
 
 // ReSharper disable UnusedVariable
 

@@ -11,6 +11,7 @@ using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.SQLLIteDB;
 using Xamarin.Forms;
+using ReturnType = LorroTix.Enumerations.ReturnType;
 
 namespace LorroTix.Services
 {
@@ -170,7 +171,7 @@ namespace LorroTix.Services
         {
             return new SQLLIteDB.Entity.Warehouse
             {
-                Id = item.Id ?? 0,
+                Id = item.Id,
                 Name = item.Name,
                 IsDefault = item.IsDefault,
                 CompanyId = _settingsService.CompanyIdSetting

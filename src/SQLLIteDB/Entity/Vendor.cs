@@ -65,5 +65,6 @@ namespace LorroTix.SQLLIteDB.Entity
         public bool IsSync { get; set; }
         public bool IsNew { get; set; }
         public DateTime? SyncDate { get; set; }
+        public bool IsActive { get; set; }
     }
 }

@@ -9,6 +9,7 @@ namespace LorroTix.SQLLIteDB.Entity
         [PrimaryKey]
         public int Id { get; set; }
         public string Name { get; set; }
+        public bool IsDefault { get; set; }
 
         public Guid CompanyId { get; set; }
 
