@@ -36,7 +36,7 @@ namespace LorroTix.Services
 		public async Task<ResponseModel<CustomerDeliveriesReportItem>> CustomerDeliveryReport(CustomerDeliveriesParams model)
 		{
 			CancellationTokenSource tokenSource = new CancellationTokenSource();
-			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerDeliveryReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerDeliveryReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
 			// The token source is stored under response.Id, as in the other services.
 			ReportEndPoint.runningTasks.Add(response.Id, tokenSource);
 			var data = JsonConvert.SerializeObject(model);
@@ -49,7 +49,7 @@ namespace LorroTix.Services
 		public async Task<ResponseModel<CustomerDeliveriesReportItem>> CustomerDeliveryReportPdf(CustomerDeliveriesParams model)
 		{
 			CancellationTokenSource tokenSource = new CancellationTokenSource();
-			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerDeliveryReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerDeliveryReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
 			ReportEndPoint.runningTasks.Add(response.Id, tokenSource);
 			var data = JsonConvert.SerializeObject(model);
 			return await _genericRepository.PostAsync<CustomerDeliveriesReportItem>(response, ReturnType.Model);
@@ -58,7 +58,7 @@ namespace LorroTix.Services
 		public async Task<ResponseModel<CustomerDeliveriesReportItem>> CustomerDeliveryReportExcel(CustomerDeliveriesParams model)
 		{
 			CancellationTokenSource tokenSource = new CancellationTokenSource();
-			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerDeliveryReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerDeliveryReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
 			ReportEndPoint.runningTasks.Add(response.Id, tokenSource);
 			var data = JsonConvert.SerializeObject(model);
 			return await _genericRepository.PostAsync<CustomerDeliveriesReportItem>(response, ReturnType.Model);

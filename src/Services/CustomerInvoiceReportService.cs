@@ -35,7 +35,7 @@ namespace LorroTix.Services
 		public async Task<ResponseModel<CustomerInvoiceReportItem>> CustomerInvoiceReport(CustomerInvoiceParams model)
 		{
 			CancellationTokenSource tokenSource = new CancellationTokenSource();
-			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerInvoiceReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerInvoiceReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
 			// The request is tracked in runningTasks under response.Id with a fresh token source.
 			ReportEndPoint.runningTasks.Add(response.Id, tokenSource);
 			var data = JsonConvert.SerializeObject(model);
@@ -48,7 +48,7 @@ namespace LorroTix.Services
 		public async Task<ResponseModel<CustomerInvoiceReportItem>> CustomerInvoiceReportPdf(CustomerInvoiceParams model)
 		{
 			CancellationTokenSource tokenSource = new CancellationTokenSource();
-			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerInvoiceReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerInvoiceReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
 			ReportEndPoint.runningTasks.Add(response.Id, tokenSource);
 			var data = JsonConvert.SerializeObject(model);
 			return await _genericRepository.PostAsync<CustomerInvoiceReportItem>(response, ReturnType.Model);
@@ -57,7 +57,7 @@ namespace LorroTix.Services
 		public async Task<ResponseModel<CustomerInvoiceReportItem>> CustomerInvoiceReportExcel(CustomerInvoiceParams model)
 		{
 			CancellationTokenSource tokenSource = new CancellationTokenSource();
-			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerInvoiceReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerInvoiceReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
 			ReportEndPoint.runningTasks.Add(response.Id, tokenSource);
 			var data = JsonConvert.SerializeObject(model);
 			return await _genericRepository.PostAsync<CustomerInvoiceReportItem>(response, ReturnType.Model);

@@ -35,7 +35,7 @@ namespace LorroTix.Services
 		public async Task<ResponseModel<CustomerLedgerReportItem>> CustomerLedgerReport(CustomerLedgerParams model)
 		{
 			CancellationTokenSource tokenSource = new CancellationTokenSource();
-			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerLedgerReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerLedgerReport(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
 			// Each call registers its token source under response.Id.
 			ReportEndPoint.runningTasks.Add(response.Id, tokenSource);
 			var data = JsonConvert.SerializeObject(model);
@@ -48,7 +48,7 @@ namespace LorroTix.Services
 		public async Task<ResponseModel<CustomerLedgerReportItem>> CustomerLedgerReportPdf(CustomerLedgerParams model)
 		{
 			CancellationTokenSource tokenSource = new CancellationTokenSource();
-			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerLedgerReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerLedgerReportPdf(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
 			ReportEndPoint.runningTasks.Add(response.Id, tokenSource);
 			var data = JsonConvert.SerializeObject(model);
 			return await _genericRepository.PostAsync<CustomerLedgerReportItem>(response, ReturnType.Model);
@@ -57,7 +57,7 @@ namespace LorroTix.Services
 		public async Task<ResponseModel<CustomerLedgerReportItem>> CustomerLedgerReportExcel(CustomerLedgerParams model)
 		{
 			CancellationTokenSource tokenSource = new CancellationTokenSource();
-			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerLedgerReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting));
+			var response = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi(Priority.Background).CustomerLedgerReportExcel(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, tokenSource.Token));
 			ReportEndPoint.runningTasks.Add(response.Id, tokenSource);
 			var data = JsonConvert.SerializeObject(model);
 			return await _genericRepository.PostAsync<CustomerLedgerReportItem>(response, ReturnType.Model);

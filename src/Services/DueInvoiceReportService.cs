@@ -37,7 +37,7 @@ namespace LorroTix.Services
             var cancellationTokenSource = new CancellationTokenSource();
             // The token source is stored in runningTasks keyed by the request task's Id. The
             // request itself takes no token.
-            var httpResponse = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi().DueInvoiceReport(model,_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting));
+            var httpResponse = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi().DueInvoiceReport(model,_settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ReportEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
 
             var output = JsonConvert.SerializeObject(model);
@@ -52,7 +52,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<DueInvoiceReportItem>> DueInvoiceReportPdf(DueInvoiceParams model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi().DueInvoiceReportPdf(model, _settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting));
+            var httpResponse = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi().DueInvoiceReportPdf(model, _settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ReportEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
 
             var output = JsonConvert.SerializeObject(model);
@@ -66,7 +66,7 @@ namespace LorroTix.Services
         public async Task<ResponseModel<DueInvoiceReportItem>> DueInvoiceReportExcel(DueInvoiceParams model)
         {
             var cancellationTokenSource = new CancellationTokenSource();
-            var httpResponse = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi().DueInvoiceReportExcel(model, _settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting));
+            var httpResponse = ReportEndPoint.RemoteRequestAsync<HttpResponseMessage>(ReportEndPoint.api.GetApi().DueInvoiceReportExcel(model, _settingsService.ActiveCompanySetting,_settingsService.BranchIdSetting, cancellationTokenSource.Token));
             ReportEndPoint.runningTasks.Add(httpResponse.Id, cancellationTokenSource);
 
             var output = JsonConvert.SerializeObject(model);
