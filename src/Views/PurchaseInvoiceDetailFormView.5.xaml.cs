@@ -5,7 +5,6 @@ using Syncfusion.XForms.ComboBox;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.Buttons;
 using LorroTix.Behaviors;
-using LorroTix.Code;
 using LorroTix.Models;
 using LorroTix.Extensions;
 

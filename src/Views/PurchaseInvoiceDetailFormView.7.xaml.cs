@@ -1,6 +1,5 @@
 using Autofac;
 using Newtonsoft.Json;
-using LorroTix.Resx;
 using LorroTix.ViewModels;
 using Xamarin.Forms;
 

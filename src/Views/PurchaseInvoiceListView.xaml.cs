@@ -1,10 +1,7 @@
-using Repository;
-using LorroTix.Model;
 using LorroTix.ViewModels;
 using Syncfusion.DataSource;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.Cards;
-using Syncfusion.XForms.PullToRefresh;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;

@@ -1,19 +1,14 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LorroTix.ViewModels;
-using LorroTix.ViewModels.PurchaseOrder;
-using LorroTix.Helpers;
-using LorroTix.Resx;
 using Syncfusion.XForms.MaskedEdit;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.XForms.ComboBox;
 using Acr.UserDialogs;
 using Xamarin.Forms.Extended;
 using Syncfusion.SfAutoComplete.XForms;
-using LorroTix.Interface;
 using LorroTix.Models;
 using Syncfusion.XForms.Buttons;
-using LorroTix.Code;
 using SQLite;
 namespace LorroTix.Views
 {

@@ -7,7 +7,6 @@ using Syncfusion.DataSource;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Essentials;
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Control.Helpers;
 
 namespace LorroTix.Views
 {

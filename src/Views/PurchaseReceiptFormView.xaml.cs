@@ -3,9 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LorroTix.Controls;
 using LorroTix.ViewModels;
-using LorroTix.Model;
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Control.Helpers;
 
 
 namespace LorroTix.Views

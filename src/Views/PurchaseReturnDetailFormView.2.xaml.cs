@@ -1,6 +1,4 @@
 using LorroTix.Behaviors;
-using LorroTix.Model;
-using LorroTix.Utils;
 using LorroTix.ViewModels;
 using SQLite;
 using SQLiteNetExtensions.Extensions;

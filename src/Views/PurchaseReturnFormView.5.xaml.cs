@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using LorroTix.Behaviors;
-using LorroTix.Resx;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

@@ -4,11 +4,8 @@ using Xamarin.Forms.Xaml;
 using System.Net.Http;
 using Newtonsoft.Json;
 
-using LorroTix.Utilities;
 using Acr.UserDialogs;
 using LorroTix.Controls;
-using LorroTix.Lang;
-using LorroTix.Config;
 using LorroTix.Services;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfMaskedEdit.XForms;
@@ -16,7 +13,6 @@ using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.XForms.ComboBox;
-using Model.App;
 
 namespace LorroTix.Views
 {

@@ -1,5 +1,4 @@
 using LorroTix.Controls;
-using LorroTix.Effect;
 using LorroTix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

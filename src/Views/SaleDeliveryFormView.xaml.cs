@@ -3,8 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LorroTix.Controls;
 using LorroTix.ViewModels;
-using LorroTix.ViewModels.SaleInvoice;
-using LorroTix.Common.ViewModels.SaleDelivery;
 
 namespace LorroTix.Views
 {

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Syncfusion.DataSource;
-using Syncfusion.DataSource.Extensions;
 
 namespace LorroTix.Views
 {

@@ -1,11 +1,8 @@
 using Acr.UserDialogs;
-using LorroTix.Helpers;
 using LorroTix.ViewModels;
 using Xamarin.Forms;
 using LorroTix.Services;
-using Syncfusion.SfPopupLayout.XForms;
 using Syncfusion.ListView.XForms;
-using LorroTix.Views.Common;
 
 namespace LorroTix.Views
 {

@@ -1,6 +1,4 @@
 using LorroTix.Behaviors;
-using LorroTix.Model;
-using LorroTix.Resources;
 using LorroTix.Services;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.Buttons;

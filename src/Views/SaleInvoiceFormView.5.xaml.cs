@@ -1,7 +1,5 @@
 using LorroTix.Helper;
-using LorroTix.Repositories;
 using LorroTix.ViewModels;
-using LorroTix.ViewModels.SaleInvoice;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

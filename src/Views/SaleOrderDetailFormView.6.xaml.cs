@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using LorroTix.Data;
 using LorroTix.ViewModels;
 using Autofac;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using LorroTix.Data;
 using LorroTix.Models;
 namespace LorroTix.Views
 {

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using LorroTix.Behaviors;
-using LorroTix.Common;
 using LorroTix.Controls;
-using LorroTix.Model;
 using LorroTix.ViewModels;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.TextInputLayout;

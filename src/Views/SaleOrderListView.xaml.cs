@@ -1,8 +1,6 @@
 using Syncfusion.DataSource;
-using Syncfusion.DataSource.Extensions;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
-using LorroTix.Model;
 using LorroTix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -3,6 +3,7 @@ using Xamarin.Forms.Xaml;
 using System.Resources;
 
 using Syncfusion.SfAutoComplete.XForms;
+using SelectionChangedEventArgs = Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs;
 
 namespace LorroTix.Views
 {

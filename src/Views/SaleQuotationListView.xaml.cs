@@ -1,5 +1,4 @@
 using Syncfusion.DataSource;
-using Syncfusion.DataSource.Extensions;
 using Syncfusion.ListView.XForms;
 using LorroTix.ViewModels;
 using LorroTix.Views;

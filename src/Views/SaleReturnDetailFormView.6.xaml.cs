@@ -1,10 +1,8 @@
 using System.ComponentModel;
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using LorroTix.Database;
 using LorroTix.Constants;
 using LorroTix.Services;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using System.Runtime.CompilerServices;
 using Plugin.Media.Abstractions;

@@ -2,10 +2,8 @@ using Xamarin.Forms;
 using Syncfusion.DataSource;
 using Syncfusion.ListView.XForms;
 using LorroTix.ViewModels;
-using LorroTix.Views.SaleInvoice;
 using LorroTix;
 using Acr.UserDialogs;
-using LorroTix.Common;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.StyleSheets;
 

@@ -1,18 +1,11 @@
-using LorroTix.Layout;
-using LorroTix.Views.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LorroTix;
 using LorroTix.Controls;
-using LorroTix.Data;
-using LorroTix.Data.Constants;
-using LorroTix.Services.Layout;
-using LorroTix.Utils;
 using LorroTix.ViewModels;
 using Xamarin.Forms.Extended;
 using Syncfusion.SfPullToRefresh.XForms;
 using Syncfusion.SfDataGrid.XForms;
-using Syncfusion.SfPopupLayout.XForms;
 
 namespace LorroTix.Views
 {

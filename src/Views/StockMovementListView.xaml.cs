@@ -1,7 +1,6 @@
 namespace LorroTix.Views
 {
     using Syncfusion.DataSource;
-    using Syncfusion.DataSource.Extensions;
     using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 

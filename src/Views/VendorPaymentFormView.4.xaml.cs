@@ -1,5 +1,4 @@
 using LorroTix.Behaviors;
-using LorroTix.Common;
 using LorroTix.ViewModels;
 using System;
 using Xamarin.Forms;

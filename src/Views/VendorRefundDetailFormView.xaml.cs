@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LorroTix.Interface;
 using LorroTix.Models;
 using LorroTix.ViewModels;
 using Acr.UserDialogs;

@@ -1,5 +1,3 @@
-using LorroTix.Localization;
-using LorroTix.Model;
 using LorroTix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using LorroTix.Util;
 using Syncfusion.XForms.Buttons;
 using Acr.UserDialogs;
 

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using System.ComponentModel.DataAnnotations;
 using Syncfusion.ListView.XForms;
 using LorroTix.ViewModels;
-using LorroTix.Common;
 using LorroTix.Behaviors;
 using LorroTix.Views.TransferOut;
 using LorroTix.Models;

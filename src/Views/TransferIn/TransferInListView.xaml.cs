@@ -1,8 +1,6 @@
 using Acr.UserDialogs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static LorroTix.Data.BaseAppData;
-using LorroTix.Data.TransferIn;
 using LorroTix.Behaviors;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;

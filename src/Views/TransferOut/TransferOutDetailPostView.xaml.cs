@@ -1,8 +1,6 @@
 using SQLite;
 using SQLiteNetExtensions.Extensions;
 using LorroTix.Controls;
-using LorroTix.Enums;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.ViewModels.Base;

@@ -1,7 +1,5 @@
 using Syncfusion.ListView.XForms;
-using LorroTix.Interfaces;
 using LorroTix.ViewModels;
-using Syncfusion.SfPopupLayout.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,11 +1,9 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LorroTix.ViewModels.TransferOut;
 using LorroTix.Controls;
 using Xamarin.Forms.Xaml.Internals;
 using LorroTix.Models;
-using LorroTix.Views.PaymentRun;
 
 namespace LorroTix.Views.TransferOut
 {

@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LorroTix.Helpers;
-using LorroTix.Styles;
 using Syncfusion.SfDataGrid.XForms;
 
 namespace LorroTix.Views.Reports.AccountLedgerReport

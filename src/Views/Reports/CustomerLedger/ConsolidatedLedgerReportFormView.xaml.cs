@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using LorroTix.ViewModels;
 using LorroTix.Models;
 using LorroTix.Views;
-using LorroTix.DataAccess.Entities;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using LorroTix.Views.Reports.CustomerLedger;

@@ -2,7 +2,6 @@ using Syncfusion.SfDataGrid.XForms;
 using LorroTix.Controls;
 using LorroTix.Extensions;
 using LorroTix.Models.Reports;
-using LorroTix.ViewModels.Reports.CustomerLedger;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfAutoComplete.XForms;
 using System.Net.Http;
-using LorroTix.Data;
 using Syncfusion.XForms.ComboBox;
 using Xamarin.Essentials;
 using LorroTix.ViewModels;

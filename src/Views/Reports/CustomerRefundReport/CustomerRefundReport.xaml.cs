@@ -10,9 +10,7 @@ using Xamarin.Essentials;
 using Plugin.Settings;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.DataSource;
-using Syncfusion.Data;
 using LorroTix.Controls;
-using LorroTix.Helpers;
 
 namespace LorroTix.Views.Reports.CustomerRefundReport
 {

@@ -1,12 +1,9 @@
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LorroTix.Helpers;
 
 using LorroTix.Extensions;
-using LorroTix.Interfaces;
 using LorroTix.Models;
-using LorroTix.Themes;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms.Xaml.Internals;
 using SfColumn = Syncfusion.SfDataGrid.XForms.GridColumn;

@@ -5,8 +5,6 @@ using Syncfusion.SfDataGrid.XForms.DataPager;
 using LorroTix.Views;
 using LorroTix.Models;
 using Syncfusion.XForms.Buttons;
-using Syncfusion.DataSource.Extensions;
-using LorroTix.DataClass;
 using LorroTix.Controls;
 
 namespace LorroTix.Views.Reports.ProductLedgerReport

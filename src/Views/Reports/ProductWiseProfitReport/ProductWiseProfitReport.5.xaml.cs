@@ -1,17 +1,13 @@
 using Xamarin.Forms;
 using Syncfusion.SfAutoComplete.XForms;
 using Xamarin.Essentials;
-using LorroTix.Resources.Strings;
 using Acr.UserDialogs;
-using LorroTix.Tools;
 using LorroTix.Models;
 using LorroTix.Services;
 using LorroTix.Helper;
 using Syncfusion.SfPullToRefresh.XForms;
 using LorroTix.Behaviors;
 using Syncfusion.SfDataGrid.XForms;
-using Syncfusion.Data;
-using Syncfusion.Data.Extensions;
 using System.Net.Http;
 
 namespace LorroTix.Views.Reports.ProductWiseProfitReport

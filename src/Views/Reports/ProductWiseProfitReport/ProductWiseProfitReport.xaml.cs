@@ -1,14 +1,11 @@
 using LorroTix.Models.Reports;
 using LorroTix.ViewModels.Reports;
-using ReportsPresentationModel = LorroTix.PresentationModels.ReportsPresentationModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.Licensing;
-using LorroTix.Helpers;
 using Xamarin.Essentials;
 using LorroTix.Controls;
-using static LorroTix.Views.Common.DynamicSideFilter;
 
 
 namespace LorroTix.Views.Reports.ProductWiseProfitReport

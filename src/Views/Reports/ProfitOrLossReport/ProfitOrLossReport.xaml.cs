@@ -5,12 +5,10 @@ using LorroTix.Models;
 using LorroTix.Controls;
 using Syncfusion.XForms.PopupLayout;
 using LorroTix.Helper;
-using LorroTix.IRestServices.Custom;
 using Syncfusion.XForms.ComboBox;
 using ImageCircle.Forms.Plugin.Abstractions;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
-using LorroTix.DataAccess;
 using Acr.UserDialogs;
 
 namespace LorroTix.Views.Reports.ProfitOrLossReport
