@@ -2,6 +2,7 @@ using Xamarin.Forms;
 
 using LorroTix.Behaviors;
 using Syncfusion.ListView.XForms;
+using SelectionMode = Syncfusion.ListView.XForms.SelectionMode;
 using Syncfusion.XForms.PopupLayout;
 
 namespace LorroTix.Views
@@ -40,7 +41,7 @@ namespace LorroTix.Views
 				SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200,
 				SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100
 			};
-			listView.SetValue(Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
+			listView.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
 			listView.SetBinding(SfListView.ItemsSourceProperty, new Binding("PurchaseInvoice.PurchaseInvoiceDetails"));
 			listView.HeaderTemplate = new DataTemplate(new ListHeaderTemplateLoader { root = this }.LoadDataTemplate);
 

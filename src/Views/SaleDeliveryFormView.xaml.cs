@@ -32,7 +32,7 @@ namespace LorroTix.Views
                             Order = ToolbarItemOrder.Primary,
                         };
                         tool.SetBinding(MenuItem.CommandProperty, new Binding("DisplayActionSheetCommand", source: NameEntry));
-                        tool.SetBinding(MenuItem.CommandParameterProperty, new Binding(source: Confirmation));
+                        tool.SetBinding(MenuItem.CommandParameterProperty, new Binding(".", source: Confirmation));
 
                         ToolbarItems.Add(tool);
                     }
@@ -53,7 +53,7 @@ namespace LorroTix.Views
                         // parameter is the literal string. SaveCommand tells the save variants
                         // apart only by this string, which differs from the menu text (for example
                         // "SaveAndContinue").
-                        SaveAndClose.SetBinding(MenuItem.CommandParameterProperty, new Binding(source: "SaveAndClose"));
+                        SaveAndClose.SetBinding(MenuItem.CommandParameterProperty, new Binding(".", source: "SaveAndClose"));
                         SaveAndClose.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding("ShowSaveButton", source: NameEntry));
 
                         ToolbarItems.Add(SaveAndClose);
@@ -67,7 +67,7 @@ namespace LorroTix.Views
                             Text = "Save And New"
                         };
                         SaveAndNew.SetBinding(MenuItem.CommandProperty, new Binding("SaveCommand", source: NameEntry));
-                        SaveAndNew.SetBinding(MenuItem.CommandParameterProperty, new Binding(source: "SaveAndNew"));
+                        SaveAndNew.SetBinding(MenuItem.CommandParameterProperty, new Binding(".", source: "SaveAndNew"));
                         SaveAndNew.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding("ShowSaveButton", source: NameEntry));
 
                         ToolbarItems.Add(SaveAndNew);
@@ -79,7 +79,7 @@ namespace LorroTix.Views
                             Text = "Save And Continue Edit"
                         };
                         SaveAndContinueEdit.SetBinding(MenuItem.CommandProperty, new Binding("SaveCommand", source: NameEntry));
-                        SaveAndContinueEdit.SetBinding(MenuItem.CommandParameterProperty, new Binding(source: "SaveAndContinue"));
+                        SaveAndContinueEdit.SetBinding(MenuItem.CommandParameterProperty, new Binding(".", source: "SaveAndContinue"));
                         SaveAndContinueEdit.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding("ShowSaveButton", source: NameEntry));
 
                         ToolbarItems.Add(SaveAndContinueEdit);
@@ -94,7 +94,7 @@ namespace LorroTix.Views
                         // Unlike the plain save variants, this one passes a Tuple of mode and
                         // Confirmation. SaveCommand therefore receives either a string or a
                         // Tuple<string, object> and has to accept both shapes.
-                        SaveAndApprove.SetBinding(MenuItem.CommandParameterProperty, new Binding(source: new Tuple<string, object>("SaveAndApprove", Confirmation)));
+                        SaveAndApprove.SetBinding(MenuItem.CommandParameterProperty, new Binding(".", source: new Tuple<string, object>("SaveAndApprove", Confirmation)));
                         SaveAndApprove.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding("ShowSaveButton", source: NameEntry));
 
                         ToolbarItems.Add(SaveAndApprove);
@@ -121,7 +121,7 @@ namespace LorroTix.Views
                         };
                         ApproveOption.SetBinding(MenuItem.CommandProperty, new Binding("MarkAsApprovedCommand", source: NameEntry));
                         ApproveOption.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding("ShowOptionButton", source: NameEntry));
-                        ApproveOption.SetBinding(MenuItem.CommandParameterProperty, new Binding(source: Confirmation));
+                        ApproveOption.SetBinding(MenuItem.CommandParameterProperty, new Binding(".", source: Confirmation));
 
                         ToolbarItems.Add(ApproveOption);
 
@@ -140,7 +140,7 @@ namespace LorroTix.Views
                             Text = "Revise"
                         };
                         Revise.SetBinding(MenuItem.CommandProperty, new Binding("SaveCommand", source: NameEntry));
-                        Revise.SetBinding(MenuItem.CommandParameterProperty, new Binding(source: new Tuple<string, object>("Revise", Confirmation)));
+                        Revise.SetBinding(MenuItem.CommandParameterProperty, new Binding(".", source: new Tuple<string, object>("Revise", Confirmation)));
                         Revise.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding("ShowReviseButton", source: NameEntry));
 
                         ToolbarItems.Add(Revise);

@@ -1,5 +1,6 @@
 using LorroTix.Behaviors;
 using Syncfusion.ListView.XForms;
+using SelectionMode = Syncfusion.ListView.XForms.SelectionMode;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 

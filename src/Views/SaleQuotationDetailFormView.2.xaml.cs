@@ -1,5 +1,6 @@
 namespace LorroTix.Views
 {
+    using Xamarin.Forms;
     public partial class SaleQuotationDetailFormView : global::Xamarin.Forms.ContentPage
     {
         private static global::Xamarin.Forms.DataTemplate CreateNameCodeItemTemplate()

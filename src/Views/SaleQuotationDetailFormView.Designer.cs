@@ -1,6 +1,7 @@
 #pragma warning disable 1591
 
 namespace LorroTix.Views {
+    using Xamarin.Forms;
     public partial class SaleQuotationDetailFormView : global::Xamarin.Forms.ContentPage {
         
         private sealed class TaxesPopupTitleTemplate {

@@ -227,7 +227,7 @@ namespace LorroTix.Views
 				SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200,
 				SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100
 			};
-			list.SetValue(Layout.PaddingProperty, new Thickness(10));
+			list.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10));
 			list.SetBinding(SfListView.ItemsSourceProperty, "SaleQuotation.SaleQuotationDetails");
 			list.HeaderTemplate = new DataTemplate(CreateListHeader);
 

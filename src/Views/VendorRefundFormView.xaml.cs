@@ -145,10 +145,10 @@ namespace LorroTix.Views
             listView = new SfListView();
             RightSwipeTemplate = new DataTemplate();
 
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
             NavigationPage.SetBackButtonTitle(this, "Back");
 
-            listView.SetValue(Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
+            listView.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
             listView.AllowSwiping = true;
             listView.AutoFitMode = AutoFitMode.DynamicHeight;
             listView.FocusBorderThickness = new Thickness(0);

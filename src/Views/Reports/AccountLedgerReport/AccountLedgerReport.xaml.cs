@@ -13,7 +13,7 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
             // An AlternationCount of 2 alternates the style of every other row, giving the striped
             // grid.
             dataGrid.AlternationCount = 2;
-            dataGrid.GridStyle = new CustomStyle();
+            dataGrid.GridStyle = new CustomStyles();
 
             var item1= new Controls.BindableToolbarItem();
             var item2 = new Controls.BindableToolbarItem();

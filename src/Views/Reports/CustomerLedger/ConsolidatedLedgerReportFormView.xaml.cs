@@ -30,7 +30,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
             // AlternationCount of 2 makes rows alternate between two styles, which gives the
             // striped grid together with the style set next.
             this.dataGrid.AlternationCount = 2;
-            this.dataGrid.GridStyle = new CustomStyle();
+            this.dataGrid.GridStyle = new CustomStyles();
 
             BindableToolbarItem toolbarItemFilter = new BindableToolbarItem();
             BindableToolbarItem toolbarItemPrint3Dot = new BindableToolbarItem();
@@ -77,7 +77,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
             ConsolidatedLedgerReportForm = this;
 
             NavigationPage.SetBackButtonTitle(this, "Back");
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
 
             var dateConverter = (IValueConverter)Application.Current.Resources["UtcToLocalDateTimeConverter"];
             var decimalConverter = (IValueConverter)Application.Current.Resources["DecimalConverter"];

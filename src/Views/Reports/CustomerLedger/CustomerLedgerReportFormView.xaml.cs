@@ -16,7 +16,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
             // AlternationCount 2 makes every second row use the alternate row style, giving the
             // striped look.
             dataGrid.AlternationCount = 2;
-            dataGrid.GridStyle = new CustomStyle();
+            dataGrid.GridStyle = new CustomStyles();
 
             BindableToolbarItem toolbarItem = new BindableToolbarItem();
             BindableToolbarItem downloadPdfToolbarItem = new BindableToolbarItem();

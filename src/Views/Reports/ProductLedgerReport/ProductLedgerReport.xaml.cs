@@ -29,7 +29,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport
             // A count of 2 makes rows alternate between two styles, giving every second row the
             // alternate colour.
             this.dataGrid.AlternationCount = 2;
-            this.dataGrid.GridStyle = new GridStyle();
+            this.dataGrid.GridStyle = new CustomStyles();
             BindableToolbarItem toolbarItem = new BindableToolbarItem();
             BindableToolbarItem pdfbtn = new BindableToolbarItem();
             BindableToolbarItem sendbtn = new BindableToolbarItem();

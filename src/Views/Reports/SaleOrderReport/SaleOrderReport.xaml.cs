@@ -18,7 +18,7 @@ namespace LorroTix.Views.Reports.SaleOrderReport
             // An alternation count of 2 makes every second row take the alternate row style, which
             // gives the striped grid.
             dataGrid.AlternationCount = 2;                    
-            dataGrid.GridStyle = new CustomStyle();
+            dataGrid.GridStyle = new CustomStyles();
             // All three items are created on every platform, but only iOS or Android adds any of
             // them, so other platforms show no toolbar actions.
             var actionSheetToolbarItem = new Controls.BindableToolbarItem();
