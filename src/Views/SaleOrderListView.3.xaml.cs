@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using LorroTix.BusinessLogic;
 using Syncfusion.DataSource;
 using Syncfusion.ListView.XForms;
 using LorroTix;

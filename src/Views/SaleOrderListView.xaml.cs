@@ -128,7 +128,7 @@ namespace LorroTix.Views
 
 			RightSwipeTemplate = new DataTemplate(LoadRightSwipeTemplate);
 			listView.RightSwipeTemplate = RightSwipeTemplate;
-			listView.ItemTemplate = new DataTemplate(LoadItemTemplate);
+			listView.ItemTemplate = new DataTemplate(new SaleOrderItemTemplate(this).LoadDataTemplate);
 
 			// The list must be the pullable content so the pull gesture works on it.
 			pullToRefresh.PullableContent = listView;
