@@ -1,9 +1,7 @@
 using LorroTix.Extensions;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Services.Helper;
 using LorroTix.Services.Interface;
-using LorroTix.Validators;
 using LorroTix.ViewModels.Base;
 using LorroTix.Views;
 using System;
