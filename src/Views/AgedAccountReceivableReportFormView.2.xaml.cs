@@ -4,8 +4,6 @@ using Syncfusion.XForms.PopupLayout;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using LorroTix.ViewModels.Reports;
-using LorroTix.Interfaces;
-using LorroTix.Resx;
 
 namespace LorroTix.Views
 {

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LorroTix.Common.Models;
 using Syncfusion.DataSource;
 
 namespace LorroTix.Views

@@ -2,10 +2,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using LorroTix.Models;
-using LorroTix.Models.Offline;
 using LorroTix.Controls;
 using LorroTix.ViewModels;
-using LorroTix.Mocks;
 
 using Syncfusion.XForms.Buttons; // Needed for the Filter Modal Button
 using Syncfusion.SfDataGrid.XForms; //To DataGrid Controls

@@ -1,6 +1,5 @@
 using LorroTix.ViewModels;
 using Syncfusion.DataSource;
-using Syncfusion.DataSource.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

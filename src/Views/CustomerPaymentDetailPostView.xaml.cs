@@ -2,12 +2,9 @@ using Xamarin.Forms;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using SQLite;
-using LorroTix.Helpers;
 using LorroTix.ViewModels;
-using LorroTix.Views.Common;
 using LorroTix.Models;
 using Syncfusion.SfChart.XForms;
-using LorroTix.Data;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.SfAutoComplete.XForms;
 

@@ -1,5 +1,4 @@
 using Plugin.Settings;
-using LorroTix.Core.Helpers;
 using LorroTix.ViewModels;
 using Syncfusion.DataSource;
 using Xamarin.Forms;

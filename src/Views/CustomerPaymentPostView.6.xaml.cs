@@ -1,7 +1,6 @@
 using System;
 using LorroTix.Behaviors;
 using LorroTix.Extensions;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Services;
 using Syncfusion.SfAutoComplete.XForms;

@@ -1,17 +1,6 @@
 using Refit;
-using LorroTix.Localizations;
-using LorroTix.Models.Common;
 using LorroTix.Models.Reports;
-using LorroTix.Models.NorveLor;
-using LorroTix.Models.NorveLor.Payments;
 using LorroTix.Services;
-using LorroTix.ViewModels.ApplicationVariables;
-using LorroTix.ViewModels.Base.Conditions;
-using LorroTix.ViewModels.Base.Parameters;
-using LorroTix.ViewModels.NorveLor.Assets;
-using LorroTix.ViewModels.NorveLor.Core;
-using LorroTix.ViewModels.NorveLor.Reports;
-using LorroTix.Views.NorveLor.Reports;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using Syncfusion.XForms.ComboBox;

@@ -5,7 +5,6 @@ namespace LorroTix.Views {
     using LorroTix.Models;
     using LorroTix.Services;
     using LorroTix.ViewModels;
-    using LorroTix.Views.SaleInvoice;
     using Syncfusion.DataSource;
     using Syncfusion.ListView.XForms;
     using System.Timers;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using System;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.PlatformConfiguration;
-using LorroTix.Enum;
 using Syncfusion.ListView.XForms;
 using LorroTix.Behaviors;
 using LorroTix.Controls;

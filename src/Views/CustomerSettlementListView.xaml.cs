@@ -1,7 +1,5 @@
 using Syncfusion.DataSource;
-using Syncfusion.DataSource.Extensions;
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Control.Helper;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using Syncfusion.XForms.Cards;
 

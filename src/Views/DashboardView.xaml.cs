@@ -1,11 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.Buttons;
-using LorroTix.Helpers;
 using LorroTix.ViewModels;
 using Syncfusion.SfDataGrid.XForms;
 using Autofac;
-using LorroTix.Data;
 
 namespace LorroTix.Views
 {   

@@ -1,5 +1,4 @@
 using LorroTix.Models;
-using LorroTix.ViewModels.Departments;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms.Xaml;
 

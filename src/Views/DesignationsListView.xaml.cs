@@ -1,8 +1,6 @@
-using LorroTix.ViewModel;
 using Xamarin.Forms;
 using Syncfusion.DataSource;
 using Xamarin.Forms.Xaml;
-using Syncfusion.DataSource.Extensions;
 
 namespace LorroTix.Views
 {

@@ -2,17 +2,14 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfAutoComplete.XForms;
 using LorroTix.Models;
-using LorroTix.Helpers;
 using Syncfusion.XForms.PopupLayout;
 using LorroTix.ViewModels;
 using LorroTix.Services;
 using Xamarin.Forms.Extended;
 using Syncfusion.XForms.ComboBox;
-using LorroTix.ViewModels.Expense;
 using Syncfusion.XForms.MaskedEdit;
 using Syncfusion.Licensing;
 using Syncfusion.XForms.Buttons;
-using static LorroTix.ViewModels.Expense.ExpenseDetailPostViewModel;
 using LorroTix.Behaviors;
 using Syncfusion.XForms.TextInputLayout;
 

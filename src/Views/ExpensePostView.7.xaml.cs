@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using LorroTix.Helpers;
 
 
 namespace LorroTix.Views

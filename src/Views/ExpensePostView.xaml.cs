@@ -1,6 +1,5 @@
 namespace LorroTix.Views
 {
-    using LorroTix.API.Class;
     using LorroTix.Constants;
     using LorroTix.ViewModels;
     using System;

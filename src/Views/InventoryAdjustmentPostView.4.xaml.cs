@@ -9,7 +9,6 @@ using Syncfusion.ListView.XForms;
 
 using LorroTix.Models;
 using LorroTix.Services;
-using LorroTix.ViewModel;
 namespace LorroTix.Views
 {
 	/// <summary>

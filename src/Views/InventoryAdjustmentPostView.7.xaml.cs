@@ -3,7 +3,6 @@ using LorroTix.Models;
 using LorroTix.ViewModels;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.SfDataGrid.XForms;
-using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;
 
 namespace LorroTix.Views

@@ -12,6 +12,9 @@ namespace LorroTix.Views
 	{
 		private sealed partial class ReportFormTemplate
 		{
+			// The page, whose resources FindResource looks in first.
+			internal object root;
+
 			internal object LoadDataTemplate()
 			{
 				// The scroll view is the template root and owns the name scope, so names are
@@ -65,13 +68,7 @@ namespace LorroTix.Views
 				branchAutoComplete.SetBinding(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.SelectedIndicesProperty, new Binding("SelectedBranchIndices", BindingMode.TwoWay));
 				branchAutoComplete.Style = FindResource("SfAutoCompleteStyle") as Style;
 				branchAutoComplete.SetValue(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.WatermarkProperty, "Branches");
-				var branchItemTemplate = new BranchItemTemplate();
-				// The item template resolves its own resources through root, so root must be
-				// passed on before the template's loader runs.
-				branchItemTemplate.root = root;
-				// The loader is passed as a delegate, so item views are built per item when the
-				// dropdown needs them, not here.
-				branchAutoComplete.SetValue(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.ItemTemplateProperty, new DataTemplate(branchItemTemplate.LoadDataTemplate));
+				branchAutoComplete.SetValue(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.ItemTemplateProperty, CreateNameItemTemplate());
 				branchStack.Children.Add(branchAutoComplete);
 
 				var branchErrorLabel = new Label();

@@ -6,7 +6,6 @@ using LorroTix.Models;
 using LorroTix.ViewModels;
 
 using Syncfusion.Licensing;
-using Syncfusion.XForms.Internals;
 using Syncfusion.XForms.Buttons;
 
 namespace LorroTix.Views
