@@ -30,7 +30,7 @@ namespace LorroTix.Views
 			FullScreenDialog = new SfPopupLayout();
 
 			NavigationPage.SetBackButtonTitle(this, "Back");
-			SetBinding(TitleProperty, "PageTitle");
+			this.SetBinding(TitleProperty, "PageTitle");
 
 			// Filter button
 			fullScreenPopupButton.Text = "Show Filter";

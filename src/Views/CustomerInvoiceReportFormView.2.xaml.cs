@@ -24,7 +24,7 @@ namespace LorroTix.Views
 			var scrollView = new ScrollView();
 			var stackLayout = new StackLayout();
 
-			SetBinding(Page.TitleProperty, "PageTitle");
+			this.SetBinding(Page.TitleProperty, "PageTitle");
 			NavigationPage.SetBackButtonTitle(this, "Back");
 
 			var filterButton = new SfButton

@@ -78,7 +78,7 @@ namespace LorroTix.Views
 			var scrollView = new ScrollView();
 			var contentLayout = new StackLayout();
 
-			SetBinding(Page.TitleProperty, "PageTitle");
+			this.SetBinding(Page.TitleProperty, "PageTitle");
 			NavigationPage.SetBackButtonTitle(this, "Back");
 
 			fullScreenPopupButton.Margin = new Thickness(10);

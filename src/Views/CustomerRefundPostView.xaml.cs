@@ -6,6 +6,9 @@ using Xamarin.Forms.PlatformConfiguration;
 using Syncfusion.ListView.XForms;
 using LorroTix.Behaviors;
 using LorroTix.Controls;
+using LorroTix.Enumerations;
+using Application = Xamarin.Forms.Application;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace LorroTix.Views
 {

@@ -82,7 +82,7 @@ namespace LorroTix.Views
         {
             DueInvoiceReportForm = this;
 
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
             NavigationPage.SetBackButtonTitle(this, "Back");
 
             FullScreenDialog = new SfPopupLayout();

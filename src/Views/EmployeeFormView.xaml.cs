@@ -1,6 +1,7 @@
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 using LorroTix.Converters;
+using LorroTix.Extensions;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.Expander;
 using Syncfusion.XForms.MaskedEdit;
@@ -38,7 +39,7 @@ namespace LorroTix.Views
                 { "ValidPropertyConverter", validPropertyConverter }
             };
 
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
 
             var cancelItem = new ToolbarItem { Text = "Cancel" };
             cancelItem.SetBinding(MenuItem.CommandProperty, "CancelCommand");

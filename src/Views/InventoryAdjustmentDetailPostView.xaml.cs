@@ -26,8 +26,7 @@ namespace LorroTix.Views
         public InventoryAdjustmentDetailPostView()
         {
             InitializeComponent();
-            viewModel = new InventoryAdjustmentDetailPostViewModel();
-            this.BindingContext = viewModel;
+            // The view model, made with its services, is set as BindingContext by NavigationService.
         }
 
         /// <summary>
@@ -37,8 +36,7 @@ namespace LorroTix.Views
         public InventoryAdjustmentDetailPostView(string LocalId)
         {
             InitializeComponent();
-            viewModel = new InventoryAdjustmentDetailPostViewModel(LocalId);
-            this.BindingContext = viewModel;
+            // The view model, made with its services, is set as BindingContext by NavigationService.
         }
 
         private static T FromResources<T>(string key)
@@ -90,7 +88,7 @@ namespace LorroTix.Views
             autoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Product");
             autoComplete.Style = FromResources<Style>("SfAutoCompleteStyle");
             autoComplete.Behaviors.Add(CommandBehavior("SelectionChanged", "ProductChangeCommand"));
-            autoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(LoadProductItemTemplate));
+            autoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, CreateProductItemTemplate());
             productLayout.Children.Add(autoComplete);
 
             var productError = new Label { FontSize = 12 };

@@ -2,6 +2,7 @@ using LorroTix.Behaviors;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
+using SelectionMode = Syncfusion.ListView.XForms.SelectionMode;
 
 namespace LorroTix.Views
 {
@@ -24,7 +25,7 @@ namespace LorroTix.Views
                 StyleId = "InventoryAdjustmentForm";
             }
 
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
             NavigationPage.SetBackButtonTitle(this, "Back");
 
             var rootLayout = new StackLayout();
