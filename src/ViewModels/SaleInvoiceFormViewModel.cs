@@ -374,7 +374,7 @@ namespace LorroTix.ViewModels
                 IsDetailEnabled = true;
                 IsCustomerEnabled = true;
                 Height = 0;
-                CustomerList = (await _customerService.GetAllCustomers())?.ModelList?.ToObservableCollection();
+                CustomerList = (await _customerService.GetAllCustomers(null))?.ModelList?.ToObservableCollection();
                 CurrencyList = (await _currencyService.GetAllCurrency())?.ModelList;
                 SeriesList = (await _saleInvoiceService.GetSeries())?.ModelList;
                 if (MasterGroupEnable)
@@ -742,7 +742,7 @@ namespace LorroTix.ViewModels
             {
                 dialog.Show();
                 IsBusy = true;
-                int? saleDeliveryId = SaleInvoice?.SaleDeliveries?.Where(x => x.SaleInvoiceId == SaleInvoice.Id).Select(x => x.SaleDeliveryId).FirstOrDefault();
+                int? saleDeliveryId = SaleInvoice?.SaleDeliveries?.Where(x => x.SaleInvoiceId == SaleInvoice.Id).Select(x => x.Id).FirstOrDefault();
                 var detail = Detail?.ItemData as SaleInvoiceDetail ?? null;
                 // A missing or zero rate is passed as 1.
                 var Exchange = SaleInvoice?.ExchangeRate > 0 ? SaleInvoice?.ExchangeRate : 1;
