@@ -4,8 +4,6 @@ using Syncfusion.XForms.PopupLayout;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using LorroTix.ViewModels.Reports;
-using LorroTix.Interfaces;
-using LorroTix.Resx;
 
 namespace LorroTix.Views
 {
@@ -32,7 +30,7 @@ namespace LorroTix.Views
 			FullScreenDialog = new SfPopupLayout();
 
 			NavigationPage.SetBackButtonTitle(this, "Back");
-			SetBinding(TitleProperty, "PageTitle");
+			this.SetBinding(TitleProperty, "PageTitle");
 
 			// Filter button
 			fullScreenPopupButton.Text = "Show Filter";

@@ -3,10 +3,12 @@ using Xamarin.Forms.Xaml;
 using System;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.PlatformConfiguration;
-using LorroTix.Enum;
 using Syncfusion.ListView.XForms;
 using LorroTix.Behaviors;
 using LorroTix.Controls;
+using LorroTix.Enumerations;
+using Application = Xamarin.Forms.Application;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace LorroTix.Views
 {

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using LorroTix.ViewModels;
 using LorroTix.Models;
 using LorroTix.Views;
-using LorroTix.DataAccess.Entities;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using LorroTix.Views.Reports.CustomerLedger;
@@ -31,7 +30,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
             // AlternationCount of 2 makes rows alternate between two styles, which gives the
             // striped grid together with the style set next.
             this.dataGrid.AlternationCount = 2;
-            this.dataGrid.GridStyle = new CustomStyle();
+            this.dataGrid.GridStyle = new CustomStyles();
 
             BindableToolbarItem toolbarItemFilter = new BindableToolbarItem();
             BindableToolbarItem toolbarItemPrint3Dot = new BindableToolbarItem();
@@ -78,7 +77,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
             ConsolidatedLedgerReportForm = this;
 
             NavigationPage.SetBackButtonTitle(this, "Back");
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
 
             var dateConverter = (IValueConverter)Application.Current.Resources["UtcToLocalDateTimeConverter"];
             var decimalConverter = (IValueConverter)Application.Current.Resources["DecimalConverter"];
