@@ -7,11 +7,9 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using ImageCircle.Forms.Plugin.Abstractions;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
 using Xamarin.Forms;
-using static LorroTix.Helpers.Enums;
 
 namespace LorroTix.ViewModels
 {
@@ -212,7 +210,7 @@ namespace LorroTix.ViewModels
             {
                 // Both dates are today's local date with the time part removed.
                 Company.StartDate = DateTime.Now.Date;
-                Company.RegistrationDate = DateTime.Now.Date;
+                Company.CreatedOn = DateTime.Now.Date;
                 var CompanyResponse = await _companyService.AddNewCompany(Company);
                 // Both Created and OK count as success.
                 if (CompanyResponse.StatusCode == HttpStatusCode.Created || CompanyResponse.StatusCode == HttpStatusCode.OK)

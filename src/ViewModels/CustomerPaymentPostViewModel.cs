@@ -8,10 +8,8 @@ using LorroTix.Constants;
 using LorroTix.Enumerations;
 using LorroTix.Extensions;
 using LorroTix.Models;
-using LorroTix.Models.Sales;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
-using PrilaDex.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -857,7 +855,7 @@ namespace LorroTix.ViewModels
         {
             // Runs on every value change, with the typed text as the search term. The term is null
             // when no event arrives.
-            var result = await _customerService.GetAllCustomers(skip: null, term: e?.Value);
+            var result = await _customerService.GetAllCustomers(null, e?.Value);
             CustomerList = result?.ModelList?.ToObservableCollection();
         }
 
@@ -1305,7 +1303,7 @@ namespace LorroTix.ViewModels
                 Height = 0;
 
                 // Customer List
-                CustomerList = (await _customerService.GetAllCustomers(skip: null))?.ModelList?.ToObservableCollection();
+                CustomerList = (await _customerService.GetAllCustomers(null))?.ModelList?.ToObservableCollection();
  
                 if (MasterGroupEnable)
                 {

@@ -20,11 +20,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using LorroTix.Constants;
-using LorroTix.Extensions.ExtendedXaml;
-using Syncfusion.SfMaskedEdit.XForms;
-using LorroTix.Views;
 using Switch = Xamarin.Forms.Switch;
-using LorroTix.Models.Sales;
 using Syncfusion.SfAutoComplete.XForms;
 
 namespace LorroTix.ViewModels
@@ -1293,7 +1289,7 @@ namespace LorroTix.ViewModels
             {
                 PageTitle = "Add Customer Refund";
                 Height = 0;
-                var responseModel = await _customerService.GetAllCustomers();
+                var responseModel = await _customerService.GetAllCustomers(null);
                 CustomerList = responseModel == null ? null : responseModel.ModelList.ToObservableCollection();
 
                 if (MasterGroupEnable)

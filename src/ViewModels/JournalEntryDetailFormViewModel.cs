@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 
 namespace LorroTix.ViewModels
 {
@@ -214,7 +215,7 @@ namespace LorroTix.ViewModels
         {
             using (_dialogService.Loading("Loading"))
             {
-                var accountListResponse = await _accountService.GetDefaultAccounts();
+                var accountListResponse = await _accountService.GetDefaultAccounts(null, true, true);
                 AccountList = accountListResponse?.ModelList;
 
                 PageTitle = "Add Journal Entry Detail";

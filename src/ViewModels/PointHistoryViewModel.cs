@@ -1,7 +1,4 @@
 using Acr.UserDialogs;
-using LorroTix.Api;
-using LorroTix.Api.Apps;
-using LorroTix.Api.ExternalAPI;
 using LorroTix.Models;
 using LorroTix.ViewModels.Base;
 using System;
@@ -79,7 +76,7 @@ namespace LorroTix.ViewModels
 			{
 				PageTitle = "Points History";
 				// First page only: 10 records, newest first by CreatedOn, unfiltered.
-				var result = await _referralProgramService.GetPointsLogs(page:1,recordPerPage:10,orderBy:"CreatedOn", filter:null, ascSorting:false);
+				var result = await _referralProgramService.GetPointsLogs(page:1,size:10,orderBy:"CreatedOn", filter:null, ascending:false);
 				// A null result leaves PointHistoryResult null rather than throwing.
 				PointHistoryResult = result?.Model;
 				// The local list is replaced by the server's collection and may be null.

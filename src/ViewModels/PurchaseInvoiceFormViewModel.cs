@@ -1444,7 +1444,7 @@ namespace LorroTix.ViewModels
                 if (attachment != null)
                 {
                     dlg.Show();
-                    ResponseModel<bool> response = await this._mediaAttachmentService.DeleteAttachment(attachment.Id);
+                    ResponseModel<Attachment> response = await this._mediaAttachmentService.DeleteAttachment(attachment.Id);
                     if (response.StatusCode == HttpStatusCode.NoContent)
                     {
                         // The attachment is removed locally only after the server answers 204 No
@@ -1974,7 +1974,7 @@ namespace LorroTix.ViewModels
             {
                 // The header gross is the sum of line nets, so line discounts are already taken
                 // off before any header discount.
-                this.PurchaseInvoice.GrossAmount += item2.NetAmount;
+                this.PurchaseInvoice.GrossAmount += item2.NetAmount ?? 0;
             }
             this.PurchaseInvoice.TaxAmount = this.PurchaseInvoice.PurchaseInvoiceDetails.Sum((PurchaseInvoiceDetail x) => x.TaxAmount);
             // A header percent greater than zero overrides any typed discount amount. For example,

@@ -1,19 +1,20 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
-using LorroTix.UserControls;
 using LorroTix.ViewModels.Reports;
-using LorroTix.Interfaces;
-using LorroTix.Resx;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AgedAccountReceivableReportFormView : ContentPage
 	{
+		private AgedAccountReceivableReportFormView AgedAccountReceivableReportForm;
+		private SfButton fullScreenPopupButton;
+		private SfDataGrid dataGrid;
+		private SfDataPager dataPager;
+		private SfPopupLayout FullScreenDialog;
+
 		/// <summary>
 		/// Two decimals with thousands grouping, so 1234567.5 shows as 1,234,567.50. The final 0
 		/// forces a leading digit, so zero shows as 0.00.
@@ -29,7 +30,7 @@ namespace LorroTix.Views
 			FullScreenDialog = new SfPopupLayout();
 
 			NavigationPage.SetBackButtonTitle(this, "Back");
-			SetBinding(TitleProperty, "PageTitle");
+			this.SetBinding(TitleProperty, "PageTitle");
 
 			// Filter button
 			fullScreenPopupButton.Text = "Show Filter";

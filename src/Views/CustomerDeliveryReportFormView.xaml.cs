@@ -2,10 +2,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using LorroTix.Models;
-using LorroTix.Models.Offline;
 using LorroTix.Controls;
 using LorroTix.ViewModels;
-using LorroTix.Mocks;
 
 using Syncfusion.XForms.Buttons; // Needed for the Filter Modal Button
 using Syncfusion.SfDataGrid.XForms; //To DataGrid Controls
@@ -66,6 +64,21 @@ namespace LorroTix.Views
                     break;
                 }
             }
+        }
+    }
+
+	/// <summary>
+	/// Changes only the alternating row background from the default grid style.
+	/// </summary>
+	public class GridStyles : Syncfusion.SfDataGrid.XForms.DataGridStyle
+    {
+        /// <summary>
+        /// SfDataGrid uses this colour for alternating rows; light gray matches the search panel
+        /// and record count bar.
+        /// </summary>
+        public override Color GetAlternatingRowBackgroundColor()
+        {
+            return Color.LightGray;
         }
     }
 }

@@ -1,6 +1,4 @@
 using Xamarin.Forms;
-using LorroTix.Services.Institution.InstitutionAccess;
-using LorroTix.Helpers;
 
 
 namespace LorroTix.Views

@@ -1,9 +1,8 @@
 using LorroTix.Behaviors;
-using LorroTix.Views.Base;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using SelectionMode = Syncfusion.ListView.XForms.SelectionMode;
 
 namespace LorroTix.Views
 {
@@ -26,7 +25,7 @@ namespace LorroTix.Views
                 StyleId = "InventoryAdjustmentForm";
             }
 
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
             NavigationPage.SetBackButtonTitle(this, "Back");
 
             var rootLayout = new StackLayout();

@@ -3,9 +3,7 @@ using LorroTix.Models;
 using LorroTix.ViewModels;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.SfDataGrid.XForms;
-using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

@@ -4,10 +4,8 @@ using Syncfusion.SfDataGrid.XForms.DataPager;
 
 using LorroTix.Models;
 using LorroTix.ViewModels;
-using LorroTix.Dashboards;
 
 using Syncfusion.Licensing;
-using Syncfusion.XForms.Internals;
 using Syncfusion.XForms.Buttons;
 
 namespace LorroTix.Views

@@ -1,15 +1,19 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using LorroTix.Behaviors;
 using Syncfusion.ListView.XForms;
+using SelectionMode = Syncfusion.ListView.XForms.SelectionMode;
 using Syncfusion.XForms.PopupLayout;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PurchaseInvoiceFormView : ContentPage
 	{
+		private PurchaseInvoiceFormView PurchaseInvoiceForm;
+		private SfListView listView;
+		private DataTemplate RightSwipeTemplate;
+		private SfPopupLayout Confirmation;
+
 		/// <summary>
 		/// Builds the page in code; bindings resolve against the page's BindingContext, which is
 		/// set elsewhere.
@@ -37,7 +41,7 @@ namespace LorroTix.Views
 				SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200,
 				SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100
 			};
-			listView.SetValue(Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
+			listView.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
 			listView.SetBinding(SfListView.ItemsSourceProperty, new Binding("PurchaseInvoice.PurchaseInvoiceDetails"));
 			listView.HeaderTemplate = new DataTemplate(new ListHeaderTemplateLoader { root = this }.LoadDataTemplate);
 

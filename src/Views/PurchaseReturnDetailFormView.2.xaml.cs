@@ -1,17 +1,13 @@
 using LorroTix.Behaviors;
-using LorroTix.Model;
-using LorroTix.Utils;
 using LorroTix.ViewModels;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseReturnDetailFormView : ContentPage
     {
         // Item row for the name/code pick-lists: name on the left, code right-aligned.

@@ -1,11 +1,9 @@
 using System;
 using System.ComponentModel;
 using LorroTix.Behaviors;
-using LorroTix.Resx;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

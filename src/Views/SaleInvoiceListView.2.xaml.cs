@@ -1,5 +1,6 @@
 using LorroTix.Behaviors;
 using Syncfusion.ListView.XForms;
+using SelectionMode = Syncfusion.ListView.XForms.SelectionMode;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 
@@ -7,6 +8,10 @@ namespace LorroTix.Views
 {
     public partial class SaleInvoiceListView : ContentPage
     {
+        private SfPullToRefresh pullToRefresh;
+        private SfListView listView;
+        private DataTemplate RightSwipeTemplate;
+
         /// <summary>
         /// Builds the page in code; bindings resolve against the page's BindingContext set
         /// elsewhere.

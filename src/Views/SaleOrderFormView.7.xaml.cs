@@ -1,13 +1,10 @@
 using System.ComponentModel;
 using LorroTix.Behaviors;
-using LorroTix.Common;
 using LorroTix.Controls;
-using LorroTix.Model;
 using LorroTix.ViewModels;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {

@@ -1,14 +1,10 @@
 using System.ComponentModel;
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using LorroTix.Database;
 using LorroTix.Constants;
 using LorroTix.Services;
-using LorroTix.Helpers;
-using LorroTix.Commands.Purchases;
 using LorroTix.Models;
 using System.Runtime.CompilerServices;
-using LorroTix.Services.Popup;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
 using System.Net.Http;

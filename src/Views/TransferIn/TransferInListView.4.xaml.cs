@@ -1,10 +1,8 @@
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using System.ComponentModel.DataAnnotations;
 using Syncfusion.ListView.XForms;
 using LorroTix.ViewModels;
-using LorroTix.Common;
 using LorroTix.Behaviors;
 using LorroTix.Views.TransferOut;
 using LorroTix.Models;

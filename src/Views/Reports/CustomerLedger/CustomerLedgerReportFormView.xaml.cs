@@ -2,7 +2,6 @@ using Syncfusion.SfDataGrid.XForms;
 using LorroTix.Controls;
 using LorroTix.Extensions;
 using LorroTix.Models.Reports;
-using LorroTix.ViewModels.Reports.CustomerLedger;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -17,7 +16,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
             // AlternationCount 2 makes every second row use the alternate row style, giving the
             // striped look.
             dataGrid.AlternationCount = 2;
-            dataGrid.GridStyle = new CustomStyle();
+            dataGrid.GridStyle = new CustomStyles();
 
             BindableToolbarItem toolbarItem = new BindableToolbarItem();
             BindableToolbarItem downloadPdfToolbarItem = new BindableToolbarItem();

@@ -1,26 +1,13 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Syncfusion.SfAutoComplete.XForms;
 using Xamarin.Essentials;
-using LorroTix.Tools.Webservice.SynchronizationService;
-using LorroTix.Resources.Strings;
 using Acr.UserDialogs;
-using LorroTix.Tools;
-using LorroTix.Views.RecentActivitiesPage;
-using LorroTix.Views.LocalizationCulturePage;
-using LorroTix.Views.CompanyPage;
 using LorroTix.Models;
 using LorroTix.Services;
 using LorroTix.Helper;
-using LorroTix.Tools.Webservice;
-using LorroTix.Models.Synchronization;
-using LorroTix.Views.CreateOrEdit.Calendar;
-using LorroTix.Tools.Style;
 using Syncfusion.SfPullToRefresh.XForms;
 using LorroTix.Behaviors;
 using Syncfusion.SfDataGrid.XForms;
-using Syncfusion.Data;
-using Syncfusion.Data.Extensions;
 using System.Net.Http;
 
 namespace LorroTix.Views.Reports.ProductWiseProfitReport
