@@ -98,7 +98,7 @@ namespace LorroTix.Views
             salesCard.SetBinding(VisualElement.IsVisibleProperty, new Binding("SaleInvoiceKpiItem", converter: objectListVisibilityConverter));
             var salesItems = new StackLayout();
             salesItems.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("SaleInvoiceKpiItem"));
-            BindableLayout.SetItemTemplate(salesItems, new DataTemplate(LoadSaleKpiItemTemplate));
+            BindableLayout.SetItemTemplate(salesItems, LoadDataTemplate());
             salesCard.Content = salesItems;
             content.Children.Add(salesCard);
 
@@ -122,7 +122,7 @@ namespace LorroTix.Views
                 MappingName = "Name",
                 RecordFont = "11",
                 TextAlignment = TextAlignment.Start,
-                HeaderTemplate = new DataTemplate(LoadNameHeaderTemplate)
+                HeaderTemplate = CreateNameHeaderTemplate()
             });
             dataGrid.Columns.Add(new GridTextColumn
             {
@@ -130,7 +130,7 @@ namespace LorroTix.Views
                 MappingName = "MyQuantity",
                 RecordFont = "11",
                 TextAlignment = TextAlignment.End,
-                HeaderTemplate = new DataTemplate(LoadQuantityHeaderTemplate)
+                HeaderTemplate = CreateAmountHeaderTemplate()
             });
             cashLayout.Children.Add(dataGrid);
             cashCard.Content = cashLayout;
@@ -165,7 +165,7 @@ namespace LorroTix.Views
                 XBindingPath = "Name",
                 YBindingPath = "Value",
                 ColorModel = new ChartColorModel { CustomBrushes = colors, Palette = ChartColorPalette.Custom },
-                DataMarker = new ChartDataMarker { LabelTemplate = new DataTemplate(LoadIncomeLabelTemplate) }
+                DataMarker = new ChartDataMarker { LabelTemplate = CreateNameValueItemTemplate() }
             };
             invoicesSeries.SetBinding(ChartSeries.ItemsSourceProperty, new Binding("IncomeDecimalItem"));
             invoicesChart.Series.Add(invoicesSeries);
@@ -200,10 +200,10 @@ namespace LorroTix.Views
                 LegendIcon = ChartLegendIcon.Circle,
                 StrokeColor = Color.White,
                 StrokeWidth = 0.5,
-                XBindingPath = "Amount",
-                YBindingPath = "Id",
+                XBindingPath = "Name",
+                YBindingPath = "Amount",
                 ColorModel = new ChartColorModel { CustomBrushes = colors2, Palette = ChartColorPalette.Custom },
-                DataMarker = new ChartDataMarker { ShowLabel = true, LabelTemplate = new DataTemplate(LoadTopProductsLabelTemplate) }
+                DataMarker = new ChartDataMarker { ShowLabel = true, LabelTemplate = CreateNameAmountItemTemplate() }
             };
             topProductsSeries.SetBinding(AccumulationSeries.ExplodeIndexProperty, new Binding("SelectedIndex"));
             topProductsSeries.SetBinding(ChartSeries.ItemsSourceProperty, new Binding("TopProductsItem"));
@@ -242,7 +242,7 @@ namespace LorroTix.Views
                 XBindingPath = "Name",
                 YBindingPath = "Amount",
                 ColorModel = new ChartColorModel { CustomBrushes = colors3, Palette = ChartColorPalette.Custom },
-                DataMarker = new ChartDataMarker { ShowLabel = true, LabelTemplate = new DataTemplate(LoadTopCustomersLabelTemplate) }
+                DataMarker = new ChartDataMarker { ShowLabel = true, LabelTemplate = CreateNameAmountItemTemplate() }
             };
             topCustomersSeries.SetBinding(ChartSeries.ItemsSourceProperty, new Binding("TopCustomersItem"));
             topCustomersChart.Series.Add(topCustomersSeries);
@@ -313,7 +313,7 @@ namespace LorroTix.Views
                 XBindingPath = "Name",
                 YBindingPath = "Amount",
                 ColorModel = new ChartColorModel { CustomBrushes = expenseItemColor, Palette = ChartColorPalette.Custom },
-                DataMarker = new ChartDataMarker { ShowLabel = true, LabelTemplate = new DataTemplate(LoadExpensesLabelTemplate) }
+                DataMarker = new ChartDataMarker { ShowLabel = true, LabelTemplate = CreateNameAmountItemTemplate() }
             };
             expensesSeries.SetBinding(ChartSeries.ItemsSourceProperty, new Binding("ExpensesItem"));
             expensesChart.Series.Add(expensesSeries);
