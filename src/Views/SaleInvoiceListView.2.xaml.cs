@@ -113,23 +113,9 @@ namespace LorroTix.Views
             swipingBehavior.SetBinding(EventToCommandBehavior.CommandProperty, "SwipeCommand");
             listView.Behaviors.Add(swipingBehavior);
 
-            RightSwipeTemplate = new DataTemplate();
-            var rightSwipeLoader = new RightSwipeTemplateLoader
-            {
-                parentValues = new object[] { RightSwipeTemplate, listView, pullToRefresh, contentLayout, grid, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)RightSwipeTemplate).LoadTemplate = rightSwipeLoader.LoadDataTemplate;
+            RightSwipeTemplate = CreateRightSwipeTemplate();
             listView.RightSwipeTemplate = RightSwipeTemplate;
-
-            var itemTemplate = new DataTemplate();
-            var itemLoader = new ItemTemplateLoader
-            {
-                parentValues = new object[] { itemTemplate, listView, pullToRefresh, contentLayout, grid, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = itemLoader.LoadDataTemplate;
-            listView.ItemTemplate = itemTemplate;
+            listView.ItemTemplate = new DataTemplate(new InvoiceItemTemplate().LoadDataTemplate);
 
             pullToRefresh.PullableContent = listView;
             contentLayout.Children.Add(pullToRefresh);
