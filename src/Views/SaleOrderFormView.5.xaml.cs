@@ -1,17 +1,12 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LorroTix.Extensions;
-using LorroTix.Services.Proxy.Dto;
-using LorroTix.Models.Dto;
 using LorroTix.ViewModels;
-using LorroTix.Services.Proxy;
-using LorroTix.Interfaces;
 using LorroTix.Behaviors;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SaleOrderFormView : ContentPage, IBusyView
+    public partial class SaleOrderFormView : ContentPage
     {
         /// <summary>
         /// Builds one order-line card entirely in code. Every binding path is relative to the

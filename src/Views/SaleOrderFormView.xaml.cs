@@ -3,6 +3,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LorroTix.Controls;
 using LorroTix.Behaviors;
+using Syncfusion.SfAutoComplete.XForms;
+using Syncfusion.XForms.Buttons;
+using Syncfusion.XForms.ComboBox;
+using Syncfusion.XForms.TextInputLayout;
 
 namespace LorroTix.Views
 {
@@ -194,6 +198,112 @@ namespace LorroTix.Views
             
         }
 
+        // The order's own fields above its lines: customer, series and number, dates, reference,
+        // master group, currency and exchange rate, comments and the button that adds a line.
+        private View CreateHeaderView()
+        {
+            var firstError = FindConverter("FirstValidationErrorConverter");
+            var validProperty = FindConverter("ValidPropertyConverter");
+            var inputStyle = FindItemResource<Style>("sftextInputLayoutStyle");
+
+            SfTextInputLayout Input(string hint, View inputView, string errorKey)
+            {
+                var input = new SfTextInputLayout { Hint = hint, Style = inputStyle, InputView = inputView };
+                input.SetBinding(IsEnabledProperty, new Binding("IsEnabled"));
+                if (errorKey != null)
+                {
+                    input.ErrorColor = Color.Red;
+                    input.SetBinding(SfTextInputLayout.ErrorTextProperty, new Binding("SaleOrder.ValidationErrors[" + errorKey + "]", converter: firstError));
+                    input.SetBinding(SfTextInputLayout.HasErrorProperty, new Binding("SaleOrder.ValidationErrors[" + errorKey + "]", converter: validProperty));
+                }
+                return input;
+            }
+            EventToCommandBehavior Command(string commandPath, string eventName)
+            {
+                var behavior = new EventToCommandBehavior { EventName = eventName };
+                behavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding(commandPath));
+                return behavior;
+            }
+
+            var customer = new SfAutoComplete { DisplayMemberPath = "Name", DropDownItemHeight = 40, MaximumDropDownHeight = 150, Watermark = "Customer", Style = FindItemResource<Style>("SfAutoCompleteStyle") };
+            customer.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
+            customer.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
+            customer.SetBinding(IsEnabledProperty, new Binding("IsCustomerEnabled"));
+            customer.Behaviors.Add(Command("CustomerChangeCommand", "SelectionChanged"));
+            customer.Behaviors.Add(Command("CustomerValueCommand", "ValueChanged"));
+            var customerError = new Label { FontSize = 12, TextColor = Color.Red, Style = FindItemResource<Style>("AutoCompleteValidationStyle") };
+            customerError.SetBinding(Label.TextProperty, new Binding("SaleOrder.ValidationErrors[CustomerId]", converter: firstError));
+            customerError.SetBinding(IsVisibleProperty, new Binding("SaleOrder.ValidationErrors[CustomerId]", converter: validProperty));
+
+            var series = new SfComboBox { Style = FindItemResource<Style>("SfComboBoxStyle") };
+            series.SetBinding(SfComboBox.DataSourceProperty, new Binding("SeriesList"));
+            series.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedSeries", BindingMode.TwoWay));
+            series.SetBinding(SfComboBox.TextProperty, new Binding("SaleOrder.Series"));
+            series.Behaviors.Add(Command("SeriesChangeCommand", "SelectionChanged"));
+            var number = new Entry { Style = FindItemResource<Style>("EntryStyle") };
+            number.SetBinding(Entry.TextProperty, new Binding("SaleOrder.Number", BindingMode.TwoWay));
+            var seriesAndNumber = new Grid { RowSpacing = 0 };
+            seriesAndNumber.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(35, GridUnitType.Star) });
+            seriesAndNumber.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(65, GridUnitType.Star) });
+            seriesAndNumber.Children.Add(Input("Series", series, null), 0, 0);
+            seriesAndNumber.Children.Add(Input("Auto Generated Number", number, "Number"), 1, 0);
+
+            var date = new DatePicker { FontSize = 12, TextColor = Color.Black, Style = FindItemResource<Style>("NullableDatePicker") };
+            date.SetBinding(DatePicker.DateProperty, new Binding("SaleOrder.Date", BindingMode.TwoWay, FindConverter("UtcToLocalDateTimeConverter")));
+            var deliveryDate = new DatePicker { FontSize = 12, TextColor = Color.Black, Style = FindItemResource<Style>("NullableDatePicker") };
+            deliveryDate.SetBinding(DatePicker.DateProperty, new Binding("SaleOrder.DeliveryDate", BindingMode.TwoWay, FindConverter("UtcToLocalDateTimeConverter")));
+            var reference = new Entry { Style = FindItemResource<Style>("EntryStyle") };
+            reference.SetBinding(Entry.TextProperty, new Binding("SaleOrder.Reference", BindingMode.TwoWay));
+
+            var masterGroup = new SfComboBox { DisplayMemberPath = "Name", Style = FindItemResource<Style>("SfComboBoxStyle") };
+            masterGroup.SetBinding(SfComboBox.DataSourceProperty, new Binding("MasterGroupsList"));
+            masterGroup.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedMasterGroup", BindingMode.TwoWay));
+            masterGroup.Behaviors.Add(Command("MasterGroupChangeCommand", "SelectionChanged"));
+            var masterGroupInput = Input(null, masterGroup, null);
+            masterGroupInput.SetBinding(SfTextInputLayout.HintProperty, new Binding("MasterGroupCaption"));
+            masterGroupInput.SetBinding(IsVisibleProperty, new Binding("MasterGroupEnable"));
+            var masterGroupError = new Label { FontSize = 12, TextColor = Color.Red };
+            masterGroupError.SetBinding(Label.TextProperty, new Binding("MasterGroupValidateLabel"));
+            masterGroupError.SetBinding(IsVisibleProperty, new Binding("MasterGroupValidateToggle"));
+
+            var currency = new SfComboBox { DisplayMemberPath = "Name", Style = FindItemResource<Style>("SfComboBoxStyle") };
+            currency.SetBinding(SfComboBox.DataSourceProperty, new Binding("CurrencyList"));
+            currency.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedCurrency", BindingMode.TwoWay));
+            var currencyInput = new SfTextInputLayout { Hint = "Currency", IsEnabled = false, Style = inputStyle, InputView = currency };
+            currencyInput.SetBinding(IsVisibleProperty, new Binding("MultiCurrencyEnable"));
+
+            var exchangeRate = new Entry { Keyboard = Keyboard.Numeric, MaxLength = 9, Style = FindItemResource<Style>("EntryStyle") };
+            exchangeRate.SetBinding(Entry.TextProperty, new Binding("SaleOrder.ExchangeRate", BindingMode.TwoWay, FindConverter("DecimalConverter")));
+            exchangeRate.Behaviors.Add(Command("ExchangeRateChangeCommand", "Unfocused"));
+            var exchangeRateInput = Input("Exchange Rate", exchangeRate, "ExchangeRate");
+            exchangeRateInput.HorizontalOptions = LayoutOptions.FillAndExpand;
+            var exchangeRateMessage = new Label { Margin = new Thickness(5, 20, 5, 5), TextColor = Color.FromHex("#5DE191"), Style = FindItemResource<Style>("HeadingLableFont") };
+            exchangeRateMessage.SetBinding(Label.TextProperty, new Binding("SaleOrder.ExchangeRateMessage"));
+            var exchangeRateRow = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { exchangeRateInput, exchangeRateMessage } };
+            exchangeRateRow.SetBinding(IsVisibleProperty, new Binding("ShowExchangeRate"));
+
+            var comments = new Editor { Style = FindItemResource<Style>("Editor") };
+            comments.SetBinding(Editor.TextProperty, new Binding("SaleOrder.Comments", BindingMode.TwoWay));
+
+            var addDetail = new SfButton { Text = "Add Product Detail", Style = FindItemResource<Style>("SfDetailButton") };
+            addDetail.SetBinding(SfButton.CommandProperty, new Binding("SaleOrderDetailCommand"));
+            addDetail.SetBinding(SfButton.BorderColorProperty, new Binding("SaleOrderDetailButtonBorderColor"));
+            addDetail.SetBinding(IsEnabledProperty, new Binding("IsEnabled"));
+            addDetail.SetBinding(IsVisibleProperty, new Binding("IsEnabled"));
+
+            return new StackLayout
+            {
+                BackgroundColor = Color.White,
+                Children =
+                {
+                    customer, customerError, seriesAndNumber,
+                    Input("Date", date, null), Input("Delivery Date", deliveryDate, null), Input("Reference", reference, null),
+                    masterGroupInput, masterGroupError, currencyInput, exchangeRateRow,
+                    Input("Comments", comments, "Comments"), addDetail
+                }
+            };
+        }
+
         private SaleOrderFormView SaleOrderForm;
 
         private SfListView listView;
@@ -245,10 +355,10 @@ namespace LorroTix.Views
             itemTappedBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("SaleOrderDetailCommand"));
             listView.Behaviors.Add(itemTappedBehavior);
 
-            RightSwipeTemplate = new DataTemplate(CreateRightSwipeView);
+            RightSwipeTemplate = new DataTemplate(LoadDeleteTemplate);
             listView.RightSwipeTemplate = RightSwipeTemplate;
-            listView.ItemTemplate = new DataTemplate(CreateItemView);
-            listView.FooterTemplate = new DataTemplate(CreateFooterView);
+            listView.ItemTemplate = new DataTemplate(CreateOrderItemCell);
+            listView.FooterTemplate = new DataTemplate(LoadSaleOrderSummaryTemplate);
 
             Content = listView;
         }
