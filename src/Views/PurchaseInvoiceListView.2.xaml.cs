@@ -13,8 +13,7 @@ namespace LorroTix.Views
         private DataTemplate RightSwipeTemplate;
 
         /// <summary>
-        /// Builds the page in code; nested loaders get parent objects so their templates resolve
-        /// bindings and names from this page.
+        /// Builds the page in code.
         /// </summary>
         private void InitializeComponent()
         {
@@ -110,15 +109,9 @@ namespace LorroTix.Views
             swipeBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "Swiping");
             listView.Behaviors.Add(swipeBehavior);
 
-            var rightSwipeLoader = new RightSwipeTemplateLoader { root = this };
-            RightSwipeTemplate = new DataTemplate(rightSwipeLoader.LoadDataTemplate);
-            rightSwipeLoader.parentValues = new object[] { RightSwipeTemplate, listView, pullToRefresh, contentLayout, grid, this };
+            RightSwipeTemplate = CreateRightSwipeTemplate();
             listView.RightSwipeTemplate = RightSwipeTemplate;
-
-            var itemLoader = new ItemTemplateLoader { root = this };
-            var itemTemplate = new DataTemplate(itemLoader.LoadDataTemplate);
-            itemLoader.parentValues = new object[] { itemTemplate, listView, pullToRefresh, contentLayout, grid, this };
-            listView.ItemTemplate = itemTemplate;
+            listView.ItemTemplate = new DataTemplate(LoadItemTemplate);
 
             var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
             NameScope.SetNameScope(this, nameScope);
