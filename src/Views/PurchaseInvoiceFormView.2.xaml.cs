@@ -43,7 +43,7 @@ namespace LorroTix.Views
 			};
 			listView.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
 			listView.SetBinding(SfListView.ItemsSourceProperty, new Binding("PurchaseInvoice.PurchaseInvoiceDetails"));
-			listView.HeaderTemplate = new DataTemplate(new ListHeaderTemplateLoader { root = this }.LoadDataTemplate);
+			listView.HeaderTemplate = CreateHeaderTemplate();
 
 			var swipeBehavior = new EventToCommandBehavior
 			{
@@ -61,10 +61,10 @@ namespace LorroTix.Views
 			itemTappedBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("PurchaseInvoiceDetailCommand"));
 			listView.Behaviors.Add(itemTappedBehavior);
 
-			RightSwipeTemplate = new DataTemplate(new RightSwipeTemplateLoader { root = this }.LoadDataTemplate);
+			RightSwipeTemplate = CreateDeleteSwipeTemplate();
 			listView.RightSwipeTemplate = RightSwipeTemplate;
-			listView.ItemTemplate = new DataTemplate(new ItemTemplateLoader { root = this }.LoadDataTemplate);
-			listView.FooterTemplate = new DataTemplate(new ListFooterTemplateLoader { root = this }.LoadDataTemplate);
+			listView.ItemTemplate = CreateDetailItemTemplate();
+			listView.FooterTemplate = new DataTemplate(CreateTotalsCell);
 
 			var popupView = new PopupView
 			{
@@ -76,8 +76,8 @@ namespace LorroTix.Views
 				ShowCloseButton = false,
 				WidthRequest = 500
 			};
-			popupView.HeaderTemplate = new DataTemplate(new PopupHeaderTemplateLoader { root = this }.LoadDataTemplate);
-			popupView.ContentTemplate = new DataTemplate(new PopupContentTemplateLoader { root = this }.LoadDataTemplate);
+			popupView.HeaderTemplate = new DataTemplate(new ConfirmationTitleTemplate().LoadDataTemplate);
+			popupView.ContentTemplate = new DataTemplate(new ConfirmationContentTemplate().LoadDataTemplate);
 
 			Confirmation = new SfPopupLayout
 			{

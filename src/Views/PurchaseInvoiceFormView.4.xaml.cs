@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseInvoiceFormView : ContentPage
     {
         private DataTemplate CreateDeleteSwipeTemplate()
