@@ -116,7 +116,7 @@ namespace LorroTix.Views
 				AppearanceMode = AppearanceMode.TwoButton,
 				DeclineButtonText = "Cancel",
 				AcceptButtonText = "Apply Filter",
-				HeaderTemplate = new DataTemplate(new PopupHeaderTemplate { root = this }.LoadDataTemplate),
+				HeaderTemplate = CreateFilterHeaderTemplate(),
 				ContentTemplate = new DataTemplate(new PopupContentTemplate { root = this }.LoadDataTemplate)
 			};
 			popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");

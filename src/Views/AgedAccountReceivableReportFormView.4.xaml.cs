@@ -10,7 +10,11 @@ using SfComboBox = Syncfusion.XForms.ComboBox.SfComboBox;
 namespace LorroTix.Views {
     public partial class AgedAccountReceivableReportFormView {
 
-        private sealed partial class fy {
+        private sealed partial class PopupContentTemplate {
+
+            // The page, whose resources FindStaticResource looks in after the template's own
+            // elements.
+            internal object root;
 
             /// <summary>
             /// Builds the filter form by hand: row 0 holds the branches, row 1 the customer
@@ -83,15 +87,7 @@ namespace LorroTix.Views {
                 autoComplete.SetBinding(SfAutoComplete.SelectedIndicesProperty, "SelectedBranchIndices", BindingMode.TwoWay);
                 autoComplete.Style = (Style)FindStaticResource("SfAutoCompleteStyle", autoComplete, branchStack, branchGrid, mainGrid, scrollView);
 
-                var itemTemplate = new DataTemplate();
-                // The item template is created lazily. Its loader gets the autocomplete's ancestor
-                // chain, so resources inside the template resolve through these same elements.
-                var itemTemplateLoader = new fz {
-                    parentValues = WithParentValues(itemTemplate, autoComplete, branchStack, branchGrid, mainGrid, scrollView),
-                    root = root
-                };
-                ((IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
-                autoComplete.ItemTemplate = itemTemplate;
+                autoComplete.ItemTemplate = CreateNameItemTemplate();
                 branchStack.Children.Add(autoComplete);
 
                 var branchValidationLabel = new Label {
@@ -186,21 +182,8 @@ namespace LorroTix.Views {
             }
 
             /// <summary>
-            /// Puts the given elements ahead of the outer parentValues, nearest first. For example,
-            /// 6 local elements and 3 outer values give a 9-slot array with the local elements at 0
-            /// to 5 and the outer ones at 6 to 8. A null parentValues adds nothing.
-            /// </summary>
-            private object[] WithParentValues(params object[] chain) {
-                var outer = parentValues ?? new object[0];
-                var combined = new object[chain.Length + outer.Length];
-                Array.Copy(chain, 0, combined, 0, chain.Length);
-                Array.Copy(outer, 0, combined, chain.Length, outer.Length);
-                return combined;
-            }
-
-            /// <summary>
             /// Resolves a StaticResource the way XAML does: the given chain nearest-first, then
-            /// parentValues, then Application.Current.Resources. A key found nowhere throws
+            /// root, then Application.Current.Resources. A key found nowhere throws
             /// KeyNotFoundException, so a misspelled style key fails while the template is loading,
             /// not at render time.
             /// </summary>
@@ -208,12 +191,12 @@ namespace LorroTix.Views {
                 object value;
                 // Ancestors built here are searched before the outer chain, so a resource on a
                 // nearer element shadows one with the same key further out.
-                if (TryFindResource(key, ancestors, out value) || TryFindResource(key, parentValues, out value)) {
+                if (TryFindResource(key, ancestors, out value) || TryFindResource(key, new[] { root }, out value)) {
                     return value;
                 }
                 var application = Application.Current;
                 if (application != null
-                    && ((IResourcesProvider)application).IsResourcesCreated
+                    && application.Resources != null
                     && application.Resources.TryGetValue(key, out value)) {
                     return value;
                 }
@@ -221,9 +204,8 @@ namespace LorroTix.Views {
             }
 
             /// <summary>
-            /// Skips candidates that are not IResourcesProvider or whose Resources were never
-            /// created, so reading Resources does not create an empty dictionary on every ancestor.
-            /// A null array counts as not found.
+            /// Skips candidates that are not VisualElements or have no Resources. A null array
+            /// counts as not found.
             /// </summary>
             private static bool TryFindResource(string key, object[] candidates, out object value) {
                 value = null;
@@ -231,8 +213,8 @@ namespace LorroTix.Views {
                     return false;
                 }
                 foreach (var candidate in candidates) {
-                    var provider = candidate as IResourcesProvider;
-                    if (provider != null && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out value)) {
+                    var provider = candidate as VisualElement;
+                    if (provider != null && provider.Resources != null && provider.Resources.TryGetValue(key, out value)) {
                         return true;
                     }
                 }
