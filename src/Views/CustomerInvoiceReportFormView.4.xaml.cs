@@ -15,6 +15,9 @@ namespace LorroTix.Views {
 
 		private sealed partial class gi
 		{
+			// The page, whose resources FindResource looks in first.
+			internal object root;
+
 			/// <summary>
 			/// Builds the filter form by hand and returns the ScrollView as the template root. Each
 			/// call creates a fresh tree, so no view instance is shared between loads.
@@ -27,13 +30,13 @@ namespace LorroTix.Views {
 				Grid branchGrid = new Grid();
 				StackLayout branchStack = new StackLayout();
 				SfAutoComplete branchAutoComplete = new SfAutoComplete();
-				DataTemplate branchItemTemplate = new DataTemplate();
+				DataTemplate branchItemTemplate = CreateIndentedNameItemTemplate();
 				Label branchErrorLabel = new Label();
 
 				Grid customerGrid = new Grid();
 				StackLayout customerStack = new StackLayout();
 				SfAutoComplete customerAutoComplete = new SfAutoComplete();
-				DataTemplate customerItemTemplate = new DataTemplate();
+				DataTemplate customerItemTemplate = CreateNameItemTemplate();
 				Label customerErrorLabel = new Label();
 
 				// The name scope sits on the ScrollView, the root of this tree, so the two
@@ -82,13 +85,6 @@ namespace LorroTix.Views {
 				branchAutoComplete.SetBinding(SfAutoComplete.SelectedIndicesProperty, new Binding("SelectedBranchIndices", BindingMode.TwoWay));
 				branchAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
 				branchAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Branches");
-				gj branchTemplateLoader = new gj();
-				// The nested loader gets the chain from the item template out to the ScrollView,
-				// followed by this loader's own chain. FindResource then looks from the dropdown
-				// item outward, and the order must stay innermost first.
-				branchTemplateLoader.parentValues = new object[] { branchItemTemplate, branchAutoComplete, branchStack, branchGrid, formGrid, scrollView }.Concat(parentValues).ToArray();
-				branchTemplateLoader.root = root;
-				((IDataTemplate)branchItemTemplate).LoadTemplate = branchTemplateLoader.LoadDataTemplate;
 				branchAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, branchItemTemplate);
 				branchStack.Children.Add(branchAutoComplete);
 
@@ -123,12 +119,6 @@ namespace LorroTix.Views {
 				customerValueBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("CustomerValueCommand"));
 				customerValueBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "ValueChanged");
 				customerAutoComplete.Behaviors.Add(customerValueBehavior);
-				// Mirrors the branch wiring but with the customer's own template and controls, so
-				// each dropdown resolves resources through its own chain.
-				gk customerTemplateLoader = new gk();
-				customerTemplateLoader.parentValues = new object[] { customerItemTemplate, customerAutoComplete, customerStack, customerGrid, formGrid, scrollView }.Concat(parentValues).ToArray();
-				customerTemplateLoader.root = root;
-				((IDataTemplate)customerItemTemplate).LoadTemplate = customerTemplateLoader.LoadDataTemplate;
 				customerAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, customerItemTemplate);
 				customerStack.Children.Add(customerAutoComplete);
 
@@ -251,21 +241,16 @@ namespace LorroTix.Views {
 			}
 
 			/// <summary>
-			/// Resolves a resource the way StaticResource would: it walks parentValues innermost
-			/// first, so a key defined on a nearer element shadows the same key further out, then
-			/// falls back to application resources. A key found nowhere throws rather than
+			/// Resolves a resource the way StaticResource would: it looks in the page's resources
+			/// first, so a key defined there shadows the same key further out, then falls back to
+			/// application resources. A key found nowhere throws rather than
 			/// returning null, so a misspelled key fails when the template loads, not later as a
 			/// missing style or converter.
 			/// </summary>
 			private object FindResource(string key)
 			{
-				foreach (object parent in parentValues)
-				{
-					// Only VisualElements carry a Resources dictionary here; templates and other
-					// non-visual entries in parentValues are passed over.
-					if (parent is VisualElement element && element.Resources.TryGetValue(key, out object value))
-						return value;
-				}
+				if (root is VisualElement element && element.Resources.TryGetValue(key, out object value))
+					return value;
 				if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out object appValue))
 					return appValue;
 				throw new KeyNotFoundException("StaticResource not found for key " + key);
