@@ -82,7 +82,7 @@ namespace LorroTix.Views
             // those same properties is overridden by the local values.
             branchAutoComplete.Style = (Style)FindStaticResource("SfAutoCompleteStyle");
             branchAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Branches");
-            branchAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(LoadBranchItemTemplate));
+            branchAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(new ItemTemplates.IndentedNameTemplate().LoadDataTemplate));
             branchStack.Children.Add(branchAutoComplete);
 
             var branchErrorLabel = new Label { FontSize = 12 };
@@ -125,7 +125,7 @@ namespace LorroTix.Views
             customerValueBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "ValueChanged");
             customerAutoComplete.Behaviors.Add(customerValueBehavior);
 
-            customerAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(LoadCustomerItemTemplate));
+            customerAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(new ItemTemplates.NameTemplate().LoadDataTemplate));
             customerStack.Children.Add(customerAutoComplete);
 
             var customerErrorLabel = new Label { FontSize = 12 };

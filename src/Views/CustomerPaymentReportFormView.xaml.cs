@@ -219,17 +219,8 @@ namespace LorroTix.Views
 			};
 			filterPopupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
 
-			var headerLoader = new FilterHeaderTemplate();
-			var headerTemplate = new DataTemplate(headerLoader.LoadDataTemplate);
-			headerLoader.parentValues = new object[] { headerTemplate, filterPopupView, FullScreenDialog, contentLayout, scrollView, this };
-			headerLoader.root = this;
-			filterPopupView.HeaderTemplate = headerTemplate;
-
-			var contentLoader = new FilterContentTemplate();
-			var contentTemplate = new DataTemplate(contentLoader.LoadDataTemplate);
-			contentLoader.parentValues = new object[] { contentTemplate, filterPopupView, FullScreenDialog, contentLayout, scrollView, this };
-			contentLoader.root = this;
-			filterPopupView.ContentTemplate = contentTemplate;
+			filterPopupView.HeaderTemplate = CreateFilterHeaderTemplate();
+			filterPopupView.ContentTemplate = new DataTemplate(LoadFilterTemplate);
 
 			FullScreenDialog.PopupView = filterPopupView;
 			contentLayout.Children.Add(FullScreenDialog);
