@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfAutoComplete.XForms;
 using LorroTix.Models;
-using LorroTix.ViewModels.Reports.AccountLedgerReport;
 using LorroTix.Behaviors;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.TextInputLayout;
@@ -10,14 +9,8 @@ using Syncfusion.XForms.ComboBox;
 
 namespace LorroTix.Views.Reports.AccountLedgerReport
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AccountLedgerReport
 	{
-		public AccountLedgerReport ()
-		{
-			InitializeComponent ();
-		}
-
 		/// <summary>
 		/// Looks a key up in this page's resources first, then falls back to the application
 		/// resources. The fallback indexer throws KeyNotFoundException when neither dictionary has
@@ -76,7 +69,7 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
 				MaximumDropDownHeight = 150,
 				Style = (Style)GetStaticResource("SfAutoCompleteStyle"),
 				Watermark = "Branches",
-				ItemTemplate = new DataTemplate(LoadBranchItemTemplate)
+				ItemTemplate = CreateNameItemTemplate()
 			};
 			autoComplete1.SetBinding(VisualElement.IsVisibleProperty, "EnableBranch");
 			autoComplete1.SetBinding(SfAutoComplete.DataSourceProperty, "BranchList");
@@ -115,7 +108,7 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
 				MaximumDropDownHeight = 150,
 				Style = (Style)GetStaticResource("SfAutoCompleteStyle"),
 				Watermark = "Account",
-				ItemTemplate = new DataTemplate(LoadAccountItemTemplate)
+				ItemTemplate = CreateNameItemTemplate()
 			};
 			autoCompleteLableFont.SetBinding(SfAutoComplete.DataSourceProperty, "AccountList");
 			autoCompleteLableFont.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedAccount", BindingMode.TwoWay);

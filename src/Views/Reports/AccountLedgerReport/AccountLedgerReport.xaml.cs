@@ -49,5 +49,50 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
 
         }
         public object NameEntry { get; }
+
+		/// <summary>
+		/// Header of the filter popup: a bold "Filter" title.
+		/// </summary>
+		private View LoadFilterHeader()
+		{
+			var headerLayout = new StackLayout { Padding = new Thickness(10, 10, 0, 0) };
+			headerLayout.Children.Add(new Label
+			{
+				FontAttributes = FontAttributes.Bold,
+				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+				HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Start,
+				Text = "Filter",
+				VerticalTextAlignment = Xamarin.Forms.TextAlignment.Center
+			});
+			return headerLayout;
+		}
+
+		static DataTemplate CreateNameItemTemplate()
+		{
+			// The factory runs once per item, so each row gets its own label and layout.
+			return new DataTemplate(() =>
+			{
+				var nameLabel = new Label
+				{
+					Margin = new Thickness(10, 0, 0, 0),
+					FontSize = 18,
+					TextColor = Color.Black,
+					VerticalOptions = LayoutOptions.Center,
+					WidthRequest = 500
+				};
+				// The binding is by string, so every item must expose a public Name property;
+				// otherwise the label stays blank without raising an error.
+				nameLabel.SetBinding(Label.TextProperty, "Name");
+
+				var itemLayout = new StackLayout
+				{
+					Padding = new Thickness(2, 0, 0, 2),
+					Orientation = StackOrientation.Horizontal
+				};
+				itemLayout.Children.Add(nameLabel);
+
+				return itemLayout;
+			});
+		}
     }
 }

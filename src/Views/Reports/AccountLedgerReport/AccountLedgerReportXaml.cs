@@ -146,7 +146,7 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
             popupView.HeaderTemplate = new DataTemplate(LoadFilterHeader);
-            popupView.ContentTemplate = new DataTemplate(LoadFilterContent);
+            popupView.ContentTemplate = new DataTemplate(LoadFilterTemplate);
             FullScreenDialog.PopupView = popupView;
             stackLayout.Children.Add(FullScreenDialog);
 

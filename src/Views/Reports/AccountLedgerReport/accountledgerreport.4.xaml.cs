@@ -36,34 +36,6 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
 
 			InitializeComponent();
 		}
-
-		static DataTemplate CreateNameItemTemplate()
-		{
-			// The factory runs once per item, so each row gets its own label and layout.
-			return new DataTemplate(() =>
-			{
-				var nameLabel = new Label
-				{
-					Margin = new Thickness(10, 0, 0, 0),
-					FontSize = 18,
-					TextColor = Color.Black,
-					VerticalOptions = LayoutOptions.Center,
-					WidthRequest = 500
-				};
-				// The binding is by string, so every item must expose a public Name property;
-				// otherwise the label stays blank without raising an error.
-				nameLabel.SetBinding(Label.TextProperty, "Name");
-
-				var itemLayout = new StackLayout
-				{
-					Padding = new Thickness(2, 0, 0, 2),
-					Orientation = StackOrientation.Horizontal
-				};
-				itemLayout.Children.Add(nameLabel);
-
-				return itemLayout;
-			});
-		}
 	}
 
 	public class CustomStyle : DataGridStyle
