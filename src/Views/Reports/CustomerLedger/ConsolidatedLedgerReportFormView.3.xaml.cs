@@ -5,14 +5,8 @@ using Syncfusion.XForms.PopupLayout;
 
 namespace LorroTix.Views.Reports.CustomerLedger
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConsolidatedLedgerReportFormView : ContentPage
     {
-        public ConsolidatedLedgerReportFormView()
-        {
-            InitializeComponent();
-        }
-
         private static DataTemplate CreateFilterHeaderTemplate()
         {
             // The factory runs each time the template is inflated, so every header gets its own

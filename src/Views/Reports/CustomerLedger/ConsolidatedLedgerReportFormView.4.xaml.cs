@@ -9,8 +9,37 @@ namespace LorroTix.Views.Reports.CustomerLedger
 {
     public partial class ConsolidatedLedgerReportFormView : ContentPage
     {
+        // Item template used by the page's lists: a horizontal row showing the item's Name.
+        private static DataTemplate CreateNameItemTemplate()
+        {
+            // The factory runs once per row, so each row gets its own label and stack.
+            return new DataTemplate(() =>
+            {
+                var nameLabel = new Label
+                {
+                    Margin = new Thickness(10, 0, 0, 0),
+                    FontSize = 18,
+                    TextColor = Color.Black,
+                    VerticalOptions = LayoutOptions.Center,
+                    WidthRequest = 500
+                };
+                // Binds by name, so items need a public Name property or the label shows nothing.
+                nameLabel.SetBinding(Label.TextProperty, "Name");
+
+                return new StackLayout
+                {
+                    Padding = new Thickness(2, 0, 0, 2),
+                    Orientation = StackOrientation.Horizontal,
+                    Children = { nameLabel }
+                };
+            });
+        }
+
         private sealed partial class FilterFormTemplate
         {
+            // The page, whose resources FindResource looks in first.
+            internal object root;
+
             /// <summary>
             /// This builds the whole filter form in code, inside a ScrollView. Every binding path
             /// resolves against the BindingContext the page passes down, so the view model must
@@ -117,10 +146,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 branchAutoComplete.SetBinding(SfAutoComplete.SelectedIndicesProperty, new Binding("SelectedBranchIndices", BindingMode.TwoWay));
                 branchAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
                 branchAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Branches");
-                // The item template gets the same root, so its resource lookups follow the same
-                // search order.
-                var branchItemTemplate = new BranchItemTemplate { root = root };
-                branchAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(branchItemTemplate.LoadDataTemplate));
+                branchAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, CreateNameItemTemplate());
                 branchStack.Children.Add(branchAutoComplete);
 
                 // The font size is set before Style is applied, so the AutoCompleteValidationStyle
@@ -156,8 +182,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 // any selection. The vendor field has no such hook.
                 customerValueBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "ValueChanged");
                 customerAutoComplete.Behaviors.Add(customerValueBehavior);
-                var customerItemTemplate = new CustomerItemTemplate { root = root };
-                customerAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(customerItemTemplate.LoadDataTemplate));
+                customerAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, CreateNameItemTemplate());
                 customerStack.Children.Add(customerAutoComplete);
 
                 customerErrorLabel.FontSize = 12;
@@ -181,8 +206,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 vendorChangeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("VendorChangeCommand"));
                 vendorChangeBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "SelectionChanged");
                 vendorAutoComplete.Behaviors.Add(vendorChangeBehavior);
-                var vendorItemTemplate = new VendorItemTemplate { root = root };
-                vendorAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(vendorItemTemplate.LoadDataTemplate));
+                vendorAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, CreateNameItemTemplate());
                 vendorStack.Children.Add(vendorAutoComplete);
 
                 vendorErrorLabel.FontSize = 12;

@@ -34,32 +34,6 @@ namespace LorroTix.Views.Reports.CustomerLedger
 				MenuPopup(t);
 			});
 		}
-
-		// Item template used by the page's lists: a horizontal row showing the item's Name.
-		private static DataTemplate CreateNameItemTemplate()
-		{
-			// The factory runs once per row, so each row gets its own label and stack.
-			return new DataTemplate(() =>
-			{
-				var nameLabel = new Label
-				{
-					Margin = new Thickness(10, 0, 0, 0),
-					FontSize = 18,
-					TextColor = Color.Black,
-					VerticalOptions = LayoutOptions.Center,
-					WidthRequest = 500
-				};
-				// Binds by name, so items need a public Name property or the label shows nothing.
-				nameLabel.SetBinding(Label.TextProperty, "Name");
-
-				return new StackLayout
-				{
-					Padding = new Thickness(2, 0, 0, 2),
-					Orientation = StackOrientation.Horizontal,
-					Children = { nameLabel }
-				};
-			});
-		}
 	}
 
 	public class CustomStyle : DataGridStyle

@@ -87,8 +87,8 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 AppearanceMode = AppearanceMode.TwoButton,
                 DeclineButtonText = "Cancel",
                 AcceptButtonText = "Apply Filter",
-                HeaderTemplate = new DataTemplate(new FilterHeaderTemplate { root = this }.LoadDataTemplate),
-                ContentTemplate = new DataTemplate(new FilterContentTemplate { root = this }.LoadDataTemplate)
+                HeaderTemplate = CreateFilterHeaderTemplate(),
+                ContentTemplate = new DataTemplate(new FilterFormTemplate { root = this }.LoadDataTemplate)
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
 
