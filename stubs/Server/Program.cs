@@ -17,11 +17,12 @@ var app = builder.Build();
 var store = new Store();
 Seed.Lookups(store);
 
-// Every route but sign-in, sign-up and the password request needs the Bearer token handed out by them.
+// Every route but sign-in, sign-up, the password request and the app-store lookups needs the Bearer
+// token handed out by them.
 app.Use(async (http, next) =>
 {
     var path = http.Request.Path.Value ?? "";
-    if (!path.StartsWith("/api/auth/", StringComparison.OrdinalIgnoreCase))
+    if (!path.StartsWith("/api/auth/", StringComparison.OrdinalIgnoreCase) && path != "/lookup" && path != "/store/apps/details")
     {
         var auth = http.Request.Headers.Authorization.ToString();
         User user = null;
@@ -147,6 +148,12 @@ app.Map("/Api/Common/Account/{action}", async (HttpContext http, string action) 
 // Every tenant route: /api/{company}/{branchId}/... and /api/{company}/...
 app.Map("/api/{company}/{**rest}", async (HttpContext http, string company, string rest) =>
     await Crud.Dispatch(store, http, Me(http), company, rest ?? ""));
+
+// The app stores' version lookups the dashboard makes: the published version is this stand-in's
+// --store-version setting (1.0.0 unless given).
+var storeVersion = builder.Configuration["store-version"] ?? "1.0.0";
+app.MapGet("/lookup", () => Http.Json(Json.Obj(("resultCount", 1), ("results", new JsonArray(Json.Obj(("version", storeVersion)))))));
+app.MapGet("/store/apps/details", () => Results.Content("<span class=\"htlgb\">" + storeVersion + "</span>", "text/html"));
 
 app.Run();
 
