@@ -20,12 +20,28 @@ namespace LorroTix.Models
             set { SetProperty(ref accountId, value); }
         }
 
+        private string _accountName;
+
+        public string accountName
+        {
+            get { return _accountName; }
+            set { SetProperty(ref _accountName, value); }
+        }
+
         private bool addToInventory;
 
         public bool AddToInventory
         {
             get { return addToInventory; }
             set { SetProperty(ref addToInventory, value); }
+        }
+
+        private string description;
+
+        public string Description
+        {
+            get { return description; }
+            set { SetProperty(ref description, value); }
         }
 
         private int id;

@@ -4,6 +4,10 @@ namespace LorroTix.Models
 {
     public class Batch
     {
+        public string BatchDisplayName { get; set; }
+
+        public string BatchNumber { get; set; }
+
         public DateTime ExpiryDate { get; set; }
 
         public int? Id { get; set; }

@@ -7,6 +7,12 @@ namespace LorroTix.Models
     {
         public List<CustomFieldDetail> CustomFieldDetails { get; set; }
 
+        public string CustomFieldType { get; set; }
+
+        public string Description { get; set; }
+
         public int Id { get; set; }
+
+        public string Name { get; set; }
     }
 }

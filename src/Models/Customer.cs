@@ -4,6 +4,8 @@ namespace LorroTix.Models
 {
     public class Customer : LorroTix.SQLLIteDB.Entity.Customer
     {
+        public string CategoryName { get; set; }
+
         public string CurrencyCode { get; set; }
 
         public string CurrencySymbol { get; set; }
@@ -11,6 +13,8 @@ namespace LorroTix.Models
         public ContactCategory CustomerCategory { get; set; }
 
         public int? CustomerCategoryId { get; set; }
+
+        public decimal OutstandingBalance { get; set; }
 
         public string Series { get; set; }
 

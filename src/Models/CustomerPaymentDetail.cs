@@ -93,6 +93,14 @@ namespace LorroTix.Models
             set { SetProperty(ref displayError, value); }
         }
 
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
         private DateTime? instrumentDate;
 
         public DateTime? InstrumentDate

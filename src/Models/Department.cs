@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -10,6 +11,15 @@ namespace LorroTix.Models
         {
             get { return id; }
             set { SetProperty(ref id, value); }
+        }
+
+        private string name;
+
+        [Required(ErrorMessage = "Name is required.")]
+        public string Name
+        {
+            get { return name; }
+            set { SetProperty(ref name, value); }
         }
     }
 }

@@ -60,6 +60,14 @@ namespace LorroTix.Models
             set { SetProperty(ref departmentId, value); }
         }
 
+        private string departmentName;
+
+        public string DepartmentName
+        {
+            get { return departmentName; }
+            set { SetProperty(ref departmentName, value); }
+        }
+
         private Designation designation;
 
         public Designation Designation
@@ -76,12 +84,44 @@ namespace LorroTix.Models
             set { SetProperty(ref designationId, value); }
         }
 
+        private string designationName;
+
+        public string DesignationName
+        {
+            get { return designationName; }
+            set { SetProperty(ref designationName, value); }
+        }
+
+        private string email;
+
+        public string Email
+        {
+            get { return email; }
+            set { SetProperty(ref email, value); }
+        }
+
         private int id;
 
         public int Id
         {
             get { return id; }
             set { SetProperty(ref id, value); }
+        }
+
+        private string name;
+
+        public string Name
+        {
+            get { return name; }
+            set { SetProperty(ref name, value); }
+        }
+
+        private string phone;
+
+        public string Phone
+        {
+            get { return phone; }
+            set { SetProperty(ref phone, value); }
         }
     }
 }

@@ -22,6 +22,14 @@ namespace LorroTix.Models
             set { SetProperty(ref adjustmentTypeId, value); }
         }
 
+        private Currency currency;
+
+        public Currency Currency
+        {
+            get { return currency; }
+            set { SetProperty(ref currency, value); }
+        }
+
         private string currencyCode;
 
         public string CurrencyCode
@@ -84,6 +92,14 @@ namespace LorroTix.Models
         {
             get { return number; }
             set { SetProperty(ref number, value); }
+        }
+
+        private string reference;
+
+        public string Reference
+        {
+            get { return reference; }
+            set { SetProperty(ref reference, value); }
         }
 
         private string series;

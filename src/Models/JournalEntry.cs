@@ -5,6 +5,14 @@ namespace LorroTix.Models
 {
     public class JournalEntry : BaseModel
     {
+        private decimal amount;
+
+        public decimal Amount
+        {
+            get { return amount; }
+            set { SetProperty(ref amount, value); }
+        }
+
         private Currency currency;
 
         public Currency Currency
@@ -67,6 +75,22 @@ namespace LorroTix.Models
         {
             get { return number; }
             set { SetProperty(ref number, value); }
+        }
+
+        private string reference;
+
+        public string Reference
+        {
+            get { return reference; }
+            set { SetProperty(ref reference, value); }
+        }
+
+        private string status;
+
+        public string Status
+        {
+            get { return status; }
+            set { SetProperty(ref status, value); }
         }
     }
 }

@@ -36,6 +36,30 @@ namespace LorroTix.Models
             set { SetProperty(ref contactId, value); }
         }
 
+        private decimal credit;
+
+        public decimal Credit
+        {
+            get { return credit; }
+            set { SetProperty(ref credit, value); }
+        }
+
+        private decimal debit;
+
+        public decimal Debit
+        {
+            get { return debit; }
+            set { SetProperty(ref debit, value); }
+        }
+
+        private string description;
+
+        public string Description
+        {
+            get { return description; }
+            set { SetProperty(ref description, value); }
+        }
+
         private DetailAGroup detailAGroup;
 
         public DetailAGroup DetailAGroup

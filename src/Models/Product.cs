@@ -41,5 +41,9 @@ namespace LorroTix.Models
         public ObservableCollection<ProductSaleTax> SaleTaxes { get; set; }
 
         public string Series { get; set; }
+
+        public int? TaxId { get; set; }
+
+        public decimal? TaxRate { get; set; }
     }
 }

@@ -5,6 +5,14 @@ namespace LorroTix.Models
 {
     public class StockMovement : BaseModel
     {
+        private string comments;
+
+        public string Comments
+        {
+            get { return comments; }
+            set { SetProperty(ref comments, value); }
+        }
+
         private DateTime date;
 
         public DateTime Date
@@ -43,6 +51,14 @@ namespace LorroTix.Models
         {
             get { return number; }
             set { SetProperty(ref number, value); }
+        }
+
+        private string reference;
+
+        public string Reference
+        {
+            get { return reference; }
+            set { SetProperty(ref reference, value); }
         }
 
         private ObservableCollection<StockMovementDetail> stockMovementDetails;

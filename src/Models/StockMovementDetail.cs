@@ -4,6 +4,22 @@ namespace LorroTix.Models
 {
     public class StockMovementDetail : BaseModel
     {
+        private string description;
+
+        public string Description
+        {
+            get { return description; }
+            set { SetProperty(ref description, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
         private Product product;
 
         public Product Product

@@ -8,6 +8,8 @@ namespace LorroTix.Models
 
         public int Id { get; set; }
 
+        public string NameOffset { get; set; }
+
         public int offsetInMinutes { get; set; }
     }
 }

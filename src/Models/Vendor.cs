@@ -5,6 +5,8 @@ namespace LorroTix.Models
 {
     public class Vendor : LorroTix.SQLLIteDB.Entity.Vendor
     {
+        public string CategoryName { get; set; }
+
         public Country Country { get; set; }
 
         public new Currency Currency { get; set; }

@@ -85,6 +85,22 @@ namespace LorroTix.Models
             set { SetProperty(ref displayError, value); }
         }
 
+        private string documentNumber;
+
+        public string DocumentNumber
+        {
+            get { return documentNumber; }
+            set { SetProperty(ref documentNumber, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
         private PaymentModes paymentMode;
 
         public PaymentModes PaymentMode

@@ -85,6 +85,14 @@ namespace LorroTix.Models
             set { SetProperty(ref displayError, value); }
         }
 
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
+        }
+
         private DateTime? instrumentDate;
 
         public DateTime? InstrumentDate
@@ -107,6 +115,14 @@ namespace LorroTix.Models
         {
             get { return paymentMode; }
             set { SetProperty(ref paymentMode, value); }
+        }
+
+        private string reference;
+
+        public string Reference
+        {
+            get { return reference; }
+            set { SetProperty(ref reference, value); }
         }
 
         private Guid? vendorRefundDetailGuid;
