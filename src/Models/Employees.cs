@@ -4,6 +4,14 @@ namespace LorroTix.Models
 {
     public class Employees : BaseModel
     {
+        private string cnic;
+
+        public string CNIC
+        {
+            get { return cnic; }
+            set { SetProperty(ref cnic, value); }
+        }
+
         private Country country;
 
         public Country Country
@@ -122,6 +130,14 @@ namespace LorroTix.Models
         {
             get { return phone; }
             set { SetProperty(ref phone, value); }
+        }
+
+        private string zip;
+
+        public string Zip
+        {
+            get { return zip; }
+            set { SetProperty(ref zip, value); }
         }
     }
 }

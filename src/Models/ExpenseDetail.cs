@@ -29,6 +29,14 @@ namespace LorroTix.Models
             set { SetProperty(ref borderColor, value); }
         }
 
+        private string description;
+
+        public string Description
+        {
+            get { return description; }
+            set { SetProperty(ref description, value); }
+        }
+
         private DetailAGroup detailAGroup;
 
         public DetailAGroup DetailAGroup
@@ -83,6 +91,14 @@ namespace LorroTix.Models
         {
             get { return grossAmount; }
             set { SetProperty(ref grossAmount, value); }
+        }
+
+        private int id;
+
+        public int Id
+        {
+            get { return id; }
+            set { SetProperty(ref id, value); }
         }
 
         private decimal taxAmount;
