@@ -1,11 +1,7 @@
 using Acr.UserDialogs;
 using LorroTix.Behaviors;
 using LorroTix.Constants;
-using LorroTix.Data;
-using LorroTix.Helpers;
-using LorroTix.Http;
 using LorroTix.Models;
-using LorroTix.Views.Expense.ViewData;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -181,26 +181,12 @@ namespace LorroTix.Views
 
             private object FindResource(string key)
             {
-                // Searches the captured parent chain first, in its stored order, so the first
-                // element that defines the key wins over later parents and over application
-                // resources; null Resources dictionaries are skipped rather than dereferenced.
-                if (parentValues != null)
-                {
-                    foreach (object parent in parentValues)
-                    {
-                        if (parent is VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out object value))
-                        {
-                            return value;
-                        }
-                    }
-                }
                 if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out object appValue))
                 {
                     return appValue;
                 }
                 // A missing key is fatal here, so every style and converter named in the template
-                // must exist in some parent or in the application resources before the first cell
-                // is built.
+                // must exist in the application resources before the first cell is built.
                 throw new KeyNotFoundException("StaticResource not found for key " + key);
             }
         }
