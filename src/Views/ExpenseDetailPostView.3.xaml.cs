@@ -1,14 +1,7 @@
 using Acr.UserDialogs;
-using LorroTix.LocalDataBase;
-using LorroTix.UserDialog;
-using LorroTix.IRepository;
-using LorroTix.Repository;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Xamarin.Forms.Xaml;
-using LorroTix.IService;
-using LorroTix.Service;
-using LorroTix.IConstants;
 using Refit;
 using LorroTix.Constants;
 using Syncfusion.XForms.ComboBox;
@@ -18,18 +11,8 @@ using LorroTix.Helper;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExpenseDetailPostView : ContentPage
     {
-        #region Constructor
-        public ExpenseDetailPostView()
-        {
-            InitializeComponent();
-        }
-
-
-        #endregion
-
         #region Templates
         // Item template for the auto-complete list: shows the bound Name in a horizontal row.
         private DataTemplate CreateNameItemTemplate()
