@@ -174,25 +174,10 @@ namespace LorroTix.Views
             }
 
             /// <summary>
-            /// Looks up a resource in each parentValues element in order, then in application
-            /// resources, and returns the first match; later scopes never override earlier ones.
+            /// Looks up a resource in the application resources.
             /// </summary>
             private object FindResource(string key)
             {
-                if (parentValues != null)
-                {
-                    foreach (var parent in parentValues)
-                    {
-                        // Elements that are not VisualElement, or that have no Resources, are
-                        // skipped without error.
-                        if (parent is VisualElement element && element.Resources != null
-                            && element.Resources.TryGetValue(key, out var value))
-                        {
-                            return value;
-                        }
-                    }
-                }
-
                 if (Application.Current != null && Application.Current.Resources != null
                     && Application.Current.Resources.TryGetValue(key, out var appValue))
                 {

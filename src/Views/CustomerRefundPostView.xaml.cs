@@ -4,6 +4,9 @@ using System;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.PlatformConfiguration;
 using Syncfusion.ListView.XForms;
+using Syncfusion.SfAutoComplete.XForms;
+using Syncfusion.XForms.ComboBox;
+using Syncfusion.XForms.TextInputLayout;
 using LorroTix.Behaviors;
 using LorroTix.Controls;
 using LorroTix.Enumerations;
@@ -211,14 +214,132 @@ namespace LorroTix.Views
 			itemTappedBehavior.EventName = "ItemTapped";
 			listView.Behaviors.Add(itemTappedBehavior);
 
-			RightSwipeTemplate = new DataTemplate(LoadRightSwipeTemplate);
+			RightSwipeTemplate = CreateDeleteTemplate();
 			listView.RightSwipeTemplate = RightSwipeTemplate;
 
-			listView.ItemTemplate = new DataTemplate(LoadItemTemplate);
+			listView.ItemTemplate = new DataTemplate(new RefundItemTemplate().LoadDataTemplate);
 
-			listView.FooterTemplate = new DataTemplate(LoadFooterTemplate);
+			listView.FooterTemplate = new DataTemplate(CreateRefundTotalsCell);
 
 			Content = listView;
 		}
+
+		/// <summary>
+		/// The refund head: the customer (the list follows what is typed), the exchange rate, the
+		/// date, series and group, and the button that opens a new line
+		/// (CustomerRefundDetailCommand with no item).
+		/// </summary>
+		private View LoadHeaderTemplate()
+		{
+			var layout = new StackLayout { Padding = new Thickness(5) };
+
+			var customer = new SfAutoComplete
+			{
+				DisplayMemberPath = "Name",
+				Style = (Style)Application.Current.Resources["SfAutoCompleteStyle"],
+				Watermark = "Customer"
+			};
+			customer.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
+			customer.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
+			customer.Behaviors.Add(CreateCommandBehavior("SelectionChanged", "CustomerChangeCommand"));
+			customer.Behaviors.Add(CreateCommandBehavior("ValueChanged", "CustomerValueCommand"));
+			layout.Children.Add(customer);
+
+			var exchangeRate = new Label { Style = (Style)Application.Current.Resources["LableFont"] };
+			exchangeRate.SetBinding(Label.TextProperty, new Binding("CustomerRefund.ExchangeRateMessage"));
+			exchangeRate.SetBinding(IsVisibleProperty, new Binding("ShowExchangeRate"));
+			layout.Children.Add(exchangeRate);
+
+			var datePicker = new Xamarin.Forms.DatePicker();
+			datePicker.SetBinding(Xamarin.Forms.DatePicker.DateProperty, new Binding("CustomerRefund.Date", BindingMode.TwoWay));
+			layout.Children.Add(new SfTextInputLayout { Hint = "Date", InputView = datePicker, Style = (Style)Application.Current.Resources["sftextInputLayoutStyle"] });
+
+			layout.Children.Add(CreateComboBox("Series", "SeriesList", null, "SelectedSeries", "SeriesChangeCommand"));
+			layout.Children.Add(CreateComboBox("Master Group", "MasterGroupsList", "Name", "SelectedMasterGroup", "MasterGroupChangeCommand"));
+
+			var addDetail = new Button { Text = "Add Refund Line" };
+			addDetail.SetBinding(Button.CommandProperty, new Binding("CustomerRefundDetailCommand"));
+			layout.Children.Add(addDetail);
+			return layout;
+		}
+
+		private static SfTextInputLayout CreateComboBox(string hint, string listPath, string displayMemberPath, string selectedPath, string changeCommandPath)
+		{
+			var comboBox = new SfComboBox { DisplayMemberPath = displayMemberPath, Style = (Style)Application.Current.Resources["SfComboBoxStyle"] };
+			comboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding(listPath));
+			comboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding(selectedPath, BindingMode.TwoWay));
+			comboBox.Behaviors.Add(CreateCommandBehavior("SelectionChanged", changeCommandPath));
+			return new SfTextInputLayout { Hint = hint, InputView = comboBox, Style = (Style)Application.Current.Resources["sftextInputLayoutStyle"] };
+		}
+
+		private static EventToCommandBehavior CreateCommandBehavior(string eventName, string commandPath)
+		{
+			var behavior = new EventToCommandBehavior();
+			behavior.SetValue(EventToCommandBehavior.EventNameProperty, eventName);
+			behavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding(commandPath));
+			return behavior;
+		}
+
+        private DataTemplate CreateDeleteTemplate()
+        {
+            // The factory runs once per realized row, so each row gets its own views and tap
+            // recognizer.
+            return new DataTemplate(() =>
+            {
+                var deleteImage = new Image
+                {
+                    BackgroundColor = Color.Transparent,
+                    HeightRequest = 28d,
+                    WidthRequest = 28d,
+                    Source = ImageSource.FromFile("Delete.png")
+                };
+                Grid.SetRow(deleteImage, 0);
+                Grid.SetColumn(deleteImage, 0);
+
+                var imageGrid = new Grid
+                {
+                    HorizontalOptions = LayoutOptions.Center,
+                    VerticalOptions = LayoutOptions.Center
+                };
+                imageGrid.Children.Add(deleteImage);
+
+                var deleteTap = new TapGestureRecognizer();
+                // The command comes from the list view's binding context, not from the row's item.
+                deleteTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.DeleteCommand", source: listView));
+                deleteTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding(".", source: listView));
+
+                var deleteGrid = new Grid
+                {
+                    Padding = new Thickness(10d, 10d, 10d, 10d),
+                    BackgroundColor = Color.FromHex("#DC595F"),
+                    HorizontalOptions = LayoutOptions.Fill,
+                    VerticalOptions = LayoutOptions.Fill
+                };
+                deleteGrid.GestureRecognizers.Add(deleteTap);
+                deleteGrid.Children.Add(imageGrid);
+
+                var frame = new Frame
+                {
+                    StyleId = "frame",
+                    Margin = new Thickness(1d),
+                    Padding = new Thickness(1d),
+                    CornerRadius = 2f,
+                    HasShadow = Device.RuntimePlatform == Device.Android || Device.RuntimePlatform == Device.UWP,
+                    BorderColor = Color.White,
+                    Content = deleteGrid
+                };
+                // This binding has no source, so it reads IsEnabled from the row's own binding
+                // context.
+                frame.SetBinding(IsEnabledProperty, new Binding("IsEnabled", BindingMode.OneWay));
+
+                var container = new Grid
+                {
+                    Margin = new Thickness(1d),
+                    Padding = new Thickness(2d)
+                };
+                container.Children.Add(frame);
+                return container;
+            });
+        }
     }
 }
