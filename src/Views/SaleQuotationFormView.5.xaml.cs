@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleQuotationFormView : ContentPage
     {
-        public SaleQuotationFormView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Looks in the page's own resources first so a page-level key overrides the application
         /// one; a key found in neither place throws from the application dictionary lookup.
