@@ -113,21 +113,140 @@ namespace LorroTix.Views.TransferIn
             swipeBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "Swiping");
             listView.Behaviors.Add(swipeBehavior);
 
-            var rightSwipeLoader = new RightSwipeTemplateLoader { root = this };
-            RightSwipeTemplate = new DataTemplate(rightSwipeLoader.LoadDataTemplate);
-            rightSwipeLoader.parentValues = new object[] { RightSwipeTemplate, listView, pullToRefresh, contentLayout, grid, this };
+            RightSwipeTemplate = CreateRightSwipeTemplate();
             listView.RightSwipeTemplate = RightSwipeTemplate;
-
-            var itemLoader = new ItemTemplateLoader { root = this };
-            var itemTemplate = new DataTemplate(itemLoader.LoadDataTemplate);
-            itemLoader.parentValues = new object[] { itemTemplate, listView, pullToRefresh, contentLayout, grid, this };
-            listView.ItemTemplate = itemTemplate;
+            listView.ItemTemplate = CreateItemTemplate();
 
             pullToRefresh.PullableContent = listView;
             contentLayout.Children.Add(pullToRefresh);
             grid.Children.Add(contentLayout);
 
             Content = grid;
+        }
+
+        private DataTemplate CreateRightSwipeTemplate()
+        {
+            // The factory runs for each swipe view it creates, so each gets its own recognizer and
+            // controls.
+            return new DataTemplate(() =>
+            {
+                var deleteTap = new TapGestureRecognizer();
+                // The swiped row's context is the item, so the command is read from the list
+                // view's BindingContext, the page's view model.
+                deleteTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.DeleteCommand", source: listView));
+                // Path "." passes the list view itself, not the swiped item, as the command
+                // parameter.
+                deleteTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding(".", source: listView));
+
+                var deleteImage = new Image
+                {
+                    BackgroundColor = Color.Transparent,
+                    HeightRequest = 28d,
+                    WidthRequest = 28d,
+                    Source = ImageSource.FromFile("Delete.png")
+                };
+                Grid.SetRow(deleteImage, 0);
+                Grid.SetColumn(deleteImage, 0);
+
+                var imageGrid = new Grid
+                {
+                    HorizontalOptions = LayoutOptions.Center,
+                    VerticalOptions = LayoutOptions.Center
+                };
+                imageGrid.Children.Add(deleteImage);
+
+                var deleteGrid = new Grid
+                {
+                    Padding = new Thickness(10d, 10d, 10d, 10d),
+                    BackgroundColor = Color.FromRgb(220, 89, 95),
+                    HorizontalOptions = LayoutOptions.Fill,
+                    VerticalOptions = LayoutOptions.Fill
+                };
+                // The tap sits on the whole red grid, so its padding is tappable too.
+                deleteGrid.GestureRecognizers.Add(deleteTap);
+                deleteGrid.Children.Add(imageGrid);
+
+                // Only Android and UWP get a frame shadow; every other platform, iOS included,
+                // gets none.
+                bool hasShadow;
+                switch (Device.RuntimePlatform)
+                {
+                    case Device.Android:
+                    case Device.UWP:
+                        hasShadow = true;
+                        break;
+                    default:
+                        hasShadow = false;
+                        break;
+                }
+
+                var frame = new Frame
+                {
+                    StyleId = "frame",
+                    Margin = new Thickness(1d),
+                    Padding = new Thickness(1d),
+                    CornerRadius = 2f,
+                    HasShadow = hasShadow,
+                    OutlineColor = Color.White,
+                    Content = deleteGrid
+                };
+
+                var root = new Grid
+                {
+                    Margin = new Thickness(1d),
+                    Padding = new Thickness(2d)
+                };
+                root.Children.Add(frame);
+                return root;
+            });
+        }
+
+        /// <summary>
+        /// Builds the row of a transfer in: warehouses, date and number on the left; the transfer
+        /// out number and the status on the right.
+        /// </summary>
+        private DataTemplate CreateItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var left = new StackLayout { Orientation = StackOrientation.Vertical };
+                left.Children.Add(CreateItemLabel("FromWarehouseName", "From: {0}", true));
+                left.Children.Add(CreateItemLabel("ToWarehouseName", "To: {0}", false));
+                var date = new Label { FontSize = 14, TextColor = Color.Black };
+                date.SetBinding(Label.TextProperty, new Binding("Date", converter: Application.Current.Resources["UtcToLocalDateTimeConverter"] as IValueConverter, stringFormat: "{0:dd-MM-yyyy}"));
+                left.Children.Add(date);
+
+                var right = new StackLayout { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.End };
+                right.Children.Add(CreateItemLabel("Number", "{0}", false));
+                right.Children.Add(CreateItemLabel("TransferOut.Number", "T.O. #: {0}", false));
+                var status = new Label { FontSize = 14, TextColor = Color.OrangeRed };
+                status.SetBinding(Label.TextProperty, new Binding("Status", converter: Application.Current.Resources["EnumDescriptionConverter"] as IValueConverter));
+                right.Children.Add(status);
+
+                var grid = new Grid { Padding = new Thickness(10), RowSpacing = 0 };
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                grid.Children.Add(left, 0, 0);
+                grid.Children.Add(right, 1, 0);
+
+                var frame = new Frame
+                {
+                    Margin = new Thickness(1),
+                    Padding = new Thickness(1),
+                    CornerRadius = 2,
+                    HasShadow = Device.RuntimePlatform == Device.Android || Device.RuntimePlatform == Device.UWP,
+                    OutlineColor = Color.White,
+                    Content = grid
+                };
+                return new ViewCell { View = new Grid { Margin = new Thickness(1), Padding = new Thickness(2), BackgroundColor = Color.FromRgb(240, 240, 240), Children = { frame } } };
+            });
+        }
+
+        private static Label CreateItemLabel(string path, string format, bool bold)
+        {
+            var label = new Label { FontSize = 14, TextColor = Color.Black, FontAttributes = bold ? FontAttributes.Bold : FontAttributes.None };
+            label.SetBinding(Label.TextProperty, new Binding(path, stringFormat: format));
+            return label;
         }
     }
 }
