@@ -234,25 +234,11 @@ namespace LorroTix.Views.TransferOut
             }
 
             /// <summary>
-            /// Resources are searched from the parentValues elements in order, and the first match
-            /// wins. The application resources come next. A missing key gives null, and the callers
-            /// cast that to Style or IValueConverter without a check.
+            /// Resources are searched in the application resources. A missing key gives null, and the
+            /// callers cast that to Style or IValueConverter without a check.
             /// </summary>
             private object FindResource(string key)
             {
-                if (parentValues != null)
-                {
-                    foreach (var parent in parentValues)
-                    {
-                        // Only VisualElements are searched. Any other entry in parentValues is
-                        // skipped, even if it holds resources.
-                        if (parent is VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out var value))
-                        {
-                            return value;
-                        }
-                    }
-                }
-
                 if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out var appValue))
                 {
                     return appValue;

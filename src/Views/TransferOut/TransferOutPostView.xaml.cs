@@ -4,12 +4,20 @@ using Xamarin.Forms.Xaml;
 using LorroTix.Controls;
 using Xamarin.Forms.Xaml.Internals;
 using LorroTix.Models;
+using LorroTix.Behaviors;
+using listview = Syncfusion.ListView.XForms;
+using popuplayout = Syncfusion.XForms.PopupLayout;
 
 namespace LorroTix.Views.TransferOut
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransferOutPostView : ContentPage
     {
+        private TransferOutPostView TransferOutForm;
+        private listview.SfListView listView;
+        private DataTemplate RightSwipeTemplate;
+        private popuplayout.SfPopupLayout Confirmation;
+
         /// <summary>
         /// Source object for every command and visibility binding below. It is typed object, so
         /// each Path is looked up by name at runtime, and a misspelt path is not caught at compile
@@ -160,6 +168,209 @@ namespace LorroTix.Views.TransferOut
 
                     break;
             }
+        }
+
+        /// <summary>
+        /// Builds the page in code and registers TransferOutForm, listView, RightSwipeTemplate and
+        /// Confirmation in the name scope.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            var pageLayout = new StackLayout();
+            listView = new listview.SfListView();
+            var headerTemplate = new DataTemplate();
+            RightSwipeTemplate = new DataTemplate();
+            var itemTemplate = new DataTemplate();
+            Confirmation = new popuplayout.SfPopupLayout();
+            var popupView = new popuplayout.PopupView();
+            var popupHeaderTemplate = new DataTemplate();
+            var popupContentTemplate = new DataTemplate();
+
+            var nameScope = Xamarin.Forms.Internals.NameScope.GetNameScope(this) ?? new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("TransferOutForm", this);
+            if (StyleId == null)
+                StyleId = "TransferOutForm";
+            nameScope.RegisterName("listView", listView);
+            if (listView.StyleId == null)
+                listView.StyleId = "listView";
+            nameScope.RegisterName("RightSwipeTemplate", RightSwipeTemplate);
+            nameScope.RegisterName("Confirmation", Confirmation);
+            if (Confirmation.StyleId == null)
+                Confirmation.StyleId = "Confirmation";
+            TransferOutForm = this;
+
+            this.SetBinding(TitleProperty, "PageTitle");
+            NavigationPage.SetBackButtonTitle(this, "Back");
+
+            listView.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
+            listView.SetValue(listview.SfListView.AllowSwipingProperty, true);
+            listView.SetValue(listview.SfListView.AutoFitModeProperty, listview.AutoFitMode.DynamicHeight);
+            listView.SetValue(listview.SfListView.FocusBorderThicknessProperty, new Thickness(0));
+            listView.SetValue(listview.SfListView.IsScrollBarVisibleProperty, false);
+            listView.SetValue(listview.SfListView.IsStickyHeaderProperty, false);
+            listView.ItemSize = Device.Idiom == TargetIdiom.Desktop ? 110d : 100d;
+            listView.SetValue(listview.SfListView.ItemSpacingProperty, new Thickness(0));
+            listView.SetBinding(listview.SfListView.ItemsSourceProperty, "TransferOut.TransferOutDetails");
+            listView.SetValue(listview.SfListView.SelectionModeProperty, listview.SelectionMode.Multiple);
+            listView.SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100d : 200d;
+            listView.SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50d : 100d;
+
+            ((Xamarin.Forms.Internals.IDataTemplate)headerTemplate).LoadTemplate = new mo().LoadDataTemplate;
+            listView.SetValue(listview.SfListView.HeaderTemplateProperty, headerTemplate);
+
+            var swipeBehavior = new EventToCommandBehavior();
+            swipeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, "SwipeCommand");
+            swipeBehavior.EventArgsConverter = (IValueConverter)Application.Current.Resources["LocalSyncfusionListConverter"];
+            swipeBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "Swiping");
+            listView.Behaviors.Add(swipeBehavior);
+
+            var tapBehavior = new EventToCommandBehavior();
+            tapBehavior.SetBinding(EventToCommandBehavior.CommandProperty, "TransferOutDetailCommand");
+            tapBehavior.EventArgsConverter = (IValueConverter)Application.Current.Resources["LocalSyncfusionListConverter"];
+            tapBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "ItemTapped");
+            listView.Behaviors.Add(tapBehavior);
+
+            RightSwipeTemplate = CreateDeleteSwipeTemplate();
+            listView.SetValue(listview.SfListView.RightSwipeTemplateProperty, RightSwipeTemplate);
+
+            ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = LoadItemTemplate;
+            listView.SetValue(listview.SfListView.ItemTemplateProperty, itemTemplate);
+
+            pageLayout.Children.Add(listView);
+
+            popupView.SetValue(popuplayout.PopupView.AcceptButtonTextProperty, "Allow");
+            popupView.SetValue(popuplayout.PopupView.AppearanceModeProperty, popuplayout.AppearanceMode.TwoButton);
+            popupView.SetValue(popuplayout.PopupView.DeclineButtonTextProperty, "Deny");
+            popupView.SetValue(popuplayout.PopupView.HeaderHeightProperty, 35);
+            popupView.HeightRequest = 600;
+            popupView.SetValue(popuplayout.PopupView.ShowCloseButtonProperty, false);
+            popupView.WidthRequest = 500;
+
+            popupHeaderTemplate = CreateConfirmationTitleTemplate();
+            popupView.SetValue(popuplayout.PopupView.HeaderTemplateProperty, popupHeaderTemplate);
+
+            popupContentTemplate = CreateConfirmationContentTemplate();
+            popupView.SetValue(popuplayout.PopupView.ContentTemplateProperty, popupContentTemplate);
+
+            Confirmation.SetValue(popuplayout.SfPopupLayout.PopupViewProperty, popupView);
+            pageLayout.Children.Add(Confirmation);
+
+            Content = pageLayout;
+        }
+
+        private DataTemplate CreateDeleteSwipeTemplate()
+        {
+            // The factory runs once per swipe panel it creates, so each row gets its own elements,
+            // bindings and gesture recognizer.
+            return new DataTemplate(() =>
+            {
+                var outerGrid = new Grid
+                {
+                    Margin = new Thickness(1),
+                    Padding = new Thickness(2)
+                };
+
+                var frame = new Frame
+                {
+                    StyleId = "frame",
+                    Margin = new Thickness(1),
+                    Padding = new Thickness(1),
+                    CornerRadius = 2f,
+                    HasShadow = Device.RuntimePlatform == Device.Android || Device.RuntimePlatform == Device.UWP,
+                    OutlineColor = Color.White
+                };
+                // Frame and delete grid both follow the row's IsEnabled, so clearing that flag
+                // disables the tap.
+                frame.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled", BindingMode.TwoWay));
+
+                var deleteGrid = new Grid
+                {
+                    Padding = new Thickness(10, 10, 10, 10),
+                    BackgroundColor = Color.FromRgb(220, 89, 95),
+                    HorizontalOptions = LayoutOptions.Fill,
+                    VerticalOptions = LayoutOptions.Fill
+                };
+                deleteGrid.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled", BindingMode.TwoWay));
+
+                var tapGesture = new TapGestureRecognizer();
+                // Sourced from the list view so the command is the page's DeleteCommand rather
+                // than a member of the row item.
+                tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.DeleteCommand", source: listView));
+                // The parameter is the list view itself, not the row item.
+                tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding(".", source: listView));
+                deleteGrid.GestureRecognizers.Add(tapGesture);
+
+                var iconGrid = new Grid
+                {
+                    HorizontalOptions = LayoutOptions.Center,
+                    VerticalOptions = LayoutOptions.Center
+                };
+
+                var deleteImage = new Image
+                {
+                    BackgroundColor = Color.Transparent,
+                    HeightRequest = 28,
+                    WidthRequest = 28,
+                    Source = ImageSource.FromFile("Delete.png")
+                };
+                Grid.SetRow(deleteImage, 0);
+                Grid.SetColumn(deleteImage, 0);
+
+                iconGrid.Children.Add(deleteImage);
+                deleteGrid.Children.Add(iconGrid);
+                frame.Content = deleteGrid;
+                outerGrid.Children.Add(frame);
+                return outerGrid;
+            });
+        }
+
+        /// <summary>
+        /// Builds the row of a transfer line: product and description on the left; quantity,
+        /// price and net amount on the right, a validation flag and the serial number below.
+        /// </summary>
+        private object LoadItemTemplate()
+        {
+            var left = new StackLayout { Orientation = StackOrientation.Vertical };
+            var product = new Label { Style = Application.Current.Resources["HeadingLableFont"] as Style };
+            product.SetBinding(Label.TextProperty, new Binding("Product.Name"));
+            left.Children.Add(product);
+            left.Children.Add(CreateItemLabel("Description", "{0}", "Description"));
+            left.Children.Add(CreateItemLabel("SerialNumber", "{0}", "SerialNumber"));
+
+            var right = new StackLayout { Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.End };
+            right.Children.Add(CreateItemLabel("MyQuantity", "Qty: {0:#,0.00}", null));
+            right.Children.Add(CreateItemLabel("SalePrice", "Price: {0:#,0.00}", null));
+            right.Children.Add(CreateItemLabel("NetAmount", "Net Amount: {0:#,0.00}", null));
+            var error = new Label { Text = "Validation Error", TextColor = Color.Red, Style = Application.Current.Resources["LableFont"] as Style };
+            error.SetBinding(VisualElement.IsVisibleProperty, new Binding("DisplayError"));
+            right.Children.Add(error);
+
+            var grid = new Grid { Padding = new Thickness(10), RowSpacing = 0 };
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            grid.Children.Add(left, 0, 0);
+            grid.Children.Add(right, 1, 0);
+
+            var frame = new Frame
+            {
+                Margin = new Thickness(1, 10, 1, 1),
+                Padding = new Thickness(1),
+                CornerRadius = 2,
+                HasShadow = Device.RuntimePlatform != Device.macOS,
+                Content = grid
+            };
+            frame.SetBinding(Frame.BorderColorProperty, new Binding("BorderColor"));
+            return new ViewCell { View = new Grid { Padding = new Thickness(2), BackgroundColor = Color.Transparent, Children = { frame } } };
+        }
+
+        private static Label CreateItemLabel(string path, string format, string visiblePath)
+        {
+            var label = new Label { LineBreakMode = LineBreakMode.WordWrap, Style = Application.Current.Resources["LableFont"] as Style };
+            label.SetBinding(Label.TextProperty, new Binding(path, stringFormat: format));
+            if (visiblePath != null)
+                label.SetBinding(VisualElement.IsVisibleProperty, new Binding(visiblePath, converter: Application.Current.Resources["StringNullOrEmptyBoolConverter"] as IValueConverter));
+            return label;
         }
     }
 }
