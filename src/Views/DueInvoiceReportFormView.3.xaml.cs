@@ -5,16 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DueInvoiceReportFormView : ContentPage
 	{
-		public DueInvoiceReportFormView()
-		{
-			InitializeComponent();
-
-
-		}
-
 		private DataTemplate CreateFilterHeaderTemplate()
 		{
 			// The factory runs on each instantiation, so every header gets fresh StackLayout and

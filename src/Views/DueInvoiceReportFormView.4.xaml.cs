@@ -13,14 +13,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DueInvoiceReportFormView : ContentPage
 	{
-		public DueInvoiceReportFormView ()
-		{
-			InitializeComponent ();
-		}
-
 		private object LoadFormTemplate()
 		{
 			var formGrid = new Grid
@@ -69,7 +63,7 @@ namespace LorroTix.Views
 			branchAutoComplete.SetBinding(SfAutoComplete.SelectedIndicesProperty, "SelectedBranchIndices", BindingMode.TwoWay);
 			branchAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
 			branchAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Branches");
-			branchAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(LoadBranchItemTemplate));
+			branchAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, FirstNameItemTemplate);
 			branchStack.Children.Add(branchAutoComplete);
 			// The indexer path re-evaluates when the BranchId entry of the ValidationErrors
 			// collection changes, and the label shows that entry's first error.
@@ -95,7 +89,7 @@ namespace LorroTix.Views
 			// the list and editing the typed text can be handled differently.
 			customerAutoComplete.Behaviors.Add(CreateCommandBehavior("SelectionChanged", "CustomerChangeCommand"));
 			customerAutoComplete.Behaviors.Add(CreateCommandBehavior("ValueChanged", "CustomerValueCommand"));
-			customerAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(LoadCustomerItemTemplate));
+			customerAutoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, SecondNameItemTemplate);
 			customerStack.Children.Add(customerAutoComplete);
 			customerStack.Children.Add(CreateValidationLabel("DueInvoiceParams.ValidationErrors[CustomerId]"));
 			customerGrid.Children.Add(customerStack);

@@ -250,8 +250,8 @@ namespace LorroTix.Views
                 AcceptButtonText = "Apply Filter",
                 AppearanceMode = AppearanceMode.TwoButton,
                 DeclineButtonText = "Cancel",
-                HeaderTemplate = new DataTemplate(LoadFilterHeaderTemplate),
-                ContentTemplate = new DataTemplate(LoadFilterContentTemplate)
+                HeaderTemplate = CreateFilterHeaderTemplate(),
+                ContentTemplate = new DataTemplate(LoadFormTemplate)
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
             FullScreenDialog.PopupView = popupView;
