@@ -7,14 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExpenseDetailReportFormView : ContentPage
     {
-        public ExpenseDetailReportFormView()
-        {
-            InitializeComponent();
-        }
-
         private View CreateFilterFormContent()
         {
             var formGrid = new Grid
@@ -35,8 +29,8 @@ namespace LorroTix.Views
             // The three group rows take their heights from the binding context, so a hidden group
             // can collapse its row instead of leaving a 60-unit gap.
             formGrid.RowDefinitions.Add(CreateBoundRow("MasterGroupHeight"));
-            formGrid.RowDefinitions.Add(CreateBoundRow("DetailAGroupHeight"));
-            formGrid.RowDefinitions.Add(CreateBoundRow("DetailBGroupHeight"));
+            formGrid.RowDefinitions.Add(CreateBoundRow("DetailGroupAHeight"));
+            formGrid.RowDefinitions.Add(CreateBoundRow("DetailGroupBHeight"));
 
             // The last row is empty spacing below the form; on platforms other than Android, iOS
             // and UWP it falls back to the default GridLength.
@@ -66,7 +60,7 @@ namespace LorroTix.Views
                 MaximumDropDownHeight = 150,
                 Style = (Style)FindResource("SfAutoCompleteStyle"),
                 Watermark = "Branches",
-                ItemTemplate = new DataTemplate(CreateBranchItemTemplate)
+                ItemTemplate = CreateNameItemTemplate()
             };
             // Visibility is bound on both the control and its row grid (below), so the error label
             // also disappears when branches are disabled.

@@ -265,8 +265,8 @@ namespace LorroTix.Views
                 AppearanceMode = AppearanceMode.TwoButton,
                 DeclineButtonText = "Cancel",
                 AcceptButtonText = "Apply Filter",
-                HeaderTemplate = new DataTemplate(CreatePopupHeader),
-                ContentTemplate = new DataTemplate(CreatePopupContent)
+                HeaderTemplate = CreateFilterHeaderTemplate(),
+                ContentTemplate = new DataTemplate(CreateFilterFormContent)
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
             FullScreenDialog.PopupView = popupView;
