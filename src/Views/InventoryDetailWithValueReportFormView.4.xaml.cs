@@ -9,14 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class InventoryDetailWithValueReportFormView : ContentPage
 	{
-		public InventoryDetailWithValueReportFormView ()
-		{
-			InitializeComponent ();
-		}
-
 		private ScrollView CreateFilterFormContent ()
 		{
 			var formGrid = new Grid

@@ -188,23 +188,8 @@ namespace LorroTix.Views
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, new Binding("ShowReportCommand"));
 
-            var headerTemplate = new DataTemplate();
-            var headerLoader = new HeaderTemplateLoader
-            {
-                parentValues = new object[] { headerTemplate, popupView, FullScreenDialog, mainLayout, scrollView, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)headerTemplate).LoadTemplate = headerLoader.LoadDataTemplate;
-            popupView.HeaderTemplate = headerTemplate;
-
-            var contentTemplate = new DataTemplate();
-            var contentLoader = new ContentTemplateLoader
-            {
-                parentValues = new object[] { contentTemplate, popupView, FullScreenDialog, mainLayout, scrollView, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)contentTemplate).LoadTemplate = contentLoader.LoadDataTemplate;
-            popupView.ContentTemplate = contentTemplate;
+            popupView.HeaderTemplate = CreateFilterHeaderTemplate();
+            popupView.ContentTemplate = new DataTemplate(CreateFilterFormContent);
 
             FullScreenDialog.PopupView = popupView;
             mainLayout.Children.Add(FullScreenDialog);
