@@ -6,23 +6,14 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Extended;
 using Newtonsoft.Json;
 using Plugin.Settings;
-using LorroTix.Helpers;
 using LorroTix.Models;
-using Syncfusion.DataSource.Extensions;
 using Syncfusion.SfDataGrid.XForms;
 using LorroTix.ViewModels;
-using LorroTix.ViewModels.Common;
 
 namespace LorroTix.Views.Reports.ProductLedgerReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ProductLedgerReport : ContentPage
 	{
-		public ProductLedgerReport()
-		{
-			this.InitializeComponent();
-		}
-
 		/// <summary>
 		/// Builds the bold "Filter" title header for the filter dialog.
 		/// </summary>

@@ -11,6 +11,9 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
 
         private sealed partial class nv {
 
+            // The page, whose resources GetStaticResource looks in first.
+            internal VisualElement root;
+
             /// <summary>
             /// Builds the page body in code: a scroll view around a single grid whose rows follow
             /// the filters in order: branch, product, warehouse, date range, batch and serial
@@ -62,10 +65,9 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 branchAutoComplete.MaximumDropDownHeight = 150;
                 branchAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedBranch", BindingMode.TwoWay));
                 branchAutoComplete.SetBinding(SfAutoComplete.SelectedIndicesProperty, new Binding("SelectedBranchIndices", BindingMode.TwoWay));
-                branchAutoComplete.Style = (Style)GetStaticResource("SfAutoCompleteStyle");
+                branchAutoComplete.Style = (Xamarin.Forms.Style)GetStaticResource("SfAutoCompleteStyle");
                 branchAutoComplete.Watermark = "Branches";
-                var branchItemTemplate = new nw { root = root };
-                branchAutoComplete.ItemTemplate = new DataTemplate(branchItemTemplate.LoadDataTemplate);
+                branchAutoComplete.ItemTemplate = CreateNameItemTemplate();
                 RegisterName(nameScope, "autoComplete1", branchAutoComplete);
                 branchStack.Children.Add(branchAutoComplete);
                 // The key inside the brackets has to match the property name under which the
@@ -83,13 +85,12 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 productAutoComplete.DropDownItemHeight = 40;
                 productAutoComplete.MaximumDropDownHeight = 150;
                 productAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedProduct", BindingMode.TwoWay));
-                productAutoComplete.Style = (Style)GetStaticResource("SfAutoCompleteStyle");
+                productAutoComplete.Style = (Xamarin.Forms.Style)GetStaticResource("SfAutoCompleteStyle");
                 productAutoComplete.Watermark = "Products";
                 // The bound command runs on every SelectionChanged event of the product picker,
                 // not only when the user commits a choice.
                 productAutoComplete.Behaviors.Add(CreateSelectionChangedBehavior("ProductChangeCommand"));
-                var productItemTemplate = new nx { root = root };
-                productAutoComplete.ItemTemplate = new DataTemplate(productItemTemplate.LoadDataTemplate);
+                productAutoComplete.ItemTemplate = CreateNameItemTemplate();
                 RegisterName(nameScope, "autoCompleteLableFont", productAutoComplete);
                 productStack.Children.Add(productAutoComplete);
                 productStack.Children.Add(CreateValidationLabel("ProductLedgerReportParams.ValidationErrors[ProductId]"));
@@ -105,11 +106,10 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 warehouseAutoComplete.DropDownItemHeight = 40;
                 warehouseAutoComplete.MaximumDropDownHeight = 150;
                 warehouseAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedWarehouse", BindingMode.TwoWay));
-                warehouseAutoComplete.Style = (Style)GetStaticResource("SfAutoCompleteStyle");
+                warehouseAutoComplete.Style = (Xamarin.Forms.Style)GetStaticResource("SfAutoCompleteStyle");
                 warehouseAutoComplete.Watermark = "Warehouse";
                 warehouseAutoComplete.Behaviors.Add(CreateSelectionChangedBehavior("WareHouseChangeCommand"));
-                var warehouseItemTemplate = new ny { root = root };
-                warehouseAutoComplete.ItemTemplate = new DataTemplate(warehouseItemTemplate.LoadDataTemplate);
+                warehouseAutoComplete.ItemTemplate = CreateNameItemTemplate();
                 warehouseStack.Children.Add(warehouseAutoComplete);
                 warehouseStack.Children.Add(CreateValidationLabel("ProductLedgerReportParams.ValidationErrors[WarehouseId]"));
                 warehouseGrid.Children.Add(warehouseStack);
@@ -137,7 +137,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 var batchStack = new StackLayout();
                 var batchInputLayout = new SfTextInputLayout { Hint = "Batch" };
                 batchInputLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasBatch", BindingMode.TwoWay));
-                batchInputLayout.Style = (Style)GetStaticResource("sftextInputLayoutStyle");
+                batchInputLayout.Style = (Xamarin.Forms.Style)GetStaticResource("sftextInputLayoutStyle");
                 var batchComboBox = new SfComboBox();
                 batchComboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding("BatchList", BindingMode.TwoWay));
                 // Each batch item must expose a BatchDisplayName property. Without it the combo
@@ -145,7 +145,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 batchComboBox.DisplayMemberPath = "BatchDisplayName";
                 batchComboBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasBatch", BindingMode.TwoWay));
                 batchComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedBatch", BindingMode.TwoWay));
-                batchComboBox.Style = (Style)GetStaticResource("SfComboBoxStyle");
+                batchComboBox.Style = (Xamarin.Forms.Style)GetStaticResource("SfComboBoxStyle");
                 batchComboBox.Behaviors.Add(CreateSelectionChangedBehavior("BatchChangeCommand"));
                 RegisterName(nameScope, "comboBox5", batchComboBox);
                 // The combo box becomes the input view of the text input layout, so the hint
@@ -169,9 +169,9 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                     new Binding("ProductLedgerReportParams.ValidationErrors[SerialNumber]", converter: (IValueConverter)GetStaticResource("ValidPropertyConverter")));
                 serialInputLayout.Hint = "Serial Number";
                 serialInputLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasSerial", BindingMode.TwoWay));
-                serialInputLayout.Style = (Style)GetStaticResource("sftextInputLayoutStyle");
+                serialInputLayout.Style = (Xamarin.Forms.Style)GetStaticResource("sftextInputLayoutStyle");
                 var serialEntry = new Entry();
-                serialEntry.Style = (Style)GetStaticResource("EntryStyle");
+                serialEntry.Style = (Xamarin.Forms.Style)GetStaticResource("EntryStyle");
                 serialEntry.SetBinding(Entry.TextProperty, new Binding("ProductLedgerReportParams.SerialNumber", BindingMode.TwoWay));
                 serialInputLayout.InputView = serialEntry;
                 serialGrid.Children.Add(serialInputLayout);
@@ -223,7 +223,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 var label = new Label { FontSize = 12 };
                 label.SetBinding(VisualElement.IsVisibleProperty,
                     new Binding(errorPath, converter: (IValueConverter)GetStaticResource("ValidPropertyConverter")));
-                label.Style = (Style)GetStaticResource("AutoCompleteValidationStyle");
+                label.Style = (Xamarin.Forms.Style)GetStaticResource("AutoCompleteValidationStyle");
                 label.SetBinding(Label.TextProperty,
                     new Binding(errorPath, converter: (IValueConverter)GetStaticResource("FirstValidationErrorConverter")));
                 label.TextColor = Color.Red;
@@ -245,7 +245,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 inputLayout.SetBinding(SfTextInputLayout.HasErrorProperty,
                     new Binding(errorPath, converter: (IValueConverter)GetStaticResource("ValidPropertyConverter")));
                 inputLayout.Hint = hint;
-                inputLayout.Style = (Style)GetStaticResource("sftextInputLayoutStyle");
+                inputLayout.Style = (Xamarin.Forms.Style)GetStaticResource("sftextInputLayoutStyle");
                 var datePicker = new DatePicker();
                 // The converter argument is passed by position after the mode, which is the third
                 // parameter of the Binding constructor.

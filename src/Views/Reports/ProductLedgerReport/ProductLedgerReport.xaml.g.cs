@@ -9,6 +9,12 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
 
     public partial class ProductLedgerReport : ContentPage {
 
+        private ProductLedgerReport ProductLedgerReportForm;
+        private SfButton fullScreenPopupButton;
+        private SfDataGrid dataGrid;
+        private SfDataPager dataPager;
+        private SfPopupLayout FullScreenDialog;
+
         private void InitializeComponent() {
             ProductLedgerReportForm = this;
             fullScreenPopupButton = new SfButton();
@@ -134,19 +140,8 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
             popupView.SetValue(PopupView.AppearanceModeProperty, AppearanceMode.TwoButton);
             popupView.SetValue(PopupView.DeclineButtonTextProperty, "Cancel");
 
-            var headerTemplate = new DataTemplate();
-            var headerTemplateLoader = new HeaderTemplateLoader();
-            headerTemplateLoader.parentValues = new object[] { headerTemplate, popupView, FullScreenDialog, stackLayout, scrollView, this };
-            headerTemplateLoader.root = this;
-            ((Xamarin.Forms.Internals.IDataTemplate)headerTemplate).LoadTemplate = headerTemplateLoader.LoadDataTemplate;
-            popupView.SetValue(PopupView.HeaderTemplateProperty, headerTemplate);
-
-            var contentTemplate = new DataTemplate();
-            var contentTemplateLoader = new ContentTemplateLoader();
-            contentTemplateLoader.parentValues = new object[] { contentTemplate, popupView, FullScreenDialog, stackLayout, scrollView, this };
-            contentTemplateLoader.root = this;
-            ((Xamarin.Forms.Internals.IDataTemplate)contentTemplate).LoadTemplate = contentTemplateLoader.LoadDataTemplate;
-            popupView.SetValue(PopupView.ContentTemplateProperty, contentTemplate);
+            popupView.SetValue(PopupView.HeaderTemplateProperty, CreateFilterHeaderTemplate());
+            popupView.SetValue(PopupView.ContentTemplateProperty, new DataTemplate(new nv { root = this }.LoadDataTemplate));
 
             FullScreenDialog.SetValue(SfPopupLayout.PopupViewProperty, popupView);
             stackLayout.Children.Add(FullScreenDialog);

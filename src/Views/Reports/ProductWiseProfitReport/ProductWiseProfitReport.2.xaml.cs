@@ -103,8 +103,8 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
                 AcceptButtonText = "Apply Filter",
                 AppearanceMode = AppearanceMode.TwoButton,
                 DeclineButtonText = "Cancel",
-                HeaderTemplate = new DataTemplate(CreateFilterHeader),
-                ContentTemplate = new DataTemplate(CreateFilterContent)
+                HeaderTemplate = CreateFilterHeaderTemplate(),
+                ContentTemplate = new DataTemplate(new nq { root = this }.LoadDataTemplate)
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
             FullScreenDialog.PopupView = popupView;

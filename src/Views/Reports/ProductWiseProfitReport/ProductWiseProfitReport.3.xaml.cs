@@ -3,14 +3,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views.Reports.ProductWiseProfitReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductWiseProfitReport : ContentPage
     {
-        public ProductWiseProfitReport()
-        {
-            InitializeComponent();
-        }
-
         private static DataTemplate CreateFilterHeaderTemplate()
         {
             // The factory runs each time the template is inflated, so every header gets its own

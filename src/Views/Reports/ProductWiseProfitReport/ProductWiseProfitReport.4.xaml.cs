@@ -8,16 +8,13 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views.Reports.ProductWiseProfitReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductWiseProfitReport : ContentPage
     {
-        public ProductWiseProfitReport()
-        {
-            InitializeComponent();
-        }
-
         private sealed partial class nq
         {
+            // The page, whose resources FindResource looks in first.
+            internal VisualElement root;
+
             private const string ParamsPath = "ProductWiseProfitReportParams";
 
             internal object LoadDataTemplate()
@@ -50,7 +47,7 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
                     MaximumDropDownHeight = 150,
                     Style = (Style)FindResource("SfAutoCompleteStyle"),
                     Watermark = "Branches",
-                    ItemTemplate = new DataTemplate(new nr { parentValues = parentValues, root = root }.LoadDataTemplate)
+                    ItemTemplate = CreateNameItemTemplate()
                 };
                 // Visibility is bound here and again on the wrapping grid. Hiding only the grid
                 // would leave the inner control's own flag out of step with EnableBranch.
@@ -78,7 +75,7 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
                     MaximumDropDownHeight = 150,
                     Style = (Style)FindResource("SfAutoCompleteStyle"),
                     Watermark = "Customer",
-                    ItemTemplate = new DataTemplate(new ns { parentValues = parentValues, root = root }.LoadDataTemplate)
+                    ItemTemplate = CreateNameItemTemplate()
                 };
                 customerAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
                 customerAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
@@ -103,7 +100,7 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
                     MaximumDropDownHeight = 150,
                     Style = (Style)FindResource("SfAutoCompleteStyle"),
                     Watermark = "Principal",
-                    ItemTemplate = new DataTemplate(new nt { parentValues = parentValues, root = root }.LoadDataTemplate)
+                    ItemTemplate = CreateNameItemTemplate()
                 };
                 principalAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("PrincipalList"));
                 principalAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedPrincipal", BindingMode.TwoWay));

@@ -172,17 +172,8 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 			popupView.AppearanceMode = AppearanceMode.TwoButton;
 			popupView.DeclineButtonText = "Cancel";
 
-			var headerLoader = new HeaderTemplateLoader();
-			var headerTemplate = new DataTemplate(headerLoader.LoadDataTemplate);
-			headerLoader.parentValues = new object[] { headerTemplate, popupView, FullScreenDialog, stackLayout, scrollView, this };
-			headerLoader.root = this;
-			popupView.HeaderTemplate = headerTemplate;
-
-			var contentLoader = new ContentTemplateLoader();
-			var contentTemplate = new DataTemplate(contentLoader.LoadDataTemplate);
-			contentLoader.parentValues = new object[] { contentTemplate, popupView, FullScreenDialog, stackLayout, scrollView, this };
-			contentLoader.root = this;
-			popupView.ContentTemplate = contentTemplate;
+			popupView.HeaderTemplate = CreateFilterHeaderTemplate();
+			popupView.ContentTemplate = new DataTemplate(new ng { root = this }.LoadDataTemplate);
 
 			FullScreenDialog.PopupView = popupView;
 			stackLayout.Children.Add(FullScreenDialog);

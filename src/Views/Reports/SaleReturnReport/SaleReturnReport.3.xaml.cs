@@ -32,27 +32,6 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 
         #region Templates
 
-        private DataTemplate CreateFilterHeaderTemplate()
-        {
-            // The factory runs on every use, so each header gets its own layout.
-            return new DataTemplate(() =>
-            {
-                var filterLayout = new StackLayout
-                {
-                    Padding = new Thickness(10, 10, 0, 0)
-                };
-                filterLayout.Children.Add(new Label
-                {
-                    FontAttributes = FontAttributes.Bold,
-                    FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
-                    HorizontalTextAlignment = TextAlignment.Start,
-                    Text = "Filter",
-                    VerticalTextAlignment = TextAlignment.Center
-                });
-                return filterLayout;
-            });
-        }
-
         #endregion
     }
 }

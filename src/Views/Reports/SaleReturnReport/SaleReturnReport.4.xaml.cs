@@ -14,16 +14,13 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views.Reports.SaleReturnReport
 { 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SaleReturnReport : ContentPage
 	{
-		public SaleReturnReport()
-		{
-			InitializeComponent();
-		}
-
 		private sealed partial class ng
 		{
+			// The page, whose resources GetResource looks in first.
+			internal object root;
+
 			internal object LoadDataTemplate()
 			{
 				var scrollView = new ScrollView();
@@ -73,15 +70,7 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				autoComplete1.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedBranch", BindingMode.TwoWay));
 				autoComplete1.SetBinding(SfAutoComplete.SelectedIndicesProperty, new Binding("SelectedBranchIndices", BindingMode.TwoWay));
 				autoComplete1.Style = (Style)GetResource("SfAutoCompleteStyle");
-				// parentValues is set after the DataTemplate is created but before it is assigned.
-				// Items are built only when the drop-down creates them, so the chain is already in
-				// place when their resources are looked up.
-				var branchItemTemplate = new nh { root = root };
-				var branchTemplate = new DataTemplate(branchItemTemplate.LoadDataTemplate);
-				// The chain lists this item's ancestors from innermost to outermost, so resources
-				// defined on the auto-complete override those defined higher up.
-				branchItemTemplate.parentValues = WithParents(branchTemplate, autoComplete1, branchStack, branchGrid, mainGrid, scrollView);
-				autoComplete1.ItemTemplate = branchTemplate;
+				autoComplete1.ItemTemplate = CreateNameItemTemplate();
 				branchStack.Children.Add(autoComplete1);
 
 				var branchError = new Label { FontSize = 12, TextColor = Color.Red };
@@ -115,10 +104,7 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				// covers picks from the list and ValueChanged covers edits to the text.
 				AddEventCommand(autoComplete, "CustomerChangeCommand", "SelectionChanged");
 				AddEventCommand(autoComplete, "CustomerValueCommand", "ValueChanged");
-				var customerItemTemplate = new ni { root = root };
-				var customerTemplate = new DataTemplate(customerItemTemplate.LoadDataTemplate);
-				customerItemTemplate.parentValues = WithParents(customerTemplate, autoComplete, customerStack, customerGrid, mainGrid, scrollView);
-				autoComplete.ItemTemplate = customerTemplate;
+				autoComplete.ItemTemplate = CreateNameItemTemplate();
 				customerStack.Children.Add(autoComplete);
 
 				var customerError = new Label { FontSize = 12, TextColor = Color.Red };
@@ -245,38 +231,20 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 			}
 
 			/// <summary>
-			/// Resolves a StaticResource the way XAML would: the nearest ancestor that defines the
-			/// key wins, then application resources. A key found nowhere throws
-			/// KeyNotFoundException, so a misspelled key fails the whole template load rather than
-			/// leaving a null style or converter.
+			/// Resolves a StaticResource the way XAML would: the page's resources first, then
+			/// application resources. A key found nowhere throws KeyNotFoundException, so a
+			/// misspelled key fails the whole template load rather than leaving a null style or
+			/// converter.
 			/// </summary>
 			private object GetResource(string key)
 			{
-				foreach (var value in parentValues)
-				{
-					// Entries that are not VisualElements, such as the DataTemplate at the head of
-					// a child chain, are skipped.
-					if (value is VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out var resource))
-						return resource;
-				}
+				if (root is VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out var resource))
+					return resource;
 
 				if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out var applicationResource))
 					return applicationResource;
 
 				throw new KeyNotFoundException($"StaticResource not found for key {key}");
-			}
-
-			/// <summary>
-			/// Builds the lookup chain for a child template: the given ancestors first, in the
-			/// order passed, then this template's own chain. With six ancestors and a chain of
-			/// length n, the result holds 6 + n entries, nearest first.
-			/// </summary>
-			private object[] WithParents(params object[] ancestors)
-			{
-				var values = new object[ancestors.Length + parentValues.Length];
-				ancestors.CopyTo(values, 0);
-				parentValues.CopyTo(values, ancestors.Length);
-				return values;
 			}
 
 			/// <summary>

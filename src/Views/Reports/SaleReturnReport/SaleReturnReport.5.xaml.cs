@@ -37,34 +37,6 @@ namespace LorroTix.Views.Reports.SaleReturnReport
         /// Second item template that shows the bound item's name.
         /// </summary>
         private DataTemplate SecondNameItemTemplate => CreateNameItemTemplate();
-
-        /// <summary>
-        /// Each property read calls this again, so every picker gets its own template instance.
-        /// </summary>
-        private static DataTemplate CreateNameItemTemplate()
-        {
-            // The factory runs once per displayed item, giving each item its own label.
-            return new DataTemplate(() =>
-            {
-                var nameLabel = new Label
-                {
-                    Margin = new Thickness(10, 0, 0, 0),
-                    FontSize = 18,
-                    TextColor = Color.Black,
-                    VerticalOptions = LayoutOptions.Center,
-                    WidthRequest = 500
-                };
-                // Items without a Name property show an empty label rather than failing.
-                nameLabel.SetBinding(Label.TextProperty, "Name");
-
-                return new StackLayout
-                {
-                    Padding = new Thickness(2, 0, 0, 2),
-                    Orientation = StackOrientation.Horizontal,
-                    Children = { nameLabel }
-                };
-            });
-        }
         
     }
 }
