@@ -1,24 +1,17 @@
 #pragma warning disable RG0002
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LorroTix.Common;
 using LorroTix.Behaviors;
 using Acr.UserDialogs;
-using LorroTix.Localization;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.PopupLayout;
 namespace LorroTix.Views.Reports.CustomerRefundReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerRefundReport : ContentPage
     {
         #region Controls
-        /// <summary>
-        /// Self-reference handed to the popup template loaders through parentValues, so the header
-        /// and content templates can reach this page.
-        /// </summary>
         private CustomerRefundReport CustomerRefundReportForm;
         private SfButton fullScreenPopupButton;
         private SfDataGrid dataGrid;
@@ -182,15 +175,8 @@ namespace LorroTix.Views.Reports.CustomerRefundReport
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, new Binding("ShowReportCommand"));
 
-            var headerLoader = new PopupHeaderTemplate { root = this };
-            var headerTemplate = new DataTemplate(headerLoader.LoadDataTemplate);
-            headerLoader.parentValues = new object[] { headerTemplate, popupView, FullScreenDialog, layout, scrollView, this };
-            popupView.HeaderTemplate = headerTemplate;
-
-            var contentLoader = new PopupContentTemplate { root = this };
-            var contentTemplate = new DataTemplate(contentLoader.LoadDataTemplate);
-            contentLoader.parentValues = new object[] { contentTemplate, popupView, FullScreenDialog, layout, scrollView, this };
-            popupView.ContentTemplate = contentTemplate;
+            popupView.HeaderTemplate = CreateFilterHeaderTemplate();
+            popupView.ContentTemplate = new DataTemplate(LoadFilterTemplate);
 
             FullScreenDialog.PopupView = popupView;
             layout.Children.Add(FullScreenDialog);

@@ -24,27 +24,6 @@ namespace LorroTix.Views.Reports.CustomerRefundReport
         #endregion
 
         #region Templates
-        private static DataTemplate CreateFilterHeaderTemplate()
-        {
-            // The factory runs for each header it builds, so no two headers share one view.
-            return new DataTemplate(() =>
-            {
-                // Only the left and top edges are inset by 10.
-                var headerLayout = new StackLayout
-                {
-                    Padding = new Thickness(10, 10, 0, 0)
-                };
-                headerLayout.Children.Add(new Label
-                {
-                    FontAttributes = FontAttributes.Bold,
-                    FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
-                    HorizontalTextAlignment = TextAlignment.Start,
-                    Text = "Filter",
-                    VerticalTextAlignment = TextAlignment.Center
-                });
-                return headerLayout;
-            });
-        }
         #endregion
     }
 }

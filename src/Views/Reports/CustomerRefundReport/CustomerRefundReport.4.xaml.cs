@@ -8,20 +8,11 @@ using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.TextInputLayout;
 
 using LorroTix.Behaviors;
-using LorroTix.Helpers;
-using LorroTix.Data.Entities;
-using LorroTix.Helpers;
-using LorroTix.Resources.Strings;
-using LorroTix.Services.ApiServices;
-using LorroTix.Services.Interfaces;
-using LorroTix.Services.TablesServices;
-using LorroTix.ViewModels.Reports.CustomerRefundReport;
 using LorroTix.ViewModels;
 
 
 namespace LorroTix.Views.Reports.CustomerRefundReport
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CustomerRefundReport : ContentPage
 	{
 		private object LoadFilterTemplate()
@@ -35,7 +26,7 @@ namespace LorroTix.Views.Reports.CustomerRefundReport
 				MaximumDropDownHeight = 150,
 				Style = (Style)GetResource("SfAutoCompleteStyle"),
 				Watermark = "Branches",
-				ItemTemplate = new DataTemplate(LoadBranchItemTemplate),
+				ItemTemplate = CreateNameItemTemplate(),
 				StyleId = "autoComplete1"
 			};
 			branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, "EnableBranch");
@@ -67,7 +58,7 @@ namespace LorroTix.Views.Reports.CustomerRefundReport
 			// These behaviors send selection changes and typed text to the view model commands.
 			AddEventCommand(customerAutoComplete, "SelectionChanged", "CustomerChangeCommand");
 			AddEventCommand(customerAutoComplete, "ValueChanged", "CustomerValueCommand");
-			customerAutoComplete.ItemTemplate = new DataTemplate(LoadCustomerItemTemplate);
+			customerAutoComplete.ItemTemplate = CreateNameItemTemplate();
 
 			var customerLayout = new StackLayout();
 			customerLayout.Children.Add(customerAutoComplete);
@@ -263,6 +254,32 @@ namespace LorroTix.Views.Reports.CustomerRefundReport
 			behavior.SetBinding(EventToCommandBehavior.CommandProperty, commandPath);
 			behavior.SetValue(EventToCommandBehavior.EventNameProperty, eventName);
 			element.Behaviors.Add(behavior);
+		}
+
+		/// <summary>
+		/// Item template of the branch and customer lists: one row with the item's Name.
+		/// </summary>
+		private static DataTemplate CreateNameItemTemplate()
+		{
+			return new DataTemplate(() =>
+			{
+				var nameLabel = new Label
+				{
+					Margin = new Thickness(10, 0, 0, 0),
+					FontSize = 18,
+					TextColor = Color.Black,
+					VerticalOptions = LayoutOptions.Center,
+					WidthRequest = 500
+				};
+				nameLabel.SetBinding(Label.TextProperty, "Name");
+
+				return new StackLayout
+				{
+					Padding = new Thickness(2, 0, 0, 2),
+					Orientation = StackOrientation.Horizontal,
+					Children = { nameLabel }
+				};
+			});
 		}
 
 		/// <summary>
