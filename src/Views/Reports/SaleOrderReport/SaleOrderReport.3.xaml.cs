@@ -32,24 +32,5 @@ namespace LorroTix.Views.Reports.SaleOrderReport
         {
             FullScreenDialog.Show();
         }
-
-        private DataTemplate CreateFilterHeaderTemplate()
-        {
-            // The factory runs each time the template is realized, so every header gets its own
-            // StackLayout and Label instead of sharing one.
-            return new DataTemplate(() =>
-            {
-                var layout = new StackLayout { Padding = new Thickness(10, 10, 0, 0) };
-                layout.Children.Add(new Label
-                {
-                    FontAttributes = FontAttributes.Bold,
-                    FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
-                    HorizontalTextAlignment = TextAlignment.Start,
-                    Text = "Filter",
-                    VerticalTextAlignment = TextAlignment.Center
-                });
-                return layout;
-            });
-        }
     }
 }

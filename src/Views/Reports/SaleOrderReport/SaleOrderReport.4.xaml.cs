@@ -62,35 +62,6 @@ namespace LorroTix.Views.Reports.SaleOrderReport
                 HeaderCaptionTextAlignment = Xamarin.Forms.TextAlignment.Start,
             });
         }
-
-        private static DataTemplate CreateNameItemTemplate()
-        {
-            // The factory runs once for each displayed item, so every item gets its own label and
-            // layout rather than sharing one.
-            return new DataTemplate(() =>
-            {
-                var nameLabel = new Label
-                {
-                    Margin = new Thickness(10, 0, 0, 0),
-                    FontSize = 18,
-                    TextColor = Color.Black,
-                    VerticalOptions = LayoutOptions.Center,
-                    WidthRequest = 500
-                };
-                // The binding resolves against each item's binding context, so bound items need a
-                // Name property.
-                nameLabel.SetBinding(Label.TextProperty, "Name");
-
-                var itemLayout = new StackLayout
-                {
-                    Padding = new Thickness(2, 0, 0, 2),
-                    Orientation = StackOrientation.Horizontal
-                };
-                itemLayout.Children.Add(nameLabel);
-
-                return itemLayout;
-            });
-        }
     }
 
     /// <summary>
