@@ -14,7 +14,7 @@ namespace LorroTix.Views
             // XAML must load first, since the named elements exist only afterwards; each lookup
             // below returns null for a name the markup lacks.
             this.LoadFromXaml (typeof(VendorLedgerReportFormView));
-            VendorLedgerReportForm = this.FindByName<ContentPage>("VendorLedgerReportForm");
+            VendorLedgerReportForm = this.FindByName<VendorLedgerReportFormView>("VendorLedgerReportForm");
             fullScreenPopupButton = this.FindByName<Syncfusion.XForms.Buttons.SfButton>("fullScreenPopupButton");
             dataGrid = this.FindByName<SfDataGrid>("dataGrid");
             dataPager = this.FindByName<SfDataPager>("dataPager");

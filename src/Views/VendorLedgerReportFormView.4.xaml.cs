@@ -1,5 +1,4 @@
 using LorroTix.Behaviors;
-using LorroTix.Helpers;
 using LorroTix.ViewModels;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.Buttons;
@@ -11,17 +10,9 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VendorLedgerReportFormView : ContentPage
     {
         private static readonly Color CheckBoxCheckedColor = Color.FromRgb(64, 220, 178);
-
-        public VendorLedgerReportFormView()
-        {
-            InitializeComponent ();
-            // The view model gets this page's Navigation so it can push and pop pages itself.
-            BindingContext = new VendorLedgerReportFormViewModel(Navigation);
-        }
 
         private View CreateFilterView()
         {
@@ -36,7 +27,7 @@ namespace LorroTix.Views
                 MaximumDropDownHeight = 150,
                 Style = (Style)GetStaticResource("SfAutoCompleteStyle"),
                 Watermark = "Branches",
-                ItemTemplate = new DataTemplate(CreateBranchItemView)
+                ItemTemplate = CreateNameItemTemplate()
             };
             // The autocomplete and its wrapping grid (below) both bind to EnableBranch. A false
             // value hides the control, and BranchHeight lets the view model collapse the row as
@@ -69,7 +60,7 @@ namespace LorroTix.Views
                 MaximumDropDownHeight = 150,
                 Style = (Style)GetStaticResource("SfAutoCompleteStyle"),
                 Watermark = "Vendor",
-                ItemTemplate = new DataTemplate(CreateVendorItemView)
+                ItemTemplate = CreateNameItemTemplate()
             };
             vendorAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "VendorList");
             vendorAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedVendor", BindingMode.TwoWay);

@@ -234,8 +234,8 @@ namespace LorroTix.Views
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, new Binding("ShowReportCommand"));
             popupView.AcceptButtonText = "Apply Filter";
-            popupView.HeaderTemplate = new DataTemplate(CreatePopupHeader);
-            popupView.ContentTemplate = new DataTemplate(CreatePopupContent);
+            popupView.HeaderTemplate = CreateFilterHeaderTemplate();
+            popupView.ContentTemplate = new DataTemplate(CreateFilterView);
             FullScreenDialog.PopupView = popupView;
             layout.Children.Add(FullScreenDialog);
 
