@@ -19,6 +19,8 @@ namespace LorroTix.Views
         public SaleReturnFormView()
         {
             InitializeComponent();
+            listView.RightSwipeTemplate = CreateDeleteSwipeTemplate();
+            attachmentListView.ItemTemplate = CreateAttachmentTemplate();
 
             #region Toolbar Items
 
