@@ -256,22 +256,13 @@ namespace LorroTix.Views.TransferIn
 			}
 
 			/// <summary>
-			/// This resolves a resource key by walking parentValues in order, and the first element
-			/// whose own Resources hold the key wins. If no element has it, the application's
-			/// resources are used. A key found nowhere returns null. The casts at the call sites
+			/// This resolves a resource key in the application's resources. A key found nowhere
+			/// returns null. The casts at the call sites
 			/// accept null, so a misspelt key leaves the default style or no converter, with no
 			/// error.
 			/// </summary>
 			private object StaticResource(string key)
 			{
-				foreach (var parent in parentValues)
-				{
-					// Only VisualElement entries are searched; any other kind of parent is
-					// skipped.
-					if (parent is VisualElement element && element.Resources.TryGetValue(key, out var value))
-						return value;
-				}
-
 				if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out var applicationValue))
 					return applicationValue;
 

@@ -208,21 +208,10 @@ namespace LorroTix.Views.TransferIn
             }
 
             /// <summary>
-            /// Resolves a resource the way a StaticResource lookup would: the first entry in
-            /// parentValues whose Resources holds the key wins, so an entry earlier in that
-            /// sequence overrides the same key further on. Application resources are only consulted
-            /// when no entry matches.
+            /// Resolves a resource from the application resources.
             /// </summary>
             private object FindResource(string key)
             {
-                foreach (var parent in parentValues)
-                {
-                    if (parent is VisualElement element && element.Resources != null
-                        && element.Resources.TryGetValue(key, out var value))
-                    {
-                        return value;
-                    }
-                }
                 if (Application.Current != null && Application.Current.Resources != null
                     && Application.Current.Resources.TryGetValue(key, out var appValue))
                 {

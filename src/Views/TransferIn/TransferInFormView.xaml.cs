@@ -1,10 +1,23 @@
 using System;
+using Xamarin.Forms;
+using Syncfusion.ListView.XForms;
+using Syncfusion.XForms.PopupLayout;
+using LorroTix.Behaviors;
 
 namespace LorroTix.Views.TransferIn
 {
     [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class TransferInFormView : Xamarin.Forms.ContentPage
     {
+		/// <summary>
+		/// Holds this page so the header, swipe and item templates can reach it through their root
+		/// field.
+		/// </summary>
+		private TransferInFormView TransferInForm;
+		private SfListView listView;
+		private DataTemplate RightSwipeTemplate;
+		private SfPopupLayout Confirmation;
+
         public object NameEntry
         {
             get;
@@ -155,5 +168,107 @@ namespace LorroTix.Views.TransferIn
             }
 
         }
+
+		/// <summary>
+		/// Builds the page in code: a detail list with swipe and tap bound to view-model commands,
+		/// then the confirmation popup below it.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			TransferInForm = this;
+
+			this.SetBinding(TitleProperty, "PageTitle");
+			NavigationPage.SetBackButtonTitle(this, "Back");
+
+			var rootLayout = new StackLayout();
+
+			listView = new SfListView
+			{
+				AllowSwiping = true,
+				AutoFitMode = Syncfusion.ListView.XForms.AutoFitMode.DynamicHeight,
+				FocusBorderThickness = new Thickness(0),
+				IsScrollBarVisible = false,
+				IsStickyHeader = false,
+				ItemSize = Device.Idiom == TargetIdiom.Desktop ? 110 : 100,
+				ItemSpacing = new Thickness(0),
+				SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple,
+				SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200,
+				SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100
+			};
+			listView.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
+			listView.SetBinding(SfListView.ItemsSourceProperty, "TransferIn.TransferInDetails");
+
+			listView.HeaderTemplate = new DataTemplate(new TransferInTemplate().LoadDataTemplate);
+
+			var swipeBehavior = new EventToCommandBehavior
+			{
+				EventArgsConverter = (IValueConverter)Application.Current.Resources["LocalSyncfusionListConverter"],
+				EventName = "Swiping"
+			};
+			swipeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, "SwipeCommand");
+			listView.Behaviors.Add(swipeBehavior);
+
+			var tapBehavior = new EventToCommandBehavior
+			{
+				EventArgsConverter = (IValueConverter)Application.Current.Resources["LocalSyncfusionListConverter"],
+				EventName = "ItemTapped"
+			};
+			tapBehavior.SetBinding(EventToCommandBehavior.CommandProperty, "TransferInDetailCommand");
+			listView.Behaviors.Add(tapBehavior);
+
+			RightSwipeTemplate = CreateDeleteSwipeTemplate();
+			listView.RightSwipeTemplate = RightSwipeTemplate;
+
+			listView.ItemTemplate = new DataTemplate(new mw().LoadDataTemplate);
+
+			rootLayout.Children.Add(listView);
+
+			var popupView = new PopupView
+			{
+				AcceptButtonText = "Allow",
+				AppearanceMode = Syncfusion.XForms.PopupLayout.AppearanceMode.TwoButton,
+				DeclineButtonText = "Deny",
+				HeaderHeight = 35,
+				HeightRequest = 600,
+				ShowCloseButton = false,
+				WidthRequest = 500
+			};
+			popupView.HeaderTemplate = CreatePopupHeaderTemplate();
+			popupView.ContentTemplate = CreatePopupContentTemplate();
+
+			Confirmation = new SfPopupLayout
+			{
+				PopupView = popupView
+			};
+
+			rootLayout.Children.Add(Confirmation);
+
+			Content = rootLayout;
+		}
+
+		/// <summary>
+		/// Builds the confirmation popup's title and text from the view model's
+		/// ConfirmationPopupTitle and ConfirmationPopupContent.
+		/// </summary>
+		private static DataTemplate CreatePopupHeaderTemplate()
+		{
+			return new DataTemplate(() =>
+			{
+				var title = new Label { FontAttributes = FontAttributes.Bold, FontSize = 19, TextColor = Color.Black, HorizontalOptions = LayoutOptions.CenterAndExpand, LineBreakMode = LineBreakMode.WordWrap };
+				title.SetBinding(Label.TextProperty, new Binding("ConfirmationPopupTitle"));
+				return new StackLayout { Padding = new Thickness(20, 10, 0, 0), Children = { title } };
+			});
+		}
+
+		private static DataTemplate CreatePopupContentTemplate()
+		{
+			return new DataTemplate(() =>
+			{
+				var content = new Label { FontSize = 16, TextColor = Color.Gray, BackgroundColor = Color.White };
+				content.SetBinding(Label.TextProperty, new Binding("ConfirmationPopupContent"));
+				content.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowConfirmationPopupContent"));
+				return new StackLayout { Padding = new Thickness(20, 10, 5, 5), BackgroundColor = Color.White, Children = { content } };
+			});
+		}
     }
 }
