@@ -46,7 +46,7 @@ namespace LorroTix.Views
                 SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50d : 100d
             };
             listView.SetBinding(SfListView.ItemsSourceProperty, "InventoryAdjustment.InventoryAdjustmentDetails");
-            listView.HeaderTemplate = new DataTemplate(LoadListHeaderTemplate);
+            listView.HeaderTemplate = new DataTemplate(new la().LoadDataTemplate);
 
             var swipeBehavior = new EventToCommandBehavior();
             swipeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, "SwipeCommand");
@@ -60,10 +60,10 @@ namespace LorroTix.Views
             tapBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "ItemTapped");
             listView.Behaviors.Add(tapBehavior);
 
-            RightSwipeTemplate = new DataTemplate(LoadRightSwipeTemplate);
+            RightSwipeTemplate = new DataTemplate(CreateDeleteItemTemplate);
             listView.RightSwipeTemplate = RightSwipeTemplate;
-            listView.ItemTemplate = new DataTemplate(LoadItemTemplate);
-            listView.FooterTemplate = new DataTemplate(LoadListFooterTemplate);
+            listView.ItemTemplate = new DataTemplate(CreateAdjustmentItemCell);
+            listView.FooterTemplate = CreateNetAmountTemplate();
 
             rootLayout.Children.Add(listView);
 
@@ -76,8 +76,8 @@ namespace LorroTix.Views
                 HeightRequest = 600d,
                 ShowCloseButton = false,
                 WidthRequest = 500d,
-                HeaderTemplate = new DataTemplate(LoadPopupHeaderTemplate),
-                ContentTemplate = new DataTemplate(LoadPopupContentTemplate)
+                HeaderTemplate = CreateConfirmationPopupHeaderTemplate(),
+                ContentTemplate = CreateConfirmationPopupTemplate()
             };
 
             Confirmation = new SfPopupLayout

@@ -53,18 +53,7 @@ namespace LorroTix.Views
                 adjustmentTypeChanged.SetValue(EventToCommandBehavior.EventNameProperty, "SelectionChanged");
                 autoComplete.Behaviors.Add(adjustmentTypeChanged);
 
-                // The loader's parentValues and root are assigned before the template is set on
-                // the control. The DataTemplate only keeps a reference to LoadDataTemplate, so
-                // these fields have to be filled in before the first item is rendered.
-                var itemTemplateLoader = new lb();
-                var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
-                // This template's own elements go ahead of the inherited parentValues, so the item
-                // template's resource lookup checks the closest ancestors first and falls back to
-                // outer ones.
-                itemTemplateLoader.parentValues = new object[] { itemTemplate, autoComplete, adjustmentTypeLayout, form, grid, scrollView }
-                    .Concat(parentValues).ToArray();
-                itemTemplateLoader.root = root;
-                autoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, itemTemplate);
+                autoComplete.SetValue(SfAutoComplete.ItemTemplateProperty, new DataTemplate(CreateItemNameTemplate));
                 adjustmentTypeLayout.Children.Add(autoComplete);
 
                 var adjustmentTypeError = new Label();
@@ -248,26 +237,11 @@ namespace LorroTix.Views
             }
 
             /// <summary>
-            /// Resolves a resource key the way a StaticResource would: the parentValues are
-            /// searched in order, nearest element first, and the first match wins. Only then are
-            /// application resources tried. A key found nowhere throws KeyNotFoundException, so
-            /// every style and converter key used above must exist in one of these places.
+            /// Resolves a resource key in the application resources. A key found nowhere throws
+            /// KeyNotFoundException, so every style and converter key used above must exist there.
             /// </summary>
             private object GetStaticResource(string key)
             {
-                if (parentValues != null)
-                {
-                    foreach (object parent in parentValues)
-                    {
-                        // Non-visual entries in parentValues, such as DataTemplate objects, are
-                        // skipped because they have no Resources.
-                        if (parent is VisualElement element && element.Resources != null
-                            && element.Resources.TryGetValue(key, out object value))
-                        {
-                            return value;
-                        }
-                    }
-                }
                 if (Application.Current != null && Application.Current.Resources != null
                     && Application.Current.Resources.TryGetValue(key, out object applicationValue))
                 {

@@ -16,7 +16,7 @@ namespace LorroTix.Views
 	/// </summary>
 	public partial class InventoryAdjustmentPostView : ContentPage
 	{
-		private View CreateItemNameTemplate()
+		private static View CreateItemNameTemplate()
 		{
 			var nameLabel = new Label
 			{

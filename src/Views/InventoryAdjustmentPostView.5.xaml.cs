@@ -1,4 +1,3 @@
-using LorroTix.ViewModels.StockAdjustment;
 using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -6,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InventoryAdjustmentPostView : ContentPage
     {
-        public InventoryAdjustmentPostView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one list card bound to an adjustment item with Product.Name, Quantity, Cost and
         /// SerialNumber. The card is created without a binding context, so the list assigns each
