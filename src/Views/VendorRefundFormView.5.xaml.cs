@@ -178,19 +178,11 @@ namespace LorroTix.Views
             }
 
             /// <summary>
-            /// Looks up a resource by key through parentValues first, so the first owner in that
-            /// sequence that defines the key wins; only when none does is the application-wide
-            /// dictionary used, whose indexer throws KeyNotFoundException for a missing key.
+            /// Looks up a resource by key in the application-wide dictionary, whose indexer throws
+            /// KeyNotFoundException for a missing key.
             /// </summary>
             private object FindResource(string key)
             {
-                foreach (var parent in parentValues)
-                {
-                    if (parent is VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out var value))
-                    {
-                        return value;
-                    }
-                }
                 return Application.Current.Resources[key];
             }
         }

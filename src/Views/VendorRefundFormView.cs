@@ -154,12 +154,9 @@ namespace LorroTix.Views
 
 			private global::System.IServiceProvider CreateConverterServiceProvider (object[] parents, global::Xamarin.Forms.Internals.INameScope nameScope, int lineNumber, int linePosition)
 			{
-				// parents come first and parentValues after, so allParents lists the nearest
-				// element first; for the first amount that is 9 cell-level objects followed by
-				// every page-level ancestor.
-				var allParents = new object[parents.Length + parentValues.Length];
-				global::System.Array.Copy (parents, 0, allParents, 0, parents.Length);
-				global::System.Array.Copy (parentValues, 0, allParents, parents.Length, parentValues.Length);
+				// The static resource lookup searches the cell-level parents, nearest first, then
+				// the application resources.
+				var allParents = parents;
 				// The target property is BindingExtension.Converter, which tells the static
 				// resource lookup what it is providing a value for.
 				var valueTargetProvider = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider (allParents, global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty (typeof (global::Xamarin.Forms.Xaml.BindingExtension), "Converter"), nameScope);

@@ -5,6 +5,9 @@ using Xamarin.Essentials;
 using LorroTix.Controls;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.ListView.XForms;
+using Syncfusion.SfAutoComplete.XForms;
+using Syncfusion.XForms.ComboBox;
+using Syncfusion.XForms.TextInputLayout;
 using LorroTix.Behaviors;
 using Xamarin.Forms.Internals;
 
@@ -136,14 +139,12 @@ namespace LorroTix.Views
         private DataTemplate RightSwipeTemplate;
 
         /// <summary>
-        /// Builds in code what XAML would declare. Each DataTemplate is filled lazily by its
-        /// loader, which gets the template, the list view and this page as its parent chain.
+        /// Builds in code what XAML would declare.
         /// </summary>
         private void InitializeComponent()
         {
             VendorRefundForm = this;
             listView = new SfListView();
-            RightSwipeTemplate = new DataTemplate();
 
             this.SetBinding(TitleProperty, "PageTitle");
             NavigationPage.SetBackButtonTitle(this, "Back");
@@ -162,37 +163,140 @@ namespace LorroTix.Views
             listView.SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200;
             listView.SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100;
 
-            var headerTemplate = new DataTemplate();
-            var headerLoader = new HeaderTemplateLoader();
-            headerLoader.parentValues = new object[] { headerTemplate, listView, this };
-            headerLoader.root = this;
-            ((IDataTemplate)headerTemplate).LoadTemplate = headerLoader.LoadDataTemplate;
-            listView.HeaderTemplate = headerTemplate;
+            listView.HeaderTemplate = new DataTemplate(LoadHeaderTemplate);
 
             listView.Behaviors.Add(CreateEventToCommandBehavior("Swiping", "SwipeCommand"));
             listView.Behaviors.Add(CreateEventToCommandBehavior("ItemTapped", "VendorRefundDetailCommand"));
 
-            var rightSwipeLoader = new RightSwipeTemplateLoader();
-            rightSwipeLoader.parentValues = new object[] { RightSwipeTemplate, listView, this };
-            rightSwipeLoader.root = this;
-            ((IDataTemplate)RightSwipeTemplate).LoadTemplate = rightSwipeLoader.LoadDataTemplate;
+            RightSwipeTemplate = CreateSwipeTemplate(listView);
             listView.RightSwipeTemplate = RightSwipeTemplate;
 
-            var itemTemplate = new DataTemplate();
-            var itemLoader = new ItemTemplateLoader();
-            itemLoader.parentValues = new object[] { itemTemplate, listView, this };
-            itemLoader.root = this;
-            ((IDataTemplate)itemTemplate).LoadTemplate = itemLoader.LoadDataTemplate;
-            listView.ItemTemplate = itemTemplate;
-
-            var footerTemplate = new DataTemplate();
-            var footerLoader = new FooterTemplateLoader();
-            footerLoader.parentValues = new object[] { footerTemplate, listView, this };
-            footerLoader.root = this;
-            ((IDataTemplate)footerTemplate).LoadTemplate = footerLoader.LoadDataTemplate;
-            listView.FooterTemplate = footerTemplate;
+            listView.ItemTemplate = new DataTemplate(new mc().LoadDataTemplate);
+            listView.FooterTemplate = new DataTemplate(new md().LoadDataTemplate);
 
             Content = listView;
+        }
+
+        /// <summary>
+        /// The refund head: the vendor, the exchange rate, the date, series and group, and the
+        /// button that opens a new line (VendorRefundDetailCommand with no item).
+        /// </summary>
+        private View LoadHeaderTemplate()
+        {
+            var layout = new StackLayout { Padding = new Thickness(5) };
+
+            var vendor = new SfAutoComplete
+            {
+                DisplayMemberPath = "Name",
+                Style = (Style)FindStaticResource("SfAutoCompleteStyle"),
+                Watermark = "Vendor"
+            };
+            vendor.SetBinding(SfAutoComplete.DataSourceProperty, "VendorList");
+            vendor.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedVendor", BindingMode.TwoWay);
+            vendor.Behaviors.Add(CreateCommandBehavior("SelectionChanged", "VendorChangeCommand"));
+            layout.Children.Add(vendor);
+
+            var exchangeRate = new Label { Style = (Style)FindStaticResource("LableFont") };
+            exchangeRate.SetBinding(Label.TextProperty, "VendorRefund.ExchangeRateMessage");
+            exchangeRate.SetBinding(IsVisibleProperty, "ShowExchangeRate");
+            layout.Children.Add(exchangeRate);
+
+            var datePicker = new DatePicker();
+            datePicker.SetBinding(DatePicker.DateProperty, "VendorRefund.Date", BindingMode.TwoWay);
+            layout.Children.Add(new SfTextInputLayout { Hint = "Date", InputView = datePicker, Style = (Style)FindStaticResource("sftextInputLayoutStyle") });
+
+            layout.Children.Add(CreateComboBox("Series", "SeriesList", null, "SelectedSeries", "SeriesChangeCommand"));
+            layout.Children.Add(CreateComboBox("Master Group", "MasterGroupsList", "Name", "SelectedMasterGroup", "MasterGroupChangeCommand"));
+
+            var addDetail = new Button { Text = "Add Refund Line" };
+            addDetail.SetBinding(Button.CommandProperty, "VendorRefundDetailCommand");
+            layout.Children.Add(addDetail);
+            return layout;
+        }
+
+        private SfTextInputLayout CreateComboBox(string hint, string listPath, string displayMemberPath, string selectedPath, string changeCommandPath)
+        {
+            var comboBox = new SfComboBox { DisplayMemberPath = displayMemberPath, Style = (Style)FindStaticResource("SfComboBoxStyle") };
+            comboBox.SetBinding(SfComboBox.DataSourceProperty, listPath);
+            comboBox.SetBinding(SfComboBox.SelectedItemProperty, selectedPath, BindingMode.TwoWay);
+            comboBox.Behaviors.Add(CreateCommandBehavior("SelectionChanged", changeCommandPath));
+            return new SfTextInputLayout { Hint = hint, InputView = comboBox, Style = (Style)FindStaticResource("sftextInputLayoutStyle") };
+        }
+
+        private static EventToCommandBehavior CreateCommandBehavior(string eventName, string commandPath)
+        {
+            var behavior = new EventToCommandBehavior();
+            behavior.SetValue(EventToCommandBehavior.EventNameProperty, eventName);
+            behavior.SetBinding(EventToCommandBehavior.CommandProperty, commandPath);
+            return behavior;
+        }
+
+        private DataTemplate CreateSwipeTemplate(Syncfusion.ListView.XForms.SfListView listView)
+        {
+            // The factory runs once for each swiped row, so every row gets its own grid, frame and
+            // gesture recognizers.
+            return new DataTemplate(() =>
+            {
+                var grid = new Grid
+                {
+                    Margin = new Thickness(1),
+                    Padding = new Thickness(2)
+                };
+
+                var frame = new Frame
+                {
+                    StyleId = "frame",
+                    Margin = new Thickness(1),
+                    Padding = new Thickness(1),
+                    CornerRadius = 2,
+                    HasShadow = Device.RuntimePlatform == Device.Android || Device.RuntimePlatform == Device.UWP,
+                    OutlineColor = Color.White
+                };
+                frame.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled", BindingMode.TwoWay));
+
+                var content = new Grid
+                {
+                    Padding = new Thickness(10, 10, 10, 10),
+                    BackgroundColor = Color.FromRgb(220, 89, 95),
+                    HorizontalOptions = LayoutOptions.Fill,
+                    VerticalOptions = LayoutOptions.Fill
+                };
+
+                var detailTap = new TapGestureRecognizer();
+                // The binding source is the list view, so the path reaches the page's view model
+                // rather than the row; "." passes the row's own item as the parameter.
+                detailTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.VendorRefundDetailCommand", source: listView));
+                detailTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                content.GestureRecognizers.Add(detailTap);
+
+                var deleteTap = new TapGestureRecognizer();
+                deleteTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.DeleteCommand", source: listView));
+                deleteTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding(".", source: listView));
+                content.GestureRecognizers.Add(deleteTap);
+
+                var iconGrid = new Grid
+                {
+                    HorizontalOptions = LayoutOptions.Center,
+                    VerticalOptions = LayoutOptions.Center
+                };
+
+                var deleteImage = new Image
+                {
+                    BackgroundColor = Color.Transparent,
+                    HeightRequest = 28,
+                    WidthRequest = 28,
+                    Source = "Delete.png"
+                };
+                Grid.SetRow(deleteImage, 0);
+                Grid.SetColumn(deleteImage, 0);
+
+                iconGrid.Children.Add(deleteImage);
+                content.Children.Add(iconGrid);
+                frame.Content = content;
+                grid.Children.Add(frame);
+
+                return grid;
+            });
         }
 
         private EventToCommandBehavior CreateEventToCommandBehavior(string eventName, string commandPath)
