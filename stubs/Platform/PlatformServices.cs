@@ -38,18 +38,20 @@ namespace LorroTix.Platform
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
         }
 
-        /// <summary>Runs the main-thread queue until done() is true or the timeout passes; returns done().</summary>
+        /// <summary>
+        /// Runs the main-thread queue until done() is true or the timeout (Timeout.InfiniteTimeSpan:
+        /// none) passes; returns done(). done() is asked after every action the queue runs.
+        /// </summary>
         public static bool RunUntil(Func<bool> done, TimeSpan timeout)
         {
-            var end = DateTime.UtcNow + timeout;
+            var end = timeout == Timeout.InfiniteTimeSpan ? DateTime.MaxValue : DateTime.UtcNow + timeout;
             while (!done())
             {
-                var left = end - DateTime.UtcNow;
-                if (left <= TimeSpan.Zero)
+                if (DateTime.UtcNow >= end)
                 {
-                    return done();
+                    return false;
                 }
-                if (queue.TryTake(out var action, left < TimeSpan.FromMilliseconds(50) ? left : TimeSpan.FromMilliseconds(50)))
+                if (queue.TryTake(out var action, 50))
                 {
                     action();
                 }
@@ -57,16 +59,8 @@ namespace LorroTix.Platform
             return true;
         }
 
-        /// <summary>Runs the main-thread queue until the application quits.</summary>
-        public static void Run()
-        {
-            while (!quit)
-            {
-                RunUntil(() => quit, TimeSpan.FromSeconds(1));
-            }
-        }
-
-        static volatile bool quit;
+        /// <summary>True once the app has asked to quit.</summary>
+        public static bool HasQuit { get; private set; }
 
         public PlatformServices(string runtimePlatform) => RuntimePlatform = runtimePlatform;
 
@@ -111,7 +105,7 @@ namespace LorroTix.Platform
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("open " + uri);
 
-        public void QuitApplication() => quit = true;
+        public void QuitApplication() => HasQuit = true;
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
 
