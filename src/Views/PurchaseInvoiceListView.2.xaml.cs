@@ -3,13 +3,15 @@ using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseInvoiceListView : ContentPage
     {
+        private SfPullToRefresh pullToRefresh;
+        private SfListView listView;
+        private DataTemplate RightSwipeTemplate;
+
         /// <summary>
         /// Builds the page in code; nested loaders get parent objects so their templates resolve
         /// bindings and names from this page.

@@ -2,18 +2,16 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Refit;
-using System.Diagnostics.CodeAnalysis;
 
 namespace LorroTix.Api.Interface
 {
-    [ExcludeFromCodeCoverage]
     [Headers("Content-Type: application/json")]
     public interface IBranchEndPoint
     {
         /// <summary>
-        /// Branches are listed per company only, with no paging or filter.
+        /// Lists branches per company; this route takes no branchId itself.
         /// </summary>
-        [Get("/api/{company}/branch")]
+        [Get("/api/{company}/branches")]
         Task<HttpResponseMessage> GetAllBranch(string company, CancellationToken cancellationToken = default);
     }
 }

@@ -3,11 +3,16 @@ using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 namespace LorroTix.Views.Reports.ProductWiseProfitReport
 {    
     public partial class ProductWiseProfitReport : ContentPage    
     {
+        private ProductWiseProfitReport ProductWiseProfitForm;
+        private SfButton fullScreenPopupButton;
+        private SfDataGrid dataGrid;
+        private SfDataPager dataPager;
+        private SfPopupLayout FullScreenDialog;
+
         /// <summary>
         /// The grid binds to the pager's PagedSource rather than the report items, so it shows at
         /// most 10 rows at a time, and the pager must exist first.
