@@ -23,7 +23,10 @@ namespace LorroTix.Platform
         static bool initialized;
         static readonly HttpClient http = new HttpClient();
 
-        /// <summary>Sets up Xamarin.Forms on the calling thread, which becomes the main thread.</summary>
+        /// <summary>
+        /// Sets up Xamarin.Forms on the calling thread, which becomes the main thread; a later call
+        /// moves the main thread to its caller.
+        /// </summary>
         public static void Init(string runtimePlatform = Device.Android)
         {
             mainThread = Thread.CurrentThread;
