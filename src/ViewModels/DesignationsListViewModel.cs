@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.ViewModels
 {
@@ -109,7 +110,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnDesignationTapped(ItemTappedEventArgs e)
         {
-            using (var dlg = _dialogService.Loading())
+            using (var dlg = _dialogService.Loading("Loading"))
             {
                 dlg.Show();
                 IsBusy = true;
@@ -126,7 +127,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnAddDesignation()
         {
-            using (var dlg = _dialogService.Loading())
+            using (var dlg = _dialogService.Loading("Loading"))
             {
                 dlg.Show();
                 IsBusy = true;
@@ -143,7 +144,7 @@ namespace LorroTix.ViewModels
         {
             await Task.Delay(1000);
 
-            using (_dialogService.Loading())
+            using (_dialogService.Loading("Loading"))
             {
                 await GetDesignationData();
             }
@@ -175,7 +176,7 @@ namespace LorroTix.ViewModels
                 var designation = Designations.FirstOrDefault(a => a.Id == ItemIndex);
                 if (designation != null)
                 {
-                    using (var dlg = _dialogService.Loading())
+                    using (var dlg = _dialogService.Loading("Loading"))
                     {
                         dlg.Show();
                         IsBusy = true;

@@ -1,13 +1,11 @@
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
-using Syncfusion.DataSource.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Syncfusion.SfPopupLayout.XForms;
 using Xamarin.Forms;
 
 namespace LorroTix.ViewModels
@@ -147,7 +145,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnCancelEmployee()
         {
-            using (_dialogService.Loading())
+            using (_dialogService.Loading("Loading"))
             {
                 await _navigationService.NavigateBackAsync();
             }
@@ -158,7 +156,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnSaveEmployee()
         {
-            var dialog = _dialogService.Loading();
+            var dialog = _dialogService.Loading("Loading");
             dialog.Show();
             IsBusy = true;
             if (Employee.ValidateProperties())
@@ -208,7 +206,7 @@ namespace LorroTix.ViewModels
             CurrencyList = (await _currencyService.GetAllCurrency())?.ModelList;
             DepartmentList = (await _departmentsService.GetDepartments())?.ModelList;
 
-            using (var dlg = _dialogService.Loading())
+            using (var dlg = _dialogService.Loading("Loading"))
             {
                 ShowEntry = true;
                 showCurrency = true;

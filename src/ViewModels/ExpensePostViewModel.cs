@@ -17,7 +17,6 @@ using Acr.UserDialogs;
 
 using LorroTix.Models;
 using LorroTix.Services;
-using LorroTix.Views;
 using LorroTix.Enumerations;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels.Base;
@@ -1345,7 +1344,7 @@ namespace LorroTix.ViewModels
                     var masterGroupResponse = await _masterGroupService.GetAllMasterGroup();
                     this.MasterGroupsList = masterGroupResponse?.ModelList;
                 }
-                var contactResponse = await _customerService.GetAllContacts();
+                var contactResponse = await _customerService.GetAllContacts(null);
                 // A null response leaves ContactList null, and the contact lookup below then finds
                 // nothing.
                 this.ContactList = contactResponse != null ? new ObservableCollection<Contact>(contactResponse.ModelList) : null;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using LorroTix.Enumerations;
 using LorroTix.Extensions;
-using LorroTix.Resources.Strings;
 using LorroTix.Services.Interface;
 using LorroTix.SQLLIteDB;
 using LorroTix.SQLLIteDB.Entity;
@@ -16,6 +15,8 @@ using LorroTix.ViewModels.Base;
 using Xamarin.Forms;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
+using static LorroTix.Models.EnumHelper;
+using Region = LorroTix.SQLLIteDB.Entity.Region;
 
 namespace LorroTix.ViewModels
 {

@@ -9,7 +9,7 @@ namespace LorroTix.SQLLIteDB.Entity
     /// filled from CurrencyId only on a WithChildren read.
     /// </summary>
     [Table("Vendor")]
-    public class Vendor
+    public class Vendor : LorroTix.Models.BaseModel
     {
         [PrimaryKey]
         public int Id { get; set; }
@@ -65,5 +65,6 @@ namespace LorroTix.SQLLIteDB.Entity
         public bool IsSync { get; set; }
         public bool IsNew { get; set; }
         public DateTime? SyncDate { get; set; }
+        public bool IsActive { get; set; }
     }
 }

@@ -4,11 +4,12 @@ using System;
 namespace LorroTix.SQLLIteDB.Entity
 {
     [Table("Warehouse")]
-    public class Warehouse
+    public class Warehouse : LorroTix.Models.BaseModel
     {
         [PrimaryKey]
         public int Id { get; set; }
         public string Name { get; set; }
+        public bool IsDefault { get; set; }
 
         public Guid CompanyId { get; set; }
 

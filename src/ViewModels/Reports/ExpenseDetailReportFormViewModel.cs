@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using LorroTix.Enumerations;
 using LorroTix.Extensions;
-using LorroTix.Helpers;
 using LorroTix.Models;
 using LorroTix.Models.Reports;
 using LorroTix.Models.Reports.Parameters;
@@ -17,6 +16,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 
 namespace LorroTix.ViewModels.Reports
 {
@@ -436,7 +436,7 @@ namespace LorroTix.ViewModels.Reports
                 acctResponse = await _accountService.GetAllExpenseAccounts();
                 ExpenseAccountList = acctResponse?.ModelList;
 
-                var contactResponse = await _customerService.GetAllContacts();
+                var contactResponse = await _customerService.GetAllContacts(null);
                 ContactList = contactResponse?.ModelList?.ToObservableCollection();
                 // Only statuses whose numeric value is above 10 are offered. Unboxing through
                 // object to int only works while ExpenseStatus has int as its underlying type;

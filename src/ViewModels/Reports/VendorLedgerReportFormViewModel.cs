@@ -17,7 +17,6 @@ using Acr.UserDialogs;
 using LorroTix.Models.Reports.Parameters;
 using LorroTix.Extensions;
 using Syncfusion.XForms.Buttons;
-using LorroTix.Views.Reports;
 using Syncfusion.XForms.PopupLayout;
 using System.Net.Http;
 
@@ -271,7 +270,7 @@ namespace LorroTix.ViewModels.Reports
                 // Before any report is run the collection is null, so the empty state shows.
                 NoRecordExist = VendorLedgerReportItems == null || VendorLedgerReportItems.Count == 0;
                 RecordExist = VendorLedgerReportItems != null && VendorLedgerReportItems.Count > 0;
-                var response = await _vendorService.GetAllVendors();
+                var response = await _vendorService.GetAllVendors(null);
                 VendorList = response?.ModelList?.ToObservableCollection();
                 if (EnableBranch)
                 {
