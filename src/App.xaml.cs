@@ -14,6 +14,7 @@ namespace LorroTix
     public partial class App : Xamarin.Forms.Application
     {
         private SQLite.SQLiteConnection _db;
+        private readonly System.Diagnostics.Stopwatch stopWatch = new System.Diagnostics.Stopwatch();
 
         public App()
         {
@@ -51,7 +52,7 @@ namespace LorroTix
             {
                 // The pull is not awaited, so the stopwatch restarts when the pull starts, not
                 // when it ends.
-                Task.Run(async () => { await helper.Synchronization(new List<string>() { Tables.All }, Sync.Pull); });
+                Task.Run(async () => { await helper.Synchronization(new List<string>() { Tables.All }, Sync.Pull, null); });
                 stopWatch.Restart();
                 return true;
             });
