@@ -4,6 +4,7 @@
 // run on this machine. The thread that calls Run... is the main thread.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -39,6 +40,7 @@ namespace LorroTix.Platform
             Device.PlatformServices = new PlatformServices(runtimePlatform);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+            DependencyService.Register<IDeserializer, PropertiesStore>();
         }
 
         /// <summary>
@@ -138,6 +140,20 @@ namespace LorroTix.Platform
             protected override void EnableTimer() => timer = new Timer(_ => queue.Add(() => SendSignals()), null, 16, 16);
 
             protected override void DisableTimer() => timer?.Dispose();
+        }
+
+        /// <summary>Keeps Application.Properties for the life of the process.</summary>
+        public class PropertiesStore : IDeserializer
+        {
+            static IDictionary<string, object> saved = new Dictionary<string, object>();
+
+            public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>(saved));
+
+            public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+            {
+                saved = new Dictionary<string, object>(properties);
+                return Task.CompletedTask;
+            }
         }
 
         public class SystemResourcesProvider : ISystemResourcesProvider
