@@ -6,23 +6,13 @@ using LorroTix.Services;
 using LorroTix.Extensions;
 using Xamarin.Essentials;
 using System.Runtime.CompilerServices;
-using LorroTix.Resources.Language;
 using Acr.UserDialogs;
 using Syncfusion.ListView.XForms;
-using LorroTix.Classes;
-using LorroTix.Views.ProductCatalog;
-using static LorroTix.Utils.Constants;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseOrderFormView : ContentPage
     {
-        public PurchaseOrderFormView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the swipe template that shows a red delete panel with a centred trash icon.
         /// </summary>

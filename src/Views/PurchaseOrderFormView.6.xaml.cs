@@ -51,11 +51,11 @@ namespace LorroTix.Views
 			
 			var VendorValueLabel = new Label() { FontSize = 12, HorizontalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment = TextAlignment.End, TextColor = Color.Black };
 			Grid.SetColumn(VendorValueLabel, 1);
-			var grossFormatBehavior = new Behaviors.DecimalFormatBehavior();
+			var grossFormatBehavior = new LorroTix.Behaviors.DecimalFormatBehavior();
 			// The gross value goes through the shared DecimalConverter and a DecimalFormatBehavior
 			// instead of a direct Text binding. The same pattern is used for tax and both net
 			// values.
-			grossFormatBehavior.SetBinding(Behaviors.DecimalFormatBehavior.TextProperty, new Binding("PurchaseOrder.GrossAmount", BindingMode.TwoWay, GetConverter("DecimalConverter")));
+			grossFormatBehavior.SetBinding(LorroTix.Behaviors.DecimalFormatBehavior.TextProperty, new Binding("PurchaseOrder.GrossAmount", BindingMode.TwoWay, GetConverter("DecimalConverter")));
 			VendorValueLabel.Behaviors.Add(grossFormatBehavior);
 			VendorTitleLayout.Children.Add(VendorValueLabel);
 			VendormainStackLayout.Children.Add(VendorTitleLayout);
@@ -99,14 +99,14 @@ namespace LorroTix.Views
 			// without touching the bound values.
 			DiscountPercentEntry.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled", BindingMode.TwoWay));
 			DiscountPercentEntry.SetBinding(Entry.TextProperty, new Binding("PurchaseOrder.DiscountPercent", BindingMode.TwoWay, GetConverter("DecimalConverter")));
-			var percentChangeBehavior = new Behaviors.EventToCommandBehavior();
+			var percentChangeBehavior = new LorroTix.Behaviors.EventToCommandBehavior();
 			// This binding and the "IsEnabled" binding have no source of their own, so they
 			// resolve against the cell's inherited BindingContext. That context must expose
 			// PercentChangeCommand and IsEnabled next to PurchaseOrder.
-			percentChangeBehavior.SetBinding(Behaviors.EventToCommandBehavior.CommandProperty, new Binding("PercentChangeCommand"));
+			percentChangeBehavior.SetBinding(LorroTix.Behaviors.EventToCommandBehavior.CommandProperty, new Binding("PercentChangeCommand"));
 			// Percent changes run the command on every TextChanged, so it fires for each keystroke
 			// and for each update written back through the TwoWay binding.
-			percentChangeBehavior.SetValue(Behaviors.EventToCommandBehavior.EventNameProperty, "TextChanged");
+			percentChangeBehavior.SetValue(LorroTix.Behaviors.EventToCommandBehavior.EventNameProperty, "TextChanged");
 			DiscountPercentEntry.Behaviors.Add(percentChangeBehavior);
 			DiscountInputLayout.InputView = DiscountPercentEntry;
 			DiscountChildLayout.Children.Add(DiscountInputLayout);
@@ -136,11 +136,11 @@ namespace LorroTix.Views
 			};
 			DiscountAmountEntry.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled", BindingMode.TwoWay));
 			DiscountAmountEntry.SetBinding(Entry.TextProperty, new Binding("PurchaseOrder.DiscountAmount", BindingMode.TwoWay, GetConverter("DecimalConverter")));
-			var amountChangeBehavior = new Behaviors.EventToCommandBehavior();
-			amountChangeBehavior.SetBinding(Behaviors.EventToCommandBehavior.CommandProperty, new Binding("AmountChangeCommand"));
+			var amountChangeBehavior = new LorroTix.Behaviors.EventToCommandBehavior();
+			amountChangeBehavior.SetBinding(LorroTix.Behaviors.EventToCommandBehavior.CommandProperty, new Binding("AmountChangeCommand"));
 			// The amount command runs only on Unfocused, unlike the percent command, which runs
 			// per keystroke. A typed amount takes effect only when the user leaves the field.
-			amountChangeBehavior.SetValue(Behaviors.EventToCommandBehavior.EventNameProperty, "Unfocused");
+			amountChangeBehavior.SetValue(LorroTix.Behaviors.EventToCommandBehavior.EventNameProperty, "Unfocused");
 			DiscountAmountEntry.Behaviors.Add(amountChangeBehavior);
 			DiscountAmountInputLayout.InputView = DiscountAmountEntry;
 			DiscountChildLayout.Children.Add(DiscountAmountInputLayout);
@@ -154,8 +154,8 @@ namespace LorroTix.Views
 			NetLayout.Children.Add(taxLabel);
 			var DecimalTaxAmountEntry = new Label() { FontSize = 12, HorizontalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment = TextAlignment.End, TextColor = Color.Black };
 			Grid.SetColumn(DecimalTaxAmountEntry, 1);
-			var taxFormatBehavior = new Behaviors.DecimalFormatBehavior();
-			taxFormatBehavior.SetBinding(Behaviors.DecimalFormatBehavior.TextProperty, new Binding("PurchaseOrder.TaxAmount", BindingMode.TwoWay, GetConverter("DecimalConverter")));
+			var taxFormatBehavior = new LorroTix.Behaviors.DecimalFormatBehavior();
+			taxFormatBehavior.SetBinding(LorroTix.Behaviors.DecimalFormatBehavior.TextProperty, new Binding("PurchaseOrder.TaxAmount", BindingMode.TwoWay, GetConverter("DecimalConverter")));
 			DecimalTaxAmountEntry.Behaviors.Add(taxFormatBehavior);
 			NetLayout.Children.Add(DecimalTaxAmountEntry);
 
@@ -176,8 +176,8 @@ namespace LorroTix.Views
 			exchangeCurrencyCodeLabel.SetBinding(Label.TextProperty, new Binding("SelectedVendor.CurrencyCode", stringFormat: "Net ({0}):") );
 			netLayout1.Children.Add(exchangeCurrencyCodeLabel);
 			var netInForgienCurrency = new Label() { FontSize = 12, HorizontalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment = TextAlignment.End, TextColor = Color.Black };
-			var netInForgienCurrencyBehavior = new Behaviors.DecimalFormatBehavior();
-			netInForgienCurrencyBehavior.SetBinding(Behaviors.DecimalFormatBehavior.TextProperty, new Binding("PurchaseOrder.NetInForgienCurrency", BindingMode.TwoWay, GetConverter("DecimalConverter")));
+			var netInForgienCurrencyBehavior = new LorroTix.Behaviors.DecimalFormatBehavior();
+			netInForgienCurrencyBehavior.SetBinding(LorroTix.Behaviors.DecimalFormatBehavior.TextProperty, new Binding("PurchaseOrder.NetInForgienCurrency", BindingMode.TwoWay, GetConverter("DecimalConverter")));
 			netInForgienCurrency.Behaviors.Add(netInForgienCurrencyBehavior);
 			netLayout1.Children.Add(netInForgienCurrency);
 
@@ -216,8 +216,8 @@ namespace LorroTix.Views
 				TextColor = Color.Black
 			};
 			Grid.SetColumn(NetEntry, 1);
-			var netFormatBehavior = new Behaviors.DecimalFormatBehavior();
-			netFormatBehavior.SetBinding(Behaviors.DecimalFormatBehavior.TextProperty, new Binding("PurchaseOrder.NetAmount", BindingMode.TwoWay, GetConverter("DecimalConverter")));
+			var netFormatBehavior = new LorroTix.Behaviors.DecimalFormatBehavior();
+			netFormatBehavior.SetBinding(LorroTix.Behaviors.DecimalFormatBehavior.TextProperty, new Binding("PurchaseOrder.NetAmount", BindingMode.TwoWay, GetConverter("DecimalConverter")));
 			NetEntry.Behaviors.Add(netFormatBehavior);
 			// A Label, not an Entry, sits inside the input layout. The net total therefore cannot
 			// be edited, but it can still show the error styling for NetAmount.

@@ -217,7 +217,7 @@ namespace LorroTix.Views {
 				// The cell gets its own name scope so that "frame", "grid" and "description"
 				// resolve within this card only; every row registers the same names without
 				// clashing.
-				var nameScope = new NameScope();
+				INameScope nameScope = new NameScope();
 				NameScope.SetNameScope(cell, nameScope);
 				nameScope.RegisterName("frame", frame);
 				// StyleId is set to the same string as the registered name so the element can be
@@ -232,19 +232,10 @@ namespace LorroTix.Views {
 			}
 
 			/// <summary>
-			/// Resolves a resource key by walking parentValues in order, so the first visual
-			/// element whose Resources holds the key wins over application-wide resources. Elements
-			/// with no Resources dictionary, or that aren't VisualElements, are skipped. If nothing
-			/// matches, the application dictionary indexer is used, which throws for a key it does
-			/// not hold.
+			/// Resolves a resource key in the application dictionary, whose indexer throws for a
+			/// key it does not hold.
 			/// </summary>
 			object FindResource(string key) {
-				foreach (var parent in parentValues) {
-					var element = parent as VisualElement;
-					object value;
-					if (element != null && element.Resources != null && element.Resources.TryGetValue(key, out value))
-						return value;
-				}
 				return Application.Current.Resources[key];
 			}
 		}
