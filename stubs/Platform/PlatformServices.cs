@@ -4,6 +4,7 @@
 // run on this machine. The thread that calls Run... is the main thread.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -23,7 +24,10 @@ namespace LorroTix.Platform
         static bool initialized;
         static readonly HttpClient http = new HttpClient();
 
-        /// <summary>Sets up Xamarin.Forms on the calling thread, which becomes the main thread.</summary>
+        /// <summary>
+        /// Sets up Xamarin.Forms on the calling thread, which becomes the main thread; a later call
+        /// moves the main thread to its caller.
+        /// </summary>
         public static void Init(string runtimePlatform = Device.Android)
         {
             mainThread = Thread.CurrentThread;
@@ -36,20 +40,23 @@ namespace LorroTix.Platform
             Device.PlatformServices = new PlatformServices(runtimePlatform);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+            DependencyService.Register<IDeserializer, PropertiesStore>();
         }
 
-        /// <summary>Runs the main-thread queue until done() is true or the timeout passes; returns done().</summary>
+        /// <summary>
+        /// Runs the main-thread queue until done() is true or the timeout (Timeout.InfiniteTimeSpan:
+        /// none) passes; returns done(). done() is asked after every action the queue runs.
+        /// </summary>
         public static bool RunUntil(Func<bool> done, TimeSpan timeout)
         {
-            var end = DateTime.UtcNow + timeout;
+            var end = timeout == Timeout.InfiniteTimeSpan ? DateTime.MaxValue : DateTime.UtcNow + timeout;
             while (!done())
             {
-                var left = end - DateTime.UtcNow;
-                if (left <= TimeSpan.Zero)
+                if (DateTime.UtcNow >= end)
                 {
-                    return done();
+                    return false;
                 }
-                if (queue.TryTake(out var action, left < TimeSpan.FromMilliseconds(50) ? left : TimeSpan.FromMilliseconds(50)))
+                if (queue.TryTake(out var action, 50))
                 {
                     action();
                 }
@@ -57,16 +64,8 @@ namespace LorroTix.Platform
             return true;
         }
 
-        /// <summary>Runs the main-thread queue until the application quits.</summary>
-        public static void Run()
-        {
-            while (!quit)
-            {
-                RunUntil(() => quit, TimeSpan.FromSeconds(1));
-            }
-        }
-
-        static volatile bool quit;
+        /// <summary>True once the app has asked to quit.</summary>
+        public static bool HasQuit { get; private set; }
 
         public PlatformServices(string runtimePlatform) => RuntimePlatform = runtimePlatform;
 
@@ -111,7 +110,7 @@ namespace LorroTix.Platform
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("open " + uri);
 
-        public void QuitApplication() => quit = true;
+        public void QuitApplication() => HasQuit = true;
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
 
@@ -141,6 +140,20 @@ namespace LorroTix.Platform
             protected override void EnableTimer() => timer = new Timer(_ => queue.Add(() => SendSignals()), null, 16, 16);
 
             protected override void DisableTimer() => timer?.Dispose();
+        }
+
+        /// <summary>Keeps Application.Properties for the life of the process.</summary>
+        public class PropertiesStore : IDeserializer
+        {
+            static IDictionary<string, object> saved = new Dictionary<string, object>();
+
+            public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>(saved));
+
+            public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+            {
+                saved = new Dictionary<string, object>(properties);
+                return Task.CompletedTask;
+            }
         }
 
         public class SystemResourcesProvider : ISystemResourcesProvider
