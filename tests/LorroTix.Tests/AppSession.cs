@@ -1,0 +1,144 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Windows.Input;
+using LorroTix.Host;
+using LorroTix.Platform;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LorroTix.Tests
+{
+    /// <summary>
+    /// Starts the stand-in server once for the run, on a free port of 127.0.0.1, and the app through
+    /// the host's start code, in a data folder of its own; then drives it as a user would: through the
+    /// page shown and its view model, running the main-thread queue until the app gets there.
+    /// </summary>
+    public static class AppSession
+    {
+        static readonly Lazy<string> server = new Lazy<string>(StartServer);
+        static readonly HttpClient http = new HttpClient();
+
+        public static string Server => server.Value;
+
+        public static App Start()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "lorrotix-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return AppStart.Start(Server, folder);
+        }
+
+        public static Page Shown => AppStart.VisiblePage(Application.Current.MainPage);
+
+        /// <summary>Runs the app until it shows a page of type TPage, and returns it.</summary>
+        public static TPage WaitFor<TPage>(int seconds = 30) where TPage : Page
+        {
+            Assert.True(PlatformServices.RunUntil(() => Shown is TPage, TimeSpan.FromSeconds(seconds)),
+                "expected " + typeof(TPage).Name + ", shown: " + Shown?.GetType().Name);
+            return (TPage)Shown;
+        }
+
+        /// <summary>Runs the app until done() holds.</summary>
+        public static void RunUntil(Func<bool> done, int seconds = 30)
+        {
+            Assert.True(PlatformServices.RunUntil(done, TimeSpan.FromSeconds(seconds)), "the app did not get there");
+        }
+
+        /// <summary>Taps a command of the shown page's view model, as the page's button would.</summary>
+        public static void Tap(ICommand command, object parameter = null)
+        {
+            Assert.True(command.CanExecute(parameter));
+            command.Execute(parameter);
+        }
+
+        /// <summary>An account on the server, made as the sign-up page makes it.</summary>
+        public static (string Email, string Password) Account()
+        {
+            var email = "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.example";
+            Post("api/auth/Register", "{\"Email\":\"" + email + "\",\"Password\":\"Secret#1\",\"FullName\":\"Test User\"}", null);
+            return (email, "Secret#1");
+        }
+
+        /// <summary>
+        /// An account with a company of its own, made on the server as the sign-up and company pages
+        /// make them; then the app started and signed in with it, up to the dashboard.
+        /// </summary>
+        public static MainView SignIn()
+        {
+            var account = Account();
+            var token = JObject.Parse(Post("api/auth/Login", "{\"Email\":\"" + account.Email + "\",\"Password\":\"" + account.Password + "\"}", null))["Token"].ToString();
+            Post("api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1,\"Email\":\"" + account.Email + "\"}", token);
+            Start();
+            var login = (LoginViewModel)WaitFor<LoginView>().BindingContext;
+            login.User.Email = account.Email;
+            login.User.Password = account.Password;
+            Tap(login.LoginCommand);
+            WaitFor<DashboardView>();
+            return (MainView)Application.Current.MainPage;
+        }
+
+        /// <summary>Taps the side-menu entry with this text, as the menu's list would, and waits for its page.</summary>
+        public static TPage Open<TPage>(string menuText) where TPage : Page
+        {
+            var menu = ((MainViewModel)Application.Current.MainPage.BindingContext).MenuViewModel;
+            var item = menu.AllMenuItems.SelectMany(group => group.Prepend(group.Parent)).First(entry => entry.MenuText == menuText);
+            Tap(menu.MenuItemTappedCommand, new ItemTappedEventArgs(null, item, 0));
+            return WaitFor<TPage>();
+        }
+
+        static string Post(string path, string body, string token)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, Server + path) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
+            if (token != null)
+            {
+                request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+            }
+            var answer = http.SendAsync(request).Result;
+            Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
+            return answer.Content.ReadAsStringAsync().Result;
+        }
+
+        static string StartServer()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "LorroTix.sln")))
+            {
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            }
+            var configuration = AppContext.BaseDirectory.Contains(Path.DirectorySeparatorChar + "Release" + Path.DirectorySeparatorChar) ? "Release" : "Debug";
+            var dll = Path.Combine(root, "stubs", "Server", "bin", configuration, "net10.0", "LorroTix.Server.dll");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var address = "http://127.0.0.1:" + port;
+            var process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --urls " + address) { RedirectStandardOutput = true, UseShellExecute = false });
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => process.Kill();
+            var until = DateTime.UtcNow.AddSeconds(30);
+            while (true)
+            {
+                try
+                {
+                    using (var client = new TcpClient("127.0.0.1", port))
+                    {
+                        return address + "/";
+                    }
+                }
+                catch (SocketException) when (DateTime.UtcNow < until)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+        }
+    }
+}
