@@ -1,4 +1,8 @@
 using System;
+using LorroTix.Behaviors;
+using Syncfusion.SfAutoComplete.XForms;
+using Syncfusion.XForms.Buttons;
+using Syncfusion.XForms.ComboBox;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LorroTix.Controls;
@@ -16,6 +20,12 @@ namespace LorroTix.Views
             // Each Binding below takes NameEntry and Confirmation as their values at the moment it
             // is built. Changing either one later does not reach these items.
             InitializeComponent();
+            // The list's and the confirmation popup's templates are built in code.
+            listView.HeaderTemplate = CreateHeaderTemplate();
+            listView.RightSwipeTemplate = new DataTemplate(LoadDeleteItemTemplate);
+            listView.ItemTemplate = CreateItemTemplate();
+            Confirmation.PopupView.HeaderTemplate = new DataTemplate(LoadConfirmationPopupHeaderTemplate);
+            Confirmation.PopupView.ContentTemplate = new DataTemplate(LoadConfirmationPopupContentTemplate);
             // Only iOS and Android get toolbar items. There is no default case, so any other
             // platform gets none from this constructor.
             switch (Device.RuntimePlatform)
@@ -221,6 +231,135 @@ namespace LorroTix.Views
 
                     break;
             }
+        }
+
+        /// <summary>
+        /// Builds the delivery header above the lines: customer, series and number, date,
+        /// warehouse, reference, master group, shipping address, comments, attachments and the
+        /// button that adds a line, bound to the form's view model.
+        /// </summary>
+        private DataTemplate CreateHeaderTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var layout = new StackLayout { Padding = new Thickness(5) };
+
+                var customer = new SfAutoComplete { Watermark = "Customer", DisplayMemberPath = "Name", Style = FindResource("SfAutoCompleteStyle") as Style };
+                customer.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
+                customer.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
+                customer.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsCustomerEnabled"));
+                customer.Behaviors.Add(CreateCommandBehavior("CustomerChangeCommand", "SelectionChanged"));
+                customer.Behaviors.Add(CreateCommandBehavior("CustomerValueCommand", "ValueChanged"));
+                layout.Children.Add(customer);
+                layout.Children.Add(CreateErrorLabel("CustomerId"));
+
+                layout.Children.Add(CreateCaptionLabel("Series"));
+                var series = new SfComboBox { Style = FindResource("SfComboBoxStyle") as Style };
+                series.SetBinding(SfComboBox.DataSourceProperty, new Binding("SeriesList"));
+                series.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedSeries", BindingMode.TwoWay));
+                series.SetBinding(SfComboBox.TextProperty, new Binding("SaleDelivery.Series"));
+                series.Behaviors.Add(CreateCommandBehavior("SeriesChangeCommand", "SelectionChanged"));
+                layout.Children.Add(series);
+
+                var number = new Entry { Placeholder = "Auto Generated Number", Style = FindResource("EntryStyle") as Style };
+                number.SetBinding(Entry.TextProperty, new Binding("SaleDelivery.Number", BindingMode.TwoWay));
+                number.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled"));
+                layout.Children.Add(number);
+                layout.Children.Add(CreateErrorLabel("Number"));
+
+                layout.Children.Add(CreateCaptionLabel("Date"));
+                var date = new DatePicker { FontSize = 12, TextColor = Color.Black };
+                date.SetBinding(DatePicker.DateProperty, new Binding("SaleDelivery.Date", BindingMode.TwoWay, FindResource("UtcToLocalDateTimeConverter") as IValueConverter));
+                layout.Children.Add(date);
+
+                var warehouseCaption = CreateCaptionLabel("Warehouse");
+                warehouseCaption.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowWarehouse"));
+                layout.Children.Add(warehouseCaption);
+                var warehouse = new SfComboBox { DisplayMemberPath = "Name", Style = FindResource("SfComboBoxStyle") as Style };
+                warehouse.SetBinding(SfComboBox.DataSourceProperty, new Binding("WarehouseList"));
+                warehouse.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedWarehouse", BindingMode.TwoWay));
+                warehouse.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled"));
+                warehouse.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowWarehouse"));
+                warehouse.Behaviors.Add(CreateCommandBehavior("WarehouseChangeCommand", "SelectionChanged"));
+                layout.Children.Add(warehouse);
+                layout.Children.Add(CreateErrorLabel("WarehouseId"));
+
+                var reference = new Entry { Placeholder = "Reference", Style = FindResource("EntryStyle") as Style };
+                reference.SetBinding(Entry.TextProperty, new Binding("SaleDelivery.Reference", BindingMode.TwoWay));
+                layout.Children.Add(reference);
+
+                var masterGroupCaption = new Label { FontSize = 12, TextColor = Color.Green };
+                masterGroupCaption.SetBinding(Label.TextProperty, new Binding("MasterGroupCaption"));
+                masterGroupCaption.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
+                layout.Children.Add(masterGroupCaption);
+                var masterGroup = new SfComboBox { DisplayMemberPath = "Name", Style = FindResource("SfComboBoxStyle") as Style };
+                masterGroup.SetBinding(SfComboBox.DataSourceProperty, new Binding("MasterGroupsList"));
+                masterGroup.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedMasterGroup", BindingMode.TwoWay));
+                masterGroup.SetBinding(VisualElement.IsEnabledProperty, new Binding("MasterGroupEnable"));
+                masterGroup.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
+                layout.Children.Add(masterGroup);
+                var masterGroupError = new Label { FontSize = 12, TextColor = Color.Red };
+                masterGroupError.SetBinding(Label.TextProperty, new Binding("MasterGroupValidateLabel"));
+                masterGroupError.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupValidateToggle"));
+                layout.Children.Add(masterGroupError);
+
+                var shippingAddress = new Entry { Placeholder = "Shipping Address", Style = FindResource("EntryStyle") as Style };
+                shippingAddress.SetBinding(Entry.TextProperty, new Binding("SaleDelivery.ShippingAddress", BindingMode.TwoWay));
+                layout.Children.Add(shippingAddress);
+
+                var comments = new Editor { Placeholder = "Comments", HeightRequest = 60, Style = FindResource("Editor") as Style };
+                comments.SetBinding(Editor.TextProperty, new Binding("SaleDelivery.Comments", BindingMode.TwoWay));
+                comments.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsEnabled"));
+                layout.Children.Add(comments);
+                layout.Children.Add(CreateErrorLabel("Comments"));
+
+                var attach = new SfButton { Text = "Upload Attachment", Style = FindResource("SfButton") as Style };
+                attach.SetBinding(SfButton.CommandProperty, new Binding("TakeAttachment"));
+                layout.Children.Add(attach);
+                var attachments = new StackLayout();
+                attachments.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("SaleDelivery.Attachments"));
+                BindableLayout.SetItemTemplate(attachments, new DataTemplate(() =>
+                {
+                    var row = new StackLayout { Orientation = StackOrientation.Horizontal };
+                    var name = new Label { FontSize = 14, TextColor = Color.Black, VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.FillAndExpand };
+                    name.SetBinding(Label.TextProperty, new Binding("Name"));
+                    row.Children.Add(name);
+                    var options = new Button { Text = "..." };
+                    options.SetBinding(Button.CommandProperty, new Binding("BindingContext.AttachmentOptions", source: listView));
+                    options.SetBinding(Button.CommandParameterProperty, new Binding("."));
+                    row.Children.Add(options);
+                    return row;
+                }));
+                layout.Children.Add(attachments);
+
+                var addDetail = new SfButton { Text = "Add Product Detail", Style = FindResource("SfDetailButton") as Style };
+                addDetail.SetBinding(SfButton.CommandProperty, new Binding("SaleDeliveryDetailCommand"));
+                addDetail.SetBinding(SfButton.BorderColorProperty, new Binding("SaleDeliveryDetailButtonBorderColor"));
+                addDetail.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEnabled"));
+                layout.Children.Add(addDetail);
+                return layout;
+            });
+        }
+
+        private EventToCommandBehavior CreateCommandBehavior(string commandPath, string eventName)
+        {
+            var behavior = new EventToCommandBehavior { EventName = eventName };
+            behavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding(commandPath));
+            return behavior;
+        }
+
+        private Label CreateCaptionLabel(string text)
+        {
+            return new Label { FontSize = 12, Text = text, TextColor = Color.Green };
+        }
+
+        private Label CreateErrorLabel(string propertyName)
+        {
+            var errorPath = "SaleDelivery.ValidationErrors[" + propertyName + "]";
+            var label = new Label { FontSize = 12, TextColor = Color.Red };
+            label.SetBinding(VisualElement.IsVisibleProperty, new Binding(errorPath, converter: FindResource("ValidPropertyConverter") as IValueConverter));
+            label.SetBinding(Label.TextProperty, new Binding(errorPath, converter: FindResource("FirstValidationErrorConverter") as IValueConverter));
+            return label;
         }
     }
 
