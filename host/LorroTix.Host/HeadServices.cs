@@ -41,7 +41,14 @@ namespace LorroTix.Host
             Console.WriteLine(subject + ": " + message);
         }
 
-        public void OnShareFreeCredit(string contentType, string subject, string message) => Console.WriteLine("shared: " + subject + " " + message);
+        /// <summary>The subject and message last shared.</summary>
+        public string LastShared { get; private set; }
+
+        public void OnShareFreeCredit(string contentType, string subject, string message)
+        {
+            LastShared = subject + " " + message;
+            Console.WriteLine("shared: " + LastShared);
+        }
 
         void Write(string what, string fileName, MemoryStream stream)
         {

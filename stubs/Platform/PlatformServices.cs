@@ -108,7 +108,14 @@ namespace LorroTix.Platform
 
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the stand-in platform");
 
-        public void OpenUriAction(Uri uri) => Console.WriteLine("open " + uri);
+        /// <summary>The last address Device.OpenUri was asked to open.</summary>
+        public static Uri LastOpened { get; private set; }
+
+        public void OpenUriAction(Uri uri)
+        {
+            LastOpened = uri;
+            Console.WriteLine("open " + uri);
+        }
 
         public void QuitApplication() => HasQuit = true;
 
