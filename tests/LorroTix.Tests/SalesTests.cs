@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Windows.Input;
+using LorroTix.Models;
 using Acr.UserDialogs;
 using LorroTix.ViewModels;
 using LorroTix.Views;
@@ -11,6 +13,9 @@ namespace LorroTix.Tests
     public class SalesTests
     {
         static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
+
+        /// <summary>A property of a view model the app keeps internal, as the page's binding reads it.</summary>
+        static T Bound<T>(object viewModel, string name) => (T)viewModel.GetType().GetProperty(name).GetValue(viewModel);
 
         [Fact]
         public void CustomerIsAddedEditedAndDeleted()
@@ -37,6 +42,33 @@ namespace LorroTix.Tests
             AppSession.Tap(list.DeleteCommand, null);
             AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: Customer has been deleted successfully."));
             Assert.Empty(list.Customers);
+        }
+    
+        [Fact]
+        public void CustomerCategoryIsAddedEditedAndDeleted()
+        {
+            AppSession.SignIn();
+            var list = (CustomerCategoryListViewModel)AppSession.Open<CustomerCategoryListView>("Customer Categories").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
+            AppSession.RunUntil(() => Bound<string>(form, "PageTitle") == "Add Customer Category");
+            Bound<CustomerCategory>(form, "CustomerCategory").Name = "Retail";
+            AppSession.Tap(Bound<ICommand>(form, "SaveCommand"));
+            AppSession.WaitFor<CustomerCategoryListView>();
+            AppSession.RunUntil(() => list.CustomerCategory.Any(c => c.Name == "Retail"));
+
+            AppSession.Tap(list.CustomerCategoryTappedCommand, new ItemTappedEventArgs(list.CustomerCategory.Single(c => c.Name == "Retail"), ItemType.Record));
+            form = AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
+            AppSession.RunUntil(() => Bound<CustomerCategory>(form, "CustomerCategory")?.Name == "Retail");
+            Bound<CustomerCategory>(form, "CustomerCategory").Name = "Wholesale";
+            AppSession.Tap(Bound<ICommand>(form, "SaveCommand"));
+            AppSession.WaitFor<CustomerCategoryListView>();
+            AppSession.RunUntil(() => list.CustomerCategory.Any(c => c.Name == "Wholesale") && list.CustomerCategory.All(c => c.Name != "Retail"));
+
+            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.CustomerCategory.Single(c => c.Name == "Wholesale"), 0, 100));
+            AppSession.Tap(list.DeleteCommand, null);
+            AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: Customer category has been deleted successfully."));
+            Assert.DoesNotContain(list.CustomerCategory, c => c.Name == "Wholesale");
         }
     }
 }
