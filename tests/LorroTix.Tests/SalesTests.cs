@@ -1,5 +1,13 @@
 using System.Linq;
-using System.Windows.Input;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using LorroTix.Enumerations;
+using LorroTix.Helper;
+using Newtonsoft.Json.Linq;
+using Syncfusion.XForms.PopupLayout;
+using Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using LorroTix.Models;
 using Acr.UserDialogs;
 using LorroTix.ViewModels;
@@ -9,13 +17,55 @@ using Xunit;
 
 namespace LorroTix.Tests
 {
+    /// <summary>Shared steps of the sales job tests.</summary>
+    static class Sales
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
+
+        /// <summary>Posts to the company's branch routes (~cb) as the signed-in app would (what the web app makes).</summary>
+        public static JObject Post(string route, object body)
+        {
+            var settings = new SettingsService();
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSession.Server + "api/" + settings.ActiveCompanySetting + "/" + settings.BranchIdSetting + "/" + route)
+            {
+                Content = new StringContent(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json")
+            };
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
+            var answer = http.SendAsync(request).Result;
+            Assert.True(answer.IsSuccessStatusCode, route + ": " + answer.StatusCode);
+            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>
+        /// Signs in; a customer and a product (none in stock) are made on the server, and the Sync
+        /// page pulls them into the app's local tables the document forms pick from.
+        /// </summary>
+        public static void SignInWithCustomerAndProduct()
+        {
+            AppSession.SignIn();
+            Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
+            Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
+            var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
+            var done = Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed");
+            AppSession.Tap(sync.SyncProcess);
+            AppSession.RunUntil(() => Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed") > done);
+        }
+
+        /// <summary>Taps the page's toolbar item with this text, as the user picks it from the menu.</summary>
+        public static void Menu(Page page, string text)
+        {
+            var item = page.ToolbarItems.Single(t => t.Text == text);
+            AppSession.Tap(item.Command, item.CommandParameter);
+        }
+    }
+
     /// <summary>Jobs C (13-18): customers, customer categories and the sale documents.</summary>
     public class SalesTests
     {
-        static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
+        static ConsoleUserDialogs Dialogs => Sales.Dialogs;
 
-        /// <summary>A property of a view model the app keeps internal, as the page's binding reads it.</summary>
-        static T Bound<T>(object viewModel, string name) => (T)viewModel.GetType().GetProperty(name).GetValue(viewModel);
 
         [Fact]
         public void CustomerIsAddedEditedAndDeleted()
@@ -50,18 +100,18 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             var list = (CustomerCategoryListViewModel)AppSession.Open<CustomerCategoryListView>("Customer Categories").BindingContext;
             AppSession.Tap(list.AddCommand);
-            var form = AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
-            AppSession.RunUntil(() => Bound<string>(form, "PageTitle") == "Add Customer Category");
-            Bound<CustomerCategory>(form, "CustomerCategory").Name = "Retail";
-            AppSession.Tap(Bound<ICommand>(form, "SaveCommand"));
+            var form = (CustomerCategoryFormViewModel)AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Add Customer Category");
+            form.CustomerCategory.Name = "Retail";
+            AppSession.Tap(form.SaveCommand);
             AppSession.WaitFor<CustomerCategoryListView>();
             AppSession.RunUntil(() => list.CustomerCategory.Any(c => c.Name == "Retail"));
 
             AppSession.Tap(list.CustomerCategoryTappedCommand, new ItemTappedEventArgs(list.CustomerCategory.Single(c => c.Name == "Retail"), ItemType.Record));
-            form = AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
-            AppSession.RunUntil(() => Bound<CustomerCategory>(form, "CustomerCategory")?.Name == "Retail");
-            Bound<CustomerCategory>(form, "CustomerCategory").Name = "Wholesale";
-            AppSession.Tap(Bound<ICommand>(form, "SaveCommand"));
+            form = (CustomerCategoryFormViewModel)AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
+            AppSession.RunUntil(() => form.CustomerCategory?.Name == "Retail");
+            form.CustomerCategory.Name = "Wholesale";
+            AppSession.Tap(form.SaveCommand);
             AppSession.WaitFor<CustomerCategoryListView>();
             AppSession.RunUntil(() => list.CustomerCategory.Any(c => c.Name == "Wholesale") && list.CustomerCategory.All(c => c.Name != "Retail"));
 
@@ -69,6 +119,40 @@ namespace LorroTix.Tests
             AppSession.Tap(list.DeleteCommand, null);
             AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: Customer category has been deleted successfully."));
             Assert.DoesNotContain(list.CustomerCategory, c => c.Name == "Wholesale");
+        }
+    
+        [Fact]
+        public void SaleInvoiceIsApprovedAfterTheUserAllowsOutOfStock()
+        {
+            Sales.SignInWithCustomerAndProduct();
+            var list = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleInvoiceFormView>();
+            var form = (SaleInvoiceFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+
+            AppSession.Tap(form.SaleInvoiceDetailCommand, null);
+            var line = (SaleInvoiceDetailFormViewModel)AppSession.WaitFor<SaleInvoiceDetailFormView>().BindingContext;
+            // The invoice form listens for the line once the line form has loaded.
+            AppSession.RunUntil(() => !form.IsBusy && line.ProductList?.Count > 0);
+            line.SelectedProduct = line.ProductList.Single(p => p.Name == "Pen");
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            AppSession.RunUntil(() => line.SaleInvoiceDetail.Price == 40m);
+            line.SaleInvoiceDetail.Quantity = 3;
+            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<SaleInvoiceFormView>();
+            AppSession.RunUntil(() => form.SaleInvoice.NetAmount == 120m);
+
+            // No pen in stock: the server refuses, the app asks, the user allows it.
+            Sales.Menu(page, "Save And Approve");
+            var popup = page.FindByName<SfPopupLayout>("Confirmation");
+            AppSession.RunUntil(() => popup.IsOpen);
+            Assert.Equal("Quantity is out of stock", form.ConfirmationPopupTitle);
+            popup.PopupView.Accept();
+            AppSession.WaitFor<SaleInvoiceListView>();
+            AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 120m));
         }
     }
 }
