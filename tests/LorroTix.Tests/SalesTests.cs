@@ -42,15 +42,16 @@ namespace LorroTix.Tests
         /// Signs in; a customer and a product (none in stock) are made on the server, and the Sync
         /// page pulls them into the app's local tables the document forms pick from.
         /// </summary>
-        public static void SignInWithCustomerAndProduct()
+        public static (int Customer, int Product) SignInWithCustomerAndProduct()
         {
             AppSession.SignIn();
-            Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
-            Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
+            var customer = Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
+            var product = Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
             var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
             var done = Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed");
             AppSession.Tap(sync.SyncProcess);
             AppSession.RunUntil(() => Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed") > done);
+            return ((int)customer["Id"], (int)product["Id"]);
         }
 
         /// <summary>Taps the page's toolbar item with this text, as the user picks it from the menu.</summary>
