@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using System.Windows.Input;
+using LorroTix.ViewModels.Base;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -54,9 +57,36 @@ namespace LorroTix.Tests
             return ((int)customer["Id"], (int)product["Id"]);
         }
 
+        /// <summary>
+        /// Taps the form's add-line button, picks the pen in the line form, enters the quantity and
+        /// saves the line back to the form.
+        /// </summary>
+        public static void AddPens<TLinePage>(ViewModelBase form, ICommand addLine, decimal quantity) where TLinePage : Page
+        {
+            var formPage = AppSession.Shown;
+            AppSession.Tap(addLine, null);
+            dynamic line = AppSession.WaitFor<TLinePage>().BindingContext;
+            // The form listens for the line once the line form has loaded.
+            AppSession.RunUntil(() => !form.IsBusy && line.ProductList?.Count > 0);
+            line.SelectedProduct = Enumerable.Single<Product>(line.ProductList, (Func<Product, bool>)(p => p.Name == "Pen"));
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            var detail = ((object)line).GetType().GetProperty(typeof(TLinePage).Name.Replace("FormView", ""));
+            var priced = detail.PropertyType.GetProperty("Price") != null;
+            AppSession.RunUntil(() => ((dynamic)detail.GetValue(line)).Quantity == 1m && (!priced || ((dynamic)detail.GetValue(line)).Price == 40m));
+            ((dynamic)detail.GetValue(line)).Quantity = quantity;
+            if (((object)line).GetType().GetProperty("EntryChangeCommand") != null)
+            {
+                AppSession.Tap(line.EntryChangeCommand);
+            }
+            AppSession.Tap(line.SaveCommand);
+            AppSession.RunUntil(() => AppSession.Shown == formPage);
+        }
+
         /// <summary>Taps the page's toolbar item with this text, as the user picks it from the menu.</summary>
         public static void Menu(Page page, string text)
         {
+            // Shown items are put back on the toolbar on the main thread's next turn.
+            AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == text));
             var item = page.ToolbarItems.Single(t => t.Text == text);
             AppSession.Tap(item.Command, item.CommandParameter);
         }
@@ -133,17 +163,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
             form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
 
-            AppSession.Tap(form.SaleInvoiceDetailCommand, null);
-            var line = (SaleInvoiceDetailFormViewModel)AppSession.WaitFor<SaleInvoiceDetailFormView>().BindingContext;
-            // The invoice form listens for the line once the line form has loaded.
-            AppSession.RunUntil(() => !form.IsBusy && line.ProductList?.Count > 0);
-            line.SelectedProduct = line.ProductList.Single(p => p.Name == "Pen");
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            AppSession.RunUntil(() => line.SaleInvoiceDetail.Price == 40m);
-            line.SaleInvoiceDetail.Quantity = 3;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<SaleInvoiceFormView>();
+            Sales.AddPens<SaleInvoiceDetailFormView>(form, form.SaleInvoiceDetailCommand, 3);
             AppSession.RunUntil(() => form.SaleInvoice.NetAmount == 120m);
 
             // No pen in stock: the server refuses, the app asks, the user allows it.
@@ -154,6 +174,42 @@ namespace LorroTix.Tests
             popup.PopupView.Accept();
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 120m));
+        }
+    
+        [Fact]
+        public void SaleQuotationIsApprovedAndMadeIntoAnOrder()
+        {
+            Sales.SignInWithCustomerAndProduct();
+            var list = (SaleQuotationListViewModel)AppSession.Open<SaleQuotationListView>("Sale Quotations").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleQuotationFormView>();
+            var form = (SaleQuotationFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+            Sales.AddPens<SaleQuotationDetailFormView>(form, form.SaleQuotationDetailCommand, 4);
+            AppSession.RunUntil(() => form.SaleQuotation.NetAmount == 160m);
+            Sales.Menu(page, "Save And Approve");
+            AppSession.WaitFor<SaleQuotationListView>();
+            AppSession.RunUntil(() => list.SaleQuotation.Any(q => q.Status == SaleQuotationStatus.Approved && q.NetAmount == 160m));
+
+            // The customer accepts it; then the order is made from it.
+            foreach (var (action, status) in new[] { ("Accepted", SaleQuotationStatus.Approved), ("Create Order", SaleQuotationStatus.Accepted) })
+            {
+                AppSession.RunUntil(() => list.SaleQuotation.Count == 1 && list.SaleQuotation[0].Status == status);
+                AppSession.Tap(list.SaleQuotationTappedCommand, new ItemTappedEventArgs(list.SaleQuotation[0], ItemType.Record));
+                page = AppSession.WaitFor<SaleQuotationFormView>();
+                form = (SaleQuotationFormViewModel)page.BindingContext;
+                AppSession.RunUntil(() => form.SaleQuotation.Status == status && !form.IsBusy);
+                Sales.Menu(page, action);
+                if (action == "Accepted")
+                {
+                    AppSession.WaitFor<SaleQuotationListView>();
+                }
+            }
+            var order = (SaleOrderFormViewModel)AppSession.WaitFor<SaleOrderFormView>().BindingContext;
+            AppSession.RunUntil(() => order.SaleOrder?.SaleOrderDetails?.Count == 1);
+            Assert.Equal("Acme Traders", order.SelectedCustomer?.Name);
+            Assert.Equal(4m, order.SaleOrder.SaleOrderDetails[0].Quantity);
         }
     }
 }
