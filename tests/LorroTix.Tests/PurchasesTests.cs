@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Windows.Input;
+using Acr.UserDialogs;
+using LorroTix.Helper;
+using LorroTix.Models;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using Newtonsoft.Json.Linq;
+using Syncfusion.ListView.XForms;
+using Xunit;
+
+namespace LorroTix.Tests
+{
+    /// <summary>Steps the sales-return/payment and purchase tests share.</summary>
+    static class Books
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
+
+        /// <summary>Enters a row as the web app would, on the signed-in company and branch: path under /api/{company}/{branch}/.</summary>
+        public static JObject Web(string path, object row, bool branch = true)
+        {
+            var settings = new SettingsService();
+            var url = settings.ServerAddressSetting + "api/" + settings.ActiveCompanySetting + "/" + (branch ? settings.BranchIdSetting + "/" : "") + path;
+            var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JObject.FromObject(row).ToString(), Encoding.UTF8, "application/json") };
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
+            var answer = http.SendAsync(request).Result;
+            Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
+            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>Swipes the row and taps its delete button, then waits for the toast.</summary>
+        public static void SwipeDelete(ICommand swipe, ICommand delete, object row, string toast)
+        {
+            var shown = Dialogs.Messages.Count;
+            AppSession.Tap(swipe, new SwipingEventArgs(row, 0, -100));
+            AppSession.Tap(delete, null);
+            Toasted(shown, toast);
+        }
+
+        /// <summary>Waits until a message shown after the first `shown` ones is this one.</summary>
+        public static void Toasted(int shown, string toast) =>
+            AppSession.RunUntil(() => Dialogs.Messages.Skip(shown).Any(m => m.EndsWith(toast)));
+    }
+
+    /// <summary>Jobs 25-29: vendors, vendor categories, purchase orders, receipts and invoices.</summary>
+    public class PurchasesTests
+    {
+        [Fact]
+        public void VendorAddedShowsInTheListAndEditsAndDeletes()
+        {
+            AppSession.SignIn();
+            var list = (VendorListViewModel)AppSession.Open<VendorListView>("Vendors").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
+            AppSession.RunUntil(() => form.SeriesList != null);
+            form.Vendor.Name = "Paper Mill";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<VendorListView>();
+            AppSession.RunUntil(() => list.Vendors.Any(v => v.Name == "Paper Mill" && !string.IsNullOrEmpty(v.Code)));
+
+            AppSession.Tap(list.VendorTappedCommand, new ItemTappedEventArgs(list.Vendors.Single(), ItemType.Record));
+            form = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Edit Vendor" && form.Vendor.Name == "Paper Mill");
+            form.Vendor.Name = "Paper Mill Ltd";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<VendorListView>();
+            AppSession.RunUntil(() => list.Vendors.Count == 1 && list.Vendors[0].Name == "Paper Mill Ltd");
+
+            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.Vendors[0], "Vendor has been deleted successfully.");
+            AppSession.RunUntil(() => list.Vendors.Count == 0 && list.NoRecordExist);
+        }
+
+        [Fact]
+        public void VendorCategoriesListTheCompanysCategoriesAndDeleteOne()
+        {
+            AppSession.SignIn();
+            Books.Web("VendorCategories", new { Name = "Stationers" }, branch: false);
+            var list = (VendorCategoryListViewModel)AppSession.Open<VendorCategoryListView>("Vendor Categories").BindingContext;
+            AppSession.RunUntil(() => list.VendorCategory.Any(c => c.Name == "Stationers"));
+            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.VendorCategory.Single(), "Vendor category has been deleted successfully.");
+            AppSession.RunUntil(() => list.VendorCategory.Count == 0);
+        }
+    }
+}
