@@ -8,6 +8,9 @@ using LorroTix.Helper;
 using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.Views;
+using LorroTix.Views.Sync;
+using Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using Newtonsoft.Json.Linq;
 using Syncfusion.ListView.XForms;
 using Xunit;
@@ -31,6 +34,26 @@ namespace LorroTix.Tests
             var answer = http.SendAsync(request).Result;
             Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
             return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>A customer, a vendor and a product entered on the web, then Sync tapped so the app holds them.</summary>
+        public static void Masters(decimal creditLimit = 0)
+        {
+            var currency = new SettingsService().CurrencyIdSetting;
+            Web("customers", new { Name = "Asif Traders", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
+            Web("vendors", new { Name = "Paper Mill", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
+            Web("Products", new { Name = "Pen", Code = "P-1", IsActive = true, IsForSale = true, IsForPurchase = true, SalePrice = 50, PurchasePrice = 30, Symbol = "pcs", ProductType = 1 });
+            var sync = (SyncViewModel)AppSession.Open<SyncView>("Sync").BindingContext;
+            var shown = Dialogs.Messages.Count;
+            AppSession.Tap(sync.SyncProcess);
+            Toasted(shown, "Synchronization Completed");
+        }
+
+        /// <summary>Taps the page's toolbar entry with this text, as its menu would.</summary>
+        public static void Menu(Page page, string text)
+        {
+            var item = page.ToolbarItems.First(t => t.Text == text);
+            AppSession.Tap(item.Command, item.CommandParameter);
         }
 
         /// <summary>Swipes the row and taps its delete button, then waits for the toast.</summary>
