@@ -49,6 +49,13 @@ namespace LorroTix.Tests
             Toasted(shown, "Synchronization Completed");
         }
 
+        /// <summary>A cash account of the branch, entered on the web (before Masters, whose sync pulls it).</summary>
+        public static void CashAccount()
+        {
+            var settings = new SettingsService();
+            Web("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 3, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
+        }
+
         /// <summary>Taps the page's toolbar entry with this text, as its menu would.</summary>
         public static void Menu(Page page, string text)
         {

@@ -40,5 +40,104 @@ namespace LorroTix.Tests
             AppSession.WaitFor<SaleReturnListView>();
             AppSession.RunUntil(() => list.SaleReturn.Any(r => r.Status == SaleReturnStatus.Approved && r.NetAmount == 100));
         }
+
+        [Fact]
+        public void ReceiveMoneyInCashIsApprovedAndListed()
+        {
+            AppSession.SignIn();
+            Books.CashAccount();
+            Books.Masters();
+            var list = (CustomerPaymentListViewModel)AppSession.Open<CustomerPaymentListView>("Receive Money").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<CustomerPaymentPostView>();
+            var form = (CustomerPaymentPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count == 1);
+            form.SelectedCustomer = form.CustomerList[0];
+
+            AppSession.Tap(form.CustomerPaymentDetailCommand, null);
+            var line = (CustomerPaymentDetailPostViewModel)AppSession.WaitFor<CustomerPaymentDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.PaymentModeList != null);
+            var cash = line.PaymentModeList.Single(m => m.Name == "Cash");
+            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(cash));
+            AppSession.RunUntil(() => line.SelectedAccount?.Name == "Cash in hand");
+            line.CustomerPaymentDetail.Amount = 70;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<CustomerPaymentPostView>();
+
+            Books.Menu(page, "Save And Approve");
+            AppSession.WaitFor<CustomerPaymentListView>();
+            AppSession.RunUntil(() => list.CustomerPayment.Any(r => r.Status == CustomerPaymentStatus.Approved && r.Amount == 70));
+        }
+
+        [Fact]
+        public void CustomerRefundInCashIsApprovedAndListed()
+        {
+            AppSession.SignIn();
+            Books.CashAccount();
+            Books.Masters();
+            var list = (CustomerRefundListViewModel)AppSession.Open<CustomerRefundListView>("Customer Refunds").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<CustomerRefundPostView>();
+            var form = (CustomerRefundPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count == 1);
+            form.SelectedCustomer = form.CustomerList[0];
+
+            AppSession.Tap(form.CustomerRefundDetailCommand, null);
+            var line = (CustomerRefundDetailPostViewModel)AppSession.WaitFor<CustomerRefundDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.PaymentModeList != null);
+            var cash = line.PaymentModeList.Single(m => m.Name == "Cash");
+            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(cash));
+            AppSession.RunUntil(() => line.SelectedAccount?.Name == "Cash in hand");
+            line.CustomerRefundDetail.Amount = 40;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<CustomerRefundPostView>();
+
+            Books.Menu(page, "Save And Approve");
+            AppSession.WaitFor<CustomerRefundListView>();
+            AppSession.RunUntil(() => list.CustomerRefund.Any(r => r.Status == CustomerRefundStatus.Approved && r.Amount == 40));
+        }
+
+        [Fact]
+        public void CustomerSettlementsListAndDeleteOne()
+        {
+            AppSession.SignIn();
+            Books.Web("CustomerSettlements", new { Number = "CS-00001", Date = DateTime.Today, TotalAmount = 120 });
+            var list = (CustomerSettlementListViewModel)AppSession.Open<CustomerSettlementListView>("Customer Settlements").BindingContext;
+            AppSession.RunUntil(() => list.CustomerSettlement.Any(r => r.Number == "CS-00001" && r.TotalAmount == 120));
+            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.CustomerSettlement.Single(), "Customer settlement has been deleted successfully.");
+            AppSession.RunUntil(() => list.CustomerSettlement.Count == 0);
+            AppSession.Tap(list.AddCommand);
+            Assert.Equal("Customer Settlement", AppSession.WaitFor<AccessMessageView>().Title);
+        }
+
+        [Fact]
+        public void CreditNotesListAndDeleteOne()
+        {
+            AppSession.SignIn();
+            Books.Web("CreditNotes", new { Number = "CN-00001", Date = DateTime.Today, Amount = 35 });
+            var list = (CreditNoteListViewModel)AppSession.Open<CreditNoteListView>("Credit Notes").BindingContext;
+            AppSession.RunUntil(() => list.CreditNote.Any(r => r.Number == "CN-00001" && r.Amount == 35));
+            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.CreditNote.Single(), "Credit note has been deleted successfully.");
+            AppSession.RunUntil(() => list.CreditNote.Count == 0 && list.NoRecordExist);
+        }
+
+        [Fact]
+        public void RecurringInvoicesOpenTheWebApp()
+        {
+            AppSession.SignIn();
+            var page = AppSession.Open<RecurringInvoiceListView>("Recurring Invoices");
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                AppSession.Tap(((RecurringInvoiceListViewModel)page.BindingContext).RedirectCommand, "https://app.bookkeeping.example");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("open https://app.bookkeeping.example", output.ToString());
+        }
     }
 }
