@@ -1219,12 +1219,12 @@ namespace LorroTix.ViewModels
 
         /// <summary>
         /// Opens the line editor with the line and the order's exchange rate, using 1 when the rate
-        /// is missing or not positive. Only taps on data rows count, and only while the form is
-        /// editable.
+        /// is missing or not positive. No argument (the add button) opens a new line; of taps only
+        /// those on data rows count, and only while the form is editable.
         /// </summary>
         private async void OnPurchaseOrderDetail(Syncfusion.ListView.XForms.ItemTappedEventArgs purchaseOrderDetail)
         {
-            if (purchaseOrderDetail?.ItemType.ToString() == "Record" && IsEnabled)
+            if ((purchaseOrderDetail == null || purchaseOrderDetail.ItemType.ToString() == "Record") && IsEnabled)
             {
                 using (var dlg = _dialogService.Loading("Loading"))
                 {
