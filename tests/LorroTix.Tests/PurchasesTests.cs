@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Text;
 using System.Windows.Input;
 using Acr.UserDialogs;
+using LorroTix.Enumerations;
 using LorroTix.Helper;
 using LorroTix.Models;
 using LorroTix.ViewModels;
@@ -54,6 +55,33 @@ namespace LorroTix.Tests
         {
             var settings = new SettingsService();
             Web("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 3, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
+        }
+
+        /// <summary>A purchase order of the synced product entered and approved from the menu; returns the order list.</summary>
+        public static PurchaseOrderListViewModel PurchaseOrder(decimal quantity)
+        {
+            var list = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<PurchaseOrderFormView>();
+            var form = (PurchaseOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.PurchaseOrderDetailCommand, null);
+            var line = (PurchaseOrderDetailFormViewModel)AppSession.WaitFor<PurchaseOrderDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
+            line.SelectedProduct = line.ProductList[0];
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.PurchaseOrderDetail.Quantity = quantity;
+            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<PurchaseOrderFormView>();
+            Assert.Equal(30 * quantity, form.PurchaseOrder.NetAmount);
+
+            Menu(page, "Save And Approve");
+            AppSession.WaitFor<PurchaseOrderListView>();
+            AppSession.RunUntil(() => list.PurchaseOrder.Any(r => r.Status == PurchaseOrderStatus.Approved));
+            return list;
         }
 
         /// <summary>Taps the page's toolbar entry with this text, as its menu would.</summary>
@@ -114,6 +142,66 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.VendorCategory.Any(c => c.Name == "Stationers"));
             Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.VendorCategory.Single(), "Vendor category has been deleted successfully.");
             AppSession.RunUntil(() => list.VendorCategory.Count == 0);
+        }
+
+        [Fact]
+        public void PurchaseOrderSavedAndApprovedShowsInTheList()
+        {
+            AppSession.SignIn();
+            Books.Masters();
+            var list = Books.PurchaseOrder(3);
+            Assert.Equal(90, list.PurchaseOrder.Single().NetAmount);
+        }
+
+        [Fact]
+        public void PurchaseReceiptSavedAndApprovedShowsInTheList()
+        {
+            AppSession.SignIn();
+            Books.Masters();
+            var list = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<PurchaseReceiptFormView>();
+            var form = (PurchaseReceiptFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.PurchaseReceiptDetailCommand, null);
+            var line = (PurchaseReceiptDetailFormViewModel)AppSession.WaitFor<PurchaseReceiptDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
+            line.SelectedProduct = line.ProductList[0];
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.PurchaseReceiptDetail.Quantity = 4;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<PurchaseReceiptFormView>();
+
+            Books.Menu(page, "Save And Approve");
+            AppSession.WaitFor<PurchaseReceiptListView>();
+            AppSession.RunUntil(() => list.PurchaseReceipt.Any(r => r.Status == PurchaseReceiptStatus.Approved));
+        }
+
+        [Fact]
+        public void PurchaseInvoiceFromAnOrderOverTheCreditLimitIsApprovedOnceTheUserAccepts()
+        {
+            AppSession.SignIn();
+            Books.Masters(creditLimit: 50);
+            var orders = Books.PurchaseOrder(2);
+            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
+            var order = (PurchaseOrderFormViewModel)AppSession.WaitFor<PurchaseOrderFormView>().BindingContext;
+            AppSession.RunUntil(() => order.PurchaseOrder.Id > 0);
+            AppSession.Tap(order.CreatePurchaseInvoiceCommand);
+            var page = AppSession.WaitFor<PurchaseInvoiceFormView>();
+            var form = (PurchaseInvoiceFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && form.PurchaseInvoice.NetAmount == 60);
+
+            // 60 owed to a vendor with a limit of 50: the server refuses, the popup asks, the user accepts.
+            Books.Menu(page, "Save And Approve");
+            var confirmation = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.First(t => t.Text == "Save And Approve").CommandParameter;
+            AppSession.RunUntil(() => confirmation.IsOpen);
+            Assert.Contains("greater than vendor credit limit 50", form.ConfirmationPopupContent);
+            confirmation.PopupView.Accept();
+            AppSession.RunUntil(() => !(AppSession.Shown is PurchaseInvoiceFormView));
+            var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
+            AppSession.RunUntil(() => list.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 60));
         }
     }
 }
