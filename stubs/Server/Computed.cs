@@ -6,7 +6,7 @@ namespace LorroTix.Server;
 
 public static partial class Crud
 {
-    static readonly HashSet<string> Unposted = new(StringComparer.OrdinalIgnoreCase) { "Draft", "Pending", "Void", "Cancelled", "Declined" };
+    static readonly HashSet<string> Unposted = new(StringComparer.OrdinalIgnoreCase) { "Draft", "0", "Pending", "Void", "Cancelled", "Declined" };
 
     public static bool Posted(JsonObject doc) => Json.Str(doc, "Status") is { } s && !Unposted.Contains(s);
 

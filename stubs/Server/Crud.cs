@@ -319,7 +319,8 @@ public static partial class Crud
         Json.Set(draft, from + "Id", c.Id());
         Json.Set(draft, from + "Number", Json.Str(src, "Number"));
         Json.Set(draft, "Number", Propose(c, target.Name, null));
-        Json.Set(draft, "Status", "Draft");
+        // The draft status by number: every app status enum has it at 0, under the name Draft or (purchase invoices) Saved.
+        Json.Set(draft, "Status", 0);
         Json.Set(draft, "BranchId", c.Branch ?? Json.Int(src, "BranchId"));
         Json.Set(draft, "CreatedOn", DateTime.Now);
         c.S.Add(c.T(target.Name), draft);
