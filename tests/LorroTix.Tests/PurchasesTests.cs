@@ -25,12 +25,13 @@ namespace LorroTix.Tests
 
         public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
 
-        /// <summary>Enters a row as the web app would, on the signed-in company and branch: path under /api/{company}/{branch}/.</summary>
-        public static JObject Web(string path, object row, bool branch = true)
+        /// <summary>Enters a row as the web app would (or, get, reads), on the signed-in company and branch: path under /api/{company}/{branch}/.</summary>
+        public static JObject Web(string path, object row, bool branch = true, bool get = false)
         {
             var settings = new SettingsService();
             var url = settings.ServerAddressSetting + "api/" + settings.ActiveCompanySetting + "/" + (branch ? settings.BranchIdSetting + "/" : "") + path;
-            var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JObject.FromObject(row).ToString(), Encoding.UTF8, "application/json") };
+            var request = get ? new HttpRequestMessage(HttpMethod.Get, url)
+                : new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JObject.FromObject(row).ToString(), Encoding.UTF8, "application/json") };
             request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
             var answer = http.SendAsync(request).Result;
             Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);

@@ -42,6 +42,23 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void SaleReturnWithoutLinesIsNotSaved()
+        {
+            AppSession.SignIn();
+            Books.Masters();
+            var list = (SaleReturnListViewModel)AppSession.Open<SaleReturnListView>("Sale Returns").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleReturnFormView>();
+            var form = (SaleReturnFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count == 1);
+            form.SelectedCustomer = form.CustomerList[0];
+            Books.Menu(page, "Save And Approve");
+            AppSession.RunUntil(() => form.SaleReturnDetailButtonBorderColor == "Red");
+            Assert.Same(page, AppSession.Shown);
+            Assert.Empty(Books.Web("SaleReturns?page=1&size=10", null, get: true)["ModelList"]);
+        }
+
+        [Fact]
         public void ReceiveMoneyInCashIsApprovedAndListed()
         {
             AppSession.SignIn();
