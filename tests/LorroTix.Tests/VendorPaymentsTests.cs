@@ -1,0 +1,74 @@
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using LorroTix.Helper;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using Newtonsoft.Json.Linq;
+using Syncfusion.ListView.XForms;
+using Xunit;
+
+namespace LorroTix.Tests
+{
+    /// <summary>Shared steps of the purchase and accounting job tests.</summary>
+    static class Books
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        public static Acr.UserDialogs.ConsoleUserDialogs Dialogs => (Acr.UserDialogs.ConsoleUserDialogs)Acr.UserDialogs.UserDialogs.Instance;
+
+        /// <summary>
+        /// Sends a request to the server as the signed-in app would, to the company's branch routes
+        /// (~cb) or, with company: true, its company routes (~c); what other pages or the web app make.
+        /// </summary>
+        public static JObject Send(HttpMethod method, string route, object body = null, bool company = false)
+        {
+            var settings = new SettingsService();
+            var url = AppSession.Server + "api/" + settings.ActiveCompanySetting + (company ? "" : "/" + settings.BranchIdSetting) + "/" + route;
+            var request = new HttpRequestMessage(method, url);
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
+            if (body != null)
+            {
+                request.Content = new StringContent(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");
+            }
+            var answer = http.SendAsync(request).Result;
+            Assert.True(answer.IsSuccessStatusCode, route + ": " + answer.StatusCode);
+            var text = answer.Content.ReadAsStringAsync().Result;
+            return text.StartsWith("{") ? JObject.Parse(text) : null;
+        }
+
+        public static void WaitForToast(string text) => AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: " + text));
+
+        public static JObject Post(string route, object body, bool company = false) => Send(HttpMethod.Post, route, body, company);
+
+        /// <summary>Swipes the row open and taps its delete button; the user confirms.</summary>
+        public static void SwipeDelete(dynamic viewModel, object row)
+        {
+            AppSession.Tap(viewModel.SwipeCommand, new SwipingEventArgs(row, 0, -100));
+            AppSession.Tap(viewModel.DeleteCommand, null);
+        }
+    }
+
+    /// <summary>Jobs D 30-34: purchase returns, vendor payments, vendor refunds, vendor settlements, debit notes.</summary>
+    public class VendorPaymentsTests
+    {
+        [Fact]
+        public void VendorSettlementsListAndDelete()
+        {
+            AppSession.SignIn();
+            Books.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
+            var list = (VendorSettlementListViewModel)AppSession.Open<VendorSettlementListView>("Vendor Settlements").BindingContext;
+            AppSession.RunUntil(() => list.VendorSettlement.Count == 1);
+            Assert.Equal(250m, list.VendorSettlement[0].TotalAmount);
+            Assert.StartsWith("VS-", list.VendorSettlement[0].Number);
+
+            Books.SwipeDelete(list, list.VendorSettlement[0]);
+            Books.WaitForToast("Vendor settlement has been deleted successfully.");
+            Assert.Empty(list.VendorSettlement);
+
+            AppSession.Tap(list.AddCommand);
+            AppSession.WaitFor<AccessMessageView>();
+        }
+    }
+}
