@@ -70,5 +70,19 @@ namespace LorroTix.Tests
             AppSession.Tap(list.AddCommand);
             AppSession.WaitFor<AccessMessageView>();
         }
+
+        [Fact]
+        public void DebitNotesListAndDelete()
+        {
+            AppSession.SignIn();
+            Books.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
+            var list = (DebitNoteListViewModel)AppSession.Open<DebitNoteListView>("Debit Notes").BindingContext;
+            AppSession.RunUntil(() => list.DebitNote.Count == 1);
+            Assert.Equal(75m, list.DebitNote[0].Amount);
+
+            Books.SwipeDelete(list, list.DebitNote[0]);
+            Books.WaitForToast("Debit note has been deleted successfully.");
+            Assert.Empty(list.DebitNote);
+        }
     }
 }
