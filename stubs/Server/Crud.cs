@@ -362,9 +362,16 @@ public static partial class Crud
             : Results.File(bytes, Json.Str(row, "ContentType") ?? "application/octet-stream", Json.Str(row, "Name"));
     }
 
+    // The app's AccountClasses as Refit puts them in the query (by name); accounts hold the number.
+    static readonly Dictionary<string, string> AccountClassNumbers = new(StringComparer.OrdinalIgnoreCase)
+        { ["Assets"] = "1", ["Liabilities"] = "2", ["Equity"] = "3", ["Revenue"] = "4", ["Expenses"] = "5" };
+
     // /Api/Common/Account/{action}?company=&branchId=&…: the chart of accounts of a company.
     public static async Task<IResult> Account(Store s, HttpContext http, User me, string action)
     {
+        if (AccountClassNumbers.TryGetValue(http.Request.Query["accountClass"].ToString(), out var number))
+            http.Request.QueryString = QueryString.Create(http.Request.Query.Select(p =>
+                new KeyValuePair<string, string>(p.Key, p.Key.Equals("accountClass", StringComparison.OrdinalIgnoreCase) ? number : p.Value.ToString())));
         var q = http.Request.Query;
         var rest = (q["branchId"].ToString() is { Length: > 0 } b ? b + "/" : "") + "accounts";
         var verb = http.Request.Method;
