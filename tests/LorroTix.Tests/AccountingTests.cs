@@ -12,6 +12,41 @@ namespace LorroTix.Tests
     public class AccountingTests
     {
         [Fact]
+        public void ExpenseApprovedAfterTheUserAllowsANegativeBalance()
+        {
+            AppSession.SignIn();
+            Books.Accounts(("Cash in hand", 111), ("Office rent", 5));
+            var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<ExpensePostView>();
+            var form = (ExpensePostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.AccountList?.Count == 1);
+            form.SelectedAccount = form.AccountList[0];
+
+            AppSession.Tap(form.ExpenseDetailCommand, null);
+            var line = (ExpenseDetailPostViewModel)AppSession.WaitFor<ExpenseDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.AccountList?.Count == 1);
+            line.SelectedAccount = line.AccountList[0];
+            line.ExpenseDetail.GrossAmount = 500m;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<ExpensePostView>();
+            AppSession.RunUntil(() => form.Expense.NetAmount == 500m);
+
+            // The cash account holds nothing: the server refuses (417) and the app asks.
+            Books.Toolbar(page, "Save And Approve");
+            AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
+            Assert.Contains("less than net amount", form.ConfirmationPopupContent);
+            Assert.Empty(list.Expense);
+
+            var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
+            popup.PopupView.Accept();
+            AppSession.WaitFor<ExpenseListView>();
+            AppSession.RunUntil(() => list.Expense.Count == 1);
+            Assert.Equal(500m, list.Expense[0].NetAmount);
+            Assert.Equal(LorroTix.Enumerations.ExpenseStatus.Approved, list.Expense[0].Status);
+        }
+
+        [Fact]
         public void BankDepositsListAndDelete()
         {
             AppSession.SignIn();

@@ -42,6 +42,33 @@ namespace LorroTix.Tests
 
         public static JObject Post(string route, object body, bool company = false) => Send(HttpMethod.Post, route, body, company);
 
+        /// <summary>
+        /// Ledger accounts of the company on the server, as the web app makes them (transactional,
+        /// in the company's currency, linked to the branch), then pulled into the app by the Sync page.
+        /// kind: 111 cash, 112 bank, else the account class (5 expenses).
+        /// </summary>
+        public static int[] Accounts(params (string Name, int Kind)[] accounts)
+        {
+            var settings = new SettingsService();
+            var ids = accounts.Select(a => (int)Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + settings.ActiveCompanySetting + "&branchId=" + settings.BranchIdSetting,
+                new
+                {
+                    a.Name, Code = a.Name.Substring(0, 3).ToUpperInvariant(), AccountGroup = 3, IsActive = true, CurrencyId = settings.CurrencyIdSetting,
+                    AccountTypeId = a.Kind > 100 ? a.Kind : a.Kind * 100 + 1, AccountClass = a.Kind > 100 ? 1 : a.Kind, BranchIds = new[] { settings.BranchIdSetting }
+                })["Id"]).ToArray();
+            var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
+            AppSession.Tap(sync.SyncProcess);
+            WaitForToast("Synchronization Completed");
+            return ids;
+        }
+
+        /// <summary>Taps the page's toolbar item with this text, with its parameter.</summary>
+        public static void Toolbar(Xamarin.Forms.Page page, string text)
+        {
+            var item = page.ToolbarItems.Single(t => t.Text == text);
+            AppSession.Tap(item.Command, item.CommandParameter);
+        }
+
         /// <summary>Swipes the row open and taps its delete button; the user confirms.</summary>
         public static void SwipeDelete(dynamic viewModel, object row)
         {
