@@ -3,7 +3,12 @@ using System.IO;
 using System.Linq;
 using LorroTix.ViewModels;
 using LorroTix.Views;
+using Syncfusion.ListView.XForms;
+using Syncfusion.XForms.Buttons;
+using Syncfusion.XForms.ComboBox;
 using Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 using Xunit;
 
 namespace LorroTix.Tests
@@ -44,6 +49,39 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.Expense.Count == 1);
             Assert.Equal(500m, list.Expense[0].NetAmount);
             Assert.Equal(LorroTix.Enumerations.ExpenseStatus.Approved, list.Expense[0].Status);
+        }
+
+        [Fact]
+        public void TaxAddEditAndDelete()
+        {
+            AppSession.SignIn();
+            Books.Accounts(("Sales tax payable", 303));
+            var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
+            AppSession.RunUntil(() => form.AccountInList?.Count == 1);
+            form.Tax.Name = "Sales Tax";
+            form.Tax.Abbreviation = "ST";
+            form.Tax.Rate = 17m;
+            AppSession.Tap(form.CheckBoxStateChange, new StateChangedEventArgs(true));
+            form.SelectedAccountIn = form.AccountInList[0];
+            AppSession.Tap(form.AccountInChangeCommand, new SelectionChangedEventArgs(form.SelectedAccountIn));
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<TaxesListView>();
+            AppSession.RunUntil(() => list.Taxes.Count == 1);
+            Assert.Equal(17m, list.Taxes[0].Rate);
+
+            AppSession.Tap(list.TaxesTappedCommand, new ItemTappedEventArgs(list.Taxes[0], ItemType.Record));
+            form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
+            AppSession.RunUntil(() => form.SelectedAccountIn != null);
+            form.Tax.Rate = 18m;
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<TaxesListView>();
+            AppSession.RunUntil(() => list.Taxes.Count == 1 && list.Taxes[0].Rate == 18m);
+
+            Books.SwipeDelete(list, list.Taxes[0]);
+            Books.WaitForToast("Tax has been deleted successfully.");
+            AppSession.RunUntil(() => list.Taxes.Count == 0);
         }
 
         [Fact]
