@@ -289,6 +289,12 @@ public static partial class Crud
         var action = c["action"];
         if (!action.StartsWith("MarkAs", StringComparison.OrdinalIgnoreCase)) return null;
         if (Find(c, c["res"], c.Id()) is not { } row) return Http.Error(404, "Not found");
+        if (action.Equals("MarkAsDefault", StringComparison.OrdinalIgnoreCase))
+        {
+            // One default a table (warehouses): the marked row becomes it, the others stop being it.
+            foreach (var other in c.T(c["res"]).Rows) Json.Set(other, "IsDefault", Json.Int(other, "Id") == c.Id());
+            return Http.Json(Shown(c, c["res"], row));
+        }
         var next = Json.Clone(row);
         Json.Set(next, "Status", action[6..]);
         if (Checks.Refusal(c, c["res"], next) is { } refused) return refused;
