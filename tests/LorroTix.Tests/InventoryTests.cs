@@ -1,0 +1,174 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Acr.UserDialogs;
+using LorroTix.Helper;
+using LorroTix.Models;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Syncfusion.ListView.XForms;
+using Xamarin.Forms;
+using Xunit;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+
+namespace LorroTix.Tests
+{
+    /// <summary>Jobs F: products and their categories, brands, warehouses, adjustment types, stock documents.</summary>
+    public class InventoryTests
+    {
+        [Fact]
+        public void ProductCategoryIsAddedRenamedAndDeleted()
+        {
+            AppSession.SignIn();
+            var list = (ProductCategoryListViewModel)AppSession.Open<ProductCategoryListView>("Product Categories").BindingContext;
+            Inventory.AddCategory(list, "Tools");
+
+            AppSession.Tap(list.ProductCategoryTappedCommand, new ItemTappedEventArgs(list.ProductCategory.Single(), ItemType.Record));
+            var form = (ProductCategoryFormViewModel)AppSession.WaitFor<ProductCategoryFormView>().BindingContext;
+            AppSession.RunUntil(() => form.ProductCategory?.Name == "Tools");
+            form.ProductCategory.Name = "Hand tools";
+            AppSession.Tap(form.SaveCommand);
+            list = (ProductCategoryListViewModel)AppSession.WaitFor<ProductCategoryListView>().BindingContext;
+            AppSession.RunUntil(() => list.ProductCategory.Any(c => c.Name == "Hand tools"));
+
+            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.ProductCategory.Single(), 0, 100));
+            AppSession.Tap(list.DeleteCommand, null);
+            AppSession.RunUntil(() => list.NoRecordExist && list.ProductCategory.Count == 0);
+        }
+
+        [Fact]
+        public void BrandsPageOpensTheWebApp()
+        {
+            AppSession.SignIn();
+            var page = AppSession.Open<BrandsListView>("Brands");
+            var link = page.Descendants().OfType<Label>().SelectMany(l => l.FormattedText?.Spans ?? Enumerable.Empty<Span>())
+                .SelectMany(s => s.GestureRecognizers).OfType<TapGestureRecognizer>().Single();
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                AppSession.Tap(link.Command, link.CommandParameter);
+                AppSession.RunUntil(() => output.ToString().Contains("open https://app.ledgerapp.example"));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+        }
+
+        [Fact]
+        public void WarehouseIsAddedMarkedDefaultAndDeleted()
+        {
+            AppSession.SignIn();
+            var list = Inventory.Warehouses("Main store", "Back store");
+
+            AppSession.Tap(list.WarehouseTappedCommand, new ItemTappedEventArgs(list.Warehouses.Single(w => w.Name == "Back store"), ItemType.Record));
+            var form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
+            AppSession.RunUntil(() => form.Warehouse?.Name == "Back store" && form.ShowEntry);
+            AppSession.Tap(form.DefaultCommand);
+            AppSession.RunUntil(() => Inventory.Messages.Contains("Toast: Marked as 'Default' successfully."));
+            AppSession.Tap(form.CancelCommand);
+            list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
+            AppSession.Tap(list.WarehouseTappedCommand, new ItemTappedEventArgs(list.Warehouses.Single(w => w.Name == "Back store"), ItemType.Record));
+            form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
+            AppSession.RunUntil(() => form.Warehouse?.Name == "Back store");
+            Assert.True(form.Warehouse.IsDefault);
+            Assert.False(form.ShowEntry);
+            AppSession.Tap(form.CancelCommand);
+
+            list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
+            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.Warehouses.Single(w => w.Name == "Main store"), 0, 100));
+            AppSession.Tap(list.DeleteCommand, null);
+            AppSession.RunUntil(() => list.Warehouses.Select(w => w.Name).SequenceEqual(new[] { "Back store" }));
+        }
+
+        [Fact]
+        public void AdjustmentTypesAreListedSearchedAndDeleted()
+        {
+            AppSession.SignIn();
+            Inventory.Web("AdjustmentTypes", new { Name = "Damaged", IsActive = true });
+            Inventory.Web("AdjustmentTypes", new { Name = "Found in count", IsActive = true });
+            var list = (AdjustmentTypesListViewModel)AppSession.Open<AdjustmentTypesListView>("Adjustment Types").BindingContext;
+            AppSession.RunUntil(() => list.AdjustmentTypes.Count == 2);
+
+            list.filter = "Damage";
+            AppSession.RunUntil(() => list.AdjustmentTypes.Count == 1);
+            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.AdjustmentTypes.Single(), 0, 100));
+            AppSession.Tap(list.DeleteCommand, null);
+            list.filter = string.Empty;
+            AppSession.RunUntil(() => list.AdjustmentTypes.Select(t => t.Name).SequenceEqual(new[] { "Found in count" }));
+
+            AppSession.Tap(list.AddCommand);
+            AppSession.WaitFor<AccessMessageView>();
+        }
+
+        [Fact]
+        public void StockMovementsAreListedAndDeleted()
+        {
+            AppSession.SignIn();
+            Inventory.Web("stocksMovement", new { Date = DateTime.Today, Description = "Shelf move" }, branch: true);
+            var list = (StockMovementListViewModel)AppSession.Open<StockMovementListView>("Stock Movements").BindingContext;
+            AppSession.RunUntil(() => list.StockMovements.Count == 1);
+
+            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.StockMovements.Single(), 0, 100));
+            AppSession.Tap(list.DeleteCommand, null);
+            AppSession.RunUntil(() => list.StockMovements.Count == 0);
+        }
+    }
+
+    /// <summary>Shared steps of the inventory jobs.</summary>
+    static class Inventory
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        public static string[] Messages => ((ConsoleUserDialogs)UserDialogs.Instance).Messages.ToArray();
+
+        /// <summary>Adds a row as the web app would, for the lists the mobile app only shows.</summary>
+        public static JObject Web(string resource, object row, bool branch = false)
+        {
+            var settings = new SettingsService();
+            var path = "api/" + settings.ActiveCompanySetting + "/" + (branch ? settings.BranchIdSetting + "/" : "") + resource;
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSession.Server + path)
+            {
+                Content = new StringContent(JsonConvert.SerializeObject(row), Encoding.UTF8, "application/json")
+            };
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
+            var answer = http.SendAsync(request).Result;
+            Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
+            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        public static void AddCategory(ProductCategoryListViewModel list, string name)
+        {
+            AppSession.Tap(list.AddCommand);
+            var form = (ProductCategoryFormViewModel)AppSession.WaitFor<ProductCategoryFormView>().BindingContext;
+            AppSession.RunUntil(() => form.ParentCategoryList != null);
+            form.ProductCategory.Name = name;
+            AppSession.Tap(form.SaveCommand);
+            list = (ProductCategoryListViewModel)AppSession.WaitFor<ProductCategoryListView>().BindingContext;
+            AppSession.RunUntil(() => list.ProductCategory.Any(c => c.Name == name));
+        }
+
+        /// <summary>Opens the warehouses and adds these through the form; returns the list.</summary>
+        public static WarehouseListViewModel Warehouses(params string[] names)
+        {
+            var list = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
+            foreach (var name in names)
+            {
+                AppSession.Tap(list.AddCommand);
+                var form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
+                AppSession.RunUntil(() => form.CountryList != null);
+                form.Warehouse.Name = name;
+                AppSession.Tap(form.SaveCommand);
+                list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
+                AppSession.RunUntil(() => list.Warehouses.Any(w => w.Name == name));
+            }
+            return list;
+        }
+    }
+}
