@@ -12,17 +12,21 @@ namespace LorroTix.Models
 
         public string CurrencySymbol { get; set; }
 
-        public List<CustomFieldValue> CustomFieldValues { get; set; }
+        public List<CustomFieldValue> CustomFieldValues { get; set; } = new List<CustomFieldValue>();
 
         public Account ExpenseAccount { get; set; }
 
         public int? ExpenseAccountId { get; set; }
 
-        public string HsCode { get; set; }
+        // The entity's HSCode under the name the product form reads; sent once, as HSCode.
+        [Newtonsoft.Json.JsonIgnore]
+        public string HsCode { get => HSCode; set => HSCode = value; }
 
         public Account InventoryAccount { get; set; }
 
-        public bool IsMrpExclusiveTax { get; set; }
+        // The entity's IsMRPExclusiveTax; sent once, under the entity's name.
+        [Newtonsoft.Json.JsonIgnore]
+        public bool IsMrpExclusiveTax { get => IsMRPExclusiveTax; set => IsMRPExclusiveTax = value; }
 
         public decimal? MinimumStockLevel { get; set; }
 
