@@ -11,6 +11,10 @@ namespace LorroTix.Views
         {            
             // Must run first: XAML-named controls stay null until it completes.
             InitializeComponent();
+            // The XAML's templates of the sale taxes list are empty: the cells come from the pieces.
+            saleTaxesListView.ItemTemplate = CreateAppliedTaxTemplate();
+            saleTaxesListView.LeftSwipeTemplate = new DataTemplate(LoadDataTemplate);
+            saleTaxesListView.RightSwipeTemplate = new DataTemplate(LoadDeleteDataTemplate);
         }
         #endregion
     }
