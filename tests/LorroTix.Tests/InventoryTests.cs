@@ -41,6 +41,53 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void ProductIsAddedWithCategoryTaxSerialsAndCustomFieldThenEditedAndDeleted()
+        {
+            AppSession.SignIn();
+            Inventory.Web("taxes", new { Name = "GST", Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 });
+            Inventory.Web("CustomFields", new { Name = "Colour", CustomFieldDetails = new[] { new { Value = 3 } } });
+            Inventory.Sync();
+            Inventory.AddCategory((ProductCategoryListViewModel)AppSession.Open<ProductCategoryListView>("Product Categories").BindingContext, "Tools");
+
+            var list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (ProductFormViewModel)AppSession.WaitFor<ProductFormView>().BindingContext;
+            AppSession.RunUntil(() => form.HSCodeList != null && form.SaleTaxList != null);
+            form.Product.Name = "Drill";
+            form.Product.SalePrice = 120;
+            form.SelectedProductCategory = form.ProductCategoryList.Single();
+            AppSession.Tap(form.HasSerialNumberCommand, new Syncfusion.XForms.Buttons.StateChangedEventArgs(true));
+            AppSession.Tap(form.OnAddSaleTaxPopupCommand, new Syncfusion.XForms.PopupLayout.SfPopupLayout());
+            AppSession.RunUntil(() => form.TaxAppliedOnList != null);
+            form.SelectedSaleTax = form.SaleTaxList.Single(t => t.Name == "GST");
+            AppSession.Tap(form.AddSaleTaxesCommand);
+            AppSession.RunUntil(() => form.Product.SaleTaxes.Count == 1);
+            form.SelectedCustomField = form.CustomFieldList.Single();
+            AppSession.Tap(form.CustomFieldChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedCustomField));
+            AppSession.Tap(form.OnAddFieldCommand);
+            AppSession.Tap(form.SaveCommand);
+
+            list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
+            AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Drill"));
+            AppSession.Tap(list.ProductTappedCommand, new ItemTappedEventArgs(list.Products.Single(), ItemType.Record));
+            form = (ProductFormViewModel)AppSession.WaitFor<ProductFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Edit Product" && form.Product?.Name == "Drill" && form.SelectedProductCategory != null);
+            Assert.StartsWith("P", form.Product.Code);
+            Assert.True(form.Product.HasSerialNumber);
+            Assert.Equal("Tools", form.SelectedProductCategory.Name);
+            Assert.Equal("GST", form.Product.SaleTaxes.Single().Tax.Name);
+            Assert.Equal(3m, form.Product.CustomFieldValues.Single().Value);
+            form.Product.Name = "Cordless drill";
+            AppSession.Tap(form.SaveCommand);
+
+            list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
+            AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Cordless drill"));
+            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.Products.Single(), 0, 100));
+            AppSession.Tap(list.DeleteCommand, null);
+            AppSession.RunUntil(() => list.Products.Count == 0);
+        }
+
+        [Fact]
         public void BrandsPageOpensTheWebApp()
         {
             AppSession.SignIn();
@@ -141,6 +188,15 @@ namespace LorroTix.Tests
             var answer = http.SendAsync(request).Result;
             Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
             return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>Pulls everything from the server into the local cache through the Sync page.</summary>
+        public static void Sync()
+        {
+            var done = Messages.Count(m => m == "Toast: Synchronization Completed");
+            var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
+            AppSession.Tap(sync.SyncProcess);
+            AppSession.RunUntil(() => Messages.Count(m => m == "Toast: Synchronization Completed") > done);
         }
 
         public static void AddCategory(ProductCategoryListViewModel list, string name)
