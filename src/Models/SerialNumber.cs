@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace LorroTix.Models
 {
@@ -11,7 +12,8 @@ namespace LorroTix.Models
 
         public int ProductId { get; set; }
 
-        public string ProductSerialNumber { get; set; }
+        // The serials entered, joined by "|" as the lines store them and the serial page splits them.
+        public string ProductSerialNumber => SerialnumberdetailList == null ? null : string.Join("|", SerialnumberdetailList.Select(x => x.SerialNumber));
 
         public decimal ScannedCount { get; set; }
 
