@@ -88,6 +88,39 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void InventoryAdjustmentWithSerialNumbersIsApproved()
+        {
+            AppSession.SignIn();
+            Inventory.Web("AdjustmentTypes", new { Name = "Opening stock", IsActive = true });
+            Inventory.Web("products", new { Name = "Phone", Code = "P-1", TrackInventory = true, HasSerialNumber = true, PurchasePrice = 50, Symbol = "pcs" });
+            Inventory.Warehouses("Main store");
+            var list = (InventoryAdjustmentListViewModel)AppSession.Open<InventoryAdjustmentListView>("Inventory Adjustments").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (InventoryAdjustmentPostViewModel)AppSession.WaitFor<InventoryAdjustmentPostView>().BindingContext;
+            AppSession.RunUntil(() => form.AdjustmentTypesList != null && form.InventoryAdjustment.Number != null);
+            form.SelectedAdjustmentType = form.AdjustmentTypesList.Single();
+
+            AppSession.Tap(form.InventoryAdjustmentDetailCommand, null);
+            var line = (InventoryAdjustmentDetailPostViewModel)AppSession.WaitFor<InventoryAdjustmentDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.ProductList != null && line.WarehouseList != null);
+            line.SelectedProduct = line.ProductList.Single();
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.InventoryAdjustmentDetail.Quantity = 2;
+            AppSession.Tap(line.EntryChangeCommand);
+            Inventory.Serials(line.AddSerialNumberCommand, "inventoryadjustment", "SN-001", "SN-002");
+            AppSession.WaitFor<InventoryAdjustmentDetailPostView>();
+            AppSession.RunUntil(() => line.InventoryAdjustmentDetail.SerialNumber == "SN-001|SN-002" && line.SerialNumberButtonColor == "#2abf95");
+            AppSession.Tap(line.SaveCommand);
+
+            AppSession.WaitFor<InventoryAdjustmentPostView>();
+            AppSession.RunUntil(() => form.InventoryAdjustment.InventoryAdjustmentDetails.Count == 1);
+            Assert.Equal(100m, form.InventoryAdjustment.NetAmount);
+            AppSession.Tap(form.SaveCommand, "SaveAndApprove");
+            list = (InventoryAdjustmentListViewModel)AppSession.WaitFor<InventoryAdjustmentListView>().BindingContext;
+            AppSession.RunUntil(() => list.InventoryAdjustment.Any(a => a.Status == LorroTix.Enumerations.InventoryAdjustmentStatus.Approved && a.NetAmount == 100m));
+        }
+
+        [Fact]
         public void BrandsPageOpensTheWebApp()
         {
             AppSession.SignIn();
@@ -197,6 +230,21 @@ namespace LorroTix.Tests
             var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
             AppSession.Tap(sync.SyncProcess);
             AppSession.RunUntil(() => Messages.Count(m => m == "Toast: Synchronization Completed") > done);
+        }
+
+        /// <summary>Enters these serials on the serial page the line's button opens, and saves them to the line.</summary>
+        public static void Serials(System.Windows.Input.ICommand open, string documentType, params string[] serials)
+        {
+            AppSession.Tap(open, null);
+            var page = (SerialNumberViewModel)AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>().BindingContext;
+            AppSession.RunUntil(() => page.SerialNumber.DocumentType == documentType);
+            foreach (var serial in serials)
+            {
+                page.ScannedSerial = serial;
+                AppSession.Tap(page.AddSerialNumberCommand, null);
+                AppSession.RunUntil(() => page.SerialNumber.SerialnumberdetailList.Any(d => d.SerialNumber == serial));
+            }
+            AppSession.Tap(page.SaveCommand);
         }
 
         public static void AddCategory(ProductCategoryListViewModel list, string name)
