@@ -63,6 +63,7 @@ public static partial class Crud
     {
         ("GET", "Contacts", c => ListOrPage(c, Contacts(c))),
         ("GET", "Contacts/Default", c => ListOrPage(c, Contacts(c))),
+        ("GET", "{res}/Default", c => ListOrPage(c, Rows(c, c["res"]))),
         ("GET", "entities/{res}", c => ListOrPage(c, Rows(c, c["res"]))),
         ("GET", "{res}/GetActive", c => ListOrPage(c, Rows(c, c["res"]).Where(Active))),
         ("GET", "taxes/In", c => ListOrPage(c, Rows(c, "taxes").Where(r => Json.Bool(r, "In")))),
@@ -289,6 +290,12 @@ public static partial class Crud
         var action = c["action"];
         if (!action.StartsWith("MarkAs", StringComparison.OrdinalIgnoreCase)) return null;
         if (Find(c, c["res"], c.Id()) is not { } row) return Http.Error(404, "Not found");
+        if (action.Equals("MarkAsDefault", StringComparison.OrdinalIgnoreCase))
+        {
+            // One default a table (warehouses): the marked row becomes it, the others stop being it.
+            foreach (var other in c.T(c["res"]).Rows) Json.Set(other, "IsDefault", Json.Int(other, "Id") == c.Id());
+            return Http.Json(Shown(c, c["res"], row));
+        }
         var next = Json.Clone(row);
         Json.Set(next, "Status", action[6..]);
         if (Checks.Refusal(c, c["res"], next) is { } refused) return refused;
