@@ -1349,7 +1349,7 @@ namespace LorroTix.ViewModels.Base
 		{
 			// The route order is company, then branch id, then report name. For example, company
 			// "acme", branch 3 and report "SaleInvoice" give /api/acme/3/Reports/SaleInvoice/Pdf.
-			var uri = new Uri(string.Format("/api/{0}/{1}/Reports/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reportName));
+			var uri = new Uri(string.Format("/api/{0}/{1}/Reports/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reportName), UriKind.Relative);
 			var request = new HttpRequestMessage(HttpMethod.Post, uri);
 			var stringcontent = new StringContent(JsonConvert.SerializeObject(reportParams), Encoding.UTF8, "application/json");
 			request.Content = stringcontent;
