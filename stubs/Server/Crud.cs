@@ -63,6 +63,7 @@ public static partial class Crud
     {
         ("GET", "Contacts", c => ListOrPage(c, Contacts(c))),
         ("GET", "Contacts/Default", c => ListOrPage(c, Contacts(c))),
+        ("GET", "{res}/Default", c => ListOrPage(c, Rows(c, c["res"]))),
         ("GET", "entities/{res}", c => ListOrPage(c, Rows(c, c["res"]))),
         ("GET", "{res}/GetActive", c => ListOrPage(c, Rows(c, c["res"]).Where(Active))),
         ("GET", "taxes/In", c => ListOrPage(c, Rows(c, "taxes").Where(r => Json.Bool(r, "In")))),
