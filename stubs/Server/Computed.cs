@@ -65,8 +65,9 @@ public static partial class Crud
     {
         var asOf = Json.Date(c.Body, "AsOfDate");
         var rows = c.T("customers").Rows.Where(r => Wanted(c.Body, "CustomerCategoryId", Json.Int(r, "CustomerCategoryId")) && Wanted(c.Body, "MasterGroupId", Json.Int(r, "MasterGroupId")))
-            .Select(r => Json.Obj(("CustomerId", Json.Int(r, "Id")), ("CustomerCode", Json.Str(r, "Code")), ("CustomerName", Json.Str(r, "Name")),
-                ("Balance", Balance(c, "CustomerId", Json.Int(r, "Id") ?? 0, asOf)), ("BranchId", c.Branch)))
+            .Select(r => (r, Balance: Balance(c, "CustomerId", Json.Int(r, "Id") ?? 0, asOf)))
+            .Select(x => Item(c, x.r, ("CustomerId", Json.Int(x.r, "Id")), ("CustomerCode", Json.Str(x.r, "Code")), ("CustomerName", Json.Str(x.r, "Name")),
+                ("Balance", x.Balance), ("BalanceGuest", x.Balance), ("BalanceGuestAndCurrencyCode", Money(x.Balance, Json.Str(Currency(c, x.r), "Code")))))
             .Where(x => Json.Bool(c.Body, "ShowZero") || Json.Dec(x, "Balance") != 0);
         return Http.Array(rows);
     }
