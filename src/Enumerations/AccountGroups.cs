@@ -7,6 +7,6 @@ namespace LorroTix.Enumerations
     {
         Type = 1,
         Control = 2,
-        Transactional = 3
+        Transactional = 10
     }
 }
