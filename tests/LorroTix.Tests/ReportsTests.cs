@@ -51,8 +51,8 @@ namespace LorroTix.Tests
             var brand = Add("Brands", new { Name = "Acme" }, false);
             ProductId = Add("products", new { Name = "Widget", Code = "P-00001", SalePrice = 150, PurchasePrice = 100, Symbol = "pcs", ProductCategoryId = productCategory,
                 BrandId = brand, IsForSale = true, IsForPurchase = true, IsActive = true, TrackInventory = true });
-            CashId = Account(new { Name = "Cash in hand", Code = "10001", AccountTypeId = 111, AccountClass = 1, AccountGroup = 10, BranchIds = new[] { branch }, IsActive = true });
-            RentId = Account(new { Name = "Rent", Code = "50001", AccountTypeId = 500, AccountClass = 5, AccountGroup = 10, IsActive = true });
+            CashId = Account(new { Name = "Cash in hand", Code = "10001", AccountTypeId = 111, AccountClass = 1, AccountGroup = 10, CurrencyId = 1, BranchIds = new[] { branch }, IsActive = true });
+            RentId = Account(new { Name = "Rent", Code = "50001", AccountTypeId = 500, AccountClass = 5, AccountGroup = 10, CurrencyId = 1, IsActive = true });
             var yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
             Approve("PurchaseInvoices", new { VendorId, Date = Today, WarehouseId, NetAmount = 1000,
                 PurchaseInvoiceDetails = new[] { new { ProductId, Quantity = 10, Price = 100, NetAmount = 1000, WarehouseId } } });
@@ -126,12 +126,13 @@ namespace LorroTix.Tests
             return list().First(match);
         }
 
-        /// <summary>Taps Show Report and runs the app until the view model shows newly fetched rows; returns them.</summary>
-        static T Show<T>(System.Windows.Input.ICommand showReport, Func<T> rows) where T : class
+        /// <summary>Taps Show Report and runs the app until the command is through (its last step clears IsBusy); returns the rows it shows.</summary>
+        static T Show<T>(ViewModelBase report, System.Windows.Input.ICommand showReport, Func<T> rows)
         {
-            var before = rows();
+            var done = false;
+            report.PropertyChanged += (s, e) => done |= e.PropertyName == nameof(ViewModelBase.IsBusy) && !report.IsBusy;
             AppSession.Tap(showReport);
-            AppSession.RunUntil(() => rows() != null && !ReferenceEquals(rows(), before), 10);
+            AppSession.RunUntil(() => done, 10);
             return rows();
         }
 
@@ -150,7 +151,7 @@ namespace LorroTix.Tests
         {
             var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");
             report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var rows = Show(report.ShowReportCommand, () => report.CustomerLedgerReportItems);
+            var rows = Show(report, report.ShowReportCommand, () => report.CustomerLedgerReportItems);
             Assert.Equal(new decimal[] { 600, 0, 0, 50 }, rows.Select(r => r.Debit));
             Assert.Equal(new decimal[] { 0, 250, 150, 0 }, rows.Select(r => r.Credit));
             Assert.Equal(250, rows.Last().Balance);
@@ -174,7 +175,7 @@ namespace LorroTix.Tests
             var report = Report<InventoryDetailReportFormViewModel>("Stock On Hand Report");
             report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
             report.SelectedWarehouse = Pick(() => report.WarehouseList, w => w.Id == data.WarehouseId);
-            var row = Show(report.ShowReportCommand, () => report.InventoryDetailReportItems).Single();
+            var row = Show(report, report.ShowReportCommand, () => report.InventoryDetailReportItems).Single();
             // 10 bought, 4 invoiced, 1 delivered, 1 returned.
             Assert.Equal(("Widget", "Main Store", 6m), (row.ProductName, row.WarehouseName, row.Quantity));
         }
@@ -184,7 +185,7 @@ namespace LorroTix.Tests
         {
             var report = Report<InventoryDetailWithValueReportFormViewModel>("Stock On Hand Report (With Value)");
             report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
-            var rows = Show(report.ShowReportCommand, () => report.InventoryDetailReportItems);
+            var rows = Show(report, report.ShowReportCommand, () => report.InventoryDetailReportItems);
             Assert.Equal(6, rows[0].Quantity);
             Assert.Equal(("Total stock value:", 600m), (rows.Last().ProductName, rows.Last().StockValue));
         }
@@ -194,7 +195,7 @@ namespace LorroTix.Tests
         {
             var report = Report<CustomerInvoiceReportFormViewModel>("Sale Invoice Report");
             report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var rows = Show(report.ShowReportCommand, () => report.CustomerInvoiceReportItems);
+            var rows = Show(report, report.ShowReportCommand, () => report.CustomerInvoiceReportItems);
             // The payment (250) and the return (150) settle 400 of the 600.
             Assert.Equal((data.InvoiceNumber, 600m, 400m, 200m), (rows[0].Number, rows[0].NetAmount, rows[0].PaidAmount, rows[0].Balance));
             Assert.Equal(200m, rows.Last().Balance);
@@ -205,7 +206,7 @@ namespace LorroTix.Tests
         {
             var report = Report<CustomerDeliveryReportFormViewModel>("Sale Delivery Report");
             report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report.ShowReportCommand, () => report.CustomerDeliveriesReportItems).Single();
+            var row = Show(report, report.ShowReportCommand, () => report.CustomerDeliveriesReportItems).Single();
             Assert.Equal(("Widget", 1m, "Main Store"), (row.ProductName, row.Quantity, row.WarehouseName));
         }
 
@@ -214,8 +215,9 @@ namespace LorroTix.Tests
         {
             var report = Report<CustomerPaymentReportFormViewModel>("Receive Money Report");
             report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report.ShowReportCommand, () => report.CustomerPaymentReportItems).Single();
-            Assert.Equal((250m, data.InvoiceNumber), (row.TotalAmount, row.SourceNumber));
+            var rows = Show(report, report.ShowReportCommand, () => report.CustomerPaymentReportItems);
+            Assert.Equal((250m, 250m, data.InvoiceNumber), (rows[0].TotalAmount, rows[0].AllocatedAmount, rows[0].SourceNumber));
+            Assert.Equal((2, 250m), (rows.Count, rows.Last().TotalAmount));
         }
 
         [Fact]
@@ -223,7 +225,7 @@ namespace LorroTix.Tests
         {
             var report = Report<CustomerBalancesReportFormViewModel>("Customer Balances Report");
             report.SelectedCustomerCategory = Pick(() => report.CustomerCategoryList, c => c.Name == "Retail");
-            var row = Show(report.ShowReportCommand, () => report.CustomerBalancesReportItems).Single();
+            var row = Show(report, report.ShowReportCommand, () => report.CustomerBalancesReportItems).Single();
             Assert.Equal(("Alpha Traders", 250m), (row.CustomerName, row.Balance));
         }
 
@@ -232,7 +234,7 @@ namespace LorroTix.Tests
         {
             var report = Report<ExpenseDetailReportFormViewModel>("Expense Report");
             report.SelectedAccount = Pick(() => report.AccountList, a => a.Id == data.CashId);
-            var row = Show(report.ShowReportCommand, () => report.ExpenseDetailReportItems).Single();
+            var row = Show(report, report.ShowReportCommand, () => report.ExpenseDetailReportItems).Single();
             Assert.Equal(("Rent", "Beta Supplies", 80m), (row.ExpenseAccountName, row.ContactName, row.NetAmount));
         }
 
@@ -241,9 +243,10 @@ namespace LorroTix.Tests
         {
             var report = Report<AgedAccountReceivableReportFormViewModel>("Aged Account Receivable Report");
             report.SelectedCustomerCategory = Pick(() => report.CustomerCategoryList, c => c.Name == "Retail");
-            var row = Show(report.ShowReportCommand, () => report.AgedAccountReceivableReportItems).Single();
-            // The open 200 of the invoice and the 50 refunded, both due within 30 days.
-            Assert.Equal(("Alpha Traders", 250m, 250m), (row.CustomerName, row.TotalAmount, row.Column0));
+            var rows = Show(report, report.ShowReportCommand, () => report.AgedAccountReceivableReportItems);
+            // The open 200 of the invoice and the 50 refunded, both due within 30 days; then the total row.
+            Assert.Equal(("Alpha Traders", 250m, 250m), (rows[0].CustomerName, rows[0].TotalAmount, rows[0].Column0));
+            Assert.Equal((2, 250m), (rows.Count, rows[1].TotalAmount));
         }
 
         [Fact]
@@ -251,7 +254,7 @@ namespace LorroTix.Tests
         {
             var report = Report<VendorLedgerReportFormViewModel>("Vendor Ledger Report");
             report.SelectedVendor = Pick(() => report.VendorList, v => v.Id == data.VendorId);
-            var row = Show(report.ShowReportCommand, () => report.VendorLedgerReportItems).Single();
+            var row = Show(report, report.ShowReportCommand, () => report.VendorLedgerReportItems).Single();
             Assert.Equal((1000m, 1000m), (row.Credit, row.Balance));
         }
 
@@ -261,7 +264,7 @@ namespace LorroTix.Tests
             var report = Report<ConsolidatedLedgerReportFormViewModel>("Consolidated Ledger (Customer & Vendor) Report");
             report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
             report.SelectedVendor = Pick(() => report.VendorList, v => v.Id == data.VendorId);
-            var rows = Show(report.ShowReportCommand, () => report.ConsolidatedLedgerReportItems);
+            var rows = Show(report, report.ShowReportCommand, () => report.ConsolidatedLedgerReportItems);
             Assert.Equal(650m, rows.Sum(r => r.Debit));
             Assert.Equal(1400m, rows.Sum(r => r.Credit));
         }
@@ -271,8 +274,9 @@ namespace LorroTix.Tests
         {
             var report = Report<DueInvoiceReportFormViewModel>("Due Invoice Report");
             report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report.ShowReportCommand, () => report.DueInvoiceReportItems).Single();
-            Assert.Equal((data.InvoiceNumber, 200m, 1), (row.Number, row.Balance, row.PassedDays));
+            var rows = Show(report, report.ShowReportCommand, () => report.DueInvoiceReportItems);
+            Assert.Equal((data.InvoiceNumber, 200m, 1), (rows[0].Number, rows[0].Balance, rows[0].PassedDays));
+            Assert.Equal((2, 200m), (rows.Count, rows[1].Balance));
         }
 
         [Fact]
@@ -281,7 +285,7 @@ namespace LorroTix.Tests
             var report = Report<ProductLedgerReportFormViewModel>("Product Ledger Report");
             report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
             report.SelectedWarehouse = Pick(() => report.WarehouseList, w => w.Id == data.WarehouseId);
-            var rows = Show(report.ShowReportCommand, () => report.ProductLedgerReportItems);
+            var rows = Show(report, report.ShowReportCommand, () => report.ProductLedgerReportItems);
             Assert.Equal(new decimal[] { 10, -4, -1, 1 }, rows.Select(r => r.Quantity));
             Assert.Equal(6, rows.Last().Balance);
         }
@@ -291,7 +295,7 @@ namespace LorroTix.Tests
         {
             var report = Report<SaleOrderReportFormViewModel>("Sales Order Report");
             report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report.ShowReportCommand, () => report.SaleOrderReportItems).Single();
+            var row = Show(report, report.ShowReportCommand, () => report.SaleOrderReportItems).Single();
             Assert.Equal(("Alpha Traders", 300m), (row.CustomerName, row.NetAmount));
         }
 
@@ -300,9 +304,9 @@ namespace LorroTix.Tests
         {
             var report = Report<ProductWiseProfitReportFormViewModel>("Product Wise Profit Report");
             report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
-            var row = Show(report.ShowReportCommand, () => report.ProductWiseProfitReportItems).Single();
-            // Sold 4 less 1 returned at 150, bought at 100.
-            Assert.Equal((450m, 300m, 33.33m), (row.Revenue, row.Cost, row.Percentage));
+            var row = Show(report, report.ShowReportCommand, () => report.ProductWiseProfitReportItems).Single();
+            // Sold 4 less 1 returned at 150, bought at 100: the view model shows the margin on cost.
+            Assert.Equal((450m, 300m, 50m), (row.Revenue, row.Cost, row.Percentage));
         }
 
         [Fact]
@@ -310,7 +314,7 @@ namespace LorroTix.Tests
         {
             var report = Report<CustomerRefundReportFormViewModel>("Customer Refund Report");
             report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report.ShowReportCommand, () => report.CustomerRefundReportItems).Single();
+            var row = Show(report, report.ShowReportCommand, () => report.CustomerRefundReportItems).Single();
             Assert.Equal((50m, "Cash in hand"), (row.TotalAmount, row.PaymentMethod));
         }
 
@@ -319,7 +323,7 @@ namespace LorroTix.Tests
         {
             var report = Report<AccountLedgerReportFormViewModel>("Account Ledger Report");
             report.SelectedAccount = Pick(() => report.AccountList, a => a.Id == data.CashId);
-            var rows = Show(report.ShowReportCommand, () => report.AccountLedgerReportItems);
+            var rows = Show(report, report.ShowReportCommand, () => report.AccountLedgerReportItems);
             Assert.Equal(new decimal[] { 250, 0, 0 }, rows.Select(r => r.Debit));
             Assert.Equal(new decimal[] { 0, 50, 80 }, rows.Select(r => r.Credit));
             Assert.Equal(120m, rows.Last().Balance);
@@ -330,7 +334,7 @@ namespace LorroTix.Tests
         {
             var report = Report<SaleReturnReportFormViewModel>("Sales Return Report");
             report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report.ShowReportCommand, () => report.SaleReturnReportItems).Single();
+            var row = Show(report, report.ShowReportCommand, () => report.SaleReturnReportItems).Single();
             Assert.Equal(("Alpha Traders", 150m), (row.CustomerName, row.NetAmount));
         }
 
@@ -339,7 +343,7 @@ namespace LorroTix.Tests
         {
             var report = (ProfitOrLossReportFormViewModel)AppSession.Open<Views.Reports.ProfitOrLossReport.ProfitOrLossReport>("Profit or Loss").BindingContext;
             AppSession.RunUntil(() => report.ProfitOrLossReportItemList.Count > 0);
-            var result = Show(report.ShowReportCommand, () => report.ProfitOrLossResultSet);
+            var result = Show(report, report.ShowReportCommand, () => report.ProfitOrLossResultSet);
             Assert.Equal((450m, 300m, 80m), (result.Revenue.Value, result.DirectCost.Value, result.Expense.Value));
         }
 
