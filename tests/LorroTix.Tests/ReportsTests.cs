@@ -170,6 +170,27 @@ namespace LorroTix.Tests
             Assert.Contains("Sale Invoice " + data.InvoiceNumber, text);
         }
         [Fact]
+        public void CustomerLedgerRunsOnlyForACustomerAndAnOrderedRange()
+        {
+            var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");
+            Assert.False(report.ShowReportCommand.CanExecute(null));
+            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
+            Assert.True(report.ShowReportCommand.CanExecute(null));
+            report.CustomerLedgerParams.To = report.CustomerLedgerParams.From.AddDays(-1);
+            Assert.False(report.ShowReportCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void CustomerLedgerAfterTheDocumentsOpensWithTheirBalance()
+        {
+            var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");
+            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
+            report.CustomerLedgerParams.From = report.CustomerLedgerParams.To = DateTime.Today.AddDays(1);
+            var row = Show(report, report.ShowReportCommand, () => report.CustomerLedgerReportItems).Single();
+            Assert.Equal(("Opening Balance", 250m, 250m), (row.Narration, row.Debit, row.Balance));
+        }
+
+        [Fact]
         public void StockOnHandShowsWhatIsLeftInTheWarehouse()
         {
             var report = Report<InventoryDetailReportFormViewModel>("Stock On Hand Report");
