@@ -20,7 +20,7 @@ namespace LorroTix.Tests
         public void ExpenseApprovedAfterTheUserAllowsANegativeBalance()
         {
             AppSession.SignIn();
-            Books.Accounts(("Cash in hand", 111), ("Office rent", 5));
+            Ledgers.Accounts(("Cash in hand", 111), ("Office rent", 5));
             var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<ExpensePostView>();
@@ -38,7 +38,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.Expense.NetAmount == 500m);
 
             // The cash account holds nothing: the server refuses (417) and the app asks.
-            Books.Toolbar(page, "Save And Approve");
+            Ledgers.Toolbar(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
             Assert.Contains("less than net amount", form.ConfirmationPopupContent);
             Assert.Empty(list.Expense);
@@ -55,7 +55,7 @@ namespace LorroTix.Tests
         public void TaxAddEditAndDelete()
         {
             AppSession.SignIn();
-            Books.Accounts(("Sales tax payable", 303));
+            Ledgers.Accounts(("Sales tax payable", 303));
             var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
             AppSession.Tap(list.AddCommand);
             var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
@@ -79,8 +79,8 @@ namespace LorroTix.Tests
             AppSession.WaitFor<TaxesListView>();
             AppSession.RunUntil(() => list.Taxes.Count == 1 && list.Taxes[0].Rate == 18m);
 
-            Books.SwipeDelete(list, list.Taxes[0]);
-            Books.WaitForToast("Tax has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.Taxes[0]);
+            Ledgers.WaitForToast("Tax has been deleted successfully.");
             AppSession.RunUntil(() => list.Taxes.Count == 0);
         }
 
@@ -88,13 +88,13 @@ namespace LorroTix.Tests
         public void BankDepositsListAndDelete()
         {
             AppSession.SignIn();
-            Books.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
+            Ledgers.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
             var list = (BankDepositListViewModel)AppSession.Open<BankDepositListView>("Bank Deposits").BindingContext;
             AppSession.RunUntil(() => list.BankDeposit.Count == 1);
             Assert.Equal("City Bank 0042", list.BankDeposit[0].FullBankInfo);
 
-            Books.SwipeDelete(list, list.BankDeposit[0]);
-            Books.WaitForToast("Bank deposit has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.BankDeposit[0]);
+            Ledgers.WaitForToast("Bank deposit has been deleted successfully.");
             Assert.Empty(list.BankDeposit);
         }
 
@@ -102,13 +102,13 @@ namespace LorroTix.Tests
         public void FundTransfersListAndDelete()
         {
             AppSession.SignIn();
-            Books.Post("FundsTransfer", new { Date = "2026-02-02", Amount = 300m, Status = "Approved" });
+            Ledgers.Post("FundsTransfer", new { Date = "2026-02-02", Amount = 300m, Status = "Approved" });
             var list = (FundTransferListViewModel)AppSession.Open<FundTransferListView>("Fund Transfers").BindingContext;
             AppSession.RunUntil(() => list.FundTransfer.Count == 1);
             Assert.Equal(300m, list.FundTransfer[0].Amount);
 
-            Books.SwipeDelete(list, list.FundTransfer[0]);
-            Books.WaitForToast("Fund transfer has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.FundTransfer[0]);
+            Ledgers.WaitForToast("Fund transfer has been deleted successfully.");
             Assert.Empty(list.FundTransfer);
         }
 
@@ -116,8 +116,8 @@ namespace LorroTix.Tests
         public void JournalEntriesListSearchAndDelete()
         {
             AppSession.SignIn();
-            Books.Post("JournalEntries", new { Date = "2026-02-03", Amount = 40m, Reference = "Rent accrual", Status = "Approved" });
-            Books.Post("JournalEntries", new { Date = "2026-02-04", Amount = 60m, Reference = "Depreciation", Status = "Approved" });
+            Ledgers.Post("JournalEntries", new { Date = "2026-02-03", Amount = 40m, Reference = "Rent accrual", Status = "Approved" });
+            Ledgers.Post("JournalEntries", new { Date = "2026-02-04", Amount = 60m, Reference = "Depreciation", Status = "Approved" });
             var list = (JournalEntryListViewModel)AppSession.Open<JournalEntryListView>("Journal Entries").BindingContext;
             AppSession.RunUntil(() => list.JournalEntry.Count == 2);
 
@@ -125,8 +125,8 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.JournalEntry.Count == 1);
             Assert.Equal(40m, list.JournalEntry[0].Amount);
 
-            Books.SwipeDelete(list, list.JournalEntry[0]);
-            Books.WaitForToast("Journal entry has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.JournalEntry[0]);
+            Ledgers.WaitForToast("Journal entry has been deleted successfully.");
             AppSession.RunUntil(() => list.JournalEntry.Count == 0);
         }
 

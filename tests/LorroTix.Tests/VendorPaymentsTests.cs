@@ -12,7 +12,7 @@ using Xunit;
 namespace LorroTix.Tests
 {
     /// <summary>Shared steps of the purchase and accounting job tests.</summary>
-    static class Books
+    static class Ledgers
     {
         static readonly HttpClient http = new HttpClient();
 
@@ -84,14 +84,14 @@ namespace LorroTix.Tests
         public void VendorSettlementsListAndDelete()
         {
             AppSession.SignIn();
-            Books.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
+            Ledgers.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
             var list = (VendorSettlementListViewModel)AppSession.Open<VendorSettlementListView>("Vendor Settlements").BindingContext;
             AppSession.RunUntil(() => list.VendorSettlement.Count == 1);
             Assert.Equal(250m, list.VendorSettlement[0].TotalAmount);
             Assert.StartsWith("VS-", list.VendorSettlement[0].Number);
 
-            Books.SwipeDelete(list, list.VendorSettlement[0]);
-            Books.WaitForToast("Vendor settlement has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.VendorSettlement[0]);
+            Ledgers.WaitForToast("Vendor settlement has been deleted successfully.");
             Assert.Empty(list.VendorSettlement);
 
             AppSession.Tap(list.AddCommand);
@@ -102,13 +102,13 @@ namespace LorroTix.Tests
         public void DebitNotesListAndDelete()
         {
             AppSession.SignIn();
-            Books.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
+            Ledgers.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
             var list = (DebitNoteListViewModel)AppSession.Open<DebitNoteListView>("Debit Notes").BindingContext;
             AppSession.RunUntil(() => list.DebitNote.Count == 1);
             Assert.Equal(75m, list.DebitNote[0].Amount);
 
-            Books.SwipeDelete(list, list.DebitNote[0]);
-            Books.WaitForToast("Debit note has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.DebitNote[0]);
+            Ledgers.WaitForToast("Debit note has been deleted successfully.");
             Assert.Empty(list.DebitNote);
         }
     }
