@@ -102,10 +102,16 @@ app.MapPost("/api/companies", async (HttpContext http) =>
         Json.Set(c, "Slug", slug);
         Json.Set(c, "OwnerId", Me(http).Id.ToString());
         Json.Set(c, "CreatedOn", DateTime.Now);
-        var branch = Json.Obj(("Id", store.NextBranchId++), ("Name", "Main"), ("IsMain", true), ("Prefix", ""),
-            ("Address1", Json.Str(c, "Address1")), ("City", Json.Str(c, "City")), ("CountryId", Json.Int(c, "CountryId")),
-            ("Email", Json.Str(c, "Email")), ("Phone", Json.Str(c, "Phone")));
-        Json.Set(c, "Branches", new JsonArray(branch));
+        // Branches given (as the web app's company settings make them) get ids; else the company has its main branch.
+        var given = Json.Objs(Json.Get(c, "Branches")).ToList();
+        foreach (var b in given) Json.Set(b, "Id", store.NextBranchId++);
+        if (given.Count == 0)
+        {
+            var branch = Json.Obj(("Id", store.NextBranchId++), ("Name", "Main"), ("IsMain", true), ("Prefix", ""),
+                ("Address1", Json.Str(c, "Address1")), ("City", Json.Str(c, "City")), ("CountryId", Json.Int(c, "CountryId")),
+                ("Email", Json.Str(c, "Email")), ("Phone", Json.Str(c, "Phone")));
+            Json.Set(c, "Branches", new JsonArray(branch));
+        }
         store.Companies.Add(c);
         return Http.Json(Json.Obj(("Company", Json.Clone(c))), 201);
     }
