@@ -1,29 +1,312 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using System.Linq;
+using Acr.UserDialogs;
+using LorroTix.Bootstrap;
+using LorroTix.Helper;
+using LorroTix.Host;
+using LorroTix.Models;
+using LorroTix.Services.Interface;
+using LorroTix.SQLLIteDB;
 using LorroTix.ViewModels;
+using LorroTix.ViewModels.Base;
+using LorroTix.Platform;
 using LorroTix.Views;
+using Plugin.Settings;
+using Xamarin.Forms;
 using Xunit;
 
 namespace LorroTix.Tests
 {
-    /// <summary>Jobs A: sign-in, sign-up, password request, the main page.</summary>
+    /// <summary>Shared steps of the access jobs: the login page, the app's settings, the server as the user.</summary>
+    static class AccessSteps
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
+
+        public static SettingsService Settings => new SettingsService();
+
+        public static LoginViewModel Login()
+        {
+            AppSession.Start();
+            return (LoginViewModel)AppSession.WaitFor<LoginView>().BindingContext;
+        }
+
+        /// <summary>Waits until a toast with this text was shown.</summary>
+        public static void Toasted(string text) =>
+            AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: " + text));
+
+        /// <summary>Sends a request to the server as the app's signed-in user (or with the token given); returns the answer.</summary>
+        public static string Send(string method, string path, string json, string token = null)
+        {
+            var request = new HttpRequestMessage(new HttpMethod(method), AppSession.Server + path);
+            if (json != null)
+            {
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            }
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token ?? Settings.JWTTokenSetting);
+            var answer = http.SendAsync(request).Result;
+            Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
+            return answer.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>Makes on the server, as the signed-in user, a row of a resource of the active company.</summary>
+        public static void Seed(string resource, string json) =>
+            Send("POST", "api/" + Settings.ActiveCompanySetting + "/" + resource, json);
+
+        /// <summary>The token the server gives this account.</summary>
+        public static string Token((string Email, string Password) account) =>
+            JObject.Parse(Send("POST", "api/auth/Login", "{\"Email\":\"" + account.Email + "\",\"Password\":\"" + account.Password + "\"}", ""))["Token"].ToString();
+
+        /// <summary>Signs in through the login page with an account made beforehand, up to the dashboard.</summary>
+        public static void SignIn((string Email, string Password) account)
+        {
+            var login = Login();
+            login.User.Email = account.Email;
+            login.User.Password = account.Password;
+            AppSession.Tap(login.LoginCommand);
+            AppSession.WaitFor<DashboardView>();
+        }
+
+        /// <summary>Restarts the app on the data folder of the app running now.</summary>
+        public static void Restart() =>
+            AppStart.Start(AppSession.Server, Path.GetDirectoryName(((FileSettings)CrossSettings.Current).Path));
+
+        /// <summary>Taps the page's web link (a tap gesture on a view or a span), as the user would.</summary>
+        public static void TapLink(Page page)
+        {
+            var tap = Taps(page).First(t => t.Command != null);
+            AppSession.Tap(tap.Command, tap.CommandParameter);
+        }
+
+        static IEnumerable<TapGestureRecognizer> Taps(Element element)
+        {
+            var own = element is View view ? view.GestureRecognizers.OfType<TapGestureRecognizer>() : Enumerable.Empty<TapGestureRecognizer>();
+            if (element is Label label && label.FormattedText != null)
+            {
+                own = own.Concat(label.FormattedText.Spans.SelectMany(span => span.GestureRecognizers.OfType<TapGestureRecognizer>()));
+            }
+            return own.Concat(((IElementController)element).LogicalChildren.SelectMany(Taps));
+        }
+
+        /// <summary>Shows a screen no page of the app opens, as the app's navigation would.</summary>
+        public static TPage Show<TViewModel, TPage>() where TViewModel : ViewModelBase where TPage : Page
+        {
+            AppContainer.Resolve<INavigationService>().NavigateToAsync<TViewModel>();
+            return AppSession.WaitFor<TPage>();
+        }
+
+        public static object Get(object owner, string property) => owner.GetType().GetProperty(property).GetValue(owner);
+
+        public static MenuViewModel Menu => ((MainViewModel)Application.Current.MainPage.BindingContext).MenuViewModel;
+    }
+
+    /// <summary>Jobs A: sign-in, sign-up, password request, main page, menu, companies, retry, update, notice, sync.</summary>
     public class AccessTests
     {
         [Fact]
         public void SignInShowsTheMainPage()
         {
             var account = AppSession.Account();
-            AppSession.Start();
-            var login = (LoginViewModel)AppSession.WaitFor<LoginView>().BindingContext;
+            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", AccessSteps.Token(account));
+            var login = AccessSteps.Login();
+            AppSession.Tap(login.DemoLoginCredentialCommand);
+            Assert.Equal("demo.user@demo.example", login.User.Email);
             login.User.Email = account.Email;
             login.User.Password = account.Password;
             AppSession.Tap(login.LoginCommand);
-            AppSession.RunUntil(() => App.Current.MainPage is MainView);
+            AppSession.WaitFor<DashboardView>();
+            Assert.Equal(account.Email, AccessSteps.Settings.UserEmailSetting);
+            Assert.False(string.IsNullOrEmpty(AccessSteps.Settings.JWTTokenSetting));
         }
 
         [Fact]
-        public void SignedInUserSeesTheDashboard()
+        public void AWrongPasswordKeepsTheUserOnTheLoginPage()
+        {
+            var account = AppSession.Account();
+            var login = AccessSteps.Login();
+            login.User.Email = account.Email;
+            login.User.Password = "wrong";
+            AppSession.Tap(login.LoginCommand);
+            AccessSteps.Toasted("Invalid email or password.");
+            Assert.IsType<LoginView>(AppSession.Shown);
+            Assert.True(string.IsNullOrEmpty(AccessSteps.Settings.JWTTokenSetting));
+        }
+
+        [Fact]
+        public void SignUpOpensTheCompanyForm()
+        {
+            var login = AccessSteps.Login();
+            AppSession.Tap(login.NavigateToSignupCommand);
+            var signup = (SignupViewModel)AppSession.WaitFor<SignupView>().BindingContext;
+            var email = "new" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.example";
+            signup.User.Email = email;
+            signup.User.FullName = "New User";
+            signup.User.Password = "Secret#1";
+            signup.User.PhoneNumber = "0300 1234567";
+            AppSession.Tap(signup.SignUpCommand);
+            AppSession.WaitFor<CompanyFormView>();
+            Assert.Equal(email, AccessSteps.Settings.UserEmailSetting);
+            Assert.NotEmpty(AccessSteps.Token((email, "Secret#1")));
+        }
+
+        [Fact]
+        public void ForgotPasswordSendsTheMailAndReturnsToLogin()
+        {
+            var account = AppSession.Account();
+            var login = AccessSteps.Login();
+            AppSession.Tap(login.NavigateToForgotPasswordCommand);
+            var forgot = (ForgotPasswordViewModel)AppSession.WaitFor<ForgotPasswordView>().BindingContext;
+            forgot.User.Email = "nobody@test.example";
+            AppSession.Tap(forgot.ForgotPasswordCommand);
+            AccessSteps.Toasted("No account for that e-mail");
+            Assert.IsType<ForgotPasswordView>(AppSession.Shown);
+            forgot.User.Email = account.Email;
+            AppSession.Tap(forgot.ForgotPasswordCommand);
+            AccessSteps.Toasted("Email has been sent to reset your password.");
+            AppSession.WaitFor<LoginView>();
+        }
+
+        [Fact]
+        public void AStoredSessionOpensTheDashboardAndAStaleOneTheLogin()
         {
             AppSession.SignIn();
-            AppSession.Open<CustomerListView>("Customers");
+            AccessSteps.Restart();
+            AppSession.WaitFor<DashboardView>();
+            Assert.Equal("Test Company", AccessSteps.Settings.CompanyNameSetting);
+            AccessSteps.Settings.JWTTokenSetting = "stale";
+            AccessSteps.Restart();
+            AppSession.WaitFor<LoginView>();
+        }
+
+        [Fact]
+        public void LogoutClearsTheSessionAndShowsTheLogin()
+        {
+            AppSession.SignIn();
+            AppSession.Open<LoginView>("Logout");
+            Assert.Equal("", AccessSteps.Settings.JWTTokenSetting);
+            Assert.Equal("", AccessSteps.Settings.UserEmailSetting);
+        }
+
+        [Fact]
+        public void SwitchingCompanyInTheMenuMakesItActive()
+        {
+            var account = AppSession.Account();
+            var token = AccessSteps.Token(account);
+            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            AccessSteps.SignIn(account);
+            var menu = AccessSteps.Menu;
+            AppSession.RunUntil(() => menu.companies?.Count == 1);
+            var second = menu.companies.Single();
+            Assert.Equal("Second Trading", second.Name);
+            AppSession.Tap(menu.CompanyTappedCommand, second);
+            AppSession.RunUntil(() => AccessSteps.Settings.CompanyNameSetting == "Second Trading" && !menu.IsBusy);
+            AppSession.WaitFor<DashboardView>();
+            Assert.Equal(second.Slug, AccessSteps.Settings.ActiveCompanySetting);
+            Assert.Equal("Test Company", menu.companies.Single().Name);
+        }
+
+        [Fact]
+        public void SwitchingBranchInTheMenuMakesItActive()
+        {
+            var account = AppSession.Account();
+            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Branched\",\"CountryId\":1,\"CurrencyId\":1,\"EnableBranch\":true," +
+                "\"Branches\":[{\"Name\":\"Head Office\",\"IsMain\":true},{\"Name\":\"North\"}]}", AccessSteps.Token(account));
+            AccessSteps.SignIn(account);
+            var menu = AccessSteps.Menu;
+            AppSession.RunUntil(() => menu.BranchList?.Count == 2);
+            Assert.Equal("Head Office", AccessSteps.Settings.BranchNameSetting);
+            AccessSteps.Dialogs.ActionSheetAnswers.Enqueue("North");
+            AppSession.Tap(menu.BranchesCommand);
+            AppSession.RunUntil(() => AccessSteps.Settings.BranchNameSetting == "North" && !menu.IsBusy);
+            AppSession.WaitFor<DashboardView>();
+            Assert.Equal("North", AccessSteps.Settings.BranchNameSetting);
+            Assert.Equal(menu.BranchList.Single(b => b.Name == "North").Id, AccessSteps.Settings.BranchIdSetting);
+        }
+
+        [Fact]
+        public void ANewCompanyFromTheMenuBecomesActive()
+        {
+            AppSession.SignIn();
+            AppSession.Tap(AccessSteps.Menu.AddCompanyCommand);
+            var form = AppSession.WaitFor<CompanyFormView>().BindingContext;
+            var company = (Company)AccessSteps.Get(form, "Company");
+            AppSession.RunUntil(() => company.TimezoneId > 0);
+            AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand"));
+            // The server refuses a company without a name; the form shows its reason and stays.
+            AccessSteps.Toasted("Bad Request");
+            Assert.IsType<CompanyFormView>(AppSession.Shown);
+            company.Name = "Fresh Foods";
+            AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand"));
+            AppSession.RunUntil(() => AccessSteps.Settings.CompanyNameSetting == "Fresh Foods");
+            AppSession.WaitFor<DashboardView>();
+            Assert.StartsWith("fresh-foods", AccessSteps.Settings.ActiveCompanySetting);
+            Assert.Contains("Fresh Foods", AccessSteps.Send("GET", "api/companies", null));
+        }
+
+        [Fact]
+        public void PickingACompanyInTheListOpensItsCustomers()
+        {
+            var account = AppSession.Account();
+            var token = AccessSteps.Token(account);
+            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            AccessSteps.SignIn(account);
+            var list = (CompanyViewModel)AppSession.Open<CompanyListView>("Companies").BindingContext;
+            AppSession.RunUntil(() => list.companies?.Count == 2);
+            AppSession.Tap(list.CompanyTappedCommand, list.companies.Single(c => c.Name == "Second Trading"));
+            AppSession.WaitFor<CustomerListView>();
+            Assert.Equal("Second Trading", AccessSteps.Settings.CompanyNameSetting);
+        }
+
+        [Fact]
+        public void RetryAfterConnectivityLossOpensTheApp()
+        {
+            AppSession.SignIn();
+            var page = AccessSteps.Show<InternetConnectivityIssueViewModel, Views.InternetConnectivityIssue.InternetConnectivityIssue>();
+            AppSession.Tap(((InternetConnectivityIssueViewModel)page.BindingContext).CheckInternetCommand);
+            AppSession.WaitFor<DashboardView>();
+        }
+
+        [Fact]
+        public void AppUpdateOpensTheStore()
+        {
+            AppSession.SignIn();
+            AccessSteps.TapLink(AccessSteps.Show<AppUpdateViewModel, AppUpdateView>());
+            Assert.Equal("market://details?id=com.example.invoicing", PlatformServices.LastOpened.OriginalString);
+        }
+
+        [Fact]
+        public void AddingAnEmployeeSendsTheUserToTheWebApp()
+        {
+            AppSession.SignIn();
+            var list = (EmployeesListViewModel)AppSession.Open<EmployeesListView>("Employees").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var notice = AppSession.WaitFor<AccessMessageView>();
+            AppSession.RunUntil(() => ((AccessMessageViewModel)notice.BindingContext).PageTitle == "Employees");
+            AccessSteps.TapLink(notice);
+            Assert.Equal("https://app.ledger-web.example", PlatformServices.LastOpened.OriginalString);
+        }
+
+        [Fact]
+        public void SyncingVendorsFillsTheLocalCache()
+        {
+            AppSession.SignIn();
+            var sync = (SyncViewModel)AppSession.Open<Views.Sync.SyncView>("Sync").BindingContext;
+            AccessSteps.Send("POST", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + AccessSteps.Settings.BranchIdSetting + "/vendors",
+                "{\"Name\":\"Fresh Supplies\",\"IsActive\":true}");
+            var vendors = sync.SyncModification.Single(row => row.PageValue == Enumerations.Pages.Vendors);
+            AppSession.Tap(sync.SyncCommand, vendors);
+            AccessSteps.Toasted("Synchronization Completed");
+            var db = DependencyService.Get<ISQLConnection>().GetConnection();
+            Assert.Contains(db.Table<SQLLIteDB.Entity.Vendor>().ToList(), v => v.Name == "Fresh Supplies");
+            Assert.NotEqual("Last Sync Date: ", sync.SyncModification.Single(row => row.PageValue == Enumerations.Pages.Vendors).LastModifiedDate);
         }
     }
 }
