@@ -1,0 +1,104 @@
+using System.Collections;
+using System.Linq;
+using System.Windows.Input;
+using LorroTix.Platform;
+using LorroTix.Utilities;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using Syncfusion.ListView.XForms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LorroTix.Tests
+{
+    /// <summary>Shared steps of the setup lists: rows made on the server, then searched and deleted in the list.</summary>
+    static class SetupSteps
+    {
+        /// <summary>
+        /// Makes two rows of the resource on the server, opens the list from the menu, searches for the
+        /// second, swipes it and deletes it: the list then shows none and the server keeps the first only.
+        /// </summary>
+        public static void SearchAndDelete<TPage>(string menuText, string resource, string rows, string deleted) where TPage : Page
+        {
+            AppSession.SignIn();
+            AccessSteps.Seed(resource, "{\"Name\":\"Alpha North\"}");
+            AccessSteps.Seed(resource, "{\"Name\":\"Beta South\"}");
+            var list = AppSession.Open<TPage>(menuText).BindingContext;
+            var shown = (IList)AccessSteps.Get(list, rows);
+            AppSession.RunUntil(() => shown.Count == 2);
+            list.GetType().GetProperty("filter").SetValue(list, "Beta");
+            AppSession.RunUntil(() => shown.Count == 1);
+            var beta = shown[0];
+            Assert.Equal("Beta South", AccessSteps.Get(beta, "Name"));
+            AppSession.Tap((ICommand)AccessSteps.Get(list, "SwipeCommand"), new SwipingEventArgs(beta, 0, -100));
+            AppSession.Tap((ICommand)AccessSteps.Get(list, "DeleteCommand"), null);
+            AccessSteps.Toasted(deleted);
+            AppSession.RunUntil(() => shown.Count == 0);
+            var left = AccessSteps.Send("GET", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + resource, null);
+            Assert.Contains("Alpha North", left);
+            Assert.DoesNotContain("Beta South", left);
+        }
+    }
+
+    /// <summary>Jobs G: employees, departments, designations, custom fields, master/detail groups, regions.</summary>
+    public class SetupTests
+    {
+        [Fact]
+        public void EmployeesAreSearchedAndDeleted() =>
+            SetupSteps.SearchAndDelete<EmployeesListView>("Employees", "Employees", "Employees", "Employee has been deleted successfully.");
+
+        [Fact]
+        public void DepartmentsAreSearchedAndDeleted() =>
+            SetupSteps.SearchAndDelete<DepartmentsListView>("Departments", "Departments", "Departments", "Department has been deleted successfully.");
+
+        [Fact]
+        public void DesignationsAreSearchedAndDeleted() =>
+            SetupSteps.SearchAndDelete<DesignationsListView>("Designations", "Designations", "Designations", "Desgination has been deleted successfully.");
+
+        [Fact]
+        public void CustomFieldsAreSearchedAndDeleted() =>
+            SetupSteps.SearchAndDelete<CustomFieldsListView>("Custom Fields", "CustomFields", "CustomField", "CustomField has been deleted successfully.");
+
+        [Fact]
+        public void TheEmployeeListLoadsTheNextPage()
+        {
+            AppSession.SignIn();
+            for (var i = 1; i <= 16; i++)
+            {
+                AccessSteps.Seed("Employees", "{\"Name\":\"Employee " + i.ToString("D2") + "\"}");
+            }
+            var page = AppSession.Open<EmployeesListView>("Employees");
+            var list = (EmployeesListViewModel)page.BindingContext;
+            AppSession.RunUntil(() => list.Employees.Count == 15);
+            page.FindByName<SfListView>("listView").LoadMore();
+            AppSession.RunUntil(() => list.Employees.Count == 16);
+            Assert.Equal(16, list.Employees.Select(e => e.Id).Distinct().Count());
+        }
+
+        [Fact]
+        public void TheCompanysMasterGroupEntrySendsTheUserToTheWebApp()
+        {
+            var account = AppSession.Account();
+            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Grouped\",\"CountryId\":1,\"CurrencyId\":1,\"EnableMasterGroups\":true,\"MasterGroupCaption\":\"Projects\"," +
+                "\"EnableDetailAGroups\":true,\"DetailAGroupCaption\":\"Cost Centres\"}", AccessSteps.Token(account));
+            AccessSteps.SignIn(account);
+            var menu = AccessSteps.Menu;
+            AppSession.Tap(menu.MenuToggleCommand, menu.ExpendedMenuItems.Single(group => group.Parent.MenuText == "Setup"));
+            var setup = menu.ExpendedMenuItems.Single(group => group.Parent.MenuText == "Setup");
+            Assert.Contains(setup, entry => entry.MenuText == "Cost Centres");
+            AppSession.Tap(menu.MenuItemTappedCommand, new Xamarin.Forms.ItemTappedEventArgs(setup, setup.Single(entry => entry.MenuText == "Projects"), 0));
+            var page = AppSession.WaitFor<MasterGroupListView>();
+            Assert.Equal("Projects", ((MasterGroupListViewModel)page.BindingContext).PageTitle);
+            AccessSteps.TapLink(page);
+            Assert.Equal("https://app.ledger.example", PlatformServices.LastOpened.OriginalString);
+        }
+
+        [Fact]
+        public void RegionsSendTheUserToTheWebApp()
+        {
+            AppSession.SignIn();
+            AccessSteps.TapLink(AppSession.Open<Views.Regions.RegionListView>("Regions"));
+            Assert.Equal("https://app.ledger.example", PlatformServices.LastOpened.OriginalString);
+        }
+    }
+}
