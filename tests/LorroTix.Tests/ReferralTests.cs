@@ -1,0 +1,41 @@
+using System.Linq;
+using System.Windows.Input;
+using LorroTix.Host;
+using LorroTix.Models;
+using ReferralProgram = LorroTix.Views.ReferralProgram.ReferralProgram;
+using PointHistory = LorroTix.Views.ReferralProgram.PointHistory;
+using Syncfusion.SfDataGrid.XForms.DataPager;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LorroTix.Tests
+{
+    /// <summary>Job I: the referral programme.</summary>
+    public class ReferralTests
+    {
+        [Fact]
+        public void AReferredSignUpEarnsPointsAndTheLinkCarriesTheCode()
+        {
+            AppSession.SignIn();
+            var referral = AppSession.Open<ReferralProgram>("Referral Program").BindingContext;
+            AppSession.RunUntil(() => AccessSteps.Get(referral, "AvailablePointsText") != null);
+            var code = ((UserProfile)AccessSteps.Get(referral, "UserProfile")).ReferralCode;
+            Assert.EndsWith(" 0", (string)AccessSteps.Get(referral, "AvailablePointsText"));
+
+            AppSession.Tap((ICommand)AccessSteps.Get(referral, "ShareReferalCommand"));
+            Assert.Contains("rcode=" + code, ((FileSave)DependencyService.Get<ISave>()).LastShared);
+
+            AccessSteps.Send("POST", "api/auth/Register", "{\"Email\":\"friend" + code + "@test.example\",\"Password\":\"Secret#1\",\"FullName\":\"A Friend\",\"ReferralCode\":\"" + code + "\"}", "");
+            AppSession.Tap((ICommand)AccessSteps.Get(referral, "PointHistoryCommand"));
+            var pager = AppSession.WaitFor<PointHistory>().FindByName<SfDataPager>("dataPager");
+            AppSession.RunUntil(() => pager.PagedSource?.Cast<PointHistoryItem>().Any() == true);
+            var line = pager.PagedSource.Cast<PointHistoryItem>().Single();
+            Assert.Equal(100m, line.UserPoints);
+            Assert.Equal("Referral", line.PointsLogType);
+
+            referral = AppSession.Open<ReferralProgram>("Referral Program").BindingContext;
+            AppSession.RunUntil(() => AccessSteps.Get(referral, "AvailablePointsText") != null);
+            Assert.EndsWith(" 100", (string)AccessSteps.Get(referral, "AvailablePointsText"));
+        }
+    }
+}
