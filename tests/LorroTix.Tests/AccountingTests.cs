@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Linq;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using Syncfusion.ListView.XForms;
+using Syncfusion.XForms.Buttons;
+using Syncfusion.XForms.ComboBox;
+using Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
+using Xunit;
+
+namespace LorroTix.Tests
+{
+    /// <summary>Jobs E 35-41: expenses, bank accounts, bank deposits, fund transfers, journal entries, chart of accounts, taxes.</summary>
+    public class AccountingTests
+    {
+        [Fact]
+        public void ExpenseApprovedAfterTheUserAllowsANegativeBalance()
+        {
+            AppSession.SignIn();
+            Books.Accounts(("Cash in hand", 111), ("Office rent", 5));
+            var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<ExpensePostView>();
+            var form = (ExpensePostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.AccountList?.Count == 1);
+            form.SelectedAccount = form.AccountList[0];
+
+            AppSession.Tap(form.ExpenseDetailCommand, null);
+            var line = (ExpenseDetailPostViewModel)AppSession.WaitFor<ExpenseDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.AccountList?.Count == 1);
+            line.SelectedAccount = line.AccountList[0];
+            line.ExpenseDetail.GrossAmount = 500m;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<ExpensePostView>();
+            AppSession.RunUntil(() => form.Expense.NetAmount == 500m);
+
+            // The cash account holds nothing: the server refuses (417) and the app asks.
+            Books.Toolbar(page, "Save And Approve");
+            AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
+            Assert.Contains("less than net amount", form.ConfirmationPopupContent);
+            Assert.Empty(list.Expense);
+
+            var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
+            popup.PopupView.Accept();
+            AppSession.WaitFor<ExpenseListView>();
+            AppSession.RunUntil(() => list.Expense.Count == 1);
+            Assert.Equal(500m, list.Expense[0].NetAmount);
+            Assert.Equal(LorroTix.Enumerations.ExpenseStatus.Approved, list.Expense[0].Status);
+        }
+
+        [Fact]
+        public void TaxAddEditAndDelete()
+        {
+            AppSession.SignIn();
+            Books.Accounts(("Sales tax payable", 303));
+            var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
+            AppSession.RunUntil(() => form.AccountInList?.Count == 1);
+            form.Tax.Name = "Sales Tax";
+            form.Tax.Abbreviation = "ST";
+            form.Tax.Rate = 17m;
+            AppSession.Tap(form.CheckBoxStateChange, new StateChangedEventArgs(true));
+            form.SelectedAccountIn = form.AccountInList[0];
+            AppSession.Tap(form.AccountInChangeCommand, new SelectionChangedEventArgs(form.SelectedAccountIn));
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<TaxesListView>();
+            AppSession.RunUntil(() => list.Taxes.Count == 1);
+            Assert.Equal(17m, list.Taxes[0].Rate);
+
+            AppSession.Tap(list.TaxesTappedCommand, new ItemTappedEventArgs(list.Taxes[0], ItemType.Record));
+            form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
+            AppSession.RunUntil(() => form.SelectedAccountIn != null);
+            form.Tax.Rate = 18m;
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<TaxesListView>();
+            AppSession.RunUntil(() => list.Taxes.Count == 1 && list.Taxes[0].Rate == 18m);
+
+            Books.SwipeDelete(list, list.Taxes[0]);
+            Books.WaitForToast("Tax has been deleted successfully.");
+            AppSession.RunUntil(() => list.Taxes.Count == 0);
+        }
+
+        [Fact]
+        public void BankDepositsListAndDelete()
+        {
+            AppSession.SignIn();
+            Books.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
+            var list = (BankDepositListViewModel)AppSession.Open<BankDepositListView>("Bank Deposits").BindingContext;
+            AppSession.RunUntil(() => list.BankDeposit.Count == 1);
+            Assert.Equal("City Bank 0042", list.BankDeposit[0].FullBankInfo);
+
+            Books.SwipeDelete(list, list.BankDeposit[0]);
+            Books.WaitForToast("Bank deposit has been deleted successfully.");
+            Assert.Empty(list.BankDeposit);
+        }
+
+        [Fact]
+        public void FundTransfersListAndDelete()
+        {
+            AppSession.SignIn();
+            Books.Post("FundsTransfer", new { Date = "2026-02-02", Amount = 300m, Status = "Approved" });
+            var list = (FundTransferListViewModel)AppSession.Open<FundTransferListView>("Fund Transfers").BindingContext;
+            AppSession.RunUntil(() => list.FundTransfer.Count == 1);
+            Assert.Equal(300m, list.FundTransfer[0].Amount);
+
+            Books.SwipeDelete(list, list.FundTransfer[0]);
+            Books.WaitForToast("Fund transfer has been deleted successfully.");
+            Assert.Empty(list.FundTransfer);
+        }
+
+        [Fact]
+        public void JournalEntriesListSearchAndDelete()
+        {
+            AppSession.SignIn();
+            Books.Post("JournalEntries", new { Date = "2026-02-03", Amount = 40m, Reference = "Rent accrual", Status = "Approved" });
+            Books.Post("JournalEntries", new { Date = "2026-02-04", Amount = 60m, Reference = "Depreciation", Status = "Approved" });
+            var list = (JournalEntryListViewModel)AppSession.Open<JournalEntryListView>("Journal Entries").BindingContext;
+            AppSession.RunUntil(() => list.JournalEntry.Count == 2);
+
+            list.filter = "Rent";
+            AppSession.RunUntil(() => list.JournalEntry.Count == 1);
+            Assert.Equal(40m, list.JournalEntry[0].Amount);
+
+            Books.SwipeDelete(list, list.JournalEntry[0]);
+            Books.WaitForToast("Journal entry has been deleted successfully.");
+            AppSession.RunUntil(() => list.JournalEntry.Count == 0);
+        }
+
+        [Fact]
+        public void ChartOfAccountsOpensTheWebApp()
+        {
+            AppSession.SignIn();
+            var page = AppSession.Open<ChartOfAccountListView>("Chart of Accounts");
+            var link = Within(page).OfType<Label>().Where(l => l.FormattedText != null).SelectMany(l => l.FormattedText.Spans)
+                .SelectMany(s => s.GestureRecognizers).OfType<TapGestureRecognizer>().Single();
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                AppSession.Tap(link.Command, link.CommandParameter);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("open https://app.ledgerportal.example", output.ToString());
+        }
+
+        static System.Collections.Generic.IEnumerable<Element> Within(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Within));
+    }
+}
