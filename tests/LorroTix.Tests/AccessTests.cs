@@ -37,9 +37,13 @@ namespace LorroTix.Tests
             return (LoginViewModel)AppSession.WaitFor<LoginView>().BindingContext;
         }
 
-        /// <summary>Waits until a toast with this text was shown.</summary>
-        public static void Toasted(string text) =>
-            AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: " + text));
+        /// <summary>Does what the user does, then waits until it brings a (new) toast with this text.</summary>
+        public static void Toasted(string text, System.Action act)
+        {
+            var before = Dialogs.Messages.Count(m => m == "Toast: " + text);
+            act();
+            AppSession.RunUntil(() => Dialogs.Messages.Count(m => m == "Toast: " + text) > before);
+        }
 
         /// <summary>Sends a request to the server as the app's signed-in user (or with the token given); returns the answer.</summary>
         public static string Send(string method, string path, string json, string token = null)
@@ -82,6 +86,15 @@ namespace LorroTix.Tests
         {
             var tap = Taps(page).First(t => t.Command != null);
             AppSession.Tap(tap.Command, tap.CommandParameter);
+        }
+
+        /// <summary>Taps the page's web link and returns the address the device was asked to open.</summary>
+        public static string Opened(Page page)
+        {
+            var before = PlatformServices.LastOpened;
+            TapLink(page);
+            Assert.NotSame(before, PlatformServices.LastOpened);
+            return PlatformServices.LastOpened.OriginalString;
         }
 
         static IEnumerable<TapGestureRecognizer> Taps(Element element)
@@ -132,8 +145,7 @@ namespace LorroTix.Tests
             var login = AccessSteps.Login();
             login.User.Email = account.Email;
             login.User.Password = "wrong";
-            AppSession.Tap(login.LoginCommand);
-            AccessSteps.Toasted("Invalid email or password.");
+            AccessSteps.Toasted("Invalid email or password.", () => AppSession.Tap(login.LoginCommand));
             Assert.IsType<LoginView>(AppSession.Shown);
             Assert.True(string.IsNullOrEmpty(AccessSteps.Settings.JWTTokenSetting));
         }
@@ -163,12 +175,10 @@ namespace LorroTix.Tests
             AppSession.Tap(login.NavigateToForgotPasswordCommand);
             var forgot = (ForgotPasswordViewModel)AppSession.WaitFor<ForgotPasswordView>().BindingContext;
             forgot.User.Email = "nobody@test.example";
-            AppSession.Tap(forgot.ForgotPasswordCommand);
-            AccessSteps.Toasted("No account for that e-mail");
+            AccessSteps.Toasted("No account for that e-mail", () => AppSession.Tap(forgot.ForgotPasswordCommand));
             Assert.IsType<ForgotPasswordView>(AppSession.Shown);
             forgot.User.Email = account.Email;
-            AppSession.Tap(forgot.ForgotPasswordCommand);
-            AccessSteps.Toasted("Email has been sent to reset your password.");
+            AccessSteps.Toasted("Email has been sent to reset your password.", () => AppSession.Tap(forgot.ForgotPasswordCommand));
             AppSession.WaitFor<LoginView>();
         }
 
@@ -238,9 +248,8 @@ namespace LorroTix.Tests
             var form = AppSession.WaitFor<CompanyFormView>().BindingContext;
             var company = (Company)AccessSteps.Get(form, "Company");
             AppSession.RunUntil(() => company.TimezoneId > 0);
-            AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand"));
             // The server refuses a company without a name; the form shows its reason and stays.
-            AccessSteps.Toasted("Bad Request");
+            AccessSteps.Toasted("Bad Request", () => AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand")));
             Assert.IsType<CompanyFormView>(AppSession.Shown);
             company.Name = "Fresh Foods";
             AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand"));
@@ -278,8 +287,7 @@ namespace LorroTix.Tests
         public void AppUpdateOpensTheStore()
         {
             AppSession.SignIn();
-            AccessSteps.TapLink(AccessSteps.Show<AppUpdateViewModel, AppUpdateView>());
-            Assert.Equal("market://details?id=com.example.invoicing", PlatformServices.LastOpened.OriginalString);
+            Assert.Equal("market://details?id=com.example.invoicing", AccessSteps.Opened(AccessSteps.Show<AppUpdateViewModel, AppUpdateView>()));
         }
 
         [Fact]
@@ -290,8 +298,7 @@ namespace LorroTix.Tests
             AppSession.Tap(list.AddCommand);
             var notice = AppSession.WaitFor<AccessMessageView>();
             AppSession.RunUntil(() => ((AccessMessageViewModel)notice.BindingContext).PageTitle == "Employees");
-            AccessSteps.TapLink(notice);
-            Assert.Equal("https://app.ledger-web.example", PlatformServices.LastOpened.OriginalString);
+            Assert.Equal("https://app.ledger-web.example", AccessSteps.Opened(notice));
         }
 
         [Fact]
@@ -302,8 +309,7 @@ namespace LorroTix.Tests
             AccessSteps.Send("POST", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + AccessSteps.Settings.BranchIdSetting + "/vendors",
                 "{\"Name\":\"Fresh Supplies\",\"IsActive\":true}");
             var vendors = sync.SyncModification.Single(row => row.PageValue == Enumerations.Pages.Vendors);
-            AppSession.Tap(sync.SyncCommand, vendors);
-            AccessSteps.Toasted("Synchronization Completed");
+            AccessSteps.Toasted("Synchronization Completed", () => AppSession.Tap(sync.SyncCommand, vendors));
             var db = DependencyService.Get<ISQLConnection>().GetConnection();
             Assert.Contains(db.Table<SQLLIteDB.Entity.Vendor>().ToList(), v => v.Name == "Fresh Supplies");
             Assert.NotEqual("Last Sync Date: ", sync.SyncModification.Single(row => row.PageValue == Enumerations.Pages.Vendors).LastModifiedDate);

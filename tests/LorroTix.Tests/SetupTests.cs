@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using System.Windows.Input;
-using LorroTix.Platform;
 using LorroTix.Utilities;
 using LorroTix.ViewModels;
 using LorroTix.Views;
@@ -31,8 +30,7 @@ namespace LorroTix.Tests
             var beta = shown[0];
             Assert.Equal("Beta South", AccessSteps.Get(beta, "Name"));
             AppSession.Tap((ICommand)AccessSteps.Get(list, "SwipeCommand"), new SwipingEventArgs(beta, 0, -100));
-            AppSession.Tap((ICommand)AccessSteps.Get(list, "DeleteCommand"), null);
-            AccessSteps.Toasted(deleted);
+            AccessSteps.Toasted(deleted, () => AppSession.Tap((ICommand)AccessSteps.Get(list, "DeleteCommand"), null));
             AppSession.RunUntil(() => shown.Count == 0);
             var left = AccessSteps.Send("GET", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + resource, null);
             Assert.Contains("Alpha North", left);
@@ -89,16 +87,14 @@ namespace LorroTix.Tests
             AppSession.Tap(menu.MenuItemTappedCommand, new Xamarin.Forms.ItemTappedEventArgs(setup, setup.Single(entry => entry.MenuText == "Projects"), 0));
             var page = AppSession.WaitFor<MasterGroupListView>();
             Assert.Equal("Projects", ((MasterGroupListViewModel)page.BindingContext).PageTitle);
-            AccessSteps.TapLink(page);
-            Assert.Equal("https://app.ledger.example", PlatformServices.LastOpened.OriginalString);
+            Assert.Equal("https://app.ledger.example", AccessSteps.Opened(page));
         }
 
         [Fact]
         public void RegionsSendTheUserToTheWebApp()
         {
             AppSession.SignIn();
-            AccessSteps.TapLink(AppSession.Open<Views.Regions.RegionListView>("Regions"));
-            Assert.Equal("https://app.ledger.example", PlatformServices.LastOpened.OriginalString);
+            Assert.Equal("https://app.ledger.example", AccessSteps.Opened(AppSession.Open<Views.Regions.RegionListView>("Regions")));
         }
     }
 }
