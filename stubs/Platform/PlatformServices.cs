@@ -26,12 +26,19 @@ namespace LorroTix.Platform
 
         /// <summary>
         /// Sets up Xamarin.Forms on the calling thread, which becomes the main thread; a later call
-        /// moves the main thread to its caller.
+        /// moves the main thread to its caller and starts afresh.
         /// </summary>
         public static void Init(string runtimePlatform = Device.Android)
         {
             mainThread = Thread.CurrentThread;
-            SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
+            // A later start is a new app: what the earlier one left queued, and its continuations
+            // still to come, are dropped.
+            context?.Close();
+            context = new MainThreadContext();
+            while (queue.TryTake(out _))
+            {
+            }
+            SynchronizationContext.SetSynchronizationContext(context);
             if (initialized)
             {
                 return;
@@ -133,9 +140,21 @@ namespace LorroTix.Platform
             }), null, interval, interval);
         }
 
+        static MainThreadContext context;
+
         class MainThreadContext : SynchronizationContext
         {
-            public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
+            volatile bool closed;
+
+            public void Close() => closed = true;
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                if (!closed)
+                {
+                    queue.Add(() => d(state));
+                }
+            }
 
             public override SynchronizationContext CreateCopy() => this;
         }

@@ -35,6 +35,11 @@ namespace LorroTix.Tests
         {
             var folder = Path.Combine(Path.GetTempPath(), "lorrotix-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
+            // The earlier test's pages and view models go, and with them their MessagingCenter
+            // subscriptions, which it holds weakly.
+            Application.Current = null;
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             return AppStart.Start(Server, folder);
         }
 

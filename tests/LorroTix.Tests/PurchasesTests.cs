@@ -55,7 +55,7 @@ namespace LorroTix.Tests
         public static void CashAccount()
         {
             var settings = new SettingsService();
-            Web("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 3, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
+            Web("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 10, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
         }
 
         /// <summary>A purchase order of the synced product entered and approved from the menu; returns the order list.</summary>

@@ -53,7 +53,7 @@ namespace LorroTix.Tests
             var ids = accounts.Select(a => (int)Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + settings.ActiveCompanySetting + "&branchId=" + settings.BranchIdSetting,
                 new
                 {
-                    a.Name, Code = a.Name.Substring(0, 3).ToUpperInvariant(), AccountGroup = 3, IsActive = true, CurrencyId = settings.CurrencyIdSetting,
+                    a.Name, Code = a.Name.Substring(0, 3).ToUpperInvariant(), AccountGroup = 10, IsActive = true, CurrencyId = settings.CurrencyIdSetting,
                     AccountTypeId = a.Kind > 100 ? a.Kind : a.Kind * 100 + 1, AccountClass = a.Kind > 100 ? 1 : a.Kind, BranchIds = new[] { settings.BranchIdSetting }
                 })["Id"]).ToArray();
             var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
