@@ -326,13 +326,17 @@ public static partial class Crud
         return Http.Json(Shown(c, target.Name, draft), 201);
     }
 
-    // A row as answered: documents carry their attachments; computed additions come from Extra.
+    // A row as answered: documents carry their attachments, a sale invoice the delivery it was made from;
+    // computed additions come from Extra.
     static JsonObject Shown(Ctx c, string res, JsonObject row)
     {
         var r = Json.Clone(row);
         if (Fam(res).Doc)
             Json.Set(r, "Attachments", Http.Array(c.T("attachments").Rows.Where(a =>
                 string.Equals(Json.Str(a, "Source"), Single(Fam(res).Name), StringComparison.OrdinalIgnoreCase) && Json.Int(a, "SourceId") == Json.Int(row, "Id"))));
+        if (Fam(res).Name == "SaleInvoices")
+            Json.Set(r, "SaleDeliveries", Http.Array(c.T("SaleDeliveries").Rows.Where(d => Json.Int(d, "Id") == Json.Int(row, "SaleDeliveryId"))
+                .Select(d => { var x = Json.Clone(d); Json.Set(x, "SaleInvoiceId", Json.Int(row, "Id")); return x; })));
         return r;
     }
 
