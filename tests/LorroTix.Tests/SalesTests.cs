@@ -211,5 +211,32 @@ namespace LorroTix.Tests
             Assert.Equal("Acme Traders", order.SelectedCustomer?.Name);
             Assert.Equal(4m, order.SaleOrder.SaleOrderDetails[0].Quantity);
         }
+    
+        [Fact]
+        public void SaleOrderIsApprovedAndInvoiced()
+        {
+            Sales.SignInWithCustomerAndProduct();
+            var list = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleOrderFormView>();
+            var form = (SaleOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+            Sales.AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
+            AppSession.RunUntil(() => form.SaleOrder.NetAmount == 80m);
+            Sales.Menu(page, "Save And Approve");
+            AppSession.WaitFor<SaleOrderListView>();
+            AppSession.RunUntil(() => list.SaleOrder.Count == 1 && list.SaleOrder[0].Status == SaleOrderStatus.Approved && list.SaleOrder[0].NetAmount == 80m);
+
+            AppSession.Tap(list.SaleOrderTappedCommand, new ItemTappedEventArgs(list.SaleOrder[0], ItemType.Record));
+            page = AppSession.WaitFor<SaleOrderFormView>();
+            form = (SaleOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Approved && !form.IsBusy);
+            Sales.Menu(page, "Create Sale Invoice");
+            var invoice = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
+            AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && invoice.SelectedCustomer != null);
+            Assert.Equal("Acme Traders", invoice.SelectedCustomer?.Name);
+            Assert.Equal(2m, invoice.SaleInvoice.SaleInvoiceDetails[0].Quantity);
+        }
     }
 }
