@@ -12,6 +12,7 @@ using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using LorroTix.Models;
+using LorroTix.Services.Interface;
 using Acr.UserDialogs;
 using LorroTix.ViewModels;
 using LorroTix.Views;
@@ -51,9 +52,23 @@ namespace LorroTix.Tests
             var customer = Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
             var product = Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
             var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
-            var done = Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed");
-            AppSession.Tap(sync.SyncProcess);
-            AppSession.RunUntil(() => Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed") > done);
+            // The sign-in's own pull may still be under way: sync again until both are in the local tables.
+            var customers = LorroTix.Bootstrap.AppContainer.Resolve<ICustomerService>();
+            var products = LorroTix.Bootstrap.AppContainer.Resolve<IProductService>();
+            for (var tries = 0; ; tries++)
+            {
+                var local = customers.GetAllCustomers(null);
+                var pens = products.GetProductForSale("Pen");
+                AppSession.RunUntil(() => local.IsCompleted && pens.IsCompleted);
+                if (local.Result.ModelList.Count == 1 && pens.Result.ModelList.Count == 1)
+                {
+                    break;
+                }
+                Assert.True(tries < 5, "the customer and the product did not come down");
+                var done = Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization"));
+                AppSession.Tap(sync.SyncProcess);
+                AppSession.RunUntil(() => !sync.IsBusy && Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization")) > done);
+            }
             return ((int)customer["Id"], (int)product["Id"]);
         }
 
