@@ -12,6 +12,7 @@ using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using LorroTix.Models;
+using LorroTix.Services.Interface;
 using Acr.UserDialogs;
 using LorroTix.ViewModels;
 using LorroTix.Views;
@@ -51,9 +52,23 @@ namespace LorroTix.Tests
             var customer = Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
             var product = Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
             var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
-            var done = Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed");
-            AppSession.Tap(sync.SyncProcess);
-            AppSession.RunUntil(() => Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed") > done);
+            // The sign-in's own pull may still be under way: sync again until both are in the local tables.
+            var customers = LorroTix.Bootstrap.AppContainer.Resolve<ICustomerService>();
+            var products = LorroTix.Bootstrap.AppContainer.Resolve<IProductService>();
+            for (var tries = 0; ; tries++)
+            {
+                var local = customers.GetAllCustomers(null);
+                var pens = products.GetProductForSale("Pen");
+                AppSession.RunUntil(() => local.IsCompleted && pens.IsCompleted);
+                if (local.Result.ModelList.Count == 1 && pens.Result.ModelList.Count == 1)
+                {
+                    break;
+                }
+                Assert.True(tries < 5, "the customer and the product did not come down");
+                var done = Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization"));
+                AppSession.Tap(sync.SyncProcess);
+                AppSession.RunUntil(() => !sync.IsBusy && Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization")) > done);
+            }
             return ((int)customer["Id"], (int)product["Id"]);
         }
 
@@ -210,6 +225,33 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => order.SaleOrder?.SaleOrderDetails?.Count == 1);
             Assert.Equal("Acme Traders", order.SelectedCustomer?.Name);
             Assert.Equal(4m, order.SaleOrder.SaleOrderDetails[0].Quantity);
+        }
+    
+        [Fact]
+        public void SaleOrderIsApprovedAndInvoiced()
+        {
+            Sales.SignInWithCustomerAndProduct();
+            var list = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleOrderFormView>();
+            var form = (SaleOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+            Sales.AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
+            AppSession.RunUntil(() => form.SaleOrder.NetAmount == 80m);
+            Sales.Menu(page, "Save And Approve");
+            AppSession.WaitFor<SaleOrderListView>();
+            AppSession.RunUntil(() => list.SaleOrder.Count == 1 && list.SaleOrder[0].Status == SaleOrderStatus.Approved && list.SaleOrder[0].NetAmount == 80m);
+
+            AppSession.Tap(list.SaleOrderTappedCommand, new ItemTappedEventArgs(list.SaleOrder[0], ItemType.Record));
+            page = AppSession.WaitFor<SaleOrderFormView>();
+            form = (SaleOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Approved && !form.IsBusy);
+            Sales.Menu(page, "Create Sale Invoice");
+            var invoice = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
+            AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && invoice.SelectedCustomer != null);
+            Assert.Equal("Acme Traders", invoice.SelectedCustomer?.Name);
+            Assert.Equal(2m, invoice.SaleInvoice.SaleInvoiceDetails[0].Quantity);
         }
     }
 }
