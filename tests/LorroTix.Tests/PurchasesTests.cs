@@ -46,6 +46,9 @@ namespace LorroTix.Tests
             Web("vendors", new { Name = "Paper Mill", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
             Web("Products", new { Name = "Pen", Code = "P-1", IsActive = true, IsForSale = true, IsForPurchase = true, SalePrice = 50, PurchasePrice = 30, Symbol = "pcs", ProductType = 1 });
             var sync = (SyncViewModel)AppSession.Open<SyncView>("Sync").BindingContext;
+            // A sync still running (the one sign-in starts, or an earlier app's) drops this one unseen: wait for it.
+            var running = typeof(LorroTix.SQLLIteDB.SQLLiteHelper).GetField("instanceLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            AppSession.RunUntil(() => !(bool)running.GetValue(null));
             var shown = Dialogs.Messages.Count;
             AppSession.Tap(sync.SyncProcess);
             Toasted(shown, "Synchronization Completed");
