@@ -281,6 +281,16 @@ public static partial class Crud
         Json.Set(row, "CreatedOn", old == null ? DateTime.Now : Json.Get(old, "CreatedOn")?.DeepClone());
         if (old == null) c.S.Add(t, row);
         else c.S.Replace(t, id.Value, row);
+        // An account saved with its bank details (the bank account form) is listed by them in BankAccounts.
+        if (res.Equals("accounts", StringComparison.OrdinalIgnoreCase) && Json.Get(row, "BankAccount") is JsonObject bank)
+        {
+            var banks = c.T("BankAccounts");
+            var copy = Json.Clone(bank);
+            Json.Set(copy, "AccountId", Json.Int(row, "Id"));
+            if (c.S.Replace(banks, Json.Int(bank, "Id") ?? 0, copy) == null) c.S.Add(banks, copy);
+            Json.Set(bank, "Id", Json.Int(copy, "Id"));
+            Json.Set(bank, "AccountId", Json.Int(row, "Id"));
+        }
         return Http.Json(Shown(c, res, row), old == null ? 201 : 200);
     }
 
