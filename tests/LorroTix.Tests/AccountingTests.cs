@@ -19,8 +19,10 @@ namespace LorroTix.Tests
         [Fact]
         public void ExpenseApprovedAfterTheUserAllowsANegativeBalance()
         {
-            AppSession.SignIn();
-            Books.Accounts(("Cash in hand", 111), ("Office rent", 5));
+            Books.SignIn();
+            Books.Account("Cash in hand", 111, 1);
+            Books.Account("Office rent", 501, 5);
+            Books.Sync();
             var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<ExpensePostView>();
@@ -52,10 +54,43 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void BankAccountAddEditAndDelete()
+        {
+            Books.SignIn();
+            Books.Account("Bank", 112, 1, 1);
+            Books.Sync();
+            var list = (BankAccountListViewModel)AppSession.Open<BankAccountListView>("Bank Accounts").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (BankAccountFormViewModel)AppSession.WaitFor<BankAccountFormView>().BindingContext;
+            AppSession.RunUntil(() => form.SelectedAccount != null && form.SelectedCurrency != null);
+            form.Account.Name = "City Bank current";
+            form.BankAccount.AccountNumber = "0042-7";
+            form.BankAccount.AccountTitle = "Test Company";
+            form.BankAccount.BankName = "City Bank";
+            form.BankAccount.BranchName = "Mall Road";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<BankAccountListView>();
+            AppSession.RunUntil(() => list.BankAccount.Count == 1);
+            Assert.Equal("0042-7", list.BankAccount[0].AccountNumber);
+
+            AppSession.Tap(list.BankAccountTappedCommand, new ItemTappedEventArgs(list.BankAccount[0], ItemType.Record));
+            form = (BankAccountFormViewModel)AppSession.WaitFor<BankAccountFormView>().BindingContext;
+            AppSession.RunUntil(() => form.BankAccount?.BankName == "City Bank");
+            form.BankAccount.BranchName = "Gulberg";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<BankAccountListView>();
+            AppSession.RunUntil(() => list.BankAccount.Count == 1 && list.BankAccount[0].BranchName == "Gulberg");
+
+            Books.SwipeDelete(list, list.BankAccount[0], "Bank account has been deleted successfully.");
+            AppSession.RunUntil(() => list.BankAccount.Count == 0);
+        }
+
+        [Fact]
         public void TaxAddEditAndDelete()
         {
-            AppSession.SignIn();
-            Books.Accounts(("Sales tax payable", 303));
+            Books.SignIn();
+            Books.Account("Sales tax payable", 303, 2);
+            Books.Sync();
             var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
             AppSession.Tap(list.AddCommand);
             var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
@@ -79,43 +114,40 @@ namespace LorroTix.Tests
             AppSession.WaitFor<TaxesListView>();
             AppSession.RunUntil(() => list.Taxes.Count == 1 && list.Taxes[0].Rate == 18m);
 
-            Books.SwipeDelete(list, list.Taxes[0]);
-            Books.WaitForToast("Tax has been deleted successfully.");
+            Books.SwipeDelete(list, list.Taxes[0], "Tax has been deleted successfully.");
             AppSession.RunUntil(() => list.Taxes.Count == 0);
         }
 
         [Fact]
         public void BankDepositsListAndDelete()
         {
-            AppSession.SignIn();
+            Books.SignIn();
             Books.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
             var list = (BankDepositListViewModel)AppSession.Open<BankDepositListView>("Bank Deposits").BindingContext;
             AppSession.RunUntil(() => list.BankDeposit.Count == 1);
             Assert.Equal("City Bank 0042", list.BankDeposit[0].FullBankInfo);
 
-            Books.SwipeDelete(list, list.BankDeposit[0]);
-            Books.WaitForToast("Bank deposit has been deleted successfully.");
+            Books.SwipeDelete(list, list.BankDeposit[0], "Bank deposit has been deleted successfully.");
             Assert.Empty(list.BankDeposit);
         }
 
         [Fact]
         public void FundTransfersListAndDelete()
         {
-            AppSession.SignIn();
+            Books.SignIn();
             Books.Post("FundsTransfer", new { Date = "2026-02-02", Amount = 300m, Status = "Approved" });
             var list = (FundTransferListViewModel)AppSession.Open<FundTransferListView>("Fund Transfers").BindingContext;
             AppSession.RunUntil(() => list.FundTransfer.Count == 1);
             Assert.Equal(300m, list.FundTransfer[0].Amount);
 
-            Books.SwipeDelete(list, list.FundTransfer[0]);
-            Books.WaitForToast("Fund transfer has been deleted successfully.");
+            Books.SwipeDelete(list, list.FundTransfer[0], "Fund transfer has been deleted successfully.");
             Assert.Empty(list.FundTransfer);
         }
 
         [Fact]
         public void JournalEntriesListSearchAndDelete()
         {
-            AppSession.SignIn();
+            Books.SignIn();
             Books.Post("JournalEntries", new { Date = "2026-02-03", Amount = 40m, Reference = "Rent accrual", Status = "Approved" });
             Books.Post("JournalEntries", new { Date = "2026-02-04", Amount = 60m, Reference = "Depreciation", Status = "Approved" });
             var list = (JournalEntryListViewModel)AppSession.Open<JournalEntryListView>("Journal Entries").BindingContext;
@@ -125,15 +157,14 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.JournalEntry.Count == 1);
             Assert.Equal(40m, list.JournalEntry[0].Amount);
 
-            Books.SwipeDelete(list, list.JournalEntry[0]);
-            Books.WaitForToast("Journal entry has been deleted successfully.");
+            Books.SwipeDelete(list, list.JournalEntry[0], "Journal entry has been deleted successfully.");
             AppSession.RunUntil(() => list.JournalEntry.Count == 0);
         }
 
         [Fact]
         public void ChartOfAccountsOpensTheWebApp()
         {
-            AppSession.SignIn();
+            Books.SignIn();
             var page = AppSession.Open<ChartOfAccountListView>("Chart of Accounts");
             var link = Within(page).OfType<Label>().Where(l => l.FormattedText != null).SelectMany(l => l.FormattedText.Spans)
                 .SelectMany(s => s.GestureRecognizers).OfType<TapGestureRecognizer>().Single();

@@ -38,28 +38,41 @@ namespace LorroTix.Tests
             return text.StartsWith("{") ? JObject.Parse(text) : null;
         }
 
-        public static void WaitForToast(string text) => AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: " + text));
+        /// <summary>Runs the app until it shows this toast after the first `from` messages (they stay from earlier tests).</summary>
+        public static void WaitForToast(int from, string text) => AppSession.RunUntil(() => Dialogs.Messages.Skip(from).Contains("Toast: " + text));
+
+        /// <summary>Signs in and waits for the sync the app starts after it.</summary>
+        public static void SignIn()
+        {
+            var from = Dialogs.Messages.Count;
+            AppSession.SignIn();
+            WaitForToast(from, "Synchronization completed");
+        }
 
         public static JObject Post(string route, object body, bool company = false) => Send(HttpMethod.Post, route, body, company);
 
         /// <summary>
-        /// Ledger accounts of the company on the server, as the web app makes them (transactional,
-        /// in the company's currency, linked to the branch), then pulled into the app by the Sync page.
-        /// kind: 111 cash, 112 bank, else the account class (5 expenses).
+        /// A ledger account of the company on the server, as the web app makes it (in the company's
+        /// currency, linked to the branch); group 3 is transactional.
         /// </summary>
-        public static int[] Accounts(params (string Name, int Kind)[] accounts)
+        public static int Account(string name, int type, int accountClass, int group = 3)
         {
             var settings = new SettingsService();
-            var ids = accounts.Select(a => (int)Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + settings.ActiveCompanySetting + "&branchId=" + settings.BranchIdSetting,
+            return (int)Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + settings.ActiveCompanySetting + "&branchId=" + settings.BranchIdSetting,
                 new
                 {
-                    a.Name, Code = a.Name.Substring(0, 3).ToUpperInvariant(), AccountGroup = 3, IsActive = true, CurrencyId = settings.CurrencyIdSetting,
-                    AccountTypeId = a.Kind > 100 ? a.Kind : a.Kind * 100 + 1, AccountClass = a.Kind > 100 ? 1 : a.Kind, BranchIds = new[] { settings.BranchIdSetting }
-                })["Id"]).ToArray();
+                    Name = name, Code = name.Substring(0, 3).ToUpperInvariant(), AccountTypeId = type, AccountClass = accountClass, AccountGroup = group,
+                    IsActive = true, CurrencyId = settings.CurrencyIdSetting, BranchIds = new[] { settings.BranchIdSetting }
+                })["Id"];
+        }
+
+        /// <summary>Pulls what the server has into the app, as the Sync page's "Sync all" does.</summary>
+        public static void Sync()
+        {
             var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
+            var from = Dialogs.Messages.Count;
             AppSession.Tap(sync.SyncProcess);
-            WaitForToast("Synchronization Completed");
-            return ids;
+            WaitForToast(from, "Synchronization Completed");
         }
 
         /// <summary>Taps the page's toolbar item with this text, with its parameter.</summary>
@@ -69,11 +82,13 @@ namespace LorroTix.Tests
             AppSession.Tap(item.Command, item.CommandParameter);
         }
 
-        /// <summary>Swipes the row open and taps its delete button; the user confirms.</summary>
-        public static void SwipeDelete(dynamic viewModel, object row)
+        /// <summary>Swipes the row open, taps its delete button and waits for the toast.</summary>
+        public static void SwipeDelete(dynamic viewModel, object row, string toast)
         {
+            var from = Dialogs.Messages.Count;
             AppSession.Tap(viewModel.SwipeCommand, new SwipingEventArgs(row, 0, -100));
             AppSession.Tap(viewModel.DeleteCommand, null);
+            WaitForToast(from, toast);
         }
     }
 
@@ -83,15 +98,14 @@ namespace LorroTix.Tests
         [Fact]
         public void VendorSettlementsListAndDelete()
         {
-            AppSession.SignIn();
+            Books.SignIn();
             Books.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
             var list = (VendorSettlementListViewModel)AppSession.Open<VendorSettlementListView>("Vendor Settlements").BindingContext;
             AppSession.RunUntil(() => list.VendorSettlement.Count == 1);
             Assert.Equal(250m, list.VendorSettlement[0].TotalAmount);
             Assert.StartsWith("VS-", list.VendorSettlement[0].Number);
 
-            Books.SwipeDelete(list, list.VendorSettlement[0]);
-            Books.WaitForToast("Vendor settlement has been deleted successfully.");
+            Books.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
             Assert.Empty(list.VendorSettlement);
 
             AppSession.Tap(list.AddCommand);
@@ -101,14 +115,13 @@ namespace LorroTix.Tests
         [Fact]
         public void DebitNotesListAndDelete()
         {
-            AppSession.SignIn();
+            Books.SignIn();
             Books.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
             var list = (DebitNoteListViewModel)AppSession.Open<DebitNoteListView>("Debit Notes").BindingContext;
             AppSession.RunUntil(() => list.DebitNote.Count == 1);
             Assert.Equal(75m, list.DebitNote[0].Amount);
 
-            Books.SwipeDelete(list, list.DebitNote[0]);
-            Books.WaitForToast("Debit note has been deleted successfully.");
+            Books.SwipeDelete(list, list.DebitNote[0], "Debit note has been deleted successfully.");
             Assert.Empty(list.DebitNote);
         }
     }
