@@ -66,6 +66,10 @@ namespace LorroTix.Tests
                 })["Id"];
         }
 
+        /// <summary>A vendor on the server, as the vendor page or the web app makes it.</summary>
+        public static int Vendor(string name) =>
+            (int)Post("vendors", new { Name = name, CurrencyId = new SettingsService().CurrencyIdSetting, IsActive = true })["Id"];
+
         /// <summary>Pulls what the server has into the app, as the Sync page's "Sync all" does.</summary>
         public static void Sync()
         {
@@ -95,6 +99,37 @@ namespace LorroTix.Tests
     /// <summary>Jobs D 30-34: purchase returns, vendor payments, vendor refunds, vendor settlements, debit notes.</summary>
     public class VendorPaymentsTests
     {
+        [Fact]
+        public void VendorPaymentPaidInCashIsApproved()
+        {
+            Books.SignIn();
+            Books.Account("Cash in hand", 111, 1);
+            Books.Vendor("Paper Mills");
+            Books.Sync();
+            var list = (VendorPaymentListViewModel)AppSession.Open<VendorPaymentListView>("Pay Money").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<VendorPaymentFormView>();
+            var form = (VendorPaymentFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.VendorPaymentDetailCommand, null);
+            var line = (VendorPaymentDetailFormViewModel)AppSession.WaitFor<VendorPaymentDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.PaymentModeList != null);
+            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
+            AppSession.RunUntil(() => line.SelectedAccount != null);
+            line.VendorPaymentDetail.Amount = 150m;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<VendorPaymentFormView>();
+            AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
+
+            Books.Toolbar(page, "Save And Approve");
+            AppSession.WaitFor<VendorPaymentListView>();
+            AppSession.RunUntil(() => list.VendorPayment.Count == 1);
+            Assert.Equal(150m, list.VendorPayment[0].TotalAmount);
+            Assert.Equal(LorroTix.Enumerations.VendorPaymentStatus.Approved, list.VendorPayment[0].Status);
+        }
+
         [Fact]
         public void VendorSettlementsListAndDelete()
         {
