@@ -131,6 +131,37 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void VendorRefundReceivedInCashIsApproved()
+        {
+            Books.SignIn();
+            Books.Account("Cash in hand", 111, 1);
+            Books.Vendor("Paper Mills");
+            Books.Sync();
+            var list = (VendorRefundListViewModel)AppSession.Open<VendorRefundListView>("Vendor Refunds").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<VendorRefundFormView>();
+            var form = (VendorRefundFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.VendorRefundDetailCommand, null);
+            var line = (VendorRefundDetailFormViewModel)AppSession.WaitFor<VendorRefundDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.PaymentModeList != null);
+            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
+            AppSession.RunUntil(() => line.SelectedAccount != null);
+            line.VendorRefundDetail.Amount = 80m;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<VendorRefundFormView>();
+            AppSession.RunUntil(() => form.VendorRefund.TotalAmount == 80m);
+
+            Books.Toolbar(page, "Save And Approve");
+            AppSession.WaitFor<VendorRefundListView>();
+            AppSession.RunUntil(() => list.VendorRefund.Count == 1);
+            Assert.Equal(80m, list.VendorRefund[0].TotalAmount);
+            Assert.Equal(LorroTix.Enumerations.VendorRefundStatus.Approved, list.VendorRefund[0].Status);
+        }
+
+        [Fact]
         public void VendorSettlementsListAndDelete()
         {
             Books.SignIn();
