@@ -100,6 +100,45 @@ namespace LorroTix.Tests
     public class VendorPaymentsTests
     {
         [Fact]
+        public void PurchaseReturnApprovedAfterTheUserAllowsNegativeStock()
+        {
+            Books.SignIn();
+            Books.Vendor("Paper Mills");
+            Books.Post("Warehouses", new { Name = "Main store", IsDefault = true, IsActive = true });
+            Books.Post("Products", new { Name = "A4 paper", Code = "A4", IsForPurchase = true, IsForSale = true, IsActive = true, TrackInventory = true, PurchasePrice = 20m, SalePrice = 30m });
+            Books.Sync();
+            var list = (PurchaseReturnListViewModel)AppSession.Open<PurchaseReturnListView>("Purchase Returns").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<PurchaseReturnFormView>();
+            var form = (PurchaseReturnFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.PurchaseReturnDetailCommand, null);
+            var line = (PurchaseReturnDetailFormViewModel)AppSession.WaitFor<PurchaseReturnDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
+            line.SelectedProduct = line.ProductList[0];
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.PurchaseReturnDetail.Quantity = 3m;
+            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<PurchaseReturnFormView>();
+            AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
+
+            // Nothing of the product is in stock: the server refuses and the app asks.
+            Books.Toolbar(page, "Save And Approve");
+            AppSession.RunUntil(() => form.ShowConfirmationPopupGrid);
+            Assert.Equal("0", form.OutOfStockItems.Single().Message);
+
+            var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
+            popup.PopupView.Accept();
+            AppSession.WaitFor<PurchaseReturnListView>();
+            AppSession.RunUntil(() => list.PurchaseReturn.Count == 1);
+            Assert.Equal(60m, list.PurchaseReturn[0].NetAmount);
+            Assert.Equal(LorroTix.Enumerations.PurchaseReturnStatus.Approved, list.PurchaseReturn[0].Status);
+        }
+
+        [Fact]
         public void VendorPaymentPaidInCashIsApproved()
         {
             Books.SignIn();
