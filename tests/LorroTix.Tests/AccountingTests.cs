@@ -54,6 +54,59 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void ExpenseWithoutLinesOrDeclinedBalanceIsNotSaved()
+        {
+            Books.SignIn();
+            Books.Account("Cash in hand", 111, 1);
+            Books.Account("Office rent", 501, 5);
+            Books.Sync();
+            var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<ExpensePostView>();
+            var form = (ExpensePostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.AccountList?.Count == 1);
+            form.SelectedAccount = form.AccountList[0];
+
+            // No lines: the save stops in the app and marks the lines button.
+            Books.Toolbar(page, "Save And Approve");
+            Assert.Equal("Red", form.ExpenseDetailButtonBorderColor);
+
+            AppSession.Tap(form.ExpenseDetailCommand, null);
+            var line = (ExpenseDetailPostViewModel)AppSession.WaitFor<ExpenseDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.AccountList?.Count == 1);
+            line.SelectedAccount = line.AccountList[0];
+            line.ExpenseDetail.GrossAmount = 90m;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<ExpensePostView>();
+            AppSession.RunUntil(() => form.Expense.NetAmount == 90m);
+
+            // The balance refusal declined: nothing is resent, the form stays open.
+            Books.Toolbar(page, "Save And Approve");
+            AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
+            ((Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter).PopupView.Decline();
+            Assert.Same(page, AppSession.Shown);
+            Assert.Empty(Books.Send(System.Net.Http.HttpMethod.Get, "Expenses?page=1&size=10")["ModelList"]);
+        }
+
+        [Fact]
+        public void TaxWithoutAnAccountIsNotSaved()
+        {
+            Books.SignIn();
+            var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
+            AppSession.RunUntil(() => form.AccountInList != null);
+            form.Tax.Name = "Sales Tax";
+            form.Tax.Abbreviation = "ST";
+            form.Tax.Rate = 17m;
+            var from = Books.Dialogs.Messages.Count;
+            AppSession.Tap(form.SaveCommand);
+            Books.WaitForToast(from, "Please select at least 1 account.");
+            Assert.IsType<TaxesFormView>(AppSession.Shown);
+            Assert.Empty(Books.Send(System.Net.Http.HttpMethod.Get, "taxes?page=1&size=10", company: true)["ModelList"]);
+        }
+
+        [Fact]
         public void BankAccountAddEditAndDelete()
         {
             Books.SignIn();
