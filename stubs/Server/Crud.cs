@@ -63,6 +63,7 @@ public static partial class Crud
     {
         ("GET", "Contacts", c => ListOrPage(c, Contacts(c))),
         ("GET", "Contacts/Default", c => ListOrPage(c, Contacts(c))),
+        ("GET", "{res}/Default", c => ListOrPage(c, Rows(c, c["res"]))),
         ("GET", "entities/{res}", c => ListOrPage(c, Rows(c, c["res"]))),
         ("GET", "{res}/GetActive", c => ListOrPage(c, Rows(c, c["res"]).Where(Active))),
         ("GET", "taxes/In", c => ListOrPage(c, Rows(c, "taxes").Where(r => Json.Bool(r, "In")))),
@@ -299,6 +300,12 @@ public static partial class Crud
         var action = c["action"];
         if (!action.StartsWith("MarkAs", StringComparison.OrdinalIgnoreCase)) return null;
         if (Find(c, c["res"], c.Id()) is not { } row) return Http.Error(404, "Not found");
+        if (action.Equals("MarkAsDefault", StringComparison.OrdinalIgnoreCase))
+        {
+            // One default a table (warehouses): the marked row becomes it, the others stop being it.
+            foreach (var other in c.T(c["res"]).Rows) Json.Set(other, "IsDefault", Json.Int(other, "Id") == c.Id());
+            return Http.Json(Shown(c, c["res"], row));
+        }
         var next = Json.Clone(row);
         Json.Set(next, "Status", action[6..]);
         if (Checks.Refusal(c, c["res"], next) is { } refused) return refused;
@@ -329,7 +336,8 @@ public static partial class Crud
         Json.Set(draft, from + "Id", c.Id());
         Json.Set(draft, from + "Number", Json.Str(src, "Number"));
         Json.Set(draft, "Number", Propose(c, target.Name, null));
-        Json.Set(draft, "Status", "Draft");
+        // The draft status by number: every app status enum has it at 0, under the name Draft or (purchase invoices) Saved.
+        Json.Set(draft, "Status", 0);
         Json.Set(draft, "BranchId", c.Branch ?? Json.Int(src, "BranchId"));
         Json.Set(draft, "CreatedOn", DateTime.Now);
         c.S.Add(c.T(target.Name), draft);

@@ -19,10 +19,10 @@ namespace LorroTix.Tests
         [Fact]
         public void ExpenseApprovedAfterTheUserAllowsANegativeBalance()
         {
-            Books.SignIn();
-            Books.Account("Cash in hand", 111, 1);
-            Books.Account("Office rent", 501, 5);
-            Books.Sync();
+            Ledgers.SignIn();
+            Ledgers.Account("Cash in hand", 111, 1);
+            Ledgers.Account("Office rent", 501, 5);
+            Ledgers.Sync();
             var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<ExpensePostView>();
@@ -40,7 +40,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.Expense.NetAmount == 500m);
 
             // The cash account holds nothing: the server refuses (417) and the app asks.
-            Books.Toolbar(page, "Save And Approve");
+            Ledgers.Toolbar(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
             Assert.Contains("less than net amount", form.ConfirmationPopupContent);
             Assert.Empty(list.Expense);
@@ -56,10 +56,10 @@ namespace LorroTix.Tests
         [Fact]
         public void ExpenseWithoutLinesOrDeclinedBalanceIsNotSaved()
         {
-            Books.SignIn();
-            Books.Account("Cash in hand", 111, 1);
-            Books.Account("Office rent", 501, 5);
-            Books.Sync();
+            Ledgers.SignIn();
+            Ledgers.Account("Cash in hand", 111, 1);
+            Ledgers.Account("Office rent", 501, 5);
+            Ledgers.Sync();
             var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<ExpensePostView>();
@@ -68,7 +68,7 @@ namespace LorroTix.Tests
             form.SelectedAccount = form.AccountList[0];
 
             // No lines: the save stops in the app and marks the lines button.
-            Books.Toolbar(page, "Save And Approve");
+            Ledgers.Toolbar(page, "Save And Approve");
             Assert.Equal("Red", form.ExpenseDetailButtonBorderColor);
 
             AppSession.Tap(form.ExpenseDetailCommand, null);
@@ -81,17 +81,17 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.Expense.NetAmount == 90m);
 
             // The balance refusal declined: nothing is resent, the form stays open.
-            Books.Toolbar(page, "Save And Approve");
+            Ledgers.Toolbar(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
             ((Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter).PopupView.Decline();
             Assert.Same(page, AppSession.Shown);
-            Assert.Empty(Books.Send(System.Net.Http.HttpMethod.Get, "Expenses?page=1&size=10")["ModelList"]);
+            Assert.Empty(Ledgers.Send(System.Net.Http.HttpMethod.Get, "Expenses?page=1&size=10")["ModelList"]);
         }
 
         [Fact]
         public void TaxWithoutAnAccountIsNotSaved()
         {
-            Books.SignIn();
+            Ledgers.SignIn();
             var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
             AppSession.Tap(list.AddCommand);
             var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
@@ -99,19 +99,19 @@ namespace LorroTix.Tests
             form.Tax.Name = "Sales Tax";
             form.Tax.Abbreviation = "ST";
             form.Tax.Rate = 17m;
-            var from = Books.Dialogs.Messages.Count;
+            var from = Ledgers.Dialogs.Messages.Count;
             AppSession.Tap(form.SaveCommand);
-            Books.WaitForToast(from, "Please select at least 1 account.");
+            Ledgers.WaitForToast(from, "Please select at least 1 account.");
             Assert.IsType<TaxesFormView>(AppSession.Shown);
-            Assert.Empty(Books.Send(System.Net.Http.HttpMethod.Get, "taxes?page=1&size=10", company: true)["ModelList"]);
+            Assert.Empty(Ledgers.Send(System.Net.Http.HttpMethod.Get, "taxes?page=1&size=10", company: true)["ModelList"]);
         }
 
         [Fact]
         public void BankAccountAddEditAndDelete()
         {
-            Books.SignIn();
-            Books.Account("Bank", 112, 1, 1);
-            Books.Sync();
+            Ledgers.SignIn();
+            Ledgers.Account("Bank", 112, 1, 1);
+            Ledgers.Sync();
             var list = (BankAccountListViewModel)AppSession.Open<BankAccountListView>("Bank Accounts").BindingContext;
             AppSession.Tap(list.AddCommand);
             var form = (BankAccountFormViewModel)AppSession.WaitFor<BankAccountFormView>().BindingContext;
@@ -134,16 +134,16 @@ namespace LorroTix.Tests
             AppSession.WaitFor<BankAccountListView>();
             AppSession.RunUntil(() => list.BankAccount.Count == 1 && list.BankAccount[0].BranchName == "Gulberg");
 
-            Books.SwipeDelete(list, list.BankAccount[0], "Bank account has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.BankAccount[0], "Bank account has been deleted successfully.");
             AppSession.RunUntil(() => list.BankAccount.Count == 0);
         }
 
         [Fact]
         public void TaxAddEditAndDelete()
         {
-            Books.SignIn();
-            Books.Account("Sales tax payable", 303, 2);
-            Books.Sync();
+            Ledgers.SignIn();
+            Ledgers.Account("Sales tax payable", 303, 2);
+            Ledgers.Sync();
             var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
             AppSession.Tap(list.AddCommand);
             var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
@@ -167,42 +167,42 @@ namespace LorroTix.Tests
             AppSession.WaitFor<TaxesListView>();
             AppSession.RunUntil(() => list.Taxes.Count == 1 && list.Taxes[0].Rate == 18m);
 
-            Books.SwipeDelete(list, list.Taxes[0], "Tax has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.Taxes[0], "Tax has been deleted successfully.");
             AppSession.RunUntil(() => list.Taxes.Count == 0);
         }
 
         [Fact]
         public void BankDepositsListAndDelete()
         {
-            Books.SignIn();
-            Books.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
+            Ledgers.SignIn();
+            Ledgers.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
             var list = (BankDepositListViewModel)AppSession.Open<BankDepositListView>("Bank Deposits").BindingContext;
             AppSession.RunUntil(() => list.BankDeposit.Count == 1);
             Assert.Equal("City Bank 0042", list.BankDeposit[0].FullBankInfo);
 
-            Books.SwipeDelete(list, list.BankDeposit[0], "Bank deposit has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.BankDeposit[0], "Bank deposit has been deleted successfully.");
             Assert.Empty(list.BankDeposit);
         }
 
         [Fact]
         public void FundTransfersListAndDelete()
         {
-            Books.SignIn();
-            Books.Post("FundsTransfer", new { Date = "2026-02-02", Amount = 300m, Status = "Approved" });
+            Ledgers.SignIn();
+            Ledgers.Post("FundsTransfer", new { Date = "2026-02-02", Amount = 300m, Status = "Approved" });
             var list = (FundTransferListViewModel)AppSession.Open<FundTransferListView>("Fund Transfers").BindingContext;
             AppSession.RunUntil(() => list.FundTransfer.Count == 1);
             Assert.Equal(300m, list.FundTransfer[0].Amount);
 
-            Books.SwipeDelete(list, list.FundTransfer[0], "Fund transfer has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.FundTransfer[0], "Fund transfer has been deleted successfully.");
             Assert.Empty(list.FundTransfer);
         }
 
         [Fact]
         public void JournalEntriesListSearchAndDelete()
         {
-            Books.SignIn();
-            Books.Post("JournalEntries", new { Date = "2026-02-03", Amount = 40m, Reference = "Rent accrual", Status = "Approved" });
-            Books.Post("JournalEntries", new { Date = "2026-02-04", Amount = 60m, Reference = "Depreciation", Status = "Approved" });
+            Ledgers.SignIn();
+            Ledgers.Post("JournalEntries", new { Date = "2026-02-03", Amount = 40m, Reference = "Rent accrual", Status = "Approved" });
+            Ledgers.Post("JournalEntries", new { Date = "2026-02-04", Amount = 60m, Reference = "Depreciation", Status = "Approved" });
             var list = (JournalEntryListViewModel)AppSession.Open<JournalEntryListView>("Journal Entries").BindingContext;
             AppSession.RunUntil(() => list.JournalEntry.Count == 2);
 
@@ -210,14 +210,14 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.JournalEntry.Count == 1);
             Assert.Equal(40m, list.JournalEntry[0].Amount);
 
-            Books.SwipeDelete(list, list.JournalEntry[0], "Journal entry has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.JournalEntry[0], "Journal entry has been deleted successfully.");
             AppSession.RunUntil(() => list.JournalEntry.Count == 0);
         }
 
         [Fact]
         public void ChartOfAccountsOpensTheWebApp()
         {
-            Books.SignIn();
+            Ledgers.SignIn();
             var page = AppSession.Open<ChartOfAccountListView>("Chart of Accounts");
             var link = Within(page).OfType<Label>().Where(l => l.FormattedText != null).SelectMany(l => l.FormattedText.Spans)
                 .SelectMany(s => s.GestureRecognizers).OfType<TapGestureRecognizer>().Single();

@@ -12,7 +12,7 @@ using Xunit;
 namespace LorroTix.Tests
 {
     /// <summary>Shared steps of the purchase and accounting job tests.</summary>
-    static class Books
+    static class Ledgers
     {
         static readonly HttpClient http = new HttpClient();
 
@@ -102,11 +102,11 @@ namespace LorroTix.Tests
         [Fact]
         public void PurchaseReturnApprovedAfterTheUserAllowsNegativeStock()
         {
-            Books.SignIn();
-            Books.Vendor("Paper Mills");
-            Books.Post("Warehouses", new { Name = "Main store", IsDefault = true, IsActive = true });
-            Books.Post("Products", new { Name = "A4 paper", Code = "A4", IsForPurchase = true, IsForSale = true, IsActive = true, TrackInventory = true, PurchasePrice = 20m, SalePrice = 30m });
-            Books.Sync();
+            Ledgers.SignIn();
+            Ledgers.Vendor("Paper Mills");
+            Ledgers.Post("Warehouses", new { Name = "Main store", IsDefault = true, IsActive = true });
+            Ledgers.Post("Products", new { Name = "A4 paper", Code = "A4", IsForPurchase = true, IsForSale = true, IsActive = true, TrackInventory = true, PurchasePrice = 20m, SalePrice = 30m });
+            Ledgers.Sync();
             var list = (PurchaseReturnListViewModel)AppSession.Open<PurchaseReturnListView>("Purchase Returns").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<PurchaseReturnFormView>();
@@ -126,7 +126,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
 
             // Nothing of the product is in stock: the server refuses and the app asks.
-            Books.Toolbar(page, "Save And Approve");
+            Ledgers.Toolbar(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupGrid);
             Assert.Equal("0", form.OutOfStockItems.Single().Message);
 
@@ -141,10 +141,10 @@ namespace LorroTix.Tests
         [Fact]
         public void VendorPaymentPaidInCashIsApproved()
         {
-            Books.SignIn();
-            Books.Account("Cash in hand", 111, 1);
-            Books.Vendor("Paper Mills");
-            Books.Sync();
+            Ledgers.SignIn();
+            Ledgers.Account("Cash in hand", 111, 1);
+            Ledgers.Vendor("Paper Mills");
+            Ledgers.Sync();
             var list = (VendorPaymentListViewModel)AppSession.Open<VendorPaymentListView>("Pay Money").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<VendorPaymentFormView>();
@@ -162,7 +162,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<VendorPaymentFormView>();
             AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
 
-            Books.Toolbar(page, "Save And Approve");
+            Ledgers.Toolbar(page, "Save And Approve");
             AppSession.WaitFor<VendorPaymentListView>();
             AppSession.RunUntil(() => list.VendorPayment.Count == 1);
             Assert.Equal(150m, list.VendorPayment[0].TotalAmount);
@@ -172,10 +172,10 @@ namespace LorroTix.Tests
         [Fact]
         public void VendorRefundReceivedInCashIsApproved()
         {
-            Books.SignIn();
-            Books.Account("Cash in hand", 111, 1);
-            Books.Vendor("Paper Mills");
-            Books.Sync();
+            Ledgers.SignIn();
+            Ledgers.Account("Cash in hand", 111, 1);
+            Ledgers.Vendor("Paper Mills");
+            Ledgers.Sync();
             var list = (VendorRefundListViewModel)AppSession.Open<VendorRefundListView>("Vendor Refunds").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<VendorRefundFormView>();
@@ -193,7 +193,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<VendorRefundFormView>();
             AppSession.RunUntil(() => form.VendorRefund.TotalAmount == 80m);
 
-            Books.Toolbar(page, "Save And Approve");
+            Ledgers.Toolbar(page, "Save And Approve");
             AppSession.WaitFor<VendorRefundListView>();
             AppSession.RunUntil(() => list.VendorRefund.Count == 1);
             Assert.Equal(80m, list.VendorRefund[0].TotalAmount);
@@ -203,14 +203,14 @@ namespace LorroTix.Tests
         [Fact]
         public void VendorSettlementsListAndDelete()
         {
-            Books.SignIn();
-            Books.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
+            Ledgers.SignIn();
+            Ledgers.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
             var list = (VendorSettlementListViewModel)AppSession.Open<VendorSettlementListView>("Vendor Settlements").BindingContext;
             AppSession.RunUntil(() => list.VendorSettlement.Count == 1);
             Assert.Equal(250m, list.VendorSettlement[0].TotalAmount);
             Assert.StartsWith("VS-", list.VendorSettlement[0].Number);
 
-            Books.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
             Assert.Empty(list.VendorSettlement);
 
             AppSession.Tap(list.AddCommand);
@@ -220,13 +220,13 @@ namespace LorroTix.Tests
         [Fact]
         public void DebitNotesListAndDelete()
         {
-            Books.SignIn();
-            Books.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
+            Ledgers.SignIn();
+            Ledgers.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
             var list = (DebitNoteListViewModel)AppSession.Open<DebitNoteListView>("Debit Notes").BindingContext;
             AppSession.RunUntil(() => list.DebitNote.Count == 1);
             Assert.Equal(75m, list.DebitNote[0].Amount);
 
-            Books.SwipeDelete(list, list.DebitNote[0], "Debit note has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.DebitNote[0], "Debit note has been deleted successfully.");
             Assert.Empty(list.DebitNote);
         }
     }

@@ -1,0 +1,208 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Windows.Input;
+using Acr.UserDialogs;
+using LorroTix.Enumerations;
+using LorroTix.Helper;
+using LorroTix.Models;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using LorroTix.Views.Sync;
+using Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+using Newtonsoft.Json.Linq;
+using Syncfusion.ListView.XForms;
+using Xunit;
+
+namespace LorroTix.Tests
+{
+    /// <summary>Steps the sales-return/payment and purchase tests share.</summary>
+    static class Books
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
+
+        /// <summary>Enters a row as the web app would (or, get, reads), on the signed-in company and branch: path under /api/{company}/{branch}/.</summary>
+        public static JObject Web(string path, object row, bool branch = true, bool get = false)
+        {
+            var settings = new SettingsService();
+            var url = settings.ServerAddressSetting + "api/" + settings.ActiveCompanySetting + "/" + (branch ? settings.BranchIdSetting + "/" : "") + path;
+            var request = get ? new HttpRequestMessage(HttpMethod.Get, url)
+                : new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JObject.FromObject(row).ToString(), Encoding.UTF8, "application/json") };
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
+            var answer = http.SendAsync(request).Result;
+            Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
+            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>A customer, a vendor and a product entered on the web, then Sync tapped so the app holds them.</summary>
+        public static void Masters(decimal creditLimit = 0)
+        {
+            var currency = new SettingsService().CurrencyIdSetting;
+            Web("customers", new { Name = "Asif Traders", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
+            Web("vendors", new { Name = "Paper Mill", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
+            Web("Products", new { Name = "Pen", Code = "P-1", IsActive = true, IsForSale = true, IsForPurchase = true, SalePrice = 50, PurchasePrice = 30, Symbol = "pcs", ProductType = 1 });
+            var sync = (SyncViewModel)AppSession.Open<SyncView>("Sync").BindingContext;
+            var shown = Dialogs.Messages.Count;
+            AppSession.Tap(sync.SyncProcess);
+            Toasted(shown, "Synchronization Completed");
+        }
+
+        /// <summary>A cash account of the branch, entered on the web (before Masters, whose sync pulls it).</summary>
+        public static void CashAccount()
+        {
+            var settings = new SettingsService();
+            Web("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 3, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
+        }
+
+        /// <summary>A purchase order of the synced product entered and approved from the menu; returns the order list.</summary>
+        public static PurchaseOrderListViewModel PurchaseOrder(decimal quantity)
+        {
+            var list = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<PurchaseOrderFormView>();
+            var form = (PurchaseOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.PurchaseOrderDetailCommand, null);
+            var line = (PurchaseOrderDetailFormViewModel)AppSession.WaitFor<PurchaseOrderDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
+            line.SelectedProduct = line.ProductList[0];
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.PurchaseOrderDetail.Quantity = quantity;
+            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<PurchaseOrderFormView>();
+            Assert.Equal(30 * quantity, form.PurchaseOrder.NetAmount);
+
+            Menu(page, "Save And Approve");
+            AppSession.WaitFor<PurchaseOrderListView>();
+            AppSession.RunUntil(() => list.PurchaseOrder.Any(r => r.Status == PurchaseOrderStatus.Approved));
+            return list;
+        }
+
+        /// <summary>Taps the page's toolbar entry with this text, as its menu would.</summary>
+        public static void Menu(Page page, string text)
+        {
+            var item = page.ToolbarItems.First(t => t.Text == text);
+            AppSession.Tap(item.Command, item.CommandParameter);
+        }
+
+        /// <summary>Swipes the row and taps its delete button, then waits for the toast.</summary>
+        public static void SwipeDelete(ICommand swipe, ICommand delete, object row, string toast)
+        {
+            var shown = Dialogs.Messages.Count;
+            AppSession.Tap(swipe, new SwipingEventArgs(row, 0, -100));
+            AppSession.Tap(delete, null);
+            Toasted(shown, toast);
+        }
+
+        /// <summary>Waits until a message shown after the first `shown` ones is this one.</summary>
+        public static void Toasted(int shown, string toast) =>
+            AppSession.RunUntil(() => Dialogs.Messages.Skip(shown).Any(m => m.EndsWith(toast)));
+    }
+
+    /// <summary>Jobs 25-29: vendors, vendor categories, purchase orders, receipts and invoices.</summary>
+    public class PurchasesTests
+    {
+        [Fact]
+        public void VendorAddedShowsInTheListAndEditsAndDeletes()
+        {
+            AppSession.SignIn();
+            var list = (VendorListViewModel)AppSession.Open<VendorListView>("Vendors").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
+            AppSession.RunUntil(() => form.SeriesList != null);
+            form.Vendor.Name = "Paper Mill";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<VendorListView>();
+            AppSession.RunUntil(() => list.Vendors.Any(v => v.Name == "Paper Mill" && !string.IsNullOrEmpty(v.Code)));
+
+            AppSession.Tap(list.VendorTappedCommand, new ItemTappedEventArgs(list.Vendors.Single(), ItemType.Record));
+            form = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Edit Vendor" && form.Vendor.Name == "Paper Mill");
+            form.Vendor.Name = "Paper Mill Ltd";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<VendorListView>();
+            AppSession.RunUntil(() => list.Vendors.Count == 1 && list.Vendors[0].Name == "Paper Mill Ltd");
+
+            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.Vendors[0], "Vendor has been deleted successfully.");
+            AppSession.RunUntil(() => list.Vendors.Count == 0 && list.NoRecordExist);
+        }
+
+        [Fact]
+        public void VendorCategoriesListTheCompanysCategoriesAndDeleteOne()
+        {
+            AppSession.SignIn();
+            Books.Web("VendorCategories", new { Name = "Stationers" }, branch: false);
+            var list = (VendorCategoryListViewModel)AppSession.Open<VendorCategoryListView>("Vendor Categories").BindingContext;
+            AppSession.RunUntil(() => list.VendorCategory.Any(c => c.Name == "Stationers"));
+            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.VendorCategory.Single(), "Vendor category has been deleted successfully.");
+            AppSession.RunUntil(() => list.VendorCategory.Count == 0);
+        }
+
+        [Fact]
+        public void PurchaseOrderSavedAndApprovedShowsInTheList()
+        {
+            AppSession.SignIn();
+            Books.Masters();
+            var list = Books.PurchaseOrder(3);
+            Assert.Equal(90, list.PurchaseOrder.Single().NetAmount);
+        }
+
+        [Fact]
+        public void PurchaseReceiptSavedAndApprovedShowsInTheList()
+        {
+            AppSession.SignIn();
+            Books.Masters();
+            var list = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<PurchaseReceiptFormView>();
+            var form = (PurchaseReceiptFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.PurchaseReceiptDetailCommand, null);
+            var line = (PurchaseReceiptDetailFormViewModel)AppSession.WaitFor<PurchaseReceiptDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
+            line.SelectedProduct = line.ProductList[0];
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.PurchaseReceiptDetail.Quantity = 4;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<PurchaseReceiptFormView>();
+
+            Books.Menu(page, "Save And Approve");
+            AppSession.WaitFor<PurchaseReceiptListView>();
+            AppSession.RunUntil(() => list.PurchaseReceipt.Any(r => r.Status == PurchaseReceiptStatus.Approved));
+        }
+
+        [Fact]
+        public void PurchaseInvoiceFromAnOrderOverTheCreditLimitIsApprovedOnceTheUserAccepts()
+        {
+            AppSession.SignIn();
+            Books.Masters(creditLimit: 50);
+            var orders = Books.PurchaseOrder(2);
+            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
+            var order = (PurchaseOrderFormViewModel)AppSession.WaitFor<PurchaseOrderFormView>().BindingContext;
+            AppSession.RunUntil(() => order.PurchaseOrder.Id > 0);
+            AppSession.Tap(order.CreatePurchaseInvoiceCommand);
+            var page = AppSession.WaitFor<PurchaseInvoiceFormView>();
+            var form = (PurchaseInvoiceFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && form.PurchaseInvoice.NetAmount == 60);
+
+            // 60 owed to a vendor with a limit of 50: the server refuses, the popup asks, the user accepts.
+            Books.Menu(page, "Save And Approve");
+            var confirmation = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.First(t => t.Text == "Save And Approve").CommandParameter;
+            AppSession.RunUntil(() => confirmation.IsOpen);
+            Assert.Contains("greater than vendor credit limit 50", form.ConfirmationPopupContent);
+            confirmation.PopupView.Accept();
+            AppSession.RunUntil(() => !(AppSession.Shown is PurchaseInvoiceFormView));
+            var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
+            AppSession.RunUntil(() => list.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 60));
+        }
+    }
+}

@@ -1,0 +1,215 @@
+using System;
+using System.Linq;
+using System.Windows.Input;
+using LorroTix.ViewModels.Base;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using LorroTix.Enumerations;
+using LorroTix.Helper;
+using Newtonsoft.Json.Linq;
+using Syncfusion.XForms.PopupLayout;
+using Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+using LorroTix.Models;
+using Acr.UserDialogs;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using Syncfusion.ListView.XForms;
+using Xunit;
+
+namespace LorroTix.Tests
+{
+    /// <summary>Shared steps of the sales job tests.</summary>
+    static class Sales
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
+
+        /// <summary>Posts to the company's branch routes (~cb) as the signed-in app would (what the web app makes).</summary>
+        public static JObject Post(string route, object body)
+        {
+            var settings = new SettingsService();
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSession.Server + "api/" + settings.ActiveCompanySetting + "/" + settings.BranchIdSetting + "/" + route)
+            {
+                Content = new StringContent(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json")
+            };
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
+            var answer = http.SendAsync(request).Result;
+            Assert.True(answer.IsSuccessStatusCode, route + ": " + answer.StatusCode);
+            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>
+        /// Signs in; a customer and a product (none in stock) are made on the server, and the Sync
+        /// page pulls them into the app's local tables the document forms pick from.
+        /// </summary>
+        public static (int Customer, int Product) SignInWithCustomerAndProduct()
+        {
+            AppSession.SignIn();
+            var customer = Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
+            var product = Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
+            var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
+            var done = Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed");
+            AppSession.Tap(sync.SyncProcess);
+            AppSession.RunUntil(() => Dialogs.Messages.Count(m => m == "Toast: Synchronization Completed") > done);
+            return ((int)customer["Id"], (int)product["Id"]);
+        }
+
+        /// <summary>
+        /// Taps the form's add-line button, picks the pen in the line form, enters the quantity and
+        /// saves the line back to the form.
+        /// </summary>
+        public static void AddPens<TLinePage>(ViewModelBase form, ICommand addLine, decimal quantity) where TLinePage : Page
+        {
+            var formPage = AppSession.Shown;
+            AppSession.Tap(addLine, null);
+            dynamic line = AppSession.WaitFor<TLinePage>().BindingContext;
+            // The form listens for the line once the line form has loaded.
+            AppSession.RunUntil(() => !form.IsBusy && line.ProductList?.Count > 0);
+            line.SelectedProduct = Enumerable.Single<Product>(line.ProductList, (Func<Product, bool>)(p => p.Name == "Pen"));
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            var detail = ((object)line).GetType().GetProperty(typeof(TLinePage).Name.Replace("FormView", ""));
+            var priced = detail.PropertyType.GetProperty("Price") != null;
+            AppSession.RunUntil(() => ((dynamic)detail.GetValue(line)).Quantity == 1m && (!priced || ((dynamic)detail.GetValue(line)).Price == 40m));
+            ((dynamic)detail.GetValue(line)).Quantity = quantity;
+            if (((object)line).GetType().GetProperty("EntryChangeCommand") != null)
+            {
+                AppSession.Tap(line.EntryChangeCommand);
+            }
+            AppSession.Tap(line.SaveCommand);
+            AppSession.RunUntil(() => AppSession.Shown == formPage);
+        }
+
+        /// <summary>Taps the page's toolbar item with this text, as the user picks it from the menu.</summary>
+        public static void Menu(Page page, string text)
+        {
+            // Shown items are put back on the toolbar on the main thread's next turn.
+            AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == text));
+            var item = page.ToolbarItems.Single(t => t.Text == text);
+            AppSession.Tap(item.Command, item.CommandParameter);
+        }
+    }
+
+    /// <summary>Jobs C (13-18): customers, customer categories and the sale documents.</summary>
+    public class SalesTests
+    {
+        static ConsoleUserDialogs Dialogs => Sales.Dialogs;
+
+
+        [Fact]
+        public void CustomerIsAddedEditedAndDeleted()
+        {
+            AppSession.SignIn();
+            var list = (CustomerListViewModel)AppSession.Open<CustomerListView>("Customers").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (CustomerFormViewModel)AppSession.WaitFor<CustomerFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Add Customer");
+            form.Customer.Name = "Acme Traders";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<CustomerListView>();
+            AppSession.RunUntil(() => list.Customers.Any(c => c.Name == "Acme Traders" && !string.IsNullOrEmpty(c.Code)));
+
+            AppSession.Tap(list.CustomerTappedCommand, new ItemTappedEventArgs(list.Customers.Single(), ItemType.Record));
+            form = (CustomerFormViewModel)AppSession.WaitFor<CustomerFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Edit Customer" && form.Customer.Name == "Acme Traders");
+            form.Customer.Name = "Acme Wholesale";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<CustomerListView>();
+            AppSession.RunUntil(() => list.Customers.Count == 1 && list.Customers[0].Name == "Acme Wholesale");
+
+            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.Customers[0], 0, 100));
+            AppSession.Tap(list.DeleteCommand, null);
+            AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: Customer has been deleted successfully."));
+            Assert.Empty(list.Customers);
+        }
+    
+        [Fact]
+        public void CustomerCategoryIsAddedEditedAndDeleted()
+        {
+            AppSession.SignIn();
+            var list = (CustomerCategoryListViewModel)AppSession.Open<CustomerCategoryListView>("Customer Categories").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (CustomerCategoryFormViewModel)AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Add Customer Category");
+            form.CustomerCategory.Name = "Retail";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<CustomerCategoryListView>();
+            AppSession.RunUntil(() => list.CustomerCategory.Any(c => c.Name == "Retail"));
+
+            AppSession.Tap(list.CustomerCategoryTappedCommand, new ItemTappedEventArgs(list.CustomerCategory.Single(c => c.Name == "Retail"), ItemType.Record));
+            form = (CustomerCategoryFormViewModel)AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
+            AppSession.RunUntil(() => form.CustomerCategory?.Name == "Retail");
+            form.CustomerCategory.Name = "Wholesale";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<CustomerCategoryListView>();
+            AppSession.RunUntil(() => list.CustomerCategory.Any(c => c.Name == "Wholesale") && list.CustomerCategory.All(c => c.Name != "Retail"));
+
+            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.CustomerCategory.Single(c => c.Name == "Wholesale"), 0, 100));
+            AppSession.Tap(list.DeleteCommand, null);
+            AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: Customer category has been deleted successfully."));
+            Assert.DoesNotContain(list.CustomerCategory, c => c.Name == "Wholesale");
+        }
+    
+        [Fact]
+        public void SaleInvoiceIsApprovedAfterTheUserAllowsOutOfStock()
+        {
+            Sales.SignInWithCustomerAndProduct();
+            var list = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleInvoiceFormView>();
+            var form = (SaleInvoiceFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+
+            Sales.AddPens<SaleInvoiceDetailFormView>(form, form.SaleInvoiceDetailCommand, 3);
+            AppSession.RunUntil(() => form.SaleInvoice.NetAmount == 120m);
+
+            // No pen in stock: the server refuses, the app asks, the user allows it.
+            Sales.Menu(page, "Save And Approve");
+            var popup = page.FindByName<SfPopupLayout>("Confirmation");
+            AppSession.RunUntil(() => popup.IsOpen);
+            Assert.Equal("Quantity is out of stock", form.ConfirmationPopupTitle);
+            popup.PopupView.Accept();
+            AppSession.WaitFor<SaleInvoiceListView>();
+            AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 120m));
+        }
+    
+        [Fact]
+        public void SaleQuotationIsApprovedAndMadeIntoAnOrder()
+        {
+            Sales.SignInWithCustomerAndProduct();
+            var list = (SaleQuotationListViewModel)AppSession.Open<SaleQuotationListView>("Sale Quotations").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleQuotationFormView>();
+            var form = (SaleQuotationFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+            Sales.AddPens<SaleQuotationDetailFormView>(form, form.SaleQuotationDetailCommand, 4);
+            AppSession.RunUntil(() => form.SaleQuotation.NetAmount == 160m);
+            Sales.Menu(page, "Save And Approve");
+            AppSession.WaitFor<SaleQuotationListView>();
+            AppSession.RunUntil(() => list.SaleQuotation.Any(q => q.Status == SaleQuotationStatus.Approved && q.NetAmount == 160m));
+
+            // The customer accepts it; then the order is made from it.
+            foreach (var (action, status) in new[] { ("Accepted", SaleQuotationStatus.Approved), ("Create Order", SaleQuotationStatus.Accepted) })
+            {
+                AppSession.RunUntil(() => list.SaleQuotation.Count == 1 && list.SaleQuotation[0].Status == status);
+                AppSession.Tap(list.SaleQuotationTappedCommand, new ItemTappedEventArgs(list.SaleQuotation[0], ItemType.Record));
+                page = AppSession.WaitFor<SaleQuotationFormView>();
+                form = (SaleQuotationFormViewModel)page.BindingContext;
+                AppSession.RunUntil(() => form.SaleQuotation.Status == status && !form.IsBusy);
+                Sales.Menu(page, action);
+                if (action == "Accepted")
+                {
+                    AppSession.WaitFor<SaleQuotationListView>();
+                }
+            }
+            var order = (SaleOrderFormViewModel)AppSession.WaitFor<SaleOrderFormView>().BindingContext;
+            AppSession.RunUntil(() => order.SaleOrder?.SaleOrderDetails?.Count == 1);
+            Assert.Equal("Acme Traders", order.SelectedCustomer?.Name);
+            Assert.Equal(4m, order.SaleOrder.SaleOrderDetails[0].Quantity);
+        }
+    }
+}
