@@ -53,9 +53,9 @@ namespace LorroTix.Tests
 
         /// <summary>
         /// A ledger account of the company on the server, as the web app makes it (in the company's
-        /// currency, linked to the branch); group 3 is transactional.
+        /// currency, linked to the branch); group 10 is transactional.
         /// </summary>
-        public static int Account(string name, int type, int accountClass, int group = 3)
+        public static int Account(string name, int type, int accountClass, int group = 10)
         {
             var settings = new SettingsService();
             return (int)Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + settings.ActiveCompanySetting + "&branchId=" + settings.BranchIdSetting,
