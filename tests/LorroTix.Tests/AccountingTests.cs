@@ -19,8 +19,10 @@ namespace LorroTix.Tests
         [Fact]
         public void ExpenseApprovedAfterTheUserAllowsANegativeBalance()
         {
-            AppSession.SignIn();
-            Ledgers.Accounts(("Cash in hand", 111), ("Office rent", 5));
+            Ledgers.SignIn();
+            Ledgers.Account("Cash in hand", 111, 1);
+            Ledgers.Account("Office rent", 501, 5);
+            Ledgers.Sync();
             var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<ExpensePostView>();
@@ -52,10 +54,96 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void ExpenseWithoutLinesOrDeclinedBalanceIsNotSaved()
+        {
+            Ledgers.SignIn();
+            Ledgers.Account("Cash in hand", 111, 1);
+            Ledgers.Account("Office rent", 501, 5);
+            Ledgers.Sync();
+            var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<ExpensePostView>();
+            var form = (ExpensePostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.AccountList?.Count == 1);
+            form.SelectedAccount = form.AccountList[0];
+
+            // No lines: the save stops in the app and marks the lines button.
+            Ledgers.Toolbar(page, "Save And Approve");
+            Assert.Equal("Red", form.ExpenseDetailButtonBorderColor);
+
+            AppSession.Tap(form.ExpenseDetailCommand, null);
+            var line = (ExpenseDetailPostViewModel)AppSession.WaitFor<ExpenseDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.AccountList?.Count == 1);
+            line.SelectedAccount = line.AccountList[0];
+            line.ExpenseDetail.GrossAmount = 90m;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<ExpensePostView>();
+            AppSession.RunUntil(() => form.Expense.NetAmount == 90m);
+
+            // The balance refusal declined: nothing is resent, the form stays open.
+            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
+            ((Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter).PopupView.Decline();
+            Assert.Same(page, AppSession.Shown);
+            Assert.Empty(Ledgers.Send(System.Net.Http.HttpMethod.Get, "Expenses?page=1&size=10")["ModelList"]);
+        }
+
+        [Fact]
+        public void TaxWithoutAnAccountIsNotSaved()
+        {
+            Ledgers.SignIn();
+            var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
+            AppSession.RunUntil(() => form.AccountInList != null);
+            form.Tax.Name = "Sales Tax";
+            form.Tax.Abbreviation = "ST";
+            form.Tax.Rate = 17m;
+            var from = Ledgers.Dialogs.Messages.Count;
+            AppSession.Tap(form.SaveCommand);
+            Ledgers.WaitForToast(from, "Please select at least 1 account.");
+            Assert.IsType<TaxesFormView>(AppSession.Shown);
+            Assert.Empty(Ledgers.Send(System.Net.Http.HttpMethod.Get, "taxes?page=1&size=10", company: true)["ModelList"]);
+        }
+
+        [Fact]
+        public void BankAccountAddEditAndDelete()
+        {
+            Ledgers.SignIn();
+            Ledgers.Account("Bank", 112, 1, 1);
+            Ledgers.Sync();
+            var list = (BankAccountListViewModel)AppSession.Open<BankAccountListView>("Bank Accounts").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (BankAccountFormViewModel)AppSession.WaitFor<BankAccountFormView>().BindingContext;
+            AppSession.RunUntil(() => form.SelectedAccount != null && form.SelectedCurrency != null);
+            form.Account.Name = "City Bank current";
+            form.BankAccount.AccountNumber = "0042-7";
+            form.BankAccount.AccountTitle = "Test Company";
+            form.BankAccount.BankName = "City Bank";
+            form.BankAccount.BranchName = "Mall Road";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<BankAccountListView>();
+            AppSession.RunUntil(() => list.BankAccount.Count == 1);
+            Assert.Equal("0042-7", list.BankAccount[0].AccountNumber);
+
+            AppSession.Tap(list.BankAccountTappedCommand, new ItemTappedEventArgs(list.BankAccount[0], ItemType.Record));
+            form = (BankAccountFormViewModel)AppSession.WaitFor<BankAccountFormView>().BindingContext;
+            AppSession.RunUntil(() => form.BankAccount?.BankName == "City Bank");
+            form.BankAccount.BranchName = "Gulberg";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<BankAccountListView>();
+            AppSession.RunUntil(() => list.BankAccount.Count == 1 && list.BankAccount[0].BranchName == "Gulberg");
+
+            Ledgers.SwipeDelete(list, list.BankAccount[0], "Bank account has been deleted successfully.");
+            AppSession.RunUntil(() => list.BankAccount.Count == 0);
+        }
+
+        [Fact]
         public void TaxAddEditAndDelete()
         {
-            AppSession.SignIn();
-            Ledgers.Accounts(("Sales tax payable", 303));
+            Ledgers.SignIn();
+            Ledgers.Account("Sales tax payable", 303, 2);
+            Ledgers.Sync();
             var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
             AppSession.Tap(list.AddCommand);
             var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
@@ -79,43 +167,40 @@ namespace LorroTix.Tests
             AppSession.WaitFor<TaxesListView>();
             AppSession.RunUntil(() => list.Taxes.Count == 1 && list.Taxes[0].Rate == 18m);
 
-            Ledgers.SwipeDelete(list, list.Taxes[0]);
-            Ledgers.WaitForToast("Tax has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.Taxes[0], "Tax has been deleted successfully.");
             AppSession.RunUntil(() => list.Taxes.Count == 0);
         }
 
         [Fact]
         public void BankDepositsListAndDelete()
         {
-            AppSession.SignIn();
+            Ledgers.SignIn();
             Ledgers.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
             var list = (BankDepositListViewModel)AppSession.Open<BankDepositListView>("Bank Deposits").BindingContext;
             AppSession.RunUntil(() => list.BankDeposit.Count == 1);
             Assert.Equal("City Bank 0042", list.BankDeposit[0].FullBankInfo);
 
-            Ledgers.SwipeDelete(list, list.BankDeposit[0]);
-            Ledgers.WaitForToast("Bank deposit has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.BankDeposit[0], "Bank deposit has been deleted successfully.");
             Assert.Empty(list.BankDeposit);
         }
 
         [Fact]
         public void FundTransfersListAndDelete()
         {
-            AppSession.SignIn();
+            Ledgers.SignIn();
             Ledgers.Post("FundsTransfer", new { Date = "2026-02-02", Amount = 300m, Status = "Approved" });
             var list = (FundTransferListViewModel)AppSession.Open<FundTransferListView>("Fund Transfers").BindingContext;
             AppSession.RunUntil(() => list.FundTransfer.Count == 1);
             Assert.Equal(300m, list.FundTransfer[0].Amount);
 
-            Ledgers.SwipeDelete(list, list.FundTransfer[0]);
-            Ledgers.WaitForToast("Fund transfer has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.FundTransfer[0], "Fund transfer has been deleted successfully.");
             Assert.Empty(list.FundTransfer);
         }
 
         [Fact]
         public void JournalEntriesListSearchAndDelete()
         {
-            AppSession.SignIn();
+            Ledgers.SignIn();
             Ledgers.Post("JournalEntries", new { Date = "2026-02-03", Amount = 40m, Reference = "Rent accrual", Status = "Approved" });
             Ledgers.Post("JournalEntries", new { Date = "2026-02-04", Amount = 60m, Reference = "Depreciation", Status = "Approved" });
             var list = (JournalEntryListViewModel)AppSession.Open<JournalEntryListView>("Journal Entries").BindingContext;
@@ -125,15 +210,14 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.JournalEntry.Count == 1);
             Assert.Equal(40m, list.JournalEntry[0].Amount);
 
-            Ledgers.SwipeDelete(list, list.JournalEntry[0]);
-            Ledgers.WaitForToast("Journal entry has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.JournalEntry[0], "Journal entry has been deleted successfully.");
             AppSession.RunUntil(() => list.JournalEntry.Count == 0);
         }
 
         [Fact]
         public void ChartOfAccountsOpensTheWebApp()
         {
-            AppSession.SignIn();
+            Ledgers.SignIn();
             var page = AppSession.Open<ChartOfAccountListView>("Chart of Accounts");
             var link = Within(page).OfType<Label>().Where(l => l.FormattedText != null).SelectMany(l => l.FormattedText.Spans)
                 .SelectMany(s => s.GestureRecognizers).OfType<TapGestureRecognizer>().Single();

@@ -38,28 +38,45 @@ namespace LorroTix.Tests
             return text.StartsWith("{") ? JObject.Parse(text) : null;
         }
 
-        public static void WaitForToast(string text) => AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: " + text));
+        /// <summary>Runs the app until it shows this toast after the first `from` messages (they stay from earlier tests).</summary>
+        public static void WaitForToast(int from, string text) => AppSession.RunUntil(() => Dialogs.Messages.Skip(from).Contains("Toast: " + text));
+
+        /// <summary>Signs in and waits for the sync the app starts after it.</summary>
+        public static void SignIn()
+        {
+            var from = Dialogs.Messages.Count;
+            AppSession.SignIn();
+            WaitForToast(from, "Synchronization completed");
+        }
 
         public static JObject Post(string route, object body, bool company = false) => Send(HttpMethod.Post, route, body, company);
 
         /// <summary>
-        /// Ledger accounts of the company on the server, as the web app makes them (transactional,
-        /// in the company's currency, linked to the branch), then pulled into the app by the Sync page.
-        /// kind: 111 cash, 112 bank, else the account class (5 expenses).
+        /// A ledger account of the company on the server, as the web app makes it (in the company's
+        /// currency, linked to the branch); group 10 is transactional.
         /// </summary>
-        public static int[] Accounts(params (string Name, int Kind)[] accounts)
+        public static int Account(string name, int type, int accountClass, int group = 10)
         {
             var settings = new SettingsService();
-            var ids = accounts.Select(a => (int)Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + settings.ActiveCompanySetting + "&branchId=" + settings.BranchIdSetting,
+            return (int)Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + settings.ActiveCompanySetting + "&branchId=" + settings.BranchIdSetting,
                 new
                 {
-                    a.Name, Code = a.Name.Substring(0, 3).ToUpperInvariant(), AccountGroup = 10, IsActive = true, CurrencyId = settings.CurrencyIdSetting,
-                    AccountTypeId = a.Kind > 100 ? a.Kind : a.Kind * 100 + 1, AccountClass = a.Kind > 100 ? 1 : a.Kind, BranchIds = new[] { settings.BranchIdSetting }
-                })["Id"]).ToArray();
+                    Name = name, Code = name.Substring(0, 3).ToUpperInvariant(), AccountTypeId = type, AccountClass = accountClass, AccountGroup = group,
+                    IsActive = true, CurrencyId = settings.CurrencyIdSetting, BranchIds = new[] { settings.BranchIdSetting }
+                })["Id"];
+        }
+
+        /// <summary>A vendor on the server, as the vendor page or the web app makes it.</summary>
+        public static int Vendor(string name) =>
+            (int)Post("vendors", new { Name = name, CurrencyId = new SettingsService().CurrencyIdSetting, IsActive = true })["Id"];
+
+        /// <summary>Pulls what the server has into the app, as the Sync page's "Sync all" does.</summary>
+        public static void Sync()
+        {
             var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
+            var from = Dialogs.Messages.Count;
             AppSession.Tap(sync.SyncProcess);
-            WaitForToast("Synchronization Completed");
-            return ids;
+            WaitForToast(from, "Synchronization Completed");
         }
 
         /// <summary>Taps the page's toolbar item with this text, with its parameter.</summary>
@@ -69,11 +86,13 @@ namespace LorroTix.Tests
             AppSession.Tap(item.Command, item.CommandParameter);
         }
 
-        /// <summary>Swipes the row open and taps its delete button; the user confirms.</summary>
-        public static void SwipeDelete(dynamic viewModel, object row)
+        /// <summary>Swipes the row open, taps its delete button and waits for the toast.</summary>
+        public static void SwipeDelete(dynamic viewModel, object row, string toast)
         {
+            var from = Dialogs.Messages.Count;
             AppSession.Tap(viewModel.SwipeCommand, new SwipingEventArgs(row, 0, -100));
             AppSession.Tap(viewModel.DeleteCommand, null);
+            WaitForToast(from, toast);
         }
     }
 
@@ -81,17 +100,117 @@ namespace LorroTix.Tests
     public class VendorPaymentsTests
     {
         [Fact]
+        public void PurchaseReturnApprovedAfterTheUserAllowsNegativeStock()
+        {
+            Ledgers.SignIn();
+            Ledgers.Vendor("Paper Mills");
+            Ledgers.Post("Warehouses", new { Name = "Main store", IsDefault = true, IsActive = true });
+            Ledgers.Post("Products", new { Name = "A4 paper", Code = "A4", IsForPurchase = true, IsForSale = true, IsActive = true, TrackInventory = true, PurchasePrice = 20m, SalePrice = 30m });
+            Ledgers.Sync();
+            var list = (PurchaseReturnListViewModel)AppSession.Open<PurchaseReturnListView>("Purchase Returns").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<PurchaseReturnFormView>();
+            var form = (PurchaseReturnFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.PurchaseReturnDetailCommand, null);
+            var line = (PurchaseReturnDetailFormViewModel)AppSession.WaitFor<PurchaseReturnDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
+            line.SelectedProduct = line.ProductList[0];
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.PurchaseReturnDetail.Quantity = 3m;
+            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<PurchaseReturnFormView>();
+            AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
+
+            // Nothing of the product is in stock: the server refuses and the app asks.
+            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.RunUntil(() => form.ShowConfirmationPopupGrid);
+            Assert.Equal("0", form.OutOfStockItems.Single().Message);
+
+            var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
+            popup.PopupView.Accept();
+            AppSession.WaitFor<PurchaseReturnListView>();
+            AppSession.RunUntil(() => list.PurchaseReturn.Count == 1);
+            Assert.Equal(60m, list.PurchaseReturn[0].NetAmount);
+            Assert.Equal(LorroTix.Enumerations.PurchaseReturnStatus.Approved, list.PurchaseReturn[0].Status);
+        }
+
+        [Fact]
+        public void VendorPaymentPaidInCashIsApproved()
+        {
+            Ledgers.SignIn();
+            Ledgers.Account("Cash in hand", 111, 1);
+            Ledgers.Vendor("Paper Mills");
+            Ledgers.Sync();
+            var list = (VendorPaymentListViewModel)AppSession.Open<VendorPaymentListView>("Pay Money").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<VendorPaymentFormView>();
+            var form = (VendorPaymentFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.VendorPaymentDetailCommand, null);
+            var line = (VendorPaymentDetailFormViewModel)AppSession.WaitFor<VendorPaymentDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.PaymentModeList != null);
+            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
+            AppSession.RunUntil(() => line.SelectedAccount != null);
+            line.VendorPaymentDetail.Amount = 150m;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<VendorPaymentFormView>();
+            AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
+
+            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.WaitFor<VendorPaymentListView>();
+            AppSession.RunUntil(() => list.VendorPayment.Count == 1);
+            Assert.Equal(150m, list.VendorPayment[0].TotalAmount);
+            Assert.Equal(LorroTix.Enumerations.VendorPaymentStatus.Approved, list.VendorPayment[0].Status);
+        }
+
+        [Fact]
+        public void VendorRefundReceivedInCashIsApproved()
+        {
+            Ledgers.SignIn();
+            Ledgers.Account("Cash in hand", 111, 1);
+            Ledgers.Vendor("Paper Mills");
+            Ledgers.Sync();
+            var list = (VendorRefundListViewModel)AppSession.Open<VendorRefundListView>("Vendor Refunds").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<VendorRefundFormView>();
+            var form = (VendorRefundFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            form.SelectedVendor = form.VendorList[0];
+
+            AppSession.Tap(form.VendorRefundDetailCommand, null);
+            var line = (VendorRefundDetailFormViewModel)AppSession.WaitFor<VendorRefundDetailFormView>().BindingContext;
+            AppSession.RunUntil(() => line.PaymentModeList != null);
+            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
+            AppSession.RunUntil(() => line.SelectedAccount != null);
+            line.VendorRefundDetail.Amount = 80m;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<VendorRefundFormView>();
+            AppSession.RunUntil(() => form.VendorRefund.TotalAmount == 80m);
+
+            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.WaitFor<VendorRefundListView>();
+            AppSession.RunUntil(() => list.VendorRefund.Count == 1);
+            Assert.Equal(80m, list.VendorRefund[0].TotalAmount);
+            Assert.Equal(LorroTix.Enumerations.VendorRefundStatus.Approved, list.VendorRefund[0].Status);
+        }
+
+        [Fact]
         public void VendorSettlementsListAndDelete()
         {
-            AppSession.SignIn();
+            Ledgers.SignIn();
             Ledgers.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
             var list = (VendorSettlementListViewModel)AppSession.Open<VendorSettlementListView>("Vendor Settlements").BindingContext;
             AppSession.RunUntil(() => list.VendorSettlement.Count == 1);
             Assert.Equal(250m, list.VendorSettlement[0].TotalAmount);
             Assert.StartsWith("VS-", list.VendorSettlement[0].Number);
 
-            Ledgers.SwipeDelete(list, list.VendorSettlement[0]);
-            Ledgers.WaitForToast("Vendor settlement has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
             Assert.Empty(list.VendorSettlement);
 
             AppSession.Tap(list.AddCommand);
@@ -101,14 +220,13 @@ namespace LorroTix.Tests
         [Fact]
         public void DebitNotesListAndDelete()
         {
-            AppSession.SignIn();
+            Ledgers.SignIn();
             Ledgers.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
             var list = (DebitNoteListViewModel)AppSession.Open<DebitNoteListView>("Debit Notes").BindingContext;
             AppSession.RunUntil(() => list.DebitNote.Count == 1);
             Assert.Equal(75m, list.DebitNote[0].Amount);
 
-            Ledgers.SwipeDelete(list, list.DebitNote[0]);
-            Ledgers.WaitForToast("Debit note has been deleted successfully.");
+            Ledgers.SwipeDelete(list, list.DebitNote[0], "Debit note has been deleted successfully.");
             Assert.Empty(list.DebitNote);
         }
     }
