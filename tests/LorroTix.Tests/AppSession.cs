@@ -123,6 +123,8 @@ namespace LorroTix.Tests
             listener.Stop();
             var address = "http://127.0.0.1:" + port;
             var process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --urls " + address) { RedirectStandardOutput = true, UseShellExecute = false });
+            // Its log is read and dropped: a full pipe would stop the server mid-run.
+            process.BeginOutputReadLine();
             AppDomain.CurrentDomain.ProcessExit += (s, e) => process.Kill();
             var until = DateTime.UtcNow.AddSeconds(30);
             while (true)
