@@ -5,6 +5,7 @@
 // TapItem, SwipeItem and LoadMore do what a tap, a swipe and a scroll to the end do: they raise
 // ItemTapped (and select), Swiping (and show the swipe template) and run LoadMoreCommand.
 using System;
+using System.Linq;
 using System.Collections;
 using System.Windows.Input;
 using Syncfusion.DataSource;
@@ -203,22 +204,42 @@ namespace Syncfusion.ListView.XForms
             Rebuild();
         }
 
+        // The header and footer are made once per template and stay in place while the items change,
+        // as the control keeps them (a header with pickers would otherwise be made anew, and pick anew).
+        private View header, footer;
+
+        private View Kept(ref View view, DataTemplate template)
+        {
+            if (view == null || view.GetValue(KeptTemplateProperty) != template)
+            {
+                view = CreateView(template, null);
+                view.SetValue(KeptTemplateProperty, template);
+            }
+            return view;
+        }
+
+        private static readonly BindableProperty KeptTemplateProperty = BindableProperty.CreateAttached("KeptTemplate", typeof(DataTemplate), typeof(SfListView), null);
+
         private void Rebuild()
         {
             if (dataSource == null)
                 return;
-            items.Children.Clear();
-            if (HeaderTemplate != null)
-                items.Children.Add(CreateView(HeaderTemplate, null));
+            var head = HeaderTemplate == null ? null : Kept(ref header, HeaderTemplate);
+            var foot = FooterTemplate == null ? null : Kept(ref footer, FooterTemplate);
+            foreach (var child in items.Children.Where(v => v != head && v != foot).ToList())
+                items.Children.Remove(child);
+            if (head != null && !items.Children.Contains(head))
+                items.Children.Insert(0, head);
+            var at = head != null ? 1 : 0;
             foreach (var item in dataSource.DisplayItems)
             {
                 if (item is GroupResult group)
-                    items.Children.Add(new Label { Text = group.ToString(), FontAttributes = FontAttributes.Bold });
+                    items.Children.Insert(at++, new Label { Text = group.ToString(), FontAttributes = FontAttributes.Bold });
                 else if (ItemTemplate != null)
-                    items.Children.Add(CreateView(ItemTemplate, item));
+                    items.Children.Insert(at++, CreateView(ItemTemplate, item));
             }
-            if (FooterTemplate != null)
-                items.Children.Add(CreateView(FooterTemplate, null));
+            if (foot != null && !items.Children.Contains(foot))
+                items.Children.Add(foot);
         }
 
         // An item's view has the item as BindingContext; the header's and footer's inherit the list's.
