@@ -121,6 +121,74 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void TransferOutShortOfStockIsApprovedAfterTheUserAllowsIt()
+        {
+            AppSession.SignIn();
+            Inventory.Web("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, IsActive = true, SalePrice = 80, Symbol = "pcs" });
+            Inventory.Sync();
+            Inventory.Warehouses("Main store", "Back store");
+            var list = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
+            AppSession.RunUntil(() => form.FromWarehouseList != null && form.ToWarehouseList != null && form.SeriesList != null);
+            form.SelectedFromWarehouse = form.FromWarehouseList.Single(w => w.Name == "Main store");
+            AppSession.Tap(form.FromWarehouseChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedFromWarehouse));
+            form.SelectedToWarehouse = form.ToWarehouseList.Single(w => w.Name == "Back store");
+            AppSession.Tap(form.ToWarehouseChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedToWarehouse));
+
+            AppSession.Tap(form.TransferOutDetailCommand, null);
+            var line = (TransferOutDetailPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.ProductList != null);
+            line.SelectedProduct = line.ProductList.Single();
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.TransferOutDetail.Quantity = 3;
+            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
+            AppSession.RunUntil(() => form.TransferOut.TransferOutDetails.Count == 1);
+
+            var popup = new Syncfusion.XForms.PopupLayout.SfPopupLayout();
+            AppSession.Tap(form.SaveCommand, Tuple.Create("SaveAndApprove", (object)popup));
+            AppSession.RunUntil(() => popup.IsOpen);
+            Assert.Equal(LorroTix.Enumerations.TransferOutStatus.Draft, form.TransferOut.Status);
+            popup.PopupView.Accept();
+            list = (TransferOutListViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutListView>().BindingContext;
+            AppSession.RunUntil(() => list.TransferOut.Any(t => t.Status == LorroTix.Enumerations.TransferOutStatus.Approved));
+        }
+
+        [Fact]
+        public void TransferInReceivesAnApprovedTransferOut()
+        {
+            AppSession.SignIn();
+            var product = Inventory.Web("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, SalePrice = 80, Symbol = "pcs" });
+            var warehouses = Inventory.Warehouses("Main store", "Back store").Warehouses;
+            Inventory.Web("TransferOuts/SaveAndApprove?allowOutOfStock=true", new
+            {
+                Date = DateTime.Today,
+                FromId = warehouses.Single(w => w.Name == "Main store").Id,
+                ToId = warehouses.Single(w => w.Name == "Back store").Id,
+                TransferOutDetails = new[] { new { ProductId = (int)product["Id"], Product = product, Quantity = 3, SalePrice = 80, NetAmount = 240 } }
+            }, branch: true);
+
+            var list = (TransferInListViewModel)AppSession.Open<LorroTix.Views.TransferIn.TransferInListView>("Transfer In").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
+            AppSession.RunUntil(() => form.FromWarehouseList != null && form.ToWarehouseList != null && form.SeriesList != null);
+            // The page's pickers run their change commands when the selection changes.
+            form.SelectedFromWarehouse = form.FromWarehouseList.Single(w => w.Name == "Main store");
+            form.SelectedToWarehouse = form.ToWarehouseList.Single(w => w.Name == "Back store");
+            AppSession.RunUntil(() => form.TransferOutList?.Count == 1);
+            form.SelectedTransferOut = form.TransferOutList.Single();
+            AppSession.RunUntil(() => form.TransferIn.TransferInDetails.Count == 1);
+            Assert.Equal(3m, form.TransferIn.TransferInDetails.Single().Quantity);
+
+            AppSession.Tap(form.SaveCommand, Tuple.Create("SaveAndApprove", (object)new Syncfusion.XForms.PopupLayout.SfPopupLayout()));
+            list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
+            { var svc = LorroTix.Bootstrap.AppContainer.Resolve<LorroTix.Services.Interface.ITransferInService>(); var t = svc.GetAllTransferIns(1, 10, "Date", false, ""); AppSession.RunUntil(() => t.IsCompleted); Console.Error.WriteLine("DBGSVC " + t.Result.StatusCode + " " + t.Result.RecordCount + " " + t.Result.ModelList?.Count + " " + t.Result.ResponseError + " " + t.Result.JsonResult); }
+            AppSession.RunUntil(() => list.TransferIn.Any(t => t.Status == LorroTix.Enumerations.TransferInStatus.Approved));
+        }
+
+        [Fact]
         public void BrandsPageOpensTheWebApp()
         {
             AppSession.SignIn();
