@@ -40,6 +40,11 @@ namespace LorroTix.Tests
             Application.Current = null;
             GC.Collect();
             GC.WaitForPendingFinalizers();
+            // On a phone each start is a new process: the sync's static busy flag starts clear even
+            // if the earlier test's app was left in the middle of a sync,
+            typeof(LorroTix.SQLLIteDB.SQLLiteHelper).GetField("instanceLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            // and the dialogs it shows are its own.
+            Acr.UserDialogs.UserDialogs.Instance = new Acr.UserDialogs.ConsoleUserDialogs();
             return AppStart.Start(Server, folder);
         }
 

@@ -38,15 +38,14 @@ namespace LorroTix.Tests
             return text.StartsWith("{") ? JObject.Parse(text) : null;
         }
 
-        /// <summary>Runs the app until it shows this toast after the first `from` messages (they stay from earlier tests).</summary>
+        /// <summary>Runs the app until it shows this toast after its first `from` messages.</summary>
         public static void WaitForToast(int from, string text) => AppSession.RunUntil(() => Dialogs.Messages.Skip(from).Contains("Toast: " + text));
 
         /// <summary>Signs in and waits for the sync the app starts after it.</summary>
         public static void SignIn()
         {
-            var from = Dialogs.Messages.Count;
             AppSession.SignIn();
-            WaitForToast(from, "Synchronization completed");
+            WaitForToast(0, "Synchronization completed");
         }
 
         public static JObject Post(string route, object body, bool company = false) => Send(HttpMethod.Post, route, body, company);
