@@ -653,7 +653,7 @@ namespace LorroTix.ViewModels
             // A relative path, so it resolves against the client's base address. The segments
             // after the payment Id are false, the template id from settings, false and the page
             // size.
-            var url = new Uri(string.Format("/api/{0}/{1}/CustomerPayments/{2}/Pdf/{3}/{4}/{5}/{6}", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, CustomerPayment.Id, false, _settingsService.CustomerPaymentPdfTemplateId, false, PageSize.A4Small));
+            var url = new Uri(string.Format("/api/{0}/{1}/CustomerPayments/{2}/Pdf/{3}/{4}/{5}/{6}", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, CustomerPayment.Id, false, _settingsService.CustomerPaymentPdfTemplateId, false, PageSize.A4Small), UriKind.Relative);
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
 

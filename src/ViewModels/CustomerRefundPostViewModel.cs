@@ -697,7 +697,7 @@ namespace LorroTix.ViewModels
         private async Task<Stream> GetPdfStreamAsync()
         {
             // The PDF is looked up by CustomerRefund.Id under the active company and branch.
-            var uri = new Uri(string.Format("/api/{0}/{1}/CustomerRefunds/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, CustomerRefund.Id));
+            var uri = new Uri(string.Format("/api/{0}/{1}/CustomerRefunds/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, CustomerRefund.Id), UriKind.Relative);
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
             return await client.SendAsync(requestMessage).Result.Content.ReadAsStreamAsync();
@@ -1396,7 +1396,7 @@ namespace LorroTix.ViewModels
 
         private void GetImageStream(Attachment item)
         {
-            var uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString());
+            var uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString(), UriKind.Relative);
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
             client.SendAsync(requestMessage);

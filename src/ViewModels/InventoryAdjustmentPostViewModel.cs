@@ -938,7 +938,7 @@ namespace LorroTix.ViewModels
         {
             // The path is built from the active company, branch and document Id. PDF actions are
             // offered only when Id is above zero.
-            Uri u = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/inventoryAdjustments/{InventoryAdjustment.Id}/Pdf");
+            Uri u = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/inventoryAdjustments/{InventoryAdjustment.Id}/Pdf", UriKind.Relative);
             HttpRequestMessage mes = new HttpRequestMessage(HttpMethod.Get, u);
             return await client.SendAsync(mes).Result.Content.ReadAsStreamAsync();
         }

@@ -1787,7 +1787,7 @@ namespace LorroTix.ViewModels
 
         private void GetImageStream(Attachment item)
         {
-            Uri requestUri = new Uri("/api/" + this._settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString());
+            Uri requestUri = new Uri("/api/" + this._settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString(), UriKind.Relative);
             HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Get, requestUri);
             this.client.SendAsync(requestMessage);
         }
@@ -1999,7 +1999,7 @@ namespace LorroTix.ViewModels
         private async Task<Stream> GetPdfStreamAsync()
         {
             // The PDF template id from settings is appended to the templateid query value.
-            Uri requestUri = new Uri(string.Format("/api/{0}/{1}/PurchaseInvoices/{2}/Pdf?templateid=", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting, this.PurchaseInvoice.Id) + this._settingsService.PurchaseInvoicePdfTemplateId.ToString());
+            Uri requestUri = new Uri(string.Format("/api/{0}/{1}/PurchaseInvoices/{2}/Pdf?templateid=", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting, this.PurchaseInvoice.Id) + this._settingsService.PurchaseInvoicePdfTemplateId.ToString(), UriKind.Relative);
             HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Get, requestUri);
             return await this.client.SendAsync(requestMessage).Result.Content.ReadAsStreamAsync();
         }

@@ -261,7 +261,7 @@ namespace LorroTix.ViewModels
         {
             // Path is company, invoice Id, two false flags and A4 page size, e.g.
             // "/api/{company}/PurchaseInvoices/42/Pdf/False/False/A4".
-            var uri = new Uri(string.Format("/api/{0}/PurchaseInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, purchaseInvoiceId, false, false, Enumerations.PageSize.A4));
+            var uri = new Uri(string.Format("/api/{0}/PurchaseInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, purchaseInvoiceId, false, false, Enumerations.PageSize.A4), UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
             return await client.SendAsync(requestMessage).Result.Content.ReadAsStreamAsync();
         }

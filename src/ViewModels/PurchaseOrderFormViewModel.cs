@@ -930,7 +930,7 @@ namespace LorroTix.ViewModels
                                 _settingsService.ActiveCompanySetting,
                                 _settingsService.BranchIdSetting,
                                 PurchaseOrder.Id,
-                                _settingsService.PurchaseOrderPdfTemplateId));
+                                _settingsService.PurchaseOrderPdfTemplateId), UriKind.Relative);
             var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
             return await client.SendAsync(httpRequestMessage).Result.Content.ReadAsStreamAsync();
         }
@@ -1785,7 +1785,7 @@ namespace LorroTix.ViewModels
 
         private void GetImageStream(Attachment item)
         {
-            var uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString());
+            var uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString(), UriKind.Relative);
             var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
             client.SendAsync(httpRequestMessage);
         }

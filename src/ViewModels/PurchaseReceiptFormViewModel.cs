@@ -1170,7 +1170,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async Task<Stream> GetPdfStreamAsync()
         {
-            Uri uri = new Uri(string.Format("/api/{0}/{1}/PurchaseReceipts/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, PurchaseReceipt.Id));
+            Uri uri = new Uri(string.Format("/api/{0}/{1}/PurchaseReceipts/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, PurchaseReceipt.Id), UriKind.Relative);
 
             HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Get, uri);
 

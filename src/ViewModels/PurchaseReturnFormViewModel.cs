@@ -1488,7 +1488,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async Task<Stream> GetPdfStreamAsync()
         {
-            var endpoint = new Uri(string.Format("/api/{0}/{1}/PurchaseReturns/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, PurchaseReturn.Id));
+            var endpoint = new Uri(string.Format("/api/{0}/{1}/PurchaseReturns/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, PurchaseReturn.Id), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, endpoint);
             var response = client.SendAsync(request).Result;
             return await response.Content.ReadAsStreamAsync();
@@ -1851,7 +1851,7 @@ namespace LorroTix.ViewModels
 
         private void GetImageStream(Attachment item)
         {
-            var endpoint = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString());
+            var endpoint = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString(), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, endpoint);
             var response = client.SendAsync(request);
         }

@@ -1042,7 +1042,7 @@ namespace LorroTix.ViewModels
 
         private void GetImageStream(Attachment item)
         {
-            var uri = new Uri("/api/mobile/attachments/doc/" + item.Id.ToString());
+            var uri = new Uri("/api/mobile/attachments/doc/" + item.Id.ToString(), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, uri);
             var response = client.SendAsync(request);
         }
@@ -1174,7 +1174,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async Task<Stream> GetPdfStreamAsync()
         {
-            var uri = new Uri(String.Format("/api/{0}/{1}/SaleDeliveries/{2}/Pdf/{3}/{4}/{5}", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleDelivery.Id, false, PageSize.A4Small, _settingsService.SaleDeliveryPdfTemplateId));
+            var uri = new Uri(String.Format("/api/{0}/{1}/SaleDeliveries/{2}/Pdf/{3}/{4}/{5}", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleDelivery.Id, false, PageSize.A4Small, _settingsService.SaleDeliveryPdfTemplateId), UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
             Stream result = null;
             return result = await (client.SendAsync(requestMessage).Result).Content.ReadAsStreamAsync();

@@ -1727,7 +1727,7 @@ namespace LorroTix.ViewModels
                 true,
                 _settingsService.SaleInvoicePdfTemplateId, 
                 false, 
-                PageSize.A4));
+                PageSize.A4), UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, feedUrl);
             return await client.SendAsync(request).Result.Content.ReadAsStreamAsync();
         }

@@ -249,7 +249,7 @@ namespace LorroTix.ViewModels
         {
             // Path segments are the active company setting, the invoice Id, two false flags and
             // the A4 page size.
-            var Url = new Uri(string.Format("/api/{0}/SaleInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, saleInvoiceId, false, false, Enumerations.PageSize.A4));
+            var Url = new Uri(string.Format("/api/{0}/SaleInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, saleInvoiceId, false, false, Enumerations.PageSize.A4), UriKind.Relative);
             var Request = new HttpRequestMessage(HttpMethod.Get, Url);
             var response = await client.SendAsync(Request);
             return await response.Content.ReadAsStreamAsync();

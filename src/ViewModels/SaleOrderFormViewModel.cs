@@ -1100,7 +1100,7 @@ namespace LorroTix.ViewModels
         {
             // The PDF path is built from the active company, the branch, the order Id and the
             // template id held in the settings.
-            Uri uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/SaleOrders/{SaleOrder.Id}/Pdf/{_settingsService.SaleOrderPdfTemplateId}");
+            Uri uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/SaleOrders/{SaleOrder.Id}/Pdf/{_settingsService.SaleOrderPdfTemplateId}", UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, uri);
             return await client.SendAsync(request).Result.Content.ReadAsStreamAsync();
         }
@@ -1761,7 +1761,7 @@ namespace LorroTix.ViewModels
         }
         private void GetImageStream(Attachment item)
         {
-            Uri uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString());
+            Uri uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/attachments/doc/" + item.Id.ToString(), UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, uri);
             client.SendAsync(request);
         }

@@ -905,7 +905,7 @@ namespace LorroTix.ViewModels
         private async Task<Stream> GetPdfStreamAsync()
         {
             // The template id from settings is passed as the templateId query value.
-            var Uri = new Uri(string.Format("/api/{0}/{1}/SaleQuotations/{2}/Pdf?templateId=", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleQuotation.Id) + _settingsService.SaleQuotationPdfTemplateId.ToString());
+            var Uri = new Uri(string.Format("/api/{0}/{1}/SaleQuotations/{2}/Pdf?templateId=", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleQuotation.Id) + _settingsService.SaleQuotationPdfTemplateId.ToString(), UriKind.Relative);
             var RequestMessage = new HttpRequestMessage(HttpMethod.Get, Uri);
             var responsestream = client.SendAsync(RequestMessage);
             return await responsestream.Result.Content.ReadAsStreamAsync();
@@ -1756,7 +1756,7 @@ namespace LorroTix.ViewModels
 
 		private void GetImageStream(Attachment item)
         {
-            var Uri = new Uri(string.Format("/api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + item.Id.ToString());
+            var Uri = new Uri(string.Format("/api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + item.Id.ToString(), UriKind.Relative);
             var RequestMessage = new HttpRequestMessage(HttpMethod.Get, Uri);
             var responsestream = client.SendAsync(RequestMessage);
         }

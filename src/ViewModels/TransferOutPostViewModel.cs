@@ -903,7 +903,7 @@ namespace LorroTix.ViewModels
         {
             // The path is built from the active company, the branch and the document Id, in that
             // order.
-            var url = new Uri(string.Format("/api/{0}/{1}/TransferOuts/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, TransferOut.Id));
+            var url = new Uri(string.Format("/api/{0}/{1}/TransferOuts/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, TransferOut.Id), UriKind.Relative);
             var httpRequesrMessage = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
             var response = client.SendAsync(httpRequesrMessage).Result;
             return await response.Content.ReadAsStreamAsync();

@@ -601,7 +601,7 @@ namespace LorroTix.ViewModels
         private async Task<Stream> GetPdfStreamAsync()
         {
             var url = new Uri("/api/" + this._settingsService.ActiveCompanySetting +
-                                "/" + this._settingsService.BranchIdSetting + "/VendorPayments/" + this.VendorPayment.Id + "/Pdf?templateId=" + this._settingsService.VendorPaymentPdfTemplateId.ToString());
+                                "/" + this._settingsService.BranchIdSetting + "/VendorPayments/" + this.VendorPayment.Id + "/Pdf?templateId=" + this._settingsService.VendorPaymentPdfTemplateId.ToString(), UriKind.Relative);
             var requestMessage = new HttpRequestMessage
             {
                 RequestUri = url,
@@ -1500,7 +1500,7 @@ namespace LorroTix.ViewModels
         private void GetImageStream(Attachment item)
         {
             var url = new Uri("/api/" + this._settingsService.ActiveCompanySetting +
-                                "/attachments/doc/" + item.Id.ToString());
+                                "/attachments/doc/" + item.Id.ToString(), UriKind.Relative);
             var requestMessage = new HttpRequestMessage
             {
                 RequestUri = url,

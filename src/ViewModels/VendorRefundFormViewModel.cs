@@ -631,7 +631,7 @@ namespace LorroTix.ViewModels
 
         async Task<Stream> GetPdfStreamAsync()
         {
-            var uri = new Uri(string.Format($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/VendorRefunds/{VendorRefund.Id}/Pdf/{false}/{PageSize.A4Small}"));
+            var uri = new Uri(string.Format($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/VendorRefunds/{VendorRefund.Id}/Pdf/{false}/{PageSize.A4Small}"), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, uri);
             var response = client.SendAsync(request).Result;
             return await response.Content.ReadAsStreamAsync();

@@ -1363,7 +1363,7 @@ namespace LorroTix.ViewModels.Base
 		public async Task<List<T>> GetListData<T>(string url)
 		{
 			var objList = new List<T>();
-			var uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/" + url);
+			var uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/" + url, UriKind.Relative);
 
 			var res = await client.GetAsync(uri).Result.Content.ReadAsStringAsync();
 			// Only a body containing '[' is deserialized. Any other body, such as an error object
