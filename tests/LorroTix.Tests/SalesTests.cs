@@ -189,6 +189,14 @@ namespace LorroTix.Tests
             popup.PopupView.Accept();
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 120m));
+
+            // Its PDF, from the invoice's own page, is saved through the phone.
+            AppSession.Tap(list.SaleInvoiceTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleInvoice.First(), Syncfusion.ListView.XForms.ItemType.Record));
+            form = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
+            AppSession.RunUntil(() => form.SaleInvoice?.Id > 0);
+            var phone = (LorroTix.Host.FileSave)Xamarin.Forms.DependencyService.Get<LorroTix.Models.ISave>();
+            AppSession.Tap(form.PDFCommand);
+            AppSession.RunUntil(() => phone.LastPath?.Contains("SaleInvoice") == true && System.IO.File.ReadAllBytes(phone.LastPath).Length > 0);
         }
     
         [Fact]
