@@ -9,5 +9,8 @@ namespace LorroTix.Models
         public bool IsDefault { get; set; }
 
         public string Name { get; set; }
+
+        // The discount picker matches the picked item by its text.
+        public override string ToString() => Name;
     }
 }

@@ -77,7 +77,7 @@ namespace LorroTix.Models
             set { SetProperty(ref price, value); }
         }
 
-        private ObservableCollection<DiscountModel> selectedDiscounts;
+        private ObservableCollection<DiscountModel> selectedDiscounts = new ObservableCollection<DiscountModel>();
 
         public ObservableCollection<DiscountModel> SelectedDiscounts
         {
