@@ -1,0 +1,71 @@
+using System.Linq;
+using LorroTix.Enumerations;
+using LorroTix.ViewModels;
+using LorroTix.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LorroTix.Tests
+{
+    /// <summary>Jobs 17 (sale deliveries) and 52 (multiple discounts on a line).</summary>
+    public class DeliveriesAndDiscountsTests
+    {
+        [Fact]
+        public void SaleDeliverySavedAndApprovedShowsInTheList()
+        {
+            Sales.SignInWithCustomerAndProduct();
+            var list = (SaleDeliveryListViewModel)AppSession.Open<SaleDeliveryListView>("Sale Deliveries").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleDeliveryFormView>();
+            var form = (SaleDeliveryFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+            Sales.AddPens<SaleDeliveryDetailFormView>(form, form.SaleDeliveryDetailCommand, 5);
+            AppSession.RunUntil(() => form.SaleDelivery.SaleDeliveryDetails?.Count == 1);
+
+            // No pen in stock: the user allows it when the server refuses.
+            Sales.Menu(page, "Save And Approve");
+            var popup = page.FindByName<Syncfusion.XForms.PopupLayout.SfPopupLayout>("Confirmation");
+            AppSession.RunUntil(() => popup.IsOpen);
+            popup.PopupView.Accept();
+            AppSession.WaitFor<SaleDeliveryListView>();
+            AppSession.RunUntil(() => list.SaleDelivery.Any(d => d.Status == SaleDeliveryStatus.Approved && !string.IsNullOrEmpty(d.Number)));
+        }
+
+        [Fact]
+        public void DiscountsAddedOnThePurchaseOrderLineComeBackToTheLine()
+        {
+            AppSession.SignIn();
+            Books.Web("Discounts", new { Name = "Trade", IsActive = true }, branch: false);
+            Books.Masters();
+            var list = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (PurchaseOrderFormViewModel)AppSession.WaitFor<PurchaseOrderFormView>().BindingContext;
+            AppSession.RunUntil(() => form.VendorList?.Count == 1);
+            AppSession.Tap(form.PurchaseOrderDetailCommand, null);
+            var linePage = AppSession.WaitFor<PurchaseOrderDetailFormView>();
+            var line = (PurchaseOrderDetailFormViewModel)linePage.BindingContext;
+            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
+            line.SelectedProduct = line.ProductList[0];
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.PurchaseOrderDetail.Quantity = 4;
+            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.RunUntil(() => line.PurchaseOrderDetail.GrossAmount == 120);
+
+            // Two discounts, 10% and then 6 off, each from the discount button's form.
+            foreach (var (type, value) in new[] { ("%", 10m), ("amt", 6m) })
+            {
+                AppSession.Tap(line.OnAddDiscountCommand);
+                var discount = (MultipleDiscountViewModel)AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>().BindingContext;
+                AppSession.RunUntil(() => discount.DiscountList?.Count == 1);
+                discount.SelectedDiscount = discount.DiscountList[0];
+                AppSession.Tap(discount.DiscountTypeChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(type));
+                if (type == "%") discount.MultipleDiscount.DiscountInPercent = value; else discount.MultipleDiscount.DiscountInAmount = value;
+                AppSession.Tap(discount.SaveCommand);
+                AppSession.RunUntil(() => AppSession.Shown == linePage);
+            }
+            AppSession.RunUntil(() => line.PurchaseOrderDetail.Discounts.Count == 2);
+            Assert.Equal(102, line.PurchaseOrderDetail.NetAmount);
+        }
+    }
+}
