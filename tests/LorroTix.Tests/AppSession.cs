@@ -43,8 +43,9 @@ namespace LorroTix.Tests
             // On a phone each start is a new process: the sync's static busy flag starts clear even
             // if the earlier test's app was left in the middle of a sync,
             typeof(LorroTix.SQLLIteDB.SQLLiteHelper).GetField("instanceLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-            // and the dialogs it shows are its own.
+            // the dialogs it shows are its own, and no page of the earlier app still listens for messages.
             Acr.UserDialogs.UserDialogs.Instance = new Acr.UserDialogs.ConsoleUserDialogs();
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
             return AppStart.Start(Server, folder);
         }
 
