@@ -113,6 +113,8 @@ app.MapPost("/api/companies", async (HttpContext http) =>
             Json.Set(c, "Branches", new JsonArray(branch));
         }
         store.Companies.Add(c);
+        // Every company has a default discount: the line forms tie a discount typed in the line's box to it.
+        store.Add(store.For(slug, "discounts"), Json.Obj(("Name", "Discount"), ("IsDefault", true), ("IsActive", true)));
         return Http.Json(Json.Obj(("Company", Json.Clone(c))), 201);
     }
 });
