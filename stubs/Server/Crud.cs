@@ -282,6 +282,7 @@ public static partial class Crud
         Json.Set(row, "CreatedOn", old == null ? DateTime.Now : Json.Get(old, "CreatedOn")?.DeepClone());
         if (old == null) c.S.Add(t, row);
         else c.S.Replace(t, id.Value, row);
+        Masters(c, res, row, old == null);
         // An account saved with its bank details (the bank account form) is listed by them in BankAccounts.
         if (res.Equals("accounts", StringComparison.OrdinalIgnoreCase) && Json.Get(row, "BankAccount") is JsonObject bank)
         {
@@ -382,6 +383,19 @@ public static partial class Crud
         return row == null || !c.S.Files.TryGetValue(c.Slug + "/" + c.Id(), out var bytes)
             ? Http.Error(404, "No such attachment")
             : Results.File(bytes, Json.Str(row, "ContentType") ?? "application/octet-stream", Json.Str(row, "Name"));
+    }
+
+    // A customer, vendor or product is added active (the app's forms never set IsActive), and a product's
+    // tax rows are stored with their own Id and the product's Id, as the app's local tables key them.
+    static void Masters(Ctx c, string res, JsonObject row, bool added)
+    {
+        if (added && Res(res) is "customers" or "vendors" or "products") Json.Set(row, "IsActive", true);
+        if (Res(res) != "products") return;
+        foreach (var tax in Json.Objs(Json.Get(row, "SaleTaxes")).Concat(Json.Objs(Json.Get(row, "PurchaseTaxes"))))
+        {
+            if ((Json.Int(tax, "Id") ?? 0) == 0) Json.Set(tax, "Id", c.T("productTaxes").Seq[0]++);
+            Json.Set(tax, "ProductId", Json.Int(row, "Id"));
+        }
     }
 
     // The app's AccountClasses as Refit puts them in the query (by name); accounts hold the number.
