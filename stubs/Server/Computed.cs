@@ -111,10 +111,11 @@ public static partial class Crud
             : Http.Json(Json.Obj(("Price", Json.Dec(last.l, "Price")), ("Date", Json.Get(last.d, "Date")?.DeepClone()), ("Number", Json.Str(last.d, "Number"))));
     }
 
+    // A line stores its serials joined by '|', each one piece in or out.
     static IResult SerialAvailable(Ctx c)
     {
         var q = Moves(c).Where(m => m.ProductId == c.Id("productId") && (c.Id("warehouseId") == 0 || m.WarehouseId == c.Id("warehouseId"))
-            && string.Equals(m.Serial, c["serial"], StringComparison.OrdinalIgnoreCase)).Sum(m => m.Quantity);
+            && (m.Serial ?? "").Split('|').Any(s => string.Equals(s.Trim(), c["serial"], StringComparison.OrdinalIgnoreCase))).Sum(m => Math.Sign(m.Quantity));
         return q > 0 ? Http.Json(Json.Obj(("QuantityInHand", q))) : Results.NoContent();
     }
 }
@@ -140,7 +141,7 @@ public static partial class Checks
             foreach (var g in lines.GroupBy(l => (P: Json.Int(l, "ProductId") ?? 0, W: Json.Int(l, "WarehouseId") ?? warehouse, B: Json.Int(l, "BatchId"))))
             {
                 var inHand = Crud.Moves(c, d => Crud.Posted(d) && !(d == row || (id != null && Json.Int(d, "Id") == id && c.T(res).Rows.Contains(d))))
-                    .Where(m => m.ProductId == g.Key.P && (g.Key.W == null || m.WarehouseId == g.Key.W) && (g.Key.B == null || m.BatchId == g.Key.B)).Sum(m => m.Quantity);
+                    .Where(m => m.ProductId == g.Key.P && (g.Key.W is null or 0 || m.WarehouseId == g.Key.W) && (g.Key.B == null || m.BatchId == g.Key.B)).Sum(m => m.Quantity);
                 var wanted = sign * g.Sum(l => Json.Dec(l, "Quantity"));
                 if (wanted <= 0 || wanted <= inHand) continue;
                 var name = Json.Str(c.T("products").Rows.FirstOrDefault(p => Json.Int(p, "Id") == g.Key.P), "Name") ?? "product " + g.Key.P;
