@@ -42,7 +42,8 @@ public static class Seed
             foreach (var city in cities)
                 s.Add(s.For("", "cities"), Json.Obj(("Name", city), ("CountryId", id), ("IsDefault", city == cities[0])));
             foreach (var (zone, offset) in zones)
-                s.Add(s.For("", "timezones"), Json.Obj(("Name", zone), ("CountryId", id), ("offsetInMinutes", offset)));
+                s.Add(s.For("", "timezones"), Json.Obj(("Name", zone), ("NameOffset", $"(UTC{(offset < 0 ? "-" : "+")}{Math.Abs(offset) / 60:00}:{Math.Abs(offset) % 60:00}) {zone}"),
+                    ("CountryId", id), ("offsetInMinutes", offset)));
         }
         foreach (var b in Businesses) s.Add(s.For("", "businesses"), Json.Obj(("Name", b)));
         foreach (var (name, symbol) in Units) s.Add(s.For("", "units"), Json.Obj(("Name", name), ("Symbol", symbol), ("Active", true)));
