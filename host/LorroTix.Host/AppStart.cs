@@ -31,6 +31,7 @@ namespace LorroTix.Host
             DependencyService.RegisterSingleton<IAppVersion>(new AppVersion());
             new SettingsService().ServerAddressSetting = serverAddress;
             var app = new App();
+            PlatformServices.LoadApplication(app);
             app.SendStart();
             return app;
         }

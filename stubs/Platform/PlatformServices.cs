@@ -1,7 +1,9 @@
 // Stand-in for the phone's Xamarin.Forms platform: no renderer and no screen. It gives Xamarin.Forms
 // what a platform head gives it (IPlatformServices with a main-thread queue, timers, named sizes and
 // the runtime platform; ISystemResourcesProvider) so that the app, its pages, bindings and navigation
-// run on this machine. The thread that calls Run... is the main thread.
+// run on this machine. The thread that calls Run... is the main thread. Page alerts and action sheets
+// (DisplayAlert / DisplayActionSheet), which a phone's platform shows, are written to the console and kept
+// in Messages; they take the answer queued in AlertAnswers / ActionSheetAnswers, else "yes" / the first choice.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -39,6 +41,17 @@ namespace LorroTix.Platform
             {
             }
             SynchronizationContext.SetSynchronizationContext(context);
+            lock (messages)
+            {
+                messages.Clear();
+            }
+            AlertAnswers.Clear();
+            ActionSheetAnswers.Clear();
+            // The new app's dialogs are answered here (subscribed afresh: a start may have cleared MessagingCenter).
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(dialogs, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(dialogs, Page.ActionSheetSignalName);
+            MessagingCenter.Subscribe<Page, AlertArguments>(dialogs, Page.AlertSignalName, (page, alert) => Alert(alert));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(dialogs, Page.ActionSheetSignalName, (page, sheet) => ActionSheet(sheet));
             if (initialized)
             {
                 return;
@@ -69,6 +82,67 @@ namespace LorroTix.Platform
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// What a phone head does when it loads the app: its platform shows the app's main page, which
+        /// from then on sends its alerts and action sheets (a page without a platform keeps them pending).
+        /// </summary>
+        public static void LoadApplication(Application app)
+        {
+            if (app.MainPage != null)
+            {
+                app.MainPage.IsPlatformEnabled = true;
+            }
+            app.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage) && app.MainPage != null)
+                {
+                    app.MainPage.IsPlatformEnabled = true;
+                }
+            };
+        }
+
+        static readonly object dialogs = new object();
+        static readonly List<string> messages = new List<string>();
+
+        /// <summary>Answers for the next DisplayAlert calls with two buttons (true: accept), taken in order.</summary>
+        public static Queue<bool> AlertAnswers { get; } = new Queue<bool>();
+
+        /// <summary>Answers (button texts) for the next DisplayActionSheet calls, taken in order.</summary>
+        public static Queue<string> ActionSheetAnswers { get; } = new Queue<string>();
+
+        /// <summary>Every alert and action sheet shown so far, as written to the console.</summary>
+        public static IReadOnlyList<string> Messages
+        {
+            get { lock (messages) return messages.ToArray(); }
+        }
+
+        static void Write(string kind, string title, string message)
+        {
+            var line = string.IsNullOrEmpty(title) ? kind + ": " + message : kind + ": " + title + ": " + message;
+            lock (messages)
+            {
+                messages.Add(line);
+            }
+            Console.WriteLine(line);
+        }
+
+        static void Alert(AlertArguments alert)
+        {
+            Write("Alert", alert.Title, alert.Message);
+            var answer = alert.Accept == null || AlertAnswers.Count == 0 || AlertAnswers.Dequeue();
+            Console.WriteLine("  -> " + (answer ? alert.Accept ?? alert.Cancel : alert.Cancel));
+            alert.SetResult(answer);
+        }
+
+        static void ActionSheet(ActionSheetArguments sheet)
+        {
+            var buttons = new List<string>(sheet.Buttons ?? new string[0]);
+            Write("ActionSheet", sheet.Title, string.Join(" | ", buttons));
+            var answer = ActionSheetAnswers.Count > 0 ? ActionSheetAnswers.Dequeue() : buttons.Count > 0 ? buttons[0] : sheet.Cancel;
+            Console.WriteLine("  -> " + answer);
+            sheet.SetResult(answer);
         }
 
         /// <summary>True once the app has asked to quit.</summary>
