@@ -248,6 +248,7 @@ namespace LorroTix.Tests
             var form = AppSession.WaitFor<CompanyFormView>().BindingContext;
             var company = (Company)AccessSteps.Get(form, "Company");
             AppSession.RunUntil(() => company.TimezoneId > 0);
+            Assert.All((List<Timezone>)AccessSteps.Get(form, "TimeZoneList"), zone => Assert.Contains("UTC", zone.NameOffset));
             // The server refuses a company without a name; the form shows its reason and stays.
             AccessSteps.Toasted("Bad Request", () => AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand")));
             Assert.IsType<CompanyFormView>(AppSession.Shown);

@@ -57,8 +57,8 @@ namespace LorroTix.Tests
             {
                 AppSession.Tap(line.OnAddDiscountCommand);
                 var discount = (MultipleDiscountViewModel)AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>().BindingContext;
-                AppSession.RunUntil(() => discount.DiscountList?.Count == 1);
-                discount.SelectedDiscount = discount.DiscountList[0];
+                AppSession.RunUntil(() => discount.DiscountList?.Count == 2);
+                discount.SelectedDiscount = discount.DiscountList.Single(d => d.Name == "Trade");
                 AppSession.Tap(discount.DiscountTypeChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(type));
                 if (type == "%") discount.MultipleDiscount.DiscountInPercent = value; else discount.MultipleDiscount.DiscountInAmount = value;
                 AppSession.Tap(discount.SaveCommand);

@@ -88,6 +88,58 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void ProductMadeInTheFormIsPickedOnATransferOutWithItsTaxAndASerialInStock()
+        {
+            AppSession.SignIn();
+            Inventory.Web("taxes", new { Name = "GST", Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 });
+            Inventory.Sync();
+            var main = Inventory.Warehouses("Main store", "Back store").Warehouses.Single(w => w.Name == "Main store");
+            var list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var product = (ProductFormViewModel)AppSession.WaitFor<ProductFormView>().BindingContext;
+            AppSession.RunUntil(() => product.HSCodeList != null && product.SaleTaxList != null);
+            product.Product.Name = "Phone";
+            product.Product.SalePrice = 80;
+            AppSession.Tap(product.HasSerialNumberCommand, new Syncfusion.XForms.Buttons.StateChangedEventArgs(true));
+            AppSession.Tap(product.OnAddSaleTaxPopupCommand, new Syncfusion.XForms.PopupLayout.SfPopupLayout());
+            AppSession.RunUntil(() => product.TaxAppliedOnList != null);
+            product.SelectedSaleTax = product.SaleTaxList.Single();
+            AppSession.Tap(product.AddSaleTaxesCommand);
+            AppSession.Tap(product.SaveCommand);
+            list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
+            AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Phone"));
+            // Two phones come into the main store on the web.
+            Inventory.Web("InventoryAdjustments/SaveAndApprove", new
+            {
+                Date = DateTime.Today,
+                InventoryAdjustmentDetails = new[] { new { ProductId = list.Products.Single().Id, WarehouseId = main.Id, Quantity = 2, SerialNumber = "EP-1001|EP-1002" } }
+            }, branch: true);
+            Inventory.Sync();
+
+            var transfers = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
+            AppSession.Tap(transfers.AddCommand);
+            var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
+            AppSession.RunUntil(() => form.FromWarehouseList != null);
+            form.SelectedFromWarehouse = form.FromWarehouseList.Single(w => w.Name == "Main store");
+            AppSession.Tap(form.FromWarehouseChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedFromWarehouse));
+            AppSession.Tap(form.TransferOutDetailCommand, null);
+            var line = (TransferOutDetailPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.ProductList?.Count == 1);
+            line.SelectedProduct = line.ProductList.Single();
+            Assert.Equal(("Phone", "GST"), (line.SelectedProduct.Name, line.SelectedProduct.SaleTaxes.Single().Tax.Name));
+            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            line.TransferOutDetail.Quantity = 1;
+            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.Tap(line.AddSerialNumberCommand, null);
+            var serials = (SerialNumberViewModel)AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>().BindingContext;
+            AppSession.RunUntil(() => serials.SerialNumber.DocumentType == "transferout");
+            serials.ScannedSerial = "EP-1002";
+            AppSession.Tap(serials.AddSerialNumberCommand, null);
+            AppSession.RunUntil(() => serials.SerialNumber.SerialnumberdetailList.Count == 1);
+            Assert.Equal("Available", serials.SerialNumber.SerialnumberdetailList.Single().IsAvailable);
+        }
+
+        [Fact]
         public void InventoryAdjustmentWithSerialNumbersIsApproved()
         {
             AppSession.SignIn();

@@ -32,13 +32,18 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => line.SaleReturnDetail.Price == 50);
             line.SaleReturnDetail.Quantity = 2;
             AppSession.Tap(line.EntryChangeCommand);
+            // 10 % off in the line's discount box: saved as the company's default discount.
+            AppSession.RunUntil(() => line.Flags == 0);
+            AppSession.Tap(line.DiscountTypeChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs("%"));
+            line.SaleReturnDetail.DiscountInPercent = 10;
+            AppSession.Tap(line.EntryChangeCommand);
             AppSession.Tap(line.SaveCommand);
             AppSession.WaitFor<SaleReturnFormView>();
-            Assert.Equal(100, form.SaleReturn.NetAmount);
+            Assert.Equal(90, form.SaleReturn.NetAmount);
 
             Books.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleReturnListView>();
-            AppSession.RunUntil(() => list.SaleReturn.Any(r => r.Status == SaleReturnStatus.Approved && r.NetAmount == 100));
+            AppSession.RunUntil(() => list.SaleReturn.Any(r => r.Status == SaleReturnStatus.Approved && r.NetAmount == 90));
         }
 
         [Fact]

@@ -141,6 +141,24 @@ namespace LorroTix.Tests
         }
     
         [Fact]
+        public void CustomerAddedInTheFormIsPickedInAReport()
+        {
+            AppSession.SignIn();
+            var list = (CustomerListViewModel)AppSession.Open<CustomerListView>("Customers").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var form = (CustomerFormViewModel)AppSession.WaitFor<CustomerFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Add Customer");
+            form.Customer.Name = "Acme Traders";
+            AppSession.Tap(form.SaveCommand);
+            AppSession.WaitFor<CustomerListView>();
+            Inventory.Sync();
+
+            var catalogue = (LorroTix.ViewModels.Reports.ReportListViewModel)AppSession.Open<ReportListView>("All Reports").BindingContext;
+            AppSession.Tap(catalogue.ReportTappedCommand, new ItemTappedEventArgs(catalogue.ReportList.Single(r => r.Title == "Customer Ledger Report"), ItemType.Record));
+            AppSession.RunUntil(() => (AppSession.Shown.BindingContext as LorroTix.ViewModels.Reports.CustomerLedgerReportFormViewModel)?.CustomerList?.Any(c => c.Name == "Acme Traders") == true);
+        }
+
+        [Fact]
         public void CustomerCategoryIsAddedEditedAndDeleted()
         {
             AppSession.SignIn();
@@ -199,6 +217,33 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => phone.LastPath?.Contains("SaleInvoice") == true && System.IO.File.ReadAllBytes(phone.LastPath).Length > 0);
         }
     
+        [Fact]
+        public void SaleInvoiceWithAnUploadedPhotoIsApprovedAgainstStockReceivedInAWarehouse()
+        {
+            var (_, pen) = Sales.SignInWithCustomerAndProduct();
+            var warehouse = (int)Sales.Post("warehouses", new { Name = "Main store", IsActive = true })["Id"];
+            Sales.Post("PurchaseReceipts/SaveAndApprove", new { Date = DateTime.Today, WarehouseId = warehouse, PurchaseReceiptDetails = new[] { new { ProductId = pen, Quantity = 5, WarehouseId = warehouse } } });
+            var list = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleInvoiceFormView>();
+            var form = (SaleInvoiceFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single();
+
+            // The attachment button: the user picks Upload Photo, then a photo on the phone.
+            var photo = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
+            ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
+            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
+            AppSession.Tap(form.TakeAttachment);
+            AppSession.RunUntil(() => form.SaleInvoice.Attachments?.Count == 1);
+
+            Sales.AddPens<SaleInvoiceDetailFormView>(form, form.SaleInvoiceDetailCommand, 3);
+            Sales.Menu(page, "Save And Approve");
+            AppSession.WaitFor<SaleInvoiceListView>();
+            AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 120m));
+        }
+
         [Fact]
         public void SaleQuotationIsApprovedAndMadeIntoAnOrder()
         {
