@@ -236,7 +236,6 @@ namespace LorroTix.Tests
 
             AppSession.Tap(form.SaveCommand, Tuple.Create("SaveAndApprove", (object)new Syncfusion.XForms.PopupLayout.SfPopupLayout()));
             list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
-            { var svc = LorroTix.Bootstrap.AppContainer.Resolve<LorroTix.Services.Interface.ITransferInService>(); var t = svc.GetAllTransferIns(1, 10, "Date", false, ""); AppSession.RunUntil(() => t.IsCompleted); Console.Error.WriteLine("DBGSVC " + t.Result.StatusCode + " " + t.Result.RecordCount + " " + t.Result.ModelList?.Count + " " + t.Result.ResponseError + " " + t.Result.JsonResult); }
             AppSession.RunUntil(() => list.TransferIn.Any(t => t.Status == LorroTix.Enumerations.TransferInStatus.Approved));
         }
 
