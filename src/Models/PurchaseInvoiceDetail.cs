@@ -205,9 +205,9 @@ namespace LorroTix.Models
             set { SetProperty(ref productId, value); }
         }
 
-        private Guid purchaseInvoiceDetialGUID;
+        private Guid? purchaseInvoiceDetialGUID;
 
-        public Guid PurchaseInvoiceDetialGUID
+        public Guid? PurchaseInvoiceDetialGUID
         {
             get { return purchaseInvoiceDetialGUID; }
             set { SetProperty(ref purchaseInvoiceDetialGUID, value); }

@@ -108,9 +108,9 @@ namespace LorroTix.Models
             set { SetProperty(ref productId, value); }
         }
 
-        private Guid purchaseReceiptDetialGUID;
+        private Guid? purchaseReceiptDetialGUID;
 
-        public Guid PurchaseReceiptDetialGUID
+        public Guid? PurchaseReceiptDetialGUID
         {
             get { return purchaseReceiptDetialGUID; }
             set { SetProperty(ref purchaseReceiptDetialGUID, value); }

@@ -237,9 +237,9 @@ namespace LorroTix.Models
             set { SetProperty(ref quantityCalculation, value); }
         }
 
-        private Guid saleInvoiceDetialGUID;
+        private Guid? saleInvoiceDetialGUID;
 
-        public Guid SaleInvoiceDetialGUID
+        public Guid? SaleInvoiceDetialGUID
         {
             get { return saleInvoiceDetialGUID; }
             set { SetProperty(ref saleInvoiceDetialGUID, value); }
