@@ -20,7 +20,7 @@ namespace LorroTix.Models
 
         public SubArea SubArea { get; set; }
 
-        public int SubAreaId { get; set; }
+        public int? SubAreaId { get; set; }
 
         public string TextField1Caption { get; set; }
 

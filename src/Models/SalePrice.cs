@@ -4,6 +4,6 @@ namespace LorroTix.Models
 {
     public class SalePrice
     {
-        public decimal Price { get; set; }
+        public decimal? Price { get; set; }
     }
 }
