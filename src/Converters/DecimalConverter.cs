@@ -6,8 +6,8 @@ namespace LorroTix.Converters
     public class DecimalConverter : IValueConverter
     {
         /// <summary>
-        /// This is static, so every DecimalConverter instance shares it. It is zero until something
-        /// sets it.
+        /// This is static, so every DecimalConverter instance shares it. It is zero until the company
+        /// selector sets it to the active company's DecimalPlaces.
         /// </summary>
         public static int Decimals { get; set; }
 

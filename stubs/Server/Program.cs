@@ -100,6 +100,7 @@ app.MapPost("/api/companies", async (HttpContext http) =>
         for (int n = 2; store.Companies.Any(x => Json.Str(x, "Slug") == slug) || Crud.Platform.Contains(slug); n++) slug = Regex.Replace(slug, "-\\d+$", "") + "-" + n;
         Json.Set(c, "Id", Guid.NewGuid().ToString());
         Json.Set(c, "Slug", slug);
+        if ((Json.Int(c, "DecimalPlaces") ?? 0) == 0) Json.Set(c, "DecimalPlaces", 2); // the company form has no field for it
         Json.Set(c, "OwnerId", Me(http).Id.ToString());
         Json.Set(c, "CreatedOn", DateTime.Now);
         // Branches given (as the web app's company settings make them) get ids; else the company has its main branch.

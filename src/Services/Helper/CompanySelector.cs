@@ -17,6 +17,7 @@ namespace LorroTix.Services.Helper
             settingsService.ActiveCompanySetting = company.Slug;
             settingsService.CompanyIdSetting = company.Id;
             settingsService.CompanyNameSetting = company.Name;
+            LorroTix.Converters.DecimalConverter.Decimals = company.DecimalPlaces;
 
             if (settingsService.CurrencyIdSetting != company.CurrencyId)
             {
