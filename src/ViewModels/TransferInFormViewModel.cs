@@ -841,7 +841,7 @@ namespace LorroTix.ViewModels
         private async Task<Stream> GetPdfStreamAsync()
         {
             // For company 3, branch 7 and Id 42 the path is "/api/3/7/TransferIns/42/Pdf".
-            var uriString = new System.Uri(string.Format("/api/{0}/{1}/TransferIns/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, TransferIn.Id));
+            var uriString = new System.Uri(string.Format("/api/{0}/{1}/TransferIns/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, TransferIn.Id), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, uriString);
             var response = await client.SendAsync(request).Result.Content.ReadAsStreamAsync();
             return response;
