@@ -468,7 +468,7 @@ namespace LorroTix.ViewModels
                     }
                 }
 
-                SelectedTimeZone = TimeZoneList.FirstOrDefault(t => t.Id == selectedCountry.Id);
+                SelectedTimeZone = TimeZoneList.FirstOrDefault(t => t.CountryId == selectedCountry.Id);
             }
             else
             {
