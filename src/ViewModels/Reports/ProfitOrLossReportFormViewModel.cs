@@ -232,20 +232,14 @@ namespace LorroTix.ViewModels.Reports
         }
 
         /// <summary>
-        /// Refetches with the current parameters and updates only ProfitOrLossResultSet. The rows
-        /// in ProfitOrLossReportItemList come from InitializeAsync.
+        /// Refetches with the current parameters and rebuilds the rows in
+        /// ProfitOrLossReportItemList from the new answer, as InitializeAsync builds them.
         /// </summary>
         private async void OnShowReport()
         {
-            var dialog = _dialogService.Loading("Loading");
-            dialog.Show();
-            var res = await _profitOrLossReportService.ProfitOrLossReport(ProfitOrLossReportParams);
-            // A null response leaves ProfitOrLossResultSet null instead of throwing.
-            ProfitOrLossResultSet = res?.Model;
-            IsBusy = true;
+            ProfitOrLossReportItemList.Clear();
+            await InitializeAsync(null);
             MasterGroupValidateToggle = false;
-            dialog.Hide();
-            IsBusy = false;
         }
 
         private void DisplayFullScreenDialog(object obj)

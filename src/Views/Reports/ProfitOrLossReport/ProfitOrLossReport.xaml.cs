@@ -47,7 +47,7 @@ namespace LorroTix.Views.Reports.ProfitOrLossReport
                 // Android places Download PDF and Send in the secondary overflow menu rather than
                 // as icons.
                 case Device.Android:
-                    menuItem1.SetBinding(MenuItem.CommandProperty, new Binding() { Source = NameEntry, Path = "PDFCommand" });
+                    menuItem1.SetBinding(MenuItem.CommandProperty, new Binding() { Source = NameEntry, Path = "PdfCommand" });
                     // Both Android items bind visibility to ShowCopyPrintButton, so they always
                     // appear and hide together.
                     menuItem1.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding() { Source = NameEntry, Path = "ShowCopyPrintButton" });
