@@ -5,5 +5,7 @@ namespace LorroTix.Models
     public class Brand
     {
         public int? Id { get; set; }
+
+        public string Name { get; set; }
     }
 }
