@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -6,6 +7,7 @@ namespace LorroTix.Models
     {
         private string email;
 
+        [Required(ErrorMessage = "Email is required.")]
         public string Email
         {
             get { return email; }
@@ -14,6 +16,7 @@ namespace LorroTix.Models
 
         private string password;
 
+        [Required(ErrorMessage = "Password is required.")]
         public string Password
         {
             get { return password; }

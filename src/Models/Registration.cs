@@ -7,6 +7,7 @@ namespace LorroTix.Models
     {
         private string email;
 
+        [Required(ErrorMessage = "Email is required.")]
         public string Email
         {
             get { return email; }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -8,6 +9,7 @@ namespace LorroTix.Models
 
         public Account AccountOut { get; set; }
 
+        [Required(ErrorMessage = "Rate is required.")]
         public new decimal? Rate { get; set; }
     }
 }

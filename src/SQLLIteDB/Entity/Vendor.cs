@@ -14,6 +14,7 @@ namespace LorroTix.SQLLIteDB.Entity
         [PrimaryKey]
         public int Id { get; set; }
         [MaxLength(100)]
+        [System.ComponentModel.DataAnnotations.Required(ErrorMessage = "Name is required.")]
         public string Name { get; set; }
         [MaxLength(100)]
         public string Code { get; set; }

@@ -8,6 +8,7 @@ namespace LorroTix.SQLLIteDB.Entity
     {
         [PrimaryKey]
         public int Id { get; set; }
+        [System.ComponentModel.DataAnnotations.Required(ErrorMessage = "Name is required.")]
         public string Name { get; set; }
         public bool IsDefault { get; set; }
 
