@@ -239,7 +239,9 @@ namespace LorroTix.ViewModels.Reports
         {
             ProfitOrLossReportItemList.Clear();
             await InitializeAsync(null);
+            IsBusy = true;
             MasterGroupValidateToggle = false;
+            IsBusy = false;
         }
 
         private void DisplayFullScreenDialog(object obj)
