@@ -168,6 +168,57 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void AnEmptyRequiredFieldKeepsTheFormOpenShowingItsErrorAndSendsNothing()
+        {
+            var account = AppSession.Account();
+            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", AccessSteps.Token(account));
+            var login = AccessSteps.Login();
+            login.User.Email = account.Email;
+            AppSession.Tap(login.LoginCommand);
+            ShowsError<LoginView>("Password is required.");
+            Assert.DoesNotContain(AccessSteps.Dialogs.Messages, m => m.StartsWith("Toast"));
+            login.User.Password = account.Password;
+            AppSession.Tap(login.LoginCommand);
+            AppSession.WaitFor<DashboardView>();
+
+            var vendors = (VendorListViewModel)AppSession.Open<VendorListView>("Vendors").BindingContext;
+            AppSession.Tap(vendors.AddCommand);
+            var vendor = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
+            AppSession.RunUntil(() => vendor.SeriesList != null);
+            AppSession.Tap(vendor.SaveCommand);
+            ShowsError<VendorFormView>("Name is required.");
+
+            var warehouses = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
+            AppSession.Tap(warehouses.AddCommand);
+            var warehouse = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
+            AppSession.RunUntil(() => warehouse.CountryList != null);
+            AppSession.Tap(warehouse.SaveCommand);
+            ShowsError<WarehouseFormView>("Name is required.");
+
+            var taxes = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
+            AppSession.Tap(taxes.AddCommand);
+            var tax = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
+            AppSession.RunUntil(() => tax.AccountInList != null);
+            tax.Tax.Name = "Sales Tax";
+            tax.Tax.Abbreviation = "ST";
+            AppSession.Tap(tax.SaveCommand);
+            ShowsError<TaxesFormView>("Rate is required.");
+
+            foreach (var resource in new[] { "vendors", "warehouses", "taxes" })
+            {
+                Assert.DoesNotContain("\"Id\"", AccessSteps.Send("GET", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + resource, null));
+            }
+        }
+
+        /// <summary>The page shown stays a TPage and shows this error under one of its fields.</summary>
+        static void ShowsError<TPage>(string error) where TPage : Page
+        {
+            var page = Assert.IsType<TPage>(AppSession.Shown);
+            AppSession.RunUntil(() => AccountingTests.Within(page).OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Any(l => l.HasError && l.ErrorText == error));
+            Assert.Same(page, AppSession.Shown);
+        }
+
+        [Fact]
         public void ForgotPasswordSendsTheMailAndReturnsToLogin()
         {
             var account = AppSession.Account();
@@ -248,6 +299,11 @@ namespace LorroTix.Tests
             var form = AppSession.WaitFor<CompanyFormView>().BindingContext;
             var company = (Company)AccessSteps.Get(form, "Company");
             AppSession.RunUntil(() => company.TimezoneId > 0);
+            // Picking the United Kingdom picks its time zone.
+            var picker = (CompanyFormViewModel)form;
+            picker.SelectedCountry = picker.CountryList.Single(c => c.Name == "United Kingdom");
+            AppSession.Tap(picker.CountryChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(picker.SelectedCountry));
+            AppSession.RunUntil(() => company.Timezone?.CountryId == company.CountryId);
             // The server refuses a company without a name; the form shows its reason and stays.
             AccessSteps.Toasted("Bad Request", () => AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand")));
             Assert.IsType<CompanyFormView>(AppSession.Shown);

@@ -31,13 +31,15 @@ namespace LorroTix.Tests
             form.SelectedAccount = form.AccountList[0];
 
             AppSession.Tap(form.ExpenseDetailCommand, null);
-            var line = (ExpenseDetailPostViewModel)AppSession.WaitFor<ExpenseDetailPostView>().BindingContext;
+            var linePage = AppSession.WaitFor<ExpenseDetailPostView>();
+            var line = (ExpenseDetailPostViewModel)linePage.BindingContext;
             AppSession.RunUntil(() => line.AccountList?.Count == 1);
             line.SelectedAccount = line.AccountList[0];
-            line.ExpenseDetail.GrossAmount = 500m;
+            // Typed into the page's amount field, which keeps the company's 2 decimals.
+            ((Entry)Within(linePage).OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "Gross Amount").InputView).Text = "3480.40";
             AppSession.Tap(line.SaveCommand);
             AppSession.WaitFor<ExpensePostView>();
-            AppSession.RunUntil(() => form.Expense.NetAmount == 500m);
+            AppSession.RunUntil(() => form.Expense.NetAmount == 3480.40m);
 
             // The cash account holds nothing: the server refuses (417) and the app asks.
             Ledgers.Toolbar(page, "Save And Approve");
@@ -49,7 +51,7 @@ namespace LorroTix.Tests
             popup.PopupView.Accept();
             AppSession.WaitFor<ExpenseListView>();
             AppSession.RunUntil(() => list.Expense.Count == 1);
-            Assert.Equal(500m, list.Expense[0].NetAmount);
+            Assert.Equal(3480.40m, list.Expense[0].NetAmount);
             Assert.Equal(LorroTix.Enumerations.ExpenseStatus.Approved, list.Expense[0].Status);
         }
 
@@ -235,7 +237,7 @@ namespace LorroTix.Tests
             Assert.Contains("open https://app.ledgerportal.example", output.ToString());
         }
 
-        static System.Collections.Generic.IEnumerable<Element> Within(Element element) =>
+        internal static System.Collections.Generic.IEnumerable<Element> Within(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Within));
     }
 }

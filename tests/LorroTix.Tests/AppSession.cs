@@ -43,6 +43,8 @@ namespace LorroTix.Tests
             // On a phone each start is a new process: the sync's static busy flag starts clear even
             // if the earlier test's app was left in the middle of a sync,
             typeof(LorroTix.SQLLIteDB.SQLLiteHelper).GetField("instanceLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            // the amount fields round to no decimals until a company is made active,
+            LorroTix.Converters.DecimalConverter.Decimals = 0;
             // the dialogs it shows are its own, and no page of the earlier app still listens for messages.
             Acr.UserDialogs.UserDialogs.Instance = new Acr.UserDialogs.ConsoleUserDialogs();
             typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);

@@ -186,6 +186,14 @@ namespace LorroTix.Tests
             list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
             { var svc = LorroTix.Bootstrap.AppContainer.Resolve<LorroTix.Services.Interface.ITransferInService>(); var t = svc.GetAllTransferIns(1, 10, "Date", false, ""); AppSession.RunUntil(() => t.IsCompleted); Console.Error.WriteLine("DBGSVC " + t.Result.StatusCode + " " + t.Result.RecordCount + " " + t.Result.ModelList?.Count + " " + t.Result.ResponseError + " " + t.Result.JsonResult); }
             AppSession.RunUntil(() => list.TransferIn.Any(t => t.Status == LorroTix.Enumerations.TransferInStatus.Approved));
+
+            // Its PDF, from its own page, is saved through the phone.
+            AppSession.Tap(list.TransferInTappedCommand, new ItemTappedEventArgs(list.TransferIn.Single(), ItemType.Record));
+            form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
+            AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
+            var phone = (LorroTix.Host.FileSave)DependencyService.Get<ISave>();
+            AppSession.Tap(form.PDFCommand);
+            AppSession.RunUntil(() => phone.LastPath?.Contains("TransferIns-") == true && File.ReadAllText(phone.LastPath).StartsWith("%PDF"));
         }
 
         [Fact]

@@ -169,14 +169,19 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.VendorList?.Count == 1);
             form.SelectedVendor = form.VendorList[0];
 
-            AppSession.Tap(form.PurchaseReceiptDetailCommand, null);
-            var line = (PurchaseReceiptDetailFormViewModel)AppSession.WaitFor<PurchaseReceiptDetailFormView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
-            line.SelectedProduct = line.ProductList[0];
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.PurchaseReceiptDetail.Quantity = 4;
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<PurchaseReceiptFormView>();
+            // Two lines, each kept.
+            foreach (var quantity in new[] { 4m, 6m })
+            {
+                AppSession.Tap(form.PurchaseReceiptDetailCommand, null);
+                var line = (PurchaseReceiptDetailFormViewModel)AppSession.WaitFor<PurchaseReceiptDetailFormView>().BindingContext;
+                AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
+                line.SelectedProduct = line.ProductList[0];
+                AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+                line.PurchaseReceiptDetail.Quantity = quantity;
+                AppSession.Tap(line.SaveCommand);
+                AppSession.WaitFor<PurchaseReceiptFormView>();
+            }
+            Assert.Equal(new[] { 4m, 6m }, form.PurchaseReceipt.PurchaseReceiptDetails.Select(d => d.Quantity.Value));
 
             Books.Menu(page, "Save And Approve");
             AppSession.WaitFor<PurchaseReceiptListView>();

@@ -325,6 +325,7 @@ namespace LorroTix.Tests
         {
             var report = Report<ProductWiseProfitReportFormViewModel>("Product Wise Profit Report");
             report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
+            report.SelectedBrand = Pick(() => report.BrandList, b => b.Name == "Acme");
             var row = Show(report, report.ShowReportCommand, () => report.ProductWiseProfitReportItems).Single();
             // Sold 4 less 1 returned at 150, bought at 100: the view model shows the margin on cost.
             Assert.Equal((450m, 300m, 50m), (row.Revenue, row.Cost, row.Percentage));
@@ -366,6 +367,11 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => report.ProfitOrLossReportItemList.Count > 0);
             var result = Show(report, report.ShowReportCommand, () => report.ProfitOrLossResultSet);
             Assert.Equal((450m, 300m, 80m), (result.Revenue.Value, result.DirectCost.Value, result.Expense.Value));
+            Assert.Equal(450m, report.ProfitOrLossReportItem.Single(r => r.GroupName == "1. Revenue" && r.Indent == 0).Total);
+            // A period after the documents shows nothing earned.
+            report.ProfitOrLossReportParams.From = report.ProfitOrLossReportParams.To = DateTime.Today.AddDays(1);
+            Show(report, report.ShowReportCommand, () => report.ProfitOrLossResultSet);
+            Assert.Equal(0m, report.ProfitOrLossReportItem.Single(r => r.GroupName == "1. Revenue" && r.Indent == 0).Total);
         }
 
         [Fact]
@@ -373,7 +379,7 @@ namespace LorroTix.Tests
         {
             var report = (ProfitOrLossReportFormViewModel)AppSession.Open<Views.Reports.ProfitOrLossReport.ProfitOrLossReport>("Profit or Loss").BindingContext;
             var save = (FileSave)DependencyService.Get<ISave>();
-            AppSession.Tap(report.PdfCommand);
+            Sales.Menu(AppSession.Shown, "Download PDF");
             AppSession.RunUntil(() => save.LastPath != null && save.LastPath.EndsWith("ProfitOrLossReport.pdf") && File.Exists(save.LastPath));
             Assert.Contains("Cost of Goods Sold", File.ReadAllText(save.LastPath));
         }

@@ -179,7 +179,10 @@ namespace LorroTix.Tests
             form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
 
             Sales.AddPens<SaleInvoiceDetailFormView>(form, form.SaleInvoiceDetailCommand, 3);
-            AppSession.RunUntil(() => form.SaleInvoice.NetAmount == 120m);
+            // A second line is kept beside the first.
+            Sales.AddPens<SaleInvoiceDetailFormView>(form, form.SaleInvoiceDetailCommand, 2);
+            AppSession.RunUntil(() => form.SaleInvoice.NetAmount == 200m);
+            Assert.Equal(2, form.SaleInvoice.SaleInvoiceDetails.Count);
 
             // No pen in stock: the server refuses, the app asks, the user allows it.
             Sales.Menu(page, "Save And Approve");
@@ -188,7 +191,7 @@ namespace LorroTix.Tests
             Assert.Equal("Quantity is out of stock", form.ConfirmationPopupTitle);
             popup.PopupView.Accept();
             AppSession.WaitFor<SaleInvoiceListView>();
-            AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 120m));
+            AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 200m));
 
             // Its PDF, from the invoice's own page, is saved through the phone.
             AppSession.Tap(list.SaleInvoiceTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleInvoice.First(), Syncfusion.ListView.XForms.ItemType.Record));
