@@ -237,6 +237,14 @@ namespace LorroTix.Tests
             AppSession.Tap(form.SaveCommand, Tuple.Create("SaveAndApprove", (object)new Syncfusion.XForms.PopupLayout.SfPopupLayout()));
             list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
             AppSession.RunUntil(() => list.TransferIn.Any(t => t.Status == LorroTix.Enumerations.TransferInStatus.Approved));
+
+            // Its PDF, from its own page, is saved through the phone.
+            AppSession.Tap(list.TransferInTappedCommand, new ItemTappedEventArgs(list.TransferIn.Single(), ItemType.Record));
+            form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
+            AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
+            var phone = (LorroTix.Host.FileSave)DependencyService.Get<ISave>();
+            AppSession.Tap(form.PDFCommand);
+            AppSession.RunUntil(() => phone.LastPath?.Contains("TransferIns-") == true && File.ReadAllText(phone.LastPath).StartsWith("%PDF"));
         }
 
         [Fact]

@@ -232,19 +232,15 @@ namespace LorroTix.ViewModels.Reports
         }
 
         /// <summary>
-        /// Refetches with the current parameters and updates only ProfitOrLossResultSet. The rows
-        /// in ProfitOrLossReportItemList come from InitializeAsync.
+        /// Refetches with the current parameters and rebuilds the rows in
+        /// ProfitOrLossReportItemList from the new answer, as InitializeAsync builds them.
         /// </summary>
         private async void OnShowReport()
         {
-            var dialog = _dialogService.Loading("Loading");
-            dialog.Show();
-            var res = await _profitOrLossReportService.ProfitOrLossReport(ProfitOrLossReportParams);
-            // A null response leaves ProfitOrLossResultSet null instead of throwing.
-            ProfitOrLossResultSet = res?.Model;
+            ProfitOrLossReportItemList.Clear();
+            await InitializeAsync(null);
             IsBusy = true;
             MasterGroupValidateToggle = false;
-            dialog.Hide();
             IsBusy = false;
         }
 
