@@ -10,6 +10,7 @@ namespace LorroTix.Views
 		public CustomerPaymentPostView()
 		{
 			InitializeComponent();
+			attachmentListView.ItemTemplate = CreateAttachmentItemTemplate();
 			// All items are created up front, but each is added to ToolbarItems only in its
 			// platform's branch. On platforms other than iOS and Android no toolbar item is added.
 			var menu = new BindableToolbarItem();

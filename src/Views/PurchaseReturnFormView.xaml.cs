@@ -29,6 +29,7 @@ namespace LorroTix.Views
             // Runs before the toolbar setup, so the XAML content and any named fields it assigns
             // exist when Confirmation is captured below as a binding source.
             InitializeComponent();
+            attachmentListView.ItemTemplate = CreateAttachmentItemTemplate();
             // Only iOS and Android are handled. On any other platform the page gets no toolbar
             // items.
             switch (Device.RuntimePlatform)
