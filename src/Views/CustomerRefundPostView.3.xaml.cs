@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CustomerRefundPostView : ContentPage
 	{
 		private DataTemplate CreateNameItemTemplate()

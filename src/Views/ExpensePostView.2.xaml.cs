@@ -14,6 +14,7 @@ namespace LorroTix.Views
 		private SfListView listView;
 		private DataTemplate RightSwipeTemplate;
 		private SfPopupLayout Confirmation;
+		private SfListView attachmentListView;
 
 		/// <summary>
 		/// Both gesture behaviours pass their event args through the shared
@@ -83,8 +84,9 @@ namespace LorroTix.Views
 		}
 
 		/// <summary>
-		/// The expense head: where it is paid from, to whom, the date, series and group, and the
-		/// button that opens a new line (ExpenseDetailCommand with no item).
+		/// The expense head: where it is paid from, to whom, the date, series and group, the
+		/// attachments (their button and list), and the button that opens a new line
+		/// (ExpenseDetailCommand with no item).
 		/// </summary>
 		private View LoadListHeader()
 		{
@@ -105,6 +107,16 @@ namespace LorroTix.Views
 
 			layout.Children.Add(CreateComboBox("Series", "SeriesList", null, "SelectedSeries", "SeriesChangeCommand"));
 			layout.Children.Add(CreateComboBox("Master Group", "MasterGroupsList", "Name", "SelectedMasterGroup", "MasterGroupChangeCommand"));
+
+			var takePhoto = new Syncfusion.XForms.Buttons.SfButton { BackgroundColor = Color.FromHex("#40DCB2"), Margin = new Thickness(0, 0, 0, 5), Style = (Style)Application.Current.Resources["SfButton"], Text = "Upload Attachment" };
+			takePhoto.SetBinding(Syncfusion.XForms.Buttons.SfButton.CommandProperty, new Binding("TakeAttachment"));
+			layout.Children.Add(takePhoto);
+			attachmentListView = new SfListView { SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple };
+			attachmentListView.SetBinding(HeightRequestProperty, new Binding("Height"));
+			attachmentListView.SetBinding(SfListView.IsScrollBarVisibleProperty, new Binding("ShowAttachmentScroll", BindingMode.TwoWay));
+			attachmentListView.SetBinding(SfListView.ItemsSourceProperty, new Binding("Expense.Attachments"));
+			attachmentListView.ItemTemplate = CreateAttachmentItemTemplate();
+			layout.Children.Add(new StackLayout { Padding = new Thickness(0, 4, 0, 0), Margin = new Thickness(0, 0, 0, 5), Children = { attachmentListView } });
 
 			var addDetail = new Button { Text = "Add Expense Line" };
 			addDetail.SetBinding(Button.CommandProperty, new Binding("ExpenseDetailCommand"));

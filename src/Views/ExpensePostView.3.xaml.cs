@@ -5,7 +5,6 @@ using LorroTix.Behaviors;
 
 namespace LorroTix.Views
 {
-	[XamlCompilationAttribute(XamlCompilationOptions.Compile)]
 	public partial class ExpensePostView : ContentPage
 	{
 		private DataTemplate CreateOptionItemTemplate()

@@ -5,41 +5,12 @@ using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.Buttons;
 
 using LorroTix.Behaviors;
-using LorroTix.Model;
-using LorroTix.Utils;
 using Xamarin.Forms.Internals;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SaleOrderFormView: ContentPage
 	{
-		public SaleOrderFormView()
-		{
-			InitializeComponent();
-			this.attachmentListView.ItemTemplate = new DataTemplate(() =>
-			{
-				Label nameLabel = new Label()
-				{
-					VerticalOptions = LayoutOptions.Center,
-					TextColor = Color.Black,
-					WidthRequest = 500,
-					FontSize = 18,
-					Margin = new Thickness(10, 0, 0, 0)
-				};
-				nameLabel.SetBinding(Label.TextProperty, "Name");
-
-				StackLayout labelView = new StackLayout
-				{
-					Orientation = StackOrientation.Horizontal,
-					Padding = new Thickness(2, 0, 0, 2)
-				};
-				labelView.Children.Add(nameLabel);
-
-				return labelView;
-			});
-		}
-
 		/// <summary>
 		/// Builds rows that show the attachment name with an options button beside it.
 		/// </summary>

@@ -198,8 +198,12 @@ namespace LorroTix.Views
             
         }
 
+        /// <summary>The attachments' list of the head, set when the head is built.</summary>
+        private SfListView attachmentListView;
+
         // The order's own fields above its lines: customer, series and number, dates, reference,
-        // master group, currency and exchange rate, comments and the button that adds a line.
+        // master group, currency and exchange rate, comments, the attachments (their button and
+        // list) and the button that adds a line.
         private View CreateHeaderView()
         {
             var firstError = FindConverter("FirstValidationErrorConverter");
@@ -285,6 +289,14 @@ namespace LorroTix.Views
             var comments = new Editor { Style = FindItemResource<Style>("Editor") };
             comments.SetBinding(Editor.TextProperty, new Binding("SaleOrder.Comments", BindingMode.TwoWay));
 
+            var takePhoto = new SfButton { Text = "Upload Attachment", BackgroundColor = Color.FromHex("#40DCB2"), Margin = new Thickness(0, 0, 0, 5), Style = FindItemResource<Style>("SfButton") };
+            takePhoto.SetBinding(SfButton.CommandProperty, new Binding("TakeAttachment"));
+            attachmentListView = new SfListView { SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple, ItemTemplate = CreateAttachmentItemTemplate() };
+            attachmentListView.SetBinding(HeightRequestProperty, new Binding("Height"));
+            attachmentListView.SetBinding(SfListView.IsScrollBarVisibleProperty, new Binding("ShowAttachmentScroll", BindingMode.TwoWay));
+            attachmentListView.SetBinding(SfListView.ItemsSourceProperty, new Binding("SaleOrder.Attachments"));
+            var attachments = new StackLayout { Padding = new Thickness(0, 4, 0, 0), Margin = new Thickness(0, 0, 0, 5), Children = { attachmentListView } };
+
             var addDetail = new SfButton { Text = "Add Product Detail", Style = FindItemResource<Style>("SfDetailButton") };
             addDetail.SetBinding(SfButton.CommandProperty, new Binding("SaleOrderDetailCommand"));
             addDetail.SetBinding(SfButton.BorderColorProperty, new Binding("SaleOrderDetailButtonBorderColor"));
@@ -299,7 +311,7 @@ namespace LorroTix.Views
                     customer, customerError, seriesAndNumber,
                     Input("Date", date, null), Input("Delivery Date", deliveryDate, null), Input("Reference", reference, null),
                     masterGroupInput, masterGroupError, currencyInput, exchangeRateRow,
-                    Input("Comments", comments, "Comments"), addDetail
+                    Input("Comments", comments, "Comments"), takePhoto, attachments, addDetail
                 }
             };
         }

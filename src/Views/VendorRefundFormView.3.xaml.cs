@@ -7,7 +7,6 @@ using Syncfusion.XForms.Buttons;
 using LorroTix.Behaviors;
 using LorroTix.Controls;
 using LorroTix.Extensions;
-using LorroTix.Utils;
 using LorroTix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
