@@ -1,10 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using LorroTix.Behaviors;
 using LorroTix.Enumerations;
 using LorroTix.ViewModels;
 using LorroTix.Views;
 using Syncfusion.ListView.XForms;
+using Syncfusion.XForms.Buttons;
+using Xamarin.Forms;
 using Xunit;
 
 namespace LorroTix.Tests
@@ -112,6 +115,35 @@ namespace LorroTix.Tests
             Books.Menu(page, "Save And Approve");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Any(r => r.Status == CustomerRefundStatus.Approved && r.Amount == 40));
+        }
+
+        [Fact]
+        public void CustomerRefundAttachmentIsUploadedListedDownloadedAndDeleted()
+        {
+            AppSession.SignIn();
+            var list = (CustomerRefundListViewModel)AppSession.Open<CustomerRefundListView>("Customer Refunds").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<CustomerRefundPostView>();
+            var form = (CustomerRefundPostViewModel)page.BindingContext;
+            Assert.NotNull(page.Descendants().OfType<SfButton>().Single(b => b.Text == "Upload Attachment").Command);
+
+            // The button's action sheet is not answered by the platform stand-in: its "Upload Photo" runs PickCommand.
+            var photo = Path.Combine(Path.GetTempPath(), "refund-" + Guid.NewGuid().ToString("N") + ".png");
+            File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
+            ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
+            AppSession.Tap(form.PickCommand);
+            var name = Path.GetFileName(photo);
+            AppSession.RunUntil(() => page.Descendants().OfType<SfListView>().Any(l => l.ItemsSource == form.CustomerRefund.Attachments && l.Descendants().OfType<Label>().Any(t => t.Text == name)));
+            var attachments = page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.CustomerRefund.Attachments);
+
+            // The row's options button; its "Download" and "Delete" run these commands with the row.
+            var options = attachments.Descendants().OfType<SfButton>().Single().Behaviors.OfType<EventToCommandBehavior>().Single();
+            Assert.NotNull(options.Command);
+            var from = Ledgers.Dialogs.Messages.Count;
+            AppSession.Tap(form.DownloadCommand, options.CommandParameter);
+            Ledgers.WaitForToast(from, "File downloaded.");
+            AppSession.Tap(form.DeleteAttachmentCommand, options.CommandParameter);
+            AppSession.RunUntil(() => !attachments.Descendants().OfType<Label>().Any(l => l.Text == name));
         }
 
         [Fact]
