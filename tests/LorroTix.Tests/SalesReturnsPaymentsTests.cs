@@ -130,24 +130,26 @@ namespace LorroTix.Tests
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<CustomerRefundPostView>();
             var form = (CustomerRefundPostViewModel)page.BindingContext;
-            Assert.NotNull(page.Descendants().OfType<SfButton>().Single(b => b.Text == "Upload Attachment").Command);
+            var upload = page.Descendants().OfType<SfButton>().Single(b => b.Text == "Upload Attachment");
 
-            // The button's action sheet is not answered by the platform stand-in: its "Upload Photo" runs PickCommand.
+            // The button's action sheet: "Upload Photo" picks the file the phone gives.
             var photo = Path.Combine(Path.GetTempPath(), "refund-" + Guid.NewGuid().ToString("N") + ".png");
             File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
             ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
-            AppSession.Tap(form.PickCommand);
+            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
+            AppSession.Tap(upload.Command, upload.CommandParameter);
             var name = Path.GetFileName(photo);
             AppSession.RunUntil(() => page.Descendants().OfType<SfListView>().Any(l => l.ItemsSource == form.CustomerRefund.Attachments && l.Descendants().OfType<Label>().Any(t => t.Text == name)));
             var attachments = page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.CustomerRefund.Attachments);
 
-            // The row's options button; its "Download" and "Delete" run these commands with the row.
+            // The row's options button: "Download", then "Delete".
             var options = attachments.Descendants().OfType<SfButton>().Single().Behaviors.OfType<EventToCommandBehavior>().Single();
-            Assert.NotNull(options.Command);
             var from = Ledgers.Dialogs.Messages.Count;
-            AppSession.Tap(form.DownloadCommand, options.CommandParameter);
+            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Download");
+            AppSession.Tap(options.Command, options.CommandParameter);
             Ledgers.WaitForToast(from, "File downloaded.");
-            AppSession.Tap(form.DeleteAttachmentCommand, options.CommandParameter);
+            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Delete");
+            AppSession.Tap(options.Command, options.CommandParameter);
             AppSession.RunUntil(() => !attachments.Descendants().OfType<Label>().Any(l => l.Text == name));
         }
 
