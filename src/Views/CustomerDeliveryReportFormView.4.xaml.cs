@@ -1,6 +1,4 @@
 using LorroTix.Constants;
-using LorroTix.Helpers;
-using LorroTix.Interfaces;
 using LorroTix.ViewModels;
 using LorroTix.ViewModels.Reports;
 using Syncfusion.SfDataGrid.XForms;
@@ -9,13 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CustomerDeliveryReportFormView : ContentPage
 	{
-		public CustomerDeliveryReportFormView()
-		{
-			InitializeComponent();
-		}
 	}
 
 	/// <summary>

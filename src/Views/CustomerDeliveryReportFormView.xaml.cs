@@ -66,19 +66,4 @@ namespace LorroTix.Views
             }
         }
     }
-
-	/// <summary>
-	/// Changes only the alternating row background from the default grid style.
-	/// </summary>
-	public class GridStyles : Syncfusion.SfDataGrid.XForms.DataGridStyle
-    {
-        /// <summary>
-        /// SfDataGrid uses this colour for alternating rows; light gray matches the search panel
-        /// and record count bar.
-        /// </summary>
-        public override Color GetAlternatingRowBackgroundColor()
-        {
-            return Color.LightGray;
-        }
-    }
 }

@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerInvoiceReportFormView : ContentPage
     {
-        public CustomerInvoiceReportFormView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Returns a new layout on every call, so each caller gets its own header instance.
         /// </summary>
