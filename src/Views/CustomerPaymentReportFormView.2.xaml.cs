@@ -8,17 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CustomerPaymentReportFormView : ContentPage
 	{
-		/// <summary>
-		/// Constructor.
-		/// </summary>
-		public CustomerPaymentReportFormView()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Builds the page in code: filter button, empty-data notice, grid fed from the pager's
 		/// current page, pager over CustomerPaymentReportItems, and the filter popup.
@@ -34,7 +25,7 @@ namespace LorroTix.Views
 			var scrollView = new ScrollView();
 			var contentLayout = new StackLayout();
 
-			SetBinding(Page.TitleProperty, "PageTitle");
+			this.SetBinding(Page.TitleProperty, "PageTitle");
 			NavigationPage.SetBackButtonTitle(this, "Back");
 
 			fullScreenPopupButton.Margin = new Thickness(10);
@@ -175,17 +166,8 @@ namespace LorroTix.Views
 			};
 			filterPopupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
 
-			var headerLoader = new FilterHeaderTemplate();
-			var headerTemplate = new DataTemplate(headerLoader.LoadDataTemplate);
-			headerLoader.parentValues = new object[] { headerTemplate, filterPopupView, FullScreenDialog, contentLayout, scrollView, this };
-			headerLoader.root = this;
-			filterPopupView.HeaderTemplate = headerTemplate;
-
-			var contentLoader = new FilterContentTemplate();
-			var contentTemplate = new DataTemplate(contentLoader.LoadDataTemplate);
-			contentLoader.parentValues = new object[] { contentTemplate, filterPopupView, FullScreenDialog, contentLayout, scrollView, this };
-			contentLoader.root = this;
-			filterPopupView.ContentTemplate = contentTemplate;
+			filterPopupView.HeaderTemplate = CreateFilterHeaderTemplate();
+			filterPopupView.ContentTemplate = new DataTemplate(LoadFilterTemplate);
 
 			FullScreenDialog.PopupView = filterPopupView;
 			contentLayout.Children.Add(FullScreenDialog);
