@@ -13,17 +13,11 @@ using LorroTix.Controls;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CustomerRefundPostView : ContentPage
 	{
 		private CustomerRefundPostView CustomerRefundForm;
 		private SfListView listView;
 		private DataTemplate RightSwipeTemplate;
-
-		public CustomerRefundPostView()
-		{
-			InitializeComponent();
-		}
 
 		/// <summary>
 		/// Builds the page in code. Every binding resolves against the BindingContext, which must
@@ -68,12 +62,12 @@ namespace LorroTix.Views
 			itemTappedBehavior.EventName = "ItemTapped";
 			listView.Behaviors.Add(itemTappedBehavior);
 
-			RightSwipeTemplate = new DataTemplate(LoadRightSwipeTemplate);
+			RightSwipeTemplate = CreateDeleteTemplate();
 			listView.RightSwipeTemplate = RightSwipeTemplate;
 
-			listView.ItemTemplate = new DataTemplate(LoadItemTemplate);
+			listView.ItemTemplate = new DataTemplate(new RefundItemTemplate().LoadDataTemplate);
 
-			listView.FooterTemplate = new DataTemplate(LoadFooterTemplate);
+			listView.FooterTemplate = new DataTemplate(CreateRefundTotalsCell);
 
 			Content = listView;
 		}
