@@ -9,18 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DueInvoiceReportFormView : ContentPage
     {
-        /// <summary>
-        /// Binding paths expect the page's BindingContext to expose PageTitle, ShowReportCommand
-        /// and RecordExist.
-        /// </summary>
-        public DueInvoiceReportFormView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the page in code; the grid binds to the pager's PagedSource, so it shows ten rows
         /// at a time from DueInvoiceReportItems.
@@ -29,7 +19,7 @@ namespace LorroTix.Views
         {
             DueInvoiceReportForm = this;
 
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
             NavigationPage.SetBackButtonTitle(this, "Back");
 
             FullScreenDialog = new SfPopupLayout();
@@ -197,8 +187,8 @@ namespace LorroTix.Views
                 AcceptButtonText = "Apply Filter",
                 AppearanceMode = AppearanceMode.TwoButton,
                 DeclineButtonText = "Cancel",
-                HeaderTemplate = new DataTemplate(LoadFilterHeaderTemplate),
-                ContentTemplate = new DataTemplate(LoadFilterContentTemplate)
+                HeaderTemplate = CreateFilterHeaderTemplate(),
+                ContentTemplate = new DataTemplate(LoadFormTemplate)
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
             FullScreenDialog.PopupView = popupView;
