@@ -2,7 +2,6 @@ using System;
 using Acr.UserDialogs;
 using ImageCircle.Forms.Plugin.Abstractions;
 using LorroTix.Behaviors;
-using LorroTix.ViewModels.Expense;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.ComboBox;
@@ -13,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExpenseDetailPostView : ContentPage
     {
         private SfAutoComplete autoCompleteLableFont;
@@ -21,33 +19,6 @@ namespace LorroTix.Views
         private SfComboBox comboBox3;
         private SfComboBox comboBox4;
         private SfPopupLayout AccountTaxesPopupLayout;
-
-        public ExpenseDetailPostView()
-        {
-            // Only exceptions from InitializeComponent and scheduling land here; a failure inside
-            // the async block is not caught.
-            try
-            {
-                InitializeComponent();
-                ExpenseDetailPostViewModel viewModel;
-                DependencyService.Get<ILoadingService>().Show();
-                // The view model is built and bound on the main thread after the page exists;
-                // until Initialize finishes the bindings show defaults and the loading overlay
-                // covers the page.
-                Device.InvokeOnMainThreadAsync(async () =>
-                {
-                     viewModel = new ExpenseDetailPostViewModel(Navigation);
-                     await viewModel.Initialize();
-                     BindingContext = viewModel;
-                     DependencyService.Get<ILoadingService>().Hide();
-                });
-            }
-            catch (Exception e)
-            {
-                Console.WriteLine(e);
-            }
-
-        }
 
         /// <summary>
         /// Page resources take precedence over application resources; a key missing from both
@@ -100,7 +71,7 @@ namespace LorroTix.Views
                 MaximumDropDownHeight = 150,
                 Style = FindResource<Style>("SfAutoCompleteStyle"),
                 Watermark = "Expense Account",
-                ItemTemplate = new DataTemplate(LoadAccountItemTemplate)
+                ItemTemplate = CreateNameItemTemplate()
             };
             autoCompleteLableFont.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("AccountList"));
             autoCompleteLableFont.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedAccount", BindingMode.TwoWay));
@@ -232,7 +203,7 @@ namespace LorroTix.Views
                 HeightRequest = 600,
                 ShowCloseButton = false,
                 WidthRequest = 500,
-                HeaderTemplate = new DataTemplate(LoadTaxHeaderTemplate),
+                HeaderTemplate = CreateTaxesPopupHeaderTemplate(),
                 ContentTemplate = new DataTemplate(LoadTaxContentTemplate)
             };
             AccountTaxesPopupLayout.PopupView = taxesPopupView;
