@@ -24,20 +24,6 @@ namespace LorroTix.Views
         private SfPopupLayout FullScreenDialog;
         #endregion
 
-        #region CONSTRUCTOR
-        public ExpenseDetailReportFormView()
-        {
-            InitializeComponent();
-            // The view model must be set before DetectLayoutType and after InitializeComponent;
-            // every binding built there resolves against it, including the pager source and column
-            // visibility.
-            this.BindingContext = new ExpenseDetailReportFormViewModel();
-
-            DetectLayoutType();
-        }
-
-        #endregion
-
         #region PRIVATE METHODS
 
         private void InitializeComponent()
@@ -227,8 +213,8 @@ namespace LorroTix.Views
                 AppearanceMode = AppearanceMode.TwoButton,
                 DeclineButtonText = "Cancel",
                 AcceptButtonText = "Apply Filter",
-                HeaderTemplate = new DataTemplate(CreatePopupHeader),
-                ContentTemplate = new DataTemplate(CreatePopupContent)
+                HeaderTemplate = CreateFilterHeaderTemplate(),
+                ContentTemplate = new DataTemplate(CreateFilterFormContent)
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
             FullScreenDialog.PopupView = popupView;
