@@ -1,4 +1,3 @@
-using Syncfusion.Data.Extensions;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using Syncfusion.XForms.Buttons;
@@ -8,14 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InventoryDetailWithValueReportFormView : ContentPage
     {
-        public InventoryDetailWithValueReportFormView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the page in code: the pager binds InventoryDetailReportItems and feeds its
         /// PagedSource to the grid, so rows only come through the pager.
@@ -149,23 +142,8 @@ namespace LorroTix.Views
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, new Binding("ShowReportCommand"));
 
-            var headerTemplate = new DataTemplate();
-            var headerLoader = new HeaderTemplateLoader
-            {
-                parentValues = new object[] { headerTemplate, popupView, FullScreenDialog, mainLayout, scrollView, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)headerTemplate).LoadTemplate = headerLoader.LoadDataTemplate;
-            popupView.HeaderTemplate = headerTemplate;
-
-            var contentTemplate = new DataTemplate();
-            var contentLoader = new ContentTemplateLoader
-            {
-                parentValues = new object[] { contentTemplate, popupView, FullScreenDialog, mainLayout, scrollView, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)contentTemplate).LoadTemplate = contentLoader.LoadDataTemplate;
-            popupView.ContentTemplate = contentTemplate;
+            popupView.HeaderTemplate = CreateFilterHeaderTemplate();
+            popupView.ContentTemplate = new DataTemplate(CreateFilterFormContent);
 
             FullScreenDialog.PopupView = popupView;
             mainLayout.Children.Add(FullScreenDialog);
