@@ -7,18 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views.Reports.CustomerLedger
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConsolidatedLedgerReportFormView : ContentPage
     {
-        /// <summary>
-        /// Builds the whole page in code; every binding resolves against the view model set as
-        /// BindingContext.
-        /// </summary>
-        public ConsolidatedLedgerReportFormView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Grid and pager show only while RecordExist; the label only while NoRecordExist.
         /// </summary>
@@ -27,7 +17,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
             ConsolidatedLedgerReportForm = this;
 
             NavigationPage.SetBackButtonTitle(this, "Back");
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
 
             var dateConverter = (IValueConverter)Application.Current.Resources["UtcToLocalDateTimeConverter"];
             var decimalConverter = (IValueConverter)Application.Current.Resources["DecimalConverter"];
@@ -37,8 +27,8 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 AppearanceMode = AppearanceMode.TwoButton,
                 DeclineButtonText = "Cancel",
                 AcceptButtonText = "Apply Filter",
-                HeaderTemplate = new DataTemplate(new FilterHeaderTemplate { root = this }.LoadDataTemplate),
-                ContentTemplate = new DataTemplate(new FilterContentTemplate { root = this }.LoadDataTemplate)
+                HeaderTemplate = CreateFilterHeaderTemplate(),
+                ContentTemplate = new DataTemplate(new FilterFormTemplate { root = this }.LoadDataTemplate)
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
 
