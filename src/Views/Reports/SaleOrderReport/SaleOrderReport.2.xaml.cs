@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views.Reports.SaleOrderReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleOrderReport : ContentPage
     {
         private SaleOrderReport SaleOrderReportForm;
@@ -16,12 +15,6 @@ namespace LorroTix.Views.Reports.SaleOrderReport
         private SfDataGrid dataGrid;
         private SfDataPager dataPager;
         private SfPopupLayout FullScreenDialog;
-
-        public SaleOrderReport()
-        {
-            InitializeComponent();
-            this.BindingContext = new SaleOrderReportViewModel();
-        }
 
         /// <summary>
         /// Builds the page in code, so the grid and pager read the BindingContext that the
@@ -163,7 +156,7 @@ namespace LorroTix.Views.Reports.SaleOrderReport
             popupView.SetBinding(PopupView.AcceptCommandProperty, new Binding("ShowReportCommand"));
             popupView.AppearanceMode = AppearanceMode.TwoButton;
             popupView.DeclineButtonText = "Cancel";
-            popupView.HeaderTemplate = new DataTemplate(LoadFilterHeaderTemplate);
+            popupView.HeaderTemplate = CreateFilterHeaderTemplate();
             popupView.ContentTemplate = new DataTemplate(LoadFilterContentTemplate);
             FullScreenDialog.PopupView = popupView;
             layout.Children.Add(FullScreenDialog);
