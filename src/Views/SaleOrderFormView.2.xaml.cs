@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LorroTix.Helpers;
 using LorroTix.ViewModels;
 using LorroTix.ViewModels.Base;
 using LorroTix.Behaviors;
@@ -8,31 +7,11 @@ using Syncfusion.ListView.XForms;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleOrderFormView : ContentPage
     {
         private SaleOrderFormView SaleOrderForm;
         private SfListView listView;
         private DataTemplate RightSwipeTemplate;
-
-        public SaleOrderFormView()
-        {
-            BindingContextChanged += (sender, args) =>
-            {
-                // The binding context must be a ViewModelBase.
-                ViewModelBase _viewModelBase = BindingContext as ViewModelBase;
-                _viewModelBase.ActivityIndicatorVisible = true;
-                // The layout is built here rather than in the constructor, so it only exists once
-                // a binding context is set, and it is rebuilt each time the context changes.
-                InitializeComponent();
-                // Only the first validation error is shown.
-                if (_viewModelBase.CRIS.ErrorMessages.Count > 0)
-                {
-                    DisplayAlert(Application.LanguageService.GetLanguage("Common"), _viewModelBase.CRIS.ErrorMessages[0].ErrorText, Application.LanguageService.GetLanguage("Common_OK"));
-                }
-                _viewModelBase.ActivityIndicatorVisible = false;
-            };
-        }
 
         /// <summary>
         /// Each call replaces Content with a new list view.
@@ -79,10 +58,10 @@ namespace LorroTix.Views
             itemTappedBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("SaleOrderDetailCommand"));
             listView.Behaviors.Add(itemTappedBehavior);
 
-            RightSwipeTemplate = new DataTemplate(CreateRightSwipeView);
+            RightSwipeTemplate = new DataTemplate(LoadDeleteTemplate);
             listView.RightSwipeTemplate = RightSwipeTemplate;
-            listView.ItemTemplate = new DataTemplate(CreateItemView);
-            listView.FooterTemplate = new DataTemplate(CreateFooterView);
+            listView.ItemTemplate = new DataTemplate(CreateOrderItemCell);
+            listView.FooterTemplate = new DataTemplate(LoadSaleOrderSummaryTemplate);
 
             Content = listView;
         }
