@@ -3,21 +3,14 @@ using Xamarin.Forms.Extended;
 using Xamarin.Forms.Xaml;
 
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Control.Helpers;
 using Syncfusion.SfPullToRefresh.XForms;
 
 using LorroTix.Behaviors;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SaleOrderListView : ContentPage
 	{
-		public SaleOrderListView ()
-		{
-			InitializeComponent ();
-		}
-
 		private void InitializeComponent ()
 		{
 			Title = "Sale Orders";
@@ -117,7 +110,7 @@ namespace LorroTix.Views
 
 			RightSwipeTemplate = new DataTemplate(LoadRightSwipeTemplate);
 			listView.RightSwipeTemplate = RightSwipeTemplate;
-			listView.ItemTemplate = new DataTemplate(LoadItemTemplate);
+			listView.ItemTemplate = new DataTemplate(new SaleOrderItemTemplate(this).LoadDataTemplate);
 
 			// The list must be the pullable content so the pull gesture works on it.
 			pullToRefresh.PullableContent = listView;
