@@ -13,18 +13,8 @@ using LorroTix.Behaviors;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SaleQuotationFormView : ContentPage
 	{
-		/// <summary>
-		/// Builds the whole page in code: a swipeable, tappable quotation-detail list followed by a
-		/// Yes/No confirmation popup.
-		/// </summary>
-		public SaleQuotationFormView()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Swipe and tap events reach view-model commands through the shared
 		/// "LocalSyncfusionListConverter" resource, which must exist before construction.
@@ -48,7 +38,7 @@ namespace LorroTix.Views
 				SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200,
 				SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100
 			};
-			list.SetValue(Layout.PaddingProperty, new Thickness(10));
+			list.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10));
 			list.SetBinding(SfListView.ItemsSourceProperty, "SaleQuotation.SaleQuotationDetails");
 			list.HeaderTemplate = new DataTemplate(CreateListHeader);
 
@@ -68,10 +58,10 @@ namespace LorroTix.Views
 			tapBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "ItemTapped");
 			list.Behaviors.Add(tapBehavior);
 
-			var rightSwipe = new DataTemplate(CreateRightSwipeView);
+			var rightSwipe = CreateDeleteItemTemplate();
 			list.RightSwipeTemplate = rightSwipe;
-			list.ItemTemplate = new DataTemplate(CreateItemView);
-			list.FooterTemplate = new DataTemplate(CreateListFooter);
+			list.ItemTemplate = new DataTemplate(LoadItemTemplate);
+			list.FooterTemplate = new DataTemplate(CreateTotalsCell);
 
 			layout.Children.Add(list);
 
@@ -84,8 +74,8 @@ namespace LorroTix.Views
 				HeightRequest = 600,
 				ShowCloseButton = false,
 				WidthRequest = 500,
-				HeaderTemplate = new DataTemplate(CreatePopupHeader),
-				ContentTemplate = new DataTemplate(CreatePopupContent)
+				HeaderTemplate = new DataTemplate(LoadConfirmationPopupHeader),
+				ContentTemplate = new DataTemplate(LoadConfirmationPopupContent)
 			};
 
 			var popup = new SfPopupLayout
