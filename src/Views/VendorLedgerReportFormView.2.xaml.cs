@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VendorLedgerReportFormView : ContentPage
     {
         private VendorLedgerReportFormView VendorLedgerReportForm;
@@ -20,11 +19,6 @@ namespace LorroTix.Views
         /// Passed as the filter button's command parameter so the view model can open it.
         /// </summary>
         private SfPopupLayout FullScreenDialog;
-
-        public VendorLedgerReportFormView()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the page in code instead of XAML. The grid shows only the pager's PagedSource,
@@ -166,8 +160,8 @@ namespace LorroTix.Views
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, new Binding("ShowReportCommand"));
             popupView.AcceptButtonText = "Apply Filter";
-            popupView.HeaderTemplate = new DataTemplate(CreatePopupHeader);
-            popupView.ContentTemplate = new DataTemplate(CreatePopupContent);
+            popupView.HeaderTemplate = CreateFilterHeaderTemplate();
+            popupView.ContentTemplate = new DataTemplate(CreateFilterView);
             FullScreenDialog.PopupView = popupView;
             layout.Children.Add(FullScreenDialog);
 
