@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VendorRefundFormView : ContentPage
     {
         /// <summary>
@@ -18,25 +17,18 @@ namespace LorroTix.Views
         private SfListView listView;
         private DataTemplate RightSwipeTemplate;
 
-        public VendorRefundFormView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
-        /// Builds in code what XAML would declare. Each DataTemplate is filled lazily by its
-        /// loader, which gets the template, the list view and this page as its parent chain.
+        /// Builds in code what XAML would declare.
         /// </summary>
         private void InitializeComponent()
         {
             VendorRefundForm = this;
             listView = new SfListView();
-            RightSwipeTemplate = new DataTemplate();
 
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
             NavigationPage.SetBackButtonTitle(this, "Back");
 
-            listView.SetValue(Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
+            listView.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10, 10, 10, 10));
             listView.AllowSwiping = true;
             listView.AutoFitMode = AutoFitMode.DynamicHeight;
             listView.FocusBorderThickness = new Thickness(0);
@@ -50,35 +42,16 @@ namespace LorroTix.Views
             listView.SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200;
             listView.SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100;
 
-            var headerTemplate = new DataTemplate();
-            var headerLoader = new HeaderTemplateLoader();
-            headerLoader.parentValues = new object[] { headerTemplate, listView, this };
-            headerLoader.root = this;
-            ((IDataTemplate)headerTemplate).LoadTemplate = headerLoader.LoadDataTemplate;
-            listView.HeaderTemplate = headerTemplate;
+            listView.HeaderTemplate = new DataTemplate(LoadHeaderTemplate);
 
             listView.Behaviors.Add(CreateEventToCommandBehavior("Swiping", "SwipeCommand"));
             listView.Behaviors.Add(CreateEventToCommandBehavior("ItemTapped", "VendorRefundDetailCommand"));
 
-            var rightSwipeLoader = new RightSwipeTemplateLoader();
-            rightSwipeLoader.parentValues = new object[] { RightSwipeTemplate, listView, this };
-            rightSwipeLoader.root = this;
-            ((IDataTemplate)RightSwipeTemplate).LoadTemplate = rightSwipeLoader.LoadDataTemplate;
+            RightSwipeTemplate = CreateSwipeTemplate(listView);
             listView.RightSwipeTemplate = RightSwipeTemplate;
 
-            var itemTemplate = new DataTemplate();
-            var itemLoader = new ItemTemplateLoader();
-            itemLoader.parentValues = new object[] { itemTemplate, listView, this };
-            itemLoader.root = this;
-            ((IDataTemplate)itemTemplate).LoadTemplate = itemLoader.LoadDataTemplate;
-            listView.ItemTemplate = itemTemplate;
-
-            var footerTemplate = new DataTemplate();
-            var footerLoader = new FooterTemplateLoader();
-            footerLoader.parentValues = new object[] { footerTemplate, listView, this };
-            footerLoader.root = this;
-            ((IDataTemplate)footerTemplate).LoadTemplate = footerLoader.LoadDataTemplate;
-            listView.FooterTemplate = footerTemplate;
+            listView.ItemTemplate = new DataTemplate(new mc().LoadDataTemplate);
+            listView.FooterTemplate = new DataTemplate(new md().LoadDataTemplate);
 
             Content = listView;
         }
