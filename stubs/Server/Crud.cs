@@ -230,7 +230,8 @@ public static partial class Crud
     }
 
     // Paginated lists answer one envelope { ModelList, RecordCount }; plain lists answer a JSON array.
-    public static IResult ListOrPage(Ctx c, IEnumerable<JsonObject> rows) => ListOrPage(c.Q, Filtered(Extra(c, rows), c.Q));
+    public static IResult ListOrPage(Ctx c, IEnumerable<JsonObject> rows) =>
+        ListOrPage(c.Q, Filtered(Extra(c, rows).Select(r => c["res"] is { } res ? Answered(c, res, r) : r), c.Q));
 
     public static IResult ListOrPage(Store s, string company, string res, IQueryCollection q, Func<JsonObject, bool> keep)
     {
@@ -261,6 +262,10 @@ public static partial class Crud
         return new[] { initials }.Concat(c.T(res).Rows.Select(r => Json.Str(r, "Series")).Where(x => !string.IsNullOrEmpty(x))).Distinct().ToList();
     }
 
+    // A plain save stores the status its family's form reads as saved and still editable: 0 (Saved / Draft) for
+    // purchase invoices and customer refunds, whose forms take anything above it as posted; Pending for the others.
+    static readonly HashSet<string> SavedAsDraft = new(StringComparer.OrdinalIgnoreCase) { "PurchaseInvoices", "CustomerRefunds" };
+
     // Add (id null), update, revise (status null keeps the stored one) and the approving saves.
     static IResult Save(Ctx c, string res, int? id, string status)
     {
@@ -270,18 +275,25 @@ public static partial class Crud
         JsonObject old = null;
         if (id != null && (old = Find(c, res, id.Value)) == null) return Http.Error(404, "Not found");
         if (f.Doc) Json.Set(row, "BranchId", c.Branch ?? Json.Int(old ?? row, "BranchId"));
+        // A saved document keeps the link to the one it was made from where the app's model has no such field
+        // (a purchase invoice's PurchaseOrderId).
+        if (f.Doc && old != null)
+            foreach (var link in Families.Select(x => Single(x.Name) + "Id"))
+                if (Json.Get(row, link) == null && Json.Get(old, link) is { } from) Json.Set(row, link, from.DeepClone());
         var field = f.Doc ? "Number" : "Code";
         if (string.IsNullOrEmpty(Json.Str(row, field)) && (f.Doc || Json.Key(row, "Code") != null))
             Json.Set(row, field, Json.Str(old, field) ?? Propose(c, res, Json.Str(row, "Series")));
         if (f.Workflow)
         {
-            Json.Set(row, "Status", status ?? (old == null || c.Http.Request.Path.Value.EndsWith("/Revise") == false ? "Pending" : Json.Str(old, "Status")));
+            Json.Set(row, "Status", status ?? (old == null || c.Http.Request.Path.Value.EndsWith("/Revise") == false
+                ? SavedAsDraft.Contains(res) ? 0 : "Pending" : Json.Get(old, "Status")?.DeepClone()));
             if (Checks.Refusal(c, res, row) is { } refused) return refused;
         }
         Json.Set(row, "UpdatedOn", DateTime.Now);
         Json.Set(row, "CreatedOn", old == null ? DateTime.Now : Json.Get(old, "CreatedOn")?.DeepClone());
         if (old == null) c.S.Add(t, row);
         else c.S.Replace(t, id.Value, row);
+        if (f.Workflow) Progress(c);
         // An account saved with its bank details (the bank account form) is listed by them in BankAccounts.
         if (res.Equals("accounts", StringComparison.OrdinalIgnoreCase) && Json.Get(row, "BankAccount") is JsonObject bank)
         {
@@ -310,6 +322,7 @@ public static partial class Crud
         Json.Set(next, "Status", action[6..]);
         if (Checks.Refusal(c, c["res"], next) is { } refused) return refused;
         c.S.Replace(c.T(c["res"]), c.Id(), next);
+        Progress(c);
         return Http.Json(Shown(c, c["res"], next));
     }
 
@@ -333,6 +346,7 @@ public static partial class Crud
                     if (Json.Key(line, k) is { } key) line.Remove(key);
             draft[to + "Details"] = lines;
         }
+        Price(c, target.Name, draft);
         Json.Set(draft, from + "Id", c.Id());
         Json.Set(draft, from + "Number", Json.Str(src, "Number"));
         Json.Set(draft, "Number", Propose(c, target.Name, null));
@@ -345,10 +359,10 @@ public static partial class Crud
     }
 
     // A row as answered: documents carry their attachments, a sale invoice the delivery it was made from;
-    // computed additions come from Extra.
+    // computed additions come from Extra and Answered.
     static JsonObject Shown(Ctx c, string res, JsonObject row)
     {
-        var r = Json.Clone(row);
+        var r = Answered(c, res, Json.Clone(row));
         if (Fam(res).Doc)
             Json.Set(r, "Attachments", Http.Array(c.T("attachments").Rows.Where(a =>
                 string.Equals(Json.Str(a, "Source"), Single(Fam(res).Name), StringComparison.OrdinalIgnoreCase) && Json.Int(a, "SourceId") == Json.Int(row, "Id"))));

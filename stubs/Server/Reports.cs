@@ -203,23 +203,24 @@ public static partial class Crud
         return rows;
     }
 
-    // ---- settling a customer's invoices ----
+    // ---- settling a contact's invoices ----
 
     class Open { public JsonObject Doc; public string Res; public DateTime Date; public decimal Left; public bool Debt; }
 
     record Alloc(Open Credit, Open Debt, decimal Amount, DateTime Date);
 
-    // Debts (opening, invoices, refunds) and credits (payments, returns, credit notes) up to asOf, oldest first.
-    static (List<Open> All, List<Alloc> Allocs) Settle(Ctx c, int customerId, DateTime? asOf, Func<JsonObject, bool> keep = null)
+    // Debts (opening, invoices, refunds) and credits (payments, returns, credit notes) up to asOf, oldest first;
+    // a vendor's (field VendorId) the same from the other side: bills and vendor refunds against payments, returns, debit notes.
+    static (List<Open> All, List<Alloc> Allocs) Settle(Ctx c, int contactId, DateTime? asOf, Func<JsonObject, bool> keep = null, string field = "CustomerId")
     {
         var all = new List<Open>();
-        var contact = ById(c, "customers", customerId);
+        var contact = ById(c, field == "CustomerId" ? "customers" : "vendors", contactId);
         var opening = Json.Dec(contact, "Opening");
         if (opening != 0)
             all.Add(new Open { Doc = contact, Res = "Opening", Date = Day(contact, "AsOfDate") ?? DateTime.MinValue, Left = Math.Abs(opening), Debt = opening > 0 });
-        foreach (var x in ContactDocs.Where(x => x.Field == "CustomerId"))
-            foreach (var d in Docs(c, x.Res).Where(d => Json.Int(d, "CustomerId") == customerId && Counted(d) && !(Day(d, "Date") > asOf) && (keep?.Invoke(d) ?? true)))
-                all.Add(new Open { Doc = d, Res = x.Res, Date = Day(d, "Date") ?? DateTime.Today, Left = Amount(d), Debt = x.Debit });
+        foreach (var x in ContactDocs.Where(x => x.Field == field))
+            foreach (var d in Docs(c, x.Res).Where(d => Json.Int(d, field) == contactId && Counted(d) && !(Day(d, "Date") > asOf) && (keep?.Invoke(d) ?? true)))
+                all.Add(new Open { Doc = d, Res = x.Res, Date = Day(d, "Date") ?? DateTime.Today, Left = Amount(d), Debt = x.Debit == (field == "CustomerId") });
         all = all.OrderBy(o => o.Date).ThenBy(o => o.Debt ? 0 : 1).ThenBy(o => Json.Date(o.Doc, "CreatedOn")).ToList();
         var allocs = new List<Alloc>();
         var seen = new List<Open>();

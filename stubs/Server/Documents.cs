@@ -1,0 +1,143 @@
+// Stand-in for the app's REST server: what a document carries beyond the row the app sent, as its forms read it:
+// its contact and (an invoice) its balance in every answer, the prices, taxes and amounts of lines a conversion
+// copies from a document without prices, and orders' progress from the approved documents made from them.
+using System.Text.Json.Nodes;
+
+namespace LorroTix.Server;
+
+public static partial class Crud
+{
+    // A document row as answered: a copy with its Customer or Vendor (from CustomerId / VendorId, as the app's
+    // Contact model reads it) and, an invoice, its BalanceAmount. Other rows are answered as stored.
+    static JsonObject Answered(Ctx c, string res, JsonObject row)
+    {
+        var f = Fam(res);
+        if (!f.Doc) return row;
+        var r = Json.Clone(row);
+        foreach (var (field, contacts, type) in new[] { ("CustomerId", "customers", 1), ("VendorId", "vendors", 2) })
+        {
+            if (Json.Int(r, field) is not int id || ById(c, contacts, id) is not { } contact) continue;
+            var currency = Currency(c, contact);
+            Json.Set(r, field[..^2], Json.Obj(("Id", id), ("Name", Json.Str(contact, "Name")), ("Code", Json.Str(contact, "Code")), ("ContactType", type),
+                ("CreditLimit", Json.Dec(contact, "CreditLimit")), ("CreditLimitDays", Json.Int(contact, "CreditLimitDays")),
+                ("DiscountInPercent", Json.Get(contact, "DiscountInPercent")?.DeepClone()), ("CurrencyId", Json.Int(currency, "Id")),
+                ("Currency", currency == null ? null : Json.Clone(currency)), ("CurrencyCode", Json.Str(currency, "Code")), ("CurrencySymbol", Json.Str(currency, "Symbol"))));
+        }
+        // An invoice's balance: its net amount less what the contact's payments, returns and notes settle of it,
+        // oldest invoices first (Settle, as the invoice reports); a draft's is its net amount.
+        var side = f.Name == "SaleInvoices" ? "CustomerId" : f.Name == "PurchaseInvoices" ? "VendorId" : null;
+        if (side != null)
+        {
+            var open = Settle(c, Json.Int(r, side) ?? 0, null, field: side).All.FirstOrDefault(o => o.Res == f.Name && Json.Int(o.Doc, "Id") == Json.Int(r, "Id"));
+            Json.Set(r, "BalanceAmount", open?.Left ?? Amount(r));
+        }
+        return r;
+    }
+
+    static readonly Dictionary<string, int> TaxBases = new(StringComparer.OrdinalIgnoreCase)
+        { ["SalePrice"] = 1, ["PurchasePrice"] = 2, ["MaximumRetailPrice"] = 3, ["Compound"] = 4 };
+
+    // Lines a conversion copies without a price (from a delivery or a receipt) get what the invoice form reads: the
+    // price of the order line they came from, else the product's sale or purchase price; no discounts; the product's
+    // taxes of that side, worked out as the form does (on the price, the other price, the retail price, compound
+    // last); the line and document amounts.
+    static void Price(Ctx c, string target, JsonObject draft)
+    {
+        var sale = target.StartsWith("Sale", StringComparison.OrdinalIgnoreCase);
+        var order = sale ? "SaleOrder" : "PurchaseOrder";
+        var orderLines = Json.Objs(Json.Get(ById(c, order + "s", Json.Int(draft, order + "Id")), order + "Details")).ToList();
+        var lines = Json.Objs(Json.Get(draft, Single(target) + "Details")).ToList();
+        if (!lines.Any(l => Json.Get(l, "Price") == null)) return;
+        foreach (var l in lines.Where(l => Json.Get(l, "Price") == null))
+        {
+            var product = ById(c, "products", Json.Int(l, "ProductId"));
+            if (Json.Get(l, "Product") == null && product != null) Json.Set(l, "Product", Json.Clone(product));
+            var quantity = Json.Dec(l, "Quantity");
+            var price = orderLines.FirstOrDefault(o => Json.Int(o, "ProductId") == Json.Int(l, "ProductId")) is { } ordered
+                ? Json.Dec(ordered, "Price") : Json.Dec(product, sale ? "SalePrice" : "PurchasePrice");
+            var other = Json.Dec(product, sale ? "PurchasePrice" : "SalePrice");
+            var retail = quantity * Json.Dec(product, "MaximumRetailPrice");
+            var gross = quantity * price;
+            var taxes = Json.Objs(Json.Get(product, sale ? "SaleTaxes" : "PurchaseTaxes"))
+                .Select(t => (Row: t, Tax: ById(c, "taxes", Json.Int(t, "TaxId")),
+                    On: Json.Int(t, "AppliedOn") ?? TaxBases.GetValueOrDefault(Json.Str(t, "AppliedOn") ?? "", 1)))
+                .OrderBy(t => t.On == 4).ThenBy(t => Json.Int(t.Row, "Sort") ?? 0).ToList();
+            var taxRows = new JsonArray();
+            var taxed = gross;
+            foreach (var (row, tax, on) in taxes)
+            {
+                var rate = Json.Dec(tax, "Rate");
+                var amount = on switch
+                {
+                    1 => (sale ? gross : quantity * other) * rate / 100,
+                    2 => (sale ? quantity * other : gross) * rate / 100,
+                    3 => Json.Bool(product, "IsMRPExclusiveTax") ? retail * rate / 100 : retail - retail / (rate / 100 + 1),
+                    _ => taxed * rate / 100,
+                };
+                taxed += amount;
+                taxRows.Add(Json.Obj(("TaxId", Json.Int(row, "TaxId")), ("Tax", tax == null ? null : Json.Clone(tax)), ("TaxRate", rate), ("TaxAmount", amount),
+                    ("AppliedOn", on), ("Sort", Json.Int(row, "Sort") ?? 0)));
+            }
+            Json.Set(l, "Price", price);
+            Json.Set(l, sale ? "PurchasePrice" : "SalePrice", other);
+            Json.Set(l, "MaximumRetailPrice", Json.Dec(product, "MaximumRetailPrice"));
+            Json.Set(l, "IsMRPExclusiveTax", Json.Bool(product, "IsMRPExclusiveTax"));
+            Json.Set(l, "Discounts", new JsonArray());
+            Json.Set(l, "DiscountAmount", 0);
+            Json.Set(l, "Taxes", taxRows);
+            Json.Set(l, "TaxAmount", taxed - gross);
+            Json.Set(l, "GrossAmount", gross);
+            Json.Set(l, "NetAmount", gross);
+        }
+        var lineNet = lines.Sum(l => Json.Dec(l, "NetAmount"));
+        var lineTax = lines.Sum(l => Json.Dec(l, "TaxAmount"));
+        Json.Set(draft, "GrossAmount", lineNet);
+        Json.Set(draft, "TaxAmount", lineTax);
+        Json.Set(draft, "DiscountAmount", Json.Dec(draft, "DiscountAmount"));
+        Json.Set(draft, "NetAmount", lineNet - Json.Dec(draft, "DiscountAmount") + lineTax + Json.Dec(draft, "ShippingCharges") + Json.Dec(draft, "ManualRoundOff"));
+    }
+
+    // An order, its goods documents (deliveries, receipts) and invoices made from it, the counts its form reads, and
+    // the statuses it moves through; an order's progress is kept while it is Approved or moving (not once completed).
+    static readonly (string Order, string Goods, string Invoices, string GoodsCount, string Partly, string Done)[] OrderFamilies =
+    {
+        ("SaleOrders", "SaleDeliveries", "SaleInvoices", "DeliveriesCount", "PartiallyDelivered", "Delivered"),
+        ("PurchaseOrders", "PurchaseReceipts", "PurchaseInvoices", "ReceiptCount", "Approved", "Received"),
+    };
+
+    // After a document changes: every order's counts of the approved goods documents and of the approved invoices
+    // made from it straight (an invoice made from a delivery or receipt counts with that), and its status from the
+    // quantities these moved against the ordered ones.
+    static void Progress(Ctx c)
+    {
+        foreach (var (order, goods, invoices, goodsCount, partly, done) in OrderFamilies)
+        {
+            var link = Single(order) + "Id";
+            var via = Single(goods) + "Id";
+            var made = c.T(goods).Rows.Where(Posted).ToList();
+            var billed = c.T(invoices).Rows.Where(d => Posted(d) && (Json.Int(d, via) ?? 0) == 0).ToList();
+            var t = c.T(order);
+            foreach (var o in t.Rows)
+            {
+                var status = Json.Str(o, "Status") is "20" ? "Approved" : Json.Str(o, "Status");
+                if (status != "Approved" && status != partly && status != done) continue;
+                var id = Json.Int(o, "Id");
+                var sent = made.Where(d => Json.Int(d, link) == id).ToList();
+                var invoiced = billed.Where(d => Json.Int(d, link) == id).ToList();
+                Dictionary<int, decimal> Quantities(IEnumerable<JsonObject> docs, string res) => docs
+                    .SelectMany(d => Json.Objs(Json.Get(d, Single(res) + "Details")))
+                    .GroupBy(l => Json.Int(l, "ProductId") ?? 0).ToDictionary(g => g.Key, g => g.Sum(l => Json.Dec(l, "Quantity")));
+                var ordered = Quantities(new[] { o }, order);
+                var moved = Quantities(sent, goods).Concat(Quantities(invoiced, invoices))
+                    .GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Sum(p => p.Value));
+                var next = moved.Values.All(q => q == 0) ? "Approved"
+                    : ordered.All(p => moved.GetValueOrDefault(p.Key) >= p.Value) ? done : partly;
+                if (next == status && Json.Int(o, goodsCount) == sent.Count && Json.Int(o, "InvoicesCount") == invoiced.Count) continue;
+                if (next != status) Json.Set(o, "Status", next);
+                Json.Set(o, goodsCount, sent.Count);
+                Json.Set(o, "InvoicesCount", invoiced.Count);
+                t.Changed[id ?? 0] = DateTime.Now;
+            }
+        }
+    }
+}
