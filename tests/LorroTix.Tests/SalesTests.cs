@@ -261,5 +261,70 @@ namespace LorroTix.Tests
             Assert.Equal("Acme Traders", invoice.SelectedCustomer?.Name);
             Assert.Equal(2m, invoice.SaleInvoice.SaleInvoiceDetails[0].Quantity);
         }
+
+        [Fact]
+        public void SaleOrderDeliveredAndInvoicedIsCompleted()
+        {
+            Sales.SignInWithCustomerAndProduct();
+            var orders = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
+            AppSession.Tap(orders.AddCommand);
+            var page = AppSession.WaitFor<SaleOrderFormView>();
+            var form = (SaleOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+            Sales.AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
+            Sales.Menu(page, "Save And Approve");
+            AppSession.WaitFor<SaleOrderListView>();
+            AppSession.RunUntil(() => orders.SaleOrder.Count == 1 && orders.SaleOrder[0].Status == SaleOrderStatus.Approved);
+
+            // The order's delivery, approved though no pen is in stock.
+            AppSession.Tap(orders.SaleOrderTappedCommand, new ItemTappedEventArgs(orders.SaleOrder[0], ItemType.Record));
+            page = AppSession.WaitFor<SaleOrderFormView>();
+            AppSession.RunUntil(() => ((SaleOrderFormViewModel)page.BindingContext).SaleOrder.Id > 0 && !((SaleOrderFormViewModel)page.BindingContext).IsBusy);
+            Sales.Menu(page, "Create Sale Delivery");
+            var deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
+            var delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
+            AppSession.RunUntil(() => delivery.SaleDelivery?.Id > 0 && delivery.SaleDelivery.SaleDeliveryDetails?.Count == 1 && !delivery.IsBusy);
+            Sales.Menu(deliveryPage, "Save And Approve");
+            var popup = deliveryPage.FindByName<SfPopupLayout>("Confirmation");
+            AppSession.RunUntil(() => popup.IsOpen);
+            popup.PopupView.Accept();
+            AppSession.RunUntil(() => AppSession.Shown != deliveryPage);
+
+            // The delivery's invoice, priced from the order.
+            var deliveries = (SaleDeliveryListViewModel)AppSession.Open<SaleDeliveryListView>("Sale Deliveries").BindingContext;
+            AppSession.RunUntil(() => deliveries.SaleDelivery.Count == 1 && deliveries.SaleDelivery[0].Status == SaleDeliveryStatus.Approved);
+            AppSession.Tap(deliveries.SaleDeliveryTappedCommand, new ItemTappedEventArgs(deliveries.SaleDelivery[0], ItemType.Record));
+            deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
+            delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
+            AppSession.RunUntil(() => delivery.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !delivery.IsBusy);
+            var phone = (LorroTix.Host.FileSave)Xamarin.Forms.DependencyService.Get<LorroTix.Models.ISave>();
+            AppSession.Tap(delivery.PDFCommand);
+            AppSession.RunUntil(() => phone.LastPath?.Contains("SaleDeliveries-") == true);
+            var pdf = System.Text.Encoding.Latin1.GetString(System.IO.File.ReadAllBytes(phone.LastPath));
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("Acme Traders", pdf);
+            Sales.Menu(deliveryPage, "Create Sale Invoice");
+            var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
+            var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
+            AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && !invoice.IsBusy);
+            Assert.Equal(40m, invoice.SaleInvoice.SaleInvoiceDetails[0].Price);
+            Assert.Equal(80m, invoice.SaleInvoice.NetAmount);
+            Sales.Menu(invoicePage, "Save And Approve");
+            AppSession.RunUntil(() => AppSession.Shown != invoicePage);
+            var invoices = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
+            AppSession.RunUntil(() => invoices.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 80m));
+
+            // The order, delivered, is offered and takes Completed.
+            orders = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
+            AppSession.RunUntil(() => orders.SaleOrder.Count == 1);
+            AppSession.Tap(orders.SaleOrderTappedCommand, new ItemTappedEventArgs(orders.SaleOrder[0], ItemType.Record));
+            page = AppSession.WaitFor<SaleOrderFormView>();
+            form = (SaleOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Delivered && !form.IsBusy);
+            Sales.Menu(page, "Completed");
+            AppSession.WaitFor<SaleOrderListView>();
+            AppSession.RunUntil(() => orders.SaleOrder.Count == 1 && orders.SaleOrder[0].Status == SaleOrderStatus.Completed);
+        }
     }
 }
