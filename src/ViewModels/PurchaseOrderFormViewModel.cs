@@ -137,7 +137,8 @@ namespace LorroTix.ViewModels
                 }
             }
             // The same three cases repeat for statuses strictly between Pending and Completed,
-            // without the approved-only revise button.
+            // without the approved-only revise button; with receipts or invoices only below
+            // Received, whose cases (offering Completed) follow.
             if (PurchaseOrder.Id > 0 && PurchaseOrder.ReceiptCount == 0 && PurchaseOrder.InvoicesCount == 0 && PurchaseOrder.Status > PurchaseOrderStatus.Pending && PurchaseOrder.Status < PurchaseOrderStatus.Completed)
             {
                 ShowOptionButton = false;
@@ -157,7 +158,7 @@ namespace LorroTix.ViewModels
             {
                 if ((PurchaseOrder.ReceiptCount > 0 && PurchaseOrder.InvoicesCount == 0) || (PurchaseOrder.ReceiptCount == 0 && PurchaseOrder.InvoicesCount == 0))
                 {
-                    if (PurchaseOrder.Status > PurchaseOrderStatus.Pending && PurchaseOrder.Status < PurchaseOrderStatus.Completed)
+                    if (PurchaseOrder.Status > PurchaseOrderStatus.Pending && PurchaseOrder.Status < PurchaseOrderStatus.Received)
                     {
                         ShowOptionButton = false;
                         ShowSaveButton = false;
@@ -178,7 +179,7 @@ namespace LorroTix.ViewModels
             {
                 if ((PurchaseOrder.ReceiptCount == 0 && PurchaseOrder.InvoicesCount > 0) || (PurchaseOrder.ReceiptCount == 0 && PurchaseOrder.InvoicesCount == 0))
                 {
-                    if (PurchaseOrder.Status > PurchaseOrderStatus.Pending && PurchaseOrder.Status < PurchaseOrderStatus.Completed)
+                    if (PurchaseOrder.Status > PurchaseOrderStatus.Pending && PurchaseOrder.Status < PurchaseOrderStatus.Received)
                     {
                         ShowOptionButton = false;
                         ShowSaveButton = false;
@@ -559,7 +560,7 @@ namespace LorroTix.ViewModels
             {
                 if ((PurchaseOrder.ReceiptCount > 0 && PurchaseOrder.InvoicesCount == 0) || (PurchaseOrder.ReceiptCount == 0 && PurchaseOrder.InvoicesCount == 0))
                 {
-                    if (PurchaseOrder.Status > PurchaseOrderStatus.Pending && PurchaseOrder.Status < PurchaseOrderStatus.Completed)
+                    if (PurchaseOrder.Status > PurchaseOrderStatus.Pending && PurchaseOrder.Status < PurchaseOrderStatus.Received)
                     {
                         string action = await Application.Current.MainPage.DisplayActionSheet("Options", "Cancel", "Create Good Receiving", "Cancelled", "Copy", "Download PDF", "Send");
                         switch (action)
@@ -591,7 +592,7 @@ namespace LorroTix.ViewModels
             {
                 if ((PurchaseOrder.ReceiptCount == 0 && PurchaseOrder.InvoicesCount > 0) || (PurchaseOrder.ReceiptCount == 0 && PurchaseOrder.InvoicesCount == 0))
                 {
-                    if (PurchaseOrder.Status > PurchaseOrderStatus.Pending && PurchaseOrder.Status < PurchaseOrderStatus.Completed)
+                    if (PurchaseOrder.Status > PurchaseOrderStatus.Pending && PurchaseOrder.Status < PurchaseOrderStatus.Received)
                     {
                         string action = await Application.Current.MainPage.DisplayActionSheet("Options", "Cancel", "Create Purchase Invoice", "Cancelled", "Copy", "Download PDF", "Send");
                         switch (action)
