@@ -184,6 +184,53 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void PurchaseOrderReceivedAndBilledFromItsReceiptIsCompleted()
+        {
+            AppSession.SignIn();
+            Books.Masters();
+            var orders = Books.PurchaseOrder(3);
+            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
+            var page = AppSession.WaitFor<PurchaseOrderFormView>();
+            var order = (PurchaseOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => order.PurchaseOrder.Id > 0 && !order.IsBusy);
+            AppSession.Tap(order.CreatePurchaseReceiptCommand);
+            var receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
+            var receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
+            AppSession.RunUntil(() => receipt.PurchaseReceipt?.Id > 0 && receipt.PurchaseReceipt.PurchaseReceiptDetails?.Count == 1 && !receipt.IsBusy);
+            Books.Menu(receiptPage, "Save And Approve");
+            AppSession.RunUntil(() => AppSession.Shown != receiptPage);
+
+            // The receipt's bill, priced from the order.
+            var receipts = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
+            AppSession.RunUntil(() => receipts.PurchaseReceipt.Count == 1 && receipts.PurchaseReceipt[0].Status == PurchaseReceiptStatus.Approved);
+            AppSession.Tap(receipts.PurchaseReceiptTappedCommand, new ItemTappedEventArgs(receipts.PurchaseReceipt[0], ItemType.Record));
+            receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
+            receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
+            AppSession.RunUntil(() => receipt.PurchaseReceipt?.Status == PurchaseReceiptStatus.Approved && !receipt.IsBusy);
+            AppSession.Tap(receipt.CreatePurchaseInvoiceCommand);
+            var billPage = AppSession.WaitFor<PurchaseInvoiceFormView>();
+            var bill = (PurchaseInvoiceFormViewModel)billPage.BindingContext;
+            AppSession.RunUntil(() => bill.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && !bill.IsBusy);
+            Assert.Equal(30m, bill.PurchaseInvoice.PurchaseInvoiceDetails[0].Price);
+            Assert.Equal(90m, bill.PurchaseInvoice.NetAmount);
+            Books.Menu(billPage, "Save And Approve");
+            AppSession.RunUntil(() => AppSession.Shown != billPage);
+            var bills = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
+            AppSession.RunUntil(() => bills.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 90));
+
+            // The order, received, is offered and takes Completed.
+            orders = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
+            AppSession.RunUntil(() => orders.PurchaseOrder.Count == 1);
+            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
+            page = AppSession.WaitFor<PurchaseOrderFormView>();
+            order = (PurchaseOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => order.PurchaseOrder.Status == PurchaseOrderStatus.Received && order.ShowCompletedButton && !order.IsBusy);
+            Sales.Menu(page, "Completed");
+            AppSession.WaitFor<PurchaseOrderListView>();
+            AppSession.RunUntil(() => orders.PurchaseOrder.Count == 1 && orders.PurchaseOrder[0].Status == PurchaseOrderStatus.Completed);
+        }
+
+        [Fact]
         public void PurchaseInvoiceFromAnOrderOverTheCreditLimitIsApprovedOnceTheUserAccepts()
         {
             AppSession.SignIn();
