@@ -184,6 +184,33 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void PurchaseInvoiceSavedWithoutApprovalIsApprovedFromItsForm()
+        {
+            AppSession.SignIn();
+            Books.Masters();
+            var orders = Books.PurchaseOrder(2);
+            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
+            var order = (PurchaseOrderFormViewModel)AppSession.WaitFor<PurchaseOrderFormView>().BindingContext;
+            AppSession.RunUntil(() => order.PurchaseOrder.Id > 0);
+            AppSession.Tap(order.CreatePurchaseInvoiceCommand);
+            var page = AppSession.WaitFor<PurchaseInvoiceFormView>();
+            var form = (PurchaseInvoiceFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && !form.IsBusy);
+            Sales.Menu(page, "Save And Close");
+            AppSession.RunUntil(() => AppSession.Shown != page);
+            var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
+            AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Saved);
+
+            AppSession.Tap(list.PurchaseInvoiceTappedCommand, new ItemTappedEventArgs(list.PurchaseInvoice[0], ItemType.Record));
+            page = AppSession.WaitFor<PurchaseInvoiceFormView>();
+            form = (PurchaseInvoiceFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.PurchaseInvoice?.Id > 0 && !form.IsBusy);
+            Sales.Menu(page, "Approve");
+            AppSession.WaitFor<PurchaseInvoiceListView>();
+            AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && list.PurchaseInvoice[0].NetAmount == 60);
+        }
+
+        [Fact]
         public void PurchaseOrderReceivedAndBilledFromItsReceiptIsCompleted()
         {
             AppSession.SignIn();
@@ -253,6 +280,25 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => !(AppSession.Shown is PurchaseInvoiceFormView));
             var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => list.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 60));
+
+            // 20 of it paid on the web: the list's payment reminder names the 40 still owed.
+            Books.Web("VendorPayments/SaveAndApprove", new { list.PurchaseInvoice[0].VendorId, Date = DateTime.Today, TotalAmount = 20m });
+            list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
+            AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1);
+            var output = new System.IO.StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.PurchaseInvoice[0], 0, -100));
+                AppSession.Tap(list.PaymentReminderCommand, null);
+                AppSession.RunUntil(() => output.ToString().Contains("You have owed"));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Matches(@"owed the amount of PKR 40(\.0+)? against", output.ToString());
         }
     }
 }

@@ -115,6 +115,39 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void CustomerRefundSavedWithoutApprovalIsApprovedFromItsForm()
+        {
+            AppSession.SignIn();
+            Books.CashAccount();
+            Books.Masters();
+            var list = (CustomerRefundListViewModel)AppSession.Open<CustomerRefundListView>("Customer Refunds").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<CustomerRefundPostView>();
+            var form = (CustomerRefundPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count == 1);
+            form.SelectedCustomer = form.CustomerList[0];
+            AppSession.Tap(form.CustomerRefundDetailCommand, null);
+            var line = (CustomerRefundDetailPostViewModel)AppSession.WaitFor<CustomerRefundDetailPostView>().BindingContext;
+            AppSession.RunUntil(() => line.PaymentModeList != null);
+            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
+            AppSession.RunUntil(() => line.SelectedAccount?.Name == "Cash in hand");
+            line.CustomerRefundDetail.Amount = 25;
+            AppSession.Tap(line.SaveCommand);
+            AppSession.WaitFor<CustomerRefundPostView>();
+            Books.Menu(page, "Save And Close");
+            AppSession.WaitFor<CustomerRefundListView>();
+            AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Draft);
+
+            AppSession.Tap(list.CustomerRefundTappedCommand, new ItemTappedEventArgs(list.CustomerRefund[0], ItemType.Record));
+            page = AppSession.WaitFor<CustomerRefundPostView>();
+            form = (CustomerRefundPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerRefund?.Id > 0 && !form.IsBusy);
+            Sales.Menu(page, "Approve");
+            AppSession.WaitFor<CustomerRefundListView>();
+            AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Approved && list.CustomerRefund[0].Amount == 25);
+        }
+
+        [Fact]
         public void CustomerSettlementsListAndDeleteOne()
         {
             AppSession.SignIn();

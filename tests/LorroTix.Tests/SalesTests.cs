@@ -97,6 +97,15 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => AppSession.Shown == formPage);
         }
 
+        /// <summary>Taps a form's PDF command and returns the PDF the phone saved, whose file name starts so, as text.</summary>
+        public static string SavedPdf(ICommand pdf, string fileName)
+        {
+            var phone = (LorroTix.Host.FileSave)DependencyService.Get<ISave>();
+            AppSession.Tap(pdf);
+            AppSession.RunUntil(() => System.IO.Path.GetFileName(phone.LastPath ?? "").StartsWith(fileName));
+            return Encoding.Latin1.GetString(System.IO.File.ReadAllBytes(phone.LastPath));
+        }
+
         /// <summary>Taps the page's toolbar item with this text, as the user picks it from the menu.</summary>
         public static void Menu(Page page, string text)
         {
@@ -223,6 +232,12 @@ namespace LorroTix.Tests
                 page = AppSession.WaitFor<SaleQuotationFormView>();
                 form = (SaleQuotationFormViewModel)page.BindingContext;
                 AppSession.RunUntil(() => form.SaleQuotation.Status == status && !form.IsBusy);
+                if (action == "Accepted")
+                {
+                    var pdf = Sales.SavedPdf(form.PDFCommand, "SaleQuotation-");
+                    Assert.StartsWith("%PDF", pdf);
+                    Assert.Contains("Acme Traders", pdf);
+                }
                 Sales.Menu(page, action);
                 if (action == "Accepted")
                 {
@@ -298,10 +313,7 @@ namespace LorroTix.Tests
             deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
             delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
             AppSession.RunUntil(() => delivery.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !delivery.IsBusy);
-            var phone = (LorroTix.Host.FileSave)Xamarin.Forms.DependencyService.Get<LorroTix.Models.ISave>();
-            AppSession.Tap(delivery.PDFCommand);
-            AppSession.RunUntil(() => phone.LastPath?.Contains("SaleDeliveries-") == true);
-            var pdf = System.Text.Encoding.Latin1.GetString(System.IO.File.ReadAllBytes(phone.LastPath));
+            var pdf = Sales.SavedPdf(delivery.PDFCommand, "SaleDeliveries-");
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("Acme Traders", pdf);
             Sales.Menu(deliveryPage, "Create Sale Invoice");
