@@ -30,6 +30,14 @@ namespace LorroTix.Tests
             popup.PopupView.Accept();
             AppSession.WaitFor<SaleDeliveryListView>();
             AppSession.RunUntil(() => list.SaleDelivery.Any(d => d.Status == SaleDeliveryStatus.Approved && !string.IsNullOrEmpty(d.Number)));
+
+            // Its PDF, from the delivery's own page, is saved through the phone and names the customer.
+            AppSession.Tap(list.SaleDeliveryTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleDelivery[0], Syncfusion.ListView.XForms.ItemType.Record));
+            form = (SaleDeliveryFormViewModel)AppSession.WaitFor<SaleDeliveryFormView>().BindingContext;
+            AppSession.RunUntil(() => form.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !form.IsBusy);
+            var pdf = Sales.SavedPdf(form.PDFCommand, "SaleDeliveries-");
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("Acme Traders", pdf);
         }
 
         [Fact]

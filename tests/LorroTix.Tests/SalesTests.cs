@@ -313,9 +313,6 @@ namespace LorroTix.Tests
             deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
             delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
             AppSession.RunUntil(() => delivery.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !delivery.IsBusy);
-            var pdf = Sales.SavedPdf(delivery.PDFCommand, "SaleDeliveries-");
-            Assert.StartsWith("%PDF", pdf);
-            Assert.Contains("Acme Traders", pdf);
             Sales.Menu(deliveryPage, "Create Sale Invoice");
             var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
             var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
