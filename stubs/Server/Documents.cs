@@ -37,17 +37,17 @@ public static partial class Crud
     static readonly Dictionary<string, int> TaxBases = new(StringComparer.OrdinalIgnoreCase)
         { ["SalePrice"] = 1, ["PurchasePrice"] = 2, ["MaximumRetailPrice"] = 3, ["Compound"] = 4 };
 
-    // Lines a conversion copies without a price (from a delivery or a receipt) get what the invoice form reads: the
-    // price of the order line they came from, else the product's sale or purchase price; no discounts; the product's
-    // taxes of that side, worked out as the form does (on the price, the other price, the retail price, compound
-    // last); the line and document amounts.
+    // Lines a conversion copies into an invoice without a price (from a delivery or a receipt) get what the invoice
+    // form reads: the price of the order (or quotation) line they came from, else the product's sale or purchase
+    // price; no discounts; the product's taxes of that side, worked out as the form does (on the price, the other
+    // price, the retail price, compound last); the line and document amounts.
     static void Price(Ctx c, string target, JsonObject draft)
     {
-        var sale = target.StartsWith("Sale", StringComparison.OrdinalIgnoreCase);
-        var order = sale ? "SaleOrder" : "PurchaseOrder";
-        var orderLines = Json.Objs(Json.Get(ById(c, order + "s", Json.Int(draft, order + "Id")), order + "Details")).ToList();
         var lines = Json.Objs(Json.Get(draft, Single(target) + "Details")).ToList();
-        if (!lines.Any(l => Json.Get(l, "Price") == null)) return;
+        if (!target.EndsWith("Invoices", StringComparison.OrdinalIgnoreCase) || !lines.Any(l => Json.Get(l, "Price") == null)) return;
+        var sale = target.StartsWith("Sale", StringComparison.OrdinalIgnoreCase);
+        var orderLines = (sale ? new[] { "SaleOrder", "SaleQuotation" } : new[] { "PurchaseOrder" })
+            .SelectMany(o => Json.Objs(Json.Get(ById(c, o + "s", Json.Int(draft, o + "Id")), o + "Details"))).ToList();
         foreach (var l in lines.Where(l => Json.Get(l, "Price") == null))
         {
             var product = ById(c, "products", Json.Int(l, "ProductId"));
