@@ -210,11 +210,26 @@ namespace LorroTix.Tests
 
             // Its PDF, from the invoice's own page, is saved through the phone.
             AppSession.Tap(list.SaleInvoiceTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleInvoice.First(), Syncfusion.ListView.XForms.ItemType.Record));
-            form = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
+            page = AppSession.WaitFor<SaleInvoiceFormView>();
+            form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleInvoice?.Id > 0);
             var phone = (LorroTix.Host.FileSave)Xamarin.Forms.DependencyService.Get<LorroTix.Models.ISave>();
             AppSession.Tap(form.PDFCommand);
             AppSession.RunUntil(() => phone.LastPath?.Contains("SaleInvoice") == true && System.IO.File.ReadAllBytes(phone.LastPath).Length > 0);
+
+            // Copied into a new invoice, saved; then the first one is voided from its page.
+            Sales.Menu(page, "Copy");
+            AppSession.RunUntil(() => form.SaleInvoice.Id == 0 && form.SaleInvoice.SaleInvoiceDetails.Count == 1);
+            Sales.Menu(page, "Save And Close");
+            AppSession.WaitFor<SaleInvoiceListView>();
+            AppSession.RunUntil(() => list.SaleInvoice.Count == 2 && list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Pending && i.NetAmount == 120m));
+            AppSession.Tap(list.SaleInvoiceTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleInvoice.Single(i => i.Status == SaleInvoiceStatus.Approved), Syncfusion.ListView.XForms.ItemType.Record));
+            page = AppSession.WaitFor<SaleInvoiceFormView>();
+            form = (SaleInvoiceFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SaleInvoice?.Id > 0 && !form.IsBusy);
+            Sales.Menu(page, "Void");
+            AppSession.WaitFor<SaleInvoiceListView>();
+            AppSession.RunUntil(() => list.SaleInvoice.Count(i => i.Status == SaleInvoiceStatus.Void) == 1);
         }
     
         [Fact]

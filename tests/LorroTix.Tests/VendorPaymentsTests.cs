@@ -166,6 +166,20 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.VendorPayment.Count == 1);
             Assert.Equal(150m, list.VendorPayment[0].TotalAmount);
             Assert.Equal(LorroTix.Enumerations.VendorPaymentStatus.Approved, list.VendorPayment[0].Status);
+
+            // Opened again, unlocked with Revise, dated a day earlier and revised.
+            AppSession.Tap(list.VendorPaymentTappedCommand, new ItemTappedEventArgs(list.VendorPayment[0], ItemType.Record));
+            page = AppSession.WaitFor<VendorPaymentFormView>();
+            form = (VendorPaymentFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorPayment?.Id > 0 && !form.IsBusy && page.ToolbarItems.Any(t => t.Text == "Revise"));
+            var unlock = page.ToolbarItems.Single(t => t.Text == "Revise");
+            AppSession.Tap(unlock.Command);
+            AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == "Revise" && t != unlock) && !page.ToolbarItems.Contains(unlock));
+            form.VendorPayment.Date = System.DateTime.Today.AddDays(-1);
+            Ledgers.Toolbar(page, "Revise");
+            AppSession.WaitFor<VendorPaymentListView>();
+            AppSession.RunUntil(() => list.VendorPayment.Count == 1 && list.VendorPayment[0].Date == System.DateTime.Today.AddDays(-1));
+            Assert.Equal(LorroTix.Enumerations.VendorPaymentStatus.Approved, list.VendorPayment[0].Status);
         }
 
         [Fact]
