@@ -231,10 +231,10 @@ namespace LorroTix.Tests
 
             // Copied into a new invoice, saved; then the first one is voided from its page.
             Sales.Menu(page, "Copy");
-            AppSession.RunUntil(() => form.SaleInvoice.Id == 0 && form.SaleInvoice.SaleInvoiceDetails.Count == 1);
+            AppSession.RunUntil(() => form.SaleInvoice.Id == 0 && form.SaleInvoice.SaleInvoiceDetails.Count == 2);
             Sales.Menu(page, "Save And Close");
             AppSession.WaitFor<SaleInvoiceListView>();
-            AppSession.RunUntil(() => list.SaleInvoice.Count == 2 && list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Pending && i.NetAmount == 120m));
+            AppSession.RunUntil(() => list.SaleInvoice.Count == 2 && list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Pending && i.NetAmount == 200m));
             AppSession.Tap(list.SaleInvoiceTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleInvoice.Single(i => i.Status == SaleInvoiceStatus.Approved), Syncfusion.ListView.XForms.ItemType.Record));
             page = AppSession.WaitFor<SaleInvoiceFormView>();
             form = (SaleInvoiceFormViewModel)page.BindingContext;
