@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
-using Newtonsoft.Json.Linq;
 using System.Linq;
-using Acr.UserDialogs;
 using LorroTix.Bootstrap;
 using LorroTix.Helper;
 using LorroTix.Host;
@@ -25,10 +20,6 @@ namespace LorroTix.Tests
     /// <summary>Shared steps of the access jobs: the login page, the app's settings, the server as the user.</summary>
     static class AccessSteps
     {
-        static readonly HttpClient http = new HttpClient();
-
-        public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
-
         public static SettingsService Settings => new SettingsService();
 
         public static LoginViewModel Login()
@@ -40,32 +31,10 @@ namespace LorroTix.Tests
         /// <summary>Does what the user does, then waits until it brings a (new) toast with this text.</summary>
         public static void Toasted(string text, System.Action act)
         {
-            var before = Dialogs.Messages.Count(m => m == "Toast: " + text);
+            var from = AppSession.Dialogs.Messages.Count;
             act();
-            AppSession.RunUntil(() => Dialogs.Messages.Count(m => m == "Toast: " + text) > before);
+            AppSession.WaitForToast(from, text);
         }
-
-        /// <summary>Sends a request to the server as the app's signed-in user (or with the token given); returns the answer.</summary>
-        public static string Send(string method, string path, string json, string token = null)
-        {
-            var request = new HttpRequestMessage(new HttpMethod(method), AppSession.Server + path);
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            }
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token ?? Settings.JWTTokenSetting);
-            var answer = http.SendAsync(request).Result;
-            Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
-            return answer.Content.ReadAsStringAsync().Result;
-        }
-
-        /// <summary>Makes on the server, as the signed-in user, a row of a resource of the active company.</summary>
-        public static void Seed(string resource, string json) =>
-            Send("POST", "api/" + Settings.ActiveCompanySetting + "/" + resource, json);
-
-        /// <summary>The token the server gives this account.</summary>
-        public static string Token((string Email, string Password) account) =>
-            JObject.Parse(Send("POST", "api/auth/Login", "{\"Email\":\"" + account.Email + "\",\"Password\":\"" + account.Password + "\"}", ""))["Token"].ToString();
 
         /// <summary>Signs in through the login page with an account made beforehand, up to the dashboard.</summary>
         public static void SignIn((string Email, string Password) account)
@@ -126,7 +95,7 @@ namespace LorroTix.Tests
         public void SignInShowsTheMainPage()
         {
             var account = AppSession.Account();
-            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", AccessSteps.Token(account));
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", AppSession.Token(account));
             var login = AccessSteps.Login();
             AppSession.Tap(login.DemoLoginCredentialCommand);
             Assert.Equal("demo.user@demo.example", login.User.Email);
@@ -164,19 +133,19 @@ namespace LorroTix.Tests
             AppSession.Tap(signup.SignUpCommand);
             AppSession.WaitFor<CompanyFormView>();
             Assert.Equal(email, AccessSteps.Settings.UserEmailSetting);
-            Assert.NotEmpty(AccessSteps.Token((email, "Secret#1")));
+            Assert.NotEmpty(AppSession.Token((email, "Secret#1")));
         }
 
         [Fact]
         public void AnEmptyRequiredFieldKeepsTheFormOpenShowingItsErrorAndSendsNothing()
         {
             var account = AppSession.Account();
-            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", AccessSteps.Token(account));
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", AppSession.Token(account));
             var login = AccessSteps.Login();
             login.User.Email = account.Email;
             AppSession.Tap(login.LoginCommand);
             ShowsError<LoginView>("Password is required.");
-            Assert.DoesNotContain(AccessSteps.Dialogs.Messages, m => m.StartsWith("Toast"));
+            Assert.DoesNotContain(AppSession.Dialogs.Messages, m => m.StartsWith("Toast"));
             login.User.Password = account.Password;
             AppSession.Tap(login.LoginCommand);
             AppSession.WaitFor<DashboardView>();
@@ -206,7 +175,7 @@ namespace LorroTix.Tests
 
             foreach (var resource in new[] { "vendors", "warehouses", "taxes" })
             {
-                Assert.DoesNotContain("\"Id\"", AccessSteps.Send("GET", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + resource, null));
+                Assert.DoesNotContain("\"Id\"", AppSession.Send("GET", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + resource, null));
             }
         }
 
@@ -258,9 +227,9 @@ namespace LorroTix.Tests
         public void SwitchingCompanyInTheMenuMakesItActive()
         {
             var account = AppSession.Account();
-            var token = AccessSteps.Token(account);
-            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
-            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            var token = AppSession.Token(account);
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
             AccessSteps.SignIn(account);
             var menu = AccessSteps.Menu;
             AppSession.RunUntil(() => menu.companies?.Count == 1);
@@ -277,13 +246,13 @@ namespace LorroTix.Tests
         public void SwitchingBranchInTheMenuMakesItActive()
         {
             var account = AppSession.Account();
-            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Branched\",\"CountryId\":1,\"CurrencyId\":1,\"EnableBranch\":true," +
-                "\"Branches\":[{\"Name\":\"Head Office\",\"IsMain\":true},{\"Name\":\"North\"}]}", AccessSteps.Token(account));
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Branched\",\"CountryId\":1,\"CurrencyId\":1,\"EnableBranch\":true," +
+                "\"Branches\":[{\"Name\":\"Head Office\",\"IsMain\":true},{\"Name\":\"North\"}]}", AppSession.Token(account));
             AccessSteps.SignIn(account);
             var menu = AccessSteps.Menu;
             AppSession.RunUntil(() => menu.BranchList?.Count == 2);
             Assert.Equal("Head Office", AccessSteps.Settings.BranchNameSetting);
-            AccessSteps.Dialogs.ActionSheetAnswers.Enqueue("North");
+            AppSession.Dialogs.ActionSheetAnswers.Enqueue("North");
             AppSession.Tap(menu.BranchesCommand);
             AppSession.RunUntil(() => AccessSteps.Settings.BranchNameSetting == "North" && !menu.IsBusy);
             AppSession.WaitFor<DashboardView>();
@@ -313,16 +282,16 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => AccessSteps.Settings.CompanyNameSetting == "Fresh Foods");
             AppSession.WaitFor<DashboardView>();
             Assert.StartsWith("fresh-foods", AccessSteps.Settings.ActiveCompanySetting);
-            Assert.Contains("Fresh Foods", AccessSteps.Send("GET", "api/companies", null));
+            Assert.Contains("Fresh Foods", AppSession.Send("GET", "api/companies", null));
         }
 
         [Fact]
         public void PickingACompanyInTheListOpensItsCustomers()
         {
             var account = AppSession.Account();
-            var token = AccessSteps.Token(account);
-            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
-            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            var token = AppSession.Token(account);
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
             AccessSteps.SignIn(account);
             var list = (CompanyViewModel)AppSession.Open<CompanyListView>("Companies").BindingContext;
             AppSession.RunUntil(() => list.companies?.Count == 2);
@@ -363,7 +332,7 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             var sync = (SyncViewModel)AppSession.Open<Views.Sync.SyncView>("Sync").BindingContext;
-            AccessSteps.Send("POST", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + AccessSteps.Settings.BranchIdSetting + "/vendors",
+            AppSession.Send("POST", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + AccessSteps.Settings.BranchIdSetting + "/vendors",
                 "{\"Name\":\"Fresh Supplies\",\"IsActive\":true}");
             var vendors = sync.SyncModification.Single(row => row.PageValue == Enumerations.Pages.Vendors);
             AccessSteps.Toasted("Synchronization Completed", () => AppSession.Tap(sync.SyncCommand, vendors));

@@ -22,7 +22,7 @@ namespace LorroTix.Tests
             Ledgers.SignIn();
             Ledgers.Account("Cash in hand", 111, 1);
             Ledgers.Account("Office rent", 501, 5);
-            Ledgers.Sync();
+            AppSession.Sync();
             var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<ExpensePostView>();
@@ -42,7 +42,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.Expense.NetAmount == 3480.40m);
 
             // The cash account holds nothing: the server refuses (417) and the app asks.
-            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
             Assert.Contains("less than net amount", form.ConfirmationPopupContent);
             Assert.Empty(list.Expense);
@@ -61,7 +61,7 @@ namespace LorroTix.Tests
             Ledgers.SignIn();
             Ledgers.Account("Cash in hand", 111, 1);
             Ledgers.Account("Office rent", 501, 5);
-            Ledgers.Sync();
+            AppSession.Sync();
             var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<ExpensePostView>();
@@ -70,7 +70,7 @@ namespace LorroTix.Tests
             form.SelectedAccount = form.AccountList[0];
 
             // No lines: the save stops in the app and marks the lines button.
-            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             Assert.Equal("Red", form.ExpenseDetailButtonBorderColor);
 
             AppSession.Tap(form.ExpenseDetailCommand, null);
@@ -83,11 +83,11 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.Expense.NetAmount == 90m);
 
             // The balance refusal declined: nothing is resent, the form stays open.
-            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
             ((Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter).PopupView.Decline();
             Assert.Same(page, AppSession.Shown);
-            Assert.Empty(Ledgers.Send(System.Net.Http.HttpMethod.Get, "Expenses?page=1&size=10")["ModelList"]);
+            Assert.Empty(AppSession.Send(System.Net.Http.HttpMethod.Get, "Expenses?page=1&size=10")["ModelList"]);
         }
 
         [Fact]
@@ -101,11 +101,11 @@ namespace LorroTix.Tests
             form.Tax.Name = "Sales Tax";
             form.Tax.Abbreviation = "ST";
             form.Tax.Rate = 17m;
-            var from = Ledgers.Dialogs.Messages.Count;
+            var from = AppSession.Dialogs.Messages.Count;
             AppSession.Tap(form.SaveCommand);
-            Ledgers.WaitForToast(from, "Please select at least 1 account.");
+            AppSession.WaitForToast(from, "Please select at least 1 account.");
             Assert.IsType<TaxesFormView>(AppSession.Shown);
-            Assert.Empty(Ledgers.Send(System.Net.Http.HttpMethod.Get, "taxes?page=1&size=10", company: true)["ModelList"]);
+            Assert.Empty(AppSession.Send(System.Net.Http.HttpMethod.Get, "taxes?page=1&size=10", company: true)["ModelList"]);
         }
 
         [Fact]
@@ -113,7 +113,7 @@ namespace LorroTix.Tests
         {
             Ledgers.SignIn();
             Ledgers.Account("Bank", 112, 1, 1);
-            Ledgers.Sync();
+            AppSession.Sync();
             var list = (BankAccountListViewModel)AppSession.Open<BankAccountListView>("Bank Accounts").BindingContext;
             AppSession.Tap(list.AddCommand);
             var form = (BankAccountFormViewModel)AppSession.WaitFor<BankAccountFormView>().BindingContext;
@@ -136,7 +136,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<BankAccountListView>();
             AppSession.RunUntil(() => list.BankAccount.Count == 1 && list.BankAccount[0].BranchName == "Gulberg");
 
-            Ledgers.SwipeDelete(list, list.BankAccount[0], "Bank account has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.BankAccount[0], "Bank account has been deleted successfully.");
             AppSession.RunUntil(() => list.BankAccount.Count == 0);
         }
 
@@ -145,7 +145,7 @@ namespace LorroTix.Tests
         {
             Ledgers.SignIn();
             Ledgers.Account("Sales tax payable", 303, 2);
-            Ledgers.Sync();
+            AppSession.Sync();
             var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
             AppSession.Tap(list.AddCommand);
             var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
@@ -169,7 +169,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<TaxesListView>();
             AppSession.RunUntil(() => list.Taxes.Count == 1 && list.Taxes[0].Rate == 18m);
 
-            Ledgers.SwipeDelete(list, list.Taxes[0], "Tax has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.Taxes[0], "Tax has been deleted successfully.");
             AppSession.RunUntil(() => list.Taxes.Count == 0);
         }
 
@@ -177,12 +177,12 @@ namespace LorroTix.Tests
         public void BankDepositsListAndDelete()
         {
             Ledgers.SignIn();
-            Ledgers.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
+            AppSession.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
             var list = (BankDepositListViewModel)AppSession.Open<BankDepositListView>("Bank Deposits").BindingContext;
             AppSession.RunUntil(() => list.BankDeposit.Count == 1);
             Assert.Equal("City Bank 0042", list.BankDeposit[0].FullBankInfo);
 
-            Ledgers.SwipeDelete(list, list.BankDeposit[0], "Bank deposit has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.BankDeposit[0], "Bank deposit has been deleted successfully.");
             Assert.Empty(list.BankDeposit);
         }
 
@@ -190,12 +190,12 @@ namespace LorroTix.Tests
         public void FundTransfersListAndDelete()
         {
             Ledgers.SignIn();
-            Ledgers.Post("FundsTransfer", new { Date = "2026-02-02", Amount = 300m, Status = "Approved" });
+            AppSession.Post("FundsTransfer", new { Date = "2026-02-02", Amount = 300m, Status = "Approved" });
             var list = (FundTransferListViewModel)AppSession.Open<FundTransferListView>("Fund Transfers").BindingContext;
             AppSession.RunUntil(() => list.FundTransfer.Count == 1);
             Assert.Equal(300m, list.FundTransfer[0].Amount);
 
-            Ledgers.SwipeDelete(list, list.FundTransfer[0], "Fund transfer has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.FundTransfer[0], "Fund transfer has been deleted successfully.");
             Assert.Empty(list.FundTransfer);
         }
 
@@ -203,8 +203,8 @@ namespace LorroTix.Tests
         public void JournalEntriesListSearchAndDelete()
         {
             Ledgers.SignIn();
-            Ledgers.Post("JournalEntries", new { Date = "2026-02-03", Amount = 40m, Reference = "Rent accrual", Status = "Approved" });
-            Ledgers.Post("JournalEntries", new { Date = "2026-02-04", Amount = 60m, Reference = "Depreciation", Status = "Approved" });
+            AppSession.Post("JournalEntries", new { Date = "2026-02-03", Amount = 40m, Reference = "Rent accrual", Status = "Approved" });
+            AppSession.Post("JournalEntries", new { Date = "2026-02-04", Amount = 60m, Reference = "Depreciation", Status = "Approved" });
             var list = (JournalEntryListViewModel)AppSession.Open<JournalEntryListView>("Journal Entries").BindingContext;
             AppSession.RunUntil(() => list.JournalEntry.Count == 2);
 
@@ -212,7 +212,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.JournalEntry.Count == 1);
             Assert.Equal(40m, list.JournalEntry[0].Amount);
 
-            Ledgers.SwipeDelete(list, list.JournalEntry[0], "Journal entry has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.JournalEntry[0], "Journal entry has been deleted successfully.");
             AppSession.RunUntil(() => list.JournalEntry.Count == 0);
         }
 

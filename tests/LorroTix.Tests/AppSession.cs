@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Windows.Input;
+using LorroTix.Helper;
 using LorroTix.Host;
 using LorroTix.Platform;
 using LorroTix.ViewModels;
@@ -78,9 +79,13 @@ namespace LorroTix.Tests
         public static (string Email, string Password) Account()
         {
             var email = "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.example";
-            Post("api/auth/Register", "{\"Email\":\"" + email + "\",\"Password\":\"Secret#1\",\"FullName\":\"Test User\"}", null);
+            Send("POST", "api/auth/Register", "{\"Email\":\"" + email + "\",\"Password\":\"Secret#1\",\"FullName\":\"Test User\"}", "");
             return (email, "Secret#1");
         }
+
+        /// <summary>The token the server gives this account.</summary>
+        public static string Token((string Email, string Password) account) =>
+            JObject.Parse(Send("POST", "api/auth/Login", "{\"Email\":\"" + account.Email + "\",\"Password\":\"" + account.Password + "\"}", ""))["Token"].ToString();
 
         /// <summary>
         /// An account with a company of its own, made on the server as the sign-up and company pages
@@ -89,8 +94,7 @@ namespace LorroTix.Tests
         public static MainView SignIn()
         {
             var account = Account();
-            var token = JObject.Parse(Post("api/auth/Login", "{\"Email\":\"" + account.Email + "\",\"Password\":\"" + account.Password + "\"}", null))["Token"].ToString();
-            Post("api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1,\"Email\":\"" + account.Email + "\"}", token);
+            Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1,\"Email\":\"" + account.Email + "\"}", Token(account));
             Start();
             var login = (LoginViewModel)WaitFor<LoginView>().BindingContext;
             login.User.Email = account.Email;
@@ -109,17 +113,64 @@ namespace LorroTix.Tests
             return WaitFor<TPage>();
         }
 
-        static string Post(string path, string body, string token)
+        public static Acr.UserDialogs.ConsoleUserDialogs Dialogs => (Acr.UserDialogs.ConsoleUserDialogs)Acr.UserDialogs.UserDialogs.Instance;
+
+        /// <summary>Runs the app until it shows this toast after its first `from` messages.</summary>
+        public static void WaitForToast(int from, string text) => RunUntil(() => Dialogs.Messages.Skip(from).Contains("Toast: " + text));
+
+        /// <summary>Taps the page's toolbar item with this text, as the user picks it from the menu.</summary>
+        public static void Menu(Page page, string text)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, Server + path) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
-            if (token != null)
+            // Shown items are put back on the toolbar on the main thread's next turn.
+            RunUntil(() => page.ToolbarItems.Any(t => t.Text == text));
+            var item = page.ToolbarItems.Single(t => t.Text == text);
+            Tap(item.Command, item.CommandParameter);
+        }
+
+        /// <summary>Swipes the row open, taps its delete button and waits for the toast.</summary>
+        public static void SwipeDelete(dynamic viewModel, object row, string toast)
+        {
+            var from = Dialogs.Messages.Count;
+            Tap(viewModel.SwipeCommand, new Syncfusion.ListView.XForms.SwipingEventArgs(row, 0, -100));
+            Tap(viewModel.DeleteCommand, null);
+            WaitForToast(from, toast);
+        }
+
+        /// <summary>Pulls what the server has into the app, as the Sync page's "Sync all" does.</summary>
+        public static void Sync()
+        {
+            var sync = (SyncViewModel)Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
+            var from = Dialogs.Messages.Count;
+            Tap(sync.SyncProcess);
+            WaitForToast(from, "Synchronization Completed");
+        }
+
+        /// <summary>Sends a request to the server as the app's signed-in user (or with the token given, "" for none); returns the answer.</summary>
+        public static string Send(string method, string path, string json, string token = null)
+        {
+            var request = new HttpRequestMessage(new HttpMethod(method), Server + path);
+            if (json != null)
             {
-                request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
             }
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token ?? new SettingsService().JWTTokenSetting);
             var answer = http.SendAsync(request).Result;
             Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
             return answer.Content.ReadAsStringAsync().Result;
         }
+
+        /// <summary>
+        /// Sends a request to the server as the signed-in app would, to the company's branch routes
+        /// (~cb) or, with company: true, its company routes (~c); what other pages or the web app make.
+        /// </summary>
+        public static JObject Send(HttpMethod method, string route, object body = null, bool company = false)
+        {
+            var settings = new SettingsService();
+            var text = Send(method.Method, "api/" + settings.ActiveCompanySetting + (company ? "" : "/" + settings.BranchIdSetting) + "/" + route, body == null ? null : JObject.FromObject(body).ToString());
+            return text.StartsWith("{") ? JObject.Parse(text) : null;
+        }
+
+        public static JObject Post(string route, object body, bool company = false) => Send(HttpMethod.Post, route, body, company);
 
         static string StartServer()
         {

@@ -16,7 +16,7 @@ namespace LorroTix.Tests
             var today = DateTime.Today.ToString("yyyy-MM-dd");
             foreach (var (quantity, status) in new[] { (2m, "SaveAndApprove?allowOutOfStock=true"), (5m, "SaveAndApprove?allowOutOfStock=true"), (7m, "") })
             {
-                Sales.Post("SaleInvoices" + (status == "" ? "" : "/" + status), new
+                AppSession.Post("SaleInvoices" + (status == "" ? "" : "/" + status), new
                 {
                     Date = today, DueDate = today, CustomerId = customer, CurrencyId = 1, ExchangeRate = 1m, NetAmount = quantity * 40m,
                     SaleInvoiceDetails = new[] { new { ProductId = product, Quantity = quantity, Price = 40m, GrossAmount = quantity * 40m, NetAmount = quantity * 40m } }

@@ -24,7 +24,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.SaleDelivery.SaleDeliveryDetails?.Count == 1);
 
             // No pen in stock: the user allows it when the server refuses.
-            Sales.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             var popup = page.FindByName<Syncfusion.XForms.PopupLayout.SfPopupLayout>("Confirmation");
             AppSession.RunUntil(() => popup.IsOpen);
             popup.PopupView.Accept();
@@ -44,7 +44,7 @@ namespace LorroTix.Tests
         public void DiscountsAddedOnThePurchaseOrderLineComeBackToTheLine()
         {
             AppSession.SignIn();
-            Books.Web("Discounts", new { Name = "Trade", IsActive = true }, branch: false);
+            AppSession.Post("Discounts", new { Name = "Trade", IsActive = true }, company: true);
             Books.Masters();
             var list = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
             AppSession.Tap(list.AddCommand);

@@ -1,15 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
-using Acr.UserDialogs;
-using LorroTix.Helper;
 using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.Views;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xunit;
@@ -44,9 +38,9 @@ namespace LorroTix.Tests
         public void ProductIsAddedWithCategoryTaxSerialsAndCustomFieldThenEditedAndDeleted()
         {
             AppSession.SignIn();
-            Inventory.Web("taxes", new { Name = "GST", Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 });
-            Inventory.Web("CustomFields", new { Name = "Colour", CustomFieldDetails = new[] { new { Value = 3 } } });
-            Inventory.Sync();
+            AppSession.Post("taxes", new { Name = "GST", Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
+            AppSession.Post("CustomFields", new { Name = "Colour", CustomFieldDetails = new[] { new { Value = 3 } } }, company: true);
+            AppSession.Sync();
             Inventory.AddCategory((ProductCategoryListViewModel)AppSession.Open<ProductCategoryListView>("Product Categories").BindingContext, "Tools");
 
             var list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
@@ -91,8 +85,8 @@ namespace LorroTix.Tests
         public void ProductMadeInTheFormIsPickedOnATransferOutWithItsTaxAndASerialInStock()
         {
             AppSession.SignIn();
-            Inventory.Web("taxes", new { Name = "GST", Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 });
-            Inventory.Sync();
+            AppSession.Post("taxes", new { Name = "GST", Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
+            AppSession.Sync();
             var main = Inventory.Warehouses("Main store", "Back store").Warehouses.Single(w => w.Name == "Main store");
             var list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
             AppSession.Tap(list.AddCommand);
@@ -109,12 +103,12 @@ namespace LorroTix.Tests
             list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Phone"));
             // Two phones come into the main store on the web.
-            Inventory.Web("InventoryAdjustments/SaveAndApprove", new
+            AppSession.Post("InventoryAdjustments/SaveAndApprove", new
             {
                 Date = DateTime.Today,
                 InventoryAdjustmentDetails = new[] { new { ProductId = list.Products.Single().Id, WarehouseId = main.Id, Quantity = 2, SerialNumber = "EP-1001|EP-1002" } }
-            }, branch: true);
-            Inventory.Sync();
+            });
+            AppSession.Sync();
 
             var transfers = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
             AppSession.Tap(transfers.AddCommand);
@@ -143,8 +137,8 @@ namespace LorroTix.Tests
         public void InventoryAdjustmentWithSerialNumbersIsApproved()
         {
             AppSession.SignIn();
-            Inventory.Web("AdjustmentTypes", new { Name = "Opening stock", IsActive = true });
-            Inventory.Web("products", new { Name = "Phone", Code = "P-1", TrackInventory = true, HasSerialNumber = true, PurchasePrice = 50, Symbol = "pcs" });
+            AppSession.Post("AdjustmentTypes", new { Name = "Opening stock", IsActive = true }, company: true);
+            AppSession.Post("products", new { Name = "Phone", Code = "P-1", TrackInventory = true, HasSerialNumber = true, PurchasePrice = 50, Symbol = "pcs" }, company: true);
             Inventory.Warehouses("Main store");
             var list = (InventoryAdjustmentListViewModel)AppSession.Open<InventoryAdjustmentListView>("Inventory Adjustments").BindingContext;
             AppSession.Tap(list.AddCommand);
@@ -176,8 +170,8 @@ namespace LorroTix.Tests
         public void TransferOutShortOfStockIsApprovedAfterTheUserAllowsIt()
         {
             AppSession.SignIn();
-            Inventory.Web("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, IsActive = true, SalePrice = 80, Symbol = "pcs" });
-            Inventory.Sync();
+            AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, IsActive = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            AppSession.Sync();
             Inventory.Warehouses("Main store", "Back store");
             var list = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
             AppSession.Tap(list.AddCommand);
@@ -212,15 +206,15 @@ namespace LorroTix.Tests
         public void TransferInReceivesAnApprovedTransferOut()
         {
             AppSession.SignIn();
-            var product = Inventory.Web("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, SalePrice = 80, Symbol = "pcs" });
+            var product = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, SalePrice = 80, Symbol = "pcs" }, company: true);
             var warehouses = Inventory.Warehouses("Main store", "Back store").Warehouses;
-            Inventory.Web("TransferOuts/SaveAndApprove?allowOutOfStock=true", new
+            AppSession.Post("TransferOuts/SaveAndApprove?allowOutOfStock=true", new
             {
                 Date = DateTime.Today,
                 FromId = warehouses.Single(w => w.Name == "Main store").Id,
                 ToId = warehouses.Single(w => w.Name == "Back store").Id,
                 TransferOutDetails = new[] { new { ProductId = (int)product["Id"], Product = product, Quantity = 3, SalePrice = 80, NetAmount = 240 } }
-            }, branch: true);
+            });
 
             var list = (TransferInListViewModel)AppSession.Open<LorroTix.Views.TransferIn.TransferInListView>("Transfer In").BindingContext;
             AppSession.Tap(list.AddCommand);
@@ -278,7 +272,7 @@ namespace LorroTix.Tests
             var form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
             AppSession.RunUntil(() => form.Warehouse?.Name == "Back store" && form.ShowEntry);
             AppSession.Tap(form.DefaultCommand);
-            AppSession.RunUntil(() => Inventory.Messages.Contains("Toast: Marked as 'Default' successfully."));
+            AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Marked as 'Default' successfully."));
             AppSession.Tap(form.CancelCommand);
             list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
             AppSession.Tap(list.WarehouseTappedCommand, new ItemTappedEventArgs(list.Warehouses.Single(w => w.Name == "Back store"), ItemType.Record));
@@ -298,8 +292,8 @@ namespace LorroTix.Tests
         public void AdjustmentTypesAreListedSearchedAndDeleted()
         {
             AppSession.SignIn();
-            Inventory.Web("AdjustmentTypes", new { Name = "Damaged", IsActive = true });
-            Inventory.Web("AdjustmentTypes", new { Name = "Found in count", IsActive = true });
+            AppSession.Post("AdjustmentTypes", new { Name = "Damaged", IsActive = true }, company: true);
+            AppSession.Post("AdjustmentTypes", new { Name = "Found in count", IsActive = true }, company: true);
             var list = (AdjustmentTypesListViewModel)AppSession.Open<AdjustmentTypesListView>("Adjustment Types").BindingContext;
             AppSession.RunUntil(() => list.AdjustmentTypes.Count == 2);
 
@@ -318,7 +312,7 @@ namespace LorroTix.Tests
         public void StockMovementsAreListedAndDeleted()
         {
             AppSession.SignIn();
-            Inventory.Web("stocksMovement", new { Date = DateTime.Today, Description = "Shelf move" }, branch: true);
+            AppSession.Post("stocksMovement", new { Date = DateTime.Today, Description = "Shelf move" });
             var list = (StockMovementListViewModel)AppSession.Open<StockMovementListView>("Stock Movements").BindingContext;
             AppSession.RunUntil(() => list.StockMovements.Count == 1);
 
@@ -331,34 +325,6 @@ namespace LorroTix.Tests
     /// <summary>Shared steps of the inventory jobs.</summary>
     static class Inventory
     {
-        static readonly HttpClient http = new HttpClient();
-
-        public static string[] Messages => ((ConsoleUserDialogs)UserDialogs.Instance).Messages.ToArray();
-
-        /// <summary>Adds a row as the web app would, for the lists the mobile app only shows.</summary>
-        public static JObject Web(string resource, object row, bool branch = false)
-        {
-            var settings = new SettingsService();
-            var path = "api/" + settings.ActiveCompanySetting + "/" + (branch ? settings.BranchIdSetting + "/" : "") + resource;
-            var request = new HttpRequestMessage(HttpMethod.Post, AppSession.Server + path)
-            {
-                Content = new StringContent(JsonConvert.SerializeObject(row), Encoding.UTF8, "application/json")
-            };
-            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
-            var answer = http.SendAsync(request).Result;
-            Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
-            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
-        }
-
-        /// <summary>Pulls everything from the server into the local cache through the Sync page.</summary>
-        public static void Sync()
-        {
-            var done = Messages.Count(m => m == "Toast: Synchronization Completed");
-            var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
-            AppSession.Tap(sync.SyncProcess);
-            AppSession.RunUntil(() => Messages.Count(m => m == "Toast: Synchronization Completed") > done);
-        }
-
         /// <summary>Enters these serials on the serial page the line's button opens, and saves them to the line.</summary>
         public static void Serials(System.Windows.Input.ICommand open, string documentType, params string[] serials)
         {

@@ -1,18 +1,12 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
-using System.Windows.Input;
-using Acr.UserDialogs;
 using LorroTix.Enumerations;
 using LorroTix.Helper;
 using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.Views;
 using LorroTix.Views.Sync;
-using Xamarin.Forms;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
-using Newtonsoft.Json.Linq;
 using Syncfusion.ListView.XForms;
 using Xunit;
 
@@ -21,44 +15,27 @@ namespace LorroTix.Tests
     /// <summary>Steps the sales-return/payment and purchase tests share.</summary>
     static class Books
     {
-        static readonly HttpClient http = new HttpClient();
-
-        public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
-
-        /// <summary>Enters a row as the web app would (or, get, reads), on the signed-in company and branch: path under /api/{company}/{branch}/.</summary>
-        public static JObject Web(string path, object row, bool branch = true, bool get = false)
-        {
-            var settings = new SettingsService();
-            var url = settings.ServerAddressSetting + "api/" + settings.ActiveCompanySetting + "/" + (branch ? settings.BranchIdSetting + "/" : "") + path;
-            var request = get ? new HttpRequestMessage(HttpMethod.Get, url)
-                : new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JObject.FromObject(row).ToString(), Encoding.UTF8, "application/json") };
-            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
-            var answer = http.SendAsync(request).Result;
-            Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode);
-            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
-        }
-
         /// <summary>A customer, a vendor and a product entered on the web, then Sync tapped so the app holds them.</summary>
         public static void Masters(decimal creditLimit = 0)
         {
             var currency = new SettingsService().CurrencyIdSetting;
-            Web("customers", new { Name = "Asif Traders", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
-            Web("vendors", new { Name = "Paper Mill", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
-            Web("Products", new { Name = "Pen", Code = "P-1", IsActive = true, IsForSale = true, IsForPurchase = true, SalePrice = 50, PurchasePrice = 30, Symbol = "pcs", ProductType = 1 });
+            AppSession.Post("customers", new { Name = "Asif Traders", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
+            AppSession.Post("vendors", new { Name = "Paper Mill", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
+            AppSession.Post("Products", new { Name = "Pen", Code = "P-1", IsActive = true, IsForSale = true, IsForPurchase = true, SalePrice = 50, PurchasePrice = 30, Symbol = "pcs", ProductType = 1 });
             var sync = (SyncViewModel)AppSession.Open<SyncView>("Sync").BindingContext;
             // A sync still running (the one sign-in starts, or an earlier app's) drops this one unseen: wait for it.
             var running = typeof(LorroTix.SQLLIteDB.SQLLiteHelper).GetField("instanceLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
             AppSession.RunUntil(() => !(bool)running.GetValue(null));
-            var shown = Dialogs.Messages.Count;
+            var shown = AppSession.Dialogs.Messages.Count;
             AppSession.Tap(sync.SyncProcess);
-            Toasted(shown, "Synchronization Completed");
+            AppSession.WaitForToast(shown, "Synchronization Completed");
         }
 
         /// <summary>A cash account of the branch, entered on the web (before Masters, whose sync pulls it).</summary>
         public static void CashAccount()
         {
             var settings = new SettingsService();
-            Web("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 10, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
+            AppSession.Post("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 10, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
         }
 
         /// <summary>A purchase order of the synced product entered and approved from the menu; returns the order list.</summary>
@@ -82,31 +59,11 @@ namespace LorroTix.Tests
             AppSession.WaitFor<PurchaseOrderFormView>();
             Assert.Equal(30 * quantity, form.PurchaseOrder.NetAmount);
 
-            Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<PurchaseOrderListView>();
             AppSession.RunUntil(() => list.PurchaseOrder.Any(r => r.Status == PurchaseOrderStatus.Approved));
             return list;
         }
-
-        /// <summary>Taps the page's toolbar entry with this text, as its menu would.</summary>
-        public static void Menu(Page page, string text)
-        {
-            var item = page.ToolbarItems.First(t => t.Text == text);
-            AppSession.Tap(item.Command, item.CommandParameter);
-        }
-
-        /// <summary>Swipes the row and taps its delete button, then waits for the toast.</summary>
-        public static void SwipeDelete(ICommand swipe, ICommand delete, object row, string toast)
-        {
-            var shown = Dialogs.Messages.Count;
-            AppSession.Tap(swipe, new SwipingEventArgs(row, 0, -100));
-            AppSession.Tap(delete, null);
-            Toasted(shown, toast);
-        }
-
-        /// <summary>Waits until a message shown after the first `shown` ones is this one.</summary>
-        public static void Toasted(int shown, string toast) =>
-            AppSession.RunUntil(() => Dialogs.Messages.Skip(shown).Any(m => m.EndsWith(toast)));
     }
 
     /// <summary>Jobs 25-29: vendors, vendor categories, purchase orders, receipts and invoices.</summary>
@@ -133,7 +90,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Count == 1 && list.Vendors[0].Name == "Paper Mill Ltd");
 
-            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.Vendors[0], "Vendor has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.Vendors[0], "Vendor has been deleted successfully.");
             AppSession.RunUntil(() => list.Vendors.Count == 0 && list.NoRecordExist);
         }
 
@@ -141,10 +98,10 @@ namespace LorroTix.Tests
         public void VendorCategoriesListTheCompanysCategoriesAndDeleteOne()
         {
             AppSession.SignIn();
-            Books.Web("VendorCategories", new { Name = "Stationers" }, branch: false);
+            AppSession.Post("VendorCategories", new { Name = "Stationers" }, company: true);
             var list = (VendorCategoryListViewModel)AppSession.Open<VendorCategoryListView>("Vendor Categories").BindingContext;
             AppSession.RunUntil(() => list.VendorCategory.Any(c => c.Name == "Stationers"));
-            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.VendorCategory.Single(), "Vendor category has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.VendorCategory.Single(), "Vendor category has been deleted successfully.");
             AppSession.RunUntil(() => list.VendorCategory.Count == 0);
         }
 
@@ -183,7 +140,7 @@ namespace LorroTix.Tests
             }
             Assert.Equal(new[] { 4m, 6m }, form.PurchaseReceipt.PurchaseReceiptDetails.Select(d => d.Quantity.Value));
 
-            Books.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<PurchaseReceiptListView>();
             AppSession.RunUntil(() => list.PurchaseReceipt.Any(r => r.Status == PurchaseReceiptStatus.Approved));
         }
@@ -201,7 +158,7 @@ namespace LorroTix.Tests
             var page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             var form = (PurchaseInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && !form.IsBusy);
-            Sales.Menu(page, "Save And Close");
+            AppSession.Menu(page, "Save And Close");
             AppSession.RunUntil(() => AppSession.Shown != page);
             var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Saved);
@@ -210,7 +167,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             form = (PurchaseInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PurchaseInvoice?.Id > 0 && !form.IsBusy);
-            Sales.Menu(page, "Approve");
+            AppSession.Menu(page, "Approve");
             AppSession.WaitFor<PurchaseInvoiceListView>();
             AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && list.PurchaseInvoice[0].NetAmount == 60);
         }
@@ -229,7 +186,7 @@ namespace LorroTix.Tests
             var receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
             var receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
             AppSession.RunUntil(() => receipt.PurchaseReceipt?.Id > 0 && receipt.PurchaseReceipt.PurchaseReceiptDetails?.Count == 1 && !receipt.IsBusy);
-            Books.Menu(receiptPage, "Save And Approve");
+            AppSession.Menu(receiptPage, "Save And Approve");
             AppSession.RunUntil(() => AppSession.Shown != receiptPage);
 
             // The receipt's bill, priced from the order.
@@ -245,7 +202,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => bill.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && !bill.IsBusy);
             Assert.Equal(30m, bill.PurchaseInvoice.PurchaseInvoiceDetails[0].Price);
             Assert.Equal(90m, bill.PurchaseInvoice.NetAmount);
-            Books.Menu(billPage, "Save And Approve");
+            AppSession.Menu(billPage, "Save And Approve");
             AppSession.RunUntil(() => AppSession.Shown != billPage);
             var bills = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => bills.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 90));
@@ -257,7 +214,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<PurchaseOrderFormView>();
             order = (PurchaseOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => order.PurchaseOrder.Status == PurchaseOrderStatus.Received && order.ShowCompletedButton && !order.IsBusy);
-            Sales.Menu(page, "Completed");
+            AppSession.Menu(page, "Completed");
             AppSession.WaitFor<PurchaseOrderListView>();
             AppSession.RunUntil(() => orders.PurchaseOrder.Count == 1 && orders.PurchaseOrder[0].Status == PurchaseOrderStatus.Completed);
         }
@@ -277,7 +234,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && form.PurchaseInvoice.NetAmount == 60);
 
             // 60 owed to a vendor with a limit of 50: the server refuses, the popup asks, the user accepts.
-            Books.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             var confirmation = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.First(t => t.Text == "Save And Approve").CommandParameter;
             AppSession.RunUntil(() => confirmation.IsOpen);
             Assert.Contains("greater than vendor credit limit 50", form.ConfirmationPopupContent);
@@ -287,7 +244,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 60));
 
             // 20 of it paid on the web: the list's payment reminder names the 40 still owed.
-            Books.Web("VendorPayments/SaveAndApprove", new { list.PurchaseInvoice[0].VendorId, Date = DateTime.Today, TotalAmount = 20m });
+            AppSession.Post("VendorPayments/SaveAndApprove", new { list.PurchaseInvoice[0].VendorId, Date = DateTime.Today, TotalAmount = 20m });
             list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1);
             var output = new System.IO.StringWriter();

@@ -25,7 +25,7 @@ namespace LorroTix.Tests
             AppSession.Tap((ICommand)AccessSteps.Get(referral, "ShareReferalCommand"));
             Assert.Contains("rcode=" + code, ((FileSave)DependencyService.Get<ISave>()).LastShared);
 
-            AccessSteps.Send("POST", "api/auth/Register", "{\"Email\":\"friend" + code + "@test.example\",\"Password\":\"Secret#1\",\"FullName\":\"A Friend\",\"ReferralCode\":\"" + code + "\"}", "");
+            AppSession.Send("POST", "api/auth/Register", "{\"Email\":\"friend" + code + "@test.example\",\"Password\":\"Secret#1\",\"FullName\":\"A Friend\",\"ReferralCode\":\"" + code + "\"}", "");
             AppSession.Tap((ICommand)AccessSteps.Get(referral, "PointHistoryCommand"));
             var pager = AppSession.WaitFor<PointHistory>().FindByName<SfDataPager>("dataPager");
             AppSession.RunUntil(() => pager.PagedSource?.Cast<PointHistoryItem>().Any() == true);

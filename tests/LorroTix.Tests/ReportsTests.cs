@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Text;
-using Acr.UserDialogs;
 using LorroTix.Bootstrap;
 using LorroTix.Host;
 using LorroTix.Models;
@@ -29,8 +27,7 @@ namespace LorroTix.Tests
     /// </summary>
     public class ReportData
     {
-        static readonly HttpClient http = new HttpClient();
-        readonly string token, company;
+        readonly string company;
         readonly int branch;
         public readonly int CustomerId, VendorId, ProductId, WarehouseId, CashId, RentId;
         public readonly string InvoiceNumber;
@@ -40,7 +37,6 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             var settings = AppContainer.Resolve<ISettingsService>();
-            token = settings.JWTTokenSetting;
             company = settings.ActiveCompanySetting;
             branch = settings.BranchIdSetting;
             var category = Add("CustomerCategories", new { Name = "Retail" }, false);
@@ -70,32 +66,17 @@ namespace LorroTix.Tests
             // The user pulls the new data into the phone with the Sync page.
             var sync = (SyncViewModel)AppSession.Open<SyncView>("Sync").BindingContext;
             AppSession.Tap(sync.SyncProcess);
-            AppSession.RunUntil(() => Dialogs.Messages.Any(m => m.Contains("Synchronization Completed")), 60);
+            AppSession.RunUntil(() => AppSession.Dialogs.Messages.Any(m => m.Contains("Synchronization Completed")), 60);
         }
-
-        public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
 
         int Add(string resource, object row, bool inBranch = true) =>
-            (int)Send(HttpMethod.Post, "api/" + company + (inBranch ? "/" + branch : "") + "/" + resource, row)["Id"];
+            (int)AppSession.Post(resource, row, company: !inBranch)["Id"];
 
         int Account(object row) =>
-            (int)Send(HttpMethod.Post, "Api/Common/Account/AddAccount?company=" + company + "&branchId=" + branch, row)["Id"];
+            (int)AppSession.Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + company + "&branchId=" + branch, row)["Id"];
 
         JObject Approve(string resource, object document) =>
-            Send(HttpMethod.Post, "api/" + company + "/" + branch + "/" + resource + "/SaveAndApprove", document);
-
-        JObject Send(HttpMethod method, string path, object body)
-        {
-            var request = new HttpRequestMessage(method, AppSession.Server + path)
-            {
-                Content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")
-            };
-            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-            var answer = http.SendAsync(request).Result;
-            var text = answer.Content.ReadAsStringAsync().Result;
-            Assert.True(answer.IsSuccessStatusCode, path + ": " + answer.StatusCode + " " + text);
-            return JObject.Parse(text);
-        }
+            AppSession.Post(resource + "/SaveAndApprove", document);
     }
 
     /// <summary>
@@ -379,7 +360,7 @@ namespace LorroTix.Tests
         {
             var report = (ProfitOrLossReportFormViewModel)AppSession.Open<Views.Reports.ProfitOrLossReport.ProfitOrLossReport>("Profit or Loss").BindingContext;
             var save = (FileSave)DependencyService.Get<ISave>();
-            Sales.Menu(AppSession.Shown, "Download PDF");
+            AppSession.Menu(AppSession.Shown, "Download PDF");
             AppSession.RunUntil(() => save.LastPath != null && save.LastPath.EndsWith("ProfitOrLossReport.pdf") && File.Exists(save.LastPath));
             Assert.Contains("Cost of Goods Sold", File.ReadAllText(save.LastPath));
         }

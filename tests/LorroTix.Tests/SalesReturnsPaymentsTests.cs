@@ -44,7 +44,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<SaleReturnFormView>();
             Assert.Equal(90, form.SaleReturn.NetAmount);
 
-            Books.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleReturnListView>();
             AppSession.RunUntil(() => list.SaleReturn.Any(r => r.Status == SaleReturnStatus.Approved && r.NetAmount == 90));
         }
@@ -60,10 +60,10 @@ namespace LorroTix.Tests
             var form = (SaleReturnFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count == 1);
             form.SelectedCustomer = form.CustomerList[0];
-            Books.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.SaleReturnDetailButtonBorderColor == "Red");
             Assert.Same(page, AppSession.Shown);
-            Assert.Empty(Books.Web("SaleReturns?page=1&size=10", null, get: true)["ModelList"]);
+            Assert.Empty(AppSession.Send(System.Net.Http.HttpMethod.Get, "SaleReturns?page=1&size=10")["ModelList"]);
         }
 
         [Fact]
@@ -89,7 +89,7 @@ namespace LorroTix.Tests
             AppSession.Tap(line.SaveCommand);
             AppSession.WaitFor<CustomerPaymentPostView>();
 
-            Books.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<CustomerPaymentListView>();
             AppSession.RunUntil(() => list.CustomerPayment.Any(r => r.Status == CustomerPaymentStatus.Approved && r.Amount == 70));
         }
@@ -117,7 +117,7 @@ namespace LorroTix.Tests
             AppSession.Tap(line.SaveCommand);
             AppSession.WaitFor<CustomerRefundPostView>();
 
-            Books.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Any(r => r.Status == CustomerRefundStatus.Approved && r.Amount == 40));
         }
@@ -142,7 +142,7 @@ namespace LorroTix.Tests
             line.CustomerRefundDetail.Amount = 25;
             AppSession.Tap(line.SaveCommand);
             AppSession.WaitFor<CustomerRefundPostView>();
-            Books.Menu(page, "Save And Close");
+            AppSession.Menu(page, "Save And Close");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Draft);
 
@@ -150,7 +150,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<CustomerRefundPostView>();
             form = (CustomerRefundPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerRefund?.Id > 0 && !form.IsBusy);
-            Sales.Menu(page, "Approve");
+            AppSession.Menu(page, "Approve");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Approved && list.CustomerRefund[0].Amount == 25);
         }
@@ -177,10 +177,10 @@ namespace LorroTix.Tests
 
             // The row's options button: "Download", then "Delete".
             var options = attachments.Descendants().OfType<SfButton>().Single().Behaviors.OfType<EventToCommandBehavior>().Single();
-            var from = Ledgers.Dialogs.Messages.Count;
+            var from = AppSession.Dialogs.Messages.Count;
             LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Download");
             AppSession.Tap(options.Command, options.CommandParameter);
-            Ledgers.WaitForToast(from, "File downloaded.");
+            AppSession.WaitForToast(from, "File downloaded.");
             LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Delete");
             AppSession.Tap(options.Command, options.CommandParameter);
             AppSession.RunUntil(() => !attachments.Descendants().OfType<Label>().Any(l => l.Text == name));
@@ -190,10 +190,10 @@ namespace LorroTix.Tests
         public void CustomerSettlementsListAndDeleteOne()
         {
             AppSession.SignIn();
-            Books.Web("CustomerSettlements", new { Number = "CS-00001", Date = DateTime.Today, TotalAmount = 120 });
+            AppSession.Post("CustomerSettlements", new { Number = "CS-00001", Date = DateTime.Today, TotalAmount = 120 });
             var list = (CustomerSettlementListViewModel)AppSession.Open<CustomerSettlementListView>("Customer Settlements").BindingContext;
             AppSession.RunUntil(() => list.CustomerSettlement.Any(r => r.Number == "CS-00001" && r.TotalAmount == 120));
-            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.CustomerSettlement.Single(), "Customer settlement has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.CustomerSettlement.Single(), "Customer settlement has been deleted successfully.");
             AppSession.RunUntil(() => list.CustomerSettlement.Count == 0);
             AppSession.Tap(list.AddCommand);
             Assert.Equal("Customer Settlement", AppSession.WaitFor<AccessMessageView>().Title);
@@ -203,10 +203,10 @@ namespace LorroTix.Tests
         public void CreditNotesListAndDeleteOne()
         {
             AppSession.SignIn();
-            Books.Web("CreditNotes", new { Number = "CN-00001", Date = DateTime.Today, Amount = 35 });
+            AppSession.Post("CreditNotes", new { Number = "CN-00001", Date = DateTime.Today, Amount = 35 });
             var list = (CreditNoteListViewModel)AppSession.Open<CreditNoteListView>("Credit Notes").BindingContext;
             AppSession.RunUntil(() => list.CreditNote.Any(r => r.Number == "CN-00001" && r.Amount == 35));
-            Books.SwipeDelete(list.SwipeCommand, list.DeleteCommand, list.CreditNote.Single(), "Credit note has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.CreditNote.Single(), "Credit note has been deleted successfully.");
             AppSession.RunUntil(() => list.CreditNote.Count == 0 && list.NoRecordExist);
         }
 

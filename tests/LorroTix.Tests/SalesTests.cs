@@ -2,18 +2,13 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using LorroTix.ViewModels.Base;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using LorroTix.Enumerations;
-using LorroTix.Helper;
-using Newtonsoft.Json.Linq;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
-using Acr.UserDialogs;
 using LorroTix.ViewModels;
 using LorroTix.Views;
 using Syncfusion.ListView.XForms;
@@ -24,24 +19,6 @@ namespace LorroTix.Tests
     /// <summary>Shared steps of the sales job tests.</summary>
     static class Sales
     {
-        static readonly HttpClient http = new HttpClient();
-
-        public static ConsoleUserDialogs Dialogs => (ConsoleUserDialogs)UserDialogs.Instance;
-
-        /// <summary>Posts to the company's branch routes (~cb) as the signed-in app would (what the web app makes).</summary>
-        public static JObject Post(string route, object body)
-        {
-            var settings = new SettingsService();
-            var request = new HttpRequestMessage(HttpMethod.Post, AppSession.Server + "api/" + settings.ActiveCompanySetting + "/" + settings.BranchIdSetting + "/" + route)
-            {
-                Content = new StringContent(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json")
-            };
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
-            var answer = http.SendAsync(request).Result;
-            Assert.True(answer.IsSuccessStatusCode, route + ": " + answer.StatusCode);
-            return JObject.Parse(answer.Content.ReadAsStringAsync().Result);
-        }
-
         /// <summary>
         /// Signs in; a customer and a product (none in stock) are made on the server, and the Sync
         /// page pulls them into the app's local tables the document forms pick from.
@@ -49,8 +26,8 @@ namespace LorroTix.Tests
         public static (int Customer, int Product) SignInWithCustomerAndProduct()
         {
             AppSession.SignIn();
-            var customer = Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
-            var product = Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
+            var customer = AppSession.Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
+            var product = AppSession.Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
             var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
             // The sign-in's own pull may still be under way: sync again until both are in the local tables.
             var customers = LorroTix.Bootstrap.AppContainer.Resolve<ICustomerService>();
@@ -65,9 +42,9 @@ namespace LorroTix.Tests
                     break;
                 }
                 Assert.True(tries < 5, "the customer and the product did not come down");
-                var done = Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization"));
+                var done = AppSession.Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization"));
                 AppSession.Tap(sync.SyncProcess);
-                AppSession.RunUntil(() => !sync.IsBusy && Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization")) > done);
+                AppSession.RunUntil(() => !sync.IsBusy && AppSession.Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization")) > done);
             }
             return ((int)customer["Id"], (int)product["Id"]);
         }
@@ -105,23 +82,11 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => System.IO.Path.GetFileName(phone.LastPath ?? "").StartsWith(fileName));
             return Encoding.Latin1.GetString(System.IO.File.ReadAllBytes(phone.LastPath));
         }
-
-        /// <summary>Taps the page's toolbar item with this text, as the user picks it from the menu.</summary>
-        public static void Menu(Page page, string text)
-        {
-            // Shown items are put back on the toolbar on the main thread's next turn.
-            AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == text));
-            var item = page.ToolbarItems.Single(t => t.Text == text);
-            AppSession.Tap(item.Command, item.CommandParameter);
-        }
     }
 
     /// <summary>Jobs C (13-18): customers, customer categories and the sale documents.</summary>
     public class SalesTests
     {
-        static ConsoleUserDialogs Dialogs => Sales.Dialogs;
-
-
         [Fact]
         public void CustomerIsAddedEditedAndDeleted()
         {
@@ -145,7 +110,7 @@ namespace LorroTix.Tests
 
             AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.Customers[0], 0, 100));
             AppSession.Tap(list.DeleteCommand, null);
-            AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: Customer has been deleted successfully."));
+            AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Customer has been deleted successfully."));
             Assert.Empty(list.Customers);
         }
     
@@ -160,7 +125,7 @@ namespace LorroTix.Tests
             form.Customer.Name = "Acme Traders";
             AppSession.Tap(form.SaveCommand);
             AppSession.WaitFor<CustomerListView>();
-            Inventory.Sync();
+            AppSession.Sync();
 
             var catalogue = (LorroTix.ViewModels.Reports.ReportListViewModel)AppSession.Open<ReportListView>("All Reports").BindingContext;
             AppSession.Tap(catalogue.ReportTappedCommand, new ItemTappedEventArgs(catalogue.ReportList.Single(r => r.Title == "Customer Ledger Report"), ItemType.Record));
@@ -190,7 +155,7 @@ namespace LorroTix.Tests
 
             AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.CustomerCategory.Single(c => c.Name == "Wholesale"), 0, 100));
             AppSession.Tap(list.DeleteCommand, null);
-            AppSession.RunUntil(() => Dialogs.Messages.Contains("Toast: Customer category has been deleted successfully."));
+            AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Customer category has been deleted successfully."));
             Assert.DoesNotContain(list.CustomerCategory, c => c.Name == "Wholesale");
         }
     
@@ -212,7 +177,7 @@ namespace LorroTix.Tests
             Assert.Equal(2, form.SaleInvoice.SaleInvoiceDetails.Count);
 
             // No pen in stock: the server refuses, the app asks, the user allows it.
-            Sales.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             var popup = page.FindByName<SfPopupLayout>("Confirmation");
             AppSession.RunUntil(() => popup.IsOpen);
             Assert.Equal("Quantity is out of stock", form.ConfirmationPopupTitle);
@@ -230,16 +195,16 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => phone.LastPath?.Contains("SaleInvoice") == true && System.IO.File.ReadAllBytes(phone.LastPath).Length > 0);
 
             // Copied into a new invoice, saved; then the first one is voided from its page.
-            Sales.Menu(page, "Copy");
+            AppSession.Menu(page, "Copy");
             AppSession.RunUntil(() => form.SaleInvoice.Id == 0 && form.SaleInvoice.SaleInvoiceDetails.Count == 2);
-            Sales.Menu(page, "Save And Close");
+            AppSession.Menu(page, "Save And Close");
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Count == 2 && list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Pending && i.NetAmount == 200m));
             AppSession.Tap(list.SaleInvoiceTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleInvoice.Single(i => i.Status == SaleInvoiceStatus.Approved), Syncfusion.ListView.XForms.ItemType.Record));
             page = AppSession.WaitFor<SaleInvoiceFormView>();
             form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleInvoice?.Id > 0 && !form.IsBusy);
-            Sales.Menu(page, "Void");
+            AppSession.Menu(page, "Void");
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Count(i => i.Status == SaleInvoiceStatus.Void) == 1);
         }
@@ -248,8 +213,8 @@ namespace LorroTix.Tests
         public void SaleInvoiceWithAnUploadedPhotoIsApprovedAgainstStockReceivedInAWarehouse()
         {
             var (_, pen) = Sales.SignInWithCustomerAndProduct();
-            var warehouse = (int)Sales.Post("warehouses", new { Name = "Main store", IsActive = true })["Id"];
-            Sales.Post("PurchaseReceipts/SaveAndApprove", new { Date = DateTime.Today, WarehouseId = warehouse, PurchaseReceiptDetails = new[] { new { ProductId = pen, Quantity = 5, WarehouseId = warehouse } } });
+            var warehouse = (int)AppSession.Post("warehouses", new { Name = "Main store", IsActive = true })["Id"];
+            AppSession.Post("PurchaseReceipts/SaveAndApprove", new { Date = DateTime.Today, WarehouseId = warehouse, PurchaseReceiptDetails = new[] { new { ProductId = pen, Quantity = 5, WarehouseId = warehouse } } });
             var list = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<SaleInvoiceFormView>();
@@ -266,7 +231,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.SaleInvoice.Attachments?.Count == 1);
 
             Sales.AddPens<SaleInvoiceDetailFormView>(form, form.SaleInvoiceDetailCommand, 3);
-            Sales.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 120m));
         }
@@ -283,7 +248,7 @@ namespace LorroTix.Tests
             form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
             Sales.AddPens<SaleQuotationDetailFormView>(form, form.SaleQuotationDetailCommand, 4);
             AppSession.RunUntil(() => form.SaleQuotation.NetAmount == 160m);
-            Sales.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleQuotationListView>();
             AppSession.RunUntil(() => list.SaleQuotation.Any(q => q.Status == SaleQuotationStatus.Approved && q.NetAmount == 160m));
 
@@ -301,7 +266,7 @@ namespace LorroTix.Tests
                     Assert.StartsWith("%PDF", pdf);
                     Assert.Contains("Acme Traders", pdf);
                 }
-                Sales.Menu(page, action);
+                AppSession.Menu(page, action);
                 if (action == "Accepted")
                 {
                     AppSession.WaitFor<SaleQuotationListView>();
@@ -325,7 +290,7 @@ namespace LorroTix.Tests
             form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
             Sales.AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
             AppSession.RunUntil(() => form.SaleOrder.NetAmount == 80m);
-            Sales.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleOrderListView>();
             AppSession.RunUntil(() => list.SaleOrder.Count == 1 && list.SaleOrder[0].Status == SaleOrderStatus.Approved && list.SaleOrder[0].NetAmount == 80m);
 
@@ -333,7 +298,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<SaleOrderFormView>();
             form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Approved && !form.IsBusy);
-            Sales.Menu(page, "Create Sale Invoice");
+            AppSession.Menu(page, "Create Sale Invoice");
             var invoice = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
             AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && invoice.SelectedCustomer != null);
             Assert.Equal("Acme Traders", invoice.SelectedCustomer?.Name);
@@ -351,7 +316,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
             form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
             Sales.AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
-            Sales.Menu(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleOrderListView>();
             AppSession.RunUntil(() => orders.SaleOrder.Count == 1 && orders.SaleOrder[0].Status == SaleOrderStatus.Approved);
 
@@ -359,11 +324,11 @@ namespace LorroTix.Tests
             AppSession.Tap(orders.SaleOrderTappedCommand, new ItemTappedEventArgs(orders.SaleOrder[0], ItemType.Record));
             page = AppSession.WaitFor<SaleOrderFormView>();
             AppSession.RunUntil(() => ((SaleOrderFormViewModel)page.BindingContext).SaleOrder.Id > 0 && !((SaleOrderFormViewModel)page.BindingContext).IsBusy);
-            Sales.Menu(page, "Create Sale Delivery");
+            AppSession.Menu(page, "Create Sale Delivery");
             var deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
             var delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
             AppSession.RunUntil(() => delivery.SaleDelivery?.Id > 0 && delivery.SaleDelivery.SaleDeliveryDetails?.Count == 1 && !delivery.IsBusy);
-            Sales.Menu(deliveryPage, "Save And Approve");
+            AppSession.Menu(deliveryPage, "Save And Approve");
             var popup = deliveryPage.FindByName<SfPopupLayout>("Confirmation");
             AppSession.RunUntil(() => popup.IsOpen);
             popup.PopupView.Accept();
@@ -376,13 +341,13 @@ namespace LorroTix.Tests
             deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
             delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
             AppSession.RunUntil(() => delivery.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !delivery.IsBusy);
-            Sales.Menu(deliveryPage, "Create Sale Invoice");
+            AppSession.Menu(deliveryPage, "Create Sale Invoice");
             var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
             var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
             AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && !invoice.IsBusy);
             Assert.Equal(40m, invoice.SaleInvoice.SaleInvoiceDetails[0].Price);
             Assert.Equal(80m, invoice.SaleInvoice.NetAmount);
-            Sales.Menu(invoicePage, "Save And Approve");
+            AppSession.Menu(invoicePage, "Save And Approve");
             AppSession.RunUntil(() => AppSession.Shown != invoicePage);
             var invoices = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
             AppSession.RunUntil(() => invoices.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 80m));
@@ -394,7 +359,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<SaleOrderFormView>();
             form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Delivered && !form.IsBusy);
-            Sales.Menu(page, "Completed");
+            AppSession.Menu(page, "Completed");
             AppSession.WaitFor<SaleOrderListView>();
             AppSession.RunUntil(() => orders.SaleOrder.Count == 1 && orders.SaleOrder[0].Status == SaleOrderStatus.Completed);
         }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using System.Windows.Input;
 using LorroTix.Utilities;
 using LorroTix.ViewModels;
 using LorroTix.Views;
@@ -20,8 +19,8 @@ namespace LorroTix.Tests
         public static void SearchAndDelete<TPage>(string menuText, string resource, string rows, string deleted) where TPage : Page
         {
             AppSession.SignIn();
-            AccessSteps.Seed(resource, "{\"Name\":\"Alpha North\"}");
-            AccessSteps.Seed(resource, "{\"Name\":\"Beta South\"}");
+            AppSession.Post(resource, new { Name = "Alpha North" }, company: true);
+            AppSession.Post(resource, new { Name = "Beta South" }, company: true);
             var list = AppSession.Open<TPage>(menuText).BindingContext;
             var shown = (IList)AccessSteps.Get(list, rows);
             AppSession.RunUntil(() => shown.Count == 2);
@@ -29,10 +28,9 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => shown.Count == 1);
             var beta = shown[0];
             Assert.Equal("Beta South", AccessSteps.Get(beta, "Name"));
-            AppSession.Tap((ICommand)AccessSteps.Get(list, "SwipeCommand"), new SwipingEventArgs(beta, 0, -100));
-            AccessSteps.Toasted(deleted, () => AppSession.Tap((ICommand)AccessSteps.Get(list, "DeleteCommand"), null));
+            AppSession.SwipeDelete(list, beta, deleted);
             AppSession.RunUntil(() => shown.Count == 0);
-            var left = AccessSteps.Send("GET", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + resource, null);
+            var left = AppSession.Send("GET", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + resource, null);
             Assert.Contains("Alpha North", left);
             Assert.DoesNotContain("Beta South", left);
         }
@@ -63,7 +61,7 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             for (var i = 1; i <= 16; i++)
             {
-                AccessSteps.Seed("Employees", "{\"Name\":\"Employee " + i.ToString("D2") + "\"}");
+                AppSession.Post("Employees", new { Name = "Employee " + i.ToString("D2") }, company: true);
             }
             var page = AppSession.Open<EmployeesListView>("Employees");
             var list = (EmployeesListViewModel)page.BindingContext;
@@ -77,8 +75,8 @@ namespace LorroTix.Tests
         public void TheCompanysMasterGroupEntrySendsTheUserToTheWebApp()
         {
             var account = AppSession.Account();
-            AccessSteps.Send("POST", "api/companies", "{\"Name\":\"Grouped\",\"CountryId\":1,\"CurrencyId\":1,\"EnableMasterGroups\":true,\"MasterGroupCaption\":\"Projects\"," +
-                "\"EnableDetailAGroups\":true,\"DetailAGroupCaption\":\"Cost Centres\"}", AccessSteps.Token(account));
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Grouped\",\"CountryId\":1,\"CurrencyId\":1,\"EnableMasterGroups\":true,\"MasterGroupCaption\":\"Projects\"," +
+                "\"EnableDetailAGroups\":true,\"DetailAGroupCaption\":\"Cost Centres\"}", AppSession.Token(account));
             AccessSteps.SignIn(account);
             var menu = AccessSteps.Menu;
             AppSession.Tap(menu.MenuToggleCommand, menu.ExpendedMenuItems.Single(group => group.Parent.MenuText == "Setup"));

@@ -1,11 +1,8 @@
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using LorroTix.Helper;
 using LorroTix.ViewModels;
 using LorroTix.Views;
-using Newtonsoft.Json.Linq;
 using Syncfusion.ListView.XForms;
 using Xunit;
 
@@ -14,41 +11,12 @@ namespace LorroTix.Tests
     /// <summary>Shared steps of the purchase and accounting job tests.</summary>
     static class Ledgers
     {
-        static readonly HttpClient http = new HttpClient();
-
-        public static Acr.UserDialogs.ConsoleUserDialogs Dialogs => (Acr.UserDialogs.ConsoleUserDialogs)Acr.UserDialogs.UserDialogs.Instance;
-
-        /// <summary>
-        /// Sends a request to the server as the signed-in app would, to the company's branch routes
-        /// (~cb) or, with company: true, its company routes (~c); what other pages or the web app make.
-        /// </summary>
-        public static JObject Send(HttpMethod method, string route, object body = null, bool company = false)
-        {
-            var settings = new SettingsService();
-            var url = AppSession.Server + "api/" + settings.ActiveCompanySetting + (company ? "" : "/" + settings.BranchIdSetting) + "/" + route;
-            var request = new HttpRequestMessage(method, url);
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", settings.JWTTokenSetting);
-            if (body != null)
-            {
-                request.Content = new StringContent(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");
-            }
-            var answer = http.SendAsync(request).Result;
-            Assert.True(answer.IsSuccessStatusCode, route + ": " + answer.StatusCode);
-            var text = answer.Content.ReadAsStringAsync().Result;
-            return text.StartsWith("{") ? JObject.Parse(text) : null;
-        }
-
-        /// <summary>Runs the app until it shows this toast after its first `from` messages.</summary>
-        public static void WaitForToast(int from, string text) => AppSession.RunUntil(() => Dialogs.Messages.Skip(from).Contains("Toast: " + text));
-
         /// <summary>Signs in and waits for the sync the app starts after it.</summary>
         public static void SignIn()
         {
             AppSession.SignIn();
-            WaitForToast(0, "Synchronization completed");
+            AppSession.WaitForToast(0, "Synchronization completed");
         }
-
-        public static JObject Post(string route, object body, bool company = false) => Send(HttpMethod.Post, route, body, company);
 
         /// <summary>
         /// A ledger account of the company on the server, as the web app makes it (in the company's
@@ -57,7 +25,7 @@ namespace LorroTix.Tests
         public static int Account(string name, int type, int accountClass, int group = 10)
         {
             var settings = new SettingsService();
-            return (int)Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + settings.ActiveCompanySetting + "&branchId=" + settings.BranchIdSetting,
+            return (int)AppSession.Send(HttpMethod.Post, "../../../Api/Common/Account/AddAccount?company=" + settings.ActiveCompanySetting + "&branchId=" + settings.BranchIdSetting,
                 new
                 {
                     Name = name, Code = name.Substring(0, 3).ToUpperInvariant(), AccountTypeId = type, AccountClass = accountClass, AccountGroup = group,
@@ -67,32 +35,7 @@ namespace LorroTix.Tests
 
         /// <summary>A vendor on the server, as the vendor page or the web app makes it.</summary>
         public static int Vendor(string name) =>
-            (int)Post("vendors", new { Name = name, CurrencyId = new SettingsService().CurrencyIdSetting, IsActive = true })["Id"];
-
-        /// <summary>Pulls what the server has into the app, as the Sync page's "Sync all" does.</summary>
-        public static void Sync()
-        {
-            var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
-            var from = Dialogs.Messages.Count;
-            AppSession.Tap(sync.SyncProcess);
-            WaitForToast(from, "Synchronization Completed");
-        }
-
-        /// <summary>Taps the page's toolbar item with this text, with its parameter.</summary>
-        public static void Toolbar(Xamarin.Forms.Page page, string text)
-        {
-            var item = page.ToolbarItems.Single(t => t.Text == text);
-            AppSession.Tap(item.Command, item.CommandParameter);
-        }
-
-        /// <summary>Swipes the row open, taps its delete button and waits for the toast.</summary>
-        public static void SwipeDelete(dynamic viewModel, object row, string toast)
-        {
-            var from = Dialogs.Messages.Count;
-            AppSession.Tap(viewModel.SwipeCommand, new SwipingEventArgs(row, 0, -100));
-            AppSession.Tap(viewModel.DeleteCommand, null);
-            WaitForToast(from, toast);
-        }
+            (int)AppSession.Post("vendors", new { Name = name, CurrencyId = new SettingsService().CurrencyIdSetting, IsActive = true })["Id"];
     }
 
     /// <summary>Jobs D 30-34: purchase returns, vendor payments, vendor refunds, vendor settlements, debit notes.</summary>
@@ -103,9 +46,9 @@ namespace LorroTix.Tests
         {
             Ledgers.SignIn();
             Ledgers.Vendor("Paper Mills");
-            Ledgers.Post("Warehouses", new { Name = "Main store", IsDefault = true, IsActive = true });
-            Ledgers.Post("Products", new { Name = "A4 paper", Code = "A4", IsForPurchase = true, IsForSale = true, IsActive = true, TrackInventory = true, PurchasePrice = 20m, SalePrice = 30m });
-            Ledgers.Sync();
+            AppSession.Post("Warehouses", new { Name = "Main store", IsDefault = true, IsActive = true });
+            AppSession.Post("Products", new { Name = "A4 paper", Code = "A4", IsForPurchase = true, IsForSale = true, IsActive = true, TrackInventory = true, PurchasePrice = 20m, SalePrice = 30m });
+            AppSession.Sync();
             var list = (PurchaseReturnListViewModel)AppSession.Open<PurchaseReturnListView>("Purchase Returns").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<PurchaseReturnFormView>();
@@ -125,7 +68,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
 
             // Nothing of the product is in stock: the server refuses and the app asks.
-            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupGrid);
             Assert.Equal("0", form.OutOfStockItems.Single().Message);
 
@@ -143,7 +86,7 @@ namespace LorroTix.Tests
             Ledgers.SignIn();
             Ledgers.Account("Cash in hand", 111, 1);
             Ledgers.Vendor("Paper Mills");
-            Ledgers.Sync();
+            AppSession.Sync();
             var list = (VendorPaymentListViewModel)AppSession.Open<VendorPaymentListView>("Pay Money").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<VendorPaymentFormView>();
@@ -161,7 +104,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<VendorPaymentFormView>();
             AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
 
-            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<VendorPaymentListView>();
             AppSession.RunUntil(() => list.VendorPayment.Count == 1);
             Assert.Equal(150m, list.VendorPayment[0].TotalAmount);
@@ -176,7 +119,7 @@ namespace LorroTix.Tests
             AppSession.Tap(unlock.Command);
             AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == "Revise" && t != unlock) && !page.ToolbarItems.Contains(unlock));
             form.VendorPayment.Date = System.DateTime.Today.AddDays(-1);
-            Ledgers.Toolbar(page, "Revise");
+            AppSession.Menu(page, "Revise");
             AppSession.WaitFor<VendorPaymentListView>();
             AppSession.RunUntil(() => list.VendorPayment.Count == 1 && list.VendorPayment[0].Date == System.DateTime.Today.AddDays(-1));
             Assert.Equal(LorroTix.Enumerations.VendorPaymentStatus.Approved, list.VendorPayment[0].Status);
@@ -188,7 +131,7 @@ namespace LorroTix.Tests
             Ledgers.SignIn();
             Ledgers.Account("Cash in hand", 111, 1);
             Ledgers.Vendor("Paper Mills");
-            Ledgers.Sync();
+            AppSession.Sync();
             var list = (VendorRefundListViewModel)AppSession.Open<VendorRefundListView>("Vendor Refunds").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<VendorRefundFormView>();
@@ -206,7 +149,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<VendorRefundFormView>();
             AppSession.RunUntil(() => form.VendorRefund.TotalAmount == 80m);
 
-            Ledgers.Toolbar(page, "Save And Approve");
+            AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<VendorRefundListView>();
             AppSession.RunUntil(() => list.VendorRefund.Count == 1);
             Assert.Equal(80m, list.VendorRefund[0].TotalAmount);
@@ -217,13 +160,13 @@ namespace LorroTix.Tests
         public void VendorSettlementsListAndDelete()
         {
             Ledgers.SignIn();
-            Ledgers.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
+            AppSession.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
             var list = (VendorSettlementListViewModel)AppSession.Open<VendorSettlementListView>("Vendor Settlements").BindingContext;
             AppSession.RunUntil(() => list.VendorSettlement.Count == 1);
             Assert.Equal(250m, list.VendorSettlement[0].TotalAmount);
             Assert.StartsWith("VS-", list.VendorSettlement[0].Number);
 
-            Ledgers.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
             Assert.Empty(list.VendorSettlement);
 
             AppSession.Tap(list.AddCommand);
@@ -234,12 +177,12 @@ namespace LorroTix.Tests
         public void DebitNotesListAndDelete()
         {
             Ledgers.SignIn();
-            Ledgers.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
+            AppSession.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
             var list = (DebitNoteListViewModel)AppSession.Open<DebitNoteListView>("Debit Notes").BindingContext;
             AppSession.RunUntil(() => list.DebitNote.Count == 1);
             Assert.Equal(75m, list.DebitNote[0].Amount);
 
-            Ledgers.SwipeDelete(list, list.DebitNote[0], "Debit note has been deleted successfully.");
+            AppSession.SwipeDelete(list, list.DebitNote[0], "Debit note has been deleted successfully.");
             Assert.Empty(list.DebitNote);
         }
     }
