@@ -198,15 +198,7 @@ namespace LorroTix.Views
 			layout.Children.Add(CreateComboBox("Series", "SeriesList", null, "SelectedSeries", "SeriesChangeCommand"));
 			layout.Children.Add(CreateComboBox("Master Group", "MasterGroupsList", "Name", "SelectedMasterGroup", "MasterGroupChangeCommand"));
 
-			var takePhoto = new Syncfusion.XForms.Buttons.SfButton { BackgroundColor = Color.FromHex("#40DCB2"), Margin = new Thickness(0, 0, 0, 5), Style = (Style)Application.Current.Resources["SfButton"], Text = "Upload Attachment" };
-			takePhoto.SetBinding(Syncfusion.XForms.Buttons.SfButton.CommandProperty, new Binding("TakeAttachment"));
-			layout.Children.Add(takePhoto);
-			attachmentListView = new SfListView { SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple };
-			attachmentListView.SetBinding(HeightRequestProperty, new Binding("Height"));
-			attachmentListView.SetBinding(SfListView.IsScrollBarVisibleProperty, new Binding("ShowAttachmentScroll", BindingMode.TwoWay));
-			attachmentListView.SetBinding(SfListView.ItemsSourceProperty, new Binding("CustomerRefund.Attachments"));
-			attachmentListView.ItemTemplate = CreateAttachmentItemTemplate();
-			layout.Children.Add(new StackLayout { Padding = new Thickness(0, 4, 0, 0), Margin = new Thickness(0, 0, 0, 5), Children = { attachmentListView } });
+			layout.Children.Add(AttachmentSection.Create("CustomerRefund.Attachments", CreateAttachmentItemTemplate(), out attachmentListView));
 
 			var addDetail = new Button { Text = "Add Refund Line" };
 			addDetail.SetBinding(Button.CommandProperty, new Binding("CustomerRefundDetailCommand"));

@@ -289,13 +289,7 @@ namespace LorroTix.Views
             var comments = new Editor { Style = FindItemResource<Style>("Editor") };
             comments.SetBinding(Editor.TextProperty, new Binding("SaleOrder.Comments", BindingMode.TwoWay));
 
-            var takePhoto = new SfButton { Text = "Upload Attachment", BackgroundColor = Color.FromHex("#40DCB2"), Margin = new Thickness(0, 0, 0, 5), Style = FindItemResource<Style>("SfButton") };
-            takePhoto.SetBinding(SfButton.CommandProperty, new Binding("TakeAttachment"));
-            attachmentListView = new SfListView { SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple, ItemTemplate = CreateAttachmentItemTemplate() };
-            attachmentListView.SetBinding(HeightRequestProperty, new Binding("Height"));
-            attachmentListView.SetBinding(SfListView.IsScrollBarVisibleProperty, new Binding("ShowAttachmentScroll", BindingMode.TwoWay));
-            attachmentListView.SetBinding(SfListView.ItemsSourceProperty, new Binding("SaleOrder.Attachments"));
-            var attachments = new StackLayout { Padding = new Thickness(0, 4, 0, 0), Margin = new Thickness(0, 0, 0, 5), Children = { attachmentListView } };
+            var attachments = AttachmentSection.Create("SaleOrder.Attachments", CreateAttachmentItemTemplate(), out attachmentListView);
 
             var addDetail = new SfButton { Text = "Add Product Detail", Style = FindItemResource<Style>("SfDetailButton") };
             addDetail.SetBinding(SfButton.CommandProperty, new Binding("SaleOrderDetailCommand"));
@@ -311,7 +305,7 @@ namespace LorroTix.Views
                     customer, customerError, seriesAndNumber,
                     Input("Date", date, null), Input("Delivery Date", deliveryDate, null), Input("Reference", reference, null),
                     masterGroupInput, masterGroupError, currencyInput, exchangeRateRow,
-                    Input("Comments", comments, "Comments"), takePhoto, attachments, addDetail
+                    Input("Comments", comments, "Comments"), attachments, addDetail
                 }
             };
         }

@@ -285,13 +285,7 @@ namespace LorroTix.Views
             var terms = new Editor { Style = FindResource<Style>("Editor") };
             terms.SetBinding(Editor.TextProperty, new Binding("SaleQuotation.Terms", BindingMode.TwoWay));
 
-            var takePhoto = new SfButton { Text = "Upload Attachment", BackgroundColor = Color.FromHex("#40DCB2"), Margin = new Thickness(0, 0, 0, 5), Style = FindResource<Style>("SfButton") };
-            takePhoto.SetBinding(SfButton.CommandProperty, new Binding("TakeAttachment"));
-            attachmentListView = new SfListView { SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple, ItemTemplate = CreateAttachmentItemTemplate() };
-            attachmentListView.SetBinding(HeightRequestProperty, new Binding("Height"));
-            attachmentListView.SetBinding(SfListView.IsScrollBarVisibleProperty, new Binding("ShowAttachmentScroll", BindingMode.TwoWay));
-            attachmentListView.SetBinding(SfListView.ItemsSourceProperty, new Binding("SaleQuotation.Attachments"));
-            var attachments = new StackLayout { Padding = new Thickness(0, 4, 0, 0), Margin = new Thickness(0, 0, 0, 5), Children = { attachmentListView } };
+            var attachments = AttachmentSection.Create("SaleQuotation.Attachments", CreateAttachmentItemTemplate(), out attachmentListView);
 
             var addDetail = new SfButton { Text = "Add Product Detail", Style = FindResource<Style>("SfDetailButton") };
             addDetail.SetBinding(SfButton.CommandProperty, new Binding("SaleQuotationDetailCommand"));
@@ -307,7 +301,7 @@ namespace LorroTix.Views
                     customer, customerError, seriesAndNumber,
                     Input("Date", date, null), Input("Expiry Date", expiryDate, null), Input("Reference", reference, null),
                     masterGroupInput, masterGroupError, currencyInput, exchangeRateRow,
-                    Input("Terms", terms, "Terms"), takePhoto, attachments, addDetail
+                    Input("Terms", terms, "Terms"), attachments, addDetail
                 }
             };
         }
