@@ -94,8 +94,8 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.CustomerPayment.Any(r => r.Status == CustomerPaymentStatus.Approved && r.Amount == 70));
         }
 
-        [Fact]
-        public void CustomerRefundInCashIsApprovedAndListed()
+        /// <summary>Signs in and fills a new customer refund with a cash line of this amount, on its page.</summary>
+        static (CustomerRefundListViewModel List, Page Page) NewCashRefund(decimal amount)
         {
             AppSession.SignIn();
             Books.CashAccount();
@@ -113,10 +113,16 @@ namespace LorroTix.Tests
             var cash = line.PaymentModeList.Single(m => m.Name == "Cash");
             AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(cash));
             AppSession.RunUntil(() => line.SelectedAccount?.Name == "Cash in hand");
-            line.CustomerRefundDetail.Amount = 40;
+            line.CustomerRefundDetail.Amount = amount;
             AppSession.Tap(line.SaveCommand);
             AppSession.WaitFor<CustomerRefundPostView>();
+            return (list, page);
+        }
 
+        [Fact]
+        public void CustomerRefundInCashIsApprovedAndListed()
+        {
+            var (list, page) = NewCashRefund(40);
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Any(r => r.Status == CustomerRefundStatus.Approved && r.Amount == 40));
@@ -125,30 +131,14 @@ namespace LorroTix.Tests
         [Fact]
         public void CustomerRefundSavedWithoutApprovalIsApprovedFromItsForm()
         {
-            AppSession.SignIn();
-            Books.CashAccount();
-            Books.Masters();
-            var list = (CustomerRefundListViewModel)AppSession.Open<CustomerRefundListView>("Customer Refunds").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var page = AppSession.WaitFor<CustomerRefundPostView>();
-            var form = (CustomerRefundPostViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.CustomerList?.Count == 1);
-            form.SelectedCustomer = form.CustomerList[0];
-            AppSession.Tap(form.CustomerRefundDetailCommand, null);
-            var line = (CustomerRefundDetailPostViewModel)AppSession.WaitFor<CustomerRefundDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.PaymentModeList != null);
-            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
-            AppSession.RunUntil(() => line.SelectedAccount?.Name == "Cash in hand");
-            line.CustomerRefundDetail.Amount = 25;
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<CustomerRefundPostView>();
+            var (list, page) = NewCashRefund(25);
             AppSession.Menu(page, "Save And Close");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Draft);
 
             AppSession.Tap(list.CustomerRefundTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.CustomerRefund[0], ItemType.Record));
             page = AppSession.WaitFor<CustomerRefundPostView>();
-            form = (CustomerRefundPostViewModel)page.BindingContext;
+            var form = (CustomerRefundPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerRefund?.Id > 0 && !form.IsBusy);
             AppSession.Menu(page, "Approve");
             AppSession.WaitFor<CustomerRefundListView>();

@@ -74,6 +74,24 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => AppSession.Shown == formPage);
         }
 
+        /// <summary>Signs in with the customer and the pen; a sale order of two pens is made and approved from its form.</summary>
+        public static SaleOrderListViewModel ApprovedSaleOrder()
+        {
+            SignInWithCustomerAndProduct();
+            var list = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
+            AppSession.Tap(list.AddCommand);
+            var page = AppSession.WaitFor<SaleOrderFormView>();
+            var form = (SaleOrderFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
+            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+            AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
+            AppSession.RunUntil(() => form.SaleOrder.NetAmount == 80m);
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.WaitFor<SaleOrderListView>();
+            AppSession.RunUntil(() => list.SaleOrder.Count == 1 && list.SaleOrder[0].Status == SaleOrderStatus.Approved && list.SaleOrder[0].NetAmount == 80m);
+            return list;
+        }
+
         /// <summary>Taps a form's PDF command and returns the PDF the phone saved, whose file name starts so, as text.</summary>
         public static string SavedPdf(ICommand pdf, string fileName)
         {
@@ -281,22 +299,10 @@ namespace LorroTix.Tests
         [Fact]
         public void SaleOrderIsApprovedAndInvoiced()
         {
-            Sales.SignInWithCustomerAndProduct();
-            var list = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            var list = Sales.ApprovedSaleOrder();
+            AppSession.Tap(list.SaleOrderTappedCommand, new ItemTappedEventArgs(list.SaleOrder[0], ItemType.Record));
             var page = AppSession.WaitFor<SaleOrderFormView>();
             var form = (SaleOrderFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
-            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
-            Sales.AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
-            AppSession.RunUntil(() => form.SaleOrder.NetAmount == 80m);
-            AppSession.Menu(page, "Save And Approve");
-            AppSession.WaitFor<SaleOrderListView>();
-            AppSession.RunUntil(() => list.SaleOrder.Count == 1 && list.SaleOrder[0].Status == SaleOrderStatus.Approved && list.SaleOrder[0].NetAmount == 80m);
-
-            AppSession.Tap(list.SaleOrderTappedCommand, new ItemTappedEventArgs(list.SaleOrder[0], ItemType.Record));
-            page = AppSession.WaitFor<SaleOrderFormView>();
-            form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Approved && !form.IsBusy);
             AppSession.Menu(page, "Create Sale Invoice");
             var invoice = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
@@ -308,21 +314,11 @@ namespace LorroTix.Tests
         [Fact]
         public void SaleOrderDeliveredAndInvoicedIsCompleted()
         {
-            Sales.SignInWithCustomerAndProduct();
-            var orders = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
-            AppSession.Tap(orders.AddCommand);
-            var page = AppSession.WaitFor<SaleOrderFormView>();
-            var form = (SaleOrderFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.CustomerList?.Count > 0);
-            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
-            Sales.AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
-            AppSession.Menu(page, "Save And Approve");
-            AppSession.WaitFor<SaleOrderListView>();
-            AppSession.RunUntil(() => orders.SaleOrder.Count == 1 && orders.SaleOrder[0].Status == SaleOrderStatus.Approved);
+            var orders = Sales.ApprovedSaleOrder();
 
             // The order's delivery, approved though no pen is in stock.
             AppSession.Tap(orders.SaleOrderTappedCommand, new ItemTappedEventArgs(orders.SaleOrder[0], ItemType.Record));
-            page = AppSession.WaitFor<SaleOrderFormView>();
+            var page = AppSession.WaitFor<SaleOrderFormView>();
             AppSession.RunUntil(() => ((SaleOrderFormViewModel)page.BindingContext).SaleOrder.Id > 0 && !((SaleOrderFormViewModel)page.BindingContext).IsBusy);
             AppSession.Menu(page, "Create Sale Delivery");
             var deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
@@ -357,7 +353,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => orders.SaleOrder.Count == 1);
             AppSession.Tap(orders.SaleOrderTappedCommand, new ItemTappedEventArgs(orders.SaleOrder[0], ItemType.Record));
             page = AppSession.WaitFor<SaleOrderFormView>();
-            form = (SaleOrderFormViewModel)page.BindingContext;
+            var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Delivered && !form.IsBusy);
             AppSession.Menu(page, "Completed");
             AppSession.WaitFor<SaleOrderListView>();
