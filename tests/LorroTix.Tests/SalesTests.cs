@@ -105,8 +105,8 @@ namespace LorroTix.Tests
     /// <summary>Jobs C (13-18): customers, customer categories and the sale documents.</summary>
     public class SalesTests
     {
-        [Fact]
-        public void CustomerIsAddedEditedAndDeleted()
+        /// <summary>Signs in and adds the customer Acme Traders in the customer form; the list shows it with its code.</summary>
+        static CustomerListViewModel AddedCustomer()
         {
             AppSession.SignIn();
             var list = (CustomerListViewModel)AppSession.Open<CustomerListView>("Customers").BindingContext;
@@ -117,9 +117,15 @@ namespace LorroTix.Tests
             AppSession.Tap(form.SaveCommand);
             AppSession.WaitFor<CustomerListView>();
             AppSession.RunUntil(() => list.Customers.Any(c => c.Name == "Acme Traders" && !string.IsNullOrEmpty(c.Code)));
+            return list;
+        }
 
+        [Fact]
+        public void CustomerIsAddedEditedAndDeleted()
+        {
+            var list = AddedCustomer();
             AppSession.Tap(list.CustomerTappedCommand, new ItemTappedEventArgs(list.Customers.Single(), ItemType.Record));
-            form = (CustomerFormViewModel)AppSession.WaitFor<CustomerFormView>().BindingContext;
+            var form = (CustomerFormViewModel)AppSession.WaitFor<CustomerFormView>().BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Customer" && form.Customer.Name == "Acme Traders");
             form.Customer.Name = "Acme Wholesale";
             AppSession.Tap(form.SaveCommand);
@@ -135,14 +141,7 @@ namespace LorroTix.Tests
         [Fact]
         public void CustomerAddedInTheFormIsPickedInAReport()
         {
-            AppSession.SignIn();
-            var list = (CustomerListViewModel)AppSession.Open<CustomerListView>("Customers").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (CustomerFormViewModel)AppSession.WaitFor<CustomerFormView>().BindingContext;
-            AppSession.RunUntil(() => form.PageTitle == "Add Customer");
-            form.Customer.Name = "Acme Traders";
-            AppSession.Tap(form.SaveCommand);
-            AppSession.WaitFor<CustomerListView>();
+            AddedCustomer();
             AppSession.Sync();
 
             var catalogue = (LorroTix.ViewModels.Reports.ReportListViewModel)AppSession.Open<ReportListView>("All Reports").BindingContext;
