@@ -127,6 +127,51 @@ namespace LorroTix.Tests
             Tap(item.Command, item.CommandParameter);
         }
 
+        /// <summary>Taps the page's button (Button or SfButton) with this text, once it is shown and enabled.</summary>
+        public static void Press(Element page, string text)
+        {
+            RunUntil(() => page.Descendants().Any(e => Caption(e) == text));
+            var button = page.Descendants().First(e => Caption(e) == text);
+            if (button is Button plain)
+            {
+                ((IButtonController)plain).SendClicked();
+            }
+            else
+            {
+                ((Syncfusion.XForms.Buttons.SfButton)button).SendClicked();
+            }
+        }
+
+        static string Caption(Element e) =>
+            e is VisualElement { IsEnabled: true } ? (e as Button)?.Text ?? (e as Syncfusion.XForms.Buttons.SfButton)?.Text : null;
+
+        /// <summary>
+        /// Taps the entry with this text in the drop-down of the page's combo box that lists it, or types
+        /// the text into the auto-complete box whose source holds it and taps its suggestion.
+        /// </summary>
+        public static void Choose(Element page, string text)
+        {
+            RunUntil(() => Entries(page, text).Any() || Boxes(page, text).Any());
+            if (!Entries(page, text).Any())
+            {
+                Boxes(page, text).First().Text = text;
+            }
+            var entry = Entries(page, text).First();
+            entry.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(entry);
+        }
+
+        static System.Collections.Generic.IEnumerable<Label> Entries(Element page, string text) =>
+            page.Descendants().OfType<Label>().Where(l => l.Text == text && l.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
+                && InDropDown(l));
+
+        static System.Collections.Generic.IEnumerable<Syncfusion.SfAutoComplete.XForms.SfAutoComplete> Boxes(Element page, string text) =>
+            page.Descendants().OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Where(b => b.IsEnabled
+                && ((b.DataSource ?? b.ItemsSource) as System.Collections.IEnumerable)?.Cast<object>().Any(i =>
+                    (string.IsNullOrEmpty(b.DisplayMemberPath) ? i : i.GetType().GetProperty(b.DisplayMemberPath)?.GetValue(i))?.ToString() == text) == true);
+
+        static bool InDropDown(Element e) =>
+            e != null && (e is Syncfusion.XForms.ComboBox.SfComboBox || e is Syncfusion.SfAutoComplete.XForms.SfAutoComplete || InDropDown(e.Parent));
+
         /// <summary>Swipes the row open, taps its delete button and waits for the toast.</summary>
         public static void SwipeDelete(dynamic viewModel, object row, string toast)
         {

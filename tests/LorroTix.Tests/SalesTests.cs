@@ -83,7 +83,7 @@ namespace LorroTix.Tests
             var page = AppSession.WaitFor<SaleOrderFormView>();
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
-            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+            AppSession.Choose(page, "Acme Traders");
             AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
             AppSession.RunUntil(() => form.SaleOrder.NetAmount == 80m);
             AppSession.Menu(page, "Save And Approve");
