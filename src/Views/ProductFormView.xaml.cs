@@ -15,6 +15,7 @@ namespace LorroTix.Views
             saleTaxesListView.ItemTemplate = CreateAppliedTaxTemplate();
             saleTaxesListView.LeftSwipeTemplate = new DataTemplate(LoadDataTemplate);
             saleTaxesListView.RightSwipeTemplate = new DataTemplate(LoadDeleteDataTemplate);
+            saleTaxesPopupLayout.PopupView.HeaderTemplate = CreateTaxesPopupHeaderTemplate();
         }
         #endregion
     }

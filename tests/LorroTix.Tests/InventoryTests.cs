@@ -40,33 +40,50 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             AppSession.Post("taxes", new { Name = "GST", Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
             AppSession.Post("CustomFields", new { Name = "Colour", CustomFieldDetails = new[] { new { Value = 3 } } }, company: true);
+            AppSession.Post("Brands", new { Name = "Bosch" }, company: true);
             AppSession.Sync();
             Inventory.AddCategory((ProductCategoryListViewModel)AppSession.Open<ProductCategoryListView>("Product Categories").BindingContext, "Tools");
 
-            var list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (ProductFormViewModel)AppSession.WaitFor<ProductFormView>().BindingContext;
+            var listPage = AppSession.Open<ProductListView>("Products");
+            var list = (ProductListViewModel)listPage.BindingContext;
+            AppSession.Menu(listPage, "Add");
+            var page = AppSession.WaitFor<ProductFormView>();
+            var form = (ProductFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.HSCodeList != null && form.SaleTaxList != null);
-            form.Product.Name = "Drill";
-            form.Product.SalePrice = 120;
-            form.SelectedProductCategory = form.ProductCategoryList.Single();
-            AppSession.Tap(form.HasSerialNumberCommand, new Syncfusion.XForms.Buttons.StateChangedEventArgs(true));
-            AppSession.Tap(form.OnAddSaleTaxPopupCommand, new Syncfusion.XForms.PopupLayout.SfPopupLayout());
-            AppSession.RunUntil(() => form.TaxAppliedOnList != null);
-            form.SelectedSaleTax = form.SaleTaxList.Single(t => t.Name == "GST");
-            AppSession.Tap(form.AddSaleTaxesCommand);
+            foreach (var (hint, text) in new[] { ("Product Name", "Drill"), ("Code", "DR-1"), ("Sale Price", "120"), ("Purchase Price", "90") })
+            {
+                ((Entry)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == hint).InputView).Text = text;
+            }
+            AppSession.Choose(page, "pcs");
+            AppSession.Choose(page, "Tools");
+            AppSession.Choose(page, "Bosch");
+            AppSession.Press(page, "Has Serial Number");
+            AppSession.Press(page, "Add Tax");
+            AppSession.Press(page, "Add");
             AppSession.RunUntil(() => form.Product.SaleTaxes.Count == 1);
-            form.SelectedCustomField = form.CustomFieldList.Single();
-            AppSession.Tap(form.CustomFieldChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedCustomField));
-            AppSession.Tap(form.OnAddFieldCommand);
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Choose(page, "Colour");
+            AppSession.Press(page, "Add Field");
+            AppSession.Menu(page, "Save");
 
-            list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
+            AppSession.WaitFor<ProductListView>();
+            AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Drill" && p.SalePrice == 120m));
+            // The product is picked on a sale invoice's line, with its price.
+            var invoices = AppSession.Open<SaleInvoiceListView>("Sale Invoices");
+            AppSession.Menu(invoices, "Add");
+            var invoice = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
+            AppSession.Tap(invoice.SaleInvoiceDetailCommand, null);
+            var linePage = AppSession.WaitFor<SaleInvoiceDetailFormView>();
+            var line = (SaleInvoiceDetailFormViewModel)linePage.BindingContext;
+            AppSession.RunUntil(() => !invoice.IsBusy && line.ProductList?.Count > 0);
+            AppSession.Choose(linePage, "Drill");
+            AppSession.RunUntil(() => line.SaleInvoiceDetail.Price == 120m);
+
+            list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Drill"));
             AppSession.Tap(list.ProductTappedCommand, new ItemTappedEventArgs(list.Products.Single(), ItemType.Record));
             form = (ProductFormViewModel)AppSession.WaitFor<ProductFormView>().BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Product" && form.Product?.Name == "Drill" && form.SelectedProductCategory != null);
-            Assert.StartsWith("P", form.Product.Code);
+            Assert.Equal(("DR-1", 90m, "pcs", "Bosch"), (form.Product.Code, form.Product.PurchasePrice, form.Product.Symbol, form.SelectedBrand.Name));
             Assert.True(form.Product.HasSerialNumber);
             Assert.Equal("Tools", form.SelectedProductCategory.Name);
             Assert.Equal("GST", form.Product.SaleTaxes.Single().Tax.Name);
