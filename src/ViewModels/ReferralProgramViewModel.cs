@@ -136,6 +136,11 @@ namespace LorroTix.ViewModels
         }
 
         /// <summary>
+        /// It is used to copy the referral code.
+        /// </summary>
+        public ICommand CopyTextCommand => new Command(OnCopyText);
+
+        /// <summary>
         /// It is used to navigate to Point history.
         /// </summary>
         public ICommand PointHistoryCommand
@@ -177,6 +182,21 @@ namespace LorroTix.ViewModels
                 // with the code, and the message with the link.
                 DependencyService.Get<ISave>().OnShareFreeCredit("text/plain", "Get Free Credit By using this Referal Code " + UserProfile.ReferralCode + ".", Message);
 
+                IsBusy = false;
+                dlg.Hide();
+            }
+        }
+
+        /// <summary>
+        /// It puts the referral code on the clipboard.
+        /// </summary>
+        public async void OnCopyText()
+        {
+            using (var dlg = _dialogService.Loading("Loading"))
+            {
+                dlg.Show();
+                IsBusy = true;
+                await Clipboard.SetTextAsync(UserProfile.ReferralCode);
                 IsBusy = false;
                 dlg.Hide();
             }

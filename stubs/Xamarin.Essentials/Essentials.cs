@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.Essentials: the package is served, but DeviceDisplay.MainDisplayInfo and
 // Launcher.OpenAsync throw on this platform. Only the members the app uses: Launcher writes the
-// address it would open to the console and keeps the last one; DeviceDisplay reports a fixed
-// phone-sized display; Permissions is only imported (`using static`).
+// address it would open to the console and keeps the last one; Clipboard writes the text it is given
+// to the console and keeps it; DeviceDisplay reports a fixed phone-sized display; Permissions is only
+// imported (`using static`).
 using System;
 using System.Threading.Tasks;
 
@@ -16,6 +17,19 @@ namespace Xamarin.Essentials
         {
             LastOpened = uri;
             Console.WriteLine("Open: " + uri);
+            return Task.CompletedTask;
+        }
+    }
+
+    public static class Clipboard
+    {
+        /// <summary>The text last put on the clipboard.</summary>
+        public static string Text { get; private set; }
+
+        public static Task SetTextAsync(string text)
+        {
+            Text = text;
+            Console.WriteLine("copied: " + text);
             return Task.CompletedTask;
         }
     }

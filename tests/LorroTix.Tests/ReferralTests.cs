@@ -17,10 +17,14 @@ namespace LorroTix.Tests
         public void AReferredSignUpEarnsPointsAndTheLinkCarriesTheCode()
         {
             AppSession.SignIn();
-            var referral = AppSession.Open<ReferralProgram>("Referral Program").BindingContext;
+            var page = AppSession.Open<ReferralProgram>("Referral Program");
+            var referral = page.BindingContext;
             AppSession.RunUntil(() => AccessSteps.Get(referral, "AvailablePointsText") != null);
             var code = ((UserProfile)AccessSteps.Get(referral, "UserProfile")).ReferralCode;
             Assert.EndsWith(" 0", (string)AccessSteps.Get(referral, "AvailablePointsText"));
+
+            AppSession.Press(page, "copy");
+            AppSession.RunUntil(() => Xamarin.Essentials.Clipboard.Text == code);
 
             AppSession.Tap((ICommand)AccessSteps.Get(referral, "ShareReferalCommand"));
             Assert.Contains("rcode=" + code, ((FileSave)DependencyService.Get<ISave>()).LastShared);
