@@ -47,7 +47,7 @@ public static partial class Crud
         var contact = c.T(contactField == "CustomerId" ? "customers" : "vendors").Rows.FirstOrDefault(r => Json.Int(r, "Id") == id);
         return Json.Dec(contact, "Opening") + parts.Sum(p => p.Sign * c.T(p.Res).Rows
             .Where(d => Json.Int(d, contactField) == id && (Json.Get(d, "Status") == null || Posted(d)) && !(Json.Date(d, "Date") > asOf))
-            .Sum(d => Json.Dec(d, Json.Key(d, "NetAmount") != null ? "NetAmount" : "TotalAmount")));
+            .Sum(Amount));
     }
 
     static IEnumerable<JsonObject> Extra(Ctx c, IEnumerable<JsonObject> rows)

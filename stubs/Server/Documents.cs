@@ -8,7 +8,9 @@ namespace LorroTix.Server;
 public static partial class Crud
 {
     // A document row as answered: a copy with its Customer or Vendor (from CustomerId / VendorId, as the app's
-    // Contact model reads it) and, an invoice, its BalanceAmount. Other rows are answered as stored.
+    // Contact model reads it; a credit or debit note's as Contact, and every member the app's Customer and Vendor
+    // hold as non-nullable with a value), a transfer in its warehouses' names and, an invoice, its BalanceAmount.
+    // Other rows are answered as stored.
     static JsonObject Answered(Ctx c, string res, JsonObject row)
     {
         var f = Fam(res);
@@ -18,11 +20,13 @@ public static partial class Crud
         {
             if (Json.Int(r, field) is not int id || ById(c, contacts, id) is not { } contact) continue;
             var currency = Currency(c, contact);
-            Json.Set(r, field[..^2], Json.Obj(("Id", id), ("Name", Json.Str(contact, "Name")), ("Code", Json.Str(contact, "Code")), ("ContactType", type),
-                ("CreditLimit", Json.Dec(contact, "CreditLimit")), ("CreditLimitDays", Json.Int(contact, "CreditLimitDays")),
+            Json.Set(r, f.Name is "CreditNotes" or "DebitNotes" ? "Contact" : field[..^2], Json.Obj(("Id", id), ("Name", Json.Str(contact, "Name")), ("Code", Json.Str(contact, "Code")), ("ContactType", type),
+                ("CreditLimit", Json.Dec(contact, "CreditLimit")), ("CreditLimitDays", Json.Int(contact, "CreditLimitDays") ?? 0),
                 ("DiscountInPercent", Json.Get(contact, "DiscountInPercent")?.DeepClone()), ("CurrencyId", Json.Int(currency, "Id")),
                 ("Currency", currency == null ? null : Json.Clone(currency)), ("CurrencyCode", Json.Str(currency, "Code")), ("CurrencySymbol", Json.Str(currency, "Symbol"))));
         }
+        if (f.Name == "TransferIns")
+            foreach (var end in new[] { "From", "To" }) Json.Set(r, end + "WarehouseName", NameOf(c, "warehouses", Json.Int(r, end + "Id")));
         // An invoice's balance: its net amount less what the contact's payments, returns and notes settle of it,
         // oldest invoices first (Settle, as the invoice reports); a draft's is its net amount.
         var side = f.Name == "SaleInvoices" ? "CustomerId" : f.Name == "PurchaseInvoices" ? "VendorId" : null;

@@ -98,7 +98,7 @@ public static partial class Crud
 
     public static bool Counted(JsonObject d) => Json.Get(d, "Status") == null || Posted(d);
     static bool IsVoid(JsonObject d) => string.Equals(Json.Str(d, "Status"), "Void", StringComparison.OrdinalIgnoreCase);
-    static decimal Amount(JsonObject d) => Json.Dec(d, Json.Key(d, "NetAmount") != null ? "NetAmount" : "TotalAmount");
+    static decimal Amount(JsonObject d) => Json.Dec(d, Json.Key(d, "NetAmount") ?? Json.Key(d, "TotalAmount") ?? "Amount");
     static decimal Guest(JsonObject d) =>
         new[] { "NetInForgienCurrency", "TotalAmountInForgienCurrency" }.Select(k => Json.Dec(d, k)).FirstOrDefault(v => v != 0) is var g && g != 0 ? g : Amount(d);
 
@@ -574,6 +574,8 @@ public static partial class Crud
         var lines = new List<string> { Json.Str(c.Company, "Name"), BranchName(c, Json.Int(doc, "BranchId")), "",
             Pdf.Words(Single(f.Name)) + " " + Json.Str(doc, "Number"), $"Date: {Day(doc, "Date"):yyyy-MM-dd}", "Status: " + Json.Str(doc, "Status") };
         if (who != null) lines.Add(who);
+        foreach (var end in new[] { "From", "To" })
+            if (NameOf(c, "warehouses", Json.Int(doc, end + "Id")) is { } warehouse) lines.Add(end + ": " + warehouse);
         if (Json.Str(doc, "Reference") is { Length: > 0 } reference) lines.Add("Reference: " + reference);
         lines.Add("");
         var items = Json.Objs(Json.Get(doc, Single(f.Name) + "Details")).Select(l => Json.Obj(
