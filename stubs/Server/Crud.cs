@@ -294,6 +294,14 @@ public static partial class Crud
         if (old == null) c.S.Add(t, row);
         else c.S.Replace(t, id.Value, row);
         Masters(c, res, row, old == null);
+        // Attachments uploaded before the document's first save (SourceId 0) and listed in the body become its own.
+        if (f.Doc)
+            foreach (var listed in Json.Objs(Json.Get(row, "Attachments")))
+                if (ById(c, "attachments", Json.Int(listed, "Id")) is { } attachment)
+                {
+                    Json.Set(attachment, "Source", Single(f.Name));
+                    Json.Set(attachment, "SourceId", Json.Int(row, "Id"));
+                }
         if (f.Workflow) Progress(c);
         // An account saved with its bank details (the bank account form) is listed by them in BankAccounts.
         if (res.Equals("accounts", StringComparison.OrdinalIgnoreCase) && Json.Get(row, "BankAccount") is JsonObject bank)
