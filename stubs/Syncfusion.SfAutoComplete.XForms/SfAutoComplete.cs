@@ -3,7 +3,7 @@
 // the typed Text and, under it, the suggestions: the DataSource items whose display text
 // (DisplayMemberPath) starts with, or with DisplayMode Contains contains, the text. A change of Text
 // raises ValueChanged; a tap on a suggestion selects it (SelectedItem, SelectedIndex, SelectedIndices;
-// in a MultiSelectMode it joins the items picked before) and raises SelectionChanged.
+// in a MultiSelectMode it joins the items picked before) and raises SelectionChanged ("" when cleared).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace Syncfusion.SfAutoComplete.XForms
     public class SelectionChangedEventArgs : EventArgs
     {
         public SelectionChangedEventArgs(object value) => Value = value;
-        /// <summary>The selected item; in a MultiSelectMode, the list of the selected items.</summary>
+        /// <summary>The selected item ("" when cleared); in a MultiSelectMode, the list of the selected items.</summary>
         public object Value { get; }
     }
 
@@ -171,7 +171,7 @@ namespace Syncfusion.SfAutoComplete.XForms
             box.Text = multi ? string.Empty : newValue == null ? box.Text : box.DisplayText(newValue);
             box.selecting = false;
             box.ShowSuggestions();
-            box.SelectionChanged?.Invoke(box, new SelectionChangedEventArgs(multi ? new List<object>(box.selected) : newValue));
+            box.SelectionChanged?.Invoke(box, new SelectionChangedEventArgs(multi ? new List<object>(box.selected) : newValue ?? ""));
         }
 
         static void OnSelectedIndexChanged(BindableObject bindable, object oldValue, object newValue)

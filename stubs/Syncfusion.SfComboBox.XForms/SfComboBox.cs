@@ -2,7 +2,8 @@
 // with its event arguments and enums. This one is a ContentView holding an Entry for Text (editable
 // with IsEditableMode), a button that opens the drop-down and the drop-down itself: the items of the
 // source (DataSource, ItemsSource or ComboBoxSource) shown by DisplayMemberPath, filtered by the typed
-// text. A tap on an item selects it (SelectedItem, SelectedIndex, Text) and raises SelectionChanged.
+// text. A tap on an item selects it (SelectedItem, SelectedIndex, Text) and raises SelectionChanged
+// (with "" when the selection is cleared).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +17,7 @@ namespace Syncfusion.XForms.ComboBox
     public class SelectionChangedEventArgs : EventArgs
     {
         public SelectionChangedEventArgs(object value) => Value = value;
-        /// <summary>The selected item.</summary>
+        /// <summary>The selected item, or "" when the selection is cleared.</summary>
         public object Value { get; }
     }
 
@@ -161,7 +162,7 @@ namespace Syncfusion.XForms.ComboBox
                 combo.Text = combo.DisplayText(newValue);
             combo.selecting = false;
             combo.Update();
-            combo.SelectionChanged?.Invoke(combo, new SelectionChangedEventArgs(newValue));
+            combo.SelectionChanged?.Invoke(combo, new SelectionChangedEventArgs(newValue ?? ""));
         }
 
         static void OnSelectedIndexChanged(BindableObject bindable, object oldValue, object newValue)
