@@ -172,6 +172,20 @@ namespace LorroTix.Tests
         static bool InDropDown(Element e) =>
             e != null && (e is Syncfusion.XForms.ComboBox.SfComboBox || e is Syncfusion.SfAutoComplete.XForms.SfAutoComplete || InDropDown(e.Parent));
 
+        /// <summary>
+        /// Taps the page's "Upload Attachment" button and answers its action sheet with "Upload Photo":
+        /// the phone gives a new photo, whose file name is returned.
+        /// </summary>
+        public static string UploadPhoto(Page page)
+        {
+            var photo = Path.Combine(Path.GetTempPath(), "photo-" + Guid.NewGuid().ToString("N") + ".png");
+            File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
+            ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
+            PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
+            Press(page, "Upload Attachment");
+            return Path.GetFileName(photo);
+        }
+
         /// <summary>Swipes the row open, taps its delete button and waits for the toast.</summary>
         public static void SwipeDelete(dynamic viewModel, object row, string toast)
         {

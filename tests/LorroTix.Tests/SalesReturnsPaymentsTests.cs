@@ -88,10 +88,14 @@ namespace LorroTix.Tests
             line.CustomerPaymentDetail.Amount = 70;
             AppSession.Tap(line.SaveCommand);
             AppSession.WaitFor<CustomerPaymentPostView>();
+            var photo = AppSession.UploadPhoto(page);
+            AppSession.RunUntil(() => form.CustomerPayment.Attachments?.Any(a => a.Name == photo) == true);
 
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<CustomerPaymentListView>();
             AppSession.RunUntil(() => list.CustomerPayment.Any(r => r.Status == CustomerPaymentStatus.Approved && r.Amount == 70));
+            // The photo picked before the first save is the payment's on the server.
+            Assert.Equal(photo, (string)AppSession.Send(System.Net.Http.HttpMethod.Get, "CustomerPayments/" + list.CustomerPayment.Single().Id)["Attachments"].Single()["Name"]);
         }
 
         /// <summary>Signs in and fills a new customer refund with a cash line of this amount, on its page.</summary>
@@ -148,21 +152,17 @@ namespace LorroTix.Tests
         [Fact]
         public void CustomerRefundAttachmentIsUploadedListedDownloadedAndDeleted()
         {
-            AppSession.SignIn();
-            var list = (CustomerRefundListViewModel)AppSession.Open<CustomerRefundListView>("Customer Refunds").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var page = AppSession.WaitFor<CustomerRefundPostView>();
+            // Picked on a new refund, the photo is still listed when the saved refund is opened again.
+            var (list, page) = NewCashRefund(30);
+            var name = AppSession.UploadPhoto(page);
+            AppSession.RunUntil(() => ((CustomerRefundPostViewModel)page.BindingContext).CustomerRefund.Attachments?.Any(a => a.Name == name) == true);
+            AppSession.Menu(page, "Save And Close");
+            AppSession.WaitFor<CustomerRefundListView>();
+            AppSession.RunUntil(() => list.CustomerRefund.Count == 1);
+            AppSession.Tap(list.CustomerRefundTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.CustomerRefund[0], ItemType.Record));
+            page = AppSession.WaitFor<CustomerRefundPostView>();
             var form = (CustomerRefundPostViewModel)page.BindingContext;
-            var upload = page.Descendants().OfType<SfButton>().Single(b => b.Text == "Upload Attachment");
-
-            // The button's action sheet: "Upload Photo" picks the file the phone gives.
-            var photo = Path.Combine(Path.GetTempPath(), "refund-" + Guid.NewGuid().ToString("N") + ".png");
-            File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
-            ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
-            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
-            AppSession.Tap(upload.Command, upload.CommandParameter);
-            var name = Path.GetFileName(photo);
-            AppSession.RunUntil(() => page.Descendants().OfType<SfListView>().Any(l => l.ItemsSource == form.CustomerRefund.Attachments && l.Descendants().OfType<Label>().Any(t => t.Text == name)));
+            AppSession.RunUntil(() => page.Descendants().OfType<SfListView>().Any(l => l.ItemsSource == form.CustomerRefund?.Attachments && l.Descendants().OfType<Label>().Any(t => t.Text == name)));
             var attachments = page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.CustomerRefund.Attachments);
 
             // The row's options button: "Download", then "Delete".
@@ -180,9 +180,10 @@ namespace LorroTix.Tests
         public void CustomerSettlementsListAndDeleteOne()
         {
             AppSession.SignIn();
-            AppSession.Post("CustomerSettlements", new { Number = "CS-00001", Date = DateTime.Today, TotalAmount = 120 });
+            var customer = AppSession.Post("customers", new { Name = "Acme Traders" });
+            AppSession.Post("CustomerSettlements", new { Number = "CS-00001", Date = DateTime.Today, TotalAmount = 120, CustomerId = (int)customer["Id"] });
             var list = (CustomerSettlementListViewModel)AppSession.Open<CustomerSettlementListView>("Customer Settlements").BindingContext;
-            AppSession.RunUntil(() => list.CustomerSettlement.Any(r => r.Number == "CS-00001" && r.TotalAmount == 120));
+            AppSession.RunUntil(() => list.CustomerSettlement.Any(r => r.Number == "CS-00001" && r.TotalAmount == 120 && r.Customer.Name == "Acme Traders"));
             AppSession.SwipeDelete(list, list.CustomerSettlement.Single(), "Customer settlement has been deleted successfully.");
             AppSession.RunUntil(() => list.CustomerSettlement.Count == 0);
             AppSession.Tap(list.AddCommand);
@@ -193,9 +194,13 @@ namespace LorroTix.Tests
         public void CreditNotesListAndDeleteOne()
         {
             AppSession.SignIn();
-            AppSession.Post("CreditNotes", new { Number = "CN-00001", Date = DateTime.Today, Amount = 35 });
+            var customer = AppSession.Post("customers", new { Name = "Acme Traders", Opening = 100 });
+            AppSession.Post("CreditNotes", new { Number = "CN-00001", Date = DateTime.Today, Amount = 35, CustomerId = (int)customer["Id"] });
+            // The note lowers what the customer owes.
+            var customers = (CustomerListViewModel)AppSession.Open<CustomerListView>("Customers").BindingContext;
+            AppSession.RunUntil(() => customers.Customers.Any(c => c.Name == "Acme Traders" && c.OutstandingBalance == 65));
             var list = (CreditNoteListViewModel)AppSession.Open<CreditNoteListView>("Credit Notes").BindingContext;
-            AppSession.RunUntil(() => list.CreditNote.Any(r => r.Number == "CN-00001" && r.Amount == 35));
+            AppSession.RunUntil(() => list.CreditNote.Any(r => r.Number == "CN-00001" && r.Amount == 35 && r.Contact.Name == "Acme Traders"));
             AppSession.SwipeDelete(list, list.CreditNote.Single(), "Credit note has been deleted successfully.");
             AppSession.RunUntil(() => list.CreditNote.Count == 0 && list.NoRecordExist);
         }

@@ -160,10 +160,11 @@ namespace LorroTix.Tests
         public void VendorSettlementsListAndDelete()
         {
             Ledgers.SignIn();
-            AppSession.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved" });
+            AppSession.Post("VendorSettlements", new { Date = "2026-01-05", TotalAmount = 250m, Status = "Approved", VendorId = Ledgers.Vendor("Paper Mills") });
             var list = (VendorSettlementListViewModel)AppSession.Open<VendorSettlementListView>("Vendor Settlements").BindingContext;
             AppSession.RunUntil(() => list.VendorSettlement.Count == 1);
             Assert.Equal(250m, list.VendorSettlement[0].TotalAmount);
+            Assert.Equal("Paper Mills", list.VendorSettlement[0].Vendor.Name);
             Assert.StartsWith("VS-", list.VendorSettlement[0].Number);
 
             AppSession.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
@@ -177,10 +178,11 @@ namespace LorroTix.Tests
         public void DebitNotesListAndDelete()
         {
             Ledgers.SignIn();
-            AppSession.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved" });
+            AppSession.Post("DebitNotes", new { Date = "2026-01-06", Amount = 75m, Status = "Approved", VendorId = Ledgers.Vendor("Paper Mills") });
             var list = (DebitNoteListViewModel)AppSession.Open<DebitNoteListView>("Debit Notes").BindingContext;
             AppSession.RunUntil(() => list.DebitNote.Count == 1);
             Assert.Equal(75m, list.DebitNote[0].Amount);
+            Assert.Equal("Paper Mills", list.DebitNote[0].Contact.Name);
 
             AppSession.SwipeDelete(list, list.DebitNote[0], "Debit note has been deleted successfully.");
             Assert.Empty(list.DebitNote);
