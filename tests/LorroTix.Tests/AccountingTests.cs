@@ -40,6 +40,8 @@ namespace LorroTix.Tests
             AppSession.Tap(line.SaveCommand);
             AppSession.WaitFor<ExpensePostView>();
             AppSession.RunUntil(() => form.Expense.NetAmount == 3480.40m);
+            var photo = AppSession.UploadPhoto(page);
+            AppSession.RunUntil(() => form.Expense.Attachments?.Any(a => a.Name == photo) == true);
 
             // The cash account holds nothing: the server refuses (417) and the app asks.
             AppSession.Menu(page, "Save And Approve");
@@ -53,6 +55,8 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.Expense.Count == 1);
             Assert.Equal(3480.40m, list.Expense[0].NetAmount);
             Assert.Equal(LorroTix.Enumerations.ExpenseStatus.Approved, list.Expense[0].Status);
+            // The photo picked before the first save is the expense's on the server.
+            Assert.Equal(photo, (string)AppSession.Send(System.Net.Http.HttpMethod.Get, "Expenses/" + list.Expense[0].Id)["Attachments"].Single()["Name"]);
         }
 
         [Fact]
@@ -94,13 +98,22 @@ namespace LorroTix.Tests
         public void TaxWithoutAnAccountIsNotSaved()
         {
             Ledgers.SignIn();
+            Ledgers.Account("Sales tax payable", 303, 2);
+            AppSession.Sync();
             var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
             AppSession.Tap(list.AddCommand);
-            var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
-            AppSession.RunUntil(() => form.AccountInList != null);
+            var page = AppSession.WaitFor<TaxesFormView>();
+            var form = (TaxesFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.AccountInList?.Count == 1);
             form.Tax.Name = "Sales Tax";
             form.Tax.Abbreviation = "ST";
             form.Tax.Rate = 17m;
+            // The sales side ticked, its account picked, then unticked: the side stays off.
+            AppSession.Press(page, "Tax collected on sales");
+            AppSession.Choose(page, "Sales tax payable");
+            AppSession.RunUntil(() => form.Tax.In == true);
+            AppSession.Press(page, "Tax collected on sales");
+            Assert.False(form.Tax.In);
             var from = AppSession.Dialogs.Messages.Count;
             AppSession.Tap(form.SaveCommand);
             AppSession.WaitForToast(from, "Please select at least 1 account.");
