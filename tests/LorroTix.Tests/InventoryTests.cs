@@ -236,9 +236,9 @@ namespace LorroTix.Tests
             AppSession.Tap(list.TransferInTappedCommand, new ItemTappedEventArgs(list.TransferIn.Single(), ItemType.Record));
             form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
             AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
-            var phone = (LorroTix.Host.FileSave)DependencyService.Get<ISave>();
-            AppSession.Tap(form.PDFCommand);
-            AppSession.RunUntil(() => phone.LastPath?.Contains("TransferIns-") == true && File.ReadAllText(phone.LastPath).StartsWith("%PDF"));
+            var pdf = Sales.SavedPdf(form.PDFCommand, "TransferIns-" + form.TransferIn.Number + "-Main store-Back store.pdf");
+            Assert.Contains("From: Main store", pdf);
+            Assert.Contains("To: Back store", pdf);
         }
 
         [Fact]
