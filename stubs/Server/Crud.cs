@@ -329,7 +329,8 @@ public static partial class Crud
         }
         var next = Json.Clone(row);
         Json.Set(next, "Status", action[6..]);
-        if (Checks.Refusal(c, c["res"], next) is { } refused) return refused;
+        // The stock and credit-limit refusals stand in the way of a move into a posted status only.
+        if (!Posted(row) && Checks.Refusal(c, c["res"], next) is { } refused) return refused;
         c.S.Replace(c.T(c["res"]), c.Id(), next);
         Progress(c);
         return Http.Json(Shown(c, c["res"], next));
