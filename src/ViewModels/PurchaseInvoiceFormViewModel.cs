@@ -724,8 +724,9 @@ namespace LorroTix.ViewModels
 
         private async void OnPurchaseInvoiceDetail(Syncfusion.ListView.XForms.ItemTappedEventArgs Detail)
         {
-            // Only taps on record items are handled, and only while the form is editable.
-            if (Detail != null && !(Detail.ItemType.ToString() != "Record") && this.IsEnabled)
+            // A tap with no argument (the add-line button) opens a new line; of the list's taps only
+            // those on record items are handled, and only while the form is editable.
+            if ((Detail == null || Detail.ItemType.ToString() == "Record") && this.IsEnabled)
             {
                 using (this._dialogService.Loading("Loading"))
                 {

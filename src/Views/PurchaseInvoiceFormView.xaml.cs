@@ -11,6 +11,7 @@ using LorroTix.Controls;
 using LorroTix.Behaviors;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.ComboBox;
+using Syncfusion.XForms.Buttons;
 
 namespace LorroTix.Views
 {
@@ -693,6 +694,12 @@ namespace LorroTix.Views
                     return row;
                 }));
                 layout.Children.Add(attachments);
+
+                var addDetail = new SfButton { Text = "Add Product Detail", Style = FindResource("SfDetailButton") as Style };
+                addDetail.SetBinding(SfButton.CommandProperty, new Binding("PurchaseInvoiceDetailCommand"));
+                addDetail.SetBinding(SfButton.BorderColorProperty, new Binding("PurchaseInvoiceDetailButtonBorderColor"));
+                addDetail.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsDetailEnabled"));
+                layout.Children.Add(addDetail);
 
                 var lines = new Label { Text = "Items", FontAttributes = FontAttributes.Bold, TextColor = Color.Black };
                 layout.Children.Add(lines);

@@ -10,11 +10,12 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PurchaseReceiptFormView : ContentPage
 	{
 		private sealed partial class FormContentTemplate
 		{
+			internal PurchaseReceiptFormView root;
+
 			internal object LoadDataTemplate()
 			{
 				var scrollView = new ScrollView();
@@ -48,16 +49,14 @@ namespace LorroTix.Views
 					StyleId = "autoCompleteLableFont",
 					DropDownItemHeight = 40,
 					MaximumDropDownHeight = 150,
-					Watermark = "Vendor"
+					Watermark = "Vendor",
+					DisplayMemberPath = "Name"
 				};
 				vendorAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("VendorList"));
 				vendorAutoComplete.SetBinding(VisualElement.IsEnabledProperty, new Binding("IsVendorEnabled"));
 				vendorAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedVendor", BindingMode.TwoWay));
 				vendorAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
 				vendorAutoComplete.Behaviors.Add(CreateSelectionChangedBehavior("VendorChangeCommand"));
-				// Item templates get the same root so their FindResource calls resolve against the
-				// same page resources as this form.
-				vendorAutoComplete.ItemTemplate = new DataTemplate(new VendorItemTemplate { root = root }.LoadDataTemplate);
 				((INameScope)nameScope).RegisterName("autoCompleteLableFont", vendorAutoComplete);
 				vendorLayout.Children.Add(vendorAutoComplete);
 
@@ -271,9 +270,8 @@ namespace LorroTix.Views
 				// from ShowAttachmentScroll to avoid two competing scroll areas.
 				attachmentListView.SetBinding(SfListView.IsScrollBarVisibleProperty, new Binding("ShowAttachmentScroll", BindingMode.TwoWay));
 				attachmentListView.SetBinding(SfListView.ItemsSourceProperty, new Binding("PurchaseReceipt.Attachments"));
-				// The attachment rows share this page's root for resource lookup, the same as the
-				// vendor items.
-				attachmentListView.ItemTemplate = new DataTemplate(new AttachmentItemTemplate { root = root }.LoadDataTemplate);
+				// The attachment rows share this page's root for resource lookup.
+				attachmentListView.ItemTemplate = new DataTemplate(new PurchaseReceiptTemplates.AttachmentTemplate { root = root }.LoadDataTemplate);
 				((INameScope)nameScope).RegisterName("attachmentListView", attachmentListView);
 				attachmentLayout.Children.Add(attachmentListView);
 				formLayout.Children.Add(attachmentLayout);

@@ -23,6 +23,7 @@ namespace LorroTix.Views
 			// Must run before the switch, because NameEntry reads BindingContext, which has to be
 			// in place by then.
 			InitializeComponent();
+			listView.HeaderTemplate = new DataTemplate(new FormContentTemplate { root = this }.LoadDataTemplate);
 			// Platforms other than iOS and Android get no toolbar items at all.
 			switch ( Device.RuntimePlatform )
 			{
