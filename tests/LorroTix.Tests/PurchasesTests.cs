@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
 using LorroTix.Enumerations;
 using LorroTix.Helper;
 using LorroTix.Models;
@@ -8,6 +10,9 @@ using LorroTix.Views;
 using LorroTix.Views.Sync;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using Syncfusion.ListView.XForms;
+using Syncfusion.SfAutoComplete.XForms;
+using Syncfusion.XForms.TextInputLayout;
+using Xamarin.Forms;
 using Xunit;
 
 namespace LorroTix.Tests
@@ -36,6 +41,53 @@ namespace LorroTix.Tests
         {
             var settings = new SettingsService();
             AppSession.Post("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 10, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
+        }
+
+        /// <summary>
+        /// On a new document's page, through its own controls: picks the vendor, adds a line for each
+        /// amount with the button addLine (fill fills the line's page, whose Save is then tapped) and
+        /// uploads a photo with the button upload, which the page then lists.
+        /// </summary>
+        public static void Fill(Page page, string vendor, string addLine, Action<Page, decimal> fill, string upload, params decimal[] amounts)
+        {
+            AppSession.Choose(page, vendor);
+            foreach (var amount in amounts)
+            {
+                AppSession.Press(page, addLine);
+                AppSession.RunUntil(() => AppSession.Shown != page);
+                var line = AppSession.Shown;
+                fill(line, amount);
+                AppSession.Menu(line, "Save");
+                AppSession.RunUntil(() => AppSession.Shown == page);
+            }
+            var photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
+            ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
+            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
+            AppSession.Press(page, upload);
+            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == Path.GetFileName(photo)));
+        }
+
+        /// <summary>Taps the suggestion named name in the page's auto-complete box that lists it (its drop-down rows are templates).</summary>
+        public static void Pick(Page page, string name)
+        {
+            SfAutoComplete box = null;
+            AppSession.RunUntil(() => (box = page.Descendants().OfType<SfAutoComplete>().FirstOrDefault(b => Named(b, name) != null)) != null);
+            box.SelectedItem = Named(box, name);
+        }
+
+        static object Named(SfAutoComplete box, string name) =>
+            (box.DataSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(i => i.GetType().GetProperty("Name")?.GetValue(i) as string == name);
+
+        /// <summary>Types text into the page's entry captioned hint.</summary>
+        public static void Type(Page page, string hint, decimal text) =>
+            ((Entry)page.Descendants().OfType<SfTextInputLayout>().First(l => l.Hint == hint).InputView).Text = text.ToString();
+
+        /// <summary>Asserts the server holds the document approved, for the vendor, with two lines.</summary>
+        public static void Held(string route, int id, int vendor, string details)
+        {
+            var held = AppSession.Send(HttpMethod.Get, route + "/" + id);
+            Assert.Equal(("Approved", vendor, 2), ((string)held["Status"], (int)held["VendorId"], held[details].Count()));
         }
 
         /// <summary>A purchase order of the synced product entered and approved from the menu; returns the order list.</summary>
@@ -123,26 +175,18 @@ namespace LorroTix.Tests
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<PurchaseReceiptFormView>();
             var form = (PurchaseReceiptFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            // Two lines, each kept.
-            foreach (var quantity in new[] { 4m, 6m })
+            Books.Fill(page, "Paper Mill", "Add Product Detail", (line, quantity) =>
             {
-                AppSession.Tap(form.PurchaseReceiptDetailCommand, null);
-                var line = (PurchaseReceiptDetailFormViewModel)AppSession.WaitFor<PurchaseReceiptDetailFormView>().BindingContext;
-                AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
-                line.SelectedProduct = line.ProductList[0];
-                AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-                line.PurchaseReceiptDetail.Quantity = quantity;
-                AppSession.Tap(line.SaveCommand);
-                AppSession.WaitFor<PurchaseReceiptFormView>();
-            }
+                AppSession.RunUntil(() => ((PurchaseReceiptDetailFormViewModel)line.BindingContext).Flag == 0);
+                Books.Pick(line, "Pen");
+                Books.Type(line, "Quantity", quantity);
+            }, "Upload Attachment", 4, 6);
             Assert.Equal(new[] { 4m, 6m }, form.PurchaseReceipt.PurchaseReceiptDetails.Select(d => d.Quantity.Value));
 
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<PurchaseReceiptListView>();
             AppSession.RunUntil(() => list.PurchaseReceipt.Any(r => r.Status == PurchaseReceiptStatus.Approved));
+            Books.Held("PurchaseReceipts", list.PurchaseReceipt[0].Id, form.SelectedVendor.Id, "PurchaseReceiptDetails");
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace LorroTix.Tests
         public void PurchaseReturnApprovedAfterTheUserAllowsNegativeStock()
         {
             Ledgers.SignIn();
-            Ledgers.Vendor("Paper Mills");
+            var vendor = Ledgers.Vendor("Paper Mills");
             AppSession.Post("Warehouses", new { Name = "Main store", IsDefault = true, IsActive = true });
             AppSession.Post("Products", new { Name = "A4 paper", Code = "A4", IsForPurchase = true, IsForSale = true, IsActive = true, TrackInventory = true, PurchasePrice = 20m, SalePrice = 30m });
             AppSession.Sync();
@@ -53,24 +53,18 @@ namespace LorroTix.Tests
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<PurchaseReturnFormView>();
             var form = (PurchaseReturnFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            AppSession.Tap(form.PurchaseReturnDetailCommand, null);
-            var line = (PurchaseReturnDetailFormViewModel)AppSession.WaitFor<PurchaseReturnDetailFormView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
-            line.SelectedProduct = line.ProductList[0];
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.PurchaseReturnDetail.Quantity = 3m;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<PurchaseReturnFormView>();
+            Books.Fill(page, "Paper Mills", "Add Product Detail", (line, quantity) =>
+            {
+                AppSession.RunUntil(() => ((PurchaseReturnDetailFormViewModel)line.BindingContext).Flag == 0);
+                Books.Pick(line, "A4 paper");
+                Books.Type(line, "Quantity", quantity);
+            }, "Upload Attachment", 1, 2);
             AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
 
             // Nothing of the product is in stock: the server refuses and the app asks.
             AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupGrid);
-            Assert.Equal("0", form.OutOfStockItems.Single().Message);
+            Assert.Equal("0", form.OutOfStockItems.First().Message);
 
             var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
             popup.PopupView.Accept();
@@ -78,6 +72,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.PurchaseReturn.Count == 1);
             Assert.Equal(60m, list.PurchaseReturn[0].NetAmount);
             Assert.Equal(LorroTix.Enumerations.PurchaseReturnStatus.Approved, list.PurchaseReturn[0].Status);
+            Books.Held("PurchaseReturns", list.PurchaseReturn[0].Id, vendor, "PurchaseReturnDetails");
         }
 
         [Fact]
@@ -85,23 +80,18 @@ namespace LorroTix.Tests
         {
             Ledgers.SignIn();
             Ledgers.Account("Cash in hand", 111, 1);
-            Ledgers.Vendor("Paper Mills");
+            var vendor = Ledgers.Vendor("Paper Mills");
             AppSession.Sync();
             var list = (VendorPaymentListViewModel)AppSession.Open<VendorPaymentListView>("Pay Money").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<VendorPaymentFormView>();
             var form = (VendorPaymentFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            AppSession.Tap(form.VendorPaymentDetailCommand, null);
-            var line = (VendorPaymentDetailFormViewModel)AppSession.WaitFor<VendorPaymentDetailFormView>().BindingContext;
-            AppSession.RunUntil(() => line.PaymentModeList != null);
-            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
-            AppSession.RunUntil(() => line.SelectedAccount != null);
-            line.VendorPaymentDetail.Amount = 150m;
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<VendorPaymentFormView>();
+            Books.Fill(page, "Paper Mills", "Add Payment Detail", (line, amount) =>
+            {
+                Books.Pick(line, "Cash");
+                AppSession.RunUntil(() => ((VendorPaymentDetailFormViewModel)line.BindingContext).SelectedAccount != null);
+                Books.Type(line, "Amount", amount);
+            }, "Upload Attachment", 100, 50);
             AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
 
             AppSession.Menu(page, "Save And Approve");
@@ -109,6 +99,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.VendorPayment.Count == 1);
             Assert.Equal(150m, list.VendorPayment[0].TotalAmount);
             Assert.Equal(LorroTix.Enumerations.VendorPaymentStatus.Approved, list.VendorPayment[0].Status);
+            Books.Held("VendorPayments", list.VendorPayment[0].Id, vendor, "VendorPaymentDetails");
 
             // Opened again, unlocked with Revise, dated a day earlier and revised.
             AppSession.Tap(list.VendorPaymentTappedCommand, new ItemTappedEventArgs(list.VendorPayment[0], ItemType.Record));
