@@ -194,17 +194,20 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             Books.Masters();
-            var orders = Books.PurchaseOrder(2);
-            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
-            var order = (PurchaseOrderFormViewModel)AppSession.WaitFor<PurchaseOrderFormView>().BindingContext;
-            AppSession.RunUntil(() => order.PurchaseOrder.Id > 0);
-            AppSession.Tap(order.CreatePurchaseInvoiceCommand);
+            var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
+            AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             var form = (PurchaseInvoiceFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && !form.IsBusy);
+            Books.Fill(page, "Paper Mill", "Add Product Detail", (line, quantity) =>
+            {
+                AppSession.RunUntil(() => ((PurchaseInvoiceDetailFormViewModel)line.BindingContext).Flag == 0);
+                Books.Pick(line, "Pen");
+                Books.Type(line, "Quantity", quantity);
+            }, "Attachments", 2, 3);
+            var vendor = form.SelectedVendor.Id;
             AppSession.Menu(page, "Save And Close");
             AppSession.RunUntil(() => AppSession.Shown != page);
-            var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
+            list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Saved);
 
             AppSession.Tap(list.PurchaseInvoiceTappedCommand, new ItemTappedEventArgs(list.PurchaseInvoice[0], ItemType.Record));
@@ -213,7 +216,8 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.PurchaseInvoice?.Id > 0 && !form.IsBusy);
             AppSession.Menu(page, "Approve");
             AppSession.WaitFor<PurchaseInvoiceListView>();
-            AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && list.PurchaseInvoice[0].NetAmount == 60);
+            AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && list.PurchaseInvoice[0].NetAmount == 150);
+            Books.Held("PurchaseInvoices", list.PurchaseInvoice[0].Id, vendor, "PurchaseInvoiceDetails");
         }
 
         [Fact]
