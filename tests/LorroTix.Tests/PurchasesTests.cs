@@ -79,9 +79,14 @@ namespace LorroTix.Tests
         static object Named(SfAutoComplete box, string name) =>
             (box.DataSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(i => i.GetType().GetProperty("Name")?.GetValue(i) as string == name);
 
-        /// <summary>Types text into the page's entry captioned hint.</summary>
-        public static void Type(Page page, string hint, decimal text) =>
-            ((Entry)page.Descendants().OfType<SfTextInputLayout>().First(l => l.Hint == hint).InputView).Text = text.ToString();
+        /// <summary>Types text into the page's entry captioned hint, and leaves it (its Focused, then Unfocused events).</summary>
+        public static void Type(Page page, string hint, decimal text)
+        {
+            var entry = (Entry)page.Descendants().OfType<SfTextInputLayout>().First(l => l.Hint == hint).InputView;
+            entry.SetValue(VisualElement.IsFocusedPropertyKey, true);
+            entry.Text = text.ToString();
+            entry.SetValue(VisualElement.IsFocusedPropertyKey, false);
+        }
 
         /// <summary>Asserts the server holds the document approved, for the vendor, with two lines.</summary>
         public static void Held(string route, int id, int vendor, string details)
@@ -90,25 +95,19 @@ namespace LorroTix.Tests
             Assert.Equal(("Approved", vendor, 2), ((string)held["Status"], (int)held["VendorId"], held[details].Count()));
         }
 
-        /// <summary>A purchase order of the synced product entered and approved from the menu; returns the order list.</summary>
+        /// <summary>A purchase order of the synced product entered on its page and approved from the menu; returns the order list.</summary>
         public static PurchaseOrderListViewModel PurchaseOrder(decimal quantity)
         {
             var list = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<PurchaseOrderFormView>();
             var form = (PurchaseOrderFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            AppSession.Tap(form.PurchaseOrderDetailCommand, null);
-            var line = (PurchaseOrderDetailFormViewModel)AppSession.WaitFor<PurchaseOrderDetailFormView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
-            line.SelectedProduct = line.ProductList[0];
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.PurchaseOrderDetail.Quantity = quantity;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<PurchaseOrderFormView>();
+            Books.Fill(page, "Paper Mill", "Add Product Detail", (line, amount) =>
+            {
+                AppSession.RunUntil(() => ((PurchaseOrderDetailFormViewModel)line.BindingContext).Flag == 0);
+                Books.Pick(line, "Pen");
+                Books.Type(line, "Quantity", amount);
+            }, "Attachments", quantity);
             Assert.Equal(30 * quantity, form.PurchaseOrder.NetAmount);
 
             AppSession.Menu(page, "Save And Approve");

@@ -121,23 +121,18 @@ namespace LorroTix.Tests
         {
             Ledgers.SignIn();
             Ledgers.Account("Cash in hand", 111, 1);
-            Ledgers.Vendor("Paper Mills");
+            var vendor = Ledgers.Vendor("Paper Mills");
             AppSession.Sync();
             var list = (VendorRefundListViewModel)AppSession.Open<VendorRefundListView>("Vendor Refunds").BindingContext;
             AppSession.Tap(list.AddCommand);
             var page = AppSession.WaitFor<VendorRefundFormView>();
             var form = (VendorRefundFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            AppSession.Tap(form.VendorRefundDetailCommand, null);
-            var line = (VendorRefundDetailFormViewModel)AppSession.WaitFor<VendorRefundDetailFormView>().BindingContext;
-            AppSession.RunUntil(() => line.PaymentModeList != null);
-            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
-            AppSession.RunUntil(() => line.SelectedAccount != null);
-            line.VendorRefundDetail.Amount = 80m;
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<VendorRefundFormView>();
+            Books.Fill(page, "Paper Mills", "Add Refund Line", (line, amount) =>
+            {
+                Books.Pick(line, "Cash");
+                AppSession.RunUntil(() => ((VendorRefundDetailFormViewModel)line.BindingContext).SelectedAccount != null);
+                Books.Type(line, "Amount", amount);
+            }, "Upload Attachment", 50, 30);
             AppSession.RunUntil(() => form.VendorRefund.TotalAmount == 80m);
 
             AppSession.Menu(page, "Save And Approve");
@@ -145,6 +140,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.VendorRefund.Count == 1);
             Assert.Equal(80m, list.VendorRefund[0].TotalAmount);
             Assert.Equal(LorroTix.Enumerations.VendorRefundStatus.Approved, list.VendorRefund[0].Status);
+            Books.Held("VendorRefunds", list.VendorRefund[0].Id, vendor, "VendorRefundDetails");
         }
 
         [Fact]
