@@ -68,6 +68,25 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == Path.GetFileName(photo)));
         }
 
+        /// <summary>Swipes the page's line at index to the left and taps the delete its swipe view shows.</summary>
+        public static void RemoveLine(Page page, int index)
+        {
+            var list = page.Descendants().OfType<SfListView>().First(l => l.AllowSwiping);
+            var lines = (System.Collections.IList)list.ItemsSource;
+            var count = lines.Count;
+            list.SwipeItem(lines[index], -100);
+            var delete = new[] { list.SwipeView }.Concat(list.SwipeView.Descendants()).OfType<View>().First(v => v is Syncfusion.XForms.Buttons.SfButton || v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command != null));
+            if (delete is Syncfusion.XForms.Buttons.SfButton button)
+            {
+                button.SendClicked();
+            }
+            foreach (var tap in delete.GestureRecognizers.OfType<TapGestureRecognizer>())
+            {
+                tap.SendTapped(delete);
+            }
+            AppSession.RunUntil(() => lines.Count == count - 1);
+        }
+
         /// <summary>Taps the suggestion named name in the page's auto-complete box that lists it (its drop-down rows are templates).</summary>
         public static void Pick(Page page, string name)
         {
@@ -179,7 +198,8 @@ namespace LorroTix.Tests
                 AppSession.RunUntil(() => ((PurchaseReceiptDetailFormViewModel)line.BindingContext).Flag == 0);
                 Books.Pick(line, "Pen");
                 Books.Type(line, "Quantity", quantity);
-            }, "Upload Attachment", 4, 6);
+            }, "Upload Attachment", 4, 5, 6);
+            Books.RemoveLine(page, 1);
             Assert.Equal(new[] { 4m, 6m }, form.PurchaseReceipt.PurchaseReceiptDetails.Select(d => d.Quantity.Value));
 
             AppSession.Menu(page, "Save And Approve");

@@ -58,7 +58,8 @@ namespace LorroTix.Tests
                 AppSession.RunUntil(() => ((PurchaseReturnDetailFormViewModel)line.BindingContext).Flag == 0);
                 Books.Pick(line, "A4 paper");
                 Books.Type(line, "Quantity", quantity);
-            }, "Upload Attachment", 1, 2);
+            }, "Upload Attachment", 1, 5, 2);
+            Books.RemoveLine(page, 1);
             AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
 
             // Nothing of the product is in stock: the server refuses and the app asks.
@@ -91,7 +92,8 @@ namespace LorroTix.Tests
                 Books.Pick(line, "Cash");
                 AppSession.RunUntil(() => ((VendorPaymentDetailFormViewModel)line.BindingContext).SelectedAccount != null);
                 Books.Type(line, "Amount", amount);
-            }, "Upload Attachment", 100, 50);
+            }, "Upload Attachment", 100, 20, 50);
+            Books.RemoveLine(page, 1);
             AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
 
             AppSession.Menu(page, "Save And Approve");
