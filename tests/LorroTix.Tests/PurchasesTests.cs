@@ -68,6 +68,10 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == Path.GetFileName(photo)));
         }
 
+        /// <summary>Taps the row in the shown page's list.</summary>
+        public static void TapRow(object row) =>
+            AppSession.Shown.Descendants().OfType<SfListView>().First(l => (l.ItemsSource as System.Collections.IList)?.Contains(row) == true).TapItem(row);
+
         /// <summary>Swipes the page's line at index to the left and taps the delete its swipe view shows.</summary>
         public static void RemoveLine(Page page, int index)
         {
@@ -118,7 +122,7 @@ namespace LorroTix.Tests
         public static PurchaseOrderListViewModel PurchaseOrder(decimal quantity)
         {
             var list = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<PurchaseOrderFormView>();
             var form = (PurchaseOrderFormViewModel)page.BindingContext;
             Books.Fill(page, "Paper Mill", "Add Product Detail", (line, amount) =>
@@ -152,7 +156,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Any(v => v.Name == "Paper Mill" && !string.IsNullOrEmpty(v.Code)));
 
-            AppSession.Tap(list.VendorTappedCommand, new ItemTappedEventArgs(list.Vendors.Single(), ItemType.Record));
+            Books.TapRow(list.Vendors.Single());
             form = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Vendor" && form.Vendor.Name == "Paper Mill");
             form.Vendor.Name = "Paper Mill Ltd";
@@ -190,7 +194,7 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters();
             var list = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<PurchaseReceiptFormView>();
             var form = (PurchaseReceiptFormViewModel)page.BindingContext;
             Books.Fill(page, "Paper Mill", "Add Product Detail", (line, quantity) =>
@@ -214,7 +218,7 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters();
             var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             var form = (PurchaseInvoiceFormViewModel)page.BindingContext;
             Books.Fill(page, "Paper Mill", "Add Product Detail", (line, quantity) =>
@@ -229,7 +233,7 @@ namespace LorroTix.Tests
             list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Saved);
 
-            AppSession.Tap(list.PurchaseInvoiceTappedCommand, new ItemTappedEventArgs(list.PurchaseInvoice[0], ItemType.Record));
+            Books.TapRow(list.PurchaseInvoice[0]);
             page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             form = (PurchaseInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PurchaseInvoice?.Id > 0 && !form.IsBusy);
@@ -245,11 +249,11 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters();
             var orders = Books.PurchaseOrder(3);
-            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
+            Books.TapRow(orders.PurchaseOrder.Single());
             var page = AppSession.WaitFor<PurchaseOrderFormView>();
             var order = (PurchaseOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => order.PurchaseOrder.Id > 0 && !order.IsBusy);
-            AppSession.Tap(order.CreatePurchaseReceiptCommand);
+            AppSession.Menu(page, "Create Good Receiving");
             var receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
             var receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
             AppSession.RunUntil(() => receipt.PurchaseReceipt?.Id > 0 && receipt.PurchaseReceipt.PurchaseReceiptDetails?.Count == 1 && !receipt.IsBusy);
@@ -259,11 +263,11 @@ namespace LorroTix.Tests
             // The receipt's bill, priced from the order.
             var receipts = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
             AppSession.RunUntil(() => receipts.PurchaseReceipt.Count == 1 && receipts.PurchaseReceipt[0].Status == PurchaseReceiptStatus.Approved);
-            AppSession.Tap(receipts.PurchaseReceiptTappedCommand, new ItemTappedEventArgs(receipts.PurchaseReceipt[0], ItemType.Record));
+            Books.TapRow(receipts.PurchaseReceipt[0]);
             receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
             receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
             AppSession.RunUntil(() => receipt.PurchaseReceipt?.Status == PurchaseReceiptStatus.Approved && !receipt.IsBusy);
-            AppSession.Tap(receipt.CreatePurchaseInvoiceCommand);
+            AppSession.Menu(receiptPage, "Create Purchase Invoice");
             var billPage = AppSession.WaitFor<PurchaseInvoiceFormView>();
             var bill = (PurchaseInvoiceFormViewModel)billPage.BindingContext;
             AppSession.RunUntil(() => bill.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && !bill.IsBusy);
@@ -277,7 +281,7 @@ namespace LorroTix.Tests
             // The order, received, is offered and takes Completed.
             orders = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
             AppSession.RunUntil(() => orders.PurchaseOrder.Count == 1);
-            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
+            Books.TapRow(orders.PurchaseOrder.Single());
             page = AppSession.WaitFor<PurchaseOrderFormView>();
             order = (PurchaseOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => order.PurchaseOrder.Status == PurchaseOrderStatus.Received && order.ShowCompletedButton && !order.IsBusy);
@@ -292,10 +296,10 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters(creditLimit: 50);
             var orders = Books.PurchaseOrder(2);
-            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
-            var order = (PurchaseOrderFormViewModel)AppSession.WaitFor<PurchaseOrderFormView>().BindingContext;
-            AppSession.RunUntil(() => order.PurchaseOrder.Id > 0);
-            AppSession.Tap(order.CreatePurchaseInvoiceCommand);
+            Books.TapRow(orders.PurchaseOrder.Single());
+            var orderPage = AppSession.WaitFor<PurchaseOrderFormView>();
+            AppSession.RunUntil(() => ((PurchaseOrderFormViewModel)orderPage.BindingContext).PurchaseOrder.Id > 0);
+            AppSession.Menu(orderPage, "Create Purchase Invoice");
             var page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             var form = (PurchaseInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && form.PurchaseInvoice.NetAmount == 60);

@@ -50,7 +50,7 @@ namespace LorroTix.Tests
             AppSession.Post("Products", new { Name = "A4 paper", Code = "A4", IsForPurchase = true, IsForSale = true, IsActive = true, TrackInventory = true, PurchasePrice = 20m, SalePrice = 30m });
             AppSession.Sync();
             var list = (PurchaseReturnListViewModel)AppSession.Open<PurchaseReturnListView>("Purchase Returns").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<PurchaseReturnFormView>();
             var form = (PurchaseReturnFormViewModel)page.BindingContext;
             Books.Fill(page, "Paper Mills", "Add Product Detail", (line, quantity) =>
@@ -84,7 +84,7 @@ namespace LorroTix.Tests
             var vendor = Ledgers.Vendor("Paper Mills");
             AppSession.Sync();
             var list = (VendorPaymentListViewModel)AppSession.Open<VendorPaymentListView>("Pay Money").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<VendorPaymentFormView>();
             var form = (VendorPaymentFormViewModel)page.BindingContext;
             Books.Fill(page, "Paper Mills", "Add Payment Detail", (line, amount) =>
@@ -104,7 +104,7 @@ namespace LorroTix.Tests
             Books.Held("VendorPayments", list.VendorPayment[0].Id, vendor, "VendorPaymentDetails");
 
             // Opened again, unlocked with Revise, dated a day earlier and revised.
-            AppSession.Tap(list.VendorPaymentTappedCommand, new ItemTappedEventArgs(list.VendorPayment[0], ItemType.Record));
+            Books.TapRow(list.VendorPayment[0]);
             page = AppSession.WaitFor<VendorPaymentFormView>();
             form = (VendorPaymentFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.VendorPayment?.Id > 0 && !form.IsBusy && page.ToolbarItems.Any(t => t.Text == "Revise"));
@@ -126,7 +126,7 @@ namespace LorroTix.Tests
             var vendor = Ledgers.Vendor("Paper Mills");
             AppSession.Sync();
             var list = (VendorRefundListViewModel)AppSession.Open<VendorRefundListView>("Vendor Refunds").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<VendorRefundFormView>();
             var form = (VendorRefundFormViewModel)page.BindingContext;
             Books.Fill(page, "Paper Mills", "Add Refund Line", (line, amount) =>
