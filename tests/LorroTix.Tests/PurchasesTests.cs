@@ -103,7 +103,7 @@ namespace LorroTix.Tests
             (box.DataSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(i => i.GetType().GetProperty("Name")?.GetValue(i) as string == name);
 
         /// <summary>Types text into the page's entry captioned hint, and leaves it (its Focused, then Unfocused events).</summary>
-        public static void Type(Page page, string hint, decimal text)
+        public static void Type(Page page, string hint, object text)
         {
             var entry = (Entry)page.Descendants().OfType<SfTextInputLayout>().First(l => l.Hint == hint).InputView;
             entry.SetValue(VisualElement.IsFocusedPropertyKey, true);
@@ -148,19 +148,21 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             var list = (VendorListViewModel)AppSession.Open<VendorListView>("Vendors").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<VendorFormView>();
+            var form = (VendorFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SeriesList != null);
-            form.Vendor.Name = "Paper Mill";
-            AppSession.Tap(form.SaveCommand);
+            Books.Type(page, "Vendor Name", "Paper Mill");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Any(v => v.Name == "Paper Mill" && !string.IsNullOrEmpty(v.Code)));
 
             Books.TapRow(list.Vendors.Single());
-            form = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
+            page = AppSession.WaitFor<VendorFormView>();
+            form = (VendorFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Vendor" && form.Vendor.Name == "Paper Mill");
-            form.Vendor.Name = "Paper Mill Ltd";
-            AppSession.Tap(form.SaveCommand);
+            Books.Type(page, "Vendor Name", "Paper Mill Ltd");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Count == 1 && list.Vendors[0].Name == "Paper Mill Ltd");
 

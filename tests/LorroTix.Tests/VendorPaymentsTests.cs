@@ -158,7 +158,7 @@ namespace LorroTix.Tests
             AppSession.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
             Assert.Empty(list.VendorSettlement);
 
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             AppSession.WaitFor<AccessMessageView>();
         }
 
