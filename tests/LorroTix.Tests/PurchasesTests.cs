@@ -8,7 +8,6 @@ using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.Views;
 using LorroTix.Views.Sync;
-using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.TextInputLayout;
@@ -91,7 +90,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => lines.Count == count - 1);
         }
 
-        /// <summary>Taps the suggestion named name in the page's auto-complete box that lists it (its drop-down rows are templates).</summary>
+        /// <summary>Taps the suggestion named name in the page's auto-complete box that lists it (as Choose does, for boxes whose rows are templates Choose can't read).</summary>
         public static void Pick(Page page, string name)
         {
             SfAutoComplete box = null;

@@ -3,7 +3,6 @@ using System.Net.Http;
 using LorroTix.Helper;
 using LorroTix.ViewModels;
 using LorroTix.Views;
-using Syncfusion.ListView.XForms;
 using Xunit;
 
 namespace LorroTix.Tests
