@@ -1,13 +1,17 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
 using LorroTix.Enumerations;
 using LorroTix.Helper;
 using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.Views;
 using LorroTix.Views.Sync;
-using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using Syncfusion.ListView.XForms;
+using Syncfusion.SfAutoComplete.XForms;
+using Syncfusion.XForms.TextInputLayout;
+using Xamarin.Forms;
 using Xunit;
 
 namespace LorroTix.Tests
@@ -38,25 +42,94 @@ namespace LorroTix.Tests
             AppSession.Post("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 10, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
         }
 
-        /// <summary>A purchase order of the synced product entered and approved from the menu; returns the order list.</summary>
+        /// <summary>
+        /// On a new document's page, through its own controls: picks the vendor, adds a line for each
+        /// amount with the button addLine (fill fills the line's page, whose Save is then tapped) and
+        /// uploads a photo with the button upload, which the page then lists.
+        /// </summary>
+        public static void Fill(Page page, string vendor, string addLine, Action<Page, decimal> fill, string upload, params decimal[] amounts)
+        {
+            AppSession.Choose(page, vendor);
+            foreach (var amount in amounts)
+            {
+                AppSession.Press(page, addLine);
+                AppSession.RunUntil(() => AppSession.Shown != page);
+                var line = AppSession.Shown;
+                fill(line, amount);
+                AppSession.Menu(line, "Save");
+                AppSession.RunUntil(() => AppSession.Shown == page);
+            }
+            var photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
+            ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
+            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
+            AppSession.Press(page, upload);
+            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == Path.GetFileName(photo)));
+        }
+
+        /// <summary>Taps the row in the shown page's list.</summary>
+        public static void TapRow(object row) =>
+            AppSession.Shown.Descendants().OfType<SfListView>().First(l => (l.ItemsSource as System.Collections.IList)?.Contains(row) == true).TapItem(row);
+
+        /// <summary>Swipes the page's line at index to the left and taps the delete its swipe view shows.</summary>
+        public static void RemoveLine(Page page, int index)
+        {
+            var list = page.Descendants().OfType<SfListView>().First(l => l.AllowSwiping);
+            var lines = (System.Collections.IList)list.ItemsSource;
+            var count = lines.Count;
+            list.SwipeItem(lines[index], -100);
+            var delete = new[] { list.SwipeView }.Concat(list.SwipeView.Descendants()).OfType<View>().First(v => v is Syncfusion.XForms.Buttons.SfButton || v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command != null));
+            if (delete is Syncfusion.XForms.Buttons.SfButton button)
+            {
+                button.SendClicked();
+            }
+            foreach (var tap in delete.GestureRecognizers.OfType<TapGestureRecognizer>())
+            {
+                tap.SendTapped(delete);
+            }
+            AppSession.RunUntil(() => lines.Count == count - 1);
+        }
+
+        /// <summary>Taps the suggestion named name in the page's auto-complete box that lists it (as Choose does, for boxes whose rows are templates Choose can't read).</summary>
+        public static void Pick(Page page, string name)
+        {
+            SfAutoComplete box = null;
+            AppSession.RunUntil(() => (box = page.Descendants().OfType<SfAutoComplete>().FirstOrDefault(b => Named(b, name) != null)) != null);
+            box.SelectedItem = Named(box, name);
+        }
+
+        static object Named(SfAutoComplete box, string name) =>
+            (box.DataSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(i => i.GetType().GetProperty("Name")?.GetValue(i) as string == name);
+
+        /// <summary>Types text into the page's entry captioned hint, and leaves it (its Focused, then Unfocused events).</summary>
+        public static void Type(Page page, string hint, object text)
+        {
+            var entry = (Entry)page.Descendants().OfType<SfTextInputLayout>().First(l => l.Hint == hint).InputView;
+            entry.SetValue(VisualElement.IsFocusedPropertyKey, true);
+            entry.Text = text.ToString();
+            entry.SetValue(VisualElement.IsFocusedPropertyKey, false);
+        }
+
+        /// <summary>Asserts the server holds the document approved, for the vendor, with two lines.</summary>
+        public static void Held(string route, int id, int vendor, string details)
+        {
+            var held = AppSession.Send(HttpMethod.Get, route + "/" + id);
+            Assert.Equal(("Approved", vendor, 2), ((string)held["Status"], (int)held["VendorId"], held[details].Count()));
+        }
+
+        /// <summary>A purchase order of the synced product entered on its page and approved from the menu; returns the order list.</summary>
         public static PurchaseOrderListViewModel PurchaseOrder(decimal quantity)
         {
             var list = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<PurchaseOrderFormView>();
             var form = (PurchaseOrderFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            AppSession.Tap(form.PurchaseOrderDetailCommand, null);
-            var line = (PurchaseOrderDetailFormViewModel)AppSession.WaitFor<PurchaseOrderDetailFormView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
-            line.SelectedProduct = line.ProductList[0];
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.PurchaseOrderDetail.Quantity = quantity;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<PurchaseOrderFormView>();
+            Books.Fill(page, "Paper Mill", "Add Product Detail", (line, amount) =>
+            {
+                AppSession.RunUntil(() => ((PurchaseOrderDetailFormViewModel)line.BindingContext).Flag == 0);
+                Books.Pick(line, "Pen");
+                Books.Type(line, "Quantity", amount);
+            }, "Attachments", quantity);
             Assert.Equal(30 * quantity, form.PurchaseOrder.NetAmount);
 
             AppSession.Menu(page, "Save And Approve");
@@ -74,19 +147,21 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             var list = (VendorListViewModel)AppSession.Open<VendorListView>("Vendors").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<VendorFormView>();
+            var form = (VendorFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SeriesList != null);
-            form.Vendor.Name = "Paper Mill";
-            AppSession.Tap(form.SaveCommand);
+            Books.Type(page, "Vendor Name", "Paper Mill");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Any(v => v.Name == "Paper Mill" && !string.IsNullOrEmpty(v.Code)));
 
-            AppSession.Tap(list.VendorTappedCommand, new ItemTappedEventArgs(list.Vendors.Single(), ItemType.Record));
-            form = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
+            Books.TapRow(list.Vendors.Single());
+            page = AppSession.WaitFor<VendorFormView>();
+            form = (VendorFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Vendor" && form.Vendor.Name == "Paper Mill");
-            form.Vendor.Name = "Paper Mill Ltd";
-            AppSession.Tap(form.SaveCommand);
+            Books.Type(page, "Vendor Name", "Paper Mill Ltd");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Count == 1 && list.Vendors[0].Name == "Paper Mill Ltd");
 
@@ -120,29 +195,22 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters();
             var list = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<PurchaseReceiptFormView>();
             var form = (PurchaseReceiptFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            // Two lines, each kept.
-            foreach (var quantity in new[] { 4m, 6m })
+            Books.Fill(page, "Paper Mill", "Add Product Detail", (line, quantity) =>
             {
-                AppSession.Tap(form.PurchaseReceiptDetailCommand, null);
-                var line = (PurchaseReceiptDetailFormViewModel)AppSession.WaitFor<PurchaseReceiptDetailFormView>().BindingContext;
-                AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
-                line.SelectedProduct = line.ProductList[0];
-                AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-                line.PurchaseReceiptDetail.Quantity = quantity;
-                AppSession.Tap(line.SaveCommand);
-                AppSession.WaitFor<PurchaseReceiptFormView>();
-            }
+                AppSession.RunUntil(() => ((PurchaseReceiptDetailFormViewModel)line.BindingContext).Flag == 0);
+                Books.Pick(line, "Pen");
+                Books.Type(line, "Quantity", quantity);
+            }, "Upload Attachment", 4, 5, 6);
+            Books.RemoveLine(page, 1);
             Assert.Equal(new[] { 4m, 6m }, form.PurchaseReceipt.PurchaseReceiptDetails.Select(d => d.Quantity.Value));
 
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<PurchaseReceiptListView>();
             AppSession.RunUntil(() => list.PurchaseReceipt.Any(r => r.Status == PurchaseReceiptStatus.Approved));
+            Books.Held("PurchaseReceipts", list.PurchaseReceipt[0].Id, form.SelectedVendor.Id, "PurchaseReceiptDetails");
         }
 
         [Fact]
@@ -150,26 +218,30 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             Books.Masters();
-            var orders = Books.PurchaseOrder(2);
-            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
-            var order = (PurchaseOrderFormViewModel)AppSession.WaitFor<PurchaseOrderFormView>().BindingContext;
-            AppSession.RunUntil(() => order.PurchaseOrder.Id > 0);
-            AppSession.Tap(order.CreatePurchaseInvoiceCommand);
+            var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             var form = (PurchaseInvoiceFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && !form.IsBusy);
+            Books.Fill(page, "Paper Mill", "Add Product Detail", (line, quantity) =>
+            {
+                AppSession.RunUntil(() => ((PurchaseInvoiceDetailFormViewModel)line.BindingContext).Flag == 0);
+                Books.Pick(line, "Pen");
+                Books.Type(line, "Quantity", quantity);
+            }, "Attachments", 2, 3);
+            var vendor = form.SelectedVendor.Id;
             AppSession.Menu(page, "Save And Close");
             AppSession.RunUntil(() => AppSession.Shown != page);
-            var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
+            list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Saved);
 
-            AppSession.Tap(list.PurchaseInvoiceTappedCommand, new ItemTappedEventArgs(list.PurchaseInvoice[0], ItemType.Record));
+            Books.TapRow(list.PurchaseInvoice[0]);
             page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             form = (PurchaseInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PurchaseInvoice?.Id > 0 && !form.IsBusy);
             AppSession.Menu(page, "Approve");
             AppSession.WaitFor<PurchaseInvoiceListView>();
-            AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && list.PurchaseInvoice[0].NetAmount == 60);
+            AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && list.PurchaseInvoice[0].NetAmount == 150);
+            Books.Held("PurchaseInvoices", list.PurchaseInvoice[0].Id, vendor, "PurchaseInvoiceDetails");
         }
 
         [Fact]
@@ -178,11 +250,11 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters();
             var orders = Books.PurchaseOrder(3);
-            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
+            Books.TapRow(orders.PurchaseOrder.Single());
             var page = AppSession.WaitFor<PurchaseOrderFormView>();
             var order = (PurchaseOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => order.PurchaseOrder.Id > 0 && !order.IsBusy);
-            AppSession.Tap(order.CreatePurchaseReceiptCommand);
+            AppSession.Menu(page, "Create Good Receiving");
             var receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
             var receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
             AppSession.RunUntil(() => receipt.PurchaseReceipt?.Id > 0 && receipt.PurchaseReceipt.PurchaseReceiptDetails?.Count == 1 && !receipt.IsBusy);
@@ -192,11 +264,11 @@ namespace LorroTix.Tests
             // The receipt's bill, priced from the order.
             var receipts = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
             AppSession.RunUntil(() => receipts.PurchaseReceipt.Count == 1 && receipts.PurchaseReceipt[0].Status == PurchaseReceiptStatus.Approved);
-            AppSession.Tap(receipts.PurchaseReceiptTappedCommand, new ItemTappedEventArgs(receipts.PurchaseReceipt[0], ItemType.Record));
+            Books.TapRow(receipts.PurchaseReceipt[0]);
             receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
             receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
             AppSession.RunUntil(() => receipt.PurchaseReceipt?.Status == PurchaseReceiptStatus.Approved && !receipt.IsBusy);
-            AppSession.Tap(receipt.CreatePurchaseInvoiceCommand);
+            AppSession.Menu(receiptPage, "Create Purchase Invoice");
             var billPage = AppSession.WaitFor<PurchaseInvoiceFormView>();
             var bill = (PurchaseInvoiceFormViewModel)billPage.BindingContext;
             AppSession.RunUntil(() => bill.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && !bill.IsBusy);
@@ -210,7 +282,7 @@ namespace LorroTix.Tests
             // The order, received, is offered and takes Completed.
             orders = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
             AppSession.RunUntil(() => orders.PurchaseOrder.Count == 1);
-            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
+            Books.TapRow(orders.PurchaseOrder.Single());
             page = AppSession.WaitFor<PurchaseOrderFormView>();
             order = (PurchaseOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => order.PurchaseOrder.Status == PurchaseOrderStatus.Received && order.ShowCompletedButton && !order.IsBusy);
@@ -225,10 +297,10 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters(creditLimit: 50);
             var orders = Books.PurchaseOrder(2);
-            AppSession.Tap(orders.PurchaseOrderTappedCommand, new ItemTappedEventArgs(orders.PurchaseOrder.Single(), ItemType.Record));
-            var order = (PurchaseOrderFormViewModel)AppSession.WaitFor<PurchaseOrderFormView>().BindingContext;
-            AppSession.RunUntil(() => order.PurchaseOrder.Id > 0);
-            AppSession.Tap(order.CreatePurchaseInvoiceCommand);
+            Books.TapRow(orders.PurchaseOrder.Single());
+            var orderPage = AppSession.WaitFor<PurchaseOrderFormView>();
+            AppSession.RunUntil(() => ((PurchaseOrderFormViewModel)orderPage.BindingContext).PurchaseOrder.Id > 0);
+            AppSession.Menu(orderPage, "Create Purchase Invoice");
             var page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             var form = (PurchaseInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PurchaseInvoice?.PurchaseInvoiceDetails?.Count == 1 && form.PurchaseInvoice.NetAmount == 60);

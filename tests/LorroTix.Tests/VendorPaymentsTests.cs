@@ -3,7 +3,6 @@ using System.Net.Http;
 using LorroTix.Helper;
 using LorroTix.ViewModels;
 using LorroTix.Views;
-using Syncfusion.ListView.XForms;
 using Xunit;
 
 namespace LorroTix.Tests
@@ -45,32 +44,27 @@ namespace LorroTix.Tests
         public void PurchaseReturnApprovedAfterTheUserAllowsNegativeStock()
         {
             Ledgers.SignIn();
-            Ledgers.Vendor("Paper Mills");
+            var vendor = Ledgers.Vendor("Paper Mills");
             AppSession.Post("Warehouses", new { Name = "Main store", IsDefault = true, IsActive = true });
             AppSession.Post("Products", new { Name = "A4 paper", Code = "A4", IsForPurchase = true, IsForSale = true, IsActive = true, TrackInventory = true, PurchasePrice = 20m, SalePrice = 30m });
             AppSession.Sync();
             var list = (PurchaseReturnListViewModel)AppSession.Open<PurchaseReturnListView>("Purchase Returns").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<PurchaseReturnFormView>();
             var form = (PurchaseReturnFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            AppSession.Tap(form.PurchaseReturnDetailCommand, null);
-            var line = (PurchaseReturnDetailFormViewModel)AppSession.WaitFor<PurchaseReturnDetailFormView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
-            line.SelectedProduct = line.ProductList[0];
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.PurchaseReturnDetail.Quantity = 3m;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<PurchaseReturnFormView>();
+            Books.Fill(page, "Paper Mills", "Add Product Detail", (line, quantity) =>
+            {
+                AppSession.RunUntil(() => ((PurchaseReturnDetailFormViewModel)line.BindingContext).Flag == 0);
+                Books.Pick(line, "A4 paper");
+                Books.Type(line, "Quantity", quantity);
+            }, "Upload Attachment", 1, 5, 2);
+            Books.RemoveLine(page, 1);
             AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
 
             // Nothing of the product is in stock: the server refuses and the app asks.
             AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupGrid);
-            Assert.Equal("0", form.OutOfStockItems.Single().Message);
+            Assert.Equal("0", form.OutOfStockItems.First().Message);
 
             var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
             popup.PopupView.Accept();
@@ -78,6 +72,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.PurchaseReturn.Count == 1);
             Assert.Equal(60m, list.PurchaseReturn[0].NetAmount);
             Assert.Equal(LorroTix.Enumerations.PurchaseReturnStatus.Approved, list.PurchaseReturn[0].Status);
+            Books.Held("PurchaseReturns", list.PurchaseReturn[0].Id, vendor, "PurchaseReturnDetails");
         }
 
         [Fact]
@@ -85,23 +80,19 @@ namespace LorroTix.Tests
         {
             Ledgers.SignIn();
             Ledgers.Account("Cash in hand", 111, 1);
-            Ledgers.Vendor("Paper Mills");
+            var vendor = Ledgers.Vendor("Paper Mills");
             AppSession.Sync();
             var list = (VendorPaymentListViewModel)AppSession.Open<VendorPaymentListView>("Pay Money").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<VendorPaymentFormView>();
             var form = (VendorPaymentFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            AppSession.Tap(form.VendorPaymentDetailCommand, null);
-            var line = (VendorPaymentDetailFormViewModel)AppSession.WaitFor<VendorPaymentDetailFormView>().BindingContext;
-            AppSession.RunUntil(() => line.PaymentModeList != null);
-            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
-            AppSession.RunUntil(() => line.SelectedAccount != null);
-            line.VendorPaymentDetail.Amount = 150m;
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<VendorPaymentFormView>();
+            Books.Fill(page, "Paper Mills", "Add Payment Detail", (line, amount) =>
+            {
+                Books.Pick(line, "Cash");
+                AppSession.RunUntil(() => ((VendorPaymentDetailFormViewModel)line.BindingContext).SelectedAccount != null);
+                Books.Type(line, "Amount", amount);
+            }, "Upload Attachment", 100, 20, 50);
+            Books.RemoveLine(page, 1);
             AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
 
             AppSession.Menu(page, "Save And Approve");
@@ -109,9 +100,10 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.VendorPayment.Count == 1);
             Assert.Equal(150m, list.VendorPayment[0].TotalAmount);
             Assert.Equal(LorroTix.Enumerations.VendorPaymentStatus.Approved, list.VendorPayment[0].Status);
+            Books.Held("VendorPayments", list.VendorPayment[0].Id, vendor, "VendorPaymentDetails");
 
             // Opened again, unlocked with Revise, dated a day earlier and revised.
-            AppSession.Tap(list.VendorPaymentTappedCommand, new ItemTappedEventArgs(list.VendorPayment[0], ItemType.Record));
+            Books.TapRow(list.VendorPayment[0]);
             page = AppSession.WaitFor<VendorPaymentFormView>();
             form = (VendorPaymentFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.VendorPayment?.Id > 0 && !form.IsBusy && page.ToolbarItems.Any(t => t.Text == "Revise"));
@@ -130,23 +122,18 @@ namespace LorroTix.Tests
         {
             Ledgers.SignIn();
             Ledgers.Account("Cash in hand", 111, 1);
-            Ledgers.Vendor("Paper Mills");
+            var vendor = Ledgers.Vendor("Paper Mills");
             AppSession.Sync();
             var list = (VendorRefundListViewModel)AppSession.Open<VendorRefundListView>("Vendor Refunds").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<VendorRefundFormView>();
             var form = (VendorRefundFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            form.SelectedVendor = form.VendorList[0];
-
-            AppSession.Tap(form.VendorRefundDetailCommand, null);
-            var line = (VendorRefundDetailFormViewModel)AppSession.WaitFor<VendorRefundDetailFormView>().BindingContext;
-            AppSession.RunUntil(() => line.PaymentModeList != null);
-            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.PaymentModeList.Single(m => m.Name == "Cash")));
-            AppSession.RunUntil(() => line.SelectedAccount != null);
-            line.VendorRefundDetail.Amount = 80m;
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<VendorRefundFormView>();
+            Books.Fill(page, "Paper Mills", "Add Refund Line", (line, amount) =>
+            {
+                Books.Pick(line, "Cash");
+                AppSession.RunUntil(() => ((VendorRefundDetailFormViewModel)line.BindingContext).SelectedAccount != null);
+                Books.Type(line, "Amount", amount);
+            }, "Upload Attachment", 50, 30);
             AppSession.RunUntil(() => form.VendorRefund.TotalAmount == 80m);
 
             AppSession.Menu(page, "Save And Approve");
@@ -154,6 +141,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.VendorRefund.Count == 1);
             Assert.Equal(80m, list.VendorRefund[0].TotalAmount);
             Assert.Equal(LorroTix.Enumerations.VendorRefundStatus.Approved, list.VendorRefund[0].Status);
+            Books.Held("VendorRefunds", list.VendorRefund[0].Id, vendor, "VendorRefundDetails");
         }
 
         [Fact]
@@ -170,7 +158,7 @@ namespace LorroTix.Tests
             AppSession.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
             Assert.Empty(list.VendorSettlement);
 
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             AppSession.WaitFor<AccessMessageView>();
         }
 
