@@ -1,18 +1,13 @@
-using LorroTix.ViewModel;
 using LorroTix.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.PopupLayout;
-using LorroTix.Utils;
 using Refit;
 using LorroTix.Views.Reports;
-using Syncfusion.DataSource.Extensions;
-using LorroTix.Views.Reports.ProfitAndLoss;
 
 namespace LorroTix.Views.Reports.CustomerLedger
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerLedgerReportFormView : ContentPage
     {
         /// <summary>
@@ -26,13 +21,6 @@ namespace LorroTix.Views.Reports.CustomerLedger
             {
                 return Color.LightGray;
             }
-        }
-
-        public CustomerLedgerReportFormView()
-        {
-            InitializeComponent();
-            // Each page gets its own view model, so filter state is not shared between pages.
-            BindingContext = new CustomerLedgerReportFormViewModel();
         }
 
         private DataTemplate FilterHeaderTemplate

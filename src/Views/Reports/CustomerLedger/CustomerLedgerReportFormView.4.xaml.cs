@@ -9,16 +9,13 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views.Reports.CustomerLedger
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerLedgerReportFormView : ContentPage
     {
-        public CustomerLedgerReportFormView()
-        {
-            InitializeComponent();
-        }
-
         private sealed partial class FilterFormTemplate
         {
+            // The page, whose resources FindResource looks in first.
+            internal ContentPage root;
+
             /// <summary>
             /// Builds the filter form in code; the returned ScrollView is what the DataTemplate
             /// inflates, so every call yields a fresh, independent control tree.
@@ -78,9 +75,8 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 branchAutoComplete.SetBinding(SfAutoComplete.SelectedIndicesProperty, new Binding("SelectedBranchIndices", BindingMode.TwoWay));
                 branchAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
                 branchAutoComplete.Watermark = "Branches";
-                // Item templates get the same root so their resource lookups resolve against the
-                // same page resources as this form.
-                branchAutoComplete.ItemTemplate = new DataTemplate(new BranchItemTemplate { root = root }.LoadDataTemplate);
+                // Items show, and are looked up by, their Name.
+                branchAutoComplete.DisplayMemberPath = "Name";
                 branchStack.Children.Add(branchAutoComplete);
 
                 var branchErrorLabel = new Label { FontSize = 12 };
@@ -112,7 +108,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 // list and typing free text each raise their own command.
                 customerAutoComplete.Behaviors.Add(CreateEventToCommand("SelectionChanged", "CustomerChangeCommand"));
                 customerAutoComplete.Behaviors.Add(CreateEventToCommand("ValueChanged", "CustomerValueCommand"));
-                customerAutoComplete.ItemTemplate = new DataTemplate(new CustomerItemTemplate { root = root }.LoadDataTemplate);
+                customerAutoComplete.DisplayMemberPath = "Name";
                 customerStack.Children.Add(customerAutoComplete);
 
                 var customerErrorLabel = new Label { FontSize = 12 };

@@ -13,6 +13,9 @@ namespace LorroTix.Views.Reports.CustomerLedger
         public CustomerLedgerReportFormView()
         {
             InitializeComponent();
+            // The filter sheet takes the header of .3 and the form of .4.
+            FullScreenDialog.PopupView.HeaderTemplate = FilterHeaderTemplate;
+            FullScreenDialog.PopupView.ContentTemplate = new DataTemplate(new FilterFormTemplate { root = this }.LoadDataTemplate);
             // AlternationCount 2 makes every second row use the alternate row style, giving the
             // striped look.
             dataGrid.AlternationCount = 2;
