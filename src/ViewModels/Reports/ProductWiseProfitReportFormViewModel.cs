@@ -144,6 +144,7 @@ namespace LorroTix.ViewModels.Reports
             set
             {
                 SetProperty(ref selectedCustomer, value);
+                ProductWiseProfitReportParams.CustomerId = null;
                 if (selectedCustomer != null)
                 {
                     ProductWiseProfitReportParams.CustomerId = selectedCustomer.Id;

@@ -75,6 +75,7 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
                     MaximumDropDownHeight = 150,
                     Style = (Style)FindResource("SfAutoCompleteStyle"),
                     Watermark = "Customer",
+                    DisplayMemberPath = "Name",
                     ItemTemplate = CreateNameItemTemplate()
                 };
                 customerAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
