@@ -23,7 +23,7 @@ namespace LorroTix.Tests
     /// company the app is signed in to, then pulled into the app's local cache by its Sync page.
     /// One customer buys 4 widgets at 150 (600), pays 250, returns 1 (150) and is refunded 50;
     /// 1 widget is delivered; an order of 2 (300); the vendor sold 10 widgets at 100 (1000);
-    /// 80 of rent is paid from cash.
+    /// 80 of rent is paid from cash. A second customer has bought nothing.
     /// </summary>
     public class ReportData
     {
@@ -41,6 +41,7 @@ namespace LorroTix.Tests
             branch = settings.BranchIdSetting;
             var category = Add("CustomerCategories", new { Name = "Retail" }, false);
             CustomerId = Add("customers", new { Name = "Alpha Traders", Code = "C-00001", CurrencyId = 1, CustomerCategoryId = category, IsActive = true });
+            Add("customers", new { Name = "Gamma Stores", Code = "C-00002", CurrencyId = 1, IsActive = true });
             VendorId = Add("vendors", new { Name = "Beta Supplies", Code = "V-00001", CurrencyId = 1, IsActive = true });
             WarehouseId = Add("warehouses", new { Name = "Main Store", IsDefault = true, IsActive = true });
             var productCategory = Add("ProductCategories", new { Name = "Gadgets" }, false);
@@ -108,13 +109,37 @@ namespace LorroTix.Tests
         }
 
         /// <summary>Taps Show Report and runs the app until the command is through (its last step clears IsBusy); returns the rows it shows.</summary>
-        static T Show<T>(ViewModelBase report, System.Windows.Input.ICommand showReport, Func<T> rows)
+        static T Show<T>(ViewModelBase report, System.Windows.Input.ICommand showReport, Func<T> rows) => Show(report, () => AppSession.Tap(showReport), rows);
+
+        static T Show<T>(ViewModelBase report, Action tap, Func<T> rows)
         {
             var done = false;
             report.PropertyChanged += (s, e) => done |= e.PropertyName == nameof(ViewModelBase.IsBusy) && !report.IsBusy;
-            AppSession.Tap(showReport);
+            tap();
             AppSession.RunUntil(() => done, 10);
             return rows();
+        }
+
+        /// <summary>Opens the report's filter sheet, picks these entries, sets its From and To pickers (when a day is given) and taps Apply Filter; returns the rows shown.</summary>
+        static T Filter<T>(ViewModelBase report, Func<T> rows, DateTime? day, params string[] entries)
+        {
+            var sheet = Sheet();
+            foreach (var entry in entries)
+            {
+                AppSession.Choose(sheet, entry);
+            }
+            foreach (var picker in sheet.Descendants().OfType<DatePicker>())
+            {
+                picker.Date = day ?? picker.Date;
+            }
+            return Show(report, () => AppSession.Press(sheet, "Apply Filter"), rows);
+        }
+
+        /// <summary>Taps the shown report's Show Filter and returns the sheet it opens.</summary>
+        static Syncfusion.XForms.PopupLayout.PopupView Sheet()
+        {
+            AppSession.Press(AppSession.Shown, "Show Filter");
+            return AppSession.Shown.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single(p => p.IsOpen).PopupView;
         }
 
         [Fact]
@@ -131,8 +156,7 @@ namespace LorroTix.Tests
         public void CustomerLedgerShowsTheCustomersDocumentsWithARunningBalance()
         {
             var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var rows = Show(report, report.ShowReportCommand, () => report.CustomerLedgerReportItems);
+            var rows = Filter(report, () => report.CustomerLedgerReportItems, null, "Alpha Traders");
             Assert.Equal(new decimal[] { 600, 0, 0, 50 }, rows.Select(r => r.Debit));
             Assert.Equal(new decimal[] { 0, 250, 150, 0 }, rows.Select(r => r.Credit));
             Assert.Equal(250, rows.Last().Balance);
@@ -165,9 +189,7 @@ namespace LorroTix.Tests
         public void CustomerLedgerAfterTheDocumentsOpensWithTheirBalance()
         {
             var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            report.CustomerLedgerParams.From = report.CustomerLedgerParams.To = DateTime.Today.AddDays(1);
-            var row = Show(report, report.ShowReportCommand, () => report.CustomerLedgerReportItems).Single();
+            var row = Filter(report, () => report.CustomerLedgerReportItems, DateTime.Today.AddDays(1), "Alpha Traders").Single();
             Assert.Equal(("Opening Balance", 250m, 250m), (row.Narration, row.Debit, row.Balance));
         }
 
@@ -207,9 +229,9 @@ namespace LorroTix.Tests
         public void SaleDeliveryReportListsTheDeliveredLines()
         {
             var report = Report<CustomerDeliveryReportFormViewModel>("Sale Delivery Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report, report.ShowReportCommand, () => report.CustomerDeliveriesReportItems).Single();
+            var row = Filter(report, () => report.CustomerDeliveriesReportItems, DateTime.Today, "Alpha Traders", "Main Store", "Approved").Single();
             Assert.Equal(("Widget", 1m, "Main Store"), (row.ProductName, row.Quantity, row.WarehouseName));
+            Assert.Empty(Filter(report, () => report.CustomerDeliveriesReportItems, DateTime.Today.AddDays(1)));
         }
 
         [Fact]
@@ -307,7 +329,11 @@ namespace LorroTix.Tests
             var report = Report<ProductWiseProfitReportFormViewModel>("Product Wise Profit Report");
             report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
             report.SelectedBrand = Pick(() => report.BrandList, b => b.Name == "Acme");
-            var row = Show(report, report.ShowReportCommand, () => report.ProductWiseProfitReportItems).Single();
+            Assert.Empty(Filter(report, () => report.ProductWiseProfitReportItems, null, "Gamma Stores"));
+            // The customer box cleared, the figures are all customers' again.
+            var sheet = Sheet();
+            sheet.Descendants().OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Single(b => b.SelectedItem != null).SelectedItem = null;
+            var row = Show(report, () => AppSession.Press(sheet, "Apply Filter"), () => report.ProductWiseProfitReportItems).Single();
             // Sold 4 less 1 returned at 150, bought at 100: the view model shows the margin on cost.
             Assert.Equal((450m, 300m, 50m), (row.Revenue, row.Cost, row.Percentage));
         }
