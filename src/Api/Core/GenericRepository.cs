@@ -13,7 +13,7 @@ namespace LorroTix.Api.Core
     /// <summary>
     /// Every answer sets StatusCode and ReasonPhrase. A 2xx body fills Model, ModelList,
     /// RecordCount or JsonResult as the method says; any other status leaves the raw body in
-    /// ResponseError (null when empty) and the reason phrase in Errors. A request that fails
+    /// ResponseError (null when empty) and the messages it holds in Errors. A request that fails
     /// before an answer (no server, refused, timed out) or a body that can't be read lands in
     /// Errors with StatusCode 0; nothing is thrown.
     /// A paginated answer is {"ModelList": [...], "RecordCount": total}; a plain array is taken as
@@ -89,6 +89,23 @@ namespace LorroTix.Api.Core
             model.ModelList = JsonConvert.DeserializeObject<List<T>>(body);
         }
 
+        /// <summary>
+        /// The messages an error body holds: a plain-text body is one, a JSON object holds its
+        /// "message"; null when it holds none.
+        /// </summary>
+        static List<string> Messages(string body)
+        {
+            try
+            {
+                var message = body == null ? null : (JToken.Parse(body) as JObject)?.GetValue("message", StringComparison.OrdinalIgnoreCase);
+                return message?.Type == JTokenType.String ? new List<string> { (string)message } : null;
+            }
+            catch (JsonReaderException)
+            {
+                return new List<string> { body };
+            }
+        }
+
         static async Task<ResponseModel<T>> ReadAsync<T>(Task<HttpResponseMessage> request, Action<ResponseModel<T>, string> read)
         {
             var model = new ResponseModel<T>();
@@ -109,7 +126,7 @@ namespace LorroTix.Api.Core
                     else
                     {
                         model.ResponseError = string.IsNullOrWhiteSpace(body) ? null : body;
-                        model.Errors = new List<string> { response.ReasonPhrase };
+                        model.Errors = Messages(model.ResponseError);
                     }
                 }
             }
