@@ -124,13 +124,20 @@ namespace LorroTix.Tests
         {
             var login = AccessSteps.Login();
             AppSession.Tap(login.NavigateToSignupCommand);
-            var signup = (SignupViewModel)AppSession.WaitFor<SignupView>().BindingContext;
+            var page = AppSession.WaitFor<SignupView>();
+            void Type(string hint, string text) =>
+                ((Entry)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == hint).InputView).Text = text;
+            Type("Full Name", "New User");
+            Type("Phone", "0300 1234567");
+            Type("Password", "Secret#1");
+            // An e-mail already registered: the page stays, showing the server's reason.
+            var taken = AppSession.Account().Email;
+            Type("Email", taken);
+            AccessSteps.Toasted("E-mail " + taken + " is already registered", () => AppSession.Press(page, "Sign Up"));
+            Assert.IsType<SignupView>(AppSession.Shown);
             var email = "new" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.example";
-            signup.User.Email = email;
-            signup.User.FullName = "New User";
-            signup.User.Password = "Secret#1";
-            signup.User.PhoneNumber = "0300 1234567";
-            AppSession.Tap(signup.SignUpCommand);
+            Type("Email", email);
+            AppSession.Press(page, "Sign Up");
             AppSession.WaitFor<CompanyFormView>();
             Assert.Equal(email, AccessSteps.Settings.UserEmailSetting);
             Assert.NotEmpty(AppSession.Token((email, "Secret#1")));
