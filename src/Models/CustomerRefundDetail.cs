@@ -1,5 +1,6 @@
 using System;
 using LorroTix.Enumerations;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -15,6 +16,7 @@ namespace LorroTix.Models
 
         private int accountId;
 
+        [Range((int)1, int.MaxValue, ErrorMessage = "Account is required.")]
         public int AccountId
         {
             get { return accountId; }

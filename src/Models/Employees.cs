@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -118,6 +119,7 @@ namespace LorroTix.Models
 
         private string name;
 
+        [Required(ErrorMessage = "Name is required.")]
         public string Name
         {
             get { return name; }

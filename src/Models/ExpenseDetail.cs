@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -15,6 +16,7 @@ namespace LorroTix.Models
 
         private int accountId;
 
+        [Range((int)1, int.MaxValue, ErrorMessage = "Account is required.")]
         public int AccountId
         {
             get { return accountId; }
@@ -87,6 +89,7 @@ namespace LorroTix.Models
 
         private decimal? grossAmount;
 
+        [Required(ErrorMessage = "Gross amount is required.")]
         public decimal? GrossAmount
         {
             get { return grossAmount; }

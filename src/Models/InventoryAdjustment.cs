@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using LorroTix.Enumerations;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -16,6 +17,7 @@ namespace LorroTix.Models
 
         private int adjustmentTypeId;
 
+        [Range((int)1, int.MaxValue, ErrorMessage = "Adjustment type is required.")]
         public int AdjustmentTypeId
         {
             get { return adjustmentTypeId; }

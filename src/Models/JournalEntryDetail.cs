@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -14,6 +15,7 @@ namespace LorroTix.Models
 
         private int accountId;
 
+        [Range((int)1, int.MaxValue, ErrorMessage = "Account is required.")]
         public int AccountId
         {
             get { return accountId; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -7,6 +8,7 @@ namespace LorroTix.Models
     {
         private Discount discount;
 
+        [Required(ErrorMessage = "Discount is required.")]
         public Discount Discount
         {
             get { return discount; }

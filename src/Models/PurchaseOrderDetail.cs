@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -167,6 +168,7 @@ namespace LorroTix.Models
 
         private decimal? price;
 
+        [Required(ErrorMessage = "Price is required.")]
         public decimal? Price
         {
             get { return price; }
@@ -175,6 +177,7 @@ namespace LorroTix.Models
 
         private Product product;
 
+        [Required(ErrorMessage = "Product is required.")]
         public Product Product
         {
             get { return product; }
@@ -207,6 +210,7 @@ namespace LorroTix.Models
 
         private decimal? quantity;
 
+        [Required(ErrorMessage = "Quantity is required.")]
         public decimal? Quantity
         {
             get { return quantity; }

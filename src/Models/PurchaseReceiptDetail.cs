@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -94,6 +95,7 @@ namespace LorroTix.Models
 
         private Product product;
 
+        [Required(ErrorMessage = "Product is required.")]
         public Product Product
         {
             get { return product; }
@@ -126,6 +128,7 @@ namespace LorroTix.Models
 
         private decimal? quantity;
 
+        [Required(ErrorMessage = "Quantity is required.")]
         public decimal? Quantity
         {
             get { return quantity; }

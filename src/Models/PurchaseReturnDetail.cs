@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -183,6 +184,7 @@ namespace LorroTix.Models
 
         private decimal? price;
 
+        [Required(ErrorMessage = "Price is required.")]
         public decimal? Price
         {
             get { return price; }
@@ -191,6 +193,7 @@ namespace LorroTix.Models
 
         private Product product;
 
+        [Required(ErrorMessage = "Product is required.")]
         public Product Product
         {
             get { return product; }
@@ -215,6 +218,7 @@ namespace LorroTix.Models
 
         private decimal? quantity;
 
+        [Required(ErrorMessage = "Quantity is required.")]
         public decimal? Quantity
         {
             get { return quantity; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -31,6 +32,7 @@ namespace LorroTix.Models
 
         private int? fromId;
 
+        [Required(ErrorMessage = "From warehouse is required.")]
         public int? FromId
         {
             get { return fromId; }
@@ -79,6 +81,7 @@ namespace LorroTix.Models
 
         private int? toId;
 
+        [Required(ErrorMessage = "To warehouse is required.")]
         public int? ToId
         {
             get { return toId; }

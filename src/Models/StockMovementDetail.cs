@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -30,6 +31,7 @@ namespace LorroTix.Models
 
         private int productId;
 
+        [Range((int)1, int.MaxValue, ErrorMessage = "Product is required.")]
         public int ProductId
         {
             get { return productId; }

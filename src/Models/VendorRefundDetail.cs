@@ -1,5 +1,6 @@
 using System;
 using LorroTix.Enumerations;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -15,6 +16,7 @@ namespace LorroTix.Models
 
         private int? accountId;
 
+        [Required(ErrorMessage = "Account is required.")]
         public int? AccountId
         {
             get { return accountId; }
@@ -95,6 +97,7 @@ namespace LorroTix.Models
 
         private DateTime? instrumentDate;
 
+        [Required(ErrorMessage = "Instrument date is required.")]
         public DateTime? InstrumentDate
         {
             get { return instrumentDate; }
@@ -103,6 +106,7 @@ namespace LorroTix.Models
 
         private string instrumentNumber;
 
+        [Required(ErrorMessage = "Instrument number is required.")]
         public string InstrumentNumber
         {
             get { return instrumentNumber; }

@@ -1,5 +1,6 @@
 using System;
 using LorroTix.Enumerations;
+using LorroTix.Validations;
 
 namespace LorroTix.Models.Reports.Parameters
 {
@@ -90,6 +91,7 @@ namespace LorroTix.Models.Reports.Parameters
 
         private DateTime to;
 
+        [DateEqualGreaterThan("From")]
         public DateTime To
         {
             get { return to; }

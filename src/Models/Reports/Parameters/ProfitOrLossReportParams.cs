@@ -1,4 +1,5 @@
 using System;
+using LorroTix.Validations;
 
 namespace LorroTix.Models.Reports.Parameters
 {
@@ -41,6 +42,7 @@ namespace LorroTix.Models.Reports.Parameters
 
         private DateTime to;
 
+        [DateEqualGreaterThan("From")]
         public DateTime To
         {
             get { return to; }
