@@ -50,7 +50,7 @@ namespace LorroTix.Tests
         }
 
         [Fact]
-        public void SaleReturnWithoutLinesIsNotSaved()
+        public void SaleReturnWithoutCustomerOrLinesIsNotSaved()
         {
             AppSession.SignIn();
             Books.Masters();
@@ -59,6 +59,10 @@ namespace LorroTix.Tests
             var page = AppSession.WaitFor<SaleReturnFormView>();
             var form = (SaleReturnFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count == 1);
+            // No customer: the form stays, its customer box showing why.
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.IsVisible && l.Text == "Customer is required."));
+            Assert.Same(page, AppSession.Shown);
             form.SelectedCustomer = form.CustomerList[0];
             AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.SaleReturnDetailButtonBorderColor == "Red");
