@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using LorroTix.Enumerations;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -232,6 +233,7 @@ namespace LorroTix.Models
 
         private int vendorId;
 
+        [Range((int)1, int.MaxValue, ErrorMessage = "Vendor is required.")]
         public int VendorId
         {
             get { return vendorId; }
