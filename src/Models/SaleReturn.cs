@@ -90,6 +90,7 @@ namespace LorroTix.Models
 
         private decimal exchangeRate;
 
+        [Range(0.0001, double.MaxValue, ErrorMessage = "Exchange rate is required.")]
         public decimal ExchangeRate
         {
             get { return exchangeRate; }
