@@ -282,7 +282,7 @@ namespace LorroTix.Tests
             AppSession.Tap(picker.CountryChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(picker.SelectedCountry));
             AppSession.RunUntil(() => company.Timezone?.CountryId == company.CountryId);
             // The server refuses a company without a name; the form shows its reason and stays.
-            AccessSteps.Toasted("Bad Request", () => AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand")));
+            AccessSteps.Toasted("Company name is required", () => AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand")));
             Assert.IsType<CompanyFormView>(AppSession.Shown);
             company.Name = "Fresh Foods";
             AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand"));
