@@ -82,8 +82,8 @@ namespace LorroTix.Tests
 
     /// <summary>
     /// Jobs H (59-78): the report catalogue and each report, opened as the user opens it, its
-    /// filters set in its view model, ShowReportCommand tapped, and the rows it shows checked
-    /// against the documents of ReportData.
+    /// filters set in its view model and ShowReportCommand tapped, or picked on its filter sheet and
+    /// Apply Filter tapped, and the rows it shows checked against the documents of ReportData.
     /// </summary>
     public class ReportsTests : IClassFixture<ReportData>
     {
