@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using LorroTix.Enumerations;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -72,6 +73,7 @@ namespace LorroTix.Models
 
         private decimal exchangeRate;
 
+        [Range(0.0001, double.MaxValue, ErrorMessage = "Exchange rate is required.")]
         public decimal ExchangeRate
         {
             get { return exchangeRate; }
@@ -232,6 +234,7 @@ namespace LorroTix.Models
 
         private int vendorId;
 
+        [Range((int)1, int.MaxValue, ErrorMessage = "Vendor is required.")]
         public int VendorId
         {
             get { return vendorId; }

@@ -124,13 +124,20 @@ namespace LorroTix.Tests
         {
             var login = AccessSteps.Login();
             AppSession.Tap(login.NavigateToSignupCommand);
-            var signup = (SignupViewModel)AppSession.WaitFor<SignupView>().BindingContext;
+            var page = AppSession.WaitFor<SignupView>();
+            void Type(string hint, string text) =>
+                ((Entry)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == hint).InputView).Text = text;
+            Type("Full Name", "New User");
+            Type("Phone", "0300 1234567");
+            Type("Password", "Secret#1");
+            // An e-mail already registered: the page stays, showing the server's reason.
+            var taken = AppSession.Account().Email;
+            Type("Email", taken);
+            AccessSteps.Toasted("E-mail " + taken + " is already registered", () => AppSession.Press(page, "Sign Up"));
+            Assert.IsType<SignupView>(AppSession.Shown);
             var email = "new" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.example";
-            signup.User.Email = email;
-            signup.User.FullName = "New User";
-            signup.User.Password = "Secret#1";
-            signup.User.PhoneNumber = "0300 1234567";
-            AppSession.Tap(signup.SignUpCommand);
+            Type("Email", email);
+            AppSession.Press(page, "Sign Up");
             AppSession.WaitFor<CompanyFormView>();
             Assert.Equal(email, AccessSteps.Settings.UserEmailSetting);
             Assert.NotEmpty(AppSession.Token((email, "Secret#1")));
@@ -275,7 +282,7 @@ namespace LorroTix.Tests
             AppSession.Tap(picker.CountryChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(picker.SelectedCountry));
             AppSession.RunUntil(() => company.Timezone?.CountryId == company.CountryId);
             // The server refuses a company without a name; the form shows its reason and stays.
-            AccessSteps.Toasted("Bad Request", () => AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand")));
+            AccessSteps.Toasted("Company name is required", () => AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand")));
             Assert.IsType<CompanyFormView>(AppSession.Shown);
             company.Name = "Fresh Foods";
             AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand"));
