@@ -248,6 +248,11 @@ namespace LorroTix.Views
                     voidMenuItem.Text = "Void";
                     ToolbarItems.Add(voidMenuItem);
 
+                    var sentMenuItem = new BindableToolbarItem { Order = ToolbarItemOrder.Secondary, Text = "Mark As Sent" };
+                    sentMenuItem.SetBinding(MenuItem.CommandProperty, new Binding("MarkAsSentCommand", source: NameEntry));
+                    sentMenuItem.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding("ShowAfterApprovedButton", source: NameEntry));
+                    ToolbarItems.Add(sentMenuItem);
+
                     createPurchaseReturnMenuItem.SetBinding(MenuItem.CommandProperty, new Binding()
                     {
                         Source = NameEntry,

@@ -9,7 +9,8 @@ public static partial class Crud
 {
     // A document row as answered: a copy with its Customer or Vendor (from CustomerId / VendorId, as the app's
     // Contact model reads it; a credit or debit note's as Contact, and every member the app's Customer and Vendor
-    // hold as non-nullable with a value), a transfer in its warehouses' names and, an invoice, its BalanceAmount.
+    // hold as non-nullable with a value), a transfer in its warehouses' names and, an invoice, its BalanceAmount
+    // (and, marked sent, the status its enum reads).
     // Other rows are answered as stored.
     static JsonObject Answered(Ctx c, string res, JsonObject row)
     {
@@ -32,6 +33,8 @@ public static partial class Crud
         var side = f.Name == "SaleInvoices" ? "CustomerId" : f.Name == "PurchaseInvoices" ? "VendorId" : null;
         if (side != null)
         {
+            // The app's invoice statuses have no Sent: an invoice marked sent is answered as its status reads it.
+            if (Json.Str(r, "Status") == "Sent") Json.Set(r, "Status", OutStatus(f.Name, r));
             var open = Settle(c, Json.Int(r, side) ?? 0, null, field: side).All.FirstOrDefault(o => o.Res == f.Name && Json.Int(o.Doc, "Id") == Json.Int(r, "Id"));
             Json.Set(r, "BalanceAmount", open?.Left ?? Amount(r));
         }

@@ -315,6 +315,14 @@ namespace LorroTix.Tests
             var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => list.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 60));
 
+            // Over its vendor's limit, the bill is marked sent from its page.
+            Books.TapRow(list.PurchaseInvoice[0]);
+            page = AppSession.WaitFor<PurchaseInvoiceFormView>();
+            form = (PurchaseInvoiceFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.PurchaseInvoice?.Id > 0 && !form.IsBusy);
+            AppSession.Menu(page, "Mark As Sent");
+            AppSession.WaitFor<PurchaseInvoiceListView>();
+
             // 20 of it paid on the web: the list's payment reminder names the 40 still owed.
             AppSession.Post("VendorPayments/SaveAndApprove", new { list.PurchaseInvoice[0].VendorId, Date = DateTime.Today, TotalAmount = 20m });
             list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
