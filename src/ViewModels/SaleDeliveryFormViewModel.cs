@@ -684,6 +684,19 @@ namespace LorroTix.ViewModels
 
         public ICommand DeleteCommand => new Command<object>(OnDeleteSaleDeliveryDetail);
 
+        public ICommand SwipeCommand => new Command<Syncfusion.ListView.XForms.SwipingEventArgs>(OnSwipe);
+        private void OnSwipe(Syncfusion.ListView.XForms.SwipingEventArgs e)
+        {
+            if (e != null)
+            {
+                ItemIndex = e.ItemIndex;
+            }
+            else
+            {
+                ItemIndex = -1;
+            }
+        }
+
         public ICommand TakeAttachment => new Command(OnTakeAttachment);
 
         private async void OnDeleteSaleDeliveryDetail(object obj)
