@@ -1,9 +1,13 @@
 using System;
+using LorroTix.Behaviors;
 using LorroTix.Controls;
 using LorroTix.ViewModels;
 using Syncfusion.ListView.XForms;
+using Syncfusion.SfAutoComplete.XForms;
+using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
@@ -23,6 +27,7 @@ namespace LorroTix.Views
             // Must run before the switch. The bindings and tuples below read Confirmation when
             // they are created, not when they are tapped, so it has to exist by then.
             InitializeComponent();
+            listView.HeaderTemplate = new DataTemplate(CreateHeaderView);
 
             // Only iOS and Android get toolbar items. On any other platform the page has no
             // toolbar actions at all.
@@ -414,6 +419,47 @@ namespace LorroTix.Views
 
                     break;
             }
+        }
+
+        // The invoice's customer, its attachments (their button and list) and the button that
+        // adds a line, above the lines' caption.
+        private View CreateHeaderView()
+        {
+            EventToCommandBehavior Command(string commandPath, string eventName)
+            {
+                var behavior = new EventToCommandBehavior { EventName = eventName };
+                behavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding(commandPath));
+                return behavior;
+            }
+
+            var customer = new SfAutoComplete { DisplayMemberPath = "Name", DropDownItemHeight = 40, MaximumDropDownHeight = 150, Watermark = "Customer", Style = (Style)GetItemTemplateResource("SfAutoCompleteStyle") };
+            customer.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
+            customer.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
+            customer.SetBinding(IsEnabledProperty, new Binding("IsCustomerEnabled"));
+            customer.Behaviors.Add(Command("CustomerChangeCommand", "SelectionChanged"));
+            customer.Behaviors.Add(Command("CustomerValueCommand", "ValueChanged"));
+            var customerError = new Label { FontSize = 12, TextColor = Color.Red, Style = (Style)GetItemTemplateResource("AutoCompleteValidationStyle") };
+            customerError.SetBinding(Label.TextProperty, new Binding("SaleInvoice.ValidationErrors[CustomerId]", converter: (IValueConverter)GetItemTemplateResource("FirstValidationErrorConverter")));
+            customerError.SetBinding(IsVisibleProperty, new Binding("SaleInvoice.ValidationErrors[CustomerId]", converter: (IValueConverter)GetItemTemplateResource("ValidPropertyConverter")));
+
+            var attachments = AttachmentSection.Create("SaleInvoice.Attachments", new DataTemplate(new ItemTemplates.AttachmentItemTemplate { root = this }.LoadDataTemplate), out var attachmentListView);
+            // The attachment rows find the list by its name in the page's scope.
+            NameScope.GetNameScope(this).RegisterName("attachmentListView", attachmentListView);
+
+            var addDetail = new SfButton { Text = "Add Product Detail", Style = (Style)GetItemTemplateResource("SfDetailButton") };
+            addDetail.SetBinding(SfButton.CommandProperty, new Binding("SaleInvoiceDetailCommand"));
+            addDetail.SetBinding(SfButton.BorderColorProperty, new Binding("SaleInvoiceDetailButtonBorderColor"));
+            addDetail.SetBinding(IsEnabledProperty, new Binding("IsDetailEnabled"));
+
+            return new StackLayout
+            {
+                BackgroundColor = Color.White,
+                Children =
+                {
+                    customer, customerError, attachments, addDetail,
+                    new Label { TextColor = Color.Black, Text = "Đơn hàng chi tiết", Margin = new Thickness(5, 10, 5, 10), FontAttributes = FontAttributes.Bold, FontSize = 18 }
+                }
+            };
         }
     }
 }
