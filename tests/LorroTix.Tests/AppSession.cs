@@ -160,9 +160,12 @@ namespace LorroTix.Tests
             entry.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(entry);
         }
 
-        static System.Collections.Generic.IEnumerable<Label> Entries(Element page, string text) =>
-            page.Descendants().OfType<Label>().Where(l => l.Text == text && l.GestureRecognizers.OfType<TapGestureRecognizer>().Any()
-                && InDropDown(l));
+        static System.Collections.Generic.IEnumerable<View> Entries(Element page, string text) =>
+            page.Descendants().OfType<Label>().Where(l => l.Text == text && InDropDown(l)).Select(Tappable).Where(v => v != null);
+
+        /// <summary>The drop-down's label itself, or the row of the box's item template that holds it, whichever takes the tap.</summary>
+        static View Tappable(Element e) =>
+            e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? v : e.Parent is View row && !(row is Syncfusion.XForms.ComboBox.SfComboBox || row is Syncfusion.SfAutoComplete.XForms.SfAutoComplete) ? Tappable(row) : null;
 
         static System.Collections.Generic.IEnumerable<Syncfusion.SfAutoComplete.XForms.SfAutoComplete> Boxes(Element page, string text) =>
             page.Descendants().OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Where(b => b.IsEnabled

@@ -19,9 +19,18 @@ namespace LorroTix.Tests
             var page = AppSession.WaitFor<SaleDeliveryFormView>();
             var form = (SaleDeliveryFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
-            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
-            Sales.AddPens<SaleDeliveryDetailFormView>(form, form.SaleDeliveryDetailCommand, 5);
-            AppSession.RunUntil(() => form.SaleDelivery.SaleDeliveryDetails?.Count == 1);
+            AppSession.Choose(page, "Acme Traders");
+            Sales.AddPens<SaleDeliveryDetailFormView>(form, 5);
+            Sales.AddPens<SaleDeliveryDetailFormView>(form, 2);
+            AppSession.RunUntil(() => form.SaleDelivery.SaleDeliveryDetails?.Count == 2);
+
+            // The second line, swiped open on the page, is deleted with its delete button.
+            var lines = page.FindByName<Syncfusion.ListView.XForms.SfListView>("listView");
+            lines.SwipeItem(form.SaleDelivery.SaleDeliveryDetails[1], -200);
+            var delete = lines.SwipeView.Descendants().OfType<View>().First(v => v.GestureRecognizers.Any());
+            ((TapGestureRecognizer)delete.GestureRecognizers.Single()).SendTapped(delete);
+            AppSession.RunUntil(() => form.SaleDelivery.SaleDeliveryDetails.Count == 1);
+            Assert.Equal(5m, form.SaleDelivery.SaleDeliveryDetails[0].Quantity);
 
             // No pen in stock: the user allows it when the server refuses.
             AppSession.Menu(page, "Save And Approve");

@@ -50,27 +50,48 @@ namespace LorroTix.Tests
         }
 
         /// <summary>
-        /// Taps the form's add-line button, picks the pen in the line form, enters the quantity and
-        /// saves the line back to the form.
+        /// Presses the form's "Add Product Detail"; where the line form has the product box and the
+        /// quantity, picks the pen there, types the quantity and taps Save (else sets them on the line
+        /// form's view model), back to the form.
         /// </summary>
-        public static void AddPens<TLinePage>(ViewModelBase form, ICommand addLine, decimal quantity) where TLinePage : Page
+        public static void AddPens<TLinePage>(ViewModelBase form, decimal quantity) where TLinePage : Page
         {
             var formPage = AppSession.Shown;
-            AppSession.Tap(addLine, null);
-            dynamic line = AppSession.WaitFor<TLinePage>().BindingContext;
+            AppSession.Press(formPage, "Add Product Detail");
+            var linePage = AppSession.WaitFor<TLinePage>();
+            dynamic line = linePage.BindingContext;
             // The form listens for the line once the line form has loaded.
             AppSession.RunUntil(() => !form.IsBusy && line.ProductList?.Count > 0);
-            line.SelectedProduct = Enumerable.Single<Product>(line.ProductList, (Func<Product, bool>)(p => p.Name == "Pen"));
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            var typed = linePage.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().SingleOrDefault(l => l.Hint == "Quantity")?.InputView as Entry;
+            if (typed != null)
+            {
+                AppSession.Choose(linePage, "Pen");
+            }
+            else
+            {
+                line.SelectedProduct = Enumerable.Single<Product>(line.ProductList, (Func<Product, bool>)(p => p.Name == "Pen"));
+                AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            }
             var detail = ((object)line).GetType().GetProperty(typeof(TLinePage).Name.Replace("FormView", ""));
             var priced = detail.PropertyType.GetProperty("Price") != null;
             AppSession.RunUntil(() => ((dynamic)detail.GetValue(line)).Quantity == 1m && (!priced || ((dynamic)detail.GetValue(line)).Price == 40m));
-            ((dynamic)detail.GetValue(line)).Quantity = quantity;
-            if (((object)line).GetType().GetProperty("EntryChangeCommand") != null)
+            if (typed != null)
             {
-                AppSession.Tap(line.EntryChangeCommand);
+                typed.Text = quantity.ToString();
+                // The user leaves the field.
+                typed.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                typed.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                AppSession.Menu(linePage, "Save");
             }
-            AppSession.Tap(line.SaveCommand);
+            else
+            {
+                ((dynamic)detail.GetValue(line)).Quantity = quantity;
+                if (((object)line).GetType().GetProperty("EntryChangeCommand") != null)
+                {
+                    AppSession.Tap(line.EntryChangeCommand);
+                }
+                AppSession.Tap(line.SaveCommand);
+            }
             AppSession.RunUntil(() => AppSession.Shown == formPage);
         }
 
@@ -84,7 +105,7 @@ namespace LorroTix.Tests
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
             AppSession.Choose(page, "Acme Traders");
-            AddPens<SaleOrderDetailFormView>(form, form.SaleOrderDetailCommand, 2);
+            AddPens<SaleOrderDetailFormView>(form, 2);
             AppSession.RunUntil(() => form.SaleOrder.NetAmount == 80m);
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleOrderListView>();
@@ -185,11 +206,11 @@ namespace LorroTix.Tests
             var page = AppSession.WaitFor<SaleInvoiceFormView>();
             var form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
-            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
+            AppSession.Choose(page, "Acme Traders");
 
-            Sales.AddPens<SaleInvoiceDetailFormView>(form, form.SaleInvoiceDetailCommand, 3);
+            Sales.AddPens<SaleInvoiceDetailFormView>(form, 3);
             // A second line is kept beside the first.
-            Sales.AddPens<SaleInvoiceDetailFormView>(form, form.SaleInvoiceDetailCommand, 2);
+            Sales.AddPens<SaleInvoiceDetailFormView>(form, 2);
             AppSession.RunUntil(() => form.SaleInvoice.NetAmount == 200m);
             Assert.Equal(2, form.SaleInvoice.SaleInvoiceDetails.Count);
 
@@ -229,7 +250,7 @@ namespace LorroTix.Tests
         [Fact]
         public void SaleInvoiceWithAnUploadedPhotoIsApprovedAgainstStockReceivedInAWarehouse()
         {
-            var (_, pen) = Sales.SignInWithCustomerAndProduct();
+            var (customer, pen) = Sales.SignInWithCustomerAndProduct();
             var warehouse = (int)AppSession.Post("warehouses", new { Name = "Main store", IsActive = true })["Id"];
             AppSession.Post("PurchaseReceipts/SaveAndApprove", new { Date = DateTime.Today, WarehouseId = warehouse, PurchaseReceiptDetails = new[] { new { ProductId = pen, Quantity = 5, WarehouseId = warehouse } } });
             var list = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
@@ -237,20 +258,24 @@ namespace LorroTix.Tests
             var page = AppSession.WaitFor<SaleInvoiceFormView>();
             var form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
-            form.SelectedCustomer = form.CustomerList.Single();
+            AppSession.Choose(page, "Acme Traders");
+            Sales.AddPens<SaleInvoiceDetailFormView>(form, 3);
+            Sales.AddPens<SaleInvoiceDetailFormView>(form, 2);
+            AppSession.Menu(page, "Save And Continue Edit");
+            AppSession.RunUntil(() => form.SaleInvoice.Id > 0 && !form.IsBusy);
 
-            // The attachment button: the user picks Upload Photo, then a photo on the phone.
+            // The attachment button of the saved invoice: the user picks Upload Photo, then a photo on the phone.
             var photo = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
             ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
             LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
-            AppSession.Tap(form.TakeAttachment);
+            AppSession.Press(page, "Upload Attachment");
             AppSession.RunUntil(() => form.SaleInvoice.Attachments?.Count == 1);
-
-            Sales.AddPens<SaleInvoiceDetailFormView>(form, form.SaleInvoiceDetailCommand, 3);
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleInvoiceListView>();
-            AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 120m));
+            AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 200m));
+            var held = AppSession.Send(System.Net.Http.HttpMethod.Get, "SaleInvoices/" + list.SaleInvoice.Single().Id);
+            Assert.Equal((customer, "Approved", 2, 1), ((int)held["CustomerId"], (string)held["Status"], held["SaleInvoiceDetails"].Count(), held["Attachments"].Count()));
         }
 
         [Fact]
@@ -262,8 +287,8 @@ namespace LorroTix.Tests
             var page = AppSession.WaitFor<SaleQuotationFormView>();
             var form = (SaleQuotationFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
-            form.SelectedCustomer = form.CustomerList.Single(c => c.Name == "Acme Traders");
-            Sales.AddPens<SaleQuotationDetailFormView>(form, form.SaleQuotationDetailCommand, 4);
+            AppSession.Choose(page, "Acme Traders");
+            Sales.AddPens<SaleQuotationDetailFormView>(form, 4);
             AppSession.RunUntil(() => form.SaleQuotation.NetAmount == 160m);
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleQuotationListView>();
