@@ -28,6 +28,7 @@ namespace LorroTix.Views
             // they are created, not when they are tapped, so it has to exist by then.
             InitializeComponent();
             listView.HeaderTemplate = new DataTemplate(CreateHeaderView);
+            listView.RightSwipeTemplate = new DataTemplate(LoadDeleteItemTemplate);
 
             // Only iOS and Android get toolbar items. On any other platform the page has no
             // toolbar actions at all.
