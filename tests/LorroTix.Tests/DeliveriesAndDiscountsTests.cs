@@ -24,11 +24,8 @@ namespace LorroTix.Tests
             Sales.AddPens<SaleDeliveryDetailFormView>(form, 2);
             AppSession.RunUntil(() => form.SaleDelivery.SaleDeliveryDetails?.Count == 2);
 
-            // The second line, swiped open on the page, is deleted with its delete button.
-            var lines = page.FindByName<Syncfusion.ListView.XForms.SfListView>("listView");
-            lines.SwipeItem(form.SaleDelivery.SaleDeliveryDetails[1], -200);
-            var delete = lines.SwipeView.Descendants().OfType<View>().First(v => v.GestureRecognizers.Any());
-            ((TapGestureRecognizer)delete.GestureRecognizers.Single()).SendTapped(delete);
+            // The second line, swiped open on the page, is deleted.
+            Sales.DeleteLine(page, form.SaleDelivery.SaleDeliveryDetails, 1);
             AppSession.RunUntil(() => form.SaleDelivery.SaleDeliveryDetails.Count == 1);
             Assert.Equal(5m, form.SaleDelivery.SaleDeliveryDetails[0].Quantity);
 

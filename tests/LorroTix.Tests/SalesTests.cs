@@ -95,6 +95,15 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => AppSession.Shown == formPage);
         }
 
+        /// <summary>Swipes the form page's line open and taps the delete button it shows.</summary>
+        public static void DeleteLine(Page page, System.Collections.IList lines, int index)
+        {
+            var list = page.Descendants().OfType<SfListView>().First(v => v.ItemsSource == lines);
+            list.SwipeItem(lines[index], -200);
+            var delete = list.SwipeView.Descendants().OfType<View>().First(v => v.GestureRecognizers.Any());
+            ((TapGestureRecognizer)delete.GestureRecognizers.Single()).SendTapped(delete);
+        }
+
         /// <summary>Signs in with the customer and the pen; a sale order of two pens is made and approved from its form.</summary>
         public static SaleOrderListViewModel ApprovedSaleOrder()
         {
@@ -259,8 +268,13 @@ namespace LorroTix.Tests
             var form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
             AppSession.Choose(page, "Acme Traders");
-            Sales.AddPens<SaleInvoiceDetailFormView>(form, 3);
-            Sales.AddPens<SaleInvoiceDetailFormView>(form, 2);
+            // Of three lines, the second is swiped open and deleted.
+            foreach (var quantity in new[] { 3m, 1m, 2m })
+            {
+                Sales.AddPens<SaleInvoiceDetailFormView>(form, quantity);
+            }
+            Sales.DeleteLine(page, form.SaleInvoice.SaleInvoiceDetails, 1);
+            AppSession.RunUntil(() => form.SaleInvoice.SaleInvoiceDetails.Count == 2);
             AppSession.Menu(page, "Save And Continue Edit");
             AppSession.RunUntil(() => form.SaleInvoice.Id > 0 && !form.IsBusy);
 
@@ -275,7 +289,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 200m));
             var held = AppSession.Send(System.Net.Http.HttpMethod.Get, "SaleInvoices/" + list.SaleInvoice.Single().Id);
-            Assert.Equal((customer, "Approved", 2, 1), ((int)held["CustomerId"], (string)held["Status"], held["SaleInvoiceDetails"].Count(), held["Attachments"].Count()));
+            Assert.Equal((customer, "Approved", "3,2", 1), ((int)held["CustomerId"], (string)held["Status"], string.Join(",", held["SaleInvoiceDetails"].Select(l => (int)l["Quantity"])), held["Attachments"].Count()));
         }
 
         [Fact]
