@@ -434,6 +434,7 @@ namespace LorroTix.Views
             }
 
             var customer = new SfAutoComplete { DisplayMemberPath = "Name", DropDownItemHeight = 40, MaximumDropDownHeight = 150, Watermark = "Customer", Style = (Style)GetItemTemplateResource("SfAutoCompleteStyle") };
+            customer.ItemTemplate = new DataTemplate(new ItemTemplates.NameItemTemplate { root = this }.LoadDataTemplate);
             customer.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
             customer.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
             customer.SetBinding(IsEnabledProperty, new Binding("IsCustomerEnabled"));
