@@ -50,9 +50,8 @@ namespace LorroTix.Tests
         }
 
         /// <summary>
-        /// Presses the form's "Add Product Detail"; where the line form has the product box and the
-        /// quantity, picks the pen there, types the quantity and taps Save (else sets them on the line
-        /// form's view model), back to the form.
+        /// Presses the form's "Add Product Detail"; on the line page picks the pen, types the quantity
+        /// and taps Save, back to the form.
         /// </summary>
         public static void AddPens<TLinePage>(ViewModelBase form, decimal quantity) where TLinePage : Page
         {
@@ -62,36 +61,16 @@ namespace LorroTix.Tests
             dynamic line = linePage.BindingContext;
             // The form listens for the line once the line form has loaded.
             AppSession.RunUntil(() => !form.IsBusy && line.ProductList?.Count > 0);
-            var typed = linePage.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().SingleOrDefault(l => l.Hint == "Quantity")?.InputView as Entry;
-            if (typed != null)
-            {
-                AppSession.Choose(linePage, "Pen");
-            }
-            else
-            {
-                line.SelectedProduct = Enumerable.Single<Product>(line.ProductList, (Func<Product, bool>)(p => p.Name == "Pen"));
-                AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            }
+            AppSession.Choose(linePage, "Pen");
             var detail = ((object)line).GetType().GetProperty(typeof(TLinePage).Name.Replace("FormView", ""));
             var priced = detail.PropertyType.GetProperty("Price") != null;
             AppSession.RunUntil(() => ((dynamic)detail.GetValue(line)).Quantity == 1m && (!priced || ((dynamic)detail.GetValue(line)).Price == 40m));
-            if (typed != null)
-            {
-                typed.Text = quantity.ToString();
-                // The user leaves the field.
-                typed.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
-                typed.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
-                AppSession.Menu(linePage, "Save");
-            }
-            else
-            {
-                ((dynamic)detail.GetValue(line)).Quantity = quantity;
-                if (((object)line).GetType().GetProperty("EntryChangeCommand") != null)
-                {
-                    AppSession.Tap(line.EntryChangeCommand);
-                }
-                AppSession.Tap(line.SaveCommand);
-            }
+            var typed = (Entry)linePage.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "Quantity").InputView;
+            typed.Text = quantity.ToString();
+            // The user leaves the field.
+            typed.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            typed.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            AppSession.Menu(linePage, "Save");
             AppSession.RunUntil(() => AppSession.Shown == formPage);
         }
 
