@@ -1,8 +1,8 @@
 // Stand-in for Syncfusion.SfPopupLayout.XForms, namespace Syncfusion.XForms.PopupLayout: SfPopupLayout
 // and its PopupView, the dialogs and filter sheets of the form and report pages. Show opens the
-// popup: the PopupView is built from its header, content and footer templates (the footer by
-// default an accept button, and a decline button in TwoButton mode) under the popup's
-// BindingContext. Accept runs AcceptCommand and closes the popup unless the command refuses; Decline
+// popup: the PopupView is built from its header, content and footer templates, once for each set of
+// them (the footer by default an accept button, and a decline button in TwoButton mode) under the
+// popup's BindingContext. Accept runs AcceptCommand and closes the popup unless the command refuses; Decline
 // and the close button close it; closing raises Closed. Size, animation and style settings are kept
 // for the pages that set them; with no renderer here nothing draws the popup over the page.
 using System;
@@ -147,8 +147,15 @@ namespace Syncfusion.XForms.PopupLayout
             Close();
         }
 
+        private (DataTemplate, DataTemplate, DataTemplate) built;
+
         internal void Build()
         {
+            // Made once per set of templates and kept, as the control keeps its views: a view made anew
+            // would part the old one from the page, and its boxes would clear the selections they are bound to.
+            if (Content != null && built == (HeaderTemplate, ContentTemplate, FooterTemplate))
+                return;
+            built = (HeaderTemplate, ContentTemplate, FooterTemplate);
             var layout = new StackLayout { Spacing = 0 };
             if (ShowHeader)
             {
