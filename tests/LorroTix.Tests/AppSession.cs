@@ -179,14 +179,44 @@ namespace LorroTix.Tests
         /// Taps the page's "Upload Attachment" button and answers its action sheet with "Upload Photo":
         /// the phone gives a new photo, whose file name is returned.
         /// </summary>
-        public static string UploadPhoto(Page page)
+        public static string UploadPhoto(Page page, string button = "Upload Attachment")
         {
             var photo = Path.Combine(Path.GetTempPath(), "photo-" + Guid.NewGuid().ToString("N") + ".png");
             File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
             ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
             PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
-            Press(page, "Upload Attachment");
+            Press(page, button);
             return Path.GetFileName(photo);
+        }
+
+        /// <summary>Types text into the page's entry captioned hint, and leaves it (its Focused, then Unfocused events).</summary>
+        public static void Type(Page page, string hint, object text)
+        {
+            var entry = (Entry)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().First(l => l.Hint == hint).InputView;
+            entry.SetValue(VisualElement.IsFocusedPropertyKey, true);
+            entry.Text = text.ToString();
+            entry.SetValue(VisualElement.IsFocusedPropertyKey, false);
+        }
+
+        /// <summary>Swipes the page's line at index to the left, taps the delete its swipe view shows and waits until the line is gone.</summary>
+        public static void RemoveLine(Page page, System.Collections.IList lines, int index)
+        {
+            var list = page.Descendants().OfType<Syncfusion.ListView.XForms.SfListView>().First(l => l.ItemsSource == lines);
+            var count = lines.Count;
+            list.SwipeItem(lines[index], -200);
+            // The delete: a button, else a tap bound to a command, else a tap handled in code.
+            var delete = new[] { list.SwipeView }.Concat(list.SwipeView.Descendants()).OfType<View>()
+                .Where(v => v is Syncfusion.XForms.Buttons.SfButton || v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                .OrderBy(v => v is Syncfusion.XForms.Buttons.SfButton || v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command != null) ? 0 : 1).First();
+            if (delete is Syncfusion.XForms.Buttons.SfButton button)
+            {
+                button.SendClicked();
+            }
+            foreach (var tap in delete.GestureRecognizers.OfType<TapGestureRecognizer>())
+            {
+                tap.SendTapped(delete);
+            }
+            RunUntil(() => lines.Count == count - 1);
         }
 
         /// <summary>Swipes the row open, taps its delete button and waits for the toast.</summary>

@@ -25,8 +25,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.SaleDelivery.SaleDeliveryDetails?.Count == 2);
 
             // The second line, swiped open on the page, is deleted.
-            Sales.DeleteLine(page, form.SaleDelivery.SaleDeliveryDetails, 1);
-            AppSession.RunUntil(() => form.SaleDelivery.SaleDeliveryDetails.Count == 1);
+            AppSession.RemoveLine(page, form.SaleDelivery.SaleDeliveryDetails, 1);
             Assert.Equal(5m, form.SaleDelivery.SaleDeliveryDetails[0].Quantity);
 
             // No pen in stock: the user allows it when the server refuses.

@@ -59,56 +59,13 @@ namespace LorroTix.Tests
                 AppSession.Menu(line, "Save");
                 AppSession.RunUntil(() => AppSession.Shown == page);
             }
-            var photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-            File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
-            ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
-            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
-            AppSession.Press(page, upload);
-            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == Path.GetFileName(photo)));
+            var photo = AppSession.UploadPhoto(page, upload);
+            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == photo));
         }
 
         /// <summary>Taps the row in the shown page's list.</summary>
         public static void TapRow(object row) =>
             AppSession.Shown.Descendants().OfType<SfListView>().First(l => (l.ItemsSource as System.Collections.IList)?.Contains(row) == true).TapItem(row);
-
-        /// <summary>Swipes the page's line at index to the left and taps the delete its swipe view shows.</summary>
-        public static void RemoveLine(Page page, int index)
-        {
-            var list = page.Descendants().OfType<SfListView>().First(l => l.AllowSwiping);
-            var lines = (System.Collections.IList)list.ItemsSource;
-            var count = lines.Count;
-            list.SwipeItem(lines[index], -100);
-            var delete = new[] { list.SwipeView }.Concat(list.SwipeView.Descendants()).OfType<View>().First(v => v is Syncfusion.XForms.Buttons.SfButton || v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.Command != null));
-            if (delete is Syncfusion.XForms.Buttons.SfButton button)
-            {
-                button.SendClicked();
-            }
-            foreach (var tap in delete.GestureRecognizers.OfType<TapGestureRecognizer>())
-            {
-                tap.SendTapped(delete);
-            }
-            AppSession.RunUntil(() => lines.Count == count - 1);
-        }
-
-        /// <summary>Taps the suggestion named name in the page's auto-complete box that lists it (as Choose does, for boxes whose rows are templates Choose can't read).</summary>
-        public static void Pick(Page page, string name)
-        {
-            SfAutoComplete box = null;
-            AppSession.RunUntil(() => (box = page.Descendants().OfType<SfAutoComplete>().FirstOrDefault(b => Named(b, name) != null)) != null);
-            box.SelectedItem = Named(box, name);
-        }
-
-        static object Named(SfAutoComplete box, string name) =>
-            (box.DataSource as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(i => i.GetType().GetProperty("Name")?.GetValue(i) as string == name);
-
-        /// <summary>Types text into the page's entry captioned hint, and leaves it (its Focused, then Unfocused events).</summary>
-        public static void Type(Page page, string hint, object text)
-        {
-            var entry = (Entry)page.Descendants().OfType<SfTextInputLayout>().First(l => l.Hint == hint).InputView;
-            entry.SetValue(VisualElement.IsFocusedPropertyKey, true);
-            entry.Text = text.ToString();
-            entry.SetValue(VisualElement.IsFocusedPropertyKey, false);
-        }
 
         /// <summary>Asserts the server holds the document approved, for the vendor, with two lines.</summary>
         public static void Held(string route, int id, int vendor, string details)
@@ -127,8 +84,8 @@ namespace LorroTix.Tests
             Books.Fill(page, "Paper Mill", "Add Product Detail", (line, amount) =>
             {
                 AppSession.RunUntil(() => ((PurchaseOrderDetailFormViewModel)line.BindingContext).Flag == 0);
-                Books.Pick(line, "Pen");
-                Books.Type(line, "Quantity", amount);
+                AppSession.Choose(line, "Pen");
+                AppSession.Type(line, "Quantity", amount);
             }, "Attachments", quantity);
             Assert.Equal(30 * quantity, form.PurchaseOrder.NetAmount);
 
@@ -151,7 +108,7 @@ namespace LorroTix.Tests
             var page = AppSession.WaitFor<VendorFormView>();
             var form = (VendorFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SeriesList != null);
-            Books.Type(page, "Vendor Name", "Paper Mill");
+            AppSession.Type(page, "Vendor Name", "Paper Mill");
             AppSession.Menu(page, "Save");
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Any(v => v.Name == "Paper Mill" && !string.IsNullOrEmpty(v.Code)));
@@ -160,7 +117,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<VendorFormView>();
             form = (VendorFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Vendor" && form.Vendor.Name == "Paper Mill");
-            Books.Type(page, "Vendor Name", "Paper Mill Ltd");
+            AppSession.Type(page, "Vendor Name", "Paper Mill Ltd");
             AppSession.Menu(page, "Save");
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Count == 1 && list.Vendors[0].Name == "Paper Mill Ltd");
@@ -201,10 +158,10 @@ namespace LorroTix.Tests
             Books.Fill(page, "Paper Mill", "Add Product Detail", (line, quantity) =>
             {
                 AppSession.RunUntil(() => ((PurchaseReceiptDetailFormViewModel)line.BindingContext).Flag == 0);
-                Books.Pick(line, "Pen");
-                Books.Type(line, "Quantity", quantity);
+                AppSession.Choose(line, "Pen");
+                AppSession.Type(line, "Quantity", quantity);
             }, "Upload Attachment", 4, 5, 6);
-            Books.RemoveLine(page, 1);
+            AppSession.RemoveLine(page, form.PurchaseReceipt.PurchaseReceiptDetails, 1);
             Assert.Equal(new[] { 4m, 6m }, form.PurchaseReceipt.PurchaseReceiptDetails.Select(d => d.Quantity.Value));
 
             AppSession.Menu(page, "Save And Approve");
@@ -225,8 +182,8 @@ namespace LorroTix.Tests
             Books.Fill(page, "Paper Mill", "Add Product Detail", (line, quantity) =>
             {
                 AppSession.RunUntil(() => ((PurchaseInvoiceDetailFormViewModel)line.BindingContext).Flag == 0);
-                Books.Pick(line, "Pen");
-                Books.Type(line, "Quantity", quantity);
+                AppSession.Choose(line, "Pen");
+                AppSession.Type(line, "Quantity", quantity);
             }, "Attachments", 2, 3);
             var vendor = form.SelectedVendor.Id;
             AppSession.Menu(page, "Save And Close");

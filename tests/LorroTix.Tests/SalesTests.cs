@@ -65,22 +65,9 @@ namespace LorroTix.Tests
             var detail = ((object)line).GetType().GetProperty(typeof(TLinePage).Name.Replace("FormView", ""));
             var priced = detail.PropertyType.GetProperty("Price") != null;
             AppSession.RunUntil(() => ((dynamic)detail.GetValue(line)).Quantity == 1m && (!priced || ((dynamic)detail.GetValue(line)).Price == 40m));
-            var typed = (Entry)linePage.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "Quantity").InputView;
-            typed.Text = quantity.ToString();
-            // The user leaves the field.
-            typed.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
-            typed.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            AppSession.Type(linePage, "Quantity", quantity);
             AppSession.Menu(linePage, "Save");
             AppSession.RunUntil(() => AppSession.Shown == formPage);
-        }
-
-        /// <summary>Swipes the form page's line open and taps the delete button it shows.</summary>
-        public static void DeleteLine(Page page, System.Collections.IList lines, int index)
-        {
-            var list = page.Descendants().OfType<SfListView>().First(v => v.ItemsSource == lines);
-            list.SwipeItem(lines[index], -200);
-            var delete = list.SwipeView.Descendants().OfType<View>().First(v => v.GestureRecognizers.Any());
-            ((TapGestureRecognizer)delete.GestureRecognizers.Single()).SendTapped(delete);
         }
 
         /// <summary>Signs in with the customer and the pen; a sale order of two pens is made and approved from its form.</summary>
@@ -252,8 +239,7 @@ namespace LorroTix.Tests
             {
                 Sales.AddPens<SaleInvoiceDetailFormView>(form, quantity);
             }
-            Sales.DeleteLine(page, form.SaleInvoice.SaleInvoiceDetails, 1);
-            AppSession.RunUntil(() => form.SaleInvoice.SaleInvoiceDetails.Count == 2);
+            AppSession.RemoveLine(page, form.SaleInvoice.SaleInvoiceDetails, 1);
             AppSession.Menu(page, "Save And Continue Edit");
             AppSession.RunUntil(() => form.SaleInvoice.Id > 0 && !form.IsBusy);
 

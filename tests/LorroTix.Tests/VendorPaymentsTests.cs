@@ -55,10 +55,10 @@ namespace LorroTix.Tests
             Books.Fill(page, "Paper Mills", "Add Product Detail", (line, quantity) =>
             {
                 AppSession.RunUntil(() => ((PurchaseReturnDetailFormViewModel)line.BindingContext).Flag == 0);
-                Books.Pick(line, "A4 paper");
-                Books.Type(line, "Quantity", quantity);
+                AppSession.Choose(line, "A4 paper");
+                AppSession.Type(line, "Quantity", quantity);
             }, "Upload Attachment", 1, 5, 2);
-            Books.RemoveLine(page, 1);
+            AppSession.RemoveLine(page, form.PurchaseReturn.PurchaseReturnDetails, 1);
             AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
 
             // Nothing of the product is in stock: the server refuses and the app asks.
@@ -88,11 +88,11 @@ namespace LorroTix.Tests
             var form = (VendorPaymentFormViewModel)page.BindingContext;
             Books.Fill(page, "Paper Mills", "Add Payment Detail", (line, amount) =>
             {
-                Books.Pick(line, "Cash");
+                AppSession.Choose(line, "Cash");
                 AppSession.RunUntil(() => ((VendorPaymentDetailFormViewModel)line.BindingContext).SelectedAccount != null);
-                Books.Type(line, "Amount", amount);
+                AppSession.Type(line, "Amount", amount);
             }, "Upload Attachment", 100, 20, 50);
-            Books.RemoveLine(page, 1);
+            AppSession.RemoveLine(page, form.VendorPayment.VendorPaymentDetails, 1);
             AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
 
             AppSession.Menu(page, "Save And Approve");
@@ -130,9 +130,9 @@ namespace LorroTix.Tests
             var form = (VendorRefundFormViewModel)page.BindingContext;
             Books.Fill(page, "Paper Mills", "Add Refund Line", (line, amount) =>
             {
-                Books.Pick(line, "Cash");
+                AppSession.Choose(line, "Cash");
                 AppSession.RunUntil(() => ((VendorRefundDetailFormViewModel)line.BindingContext).SelectedAccount != null);
-                Books.Type(line, "Amount", amount);
+                AppSession.Type(line, "Amount", amount);
             }, "Upload Attachment", 50, 30);
             AppSession.RunUntil(() => form.VendorRefund.TotalAmount == 80m);
 
