@@ -22,10 +22,10 @@ namespace LorroTix.Tests
     {
         public static SettingsService Settings => new SettingsService();
 
-        public static LoginViewModel Login()
+        public static LoginView Login()
         {
             AppSession.Start();
-            return (LoginViewModel)AppSession.WaitFor<LoginView>().BindingContext;
+            return AppSession.WaitFor<LoginView>();
         }
 
         /// <summary>Does what the user does, then waits until it brings a (new) toast with this text.</summary>
@@ -36,15 +36,67 @@ namespace LorroTix.Tests
             AppSession.WaitForToast(from, text);
         }
 
+        /// <summary>Types the e-mail and password into the login page and presses "Sign In".</summary>
+        public static void SignIn(LoginView login, string email, string password)
+        {
+            AppSession.Type(login, "Email", email);
+            AppSession.Type(login, "Password", password);
+            AppSession.Press(login, "Sign In");
+        }
+
         /// <summary>Signs in through the login page with an account made beforehand, up to the dashboard.</summary>
         public static void SignIn((string Email, string Password) account)
         {
-            var login = Login();
-            login.User.Email = account.Email;
-            login.User.Password = account.Password;
-            AppSession.Tap(login.LoginCommand);
+            SignIn(Login(), account.Email, account.Password);
             AppSession.WaitFor<DashboardView>();
         }
+
+        /// <summary>Taps the shown label with this text, or the view around it that takes the tap, as the user would.</summary>
+        public static void TapText(Element root, string text)
+        {
+            AppSession.RunUntil(() => root.Descendants().OfType<Label>().Any(l => l.Text == text && Visible(l)));
+            Element view = root.Descendants().OfType<Label>().First(l => l.Text == text && Visible(l));
+            while (!((View)view).GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            {
+                view = view.Parent;
+            }
+            foreach (var tap in ((View)view).GestureRecognizers.OfType<TapGestureRecognizer>())
+            {
+                tap.SendTapped((View)view);
+            }
+        }
+
+        static bool Visible(Element e) => e == null || (!(e is VisualElement v) || v.IsVisible) && Visible(e.Parent);
+
+        /// <summary>Taps the row, or group header, that shows this text in the page's shown list (ListView), as the user would.</summary>
+        public static void TapRow(Page page, string text)
+        {
+            AppSession.RunUntil(() => Rows(page).Any(row => Shows(row.Cell, text)));
+            var (list, group, index, cell) = Rows(page).First(row => Shows(row.Cell, text));
+            if (index < 0)
+            {
+                TapText(((ViewCell)cell).View, text);
+            }
+            else if (list.IsGroupingEnabled)
+            {
+                list.NotifyRowTapped(group, index, null);
+            }
+            else
+            {
+                list.NotifyRowTapped(index, null);
+            }
+        }
+
+        /// <summary>The cells of the page's shown lists: each group's header (index -1), then its rows.</summary>
+        static IEnumerable<(ListView List, int Group, int Index, Cell Cell)> Rows(Page page) =>
+            page.Descendants().OfType<ListView>().Where(Visible).SelectMany(list =>
+            {
+                ITemplatedItemsList<Cell> items = list.TemplatedItems;
+                var groups = list.IsGroupingEnabled ? Enumerable.Range(0, items.Count).Select(items.GetGroup) : new[] { items };
+                return groups.SelectMany((group, g) => group.Select((cell, i) => (list, g, i, cell)).Prepend((list, g, -1, group.HeaderContent)));
+            });
+
+        static bool Shows(Cell cell, string text) => cell is ViewCell row && row.View.Descendants().OfType<Label>().Any(l => l.Text == text);
 
         /// <summary>Restarts the app on the data folder of the app running now.</summary>
         public static void Restart() =>
@@ -86,6 +138,9 @@ namespace LorroTix.Tests
         public static object Get(object owner, string property) => owner.GetType().GetProperty(property).GetValue(owner);
 
         public static MenuViewModel Menu => ((MainViewModel)Application.Current.MainPage.BindingContext).MenuViewModel;
+
+        /// <summary>The side menu's page.</summary>
+        public static MenuView MenuPage => (MenuView)((NavigationPage)((MainView)Application.Current.MainPage).Master).RootPage;
     }
 
     /// <summary>Jobs A: sign-in, sign-up, password request, main page, menu, companies, retry, update, notice, sync.</summary>
@@ -97,11 +152,9 @@ namespace LorroTix.Tests
             var account = AppSession.Account();
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", AppSession.Token(account));
             var login = AccessSteps.Login();
-            AppSession.Tap(login.DemoLoginCredentialCommand);
-            Assert.Equal("demo.user@demo.example", login.User.Email);
-            login.User.Email = account.Email;
-            login.User.Password = account.Password;
-            AppSession.Tap(login.LoginCommand);
+            AccessSteps.TapText(login, "Demo Login");
+            Assert.Equal("demo.user@demo.example", ((LoginViewModel)login.BindingContext).User.Email);
+            AccessSteps.SignIn(login, account.Email, account.Password);
             AppSession.WaitFor<DashboardView>();
             Assert.Equal(account.Email, AccessSteps.Settings.UserEmailSetting);
             Assert.False(string.IsNullOrEmpty(AccessSteps.Settings.JWTTokenSetting));
@@ -112,9 +165,7 @@ namespace LorroTix.Tests
         {
             var account = AppSession.Account();
             var login = AccessSteps.Login();
-            login.User.Email = account.Email;
-            login.User.Password = "wrong";
-            AccessSteps.Toasted("Invalid email or password.", () => AppSession.Tap(login.LoginCommand));
+            AccessSteps.Toasted("Invalid email or password.", () => AccessSteps.SignIn(login, account.Email, "wrong"));
             Assert.IsType<LoginView>(AppSession.Shown);
             Assert.True(string.IsNullOrEmpty(AccessSteps.Settings.JWTTokenSetting));
         }
@@ -122,11 +173,9 @@ namespace LorroTix.Tests
         [Fact]
         public void SignUpOpensTheCompanyForm()
         {
-            var login = AccessSteps.Login();
-            AppSession.Tap(login.NavigateToSignupCommand);
+            AppSession.Press(AccessSteps.Login(), "Create New Account");
             var page = AppSession.WaitFor<SignupView>();
-            void Type(string hint, string text) =>
-                ((Entry)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == hint).InputView).Text = text;
+            void Type(string hint, string text) => AppSession.Type(page, hint, text);
             Type("Full Name", "New User");
             Type("Phone", "0300 1234567");
             Type("Password", "Secret#1");
@@ -149,35 +198,31 @@ namespace LorroTix.Tests
             var account = AppSession.Account();
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", AppSession.Token(account));
             var login = AccessSteps.Login();
-            login.User.Email = account.Email;
-            AppSession.Tap(login.LoginCommand);
+            AppSession.Type(login, "Email", account.Email);
+            AppSession.Press(login, "Sign In");
             ShowsError<LoginView>("Password is required.");
             Assert.DoesNotContain(AppSession.Dialogs.Messages, m => m.StartsWith("Toast"));
-            login.User.Password = account.Password;
-            AppSession.Tap(login.LoginCommand);
+            AccessSteps.SignIn(login, account.Email, account.Password);
             AppSession.WaitFor<DashboardView>();
 
-            var vendors = (VendorListViewModel)AppSession.Open<VendorListView>("Vendors").BindingContext;
-            AppSession.Tap(vendors.AddCommand);
-            var vendor = (VendorFormViewModel)AppSession.WaitFor<VendorFormView>().BindingContext;
-            AppSession.RunUntil(() => vendor.SeriesList != null);
-            AppSession.Tap(vendor.SaveCommand);
+            AppSession.Menu(AppSession.Open<VendorListView>("Vendors"), "Add");
+            var vendor = AppSession.WaitFor<VendorFormView>();
+            AppSession.RunUntil(() => ((VendorFormViewModel)vendor.BindingContext).SeriesList != null);
+            AppSession.Menu(vendor, "Save");
             ShowsError<VendorFormView>("Name is required.");
 
-            var warehouses = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
-            AppSession.Tap(warehouses.AddCommand);
-            var warehouse = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
-            AppSession.RunUntil(() => warehouse.CountryList != null);
-            AppSession.Tap(warehouse.SaveCommand);
+            AppSession.Menu(AppSession.Open<WarehouseListView>("Warehouses"), "Add");
+            var warehouse = AppSession.WaitFor<WarehouseFormView>();
+            AppSession.RunUntil(() => ((WarehouseFormViewModel)warehouse.BindingContext).CountryList != null);
+            AppSession.Menu(warehouse, "Save");
             ShowsError<WarehouseFormView>("Name is required.");
 
-            var taxes = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
-            AppSession.Tap(taxes.AddCommand);
-            var tax = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
-            AppSession.RunUntil(() => tax.AccountInList != null);
-            tax.Tax.Name = "Sales Tax";
-            tax.Tax.Abbreviation = "ST";
-            AppSession.Tap(tax.SaveCommand);
+            AppSession.Menu(AppSession.Open<TaxesListView>("Taxes"), "Add");
+            var tax = AppSession.WaitFor<TaxesFormView>();
+            AppSession.RunUntil(() => ((TaxesFormViewModel)tax.BindingContext).AccountInList != null);
+            AppSession.Type(tax, "Name", "Sales Tax");
+            AppSession.Type(tax, "Abbreviation", "ST");
+            AppSession.Menu(tax, "Save");
             ShowsError<TaxesFormView>("Rate is required.");
 
             foreach (var resource in new[] { "vendors", "warehouses", "taxes" })
@@ -198,14 +243,13 @@ namespace LorroTix.Tests
         public void ForgotPasswordSendsTheMailAndReturnsToLogin()
         {
             var account = AppSession.Account();
-            var login = AccessSteps.Login();
-            AppSession.Tap(login.NavigateToForgotPasswordCommand);
-            var forgot = (ForgotPasswordViewModel)AppSession.WaitFor<ForgotPasswordView>().BindingContext;
-            forgot.User.Email = "nobody@test.example";
-            AccessSteps.Toasted("No account for that e-mail", () => AppSession.Tap(forgot.ForgotPasswordCommand));
+            AccessSteps.TapText(AccessSteps.Login(), "Forgot Password?");
+            var forgot = AppSession.WaitFor<ForgotPasswordView>();
+            AppSession.Type(forgot, "Email", "nobody@test.example");
+            AccessSteps.Toasted("No account for that e-mail", () => AppSession.Press(forgot, "Forgot Password"));
             Assert.IsType<ForgotPasswordView>(AppSession.Shown);
-            forgot.User.Email = account.Email;
-            AccessSteps.Toasted("Email has been sent to reset your password.", () => AppSession.Tap(forgot.ForgotPasswordCommand));
+            AppSession.Type(forgot, "Email", account.Email);
+            AccessSteps.Toasted("Email has been sent to reset your password.", () => AppSession.Press(forgot, "Forgot Password"));
             AppSession.WaitFor<LoginView>();
         }
 
@@ -242,7 +286,9 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => menu.companies?.Count == 1);
             var second = menu.companies.Single();
             Assert.Equal("Second Trading", second.Name);
-            AppSession.Tap(menu.CompanyTappedCommand, second);
+            // The company's name atop the menu opens the list of the others.
+            AccessSteps.TapText(AccessSteps.MenuPage, "Test Company");
+            AccessSteps.TapRow(AccessSteps.MenuPage, "Second Trading");
             AppSession.RunUntil(() => AccessSteps.Settings.CompanyNameSetting == "Second Trading" && !menu.IsBusy);
             AppSession.WaitFor<DashboardView>();
             Assert.Equal(second.Slug, AccessSteps.Settings.ActiveCompanySetting);
@@ -260,7 +306,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => menu.BranchList?.Count == 2);
             Assert.Equal("Head Office", AccessSteps.Settings.BranchNameSetting);
             AppSession.Dialogs.ActionSheetAnswers.Enqueue("North");
-            AppSession.Tap(menu.BranchesCommand);
+            AppSession.Press(AccessSteps.MenuPage, "Change Branch");
             AppSession.RunUntil(() => AccessSteps.Settings.BranchNameSetting == "North" && !menu.IsBusy);
             AppSession.WaitFor<DashboardView>();
             Assert.Equal("North", AccessSteps.Settings.BranchNameSetting);
@@ -271,21 +317,21 @@ namespace LorroTix.Tests
         public void ANewCompanyFromTheMenuBecomesActive()
         {
             AppSession.SignIn();
-            AppSession.Tap(AccessSteps.Menu.AddCompanyCommand);
-            var form = AppSession.WaitFor<CompanyFormView>().BindingContext;
+            AccessSteps.TapText(AccessSteps.MenuPage, "Test Company");
+            AccessSteps.TapText(AccessSteps.MenuPage, "Add New Company");
+            var page = AppSession.WaitFor<CompanyFormView>();
+            var form = page.BindingContext;
             var company = (Company)AccessSteps.Get(form, "Company");
             AppSession.RunUntil(() => company.TimezoneId > 0);
             Assert.All((List<Timezone>)AccessSteps.Get(form, "TimeZoneList"), zone => Assert.Contains("UTC", zone.NameOffset));
             // Picking the United Kingdom picks its time zone.
-            var picker = (CompanyFormViewModel)form;
-            picker.SelectedCountry = picker.CountryList.Single(c => c.Name == "United Kingdom");
-            AppSession.Tap(picker.CountryChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(picker.SelectedCountry));
+            AppSession.Choose(page, "United Kingdom");
             AppSession.RunUntil(() => company.Timezone?.CountryId == company.CountryId);
             // The server refuses a company without a name; the form shows its reason and stays.
-            AccessSteps.Toasted("Company name is required", () => AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand")));
+            AccessSteps.Toasted("Company name is required", () => AppSession.Press(page, "Create Company"));
             Assert.IsType<CompanyFormView>(AppSession.Shown);
-            company.Name = "Fresh Foods";
-            AppSession.Tap((System.Windows.Input.ICommand)AccessSteps.Get(form, "SaveCommand"));
+            AppSession.Type(page, "Company Name", "Fresh Foods");
+            AppSession.Press(page, "Create Company");
             AppSession.RunUntil(() => AccessSteps.Settings.CompanyNameSetting == "Fresh Foods");
             AppSession.WaitFor<DashboardView>();
             Assert.StartsWith("fresh-foods", AccessSteps.Settings.ActiveCompanySetting);
@@ -300,9 +346,7 @@ namespace LorroTix.Tests
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
             AccessSteps.SignIn(account);
-            var list = (CompanyViewModel)AppSession.Open<CompanyListView>("Companies").BindingContext;
-            AppSession.RunUntil(() => list.companies?.Count == 2);
-            AppSession.Tap(list.CompanyTappedCommand, list.companies.Single(c => c.Name == "Second Trading"));
+            AccessSteps.TapRow(AppSession.Open<CompanyListView>("Companies"), "Second Trading");
             AppSession.WaitFor<CustomerListView>();
             Assert.Equal("Second Trading", AccessSteps.Settings.CompanyNameSetting);
         }
@@ -312,7 +356,7 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             var page = AccessSteps.Show<InternetConnectivityIssueViewModel, Views.InternetConnectivityIssue.InternetConnectivityIssue>();
-            AppSession.Tap(((InternetConnectivityIssueViewModel)page.BindingContext).CheckInternetCommand);
+            AppSession.Press(page, "Try Again");
             AppSession.WaitFor<DashboardView>();
         }
 
@@ -327,8 +371,7 @@ namespace LorroTix.Tests
         public void AddingAnEmployeeSendsTheUserToTheWebApp()
         {
             AppSession.SignIn();
-            var list = (EmployeesListViewModel)AppSession.Open<EmployeesListView>("Employees").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Open<EmployeesListView>("Employees"), "Add");
             var notice = AppSession.WaitFor<AccessMessageView>();
             AppSession.RunUntil(() => ((AccessMessageViewModel)notice.BindingContext).PageTitle == "Employees");
             Assert.Equal("https://app.ledger-web.example", AccessSteps.Opened(notice));
@@ -338,11 +381,13 @@ namespace LorroTix.Tests
         public void SyncingVendorsFillsTheLocalCache()
         {
             AppSession.SignIn();
-            var sync = (SyncViewModel)AppSession.Open<Views.Sync.SyncView>("Sync").BindingContext;
+            var page = AppSession.Open<Views.Sync.SyncView>("Sync");
+            var sync = (SyncViewModel)page.BindingContext;
             AppSession.Send("POST", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + AccessSteps.Settings.BranchIdSetting + "/vendors",
                 "{\"Name\":\"Fresh Supplies\",\"IsActive\":true}");
             var vendors = sync.SyncModification.Single(row => row.PageValue == Enumerations.Pages.Vendors);
-            AccessSteps.Toasted("Synchronization Completed", () => AppSession.Tap(sync.SyncCommand, vendors));
+            // The row's own Sync button.
+            AccessSteps.Toasted("Synchronization Completed", () => AppSession.Press(page.Descendants().First(row => row.BindingContext == vendors), "Sync"));
             var db = DependencyService.Get<ISQLConnection>().GetConnection();
             Assert.Contains(db.Table<SQLLIteDB.Entity.Vendor>().ToList(), v => v.Name == "Fresh Supplies");
             Assert.NotEqual("Last Sync Date: ", sync.SyncModification.Single(row => row.PageValue == Enumerations.Pages.Vendors).LastModifiedDate);

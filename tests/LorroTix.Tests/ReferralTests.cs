@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Windows.Input;
 using LorroTix.Host;
 using LorroTix.Models;
 using ReferralProgram = LorroTix.Views.ReferralProgram.ReferralProgram;
@@ -26,11 +25,11 @@ namespace LorroTix.Tests
             AppSession.Press(page, "copy");
             AppSession.RunUntil(() => Xamarin.Essentials.Clipboard.Text == code);
 
-            AppSession.Tap((ICommand)AccessSteps.Get(referral, "ShareReferalCommand"));
+            AppSession.Press(page, "Share");
             Assert.Contains("rcode=" + code, ((FileSave)DependencyService.Get<ISave>()).LastShared);
 
             AppSession.Send("POST", "api/auth/Register", "{\"Email\":\"friend" + code + "@test.example\",\"Password\":\"Secret#1\",\"FullName\":\"A Friend\",\"ReferralCode\":\"" + code + "\"}", "");
-            AppSession.Tap((ICommand)AccessSteps.Get(referral, "PointHistoryCommand"));
+            AppSession.Menu(page, "Point History");
             var pager = AppSession.WaitFor<PointHistory>().FindByName<SfDataPager>("dataPager");
             AppSession.RunUntil(() => pager.PagedSource?.Cast<PointHistoryItem>().Any() == true);
             var line = pager.PagedSource.Cast<PointHistoryItem>().Single();

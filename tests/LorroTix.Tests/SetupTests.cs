@@ -21,15 +21,13 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             AppSession.Post(resource, new { Name = "Alpha North" }, company: true);
             AppSession.Post(resource, new { Name = "Beta South" }, company: true);
-            var list = AppSession.Open<TPage>(menuText).BindingContext;
-            var shown = (IList)AccessSteps.Get(list, rows);
+            var page = AppSession.Open<TPage>(menuText);
+            var shown = (IList)AccessSteps.Get(page.BindingContext, rows);
             AppSession.RunUntil(() => shown.Count == 2);
-            list.GetType().GetProperty("filter").SetValue(list, "Beta");
+            page.Descendants().OfType<SearchBar>().Single().Text = "Beta";
             AppSession.RunUntil(() => shown.Count == 1);
-            var beta = shown[0];
-            Assert.Equal("Beta South", AccessSteps.Get(beta, "Name"));
-            AppSession.SwipeDelete(list, beta, deleted);
-            AppSession.RunUntil(() => shown.Count == 0);
+            Assert.Equal("Beta South", AccessSteps.Get(shown[0], "Name"));
+            AccessSteps.Toasted(deleted, () => AppSession.RemoveLine(page, shown, 0));
             var left = AppSession.Send("GET", "api/" + AccessSteps.Settings.ActiveCompanySetting + "/" + resource, null);
             Assert.Contains("Alpha North", left);
             Assert.DoesNotContain("Beta South", left);
@@ -78,11 +76,9 @@ namespace LorroTix.Tests
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Grouped\",\"CountryId\":1,\"CurrencyId\":1,\"EnableMasterGroups\":true,\"MasterGroupCaption\":\"Projects\"," +
                 "\"EnableDetailAGroups\":true,\"DetailAGroupCaption\":\"Cost Centres\"}", AppSession.Token(account));
             AccessSteps.SignIn(account);
-            var menu = AccessSteps.Menu;
-            AppSession.Tap(menu.MenuToggleCommand, menu.ExpendedMenuItems.Single(group => group.Parent.MenuText == "Setup"));
-            var setup = menu.ExpendedMenuItems.Single(group => group.Parent.MenuText == "Setup");
-            Assert.Contains(setup, entry => entry.MenuText == "Cost Centres");
-            AppSession.Tap(menu.MenuItemTappedCommand, new Xamarin.Forms.ItemTappedEventArgs(setup, setup.Single(entry => entry.MenuText == "Projects"), 0));
+            AccessSteps.TapRow(AccessSteps.MenuPage, "Setup");
+            Assert.Contains(AccessSteps.Menu.ExpendedMenuItems.Single(group => group.Parent.MenuText == "Setup"), entry => entry.MenuText == "Cost Centres");
+            AccessSteps.TapRow(AccessSteps.MenuPage, "Projects");
             var page = AppSession.WaitFor<MasterGroupListView>();
             Assert.Equal("Projects", ((MasterGroupListViewModel)page.BindingContext).PageTitle);
             Assert.Equal("https://app.ledger.example", AccessSteps.Opened(page));
