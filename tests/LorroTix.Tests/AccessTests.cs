@@ -286,8 +286,9 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => menu.companies?.Count == 1);
             var second = menu.companies.Single();
             Assert.Equal("Second Trading", second.Name);
-            // The company's name atop the menu opens the list of the others.
+            // The company's name atop the menu opens the list of the others, in place of the menu's.
             AccessSteps.TapText(AccessSteps.MenuPage, "Test Company");
+            Assert.False(AccessSteps.MenuPage.Descendants().OfType<ListView>().First(list => list.IsGroupingEnabled).IsVisible);
             AccessSteps.TapRow(AccessSteps.MenuPage, "Second Trading");
             AppSession.RunUntil(() => AccessSteps.Settings.CompanyNameSetting == "Second Trading" && !menu.IsBusy);
             AppSession.WaitFor<DashboardView>();
