@@ -9,7 +9,7 @@ namespace LorroTix.Views
 	{
 		// Builds the content shown when an item of listView is swiped to the
 		// right: a red area with a delete icon that runs the list's
-		// DeleteCommand.
+		// DeleteCommand, and the payment reminder.
 		private DataTemplate CreateRightSwipeTemplate()
 		{
 			return new DataTemplate(() =>
@@ -68,6 +68,14 @@ namespace LorroTix.Views
 					Padding = new Thickness(2d)
 				};
 				rootGrid.Children.Add(frame);
+
+				// Beside the delete, the payment reminder of the swiped invoice (the list's
+				// PaymentReminderCommand, which sends it for the row SwipeCommand kept).
+				var reminderTap = new TapGestureRecognizer();
+				reminderTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.PaymentReminderCommand", source: listView));
+				var reminder = new Label { Text = "Payment Reminder", TextColor = Color.White, BackgroundColor = Color.FromHex("#40DCB2"), HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+				reminder.GestureRecognizers.Add(reminderTap);
+				rootGrid.Children.Add(reminder, 1, 0);
 
 				return rootGrid;
 			});

@@ -82,7 +82,7 @@ namespace LorroTix.Views {
                     
                     var clickedBehavior = new EventToCommandBehavior();
                     clickedBehavior.SetBinding(EventToCommandBehavior.CommandProperty,
-                        new Binding("BindingContext.AttachmentOptions", source: root.FindByName<Element>("attachmentListView")));
+                        new Binding("BindingContext.AttachmentOptions", source: root));
                     // "." passes the cell's bound attachment item as the command parameter, which
                     // tells the command which attachment was tapped.
                     clickedBehavior.SetBinding(EventToCommandBehavior.CommandParameterProperty, new Binding("."));

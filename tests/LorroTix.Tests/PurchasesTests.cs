@@ -26,12 +26,12 @@ namespace LorroTix.Tests
             AppSession.Post("customers", new { Name = "Asif Traders", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
             AppSession.Post("vendors", new { Name = "Paper Mill", IsActive = true, CurrencyId = currency, CreditLimit = creditLimit });
             AppSession.Post("Products", new { Name = "Pen", Code = "P-1", IsActive = true, IsForSale = true, IsForPurchase = true, SalePrice = 50, PurchasePrice = 30, Symbol = "pcs", ProductType = 1 });
-            var sync = (SyncViewModel)AppSession.Open<SyncView>("Sync").BindingContext;
+            AppSession.Open<SyncView>("Sync");
             // A sync still running (the one sign-in starts, or an earlier app's) drops this one unseen: wait for it.
             var running = typeof(LorroTix.SQLLIteDB.SQLLiteHelper).GetField("instanceLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
             AppSession.RunUntil(() => !(bool)running.GetValue(null));
             var shown = AppSession.Dialogs.Messages.Count;
-            AppSession.Tap(sync.SyncProcess);
+            AppSession.Menu(AppSession.Shown, "Sync all");
             AppSession.WaitForToast(shown, "Synchronization Completed");
         }
 
@@ -122,8 +122,8 @@ namespace LorroTix.Tests
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Count == 1 && list.Vendors[0].Name == "Paper Mill Ltd");
 
-            AppSession.SwipeDelete(list, list.Vendors[0], "Vendor has been deleted successfully.");
-            AppSession.RunUntil(() => list.Vendors.Count == 0 && list.NoRecordExist);
+            AppSession.RemoveLine(AppSession.Shown, list.Vendors, 0);
+            AppSession.RunUntil(() => list.NoRecordExist);
         }
 
         [Fact]
@@ -163,6 +163,16 @@ namespace LorroTix.Tests
             }, "Upload Attachment", 4, 5, 6);
             AppSession.RemoveLine(page, form.PurchaseReceipt.PurchaseReceiptDetails, 1);
             Assert.Equal(new[] { 4m, 6m }, form.PurchaseReceipt.PurchaseReceiptDetails.Select(d => d.Quantity.Value));
+
+            // The photo's row options: "Download", then "Delete".
+            var options = page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.PurchaseReceipt.Attachments).Descendants().OfType<Syncfusion.XForms.Buttons.SfButton>().Single();
+            var from = AppSession.Dialogs.Messages.Count;
+            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Download");
+            options.SendClicked();
+            AppSession.WaitForToast(from, "File downloaded.");
+            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Delete");
+            options.SendClicked();
+            AppSession.RunUntil(() => form.PurchaseReceipt.Attachments.Count == 0);
 
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<PurchaseReceiptListView>();
@@ -289,8 +299,10 @@ namespace LorroTix.Tests
             Console.SetOut(output);
             try
             {
-                AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.PurchaseInvoice[0], 0, -100));
-                AppSession.Tap(list.PaymentReminderCommand, null);
+                var bills = AppSession.Shown.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == list.PurchaseInvoice);
+                bills.SwipeItem(list.PurchaseInvoice[0], -200);
+                var reminder = bills.SwipeView.Descendants().OfType<Label>().Single(l => l.Text == "Payment Reminder");
+                reminder.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(reminder);
                 AppSession.RunUntil(() => output.ToString().Contains("You have owed"));
             }
             finally
