@@ -58,6 +58,8 @@ namespace LorroTix.Tests
                 AppSession.Choose(line, "A4 paper");
                 AppSession.Type(line, "Quantity", quantity);
             }, "Upload Attachment", 1, 5, 2);
+            page.Descendants().OfType<Xamarin.Forms.DatePicker>().Single().Date = System.DateTime.Today.AddDays(-1);
+            AppSession.Type(page, "Reference", "RET-7");
             AppSession.RemoveLine(page, form.PurchaseReturn.PurchaseReturnDetails, 1);
             AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
 
@@ -73,6 +75,8 @@ namespace LorroTix.Tests
             Assert.Equal(60m, list.PurchaseReturn[0].NetAmount);
             Assert.Equal(LorroTix.Enumerations.PurchaseReturnStatus.Approved, list.PurchaseReturn[0].Status);
             Books.Held("PurchaseReturns", list.PurchaseReturn[0].Id, vendor, "PurchaseReturnDetails");
+            var held = AppSession.Send(HttpMethod.Get, "PurchaseReturns/" + list.PurchaseReturn[0].Id);
+            Assert.Equal(("RET-7", System.DateTime.Today.AddDays(-1)), ((string)held["Reference"], (System.DateTime)held["Date"]));
         }
 
         [Fact]
@@ -108,9 +112,9 @@ namespace LorroTix.Tests
             form = (VendorPaymentFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.VendorPayment?.Id > 0 && !form.IsBusy && page.ToolbarItems.Any(t => t.Text == "Revise"));
             var unlock = page.ToolbarItems.Single(t => t.Text == "Revise");
-            AppSession.Tap(unlock.Command);
+            AppSession.Menu(page, "Revise");
             AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == "Revise" && t != unlock) && !page.ToolbarItems.Contains(unlock));
-            form.VendorPayment.Date = System.DateTime.Today.AddDays(-1);
+            page.Descendants().OfType<Xamarin.Forms.DatePicker>().Single().Date = System.DateTime.Today.AddDays(-1);
             AppSession.Menu(page, "Revise");
             AppSession.WaitFor<VendorPaymentListView>();
             AppSession.RunUntil(() => list.VendorPayment.Count == 1 && list.VendorPayment[0].Date == System.DateTime.Today.AddDays(-1));
