@@ -133,8 +133,7 @@ namespace LorroTix.Tests
             AppSession.Post("VendorCategories", new { Name = "Stationers" }, company: true);
             var list = (VendorCategoryListViewModel)AppSession.Open<VendorCategoryListView>("Vendor Categories").BindingContext;
             AppSession.RunUntil(() => list.VendorCategory.Any(c => c.Name == "Stationers"));
-            AppSession.SwipeDelete(list, list.VendorCategory.Single(), "Vendor category has been deleted successfully.");
-            AppSession.RunUntil(() => list.VendorCategory.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.VendorCategory, 0);
         }
 
         [Fact]

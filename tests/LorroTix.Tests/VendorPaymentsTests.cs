@@ -159,8 +159,7 @@ namespace LorroTix.Tests
             Assert.Equal("Paper Mills", list.VendorSettlement[0].Vendor.Name);
             Assert.StartsWith("VS-", list.VendorSettlement[0].Number);
 
-            AppSession.SwipeDelete(list, list.VendorSettlement[0], "Vendor settlement has been deleted successfully.");
-            Assert.Empty(list.VendorSettlement);
+            AppSession.RemoveLine(AppSession.Shown, list.VendorSettlement, 0);
 
             AppSession.Menu(AppSession.Shown, "Add");
             AppSession.WaitFor<AccessMessageView>();
@@ -176,8 +175,7 @@ namespace LorroTix.Tests
             Assert.Equal(75m, list.DebitNote[0].Amount);
             Assert.Equal("Paper Mills", list.DebitNote[0].Contact.Name);
 
-            AppSession.SwipeDelete(list, list.DebitNote[0], "Debit note has been deleted successfully.");
-            Assert.Empty(list.DebitNote);
+            AppSession.RemoveLine(AppSession.Shown, list.DebitNote, 0);
         }
     }
 }
