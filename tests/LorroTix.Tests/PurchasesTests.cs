@@ -276,7 +276,7 @@ namespace LorroTix.Tests
             var confirmation = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.First(t => t.Text == "Save And Approve").CommandParameter;
             AppSession.RunUntil(() => confirmation.IsOpen);
             Assert.Contains("greater than vendor credit limit 50", form.ConfirmationPopupContent);
-            confirmation.PopupView.Accept();
+            AppSession.Press(confirmation.PopupView, "Allow");
             AppSession.RunUntil(() => !(AppSession.Shown is PurchaseInvoiceFormView));
             var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => list.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 60));

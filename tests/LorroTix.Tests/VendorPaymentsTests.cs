@@ -69,7 +69,7 @@ namespace LorroTix.Tests
             Assert.Equal("0", form.OutOfStockItems.First().Message);
 
             var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
-            popup.PopupView.Accept();
+            AppSession.Press(popup.PopupView, "Yes");
             AppSession.WaitFor<PurchaseReturnListView>();
             AppSession.RunUntil(() => list.PurchaseReturn.Count == 1);
             Assert.Equal(60m, list.PurchaseReturn[0].NetAmount);
