@@ -75,7 +75,7 @@ namespace LorroTix.Views
 				reminderTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.PaymentReminderCommand", source: listView));
 				var reminder = new Label { Text = "Payment Reminder", TextColor = Color.White, BackgroundColor = Color.FromHex("#40DCB2"), HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
 				reminder.GestureRecognizers.Add(reminderTap);
-				rootGrid.Children.Add(reminder, 1, 0);
+				rootGrid.Children.Add(new Frame { Margin = new Thickness(1d), Padding = new Thickness(1d), CornerRadius = 2f, OutlineColor = Color.White, Content = reminder }, 1, 0);
 
 				return rootGrid;
 			});
