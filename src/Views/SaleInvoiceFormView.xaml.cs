@@ -306,6 +306,11 @@ namespace LorroTix.Views
 
                     ToolbarItems.Add(VoidToolbarItem);
 
+                    var sentMenuItem = new BindableToolbarItem { Order = ToolbarItemOrder.Secondary, Text = "Mark As Sent" };
+                    sentMenuItem.SetBinding(MenuItem.CommandProperty, new Binding(nameof(SaleInvoiceFormViewModel.MarkAsSentCommand), source: NameEntry));
+                    sentMenuItem.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding(nameof(SaleInvoiceFormViewModel.ShowAfterApprovedButton), source: NameEntry));
+                    ToolbarItems.Add(sentMenuItem);
+
                     //To Create Sale Return Current Screen
                     var CreateSaleReturnToolbarItem = new BindableToolbarItem
                     {

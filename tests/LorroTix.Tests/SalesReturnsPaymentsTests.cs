@@ -21,26 +21,24 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters();
             var list = (SaleReturnListViewModel)AppSession.Open<SaleReturnListView>("Sale Returns").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<SaleReturnFormView>();
             var form = (SaleReturnFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count == 1);
-            form.SelectedCustomer = form.CustomerList[0];
+            AppSession.Choose(page, "Asif Traders");
 
-            AppSession.Tap(form.SaleReturnDetailCommand, null);
-            var line = (SaleReturnDetailFormViewModel)AppSession.WaitFor<SaleReturnDetailFormView>().BindingContext;
+            AppSession.Press(page, "Add Product Detail");
+            var linePage = AppSession.WaitFor<SaleReturnDetailFormView>();
+            var line = (SaleReturnDetailFormViewModel)linePage.BindingContext;
             AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.DiscountList != null);
-            line.SelectedProduct = line.ProductList[0];
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
+            AppSession.Choose(linePage, "Pen");
             AppSession.RunUntil(() => line.SaleReturnDetail.Price == 50);
-            line.SaleReturnDetail.Quantity = 2;
-            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.Type(linePage, "Quantity", 2);
             // 10 % off in the line's discount box: saved as the company's default discount.
             AppSession.RunUntil(() => line.Flags == 0);
-            AppSession.Tap(line.DiscountTypeChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs("%"));
-            line.SaleReturnDetail.DiscountInPercent = 10;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.SaveCommand);
+            AppSession.Choose(linePage, "%");
+            AppSession.Type(linePage, "Discount %", 10);
+            AppSession.Menu(linePage, "Save");
             AppSession.WaitFor<SaleReturnFormView>();
             Assert.Equal(90, form.SaleReturn.NetAmount);
 
@@ -54,8 +52,8 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             Books.Masters();
-            var list = (SaleReturnListViewModel)AppSession.Open<SaleReturnListView>("Sale Returns").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Open<SaleReturnListView>("Sale Returns");
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<SaleReturnFormView>();
             var form = (SaleReturnFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count == 1);
@@ -63,7 +61,7 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.IsVisible && l.Text == "Customer is required."));
             Assert.Same(page, AppSession.Shown);
-            form.SelectedCustomer = form.CustomerList[0];
+            AppSession.Choose(page, "Asif Traders");
             AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.SaleReturnDetailButtonBorderColor == "Red");
             Assert.Same(page, AppSession.Shown);
@@ -77,23 +75,16 @@ namespace LorroTix.Tests
             Books.CashAccount();
             Books.Masters();
             var list = (CustomerPaymentListViewModel)AppSession.Open<CustomerPaymentListView>("Receive Money").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<CustomerPaymentPostView>();
             var form = (CustomerPaymentPostViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.CustomerList?.Count == 1);
-            form.SelectedCustomer = form.CustomerList[0];
-
-            AppSession.Tap(form.CustomerPaymentDetailCommand, null);
-            var line = (CustomerPaymentDetailPostViewModel)AppSession.WaitFor<CustomerPaymentDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.PaymentModeList != null);
-            var cash = line.PaymentModeList.Single(m => m.Name == "Cash");
-            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(cash));
-            AppSession.RunUntil(() => line.SelectedAccount?.Name == "Cash in hand");
-            line.CustomerPaymentDetail.Amount = 70;
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<CustomerPaymentPostView>();
-            var photo = AppSession.UploadPhoto(page);
-            AppSession.RunUntil(() => form.CustomerPayment.Attachments?.Any(a => a.Name == photo) == true);
+            Books.Fill(page, "Asif Traders", "Add Payment Detail", (line, amount) =>
+            {
+                AppSession.Choose(line, "Cash");
+                AppSession.RunUntil(() => ((CustomerPaymentDetailPostViewModel)line.BindingContext).SelectedAccount?.Name == "Cash in hand");
+                AppSession.Type(line, "Amount", amount);
+            }, "Upload Attachment", 70);
+            var photo = form.CustomerPayment.Attachments.Single().Name;
 
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<CustomerPaymentListView>();
@@ -102,28 +93,21 @@ namespace LorroTix.Tests
             Assert.Equal(photo, (string)AppSession.Send(System.Net.Http.HttpMethod.Get, "CustomerPayments/" + list.CustomerPayment.Single().Id)["Attachments"].Single()["Name"]);
         }
 
-        /// <summary>Signs in and fills a new customer refund with a cash line of this amount, on its page.</summary>
+        /// <summary>Signs in and fills a new customer refund with a cash line of this amount and a photo, on its page.</summary>
         static (CustomerRefundListViewModel List, Page Page) NewCashRefund(decimal amount)
         {
             AppSession.SignIn();
             Books.CashAccount();
             Books.Masters();
             var list = (CustomerRefundListViewModel)AppSession.Open<CustomerRefundListView>("Customer Refunds").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<CustomerRefundPostView>();
-            var form = (CustomerRefundPostViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.CustomerList?.Count == 1);
-            form.SelectedCustomer = form.CustomerList[0];
-
-            AppSession.Tap(form.CustomerRefundDetailCommand, null);
-            var line = (CustomerRefundDetailPostViewModel)AppSession.WaitFor<CustomerRefundDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.PaymentModeList != null);
-            var cash = line.PaymentModeList.Single(m => m.Name == "Cash");
-            AppSession.Tap(line.PaymentModeChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(cash));
-            AppSession.RunUntil(() => line.SelectedAccount?.Name == "Cash in hand");
-            line.CustomerRefundDetail.Amount = amount;
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<CustomerRefundPostView>();
+            Books.Fill(page, "Asif Traders", "Add Refund Line", (line, value) =>
+            {
+                AppSession.Choose(line, "Cash");
+                AppSession.RunUntil(() => ((CustomerRefundDetailPostViewModel)line.BindingContext).SelectedAccount?.Name == "Cash in hand");
+                AppSession.Type(line, "Amount", value);
+            }, "Upload Attachment", amount);
             return (list, page);
         }
 
@@ -158,8 +142,7 @@ namespace LorroTix.Tests
         {
             // Picked on a new refund, the photo is still listed when the saved refund is opened again.
             var (list, page) = NewCashRefund(30);
-            var name = AppSession.UploadPhoto(page);
-            AppSession.RunUntil(() => ((CustomerRefundPostViewModel)page.BindingContext).CustomerRefund.Attachments?.Any(a => a.Name == name) == true);
+            var name = ((CustomerRefundPostViewModel)page.BindingContext).CustomerRefund.Attachments.Single().Name;
             AppSession.Menu(page, "Save And Close");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1);
@@ -170,13 +153,13 @@ namespace LorroTix.Tests
             var attachments = page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.CustomerRefund.Attachments);
 
             // The row's options button: "Download", then "Delete".
-            var options = attachments.Descendants().OfType<SfButton>().Single().Behaviors.OfType<EventToCommandBehavior>().Single();
+            var options = attachments.Descendants().OfType<SfButton>().Single();
             var from = AppSession.Dialogs.Messages.Count;
             LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Download");
-            AppSession.Tap(options.Command, options.CommandParameter);
+            options.SendClicked();
             AppSession.WaitForToast(from, "File downloaded.");
             LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Delete");
-            AppSession.Tap(options.Command, options.CommandParameter);
+            options.SendClicked();
             AppSession.RunUntil(() => !attachments.Descendants().OfType<Label>().Any(l => l.Text == name));
         }
 

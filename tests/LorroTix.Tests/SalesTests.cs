@@ -177,7 +177,7 @@ namespace LorroTix.Tests
         {
             Sales.SignInWithCustomerAndProduct();
             var list = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<SaleInvoiceFormView>();
             var form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
@@ -199,26 +199,29 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 200m));
 
             // Its PDF, from the invoice's own page, is saved through the phone.
-            AppSession.Tap(list.SaleInvoiceTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleInvoice.First(), Syncfusion.ListView.XForms.ItemType.Record));
+            Books.TapRow(list.SaleInvoice.First());
             page = AppSession.WaitFor<SaleInvoiceFormView>();
             form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleInvoice?.Id > 0);
             var phone = (LorroTix.Host.FileSave)Xamarin.Forms.DependencyService.Get<LorroTix.Models.ISave>();
-            AppSession.Tap(form.PDFCommand);
+            AppSession.Menu(page, "Download PDF");
             AppSession.RunUntil(() => phone.LastPath?.Contains("SaleInvoice") == true && System.IO.File.ReadAllBytes(phone.LastPath).Length > 0);
 
-            // Copied into a new invoice, saved; then the first one is voided from its page.
+            // Copied into a new invoice, saved; then the first one is marked sent and voided from its page.
             AppSession.Menu(page, "Copy");
             AppSession.RunUntil(() => form.SaleInvoice.Id == 0 && form.SaleInvoice.SaleInvoiceDetails.Count == 2);
             AppSession.Menu(page, "Save And Close");
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Count == 2 && list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Pending && i.NetAmount == 200m));
-            AppSession.Tap(list.SaleInvoiceTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleInvoice.Single(i => i.Status == SaleInvoiceStatus.Approved), Syncfusion.ListView.XForms.ItemType.Record));
-            page = AppSession.WaitFor<SaleInvoiceFormView>();
-            form = (SaleInvoiceFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.SaleInvoice?.Id > 0 && !form.IsBusy);
-            AppSession.Menu(page, "Void");
-            AppSession.WaitFor<SaleInvoiceListView>();
+            foreach (var action in new[] { "Mark As Sent", "Void" })
+            {
+                Books.TapRow(list.SaleInvoice.Single(i => i.Status == SaleInvoiceStatus.Approved));
+                page = AppSession.WaitFor<SaleInvoiceFormView>();
+                form = (SaleInvoiceFormViewModel)page.BindingContext;
+                AppSession.RunUntil(() => form.SaleInvoice?.Id > 0 && !form.IsBusy);
+                AppSession.Menu(page, action);
+                AppSession.WaitFor<SaleInvoiceListView>();
+            }
             AppSession.RunUntil(() => list.SaleInvoice.Count(i => i.Status == SaleInvoiceStatus.Void) == 1);
         }
     
@@ -229,7 +232,7 @@ namespace LorroTix.Tests
             var warehouse = (int)AppSession.Post("warehouses", new { Name = "Main store", IsActive = true })["Id"];
             AppSession.Post("PurchaseReceipts/SaveAndApprove", new { Date = DateTime.Today, WarehouseId = warehouse, PurchaseReceiptDetails = new[] { new { ProductId = pen, Quantity = 5, WarehouseId = warehouse } } });
             var list = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<SaleInvoiceFormView>();
             var form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
@@ -240,21 +243,24 @@ namespace LorroTix.Tests
                 Sales.AddPens<SaleInvoiceDetailFormView>(form, quantity);
             }
             AppSession.RemoveLine(page, form.SaleInvoice.SaleInvoiceDetails, 1);
-            AppSession.Menu(page, "Save And Continue Edit");
-            AppSession.RunUntil(() => form.SaleInvoice.Id > 0 && !form.IsBusy);
-
-            // The attachment button of the saved invoice: the user picks Upload Photo, then a photo on the phone.
-            var photo = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
-            ((Plugin.Media.FileMedia)Plugin.Media.CrossMedia.Current).PhotoPath = photo;
-            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Upload Photo");
-            AppSession.Press(page, "Upload Attachment");
-            AppSession.RunUntil(() => form.SaleInvoice.Attachments?.Count == 1);
+            // Before the first save, two photos are uploaded; each row's "..." offers Download and Delete:
+            // the first is downloaded, the second deleted.
+            var photo = AppSession.UploadPhoto(page);
+            var other = AppSession.UploadPhoto(page);
+            AppSession.RunUntil(() => form.SaleInvoice.Attachments?.Count == 2);
+            var attachments = page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.SaleInvoice.Attachments);
+            foreach (var (name, action, toast) in new[] { (photo, "Download", "File downloaded."), (other, "Delete", "Attachment has been deleted successfully.") })
+            {
+                var from = AppSession.Dialogs.Messages.Count;
+                LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue(action);
+                attachments.Descendants().OfType<Grid>().Single(g => g.Children.OfType<Label>().Any(l => l.Text == name)).Children.OfType<Syncfusion.XForms.Buttons.SfButton>().Single().SendClicked();
+                AppSession.WaitForToast(from, toast);
+            }
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 200m));
             var held = AppSession.Send(System.Net.Http.HttpMethod.Get, "SaleInvoices/" + list.SaleInvoice.Single().Id);
-            Assert.Equal((customer, "Approved", "3,2", 1), ((int)held["CustomerId"], (string)held["Status"], string.Join(",", held["SaleInvoiceDetails"].Select(l => (int)l["Quantity"])), held["Attachments"].Count()));
+            Assert.Equal((customer, "Approved", "3,2", photo), ((int)held["CustomerId"], (string)held["Status"], string.Join(",", held["SaleInvoiceDetails"].Select(l => (int)l["Quantity"])), (string)held["Attachments"].Single()["Name"]));
         }
 
         [Fact]
