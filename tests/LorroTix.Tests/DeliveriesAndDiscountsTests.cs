@@ -15,7 +15,7 @@ namespace LorroTix.Tests
         {
             Sales.SignInWithCustomerAndProduct();
             var list = (SaleDeliveryListViewModel)AppSession.Open<SaleDeliveryListView>("Sale Deliveries").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<SaleDeliveryFormView>();
             var form = (SaleDeliveryFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
@@ -37,10 +37,11 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.SaleDelivery.Any(d => d.Status == SaleDeliveryStatus.Approved && !string.IsNullOrEmpty(d.Number)));
 
             // Its PDF, from the delivery's own page, is saved through the phone and names the customer.
-            AppSession.Tap(list.SaleDeliveryTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.SaleDelivery[0], Syncfusion.ListView.XForms.ItemType.Record));
-            form = (SaleDeliveryFormViewModel)AppSession.WaitFor<SaleDeliveryFormView>().BindingContext;
+            Books.TapRow(list.SaleDelivery[0]);
+            page = AppSession.WaitFor<SaleDeliveryFormView>();
+            form = (SaleDeliveryFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !form.IsBusy);
-            var pdf = Sales.SavedPdf(form.PDFCommand, "SaleDeliveries-");
+            var pdf = Sales.SavedPdf(page, "SaleDeliveries-");
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("Acme Traders", pdf);
         }

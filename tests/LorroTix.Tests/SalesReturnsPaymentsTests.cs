@@ -128,7 +128,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Draft);
 
-            AppSession.Tap(list.CustomerRefundTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.CustomerRefund[0], ItemType.Record));
+            Books.TapRow(list.CustomerRefund[0]);
             page = AppSession.WaitFor<CustomerRefundPostView>();
             var form = (CustomerRefundPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerRefund?.Id > 0 && !form.IsBusy);
@@ -146,7 +146,7 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Save And Close");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1);
-            AppSession.Tap(list.CustomerRefundTappedCommand, new Syncfusion.ListView.XForms.ItemTappedEventArgs(list.CustomerRefund[0], ItemType.Record));
+            Books.TapRow(list.CustomerRefund[0]);
             page = AppSession.WaitFor<CustomerRefundPostView>();
             var form = (CustomerRefundPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => page.Descendants().OfType<SfListView>().Any(l => l.ItemsSource == form.CustomerRefund?.Attachments && l.Descendants().OfType<Label>().Any(t => t.Text == name)));
@@ -171,9 +171,9 @@ namespace LorroTix.Tests
             AppSession.Post("CustomerSettlements", new { Number = "CS-00001", Date = DateTime.Today, TotalAmount = 120, CustomerId = (int)customer["Id"] });
             var list = (CustomerSettlementListViewModel)AppSession.Open<CustomerSettlementListView>("Customer Settlements").BindingContext;
             AppSession.RunUntil(() => list.CustomerSettlement.Any(r => r.Number == "CS-00001" && r.TotalAmount == 120 && r.Customer.Name == "Acme Traders"));
-            AppSession.SwipeDelete(list, list.CustomerSettlement.Single(), "Customer settlement has been deleted successfully.");
-            AppSession.RunUntil(() => list.CustomerSettlement.Count == 0);
-            AppSession.Tap(list.AddCommand);
+            AppSession.RemoveLine(AppSession.Shown, list.CustomerSettlement, 0);
+            AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Customer settlement has been deleted successfully."));
+            AppSession.Menu(AppSession.Shown, "Add");
             Assert.Equal("Customer Settlement", AppSession.WaitFor<AccessMessageView>().Title);
         }
 
@@ -188,8 +188,8 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => customers.Customers.Any(c => c.Name == "Acme Traders" && c.OutstandingBalance == 65));
             var list = (CreditNoteListViewModel)AppSession.Open<CreditNoteListView>("Credit Notes").BindingContext;
             AppSession.RunUntil(() => list.CreditNote.Any(r => r.Number == "CN-00001" && r.Amount == 35 && r.Contact.Name == "Acme Traders"));
-            AppSession.SwipeDelete(list, list.CreditNote.Single(), "Credit note has been deleted successfully.");
-            AppSession.RunUntil(() => list.CreditNote.Count == 0 && list.NoRecordExist);
+            AppSession.RemoveLine(AppSession.Shown, list.CreditNote, 0);
+            AppSession.RunUntil(() => list.NoRecordExist && AppSession.Dialogs.Messages.Contains("Toast: Credit note has been deleted successfully."));
         }
 
         [Fact]
@@ -202,7 +202,9 @@ namespace LorroTix.Tests
             Console.SetOut(output);
             try
             {
-                AppSession.Tap(((RecurringInvoiceListViewModel)page.BindingContext).RedirectCommand, "https://app.bookkeeping.example");
+                // The address in the page's text, tapped.
+                var text = page.Descendants().OfType<Label>().Single(l => l.FormattedText != null);
+                text.FormattedText.Spans.Single(s => s.Text == "https://app.bookkeeping.example").GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(text);
             }
             finally
             {

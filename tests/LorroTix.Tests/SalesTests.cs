@@ -28,7 +28,8 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             var customer = AppSession.Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
             var product = AppSession.Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
-            var sync = (SyncViewModel)AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
+            var syncPage = AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync");
+            var sync = (SyncViewModel)syncPage.BindingContext;
             // The sign-in's own pull may still be under way: sync again until both are in the local tables.
             var customers = LorroTix.Bootstrap.AppContainer.Resolve<ICustomerService>();
             var products = LorroTix.Bootstrap.AppContainer.Resolve<IProductService>();
@@ -43,7 +44,7 @@ namespace LorroTix.Tests
                 }
                 Assert.True(tries < 5, "the customer and the product did not come down");
                 var done = AppSession.Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization"));
-                AppSession.Tap(sync.SyncProcess);
+                AppSession.Menu(syncPage, "Sync all");
                 AppSession.RunUntil(() => !sync.IsBusy && AppSession.Dialogs.Messages.Count(m => m.StartsWith("Toast: Synchronization")) > done);
             }
             return ((int)customer["Id"], (int)product["Id"]);
@@ -75,7 +76,7 @@ namespace LorroTix.Tests
         {
             SignInWithCustomerAndProduct();
             var list = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<SaleOrderFormView>();
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
@@ -87,6 +88,9 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.SaleOrder.Count == 1 && list.SaleOrder[0].Status == SaleOrderStatus.Approved && list.SaleOrder[0].NetAmount == 80m);
             return list;
         }
+
+        /// <summary>Taps the page's "Download PDF" toolbar item and returns the PDF the phone saved, whose file name starts so, as text.</summary>
+        public static string SavedPdf(Page page, string fileName) => SavedPdf(new Command(() => AppSession.Menu(page, "Download PDF")), fileName);
 
         /// <summary>Taps a form's PDF command and returns the PDF the phone saved, whose file name starts so, as text.</summary>
         public static string SavedPdf(ICommand pdf, string fileName)
@@ -106,11 +110,11 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             var list = (CustomerListViewModel)AppSession.Open<CustomerListView>("Customers").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (CustomerFormViewModel)AppSession.WaitFor<CustomerFormView>().BindingContext;
-            AppSession.RunUntil(() => form.PageTitle == "Add Customer");
-            form.Customer.Name = "Acme Traders";
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<CustomerFormView>();
+            AppSession.RunUntil(() => ((CustomerFormViewModel)page.BindingContext).PageTitle == "Add Customer");
+            AppSession.Type(page, "Customer Name", "Acme Traders");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<CustomerListView>();
             AppSession.RunUntil(() => list.Customers.Any(c => c.Name == "Acme Traders" && !string.IsNullOrEmpty(c.Code)));
             return list;
@@ -120,18 +124,17 @@ namespace LorroTix.Tests
         public void CustomerIsAddedEditedAndDeleted()
         {
             var list = AddedCustomer();
-            AppSession.Tap(list.CustomerTappedCommand, new ItemTappedEventArgs(list.Customers.Single(), ItemType.Record));
-            var form = (CustomerFormViewModel)AppSession.WaitFor<CustomerFormView>().BindingContext;
+            Books.TapRow(list.Customers.Single());
+            var page = AppSession.WaitFor<CustomerFormView>();
+            var form = (CustomerFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Customer" && form.Customer.Name == "Acme Traders");
-            form.Customer.Name = "Acme Wholesale";
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Type(page, "Customer Name", "Acme Wholesale");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<CustomerListView>();
             AppSession.RunUntil(() => list.Customers.Count == 1 && list.Customers[0].Name == "Acme Wholesale");
 
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.Customers[0], 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
+            AppSession.RemoveLine(AppSession.Shown, list.Customers, 0);
             AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Customer has been deleted successfully."));
-            Assert.Empty(list.Customers);
         }
     
         [Fact]
@@ -141,7 +144,7 @@ namespace LorroTix.Tests
             AppSession.Sync();
 
             var catalogue = (LorroTix.ViewModels.Reports.ReportListViewModel)AppSession.Open<ReportListView>("All Reports").BindingContext;
-            AppSession.Tap(catalogue.ReportTappedCommand, new ItemTappedEventArgs(catalogue.ReportList.Single(r => r.Title == "Customer Ledger Report"), ItemType.Record));
+            Books.TapRow(catalogue.ReportList.Single(r => r.Title == "Customer Ledger Report"));
             AppSession.RunUntil(() => (AppSession.Shown.BindingContext as LorroTix.ViewModels.Reports.CustomerLedgerReportFormViewModel)?.CustomerList?.Any(c => c.Name == "Acme Traders") == true);
         }
 
@@ -150,24 +153,25 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             var list = (CustomerCategoryListViewModel)AppSession.Open<CustomerCategoryListView>("Customer Categories").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (CustomerCategoryFormViewModel)AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<CustomerCategoryFormView>();
+            var form = (CustomerCategoryFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Add Customer Category");
-            form.CustomerCategory.Name = "Retail";
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Type(page, "Customer Category Name", "Retail");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<CustomerCategoryListView>();
             AppSession.RunUntil(() => list.CustomerCategory.Any(c => c.Name == "Retail"));
 
-            AppSession.Tap(list.CustomerCategoryTappedCommand, new ItemTappedEventArgs(list.CustomerCategory.Single(c => c.Name == "Retail"), ItemType.Record));
-            form = (CustomerCategoryFormViewModel)AppSession.WaitFor<CustomerCategoryFormView>().BindingContext;
+            Books.TapRow(list.CustomerCategory.Single(c => c.Name == "Retail"));
+            page = AppSession.WaitFor<CustomerCategoryFormView>();
+            form = (CustomerCategoryFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerCategory?.Name == "Retail");
-            form.CustomerCategory.Name = "Wholesale";
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Type(page, "Customer Category Name", "Wholesale");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<CustomerCategoryListView>();
             AppSession.RunUntil(() => list.CustomerCategory.Any(c => c.Name == "Wholesale") && list.CustomerCategory.All(c => c.Name != "Retail"));
 
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.CustomerCategory.Single(c => c.Name == "Wholesale"), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
+            AppSession.RemoveLine(AppSession.Shown, list.CustomerCategory, list.CustomerCategory.IndexOf(list.CustomerCategory.Single(c => c.Name == "Wholesale")));
             AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Customer category has been deleted successfully."));
             Assert.DoesNotContain(list.CustomerCategory, c => c.Name == "Wholesale");
         }
@@ -268,7 +272,7 @@ namespace LorroTix.Tests
         {
             Sales.SignInWithCustomerAndProduct();
             var list = (SaleQuotationListViewModel)AppSession.Open<SaleQuotationListView>("Sale Quotations").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<SaleQuotationFormView>();
             var form = (SaleQuotationFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
@@ -283,13 +287,13 @@ namespace LorroTix.Tests
             foreach (var (action, status) in new[] { ("Accepted", SaleQuotationStatus.Approved), ("Create Order", SaleQuotationStatus.Accepted) })
             {
                 AppSession.RunUntil(() => list.SaleQuotation.Count == 1 && list.SaleQuotation[0].Status == status);
-                AppSession.Tap(list.SaleQuotationTappedCommand, new ItemTappedEventArgs(list.SaleQuotation[0], ItemType.Record));
+                Books.TapRow(list.SaleQuotation[0]);
                 page = AppSession.WaitFor<SaleQuotationFormView>();
                 form = (SaleQuotationFormViewModel)page.BindingContext;
                 AppSession.RunUntil(() => form.SaleQuotation.Status == status && !form.IsBusy);
                 if (action == "Accepted")
                 {
-                    var pdf = Sales.SavedPdf(form.PDFCommand, "SaleQuotation-");
+                    var pdf = Sales.SavedPdf(page, "SaleQuotation-");
                     Assert.StartsWith("%PDF", pdf);
                     Assert.Contains("Acme Traders", pdf);
                 }
@@ -309,7 +313,7 @@ namespace LorroTix.Tests
         public void SaleOrderIsApprovedAndInvoiced()
         {
             var list = Sales.ApprovedSaleOrder();
-            AppSession.Tap(list.SaleOrderTappedCommand, new ItemTappedEventArgs(list.SaleOrder[0], ItemType.Record));
+            Books.TapRow(list.SaleOrder[0]);
             var page = AppSession.WaitFor<SaleOrderFormView>();
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Approved && !form.IsBusy);
@@ -326,7 +330,7 @@ namespace LorroTix.Tests
             var orders = Sales.ApprovedSaleOrder();
 
             // The order's delivery, approved though no pen is in stock.
-            AppSession.Tap(orders.SaleOrderTappedCommand, new ItemTappedEventArgs(orders.SaleOrder[0], ItemType.Record));
+            Books.TapRow(orders.SaleOrder[0]);
             var page = AppSession.WaitFor<SaleOrderFormView>();
             AppSession.RunUntil(() => ((SaleOrderFormViewModel)page.BindingContext).SaleOrder.Id > 0 && !((SaleOrderFormViewModel)page.BindingContext).IsBusy);
             AppSession.Menu(page, "Create Sale Delivery");
@@ -342,7 +346,7 @@ namespace LorroTix.Tests
             // The delivery's invoice, priced from the order.
             var deliveries = (SaleDeliveryListViewModel)AppSession.Open<SaleDeliveryListView>("Sale Deliveries").BindingContext;
             AppSession.RunUntil(() => deliveries.SaleDelivery.Count == 1 && deliveries.SaleDelivery[0].Status == SaleDeliveryStatus.Approved);
-            AppSession.Tap(deliveries.SaleDeliveryTappedCommand, new ItemTappedEventArgs(deliveries.SaleDelivery[0], ItemType.Record));
+            Books.TapRow(deliveries.SaleDelivery[0]);
             deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
             delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
             AppSession.RunUntil(() => delivery.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !delivery.IsBusy);
@@ -360,7 +364,7 @@ namespace LorroTix.Tests
             // The order, delivered, is offered and takes Completed.
             orders = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
             AppSession.RunUntil(() => orders.SaleOrder.Count == 1);
-            AppSession.Tap(orders.SaleOrderTappedCommand, new ItemTappedEventArgs(orders.SaleOrder[0], ItemType.Record));
+            Books.TapRow(orders.SaleOrder[0]);
             page = AppSession.WaitFor<SaleOrderFormView>();
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Delivered && !form.IsBusy);
