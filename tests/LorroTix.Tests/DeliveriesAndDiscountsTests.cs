@@ -52,32 +52,29 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             AppSession.Post("Discounts", new { Name = "Trade", IsActive = true }, company: true);
             Books.Masters();
-            var list = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (PurchaseOrderFormViewModel)AppSession.WaitFor<PurchaseOrderFormView>().BindingContext;
-            AppSession.RunUntil(() => form.VendorList?.Count == 1);
-            AppSession.Tap(form.PurchaseOrderDetailCommand, null);
+            AppSession.Open<PurchaseOrderListView>("Purchase Orders");
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<PurchaseOrderFormView>();
+            AppSession.RunUntil(() => ((PurchaseOrderFormViewModel)page.BindingContext).VendorList?.Count == 1);
+            AppSession.Press(page, "Add Product Detail");
             var linePage = AppSession.WaitFor<PurchaseOrderDetailFormView>();
             var line = (PurchaseOrderDetailFormViewModel)linePage.BindingContext;
             AppSession.RunUntil(() => line.ProductList?.Count == 1 && line.Flag == 0);
-            line.SelectedProduct = line.ProductList[0];
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.PurchaseOrderDetail.Quantity = 4;
-            AppSession.Tap(line.EntryChangeCommand);
+            AppSession.Choose(linePage, "Pen");
+            AppSession.Type(linePage, "Quantity", 4);
             AppSession.RunUntil(() => line.PurchaseOrderDetail.GrossAmount == 120);
 
-            // Two discounts, 10% and then 6 off, each from the discount button's form.
-            foreach (var (type, value) in new[] { ("%", 10m), ("amt", 6m) })
-            {
-                AppSession.Tap(line.OnAddDiscountCommand);
-                var discount = (MultipleDiscountViewModel)AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>().BindingContext;
-                AppSession.RunUntil(() => discount.DiscountList?.Count == 2);
-                discount.SelectedDiscount = discount.DiscountList.Single(d => d.Name == "Trade");
-                AppSession.Tap(discount.DiscountTypeChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(type));
-                if (type == "%") discount.MultipleDiscount.DiscountInPercent = value; else discount.MultipleDiscount.DiscountInAmount = value;
-                AppSession.Tap(discount.SaveCommand);
-                AppSession.RunUntil(() => AppSession.Shown == linePage);
-            }
+            // Two discounts: 10% in the line's discount box, then 6 off from the discount button's form.
+            AppSession.Choose(linePage, "%");
+            AppSession.Type(linePage, "Discount %", 10);
+            AppSession.Press(linePage, "+");
+            var discountPage = AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>();
+            AppSession.RunUntil(() => ((MultipleDiscountViewModel)discountPage.BindingContext).DiscountList?.Count == 2);
+            AppSession.Choose(discountPage, "Trade");
+            AppSession.Choose(discountPage, "amt");
+            AppSession.Type(discountPage, "Discount in amount", 6);
+            AppSession.Menu(discountPage, "Save and Close");
+            AppSession.RunUntil(() => AppSession.Shown == linePage);
             AppSession.RunUntil(() => line.PurchaseOrderDetail.Discounts.Count == 2);
             Assert.Equal(102, line.PurchaseOrderDetail.NetAmount);
         }
