@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using LorroTix.Behaviors;
 using LorroTix.Enumerations;
 using LorroTix.ViewModels;
 using LorroTix.Views;
