@@ -108,6 +108,7 @@ namespace LorroTix.Views {
 				customerAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
 				customerAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
 				customerAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Customer");
+				customerAutoComplete.SetValue(SfAutoComplete.DisplayMemberPathProperty, "Name");
 				// Selection and typed text are forwarded as separate commands, SelectionChanged
 				// and ValueChanged, because a typed value may not match any list item. Removing
 				// either behavior silences that path in the view model.

@@ -111,6 +111,7 @@ namespace LorroTix.Views
             customerAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedCustomer", BindingMode.TwoWay);
             customerAutoComplete.Style = (Style)FindStaticResource("SfAutoCompleteStyle");
             customerAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Customer");
+            customerAutoComplete.SetValue(SfAutoComplete.DisplayMemberPathProperty, "Name");
 
             // Two commands are attached: CustomerChangeCommand runs on SelectionChanged when an
             // item is picked, CustomerValueCommand on ValueChanged as the typed text changes, so

@@ -85,6 +85,7 @@ namespace LorroTix.Views
 			customerAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedCustomer", BindingMode.TwoWay);
 			customerAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
 			customerAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Customer");
+			customerAutoComplete.SetValue(SfAutoComplete.DisplayMemberPathProperty, "Name");
 			// SelectionChanged and ValueChanged are routed to separate commands, so picking from
 			// the list and editing the typed text can be handled differently.
 			customerAutoComplete.Behaviors.Add(CreateCommandBehavior("SelectionChanged", "CustomerChangeCommand"));

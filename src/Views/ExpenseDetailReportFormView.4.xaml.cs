@@ -93,16 +93,19 @@ namespace LorroTix.Views
             // Paid by
             var payFromComboBox = CreateComboBox("AccountList", "SelectedAccount", "PayFromChangeCommand");
             payFromComboBox.MaximumDropDownHeight = 150;
+            payFromComboBox.DisplayMemberPath = "Name";
             AddRow(formGrid, 1, CreateInputLayout("Paid By", payFromComboBox));
 
             // Expense account
             var expenseAccountComboBox = CreateComboBox("ExpenseAccountList", "ExpenseSelectedAccount", "ExpenseAccountChangeCommand");
             expenseAccountComboBox.MaximumDropDownHeight = 150;
+            expenseAccountComboBox.DisplayMemberPath = "Name";
             AddRow(formGrid, 2, CreateInputLayout("Expense Account", expenseAccountComboBox));
 
             // Contact
             var contactComboBox = CreateComboBox("ContactList", "SelectedContact", "ContactChangeCommand");
             contactComboBox.MaximumDropDownHeight = 150;
+            contactComboBox.DisplayMemberPath = "Name";
             AddRow(formGrid, 3, CreateInputLayout("Contact", contactComboBox));
 
             // Date range
@@ -127,6 +130,7 @@ namespace LorroTix.Views
 
             // Status
             var statusComboBox = CreateComboBox("StatusList", "SelectedStatus", "StatusChangeCommand");
+            statusComboBox.DisplayMemberPath = "Description";
             var statusLayout = CreateInputLayout("Status", statusComboBox);
             statusLayout.Margin = new Thickness(0, 10, 0, 0);
             AddRow(formGrid, 5, statusLayout);

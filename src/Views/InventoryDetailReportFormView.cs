@@ -73,12 +73,9 @@ namespace LorroTix.Views
 
 				var branchErrorLabel = new Label();
 				branchErrorLabel.FontSize = 12;
-				// These two bindings read ProductLedgerReportParams while the other fields read
-				// InventoryDetailParams, so branch errors only appear if the view model exposes
-				// that path.
-				branchErrorLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("ProductLedgerReportParams.ValidationErrors[BranchId]", converter: FindResource("ValidPropertyConverter") as IValueConverter));
+				branchErrorLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("InventoryDetailParams.ValidationErrors[BranchId]", converter: FindResource("ValidPropertyConverter") as IValueConverter));
 				branchErrorLabel.Style = FindResource("AutoCompleteValidationStyle") as Style;
-				branchErrorLabel.SetBinding(Label.TextProperty, new Binding("ProductLedgerReportParams.ValidationErrors[BranchId]", converter: FindResource("FirstValidationErrorConverter") as IValueConverter));
+				branchErrorLabel.SetBinding(Label.TextProperty, new Binding("InventoryDetailParams.ValidationErrors[BranchId]", converter: FindResource("FirstValidationErrorConverter") as IValueConverter));
 				branchErrorLabel.TextColor = Color.Red;
 				branchStack.Children.Add(branchErrorLabel);
 
@@ -94,6 +91,7 @@ namespace LorroTix.Views
 				var categoryComboBox = new SfComboBox();
 				categoryComboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding("ProductCategoryList"));
 				categoryComboBox.SetValue(SfComboBox.MaximumDropDownHeightProperty, 150);
+				categoryComboBox.SetValue(SfComboBox.DisplayMemberPathProperty, "Name");
 				categoryComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedProductCategory", BindingMode.TwoWay));
 				categoryComboBox.Style = FindResource("SfComboBoxStyle") as Style;
 				categoryComboBox.Behaviors.Add(CreateSelectionChangedBehavior("ProductCategoryChangeCommand"));

@@ -79,6 +79,7 @@ namespace LorroTix.Views
 			var productCategoryComboBox = new SfComboBox
 			{
 				MaximumDropDownHeight = 150,
+				DisplayMemberPath = "Name",
 				Style = (Style)GetResource ("SfComboBoxStyle")
 			};
 			productCategoryComboBox.SetBinding (SfComboBox.DataSourceProperty, "ProductCategoryList");

@@ -60,6 +60,7 @@ namespace LorroTix.Views
                 MaximumDropDownHeight = 150,
                 Style = (Style)GetStaticResource("SfAutoCompleteStyle"),
                 Watermark = "Vendor",
+                DisplayMemberPath = "Name",
                 ItemTemplate = CreateNameItemTemplate()
             };
             vendorAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "VendorList");

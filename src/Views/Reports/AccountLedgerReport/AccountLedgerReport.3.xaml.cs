@@ -108,6 +108,7 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
 				MaximumDropDownHeight = 150,
 				Style = (Style)GetStaticResource("SfAutoCompleteStyle"),
 				Watermark = "Account",
+				DisplayMemberPath = "Name",
 				ItemTemplate = CreateNameItemTemplate()
 			};
 			autoCompleteLableFont.SetBinding(SfAutoComplete.DataSourceProperty, "AccountList");

@@ -171,6 +171,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 customerAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
                 customerAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
                 customerAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Customer");
+                customerAutoComplete.SetValue(SfAutoComplete.DisplayMemberPathProperty, "Name");
                 var customerChangeBehavior = new EventToCommandBehavior();
                 customerChangeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("CustomerChangeCommand"));
                 // SelectionChanged fires when an item is picked from the list.
@@ -202,6 +203,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 vendorAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedVendor", BindingMode.TwoWay));
                 vendorAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
                 vendorAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Vendor");
+                vendorAutoComplete.SetValue(SfAutoComplete.DisplayMemberPathProperty, "Name");
                 var vendorChangeBehavior = new EventToCommandBehavior();
                 vendorChangeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("VendorChangeCommand"));
                 vendorChangeBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "SelectionChanged");

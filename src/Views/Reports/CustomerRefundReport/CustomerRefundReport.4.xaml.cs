@@ -51,6 +51,7 @@ namespace LorroTix.Views.Reports.CustomerRefundReport
 				MaximumDropDownHeight = 150,
 				Style = (Style)GetResource("SfAutoCompleteStyle"),
 				Watermark = "Customer",
+				DisplayMemberPath = "Name",
 				StyleId = "autoComplete"
 			};
 			customerAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "CustomerList");

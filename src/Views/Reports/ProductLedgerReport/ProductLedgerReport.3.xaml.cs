@@ -87,6 +87,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 productAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedProduct", BindingMode.TwoWay));
                 productAutoComplete.Style = (Xamarin.Forms.Style)GetStaticResource("SfAutoCompleteStyle");
                 productAutoComplete.Watermark = "Products";
+                productAutoComplete.DisplayMemberPath = "Name";
                 // The bound command runs on every SelectionChanged event of the product picker,
                 // not only when the user commits a choice.
                 productAutoComplete.Behaviors.Add(CreateSelectionChangedBehavior("ProductChangeCommand"));
@@ -108,6 +109,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 warehouseAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedWarehouse", BindingMode.TwoWay));
                 warehouseAutoComplete.Style = (Xamarin.Forms.Style)GetStaticResource("SfAutoCompleteStyle");
                 warehouseAutoComplete.Watermark = "Warehouse";
+                warehouseAutoComplete.DisplayMemberPath = "Name";
                 warehouseAutoComplete.Behaviors.Add(CreateSelectionChangedBehavior("WareHouseChangeCommand"));
                 warehouseAutoComplete.ItemTemplate = CreateNameItemTemplate();
                 warehouseStack.Children.Add(warehouseAutoComplete);

@@ -117,13 +117,12 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
                 layoutGrid.Children.Add(principalGrid);
 
                 // Product category
-                var categoryComboBox = CreateComboBox("ProductCategoryList", "SelectedProductCategory", "ProductCategoryChangeCommand", null);
+                var categoryComboBox = CreateComboBox("ProductCategoryList", "SelectedProductCategory", "ProductCategoryChangeCommand", "Name");
                 // Only the category drop-down limits its height. The other combo boxes keep the
                 // style's value.
                 categoryComboBox.MaximumDropDownHeight = 150;
                 var categoryGrid = new Grid();
-                // A null error property means category never shows a validation error, and its
-                // combo box has no DisplayMemberPath.
+                // A null error property means category never shows a validation error.
                 categoryGrid.Children.Add(CreateInputLayout("Product category", null, categoryComboBox));
                 Grid.SetRow(categoryGrid, 3);
                 layoutGrid.Children.Add(categoryGrid);

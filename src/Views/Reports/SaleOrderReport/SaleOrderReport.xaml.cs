@@ -158,6 +158,7 @@ namespace LorroTix.Views.Reports.SaleOrderReport
                 MaximumDropDownHeight = 150,
                 Style = GetStyle("SfAutoCompleteStyle"),
                 Watermark = "Customer",
+                DisplayMemberPath = "Name",
                 ItemTemplate = CreateNameItemTemplate()
             };
             customerAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));

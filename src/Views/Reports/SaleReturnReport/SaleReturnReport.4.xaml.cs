@@ -77,9 +77,9 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				// Two converters read the same error entry. One turns it into visibility and the
 				// other picks the first message, so the label shows only while that key has
 				// errors.
-				branchError.SetBinding(VisualElement.IsVisibleProperty, ValidPropertyBinding("CustomerRefundReportParams.ValidationErrors[BranchId]"));
+				branchError.SetBinding(VisualElement.IsVisibleProperty, ValidPropertyBinding("SaleReturnReportParams.ValidationErrors[BranchId]"));
 				branchError.Style = (Style)GetResource("AutoCompleteValidationStyle");
-				branchError.SetBinding(Label.TextProperty, FirstErrorBinding("CustomerRefundReportParams.ValidationErrors[BranchId]"));
+				branchError.SetBinding(Label.TextProperty, FirstErrorBinding("SaleReturnReportParams.ValidationErrors[BranchId]"));
 				branchStack.Children.Add(branchError);
 
 				branchGrid.Children.Add(branchStack);
@@ -94,7 +94,8 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				{
 					DropDownItemHeight = 40,
 					MaximumDropDownHeight = 150,
-					Watermark = "Customer"
+					Watermark = "Customer",
+					DisplayMemberPath = "Name"
 				};
 				Register(nameScope, "autoComplete", autoComplete);
 				autoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
