@@ -14,7 +14,6 @@ using LorroTix.ViewModels.Base;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
-using ItemTapped = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.Tests
 {
@@ -82,8 +81,8 @@ namespace LorroTix.Tests
 
     /// <summary>
     /// Jobs H (59-78): the report catalogue and each report, opened as the user opens it, its
-    /// filters set in its view model and ShowReportCommand tapped, or picked on its filter sheet and
-    /// Apply Filter tapped, and the rows it shows checked against the documents of ReportData.
+    /// filters picked on its filter sheet and Apply Filter tapped, and the rows it shows checked
+    /// against the documents of ReportData.
     /// </summary>
     public class ReportsTests : IClassFixture<ReportData>
     {
@@ -94,23 +93,14 @@ namespace LorroTix.Tests
         /// <summary>Opens the catalogue from the menu, taps the entry with this title and returns the report's view model.</summary>
         static TViewModel Report<TViewModel>(string title) where TViewModel : class
         {
-            var catalogue = (ReportListViewModel)AppSession.Open<ReportListView>("All Reports").BindingContext;
-            var entry = catalogue.ReportList.Single(r => r.Title == title);
-            AppSession.Tap(catalogue.ReportTappedCommand, new ItemTapped(entry, Syncfusion.ListView.XForms.ItemType.Record));
+            var page = AppSession.Open<ReportListView>("All Reports");
+            var entry = ((ReportListViewModel)page.BindingContext).ReportList.Single(r => r.Title == title);
+            page.Descendants().OfType<Syncfusion.ListView.XForms.SfListView>().Single().TapItem(entry);
             AppSession.RunUntil(() => AppSession.Shown.BindingContext is TViewModel);
             return (TViewModel)AppSession.Shown.BindingContext;
         }
 
-        /// <summary>Runs the app until the view model's lookup list holds the entry, and returns it (the pickers load after the first run of the report).</summary>
-        static T Pick<T>(Func<System.Collections.Generic.IEnumerable<T>> list, Func<T, bool> match)
-        {
-            AppSession.RunUntil(() => list()?.Any(match) == true, 10);
-            return list().First(match);
-        }
-
-        /// <summary>Taps Show Report and runs the app until the command is through (its last step clears IsBusy); returns the rows it shows.</summary>
-        static T Show<T>(ViewModelBase report, System.Windows.Input.ICommand showReport, Func<T> rows) => Show(report, () => AppSession.Tap(showReport), rows);
-
+        /// <summary>Taps (Apply Filter) and runs the app until the report's run is through (its last step clears IsBusy); returns the rows it shows.</summary>
         static T Show<T>(ViewModelBase report, Action tap, Func<T> rows)
         {
             var done = false;
@@ -145,9 +135,10 @@ namespace LorroTix.Tests
         [Fact]
         public void CatalogueFiltersByTextAndOpensEachReport()
         {
-            var catalogue = (ReportListViewModel)AppSession.Open<ReportListView>("All Reports").BindingContext;
+            var page = AppSession.Open<ReportListView>("All Reports");
+            var catalogue = (ReportListViewModel)page.BindingContext;
             Assert.Equal(18, catalogue.ReportList.Count);
-            catalogue.filter = "ledger";
+            page.Descendants().OfType<SearchBar>().Single().Text = "ledger";
             Assert.Equal(new[] { "Customer Ledger Report", "Vendor Ledger Report", "Consolidated Ledger (Customer & Vendor) Report", "Product Ledger Report", "Account Ledger Report" },
                 catalogue.ReportList.Select(r => r.Title));
         }
@@ -166,9 +157,9 @@ namespace LorroTix.Tests
         public void CustomerLedgerPdfIsSavedThroughTheHost()
         {
             var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
+            Filter(report, () => report.CustomerLedgerReportItems, null, "Alpha Traders");
             var save = (FileSave)DependencyService.Get<ISave>();
-            AppSession.Tap(report.PDFCommand);
+            AppSession.Menu(AppSession.Shown, "Download PDF");
             AppSession.RunUntil(() => save.LastPath != null && save.LastPath.EndsWith("CustomerLedgerReport.pdf") && File.Exists(save.LastPath));
             var text = File.ReadAllText(save.LastPath);
             Assert.StartsWith("%PDF", text);
@@ -179,9 +170,10 @@ namespace LorroTix.Tests
         {
             var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");
             Assert.False(report.ShowReportCommand.CanExecute(null));
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
+            var sheet = Sheet();
+            AppSession.Choose(sheet, "Alpha Traders");
             Assert.True(report.ShowReportCommand.CanExecute(null));
-            report.CustomerLedgerParams.To = report.CustomerLedgerParams.From.AddDays(-1);
+            sheet.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "To Date").InputView.SetValue(DatePicker.DateProperty, DateTime.Today.AddMonths(-2));
             Assert.False(report.ShowReportCommand.CanExecute(null));
         }
 
@@ -197,9 +189,7 @@ namespace LorroTix.Tests
         public void StockOnHandShowsWhatIsLeftInTheWarehouse()
         {
             var report = Report<InventoryDetailReportFormViewModel>("Stock On Hand Report");
-            report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
-            report.SelectedWarehouse = Pick(() => report.WarehouseList, w => w.Id == data.WarehouseId);
-            var row = Show(report, report.ShowReportCommand, () => report.InventoryDetailReportItems).Single();
+            var row = Filter(report, () => report.InventoryDetailReportItems, null, "Widget", "Main Store").Single();
             // 10 bought, 4 invoiced, 1 delivered, 1 returned.
             Assert.Equal(("Widget", "Main Store", 6m), (row.ProductName, row.WarehouseName, row.Quantity));
         }
@@ -208,8 +198,7 @@ namespace LorroTix.Tests
         public void StockOnHandWithValueAddsTheTotalStockValue()
         {
             var report = Report<InventoryDetailWithValueReportFormViewModel>("Stock On Hand Report (With Value)");
-            report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
-            var rows = Show(report, report.ShowReportCommand, () => report.InventoryDetailReportItems);
+            var rows = Filter(report, () => report.InventoryDetailReportItems, null, "Widget");
             Assert.Equal(6, rows[0].Quantity);
             Assert.Equal(("Total stock value:", 600m), (rows.Last().ProductName, rows.Last().StockValue));
         }
@@ -218,8 +207,7 @@ namespace LorroTix.Tests
         public void SaleInvoiceReportShowsWhatIsPaidAndOpen()
         {
             var report = Report<CustomerInvoiceReportFormViewModel>("Sale Invoice Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var rows = Show(report, report.ShowReportCommand, () => report.CustomerInvoiceReportItems);
+            var rows = Filter(report, () => report.CustomerInvoiceReportItems, null, "Alpha Traders");
             // The payment (250) and the return (150) settle 400 of the 600.
             Assert.Equal((data.InvoiceNumber, 600m, 400m, 200m), (rows[0].Number, rows[0].NetAmount, rows[0].PaidAmount, rows[0].Balance));
             Assert.Equal(200m, rows.Last().Balance);
@@ -238,8 +226,7 @@ namespace LorroTix.Tests
         public void ReceiveMoneyReportShowsThePaymentAllocatedToTheInvoice()
         {
             var report = Report<CustomerPaymentReportFormViewModel>("Receive Money Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var rows = Show(report, report.ShowReportCommand, () => report.CustomerPaymentReportItems);
+            var rows = Filter(report, () => report.CustomerPaymentReportItems, null, "Alpha Traders");
             Assert.Equal((250m, 250m, data.InvoiceNumber), (rows[0].TotalAmount, rows[0].AllocatedAmount, rows[0].SourceNumber));
             Assert.Equal((2, 250m), (rows.Count, rows.Last().TotalAmount));
         }
@@ -248,8 +235,7 @@ namespace LorroTix.Tests
         public void CustomerBalancesShowsWhatTheCustomerOwes()
         {
             var report = Report<CustomerBalancesReportFormViewModel>("Customer Balances Report");
-            report.SelectedCustomerCategory = Pick(() => report.CustomerCategoryList, c => c.Name == "Retail");
-            var row = Show(report, report.ShowReportCommand, () => report.CustomerBalancesReportItems).Single();
+            var row = Filter(report, () => report.CustomerBalancesReportItems, null, "Retail").Single();
             Assert.Equal(("Alpha Traders", 250m), (row.CustomerName, row.Balance));
         }
 
@@ -257,8 +243,7 @@ namespace LorroTix.Tests
         public void ExpenseReportListsTheExpenseLines()
         {
             var report = Report<ExpenseDetailReportFormViewModel>("Expense Report");
-            report.SelectedAccount = Pick(() => report.AccountList, a => a.Id == data.CashId);
-            var row = Show(report, report.ShowReportCommand, () => report.ExpenseDetailReportItems).Single();
+            var row = Filter(report, () => report.ExpenseDetailReportItems, null, "Cash in hand").Single();
             Assert.Equal(("Rent", "Beta Supplies", 80m), (row.ExpenseAccountName, row.ContactName, row.NetAmount));
         }
 
@@ -266,8 +251,7 @@ namespace LorroTix.Tests
         public void AgedReceivableAgesWhatIsOpen()
         {
             var report = Report<AgedAccountReceivableReportFormViewModel>("Aged Account Receivable Report");
-            report.SelectedCustomerCategory = Pick(() => report.CustomerCategoryList, c => c.Name == "Retail");
-            var rows = Show(report, report.ShowReportCommand, () => report.AgedAccountReceivableReportItems);
+            var rows = Filter(report, () => report.AgedAccountReceivableReportItems, null, "Retail");
             // The open 200 of the invoice and the 50 refunded, both due within 30 days; then the total row.
             Assert.Equal(("Alpha Traders", 250m, 250m), (rows[0].CustomerName, rows[0].TotalAmount, rows[0].Column0));
             Assert.Equal((2, 250m), (rows.Count, rows[1].TotalAmount));
@@ -277,8 +261,7 @@ namespace LorroTix.Tests
         public void VendorLedgerShowsWhatIsOwedToTheVendor()
         {
             var report = Report<VendorLedgerReportFormViewModel>("Vendor Ledger Report");
-            report.SelectedVendor = Pick(() => report.VendorList, v => v.Id == data.VendorId);
-            var row = Show(report, report.ShowReportCommand, () => report.VendorLedgerReportItems).Single();
+            var row = Filter(report, () => report.VendorLedgerReportItems, null, "Beta Supplies").Single();
             Assert.Equal((1000m, 1000m), (row.Credit, row.Balance));
         }
 
@@ -286,9 +269,7 @@ namespace LorroTix.Tests
         public void ConsolidatedLedgerJoinsCustomerAndVendor()
         {
             var report = Report<ConsolidatedLedgerReportFormViewModel>("Consolidated Ledger (Customer & Vendor) Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            report.SelectedVendor = Pick(() => report.VendorList, v => v.Id == data.VendorId);
-            var rows = Show(report, report.ShowReportCommand, () => report.ConsolidatedLedgerReportItems);
+            var rows = Filter(report, () => report.ConsolidatedLedgerReportItems, null, "Alpha Traders", "Beta Supplies");
             Assert.Equal(650m, rows.Sum(r => r.Debit));
             Assert.Equal(1400m, rows.Sum(r => r.Credit));
         }
@@ -297,8 +278,7 @@ namespace LorroTix.Tests
         public void DueInvoiceReportListsTheOverdueInvoice()
         {
             var report = Report<DueInvoiceReportFormViewModel>("Due Invoice Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var rows = Show(report, report.ShowReportCommand, () => report.DueInvoiceReportItems);
+            var rows = Filter(report, () => report.DueInvoiceReportItems, null, "Alpha Traders");
             Assert.Equal((data.InvoiceNumber, 200m, 1), (rows[0].Number, rows[0].Balance, rows[0].PassedDays));
             Assert.Equal((2, 200m), (rows.Count, rows[1].Balance));
         }
@@ -307,9 +287,7 @@ namespace LorroTix.Tests
         public void ProductLedgerShowsEachStockMove()
         {
             var report = Report<ProductLedgerReportFormViewModel>("Product Ledger Report");
-            report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
-            report.SelectedWarehouse = Pick(() => report.WarehouseList, w => w.Id == data.WarehouseId);
-            var rows = Show(report, report.ShowReportCommand, () => report.ProductLedgerReportItems);
+            var rows = Filter(report, () => report.ProductLedgerReportItems, null, "Widget", "Main Store");
             Assert.Equal(new decimal[] { 10, -4, -1, 1 }, rows.Select(r => r.Quantity));
             Assert.Equal(6, rows.Last().Balance);
         }
@@ -318,8 +296,7 @@ namespace LorroTix.Tests
         public void SalesOrderReportListsTheOrder()
         {
             var report = Report<SaleOrderReportFormViewModel>("Sales Order Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report, report.ShowReportCommand, () => report.SaleOrderReportItems).Single();
+            var row = Filter(report, () => report.SaleOrderReportItems, null, "Alpha Traders").Single();
             Assert.Equal(("Alpha Traders", 300m), (row.CustomerName, row.NetAmount));
         }
 
@@ -327,12 +304,10 @@ namespace LorroTix.Tests
         public void ProductWiseProfitTakesReturnsAndCostIntoAccount()
         {
             var report = Report<ProductWiseProfitReportFormViewModel>("Product Wise Profit Report");
-            report.SelectedProduct = Pick(() => report.ProductList, p => p.Id == data.ProductId);
-            report.SelectedBrand = Pick(() => report.BrandList, b => b.Name == "Acme");
-            Assert.Empty(Filter(report, () => report.ProductWiseProfitReportItems, null, "Gamma Stores"));
+            Assert.Empty(Filter(report, () => report.ProductWiseProfitReportItems, null, "Widget", "Acme", "Gamma Stores"));
             // The customer box cleared, the figures are all customers' again.
             var sheet = Sheet();
-            sheet.Descendants().OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Single(b => b.SelectedItem != null).SelectedItem = null;
+            sheet.Descendants().OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Single(b => b.Text == "Gamma Stores").SelectedItem = null;
             var row = Show(report, () => AppSession.Press(sheet, "Apply Filter"), () => report.ProductWiseProfitReportItems).Single();
             // Sold 4 less 1 returned at 150, bought at 100: the view model shows the margin on cost.
             Assert.Equal((450m, 300m, 50m), (row.Revenue, row.Cost, row.Percentage));
@@ -342,8 +317,7 @@ namespace LorroTix.Tests
         public void CustomerRefundReportListsTheRefund()
         {
             var report = Report<CustomerRefundReportFormViewModel>("Customer Refund Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report, report.ShowReportCommand, () => report.CustomerRefundReportItems).Single();
+            var row = Filter(report, () => report.CustomerRefundReportItems, null, "Alpha Traders").Single();
             Assert.Equal((50m, "Cash in hand"), (row.TotalAmount, row.PaymentMethod));
         }
 
@@ -351,8 +325,7 @@ namespace LorroTix.Tests
         public void AccountLedgerShowsTheCashMoves()
         {
             var report = Report<AccountLedgerReportFormViewModel>("Account Ledger Report");
-            report.SelectedAccount = Pick(() => report.AccountList, a => a.Id == data.CashId);
-            var rows = Show(report, report.ShowReportCommand, () => report.AccountLedgerReportItems);
+            var rows = Filter(report, () => report.AccountLedgerReportItems, null, "Cash in hand");
             Assert.Equal(new decimal[] { 250, 0, 0 }, rows.Select(r => r.Debit));
             Assert.Equal(new decimal[] { 0, 50, 80 }, rows.Select(r => r.Credit));
             Assert.Equal(120m, rows.Last().Balance);
@@ -362,8 +335,7 @@ namespace LorroTix.Tests
         public void SalesReturnReportListsTheReturn()
         {
             var report = Report<SaleReturnReportFormViewModel>("Sales Return Report");
-            report.SelectedCustomer = Pick(() => report.CustomerList, c => c.Id == data.CustomerId);
-            var row = Show(report, report.ShowReportCommand, () => report.SaleReturnReportItems).Single();
+            var row = Filter(report, () => report.SaleReturnReportItems, null, "Alpha Traders").Single();
             Assert.Equal(("Alpha Traders", 150m), (row.CustomerName, row.NetAmount));
         }
 
@@ -372,12 +344,11 @@ namespace LorroTix.Tests
         {
             var report = (ProfitOrLossReportFormViewModel)AppSession.Open<Views.Reports.ProfitOrLossReport.ProfitOrLossReport>("Profit or Loss").BindingContext;
             AppSession.RunUntil(() => report.ProfitOrLossReportItemList.Count > 0);
-            var result = Show(report, report.ShowReportCommand, () => report.ProfitOrLossResultSet);
+            var result = Filter(report, () => report.ProfitOrLossResultSet, null);
             Assert.Equal((450m, 300m, 80m), (result.Revenue.Value, result.DirectCost.Value, result.Expense.Value));
             Assert.Equal(450m, report.ProfitOrLossReportItem.Single(r => r.GroupName == "1. Revenue" && r.Indent == 0).Total);
             // A period after the documents shows nothing earned.
-            report.ProfitOrLossReportParams.From = report.ProfitOrLossReportParams.To = DateTime.Today.AddDays(1);
-            Show(report, report.ShowReportCommand, () => report.ProfitOrLossResultSet);
+            Filter(report, () => report.ProfitOrLossResultSet, DateTime.Today.AddDays(1));
             Assert.Equal(0m, report.ProfitOrLossReportItem.Single(r => r.GroupName == "1. Revenue" && r.Indent == 0).Total);
         }
 
