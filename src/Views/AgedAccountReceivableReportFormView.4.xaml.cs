@@ -81,6 +81,7 @@ namespace LorroTix.Views {
                 }
                 autoComplete.SetBinding(VisualElement.IsVisibleProperty, "EnableBranch");
                 autoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "BranchList");
+                autoComplete.DisplayMemberPath = "Name";
                 autoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedBranch", BindingMode.TwoWay);
                 // SelectedItem and SelectedIndices are both bound two-way, so the view model has
                 // to keep SelectedBranch and SelectedBranchIndices consistent with each other.
@@ -152,6 +153,7 @@ namespace LorroTix.Views {
 
                 var masterGroupComboBox = new SfComboBox();
                 masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, "MasterGroupsList");
+                masterGroupComboBox.DisplayMemberPath = "Name";
                 masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, "MasterGroupEnable");
                 masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, "SelectedMasterGroup", BindingMode.TwoWay);
                 masterGroupComboBox.Style = (Style)FindStaticResource("SfComboBoxStyle", masterGroupComboBox, masterGroupInputLayout, masterGroupGrid, mainGrid, scrollView);

@@ -73,6 +73,7 @@ namespace LorroTix.Views {
 				branchGrid.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
 				branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
 				branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+				branchAutoComplete.DisplayMemberPath = "Name";
 				branchAutoComplete.SetValue(SfAutoComplete.MultiSelectModeProperty, MultiSelectMode.None);
 				branchAutoComplete.SetValue(SfAutoComplete.TokensWrapModeProperty, TokensWrapMode.None);
 				branchAutoComplete.SetValue(SfAutoComplete.IsSelectedItemsVisibleInDropDownProperty, false);
@@ -217,6 +218,7 @@ namespace LorroTix.Views {
 				masterGroupLayout.Style = (Style)FindResource("sftextInputLayoutStyle");
 				SfComboBox masterGroupComboBox = new SfComboBox();
 				masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding("MasterGroupsList"));
+				masterGroupComboBox.DisplayMemberPath = "Name";
 				masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
 				masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedMasterGroup", BindingMode.TwoWay));
 				masterGroupComboBox.Style = (Style)FindResource("SfComboBoxStyle");

@@ -67,6 +67,7 @@ namespace LorroTix.Views
             ((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("autoComplete1", branchAutoComplete);
             branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, "EnableBranch");
             branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "BranchList");
+            branchAutoComplete.DisplayMemberPath = "Name";
             // MultiSelectMode.None makes this a single choice, yet SelectedIndices is still bound
             // two-way alongside SelectedItem; both view model properties receive the selection.
             branchAutoComplete.SetValue(SfAutoComplete.MultiSelectModeProperty, MultiSelectMode.None);
@@ -224,6 +225,7 @@ namespace LorroTix.Views
             masterGroupInputLayout.Style = (Style)FindStaticResource("sftextInputLayoutStyle");
             var masterGroupComboBox = new SfComboBox();
             masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, "MasterGroupsList");
+            masterGroupComboBox.DisplayMemberPath = "Name";
             masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, "MasterGroupEnable");
             masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, "SelectedMasterGroup", BindingMode.TwoWay);
             masterGroupComboBox.Style = (Style)FindStaticResource("SfComboBoxStyle");

@@ -57,6 +57,7 @@ namespace LorroTix.Views
 			};
 			branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, "EnableBranch");
 			branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "BranchList");
+			branchAutoComplete.DisplayMemberPath = "Name";
 			branchAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedBranch", BindingMode.TwoWay);
 			// SelectedItem and SelectedIndices are both two-way, so the view model receives the
 			// selection in both forms.
@@ -121,6 +122,7 @@ namespace LorroTix.Views
 			masterGroupInputLayout.Style = (Style)FindResource("sftextInputLayoutStyle");
 			var masterGroupComboBox = new SfComboBox();
 			masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, "MasterGroupsList");
+			masterGroupComboBox.DisplayMemberPath = "Name";
 			masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, "MasterGroupEnable");
 			masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, "SelectedMasterGroup", BindingMode.TwoWay);
 			masterGroupComboBox.Style = (Style)FindResource("SfComboBoxStyle");

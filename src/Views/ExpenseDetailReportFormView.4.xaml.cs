@@ -66,6 +66,7 @@ namespace LorroTix.Views
             // also disappears when branches are disabled.
             branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, "EnableBranch");
             branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "BranchList");
+            branchAutoComplete.DisplayMemberPath = "Name";
             branchAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedBranch", BindingMode.TwoWay);
             branchAutoComplete.SetBinding(SfAutoComplete.SelectedIndicesProperty, "SelectedBranchIndices", BindingMode.TwoWay);
 
@@ -137,6 +138,7 @@ namespace LorroTix.Views
 
             // Master group
             var masterGroupComboBox = CreateComboBox("MasterGroupsList", "SelectedMasterGroup", "MasterGroupChangeCommand");
+            masterGroupComboBox.DisplayMemberPath = "Name";
             masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, "MasterGroupEnable");
             // Passing a null hint leaves Hint unset so the HintProperty binding on the next lines
             // supplies the caption.
@@ -157,6 +159,7 @@ namespace LorroTix.Views
 
             // Detail group A
             var detailGroupAComboBox = CreateComboBox("DetailGroupAList", "SelectedDetailGroupA", "DetailAGroupChangeCommand");
+            detailGroupAComboBox.DisplayMemberPath = "Name";
             var detailGroupALayout = CreateInputLayout(null, detailGroupAComboBox);
             detailGroupALayout.Margin = new Thickness(0, 10, 0, 0);
             detailGroupALayout.SetBinding(SfTextInputLayout.HintProperty, "DetailGroupACaption");
@@ -166,6 +169,7 @@ namespace LorroTix.Views
 
             // Detail group B
             var detailGroupBComboBox = CreateComboBox("DetailGroupBList", "SelectedDetailGroupB", "DetailBGroupChangeCommand");
+            detailGroupBComboBox.DisplayMemberPath = "Name";
             var detailGroupBLayout = CreateInputLayout(null, detailGroupBComboBox);
             detailGroupBLayout.Margin = new Thickness(0, 10, 0, 0);
             detailGroupBLayout.SetBinding(SfTextInputLayout.HintProperty, "DetailGroupBCaption");

@@ -57,6 +57,7 @@ namespace LorroTix.Views
 				branchAutoComplete.StyleId = "autoComplete1";
 				branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
 				branchAutoComplete.SetBinding(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+				branchAutoComplete.DisplayMemberPath = "Name";
 				branchAutoComplete.SetValue(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.MultiSelectModeProperty, MultiSelectMode.Token);
 				branchAutoComplete.SetValue(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.TokensWrapModeProperty, TokensWrapMode.Wrap);
 				branchAutoComplete.SetValue(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.IsSelectedItemsVisibleInDropDownProperty, false);

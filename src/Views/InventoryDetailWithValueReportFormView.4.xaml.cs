@@ -50,6 +50,7 @@ namespace LorroTix.Views
 			};
 			branchAutoComplete.SetBinding (VisualElement.IsVisibleProperty, "EnableBranch");
 			branchAutoComplete.SetBinding (SfAutoComplete.DataSourceProperty, "BranchList");
+			branchAutoComplete.DisplayMemberPath = "Name";
 			branchAutoComplete.SetBinding (SfAutoComplete.SelectedItemProperty, new Binding ("SelectedBranch", BindingMode.TwoWay));
 			branchAutoComplete.SetBinding (SfAutoComplete.SelectedIndicesProperty, new Binding ("SelectedBranchIndices", BindingMode.TwoWay));
 

@@ -34,6 +34,7 @@ namespace LorroTix.Views
             // well.
             branchAutoComplete.SetBinding(IsVisibleProperty, "EnableBranch");
             branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "BranchList");
+            branchAutoComplete.DisplayMemberPath = "Name";
             branchAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedBranch", BindingMode.TwoWay);
             // SelectedItem and SelectedIndices are both two-way, so the view model sees the branch
             // choice through either property.
@@ -86,6 +87,7 @@ namespace LorroTix.Views
                 Style = (Style)GetStaticResource("SfComboBoxStyle")
             };
             masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, "MasterGroupsList");
+            masterGroupComboBox.DisplayMemberPath = "Name";
             // MasterGroupEnable controls visibility at three levels: combo box, input layout and
             // grid. Any of them being hidden hides the group row's content.
             masterGroupComboBox.SetBinding(IsVisibleProperty, "MasterGroupEnable");

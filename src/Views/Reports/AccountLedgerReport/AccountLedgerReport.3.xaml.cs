@@ -73,6 +73,7 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
 			};
 			autoComplete1.SetBinding(VisualElement.IsVisibleProperty, "EnableBranch");
 			autoComplete1.SetBinding(SfAutoComplete.DataSourceProperty, "BranchList");
+			autoComplete1.DisplayMemberPath = "Name";
 			autoComplete1.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedBranch", BindingMode.TwoWay);
 			// The branch picker is multi-select in token mode, so the selected indices are bound
 			// two-way alongside the selected item.
@@ -252,6 +253,7 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
 				Style = (Style)GetStaticResource("SfComboBoxStyle")
 			};
 			masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, "MasterGroupsList");
+			masterGroupComboBox.DisplayMemberPath = "Name";
 			masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, "MasterGroupEnable");
 			masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, "SelectedMasterGroup", BindingMode.TwoWay);
 			var masterGroupChangeBehavior = new EventToCommandBehavior();

@@ -132,6 +132,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 branchRow.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
                 branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
                 branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+                branchAutoComplete.DisplayMemberPath = "Name";
                 branchAutoComplete.SetValue(SfAutoComplete.MultiSelectModeProperty, MultiSelectMode.Token);
                 branchAutoComplete.SetValue(SfAutoComplete.TokensWrapModeProperty, TokensWrapMode.Wrap);
                 // Branches already chosen as tokens are left out of the drop-down, which prevents
@@ -240,6 +241,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 masterGroupInputLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
                 masterGroupInputLayout.Style = (Style)FindResource("sftextInputLayoutStyle");
                 masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding("MasterGroupsList"));
+                masterGroupComboBox.DisplayMemberPath = "Name";
                 masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
                 masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedMasterGroup", BindingMode.TwoWay));
                 masterGroupComboBox.Style = (Style)FindResource("SfComboBoxStyle");

@@ -135,6 +135,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
 
                 var masterGroupComboBox = new SfComboBox();
                 masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, "MasterGroupsList");
+                masterGroupComboBox.DisplayMemberPath = "Name";
                 masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, "MasterGroupEnable");
                 masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedMasterGroup", BindingMode.TwoWay));
                 masterGroupComboBox.Style = (Style)FindResource("SfComboBoxStyle");

@@ -31,6 +31,7 @@ namespace LorroTix.Views.Reports.CustomerRefundReport
 			};
 			branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, "EnableBranch");
 			branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "BranchList");
+			branchAutoComplete.DisplayMemberPath = "Name";
 			branchAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedBranch", BindingMode.TwoWay);
 			// SelectedItem and SelectedIndices are both bound two-way, so the view model sees the
 			// branch choice through either property.
@@ -86,6 +87,7 @@ namespace LorroTix.Views.Reports.CustomerRefundReport
 				Style = (Style)GetResource("SfComboBoxStyle")
 			};
 			masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, "MasterGroupsList");
+			masterGroupComboBox.DisplayMemberPath = "Name";
 			masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, "MasterGroupEnable");
 			masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, "SelectedMasterGroup", BindingMode.TwoWay);
 			AddEventCommand(masterGroupComboBox, "SelectionChanged", "MasterGroupChangeCommand");

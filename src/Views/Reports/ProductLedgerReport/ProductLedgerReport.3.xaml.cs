@@ -55,6 +55,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 var branchAutoComplete = new SfAutoComplete();
                 branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
                 branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+                branchAutoComplete.DisplayMemberPath = "Name";
                 // Single selection is used, yet SelectedBranchIndices is still bound two-way next
                 // to SelectedBranch. Both properties on the binding context are kept in step with
                 // the picker.

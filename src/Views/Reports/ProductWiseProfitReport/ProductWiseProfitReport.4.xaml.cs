@@ -53,6 +53,7 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
                 // would leave the inner control's own flag out of step with EnableBranch.
                 branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
                 branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+                branchAutoComplete.DisplayMemberPath = "Name";
                 // SelectedItem and SelectedIndices are both two-way, so either one written by the
                 // view model is pushed back to the control.
                 branchAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedBranch", BindingMode.TwoWay));

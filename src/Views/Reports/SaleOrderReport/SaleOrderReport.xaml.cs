@@ -147,6 +147,7 @@ namespace LorroTix.Views.Reports.SaleOrderReport
             };
             branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
             branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+            branchAutoComplete.DisplayMemberPath = "Name";
             branchAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedBranch", BindingMode.TwoWay));
             branchAutoComplete.SetBinding(SfAutoComplete.SelectedIndicesProperty, new Binding("SelectedBranchIndices", BindingMode.TwoWay));
             AddToRow(grid, 0, branchAutoComplete, "EnableBranch");

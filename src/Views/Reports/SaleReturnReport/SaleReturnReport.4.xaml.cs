@@ -67,6 +67,7 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				Register(nameScope, "autoComplete1", autoComplete1);
 				autoComplete1.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
 				autoComplete1.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+				autoComplete1.DisplayMemberPath = "Name";
 				autoComplete1.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedBranch", BindingMode.TwoWay));
 				autoComplete1.SetBinding(SfAutoComplete.SelectedIndicesProperty, new Binding("SelectedBranchIndices", BindingMode.TwoWay));
 				autoComplete1.Style = (Style)GetResource("SfAutoCompleteStyle");
@@ -168,6 +169,7 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				masterGroupLayout.Style = (Style)GetResource("sftextInputLayoutStyle");
 				var masterGroupComboBox = new SfComboBox();
 				masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding("MasterGroupsList"));
+				masterGroupComboBox.DisplayMemberPath = "Name";
 				masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
 				masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedMasterGroup", BindingMode.TwoWay));
 				masterGroupComboBox.Style = (Style)GetResource("SfComboBoxStyle");
