@@ -148,6 +148,7 @@ namespace LorroTix.Views.Reports.AccountLedgerReport
 			var comboBox3 = new SfComboBox
 			{
 				MaximumDropDownHeight = 150,
+				DisplayMemberPath = "Name",
 				Style = (Style)GetStaticResource("SfComboBoxStyle")
 			};
 			comboBox3.SetBinding(SfComboBox.DataSourceProperty, "ContactList");
