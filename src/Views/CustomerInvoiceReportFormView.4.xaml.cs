@@ -73,6 +73,7 @@ namespace LorroTix.Views {
 				branchGrid.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
 				branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
 				branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+				branchAutoComplete.DisplayMemberPath = "Name";
 				branchAutoComplete.SetValue(SfAutoComplete.MultiSelectModeProperty, MultiSelectMode.None);
 				branchAutoComplete.SetValue(SfAutoComplete.TokensWrapModeProperty, TokensWrapMode.None);
 				branchAutoComplete.SetValue(SfAutoComplete.IsSelectedItemsVisibleInDropDownProperty, false);
@@ -108,6 +109,7 @@ namespace LorroTix.Views {
 				customerAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
 				customerAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
 				customerAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Customer");
+				customerAutoComplete.SetValue(SfAutoComplete.DisplayMemberPathProperty, "Name");
 				// Selection and typed text are forwarded as separate commands, SelectionChanged
 				// and ValueChanged, because a typed value may not match any list item. Removing
 				// either behavior silences that path in the view model.
@@ -216,6 +218,7 @@ namespace LorroTix.Views {
 				masterGroupLayout.Style = (Style)FindResource("sftextInputLayoutStyle");
 				SfComboBox masterGroupComboBox = new SfComboBox();
 				masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding("MasterGroupsList"));
+				masterGroupComboBox.DisplayMemberPath = "Name";
 				masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
 				masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedMasterGroup", BindingMode.TwoWay));
 				masterGroupComboBox.Style = (Style)FindResource("SfComboBoxStyle");

@@ -66,6 +66,7 @@ namespace LorroTix.Views
             // also disappears when branches are disabled.
             branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, "EnableBranch");
             branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "BranchList");
+            branchAutoComplete.DisplayMemberPath = "Name";
             branchAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedBranch", BindingMode.TwoWay);
             branchAutoComplete.SetBinding(SfAutoComplete.SelectedIndicesProperty, "SelectedBranchIndices", BindingMode.TwoWay);
 
@@ -93,16 +94,19 @@ namespace LorroTix.Views
             // Paid by
             var payFromComboBox = CreateComboBox("AccountList", "SelectedAccount", "PayFromChangeCommand");
             payFromComboBox.MaximumDropDownHeight = 150;
+            payFromComboBox.DisplayMemberPath = "Name";
             AddRow(formGrid, 1, CreateInputLayout("Paid By", payFromComboBox));
 
             // Expense account
             var expenseAccountComboBox = CreateComboBox("ExpenseAccountList", "ExpenseSelectedAccount", "ExpenseAccountChangeCommand");
             expenseAccountComboBox.MaximumDropDownHeight = 150;
+            expenseAccountComboBox.DisplayMemberPath = "Name";
             AddRow(formGrid, 2, CreateInputLayout("Expense Account", expenseAccountComboBox));
 
             // Contact
             var contactComboBox = CreateComboBox("ContactList", "SelectedContact", "ContactChangeCommand");
             contactComboBox.MaximumDropDownHeight = 150;
+            contactComboBox.DisplayMemberPath = "Name";
             AddRow(formGrid, 3, CreateInputLayout("Contact", contactComboBox));
 
             // Date range
@@ -127,12 +131,14 @@ namespace LorroTix.Views
 
             // Status
             var statusComboBox = CreateComboBox("StatusList", "SelectedStatus", "StatusChangeCommand");
+            statusComboBox.DisplayMemberPath = "Description";
             var statusLayout = CreateInputLayout("Status", statusComboBox);
             statusLayout.Margin = new Thickness(0, 10, 0, 0);
             AddRow(formGrid, 5, statusLayout);
 
             // Master group
             var masterGroupComboBox = CreateComboBox("MasterGroupsList", "SelectedMasterGroup", "MasterGroupChangeCommand");
+            masterGroupComboBox.DisplayMemberPath = "Name";
             masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, "MasterGroupEnable");
             // Passing a null hint leaves Hint unset so the HintProperty binding on the next lines
             // supplies the caption.
@@ -153,6 +159,7 @@ namespace LorroTix.Views
 
             // Detail group A
             var detailGroupAComboBox = CreateComboBox("DetailGroupAList", "SelectedDetailGroupA", "DetailAGroupChangeCommand");
+            detailGroupAComboBox.DisplayMemberPath = "Name";
             var detailGroupALayout = CreateInputLayout(null, detailGroupAComboBox);
             detailGroupALayout.Margin = new Thickness(0, 10, 0, 0);
             detailGroupALayout.SetBinding(SfTextInputLayout.HintProperty, "DetailGroupACaption");
@@ -162,6 +169,7 @@ namespace LorroTix.Views
 
             // Detail group B
             var detailGroupBComboBox = CreateComboBox("DetailGroupBList", "SelectedDetailGroupB", "DetailBGroupChangeCommand");
+            detailGroupBComboBox.DisplayMemberPath = "Name";
             var detailGroupBLayout = CreateInputLayout(null, detailGroupBComboBox);
             detailGroupBLayout.Margin = new Thickness(0, 10, 0, 0);
             detailGroupBLayout.SetBinding(SfTextInputLayout.HintProperty, "DetailGroupBCaption");

@@ -57,6 +57,7 @@ namespace LorroTix.Views
 				branchAutoComplete.StyleId = "autoComplete1";
 				branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
 				branchAutoComplete.SetBinding(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+				branchAutoComplete.DisplayMemberPath = "Name";
 				branchAutoComplete.SetValue(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.MultiSelectModeProperty, MultiSelectMode.Token);
 				branchAutoComplete.SetValue(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.TokensWrapModeProperty, TokensWrapMode.Wrap);
 				branchAutoComplete.SetValue(Syncfusion.SfAutoComplete.XForms.SfAutoComplete.IsSelectedItemsVisibleInDropDownProperty, false);
@@ -73,12 +74,9 @@ namespace LorroTix.Views
 
 				var branchErrorLabel = new Label();
 				branchErrorLabel.FontSize = 12;
-				// These two bindings read ProductLedgerReportParams while the other fields read
-				// InventoryDetailParams, so branch errors only appear if the view model exposes
-				// that path.
-				branchErrorLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("ProductLedgerReportParams.ValidationErrors[BranchId]", converter: FindResource("ValidPropertyConverter") as IValueConverter));
+				branchErrorLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("InventoryDetailParams.ValidationErrors[BranchId]", converter: FindResource("ValidPropertyConverter") as IValueConverter));
 				branchErrorLabel.Style = FindResource("AutoCompleteValidationStyle") as Style;
-				branchErrorLabel.SetBinding(Label.TextProperty, new Binding("ProductLedgerReportParams.ValidationErrors[BranchId]", converter: FindResource("FirstValidationErrorConverter") as IValueConverter));
+				branchErrorLabel.SetBinding(Label.TextProperty, new Binding("InventoryDetailParams.ValidationErrors[BranchId]", converter: FindResource("FirstValidationErrorConverter") as IValueConverter));
 				branchErrorLabel.TextColor = Color.Red;
 				branchStack.Children.Add(branchErrorLabel);
 
@@ -94,6 +92,7 @@ namespace LorroTix.Views
 				var categoryComboBox = new SfComboBox();
 				categoryComboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding("ProductCategoryList"));
 				categoryComboBox.SetValue(SfComboBox.MaximumDropDownHeightProperty, 150);
+				categoryComboBox.SetValue(SfComboBox.DisplayMemberPathProperty, "Name");
 				categoryComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedProductCategory", BindingMode.TwoWay));
 				categoryComboBox.Style = FindResource("SfComboBoxStyle") as Style;
 				categoryComboBox.Behaviors.Add(CreateSelectionChangedBehavior("ProductCategoryChangeCommand"));

@@ -132,6 +132,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 branchRow.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
                 branchAutoComplete.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
                 branchAutoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+                branchAutoComplete.DisplayMemberPath = "Name";
                 branchAutoComplete.SetValue(SfAutoComplete.MultiSelectModeProperty, MultiSelectMode.Token);
                 branchAutoComplete.SetValue(SfAutoComplete.TokensWrapModeProperty, TokensWrapMode.Wrap);
                 // Branches already chosen as tokens are left out of the drop-down, which prevents
@@ -171,6 +172,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 customerAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
                 customerAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
                 customerAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Customer");
+                customerAutoComplete.SetValue(SfAutoComplete.DisplayMemberPathProperty, "Name");
                 var customerChangeBehavior = new EventToCommandBehavior();
                 customerChangeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("CustomerChangeCommand"));
                 // SelectionChanged fires when an item is picked from the list.
@@ -202,6 +204,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 vendorAutoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedVendor", BindingMode.TwoWay));
                 vendorAutoComplete.Style = (Style)FindResource("SfAutoCompleteStyle");
                 vendorAutoComplete.SetValue(SfAutoComplete.WatermarkProperty, "Vendor");
+                vendorAutoComplete.SetValue(SfAutoComplete.DisplayMemberPathProperty, "Name");
                 var vendorChangeBehavior = new EventToCommandBehavior();
                 vendorChangeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("VendorChangeCommand"));
                 vendorChangeBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "SelectionChanged");
@@ -238,6 +241,7 @@ namespace LorroTix.Views.Reports.CustomerLedger
                 masterGroupInputLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
                 masterGroupInputLayout.Style = (Style)FindResource("sftextInputLayoutStyle");
                 masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding("MasterGroupsList"));
+                masterGroupComboBox.DisplayMemberPath = "Name";
                 masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
                 masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedMasterGroup", BindingMode.TwoWay));
                 masterGroupComboBox.Style = (Style)FindResource("SfComboBoxStyle");

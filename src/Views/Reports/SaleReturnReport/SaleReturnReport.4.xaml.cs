@@ -67,6 +67,7 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				Register(nameScope, "autoComplete1", autoComplete1);
 				autoComplete1.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableBranch"));
 				autoComplete1.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("BranchList"));
+				autoComplete1.DisplayMemberPath = "Name";
 				autoComplete1.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedBranch", BindingMode.TwoWay));
 				autoComplete1.SetBinding(SfAutoComplete.SelectedIndicesProperty, new Binding("SelectedBranchIndices", BindingMode.TwoWay));
 				autoComplete1.Style = (Style)GetResource("SfAutoCompleteStyle");
@@ -77,9 +78,9 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				// Two converters read the same error entry. One turns it into visibility and the
 				// other picks the first message, so the label shows only while that key has
 				// errors.
-				branchError.SetBinding(VisualElement.IsVisibleProperty, ValidPropertyBinding("CustomerRefundReportParams.ValidationErrors[BranchId]"));
+				branchError.SetBinding(VisualElement.IsVisibleProperty, ValidPropertyBinding("SaleReturnReportParams.ValidationErrors[BranchId]"));
 				branchError.Style = (Style)GetResource("AutoCompleteValidationStyle");
-				branchError.SetBinding(Label.TextProperty, FirstErrorBinding("CustomerRefundReportParams.ValidationErrors[BranchId]"));
+				branchError.SetBinding(Label.TextProperty, FirstErrorBinding("SaleReturnReportParams.ValidationErrors[BranchId]"));
 				branchStack.Children.Add(branchError);
 
 				branchGrid.Children.Add(branchStack);
@@ -94,7 +95,8 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				{
 					DropDownItemHeight = 40,
 					MaximumDropDownHeight = 150,
-					Watermark = "Customer"
+					Watermark = "Customer",
+					DisplayMemberPath = "Name"
 				};
 				Register(nameScope, "autoComplete", autoComplete);
 				autoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
@@ -167,6 +169,7 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 				masterGroupLayout.Style = (Style)GetResource("sftextInputLayoutStyle");
 				var masterGroupComboBox = new SfComboBox();
 				masterGroupComboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding("MasterGroupsList"));
+				masterGroupComboBox.DisplayMemberPath = "Name";
 				masterGroupComboBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("MasterGroupEnable"));
 				masterGroupComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedMasterGroup", BindingMode.TwoWay));
 				masterGroupComboBox.Style = (Style)GetResource("SfComboBoxStyle");
