@@ -233,6 +233,7 @@ namespace LorroTix.ViewModels
         public ICommand MarkAsVoidCommand => new Command(OnMarkAsVoid);
         public ICommand CancelCommand => new Command(OnCancelTransferIn);
         public ICommand DeleteCommand => new Command<object>(OnDeleteTransferInDetail);
+        public ICommand SwipeCommand => new Command<SwipingEventArgs>(e => ItemIndex = e.ItemIndex);
         public ICommand DisplayActionSheetCommand => new Command<object>(OnDisplayActionSheetCommand);
         public ICommand SeriesChangeCommand => new Command<SelectionChangedEventArgs>(OnSeriesChange);
         public ICommand FromWarehouseChangeCommand => new Command<SelectionChangedEventArgs>(fromWarehouseChange);

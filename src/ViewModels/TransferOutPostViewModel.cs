@@ -226,6 +226,7 @@ namespace LorroTix.ViewModels
         public ICommand CopyTransferOutCommand => new Command(OnCopyTransferOut);
         public ICommand CancelCommand => new Command(OnCancelTransferOut);
         public ICommand DeleteCommand => new Command<object>(OnDeleteTransferOutDetail);
+        public ICommand SwipeCommand => new Command<SwipingEventArgs>(e => ItemIndex = e.ItemIndex);
         public ICommand DisplayActionSheetCommand => new Command<object>(OnDisplayActionSheetCommand);
 
         public ICommand SeriesChangeCommand => new Command<Syncfusion.XForms.ComboBox.SelectionChangedEventArgs>(OnSeriesChange);

@@ -82,6 +82,7 @@ namespace LorroTix.Views
             var productLayout = new StackLayout();
             autoComplete = new SfAutoComplete();
             autoComplete.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("ProductList"));
+            autoComplete.DisplayMemberPath = "Name";
             autoComplete.SetValue(SfAutoComplete.DropDownItemHeightProperty, 40d);
             autoComplete.SetValue(SfAutoComplete.MaximumDropDownHeightProperty, 150);
             autoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedProduct", BindingMode.TwoWay));
@@ -107,6 +108,7 @@ namespace LorroTix.Views
             warehouseLayout.Style = FromResources<Style>("sftextInputLayoutStyle");
             comboBox3 = new SfComboBox();
             comboBox3.SetBinding(SfComboBox.DataSourceProperty, new Binding("WarehouseList"));
+            comboBox3.DisplayMemberPath = "Name";
             comboBox3.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedWarehouse", BindingMode.TwoWay));
             comboBox3.Style = FromResources<Style>("SfComboBoxStyle");
             comboBox3.Behaviors.Add(CommandBehavior("SelectionChanged", "WarehouseChangeCommand"));

@@ -42,6 +42,7 @@ namespace LorroTix.Views
                 var autoComplete = new SfAutoComplete();
                 RegisterName(nameScope, "autoComplete", autoComplete);
                 autoComplete.SetBinding(SfAutoComplete.DataSourceProperty, "AdjustmentTypesList");
+                autoComplete.DisplayMemberPath = "Name";
                 autoComplete.SetBinding(VisualElement.IsEnabledProperty, "IsEnabled", BindingMode.TwoWay);
                 autoComplete.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedAdjustmentType", BindingMode.TwoWay);
                 autoComplete.Style = (Style)GetStaticResource("SfAutoCompleteStyle");

@@ -156,29 +156,27 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             AppSession.Post("AdjustmentTypes", new { Name = "Opening stock", IsActive = true }, company: true);
             AppSession.Post("products", new { Name = "Phone", Code = "P-1", TrackInventory = true, HasSerialNumber = true, PurchasePrice = 50, Symbol = "pcs" }, company: true);
-            Inventory.Warehouses("Main store");
+            AppSession.Post("products", new { Name = "Case", Code = "P-2", TrackInventory = true, PurchasePrice = 10, Symbol = "pcs" }, company: true);
+            Inventory.Warehouses("Main store", "Back store");
             var list = (InventoryAdjustmentListViewModel)AppSession.Open<InventoryAdjustmentListView>("Inventory Adjustments").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (InventoryAdjustmentPostViewModel)AppSession.WaitFor<InventoryAdjustmentPostView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<InventoryAdjustmentPostView>();
+            var form = (InventoryAdjustmentPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.AdjustmentTypesList != null && form.InventoryAdjustment.Number != null);
-            form.SelectedAdjustmentType = form.AdjustmentTypesList.Single();
+            AppSession.Choose(page, "Opening stock");
 
-            AppSession.Tap(form.InventoryAdjustmentDetailCommand, null);
-            var line = (InventoryAdjustmentDetailPostViewModel)AppSession.WaitFor<InventoryAdjustmentDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList != null && line.WarehouseList != null);
-            line.SelectedProduct = line.ProductList.Single();
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.InventoryAdjustmentDetail.Quantity = 2;
-            AppSession.Tap(line.EntryChangeCommand);
-            Inventory.Serials(line.AddSerialNumberCommand, "inventoryadjustment", "SN-001", "SN-002");
-            AppSession.WaitFor<InventoryAdjustmentDetailPostView>();
-            AppSession.RunUntil(() => line.InventoryAdjustmentDetail.SerialNumber == "SN-001|SN-002" && line.SerialNumberButtonColor == "#2abf95");
-            AppSession.Tap(line.SaveCommand);
-
-            AppSession.WaitFor<InventoryAdjustmentPostView>();
-            AppSession.RunUntil(() => form.InventoryAdjustment.InventoryAdjustmentDetails.Count == 1);
-            Assert.Equal(100m, form.InventoryAdjustment.NetAmount);
-            AppSession.Tap(form.SaveCommand, "SaveAndApprove");
+            Inventory.Lines(page, line => ((InventoryAdjustmentDetailPostViewModel)line.BindingContext).WarehouseList != null, line =>
+            {
+                AppSession.Choose(line, "Back store");
+                if (((InventoryAdjustmentDetailPostViewModel)line.BindingContext).HasSerial)
+                {
+                    Inventory.Serials(line, "inventoryadjustment", "SN-001", "SN-002");
+                    AppSession.RunUntil(() => AppSession.Shown == line && ((InventoryAdjustmentDetailPostViewModel)line.BindingContext).SerialNumberButtonColor == "#2abf95");
+                }
+            }, ("Phone", 2), ("Case", 1));
+            AppSession.RemoveLine(page, form.InventoryAdjustment.InventoryAdjustmentDetails, 1);
+            Assert.Equal(("SN-001|SN-002", "Back store", 100m), (form.InventoryAdjustment.InventoryAdjustmentDetails.Single().SerialNumber, form.InventoryAdjustment.InventoryAdjustmentDetails.Single().Warehouse.Name, form.InventoryAdjustment.NetAmount));
+            AppSession.Menu(page, "Save And Approve");
             list = (InventoryAdjustmentListViewModel)AppSession.WaitFor<InventoryAdjustmentListView>().BindingContext;
             AppSession.RunUntil(() => list.InventoryAdjustment.Any(a => a.Status == LorroTix.Enumerations.InventoryAdjustmentStatus.Approved && a.NetAmount == 100m));
         }
@@ -188,30 +186,22 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, IsActive = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            AppSession.Post("products", new { Name = "Table", Code = "P-2", TrackInventory = true, IsForSale = true, IsActive = true, SalePrice = 200, Symbol = "pcs" }, company: true);
             AppSession.Sync();
             Inventory.Warehouses("Main store", "Back store");
             var list = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
+            var form = (TransferOutPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.FromWarehouseList != null && form.ToWarehouseList != null && form.SeriesList != null);
-            form.SelectedFromWarehouse = form.FromWarehouseList.Single(w => w.Name == "Main store");
-            AppSession.Tap(form.FromWarehouseChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedFromWarehouse));
-            form.SelectedToWarehouse = form.ToWarehouseList.Single(w => w.Name == "Back store");
-            AppSession.Tap(form.ToWarehouseChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedToWarehouse));
+            AppSession.Choose(page, "Main store");
+            AppSession.Choose(page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "To Warehouse"), "Back store");
+            Inventory.Lines(page, line => ((TransferOutDetailPostViewModel)line.BindingContext).Flag == 0, line => { }, ("Chair", 3), ("Table", 1));
+            AppSession.RemoveLine(page, form.TransferOut.TransferOutDetails, 1);
+            Assert.Equal("Chair", form.TransferOut.TransferOutDetails.Single().Product.Name);
 
-            AppSession.Tap(form.TransferOutDetailCommand, null);
-            var line = (TransferOutDetailPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList != null);
-            line.SelectedProduct = line.ProductList.Single();
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.TransferOutDetail.Quantity = 3;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
-            AppSession.RunUntil(() => form.TransferOut.TransferOutDetails.Count == 1);
-
-            var popup = new Syncfusion.XForms.PopupLayout.SfPopupLayout();
-            AppSession.Tap(form.SaveCommand, Tuple.Create("SaveAndApprove", (object)popup));
+            AppSession.Menu(page, "Save And Approve");
+            var popup = page.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single();
             AppSession.RunUntil(() => popup.IsOpen);
             Assert.Equal(LorroTix.Enumerations.TransferOutStatus.Draft, form.TransferOut.Status);
             popup.PopupView.Accept();
@@ -342,19 +332,39 @@ namespace LorroTix.Tests
     /// <summary>Shared steps of the inventory jobs.</summary>
     static class Inventory
     {
-        /// <summary>Enters these serials on the serial page the line's button opens, and saves them to the line.</summary>
-        public static void Serials(System.Windows.Input.ICommand open, string documentType, params string[] serials)
+        /// <summary>Enters these serials on the serial page the line page's button opens, and saves them to the line.</summary>
+        public static void Serials(Page line, string documentType, params string[] serials)
         {
-            AppSession.Tap(open, null);
-            var page = (SerialNumberViewModel)AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>().BindingContext;
-            AppSession.RunUntil(() => page.SerialNumber.DocumentType == documentType);
+            AppSession.Press(line, "Add/Scan Serial");
+            var page = AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>();
+            var form = (SerialNumberViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SerialNumber.DocumentType == documentType);
             foreach (var serial in serials)
             {
-                page.ScannedSerial = serial;
-                AppSession.Tap(page.AddSerialNumberCommand, null);
-                AppSession.RunUntil(() => page.SerialNumber.SerialnumberdetailList.Any(d => d.SerialNumber == serial));
+                AppSession.Type(page, "Serial Number", serial);
+                AppSession.Press(page, "Add");
+                AppSession.RunUntil(() => form.SerialNumber.SerialnumberdetailList.Any(d => d.SerialNumber == serial));
             }
-            AppSession.Tap(page.SaveCommand);
+            AppSession.Menu(page, "Save and Close");
+        }
+
+        /// <summary>
+        /// Presses the document page's "Add Product Detail" for each line; on the line page, once ready holds,
+        /// picks the product, types the quantity, takes the further steps and taps Save, back to the page.
+        /// </summary>
+        public static void Lines(Page page, Func<Page, bool> ready, Action<Page> steps, params (string Product, decimal Quantity)[] lines)
+        {
+            foreach (var (product, quantity) in lines)
+            {
+                AppSession.Press(page, "Add Product Detail");
+                AppSession.RunUntil(() => AppSession.Shown != page && ready(AppSession.Shown));
+                var line = AppSession.Shown;
+                AppSession.Choose(line, product);
+                AppSession.Type(line, "Quantity", quantity);
+                steps(line);
+                AppSession.Menu(line, "Save");
+                AppSession.RunUntil(() => AppSession.Shown == page);
+            }
         }
 
         public static void AddCategory(ProductCategoryListViewModel list, string name)
