@@ -213,37 +213,43 @@ namespace LorroTix.Tests
         public void TransferInReceivesAnApprovedTransferOut()
         {
             AppSession.SignIn();
-            var product = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            var chair = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            var table = AppSession.Post("products", new { Name = "Table", Code = "P-2", TrackInventory = true, IsForSale = true, SalePrice = 200, Symbol = "pcs" }, company: true);
             var warehouses = Inventory.Warehouses("Main store", "Back store").Warehouses;
-            AppSession.Post("TransferOuts/SaveAndApprove?allowOutOfStock=true", new
+            var transferOut = AppSession.Post("TransferOuts/SaveAndApprove?allowOutOfStock=true", new
             {
                 Date = DateTime.Today,
                 FromId = warehouses.Single(w => w.Name == "Main store").Id,
                 ToId = warehouses.Single(w => w.Name == "Back store").Id,
-                TransferOutDetails = new[] { new { ProductId = (int)product["Id"], Product = product, Quantity = 3, SalePrice = 80, NetAmount = 240 } }
+                TransferOutDetails = new[]
+                {
+                    new { ProductId = (int)chair["Id"], Product = chair, Quantity = 3, SalePrice = 80, NetAmount = 240 },
+                    new { ProductId = (int)table["Id"], Product = table, Quantity = 1, SalePrice = 200, NetAmount = 200 }
+                }
             });
 
             var list = (TransferInListViewModel)AppSession.Open<LorroTix.Views.TransferIn.TransferInListView>("Transfer In").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
+            var form = (TransferInFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.FromWarehouseList != null && form.ToWarehouseList != null && form.SeriesList != null);
-            // The page's pickers run their change commands when the selection changes.
-            form.SelectedFromWarehouse = form.FromWarehouseList.Single(w => w.Name == "Main store");
-            form.SelectedToWarehouse = form.ToWarehouseList.Single(w => w.Name == "Back store");
-            AppSession.RunUntil(() => form.TransferOutList?.Count == 1);
-            form.SelectedTransferOut = form.TransferOutList.Single();
-            AppSession.RunUntil(() => form.TransferIn.TransferInDetails.Count == 1);
-            Assert.Equal(3m, form.TransferIn.TransferInDetails.Single().Quantity);
+            AppSession.Choose(page, "Main store");
+            AppSession.Choose(page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "To Warehouse"), "Back store");
+            AppSession.Choose(page, (string)transferOut["Number"]);
+            AppSession.RunUntil(() => form.TransferIn.TransferInDetails.Count == 2);
+            AppSession.RemoveLine(page, form.TransferIn.TransferInDetails, 1);
+            Assert.Equal(("Chair", 3m), (form.TransferIn.TransferInDetails.Single().Product.Name, form.TransferIn.TransferInDetails.Single().Quantity));
 
-            AppSession.Tap(form.SaveCommand, Tuple.Create("SaveAndApprove", (object)new Syncfusion.XForms.PopupLayout.SfPopupLayout()));
+            AppSession.Menu(page, "Save And Approve");
             list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
             AppSession.RunUntil(() => list.TransferIn.Any(t => t.Status == LorroTix.Enumerations.TransferInStatus.Approved));
 
             // Its PDF, from its own page, is saved through the phone.
-            AppSession.Tap(list.TransferInTappedCommand, new ItemTappedEventArgs(list.TransferIn.Single(), ItemType.Record));
-            form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
+            Books.TapRow(list.TransferIn.Single());
+            page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
+            form = (TransferInFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
-            var pdf = Sales.SavedPdf(form.PDFCommand, "TransferIns-" + form.TransferIn.Number + "-Main store-Back store.pdf");
+            var pdf = Sales.SavedPdf(page.ToolbarItems.Single(t => t.Text == "Download PDF").Command, "TransferIns-" + form.TransferIn.Number + "-Main store-Back store.pdf");
             Assert.Contains("From: Main store", pdf);
             Assert.Contains("To: Back store", pdf);
         }
