@@ -18,20 +18,19 @@ namespace LorroTix.Tests
         public void ProductCategoryIsAddedRenamedAndDeleted()
         {
             AppSession.SignIn();
-            var list = (ProductCategoryListViewModel)AppSession.Open<ProductCategoryListView>("Product Categories").BindingContext;
-            Inventory.AddCategory(list, "Tools");
+            AppSession.Open<ProductCategoryListView>("Product Categories");
+            var list = Inventory.AddCategory("Tools");
 
-            AppSession.Tap(list.ProductCategoryTappedCommand, new ItemTappedEventArgs(list.ProductCategory.Single(), ItemType.Record));
-            var form = (ProductCategoryFormViewModel)AppSession.WaitFor<ProductCategoryFormView>().BindingContext;
-            AppSession.RunUntil(() => form.ProductCategory?.Name == "Tools");
-            form.ProductCategory.Name = "Hand tools";
-            AppSession.Tap(form.SaveCommand);
+            Books.TapRow(list.ProductCategory.Single());
+            var page = AppSession.WaitFor<ProductCategoryFormView>();
+            AppSession.RunUntil(() => ((ProductCategoryFormViewModel)page.BindingContext).ProductCategory?.Name == "Tools");
+            AppSession.Type(page, "Product Category Name", "Hand tools");
+            AppSession.Menu(page, "Save");
             list = (ProductCategoryListViewModel)AppSession.WaitFor<ProductCategoryListView>().BindingContext;
             AppSession.RunUntil(() => list.ProductCategory.Any(c => c.Name == "Hand tools"));
 
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.ProductCategory.Single(), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
-            AppSession.RunUntil(() => list.NoRecordExist && list.ProductCategory.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.ProductCategory, 0);
+            AppSession.RunUntil(() => list.NoRecordExist);
         }
 
         [Fact]
@@ -42,7 +41,8 @@ namespace LorroTix.Tests
             AppSession.Post("CustomFields", new { Name = "Colour", CustomFieldDetails = new[] { new { Value = 3 } } }, company: true);
             AppSession.Post("Brands", new { Name = "Bosch" }, company: true);
             AppSession.Sync();
-            Inventory.AddCategory((ProductCategoryListViewModel)AppSession.Open<ProductCategoryListView>("Product Categories").BindingContext, "Tools");
+            AppSession.Open<ProductCategoryListView>("Product Categories");
+            Inventory.AddCategory("Tools");
 
             var listPage = AppSession.Open<ProductListView>("Products");
             var list = (ProductListViewModel)listPage.BindingContext;
@@ -70,8 +70,9 @@ namespace LorroTix.Tests
             // The product is picked on a sale invoice's line, with its price.
             var invoices = AppSession.Open<SaleInvoiceListView>("Sale Invoices");
             AppSession.Menu(invoices, "Add");
-            var invoice = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
-            AppSession.Tap(invoice.SaleInvoiceDetailCommand, null);
+            var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
+            var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
+            AppSession.Press(invoicePage, "Add Product Detail");
             var linePage = AppSession.WaitFor<SaleInvoiceDetailFormView>();
             var line = (SaleInvoiceDetailFormViewModel)linePage.BindingContext;
             AppSession.RunUntil(() => !invoice.IsBusy && line.ProductList?.Count > 0);
@@ -80,22 +81,21 @@ namespace LorroTix.Tests
 
             list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Drill"));
-            AppSession.Tap(list.ProductTappedCommand, new ItemTappedEventArgs(list.Products.Single(), ItemType.Record));
-            form = (ProductFormViewModel)AppSession.WaitFor<ProductFormView>().BindingContext;
+            Books.TapRow(list.Products.Single());
+            page = AppSession.WaitFor<ProductFormView>();
+            form = (ProductFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Product" && form.Product?.Name == "Drill" && form.SelectedProductCategory != null);
             Assert.Equal(("DR-1", 90m, "pcs", "Bosch"), (form.Product.Code, form.Product.PurchasePrice, form.Product.Symbol, form.SelectedBrand.Name));
             Assert.True(form.Product.HasSerialNumber);
             Assert.Equal("Tools", form.SelectedProductCategory.Name);
             Assert.Equal("GST", form.Product.SaleTaxes.Single().Tax.Name);
             Assert.Equal(3m, form.Product.CustomFieldValues.Single().Value);
-            form.Product.Name = "Cordless drill";
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Type(page, "Product Name", "Cordless drill");
+            AppSession.Menu(page, "Save");
 
             list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Cordless drill"));
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.Products.Single(), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
-            AppSession.RunUntil(() => list.Products.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.Products, 0);
         }
 
         [Fact]
@@ -106,17 +106,17 @@ namespace LorroTix.Tests
             AppSession.Sync();
             var main = Inventory.Warehouses("Main store", "Back store").Warehouses.Single(w => w.Name == "Main store");
             var list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var product = (ProductFormViewModel)AppSession.WaitFor<ProductFormView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var productPage = AppSession.WaitFor<ProductFormView>();
+            var product = (ProductFormViewModel)productPage.BindingContext;
             AppSession.RunUntil(() => product.HSCodeList != null && product.SaleTaxList != null);
-            product.Product.Name = "Phone";
-            product.Product.SalePrice = 80;
-            AppSession.Tap(product.HasSerialNumberCommand, new Syncfusion.XForms.Buttons.StateChangedEventArgs(true));
-            AppSession.Tap(product.OnAddSaleTaxPopupCommand, new Syncfusion.XForms.PopupLayout.SfPopupLayout());
-            AppSession.RunUntil(() => product.TaxAppliedOnList != null);
-            product.SelectedSaleTax = product.SaleTaxList.Single();
-            AppSession.Tap(product.AddSaleTaxesCommand);
-            AppSession.Tap(product.SaveCommand);
+            AppSession.Type(productPage, "Product Name", "Phone");
+            AppSession.Type(productPage, "Sale Price", 80);
+            AppSession.Press(productPage, "Has Serial Number");
+            AppSession.Press(productPage, "Add Tax");
+            AppSession.Press(productPage, "Add");
+            AppSession.RunUntil(() => product.Product.SaleTaxes.Count == 1);
+            AppSession.Menu(productPage, "Save");
             list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Phone"));
             // Two phones come into the main store on the web.
@@ -128,24 +128,22 @@ namespace LorroTix.Tests
             AppSession.Sync();
 
             var transfers = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
-            AppSession.Tap(transfers.AddCommand);
-            var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
-            AppSession.RunUntil(() => form.FromWarehouseList != null);
-            form.SelectedFromWarehouse = form.FromWarehouseList.Single(w => w.Name == "Main store");
-            AppSession.Tap(form.FromWarehouseChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedFromWarehouse));
-            AppSession.Tap(form.TransferOutDetailCommand, null);
-            var line = (TransferOutDetailPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList?.Count == 1);
-            line.SelectedProduct = line.ProductList.Single();
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
+            AppSession.Choose(page, "Main store");
+            AppSession.Press(page, "Add Product Detail");
+            var linePage = AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutDetailPostView>();
+            var line = (TransferOutDetailPostViewModel)linePage.BindingContext;
+            AppSession.RunUntil(() => line.Flag == 0);
+            AppSession.Choose(linePage, "Phone");
             Assert.Equal(("Phone", "GST"), (line.SelectedProduct.Name, line.SelectedProduct.SaleTaxes.Single().Tax.Name));
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.TransferOutDetail.Quantity = 1;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.AddSerialNumberCommand, null);
-            var serials = (SerialNumberViewModel)AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>().BindingContext;
+            AppSession.Type(linePage, "Quantity", 1);
+            AppSession.Press(linePage, "Add/Scan Serial");
+            var serialPage = AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>();
+            var serials = (SerialNumberViewModel)serialPage.BindingContext;
             AppSession.RunUntil(() => serials.SerialNumber.DocumentType == "transferout");
-            serials.ScannedSerial = "EP-1002";
-            AppSession.Tap(serials.AddSerialNumberCommand, null);
+            AppSession.Type(serialPage, "Serial Number", "EP-1002");
+            AppSession.Press(serialPage, "Add");
             AppSession.RunUntil(() => serials.SerialNumber.SerialnumberdetailList.Count == 1);
             Assert.Equal("Available", serials.SerialNumber.SerialnumberdetailList.Single().IsAvailable);
         }
@@ -281,23 +279,23 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             var list = Inventory.Warehouses("Main store", "Back store");
 
-            AppSession.Tap(list.WarehouseTappedCommand, new ItemTappedEventArgs(list.Warehouses.Single(w => w.Name == "Back store"), ItemType.Record));
-            var form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
+            Books.TapRow(list.Warehouses.Single(w => w.Name == "Back store"));
+            var page = AppSession.WaitFor<WarehouseFormView>();
+            var form = (WarehouseFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.Warehouse?.Name == "Back store" && form.ShowEntry);
-            AppSession.Tap(form.DefaultCommand);
+            AppSession.Press(page, "Mark As Default");
             AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Marked as 'Default' successfully."));
-            AppSession.Tap(form.CancelCommand);
-            list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
-            AppSession.Tap(list.WarehouseTappedCommand, new ItemTappedEventArgs(list.Warehouses.Single(w => w.Name == "Back store"), ItemType.Record));
+            list = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
+            AppSession.RunUntil(() => list.Warehouses.Count == 2);
+            Books.TapRow(list.Warehouses.Single(w => w.Name == "Back store"));
             form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
             AppSession.RunUntil(() => form.Warehouse?.Name == "Back store");
             Assert.True(form.Warehouse.IsDefault);
             Assert.False(form.ShowEntry);
-            AppSession.Tap(form.CancelCommand);
 
-            list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.Warehouses.Single(w => w.Name == "Main store"), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
+            list = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
+            AppSession.RunUntil(() => list.Warehouses.Count == 2);
+            AppSession.RemoveLine(AppSession.Shown, list.Warehouses, list.Warehouses.IndexOf(list.Warehouses.Single(w => w.Name == "Main store")));
             AppSession.RunUntil(() => list.Warehouses.Select(w => w.Name).SequenceEqual(new[] { "Back store" }));
         }
 
@@ -310,14 +308,14 @@ namespace LorroTix.Tests
             var list = (AdjustmentTypesListViewModel)AppSession.Open<AdjustmentTypesListView>("Adjustment Types").BindingContext;
             AppSession.RunUntil(() => list.AdjustmentTypes.Count == 2);
 
-            list.filter = "Damage";
+            var search = AppSession.Shown.Descendants().OfType<SearchBar>().Single();
+            search.Text = "Damage";
             AppSession.RunUntil(() => list.AdjustmentTypes.Count == 1);
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.AdjustmentTypes.Single(), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
-            list.filter = string.Empty;
+            AppSession.RemoveLine(AppSession.Shown, list.AdjustmentTypes, 0);
+            search.Text = string.Empty;
             AppSession.RunUntil(() => list.AdjustmentTypes.Select(t => t.Name).SequenceEqual(new[] { "Found in count" }));
 
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             AppSession.WaitFor<AccessMessageView>();
         }
 
@@ -329,9 +327,7 @@ namespace LorroTix.Tests
             var list = (StockMovementListViewModel)AppSession.Open<StockMovementListView>("Stock Movements").BindingContext;
             AppSession.RunUntil(() => list.StockMovements.Count == 1);
 
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.StockMovements.Single(), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
-            AppSession.RunUntil(() => list.StockMovements.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.StockMovements, 0);
         }
     }
 
@@ -373,15 +369,17 @@ namespace LorroTix.Tests
             }
         }
 
-        public static void AddCategory(ProductCategoryListViewModel list, string name)
+        /// <summary>Adds this category through the form from the category list shown; returns the list.</summary>
+        public static ProductCategoryListViewModel AddCategory(string name)
         {
-            AppSession.Tap(list.AddCommand);
-            var form = (ProductCategoryFormViewModel)AppSession.WaitFor<ProductCategoryFormView>().BindingContext;
-            AppSession.RunUntil(() => form.ParentCategoryList != null);
-            form.ProductCategory.Name = name;
-            AppSession.Tap(form.SaveCommand);
-            list = (ProductCategoryListViewModel)AppSession.WaitFor<ProductCategoryListView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<ProductCategoryFormView>();
+            AppSession.RunUntil(() => ((ProductCategoryFormViewModel)page.BindingContext).ParentCategoryList != null);
+            AppSession.Type(page, "Product Category Name", name);
+            AppSession.Menu(page, "Save");
+            var list = (ProductCategoryListViewModel)AppSession.WaitFor<ProductCategoryListView>().BindingContext;
             AppSession.RunUntil(() => list.ProductCategory.Any(c => c.Name == name));
+            return list;
         }
 
         /// <summary>Opens the warehouses and adds these through the form; returns the list.</summary>
@@ -390,11 +388,11 @@ namespace LorroTix.Tests
             var list = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
             foreach (var name in names)
             {
-                AppSession.Tap(list.AddCommand);
-                var form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
-                AppSession.RunUntil(() => form.CountryList != null);
-                form.Warehouse.Name = name;
-                AppSession.Tap(form.SaveCommand);
+                AppSession.Menu(AppSession.Shown, "Add");
+                var page = AppSession.WaitFor<WarehouseFormView>();
+                AppSession.RunUntil(() => ((WarehouseFormViewModel)page.BindingContext).CountryList != null);
+                AppSession.Type(page, "Warehouse Name", name);
+                AppSession.Menu(page, "Save");
                 list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
                 AppSession.RunUntil(() => list.Warehouses.Any(w => w.Name == name));
             }
