@@ -4,10 +4,8 @@ using System.Linq;
 using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.Views;
-using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xunit;
-using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.Tests
 {
