@@ -125,7 +125,7 @@ namespace LorroTix.Tests
             });
             AppSession.Sync();
 
-            var transfers = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
+            AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out");
             AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
             AppSession.Choose(page, "Main store");
