@@ -4,10 +4,8 @@ using System.Linq;
 using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.Views;
-using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xunit;
-using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace LorroTix.Tests
 {
@@ -18,20 +16,19 @@ namespace LorroTix.Tests
         public void ProductCategoryIsAddedRenamedAndDeleted()
         {
             AppSession.SignIn();
-            var list = (ProductCategoryListViewModel)AppSession.Open<ProductCategoryListView>("Product Categories").BindingContext;
-            Inventory.AddCategory(list, "Tools");
+            AppSession.Open<ProductCategoryListView>("Product Categories");
+            var list = Inventory.AddCategory("Tools");
 
-            AppSession.Tap(list.ProductCategoryTappedCommand, new ItemTappedEventArgs(list.ProductCategory.Single(), ItemType.Record));
-            var form = (ProductCategoryFormViewModel)AppSession.WaitFor<ProductCategoryFormView>().BindingContext;
-            AppSession.RunUntil(() => form.ProductCategory?.Name == "Tools");
-            form.ProductCategory.Name = "Hand tools";
-            AppSession.Tap(form.SaveCommand);
+            Books.TapRow(list.ProductCategory.Single());
+            var page = AppSession.WaitFor<ProductCategoryFormView>();
+            AppSession.RunUntil(() => ((ProductCategoryFormViewModel)page.BindingContext).ProductCategory?.Name == "Tools");
+            AppSession.Type(page, "Product Category Name", "Hand tools");
+            AppSession.Menu(page, "Save");
             list = (ProductCategoryListViewModel)AppSession.WaitFor<ProductCategoryListView>().BindingContext;
             AppSession.RunUntil(() => list.ProductCategory.Any(c => c.Name == "Hand tools"));
 
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.ProductCategory.Single(), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
-            AppSession.RunUntil(() => list.NoRecordExist && list.ProductCategory.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.ProductCategory, 0);
+            AppSession.RunUntil(() => list.NoRecordExist);
         }
 
         [Fact]
@@ -42,7 +39,8 @@ namespace LorroTix.Tests
             AppSession.Post("CustomFields", new { Name = "Colour", CustomFieldDetails = new[] { new { Value = 3 } } }, company: true);
             AppSession.Post("Brands", new { Name = "Bosch" }, company: true);
             AppSession.Sync();
-            Inventory.AddCategory((ProductCategoryListViewModel)AppSession.Open<ProductCategoryListView>("Product Categories").BindingContext, "Tools");
+            AppSession.Open<ProductCategoryListView>("Product Categories");
+            Inventory.AddCategory("Tools");
 
             var listPage = AppSession.Open<ProductListView>("Products");
             var list = (ProductListViewModel)listPage.BindingContext;
@@ -70,8 +68,9 @@ namespace LorroTix.Tests
             // The product is picked on a sale invoice's line, with its price.
             var invoices = AppSession.Open<SaleInvoiceListView>("Sale Invoices");
             AppSession.Menu(invoices, "Add");
-            var invoice = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
-            AppSession.Tap(invoice.SaleInvoiceDetailCommand, null);
+            var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
+            var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
+            AppSession.Press(invoicePage, "Add Product Detail");
             var linePage = AppSession.WaitFor<SaleInvoiceDetailFormView>();
             var line = (SaleInvoiceDetailFormViewModel)linePage.BindingContext;
             AppSession.RunUntil(() => !invoice.IsBusy && line.ProductList?.Count > 0);
@@ -80,22 +79,21 @@ namespace LorroTix.Tests
 
             list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Drill"));
-            AppSession.Tap(list.ProductTappedCommand, new ItemTappedEventArgs(list.Products.Single(), ItemType.Record));
-            form = (ProductFormViewModel)AppSession.WaitFor<ProductFormView>().BindingContext;
+            Books.TapRow(list.Products.Single());
+            page = AppSession.WaitFor<ProductFormView>();
+            form = (ProductFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Product" && form.Product?.Name == "Drill" && form.SelectedProductCategory != null);
             Assert.Equal(("DR-1", 90m, "pcs", "Bosch"), (form.Product.Code, form.Product.PurchasePrice, form.Product.Symbol, form.SelectedBrand.Name));
             Assert.True(form.Product.HasSerialNumber);
             Assert.Equal("Tools", form.SelectedProductCategory.Name);
             Assert.Equal("GST", form.Product.SaleTaxes.Single().Tax.Name);
             Assert.Equal(3m, form.Product.CustomFieldValues.Single().Value);
-            form.Product.Name = "Cordless drill";
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Type(page, "Product Name", "Cordless drill");
+            AppSession.Menu(page, "Save");
 
             list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Cordless drill"));
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.Products.Single(), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
-            AppSession.RunUntil(() => list.Products.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.Products, 0);
         }
 
         [Fact]
@@ -106,17 +104,17 @@ namespace LorroTix.Tests
             AppSession.Sync();
             var main = Inventory.Warehouses("Main store", "Back store").Warehouses.Single(w => w.Name == "Main store");
             var list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var product = (ProductFormViewModel)AppSession.WaitFor<ProductFormView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var productPage = AppSession.WaitFor<ProductFormView>();
+            var product = (ProductFormViewModel)productPage.BindingContext;
             AppSession.RunUntil(() => product.HSCodeList != null && product.SaleTaxList != null);
-            product.Product.Name = "Phone";
-            product.Product.SalePrice = 80;
-            AppSession.Tap(product.HasSerialNumberCommand, new Syncfusion.XForms.Buttons.StateChangedEventArgs(true));
-            AppSession.Tap(product.OnAddSaleTaxPopupCommand, new Syncfusion.XForms.PopupLayout.SfPopupLayout());
-            AppSession.RunUntil(() => product.TaxAppliedOnList != null);
-            product.SelectedSaleTax = product.SaleTaxList.Single();
-            AppSession.Tap(product.AddSaleTaxesCommand);
-            AppSession.Tap(product.SaveCommand);
+            AppSession.Type(productPage, "Product Name", "Phone");
+            AppSession.Type(productPage, "Sale Price", 80);
+            AppSession.Press(productPage, "Has Serial Number");
+            AppSession.Press(productPage, "Add Tax");
+            AppSession.Press(productPage, "Add");
+            AppSession.RunUntil(() => product.Product.SaleTaxes.Count == 1);
+            AppSession.Menu(productPage, "Save");
             list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Phone"));
             // Two phones come into the main store on the web.
@@ -127,25 +125,23 @@ namespace LorroTix.Tests
             });
             AppSession.Sync();
 
-            var transfers = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
-            AppSession.Tap(transfers.AddCommand);
-            var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
-            AppSession.RunUntil(() => form.FromWarehouseList != null);
-            form.SelectedFromWarehouse = form.FromWarehouseList.Single(w => w.Name == "Main store");
-            AppSession.Tap(form.FromWarehouseChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedFromWarehouse));
-            AppSession.Tap(form.TransferOutDetailCommand, null);
-            var line = (TransferOutDetailPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList?.Count == 1);
-            line.SelectedProduct = line.ProductList.Single();
+            AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out");
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
+            AppSession.Choose(page, "Main store");
+            AppSession.Press(page, "Add Product Detail");
+            var linePage = AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutDetailPostView>();
+            var line = (TransferOutDetailPostViewModel)linePage.BindingContext;
+            AppSession.RunUntil(() => line.Flag == 0);
+            AppSession.Choose(linePage, "Phone");
             Assert.Equal(("Phone", "GST"), (line.SelectedProduct.Name, line.SelectedProduct.SaleTaxes.Single().Tax.Name));
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.TransferOutDetail.Quantity = 1;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.AddSerialNumberCommand, null);
-            var serials = (SerialNumberViewModel)AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>().BindingContext;
+            AppSession.Type(linePage, "Quantity", 1);
+            AppSession.Press(linePage, "Add/Scan Serial");
+            var serialPage = AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>();
+            var serials = (SerialNumberViewModel)serialPage.BindingContext;
             AppSession.RunUntil(() => serials.SerialNumber.DocumentType == "transferout");
-            serials.ScannedSerial = "EP-1002";
-            AppSession.Tap(serials.AddSerialNumberCommand, null);
+            AppSession.Type(serialPage, "Serial Number", "EP-1002");
+            AppSession.Press(serialPage, "Add");
             AppSession.RunUntil(() => serials.SerialNumber.SerialnumberdetailList.Count == 1);
             Assert.Equal("Available", serials.SerialNumber.SerialnumberdetailList.Single().IsAvailable);
         }
@@ -156,29 +152,27 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             AppSession.Post("AdjustmentTypes", new { Name = "Opening stock", IsActive = true }, company: true);
             AppSession.Post("products", new { Name = "Phone", Code = "P-1", TrackInventory = true, HasSerialNumber = true, PurchasePrice = 50, Symbol = "pcs" }, company: true);
-            Inventory.Warehouses("Main store");
+            AppSession.Post("products", new { Name = "Case", Code = "P-2", TrackInventory = true, PurchasePrice = 10, Symbol = "pcs" }, company: true);
+            Inventory.Warehouses("Main store", "Back store");
             var list = (InventoryAdjustmentListViewModel)AppSession.Open<InventoryAdjustmentListView>("Inventory Adjustments").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (InventoryAdjustmentPostViewModel)AppSession.WaitFor<InventoryAdjustmentPostView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<InventoryAdjustmentPostView>();
+            var form = (InventoryAdjustmentPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.AdjustmentTypesList != null && form.InventoryAdjustment.Number != null);
-            form.SelectedAdjustmentType = form.AdjustmentTypesList.Single();
+            AppSession.Choose(page, "Opening stock");
 
-            AppSession.Tap(form.InventoryAdjustmentDetailCommand, null);
-            var line = (InventoryAdjustmentDetailPostViewModel)AppSession.WaitFor<InventoryAdjustmentDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList != null && line.WarehouseList != null);
-            line.SelectedProduct = line.ProductList.Single();
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.InventoryAdjustmentDetail.Quantity = 2;
-            AppSession.Tap(line.EntryChangeCommand);
-            Inventory.Serials(line.AddSerialNumberCommand, "inventoryadjustment", "SN-001", "SN-002");
-            AppSession.WaitFor<InventoryAdjustmentDetailPostView>();
-            AppSession.RunUntil(() => line.InventoryAdjustmentDetail.SerialNumber == "SN-001|SN-002" && line.SerialNumberButtonColor == "#2abf95");
-            AppSession.Tap(line.SaveCommand);
-
-            AppSession.WaitFor<InventoryAdjustmentPostView>();
-            AppSession.RunUntil(() => form.InventoryAdjustment.InventoryAdjustmentDetails.Count == 1);
-            Assert.Equal(100m, form.InventoryAdjustment.NetAmount);
-            AppSession.Tap(form.SaveCommand, "SaveAndApprove");
+            Inventory.Lines(page, line => ((InventoryAdjustmentDetailPostViewModel)line.BindingContext).WarehouseList != null, line =>
+            {
+                AppSession.Choose(line, "Back store");
+                if (((InventoryAdjustmentDetailPostViewModel)line.BindingContext).HasSerial)
+                {
+                    Inventory.Serials(line, "inventoryadjustment", "SN-001", "SN-002");
+                    AppSession.RunUntil(() => AppSession.Shown == line && ((InventoryAdjustmentDetailPostViewModel)line.BindingContext).SerialNumberButtonColor == "#2abf95");
+                }
+            }, ("Phone", 2), ("Case", 1));
+            AppSession.RemoveLine(page, form.InventoryAdjustment.InventoryAdjustmentDetails, 1);
+            Assert.Equal(("SN-001|SN-002", "Back store", 100m), (form.InventoryAdjustment.InventoryAdjustmentDetails.Single().SerialNumber, form.InventoryAdjustment.InventoryAdjustmentDetails.Single().Warehouse.Name, form.InventoryAdjustment.NetAmount));
+            AppSession.Menu(page, "Save And Approve");
             list = (InventoryAdjustmentListViewModel)AppSession.WaitFor<InventoryAdjustmentListView>().BindingContext;
             AppSession.RunUntil(() => list.InventoryAdjustment.Any(a => a.Status == LorroTix.Enumerations.InventoryAdjustmentStatus.Approved && a.NetAmount == 100m));
         }
@@ -188,30 +182,22 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, IsActive = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            AppSession.Post("products", new { Name = "Table", Code = "P-2", TrackInventory = true, IsForSale = true, IsActive = true, SalePrice = 200, Symbol = "pcs" }, company: true);
             AppSession.Sync();
             Inventory.Warehouses("Main store", "Back store");
             var list = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
+            var form = (TransferOutPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.FromWarehouseList != null && form.ToWarehouseList != null && form.SeriesList != null);
-            form.SelectedFromWarehouse = form.FromWarehouseList.Single(w => w.Name == "Main store");
-            AppSession.Tap(form.FromWarehouseChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedFromWarehouse));
-            form.SelectedToWarehouse = form.ToWarehouseList.Single(w => w.Name == "Back store");
-            AppSession.Tap(form.ToWarehouseChangeCommand, new Syncfusion.XForms.ComboBox.SelectionChangedEventArgs(form.SelectedToWarehouse));
+            AppSession.Choose(page, "Main store");
+            AppSession.Choose(page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "To Warehouse"), "Back store");
+            Inventory.Lines(page, line => ((TransferOutDetailPostViewModel)line.BindingContext).Flag == 0, line => { }, ("Chair", 3), ("Table", 1));
+            AppSession.RemoveLine(page, form.TransferOut.TransferOutDetails, 1);
+            Assert.Equal("Chair", form.TransferOut.TransferOutDetails.Single().Product.Name);
 
-            AppSession.Tap(form.TransferOutDetailCommand, null);
-            var line = (TransferOutDetailPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.ProductList != null);
-            line.SelectedProduct = line.ProductList.Single();
-            AppSession.Tap(line.ProductChangeCommand, new Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs(line.SelectedProduct));
-            line.TransferOutDetail.Quantity = 3;
-            AppSession.Tap(line.EntryChangeCommand);
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
-            AppSession.RunUntil(() => form.TransferOut.TransferOutDetails.Count == 1);
-
-            var popup = new Syncfusion.XForms.PopupLayout.SfPopupLayout();
-            AppSession.Tap(form.SaveCommand, Tuple.Create("SaveAndApprove", (object)popup));
+            AppSession.Menu(page, "Save And Approve");
+            var popup = page.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single();
             AppSession.RunUntil(() => popup.IsOpen);
             Assert.Equal(LorroTix.Enumerations.TransferOutStatus.Draft, form.TransferOut.Status);
             popup.PopupView.Accept();
@@ -223,37 +209,43 @@ namespace LorroTix.Tests
         public void TransferInReceivesAnApprovedTransferOut()
         {
             AppSession.SignIn();
-            var product = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            var chair = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, IsForSale = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            var table = AppSession.Post("products", new { Name = "Table", Code = "P-2", TrackInventory = true, IsForSale = true, SalePrice = 200, Symbol = "pcs" }, company: true);
             var warehouses = Inventory.Warehouses("Main store", "Back store").Warehouses;
-            AppSession.Post("TransferOuts/SaveAndApprove?allowOutOfStock=true", new
+            var transferOut = AppSession.Post("TransferOuts/SaveAndApprove?allowOutOfStock=true", new
             {
                 Date = DateTime.Today,
                 FromId = warehouses.Single(w => w.Name == "Main store").Id,
                 ToId = warehouses.Single(w => w.Name == "Back store").Id,
-                TransferOutDetails = new[] { new { ProductId = (int)product["Id"], Product = product, Quantity = 3, SalePrice = 80, NetAmount = 240 } }
+                TransferOutDetails = new[]
+                {
+                    new { ProductId = (int)chair["Id"], Product = chair, Quantity = 3, SalePrice = 80, NetAmount = 240 },
+                    new { ProductId = (int)table["Id"], Product = table, Quantity = 1, SalePrice = 200, NetAmount = 200 }
+                }
             });
 
             var list = (TransferInListViewModel)AppSession.Open<LorroTix.Views.TransferIn.TransferInListView>("Transfer In").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
+            var form = (TransferInFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.FromWarehouseList != null && form.ToWarehouseList != null && form.SeriesList != null);
-            // The page's pickers run their change commands when the selection changes.
-            form.SelectedFromWarehouse = form.FromWarehouseList.Single(w => w.Name == "Main store");
-            form.SelectedToWarehouse = form.ToWarehouseList.Single(w => w.Name == "Back store");
-            AppSession.RunUntil(() => form.TransferOutList?.Count == 1);
-            form.SelectedTransferOut = form.TransferOutList.Single();
-            AppSession.RunUntil(() => form.TransferIn.TransferInDetails.Count == 1);
-            Assert.Equal(3m, form.TransferIn.TransferInDetails.Single().Quantity);
+            AppSession.Choose(page, "Main store");
+            AppSession.Choose(page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "To Warehouse"), "Back store");
+            AppSession.Choose(page, (string)transferOut["Number"]);
+            AppSession.RunUntil(() => form.TransferIn.TransferInDetails.Count == 2);
+            AppSession.RemoveLine(page, form.TransferIn.TransferInDetails, 1);
+            Assert.Equal(("Chair", 3m), (form.TransferIn.TransferInDetails.Single().Product.Name, form.TransferIn.TransferInDetails.Single().Quantity));
 
-            AppSession.Tap(form.SaveCommand, Tuple.Create("SaveAndApprove", (object)new Syncfusion.XForms.PopupLayout.SfPopupLayout()));
+            AppSession.Menu(page, "Save And Approve");
             list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
             AppSession.RunUntil(() => list.TransferIn.Any(t => t.Status == LorroTix.Enumerations.TransferInStatus.Approved));
 
             // Its PDF, from its own page, is saved through the phone.
-            AppSession.Tap(list.TransferInTappedCommand, new ItemTappedEventArgs(list.TransferIn.Single(), ItemType.Record));
-            form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
+            Books.TapRow(list.TransferIn.Single());
+            page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
+            form = (TransferInFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
-            var pdf = Sales.SavedPdf(form.PDFCommand, "TransferIns-" + form.TransferIn.Number + "-Main store-Back store.pdf");
+            var pdf = Sales.SavedPdf(page.ToolbarItems.Single(t => t.Text == "Download PDF").Command, "TransferIns-" + form.TransferIn.Number + "-Main store-Back store.pdf");
             Assert.Contains("From: Main store", pdf);
             Assert.Contains("To: Back store", pdf);
         }
@@ -285,23 +277,23 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             var list = Inventory.Warehouses("Main store", "Back store");
 
-            AppSession.Tap(list.WarehouseTappedCommand, new ItemTappedEventArgs(list.Warehouses.Single(w => w.Name == "Back store"), ItemType.Record));
-            var form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
+            Books.TapRow(list.Warehouses.Single(w => w.Name == "Back store"));
+            var page = AppSession.WaitFor<WarehouseFormView>();
+            var form = (WarehouseFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.Warehouse?.Name == "Back store" && form.ShowEntry);
-            AppSession.Tap(form.DefaultCommand);
+            AppSession.Press(page, "Mark As Default");
             AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Marked as 'Default' successfully."));
-            AppSession.Tap(form.CancelCommand);
-            list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
-            AppSession.Tap(list.WarehouseTappedCommand, new ItemTappedEventArgs(list.Warehouses.Single(w => w.Name == "Back store"), ItemType.Record));
+            list = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
+            AppSession.RunUntil(() => list.Warehouses.Count == 2);
+            Books.TapRow(list.Warehouses.Single(w => w.Name == "Back store"));
             form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
             AppSession.RunUntil(() => form.Warehouse?.Name == "Back store");
             Assert.True(form.Warehouse.IsDefault);
             Assert.False(form.ShowEntry);
-            AppSession.Tap(form.CancelCommand);
 
-            list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.Warehouses.Single(w => w.Name == "Main store"), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
+            list = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
+            AppSession.RunUntil(() => list.Warehouses.Count == 2);
+            AppSession.RemoveLine(AppSession.Shown, list.Warehouses, list.Warehouses.IndexOf(list.Warehouses.Single(w => w.Name == "Main store")));
             AppSession.RunUntil(() => list.Warehouses.Select(w => w.Name).SequenceEqual(new[] { "Back store" }));
         }
 
@@ -314,14 +306,14 @@ namespace LorroTix.Tests
             var list = (AdjustmentTypesListViewModel)AppSession.Open<AdjustmentTypesListView>("Adjustment Types").BindingContext;
             AppSession.RunUntil(() => list.AdjustmentTypes.Count == 2);
 
-            list.filter = "Damage";
+            var search = AppSession.Shown.Descendants().OfType<SearchBar>().Single();
+            search.Text = "Damage";
             AppSession.RunUntil(() => list.AdjustmentTypes.Count == 1);
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.AdjustmentTypes.Single(), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
-            list.filter = string.Empty;
+            AppSession.RemoveLine(AppSession.Shown, list.AdjustmentTypes, 0);
+            search.Text = string.Empty;
             AppSession.RunUntil(() => list.AdjustmentTypes.Select(t => t.Name).SequenceEqual(new[] { "Found in count" }));
 
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             AppSession.WaitFor<AccessMessageView>();
         }
 
@@ -333,39 +325,59 @@ namespace LorroTix.Tests
             var list = (StockMovementListViewModel)AppSession.Open<StockMovementListView>("Stock Movements").BindingContext;
             AppSession.RunUntil(() => list.StockMovements.Count == 1);
 
-            AppSession.Tap(list.SwipeCommand, new SwipingEventArgs(list.StockMovements.Single(), 0, 100));
-            AppSession.Tap(list.DeleteCommand, null);
-            AppSession.RunUntil(() => list.StockMovements.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.StockMovements, 0);
         }
     }
 
     /// <summary>Shared steps of the inventory jobs.</summary>
     static class Inventory
     {
-        /// <summary>Enters these serials on the serial page the line's button opens, and saves them to the line.</summary>
-        public static void Serials(System.Windows.Input.ICommand open, string documentType, params string[] serials)
+        /// <summary>Enters these serials on the serial page the line page's button opens, and saves them to the line.</summary>
+        public static void Serials(Page line, string documentType, params string[] serials)
         {
-            AppSession.Tap(open, null);
-            var page = (SerialNumberViewModel)AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>().BindingContext;
-            AppSession.RunUntil(() => page.SerialNumber.DocumentType == documentType);
+            AppSession.Press(line, "Add/Scan Serial");
+            var page = AppSession.WaitFor<LorroTix.Views.SerialNumber.SerialNumberFormView>();
+            var form = (SerialNumberViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SerialNumber.DocumentType == documentType);
             foreach (var serial in serials)
             {
-                page.ScannedSerial = serial;
-                AppSession.Tap(page.AddSerialNumberCommand, null);
-                AppSession.RunUntil(() => page.SerialNumber.SerialnumberdetailList.Any(d => d.SerialNumber == serial));
+                AppSession.Type(page, "Serial Number", serial);
+                AppSession.Press(page, "Add");
+                AppSession.RunUntil(() => form.SerialNumber.SerialnumberdetailList.Any(d => d.SerialNumber == serial));
             }
-            AppSession.Tap(page.SaveCommand);
+            AppSession.Menu(page, "Save and Close");
         }
 
-        public static void AddCategory(ProductCategoryListViewModel list, string name)
+        /// <summary>
+        /// Presses the document page's "Add Product Detail" for each line; on the line page, once ready holds,
+        /// picks the product, types the quantity, takes the further steps and taps Save, back to the page.
+        /// </summary>
+        public static void Lines(Page page, Func<Page, bool> ready, Action<Page> steps, params (string Product, decimal Quantity)[] lines)
         {
-            AppSession.Tap(list.AddCommand);
-            var form = (ProductCategoryFormViewModel)AppSession.WaitFor<ProductCategoryFormView>().BindingContext;
-            AppSession.RunUntil(() => form.ParentCategoryList != null);
-            form.ProductCategory.Name = name;
-            AppSession.Tap(form.SaveCommand);
-            list = (ProductCategoryListViewModel)AppSession.WaitFor<ProductCategoryListView>().BindingContext;
+            foreach (var (product, quantity) in lines)
+            {
+                AppSession.Press(page, "Add Product Detail");
+                AppSession.RunUntil(() => AppSession.Shown != page && ready(AppSession.Shown));
+                var line = AppSession.Shown;
+                AppSession.Choose(line, product);
+                AppSession.Type(line, "Quantity", quantity);
+                steps(line);
+                AppSession.Menu(line, "Save");
+                AppSession.RunUntil(() => AppSession.Shown == page);
+            }
+        }
+
+        /// <summary>Adds this category through the form from the category list shown; returns the list.</summary>
+        public static ProductCategoryListViewModel AddCategory(string name)
+        {
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<ProductCategoryFormView>();
+            AppSession.RunUntil(() => ((ProductCategoryFormViewModel)page.BindingContext).ParentCategoryList != null);
+            AppSession.Type(page, "Product Category Name", name);
+            AppSession.Menu(page, "Save");
+            var list = (ProductCategoryListViewModel)AppSession.WaitFor<ProductCategoryListView>().BindingContext;
             AppSession.RunUntil(() => list.ProductCategory.Any(c => c.Name == name));
+            return list;
         }
 
         /// <summary>Opens the warehouses and adds these through the form; returns the list.</summary>
@@ -374,11 +386,11 @@ namespace LorroTix.Tests
             var list = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
             foreach (var name in names)
             {
-                AppSession.Tap(list.AddCommand);
-                var form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
-                AppSession.RunUntil(() => form.CountryList != null);
-                form.Warehouse.Name = name;
-                AppSession.Tap(form.SaveCommand);
+                AppSession.Menu(AppSession.Shown, "Add");
+                var page = AppSession.WaitFor<WarehouseFormView>();
+                AppSession.RunUntil(() => ((WarehouseFormViewModel)page.BindingContext).CountryList != null);
+                AppSession.Type(page, "Warehouse Name", name);
+                AppSession.Menu(page, "Save");
                 list = (WarehouseListViewModel)AppSession.WaitFor<WarehouseListView>().BindingContext;
                 AppSession.RunUntil(() => list.Warehouses.Any(w => w.Name == name));
             }
