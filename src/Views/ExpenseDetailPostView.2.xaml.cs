@@ -71,6 +71,7 @@ namespace LorroTix.Views
                 MaximumDropDownHeight = 150,
                 Style = FindResource<Style>("SfAutoCompleteStyle"),
                 Watermark = "Expense Account",
+                DisplayMemberPath = "Name",
                 ItemTemplate = CreateNameItemTemplate()
             };
             autoCompleteLableFont.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("AccountList"));
