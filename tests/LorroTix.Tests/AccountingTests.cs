@@ -3,12 +3,7 @@ using System.IO;
 using System.Linq;
 using LorroTix.ViewModels;
 using LorroTix.Views;
-using Syncfusion.ListView.XForms;
-using Syncfusion.XForms.Buttons;
-using Syncfusion.XForms.ComboBox;
 using Xamarin.Forms;
-using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
-using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 using Xunit;
 
 namespace LorroTix.Tests
@@ -22,26 +17,22 @@ namespace LorroTix.Tests
             Ledgers.SignIn();
             Ledgers.Account("Cash in hand", 111, 1);
             Ledgers.Account("Office rent", 501, 5);
+            var vendor = Ledgers.Vendor("Paper Mills");
             AppSession.Sync();
             var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<ExpensePostView>();
             var form = (ExpensePostViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.AccountList?.Count == 1);
-            form.SelectedAccount = form.AccountList[0];
-
-            AppSession.Tap(form.ExpenseDetailCommand, null);
-            var linePage = AppSession.WaitFor<ExpenseDetailPostView>();
-            var line = (ExpenseDetailPostViewModel)linePage.BindingContext;
-            AppSession.RunUntil(() => line.AccountList?.Count == 1);
-            line.SelectedAccount = line.AccountList[0];
-            // Typed into the page's amount field, which keeps the company's 2 decimals.
-            ((Entry)Within(linePage).OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "Gross Amount").InputView).Text = "3480.40";
-            AppSession.Tap(line.SaveCommand);
-            AppSession.WaitFor<ExpensePostView>();
+            AppSession.Choose(page, "Cash in hand");
+            // Two lines, the amount typed into the line page's field, which keeps the company's 2 decimals; the second is swiped away.
+            Books.Fill(page, "Paper Mills - Vendor", "Add Expense Line", (line, amount) =>
+            {
+                AppSession.Choose(line, "Office rent");
+                AppSession.Type(line, "Gross Amount", amount);
+            }, "Upload Attachment", 3480.40m, 99m);
+            AppSession.RunUntil(() => form.Expense.ExpenseDetails.Count == 2);
+            AppSession.RemoveLine(page, form.Expense.ExpenseDetails, 1);
             AppSession.RunUntil(() => form.Expense.NetAmount == 3480.40m);
-            var photo = AppSession.UploadPhoto(page);
-            AppSession.RunUntil(() => form.Expense.Attachments?.Any(a => a.Name == photo) == true);
 
             // The cash account holds nothing: the server refuses (417) and the app asks.
             AppSession.Menu(page, "Save And Approve");
@@ -49,14 +40,15 @@ namespace LorroTix.Tests
             Assert.Contains("less than net amount", form.ConfirmationPopupContent);
             Assert.Empty(list.Expense);
 
-            var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
-            popup.PopupView.Accept();
+            AppSession.Press(page.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single().PopupView, "Allow");
             AppSession.WaitFor<ExpenseListView>();
             AppSession.RunUntil(() => list.Expense.Count == 1);
             Assert.Equal(3480.40m, list.Expense[0].NetAmount);
             Assert.Equal(LorroTix.Enumerations.ExpenseStatus.Approved, list.Expense[0].Status);
-            // The photo picked before the first save is the expense's on the server.
-            Assert.Equal(photo, (string)AppSession.Send(System.Net.Http.HttpMethod.Get, "Expenses/" + list.Expense[0].Id)["Attachments"].Single()["Name"]);
+            // The vendor, the line left and the photo picked before the first save are the expense's on the server.
+            var held = AppSession.Send(System.Net.Http.HttpMethod.Get, "Expenses/" + list.Expense[0].Id);
+            Assert.Equal((vendor, 1), ((int)held["ContactId"], held["ExpenseDetails"].Count()));
+            Assert.StartsWith("photo-", (string)held["Attachments"].Single()["Name"]);
         }
 
         [Fact]
@@ -66,30 +58,28 @@ namespace LorroTix.Tests
             Ledgers.Account("Cash in hand", 111, 1);
             Ledgers.Account("Office rent", 501, 5);
             AppSession.Sync();
-            var list = (ExpenseListViewModel)AppSession.Open<ExpenseListView>("Expenses").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Open<ExpenseListView>("Expenses");
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<ExpensePostView>();
             var form = (ExpensePostViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.AccountList?.Count == 1);
-            form.SelectedAccount = form.AccountList[0];
+            AppSession.Choose(page, "Cash in hand");
 
             // No lines: the save stops in the app and marks the lines button.
             AppSession.Menu(page, "Save And Approve");
             Assert.Equal("Red", form.ExpenseDetailButtonBorderColor);
 
-            AppSession.Tap(form.ExpenseDetailCommand, null);
-            var line = (ExpenseDetailPostViewModel)AppSession.WaitFor<ExpenseDetailPostView>().BindingContext;
-            AppSession.RunUntil(() => line.AccountList?.Count == 1);
-            line.SelectedAccount = line.AccountList[0];
-            line.ExpenseDetail.GrossAmount = 90m;
-            AppSession.Tap(line.SaveCommand);
+            AppSession.Press(page, "Add Expense Line");
+            var line = AppSession.WaitFor<ExpenseDetailPostView>();
+            AppSession.Choose(line, "Office rent");
+            AppSession.Type(line, "Gross Amount", 90);
+            AppSession.Menu(line, "Save");
             AppSession.WaitFor<ExpensePostView>();
             AppSession.RunUntil(() => form.Expense.NetAmount == 90m);
 
             // The balance refusal declined: nothing is resent, the form stays open.
             AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
-            ((Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter).PopupView.Decline();
+            AppSession.Press(page.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single().PopupView, "Deny");
             Assert.Same(page, AppSession.Shown);
             Assert.Empty(AppSession.Send(System.Net.Http.HttpMethod.Get, "Expenses?page=1&size=10")["ModelList"]);
         }
@@ -100,14 +90,11 @@ namespace LorroTix.Tests
             Ledgers.SignIn();
             Ledgers.Account("Sales tax payable", 303, 2);
             AppSession.Sync();
-            var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
-            AppSession.Tap(list.AddCommand);
+            AppSession.Open<TaxesListView>("Taxes");
+            AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<TaxesFormView>();
             var form = (TaxesFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.AccountInList?.Count == 1);
-            form.Tax.Name = "Sales Tax";
-            form.Tax.Abbreviation = "ST";
-            form.Tax.Rate = 17m;
+            TypeTax(page);
             // The sales side ticked, its account picked, then unticked: the side stays off.
             AppSession.Press(page, "Tax collected on sales");
             AppSession.Choose(page, "Sales tax payable");
@@ -115,7 +102,7 @@ namespace LorroTix.Tests
             AppSession.Press(page, "Tax collected on sales");
             Assert.False(form.Tax.In);
             var from = AppSession.Dialogs.Messages.Count;
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Menu(page, "Save");
             AppSession.WaitForToast(from, "Please select at least 1 account.");
             Assert.IsType<TaxesFormView>(AppSession.Shown);
             Assert.Empty(AppSession.Send(System.Net.Http.HttpMethod.Get, "taxes?page=1&size=10", company: true)["ModelList"]);
@@ -128,29 +115,29 @@ namespace LorroTix.Tests
             Ledgers.Account("Bank", 112, 1, 1);
             AppSession.Sync();
             var list = (BankAccountListViewModel)AppSession.Open<BankAccountListView>("Bank Accounts").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (BankAccountFormViewModel)AppSession.WaitFor<BankAccountFormView>().BindingContext;
-            AppSession.RunUntil(() => form.SelectedAccount != null && form.SelectedCurrency != null);
-            form.Account.Name = "City Bank current";
-            form.BankAccount.AccountNumber = "0042-7";
-            form.BankAccount.AccountTitle = "Test Company";
-            form.BankAccount.BankName = "City Bank";
-            form.BankAccount.BranchName = "Mall Road";
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<BankAccountFormView>();
+            AppSession.Choose(page, "Bank");
+            AppSession.Type(page, "Account Name", "City Bank current");
+            AppSession.Type(page, "Bank Account Number", "0042-7");
+            AppSession.Type(page, "Bank Account Title", "Test Company");
+            AppSession.Type(page, "Bank Name", "City Bank");
+            AppSession.Type(page, "Branch Name", "Mall Road");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<BankAccountListView>();
             AppSession.RunUntil(() => list.BankAccount.Count == 1);
             Assert.Equal("0042-7", list.BankAccount[0].AccountNumber);
 
-            AppSession.Tap(list.BankAccountTappedCommand, new ItemTappedEventArgs(list.BankAccount[0], ItemType.Record));
-            form = (BankAccountFormViewModel)AppSession.WaitFor<BankAccountFormView>().BindingContext;
+            Books.TapRow(list.BankAccount[0]);
+            page = AppSession.WaitFor<BankAccountFormView>();
+            var form = (BankAccountFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.BankAccount?.BankName == "City Bank");
-            form.BankAccount.BranchName = "Gulberg";
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Type(page, "Branch Name", "Gulberg");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<BankAccountListView>();
             AppSession.RunUntil(() => list.BankAccount.Count == 1 && list.BankAccount[0].BranchName == "Gulberg");
 
-            AppSession.SwipeDelete(list, list.BankAccount[0], "Bank account has been deleted successfully.");
-            AppSession.RunUntil(() => list.BankAccount.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.BankAccount, 0);
         }
 
         [Fact]
@@ -160,30 +147,26 @@ namespace LorroTix.Tests
             Ledgers.Account("Sales tax payable", 303, 2);
             AppSession.Sync();
             var list = (TaxesListViewModel)AppSession.Open<TaxesListView>("Taxes").BindingContext;
-            AppSession.Tap(list.AddCommand);
-            var form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
-            AppSession.RunUntil(() => form.AccountInList?.Count == 1);
-            form.Tax.Name = "Sales Tax";
-            form.Tax.Abbreviation = "ST";
-            form.Tax.Rate = 17m;
-            AppSession.Tap(form.CheckBoxStateChange, new StateChangedEventArgs(true));
-            form.SelectedAccountIn = form.AccountInList[0];
-            AppSession.Tap(form.AccountInChangeCommand, new SelectionChangedEventArgs(form.SelectedAccountIn));
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<TaxesFormView>();
+            TypeTax(page);
+            AppSession.Press(page, "Tax collected on sales");
+            AppSession.Choose(page, "Sales tax payable");
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<TaxesListView>();
             AppSession.RunUntil(() => list.Taxes.Count == 1);
             Assert.Equal(17m, list.Taxes[0].Rate);
 
-            AppSession.Tap(list.TaxesTappedCommand, new ItemTappedEventArgs(list.Taxes[0], ItemType.Record));
-            form = (TaxesFormViewModel)AppSession.WaitFor<TaxesFormView>().BindingContext;
+            Books.TapRow(list.Taxes[0]);
+            page = AppSession.WaitFor<TaxesFormView>();
+            var form = (TaxesFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SelectedAccountIn != null);
-            form.Tax.Rate = 18m;
-            AppSession.Tap(form.SaveCommand);
+            AppSession.Type(page, "Rate", 18);
+            AppSession.Menu(page, "Save");
             AppSession.WaitFor<TaxesListView>();
             AppSession.RunUntil(() => list.Taxes.Count == 1 && list.Taxes[0].Rate == 18m);
 
-            AppSession.SwipeDelete(list, list.Taxes[0], "Tax has been deleted successfully.");
-            AppSession.RunUntil(() => list.Taxes.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.Taxes, 0);
         }
 
         [Fact]
@@ -195,8 +178,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.BankDeposit.Count == 1);
             Assert.Equal("City Bank 0042", list.BankDeposit[0].FullBankInfo);
 
-            AppSession.SwipeDelete(list, list.BankDeposit[0], "Bank deposit has been deleted successfully.");
-            Assert.Empty(list.BankDeposit);
+            AppSession.RemoveLine(AppSession.Shown, list.BankDeposit, 0);
         }
 
         [Fact]
@@ -208,8 +190,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.FundTransfer.Count == 1);
             Assert.Equal(300m, list.FundTransfer[0].Amount);
 
-            AppSession.SwipeDelete(list, list.FundTransfer[0], "Fund transfer has been deleted successfully.");
-            Assert.Empty(list.FundTransfer);
+            AppSession.RemoveLine(AppSession.Shown, list.FundTransfer, 0);
         }
 
         [Fact]
@@ -221,12 +202,11 @@ namespace LorroTix.Tests
             var list = (JournalEntryListViewModel)AppSession.Open<JournalEntryListView>("Journal Entries").BindingContext;
             AppSession.RunUntil(() => list.JournalEntry.Count == 2);
 
-            list.filter = "Rent";
+            AppSession.Shown.Descendants().OfType<SearchBar>().Single().Text = "Rent";
             AppSession.RunUntil(() => list.JournalEntry.Count == 1);
             Assert.Equal(40m, list.JournalEntry[0].Amount);
 
-            AppSession.SwipeDelete(list, list.JournalEntry[0], "Journal entry has been deleted successfully.");
-            AppSession.RunUntil(() => list.JournalEntry.Count == 0);
+            AppSession.RemoveLine(AppSession.Shown, list.JournalEntry, 0);
         }
 
         [Fact]
@@ -248,6 +228,14 @@ namespace LorroTix.Tests
                 Console.SetOut(console);
             }
             Assert.Contains("open https://app.ledgerportal.example", output.ToString());
+        }
+
+        /// <summary>Types the tax's name, abbreviation and rate (17) into the tax page's entries.</summary>
+        static void TypeTax(Page page)
+        {
+            AppSession.Type(page, "Name", "Sales Tax");
+            AppSession.Type(page, "Abbreviation", "ST");
+            AppSession.Type(page, "Rate", 17);
         }
 
         internal static System.Collections.Generic.IEnumerable<Element> Within(Element element) =>
