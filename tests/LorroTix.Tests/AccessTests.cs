@@ -36,67 +36,12 @@ namespace LorroTix.Tests
             AppSession.WaitForToast(from, text);
         }
 
-        /// <summary>Types the e-mail and password into the login page and presses "Sign In".</summary>
-        public static void SignIn(LoginView login, string email, string password)
-        {
-            AppSession.Type(login, "Email", email);
-            AppSession.Type(login, "Password", password);
-            AppSession.Press(login, "Sign In");
-        }
-
         /// <summary>Signs in through the login page with an account made beforehand, up to the dashboard.</summary>
         public static void SignIn((string Email, string Password) account)
         {
-            SignIn(Login(), account.Email, account.Password);
+            AppSession.SignIn(Login(), account.Email, account.Password);
             AppSession.WaitFor<DashboardView>();
         }
-
-        /// <summary>Taps the shown label with this text, or the view around it that takes the tap, as the user would.</summary>
-        public static void TapText(Element root, string text)
-        {
-            AppSession.RunUntil(() => root.Descendants().OfType<Label>().Any(l => l.Text == text && Visible(l)));
-            Element view = root.Descendants().OfType<Label>().First(l => l.Text == text && Visible(l));
-            while (!((View)view).GestureRecognizers.OfType<TapGestureRecognizer>().Any())
-            {
-                view = view.Parent;
-            }
-            foreach (var tap in ((View)view).GestureRecognizers.OfType<TapGestureRecognizer>())
-            {
-                tap.SendTapped((View)view);
-            }
-        }
-
-        static bool Visible(Element e) => e == null || (!(e is VisualElement v) || v.IsVisible) && Visible(e.Parent);
-
-        /// <summary>Taps the row, or group header, that shows this text in the page's shown list (ListView), as the user would.</summary>
-        public static void TapRow(Page page, string text)
-        {
-            AppSession.RunUntil(() => Rows(page).Any(row => Shows(row.Cell, text)));
-            var (list, group, index, cell) = Rows(page).First(row => Shows(row.Cell, text));
-            if (index < 0)
-            {
-                TapText(((ViewCell)cell).View, text);
-            }
-            else if (list.IsGroupingEnabled)
-            {
-                list.NotifyRowTapped(group, index, null);
-            }
-            else
-            {
-                list.NotifyRowTapped(index, null);
-            }
-        }
-
-        /// <summary>The cells of the page's shown lists: each group's header (index -1), then its rows.</summary>
-        static IEnumerable<(ListView List, int Group, int Index, Cell Cell)> Rows(Page page) =>
-            page.Descendants().OfType<ListView>().Where(Visible).SelectMany(list =>
-            {
-                ITemplatedItemsList<Cell> items = list.TemplatedItems;
-                var groups = list.IsGroupingEnabled ? Enumerable.Range(0, items.Count).Select(items.GetGroup) : new[] { items };
-                return groups.SelectMany((group, g) => group.Select((cell, i) => (list, g, i, cell)).Prepend((list, g, -1, group.HeaderContent)));
-            });
-
-        static bool Shows(Cell cell, string text) => cell is ViewCell row && row.View.Descendants().OfType<Label>().Any(l => l.Text == text);
 
         /// <summary>Restarts the app on the data folder of the app running now.</summary>
         public static void Restart() =>
@@ -139,8 +84,6 @@ namespace LorroTix.Tests
 
         public static MenuViewModel Menu => ((MainViewModel)Application.Current.MainPage.BindingContext).MenuViewModel;
 
-        /// <summary>The side menu's page.</summary>
-        public static MenuView MenuPage => (MenuView)((NavigationPage)((MainView)Application.Current.MainPage).Master).RootPage;
     }
 
     /// <summary>Jobs A: sign-in, sign-up, password request, main page, menu, companies, retry, update, notice, sync.</summary>
@@ -152,9 +95,9 @@ namespace LorroTix.Tests
             var account = AppSession.Account();
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", AppSession.Token(account));
             var login = AccessSteps.Login();
-            AccessSteps.TapText(login, "Demo Login");
+            AppSession.TapText(login, "Demo Login");
             Assert.Equal("demo.user@demo.example", ((LoginViewModel)login.BindingContext).User.Email);
-            AccessSteps.SignIn(login, account.Email, account.Password);
+            AppSession.SignIn(login, account.Email, account.Password);
             AppSession.WaitFor<DashboardView>();
             Assert.Equal(account.Email, AccessSteps.Settings.UserEmailSetting);
             Assert.False(string.IsNullOrEmpty(AccessSteps.Settings.JWTTokenSetting));
@@ -165,7 +108,7 @@ namespace LorroTix.Tests
         {
             var account = AppSession.Account();
             var login = AccessSteps.Login();
-            AccessSteps.Toasted("Invalid email or password.", () => AccessSteps.SignIn(login, account.Email, "wrong"));
+            AccessSteps.Toasted("Invalid email or password.", () => AppSession.SignIn(login, account.Email, "wrong"));
             Assert.IsType<LoginView>(AppSession.Shown);
             Assert.True(string.IsNullOrEmpty(AccessSteps.Settings.JWTTokenSetting));
         }
@@ -202,7 +145,7 @@ namespace LorroTix.Tests
             AppSession.Press(login, "Sign In");
             ShowsError<LoginView>("Password is required.");
             Assert.DoesNotContain(AppSession.Dialogs.Messages, m => m.StartsWith("Toast"));
-            AccessSteps.SignIn(login, account.Email, account.Password);
+            AppSession.SignIn(login, account.Email, account.Password);
             AppSession.WaitFor<DashboardView>();
 
             AppSession.Menu(AppSession.Open<VendorListView>("Vendors"), "Add");
@@ -243,7 +186,7 @@ namespace LorroTix.Tests
         public void ForgotPasswordSendsTheMailAndReturnsToLogin()
         {
             var account = AppSession.Account();
-            AccessSteps.TapText(AccessSteps.Login(), "Forgot Password?");
+            AppSession.TapText(AccessSteps.Login(), "Forgot Password?");
             var forgot = AppSession.WaitFor<ForgotPasswordView>();
             AppSession.Type(forgot, "Email", "nobody@test.example");
             AccessSteps.Toasted("No account for that e-mail", () => AppSession.Press(forgot, "Forgot Password"));
@@ -287,9 +230,9 @@ namespace LorroTix.Tests
             var second = menu.companies.Single();
             Assert.Equal("Second Trading", second.Name);
             // The company's name atop the menu opens the list of the others, in place of the menu's.
-            AccessSteps.TapText(AccessSteps.MenuPage, "Test Company");
-            Assert.False(AccessSteps.MenuPage.Descendants().OfType<ListView>().First(list => list.IsGroupingEnabled).IsVisible);
-            AccessSteps.TapRow(AccessSteps.MenuPage, "Second Trading");
+            AppSession.TapText(AppSession.MenuPage, "Test Company");
+            Assert.False(AppSession.MenuPage.Descendants().OfType<ListView>().First(list => list.IsGroupingEnabled).IsVisible);
+            AppSession.TapRow(AppSession.MenuPage, "Second Trading");
             AppSession.RunUntil(() => AccessSteps.Settings.CompanyNameSetting == "Second Trading" && !menu.IsBusy);
             AppSession.WaitFor<DashboardView>();
             Assert.Equal(second.Slug, AccessSteps.Settings.ActiveCompanySetting);
@@ -307,7 +250,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => menu.BranchList?.Count == 2);
             Assert.Equal("Head Office", AccessSteps.Settings.BranchNameSetting);
             AppSession.Dialogs.ActionSheetAnswers.Enqueue("North");
-            AppSession.Press(AccessSteps.MenuPage, "Change Branch");
+            AppSession.Press(AppSession.MenuPage, "Change Branch");
             AppSession.RunUntil(() => AccessSteps.Settings.BranchNameSetting == "North" && !menu.IsBusy);
             AppSession.WaitFor<DashboardView>();
             Assert.Equal("North", AccessSteps.Settings.BranchNameSetting);
@@ -318,8 +261,8 @@ namespace LorroTix.Tests
         public void ANewCompanyFromTheMenuBecomesActive()
         {
             AppSession.SignIn();
-            AccessSteps.TapText(AccessSteps.MenuPage, "Test Company");
-            AccessSteps.TapText(AccessSteps.MenuPage, "Add New Company");
+            AppSession.TapText(AppSession.MenuPage, "Test Company");
+            AppSession.TapText(AppSession.MenuPage, "Add New Company");
             var page = AppSession.WaitFor<CompanyFormView>();
             var form = page.BindingContext;
             var company = (Company)AccessSteps.Get(form, "Company");
@@ -347,7 +290,7 @@ namespace LorroTix.Tests
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
             AccessSteps.SignIn(account);
-            AccessSteps.TapRow(AppSession.Open<CompanyListView>("Companies"), "Second Trading");
+            AppSession.TapRow(AppSession.Open<CompanyListView>("Companies"), "Second Trading");
             AppSession.WaitFor<CustomerListView>();
             Assert.Equal("Second Trading", AccessSteps.Settings.CompanyNameSetting);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -96,22 +97,80 @@ namespace LorroTix.Tests
             var account = Account();
             Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1,\"Email\":\"" + account.Email + "\"}", Token(account));
             Start();
-            var login = (LoginViewModel)WaitFor<LoginView>().BindingContext;
-            login.User.Email = account.Email;
-            login.User.Password = account.Password;
-            Tap(login.LoginCommand);
+            SignIn(WaitFor<LoginView>(), account.Email, account.Password);
             WaitFor<DashboardView>();
             return (MainView)Application.Current.MainPage;
         }
 
-        /// <summary>Taps the side-menu entry with this text, as the menu's list would, and waits for its page.</summary>
+        /// <summary>Taps the side-menu entry with this text (opening its group first), and waits for its page.</summary>
         public static TPage Open<TPage>(string menuText) where TPage : Page
         {
-            var menu = ((MainViewModel)Application.Current.MainPage.BindingContext).MenuViewModel;
-            var item = menu.AllMenuItems.SelectMany(group => group.Prepend(group.Parent)).First(entry => entry.MenuText == menuText);
-            Tap(menu.MenuItemTappedCommand, new ItemTappedEventArgs(null, item, 0));
+            var group = ((MainViewModel)Application.Current.MainPage.BindingContext).MenuViewModel.AllMenuItems.First(g => g.Parent.MenuText == menuText || g.Any(entry => entry.MenuText == menuText));
+            if (group.Parent.MenuText != menuText && !Rows(MenuPage).Any(row => Shows(row.Cell, menuText)))
+            {
+                TapRow(MenuPage, group.Parent.MenuText);
+            }
+            TapRow(MenuPage, menuText);
             return WaitFor<TPage>();
         }
+
+        /// <summary>Types the e-mail and password into the login page and presses "Sign In".</summary>
+        public static void SignIn(LoginView login, string email, string password)
+        {
+            Type(login, "Email", email);
+            Type(login, "Password", password);
+            Press(login, "Sign In");
+        }
+
+        /// <summary>Taps the shown label with this text, or the view around it that takes the tap, as the user would.</summary>
+        public static void TapText(Element root, string text)
+        {
+            RunUntil(() => root.Descendants().OfType<Label>().Any(l => l.Text == text && Visible(l)));
+            Element view = root.Descendants().OfType<Label>().First(l => l.Text == text && Visible(l));
+            while (!((View)view).GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            {
+                view = view.Parent;
+            }
+            foreach (var tap in ((View)view).GestureRecognizers.OfType<TapGestureRecognizer>())
+            {
+                tap.SendTapped((View)view);
+            }
+        }
+
+        static bool Visible(Element e) => e == null || (!(e is VisualElement v) || v.IsVisible) && Visible(e.Parent);
+
+        /// <summary>Taps the row, or group header, that shows this text in the page's shown list (ListView), as the user would.</summary>
+        public static void TapRow(Page page, string text)
+        {
+            RunUntil(() => Rows(page).Any(row => Shows(row.Cell, text)));
+            var (list, group, index, cell) = Rows(page).First(row => Shows(row.Cell, text));
+            if (index < 0)
+            {
+                TapText(((ViewCell)cell).View, text);
+            }
+            else if (list.IsGroupingEnabled)
+            {
+                list.NotifyRowTapped(group, index, null);
+            }
+            else
+            {
+                list.NotifyRowTapped(index, null);
+            }
+        }
+
+        /// <summary>The cells of the page's shown lists: each group's header (index -1), then its rows.</summary>
+        static IEnumerable<(ListView List, int Group, int Index, Cell Cell)> Rows(Page page) =>
+            page.Descendants().OfType<ListView>().Where(Visible).SelectMany(list =>
+            {
+                ITemplatedItemsList<Cell> items = list.TemplatedItems;
+                var groups = list.IsGroupingEnabled ? Enumerable.Range(0, items.Count).Select(items.GetGroup) : new[] { items };
+                return groups.SelectMany((group, g) => group.Select((cell, i) => (list, g, i, cell)).Prepend((list, g, -1, group.HeaderContent)));
+            });
+
+        static bool Shows(Cell cell, string text) => cell is ViewCell row && row.View.Descendants().OfType<Label>().Any(l => l.Text == text);
+
+        /// <summary>The side menu's page.</summary>
+        public static MenuView MenuPage => (MenuView)((NavigationPage)((MainView)Application.Current.MainPage).Master).RootPage;
 
         public static Acr.UserDialogs.ConsoleUserDialogs Dialogs => (Acr.UserDialogs.ConsoleUserDialogs)Acr.UserDialogs.UserDialogs.Instance;
 
@@ -160,14 +219,14 @@ namespace LorroTix.Tests
             entry.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(entry);
         }
 
-        static System.Collections.Generic.IEnumerable<View> Entries(Element page, string text) =>
+        static IEnumerable<View> Entries(Element page, string text) =>
             page.Descendants().OfType<Label>().Where(l => l.Text == text && InDropDown(l)).Select(Tappable).Where(v => v != null);
 
         /// <summary>The drop-down's label itself, or the row of the box's item template that holds it, whichever takes the tap.</summary>
         static View Tappable(Element e) =>
             e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? v : e.Parent is View row && !(row is Syncfusion.XForms.ComboBox.SfComboBox || row is Syncfusion.SfAutoComplete.XForms.SfAutoComplete) ? Tappable(row) : null;
 
-        static System.Collections.Generic.IEnumerable<Syncfusion.SfAutoComplete.XForms.SfAutoComplete> Boxes(Element page, string text) =>
+        static IEnumerable<Syncfusion.SfAutoComplete.XForms.SfAutoComplete> Boxes(Element page, string text) =>
             page.Descendants().OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Where(b => b.IsEnabled
                 && ((b.DataSource ?? b.ItemsSource) as System.Collections.IEnumerable)?.Cast<object>().Any(i =>
                     (string.IsNullOrEmpty(b.DisplayMemberPath) ? i : i.GetType().GetProperty(b.DisplayMemberPath)?.GetValue(i))?.ToString() == text) == true);
@@ -219,21 +278,12 @@ namespace LorroTix.Tests
             RunUntil(() => lines.Count == count - 1);
         }
 
-        /// <summary>Swipes the row open, taps its delete button and waits for the toast.</summary>
-        public static void SwipeDelete(dynamic viewModel, object row, string toast)
-        {
-            var from = Dialogs.Messages.Count;
-            Tap(viewModel.SwipeCommand, new Syncfusion.ListView.XForms.SwipingEventArgs(row, 0, -100));
-            Tap(viewModel.DeleteCommand, null);
-            WaitForToast(from, toast);
-        }
-
         /// <summary>Pulls what the server has into the app, as the Sync page's "Sync all" does.</summary>
         public static void Sync()
         {
-            var sync = (SyncViewModel)Open<LorroTix.Views.Sync.SyncView>("Sync").BindingContext;
+            var page = Open<LorroTix.Views.Sync.SyncView>("Sync");
             var from = Dialogs.Messages.Count;
-            Tap(sync.SyncProcess);
+            Menu(page, "Sync all");
             WaitForToast(from, "Synchronization Completed");
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.Views;
 using Xamarin.Forms;
@@ -245,7 +244,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
             form = (TransferInFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
-            var pdf = Sales.SavedPdf(page.ToolbarItems.Single(t => t.Text == "Download PDF").Command, "TransferIns-" + form.TransferIn.Number + "-Main store-Back store.pdf");
+            var pdf = Sales.SavedPdf(page, "TransferIns-" + form.TransferIn.Number + "-Main store-Back store.pdf");
             Assert.Contains("From: Main store", pdf);
             Assert.Contains("To: Back store", pdf);
         }

@@ -6,7 +6,6 @@ using LorroTix.Bootstrap;
 using LorroTix.Host;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
-using LorroTix.ViewModels;
 using LorroTix.ViewModels.Reports;
 using LorroTix.Views;
 using LorroTix.Views.Sync;
@@ -64,8 +63,7 @@ namespace LorroTix.Tests
                 ExpenseDetails = new[] { new { AccountId = RentId, GrossAmount = 80, Description = "Office rent" } } });
 
             // The user pulls the new data into the phone with the Sync page.
-            var sync = (SyncViewModel)AppSession.Open<SyncView>("Sync").BindingContext;
-            AppSession.Tap(sync.SyncProcess);
+            AppSession.Menu(AppSession.Open<SyncView>("Sync"), "Sync all");
             AppSession.RunUntil(() => AppSession.Dialogs.Messages.Any(m => m.Contains("Synchronization Completed")), 60);
         }
 

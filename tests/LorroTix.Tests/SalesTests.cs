@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
-using System.Windows.Input;
 using LorroTix.ViewModels.Base;
 using System.Text;
 using LorroTix.Enumerations;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
-using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using LorroTix.Models;
 using LorroTix.Services.Interface;
 using LorroTix.ViewModels;
@@ -90,13 +88,10 @@ namespace LorroTix.Tests
         }
 
         /// <summary>Taps the page's "Download PDF" toolbar item and returns the PDF the phone saved, whose file name starts so, as text.</summary>
-        public static string SavedPdf(Page page, string fileName) => SavedPdf(new Command(() => AppSession.Menu(page, "Download PDF")), fileName);
-
-        /// <summary>Taps a form's PDF command and returns the PDF the phone saved, whose file name starts so, as text.</summary>
-        public static string SavedPdf(ICommand pdf, string fileName)
+        public static string SavedPdf(Page page, string fileName)
         {
             var phone = (LorroTix.Host.FileSave)DependencyService.Get<ISave>();
-            AppSession.Tap(pdf);
+            AppSession.Menu(page, "Download PDF");
             AppSession.RunUntil(() => System.IO.Path.GetFileName(phone.LastPath ?? "").StartsWith(fileName));
             return Encoding.Latin1.GetString(System.IO.File.ReadAllBytes(phone.LastPath));
         }

@@ -76,9 +76,9 @@ namespace LorroTix.Tests
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Grouped\",\"CountryId\":1,\"CurrencyId\":1,\"EnableMasterGroups\":true,\"MasterGroupCaption\":\"Projects\"," +
                 "\"EnableDetailAGroups\":true,\"DetailAGroupCaption\":\"Cost Centres\"}", AppSession.Token(account));
             AccessSteps.SignIn(account);
-            AccessSteps.TapRow(AccessSteps.MenuPage, "Setup");
+            AppSession.TapRow(AppSession.MenuPage, "Setup");
             Assert.Contains(AccessSteps.Menu.ExpendedMenuItems.Single(group => group.Parent.MenuText == "Setup"), entry => entry.MenuText == "Cost Centres");
-            AccessSteps.TapRow(AccessSteps.MenuPage, "Projects");
+            AppSession.TapRow(AppSession.MenuPage, "Projects");
             var page = AppSession.WaitFor<MasterGroupListView>();
             Assert.Equal("Projects", ((MasterGroupListViewModel)page.BindingContext).PageTitle);
             Assert.Equal("https://app.ledger.example", AccessSteps.Opened(page));
