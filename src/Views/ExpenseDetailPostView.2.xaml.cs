@@ -143,6 +143,7 @@ namespace LorroTix.Views
             comboBox3 = new SfComboBox
             {
                 IsEnabled = true,
+                DisplayMemberPath = "Name",
                 MaximumDropDownHeight = 150,
                 Style = FindResource<Style>("SfComboBoxStyle")
             };
@@ -166,6 +167,7 @@ namespace LorroTix.Views
             comboBox4 = new SfComboBox
             {
                 IsEnabled = true,
+                DisplayMemberPath = "Name",
                 MaximumDropDownHeight = 150,
                 Style = FindResource<Style>("SfComboBoxStyle")
             };
