@@ -49,7 +49,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.HSCodeList != null && form.SaleTaxList != null);
             foreach (var (hint, text) in new[] { ("Product Name", "Drill"), ("Code", "DR-1"), ("Sale Price", "120"), ("Purchase Price", "90") })
             {
-                ((Entry)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == hint).InputView).Text = text;
+                AppSession.Type(page, hint, text);
             }
             AppSession.Choose(page, "pcs");
             AppSession.Choose(page, "Tools");
