@@ -78,8 +78,8 @@ namespace LorroTix.Views
 
 					var optionsBehavior = new EventToCommandBehavior();
 					// The row's own binding context is the attachment, so the command is looked up
-					// on the context of the list view named "attachmentListView" instead.
-					optionsBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("BindingContext.AttachmentOptions", source: root.FindByName<object>("attachmentListView")));
+					// on the page's context instead.
+					optionsBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("BindingContext.AttachmentOptions", source: root));
 					// Passes the row's attachment itself as the command parameter.
 					optionsBehavior.SetBinding(EventToCommandBehavior.CommandParameterProperty, new Binding("."));
 					// Fires the command from the button's Clicked event.

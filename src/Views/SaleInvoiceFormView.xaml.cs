@@ -7,7 +7,6 @@ using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
@@ -449,9 +448,7 @@ namespace LorroTix.Views
             customerError.SetBinding(Label.TextProperty, new Binding("SaleInvoice.ValidationErrors[CustomerId]", converter: (IValueConverter)GetItemTemplateResource("FirstValidationErrorConverter")));
             customerError.SetBinding(IsVisibleProperty, new Binding("SaleInvoice.ValidationErrors[CustomerId]", converter: (IValueConverter)GetItemTemplateResource("ValidPropertyConverter")));
 
-            var attachments = AttachmentSection.Create("SaleInvoice.Attachments", new DataTemplate(new ItemTemplates.AttachmentItemTemplate { root = this }.LoadDataTemplate), out var attachmentListView);
-            // The attachment rows find the list by its name in the page's scope.
-            NameScope.GetNameScope(this).RegisterName("attachmentListView", attachmentListView);
+            var attachments = AttachmentSection.Create("SaleInvoice.Attachments", new DataTemplate(new ItemTemplates.AttachmentItemTemplate { root = this }.LoadDataTemplate), out _);
 
             var addDetail = new SfButton { Text = "Add Product Detail", Style = (Style)GetItemTemplateResource("SfDetailButton") };
             addDetail.SetBinding(SfButton.CommandProperty, new Binding("SaleInvoiceDetailCommand"));
