@@ -128,7 +128,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.BankAccount.Count == 1);
             Assert.Equal("0042-7", list.BankAccount[0].AccountNumber);
 
-            Books.TapRow(list.BankAccount[0]);
+            AppSession.TapRow(list.BankAccount[0]);
             page = AppSession.WaitFor<BankAccountFormView>();
             var form = (BankAccountFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.BankAccount?.BankName == "City Bank");
@@ -157,7 +157,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.Taxes.Count == 1);
             Assert.Equal(17m, list.Taxes[0].Rate);
 
-            Books.TapRow(list.Taxes[0]);
+            AppSession.TapRow(list.Taxes[0]);
             page = AppSession.WaitFor<TaxesFormView>();
             var form = (TaxesFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SelectedAccountIn != null);

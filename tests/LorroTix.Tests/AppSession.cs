@@ -158,6 +158,10 @@ namespace LorroTix.Tests
             }
         }
 
+        /// <summary>Taps the row of this item in the shown page's list (SfListView).</summary>
+        public static void TapRow(object row) =>
+            Shown.Descendants().OfType<Syncfusion.ListView.XForms.SfListView>().First(l => (l.ItemsSource as System.Collections.IList)?.Contains(row) == true).TapItem(row);
+
         /// <summary>The cells of the page's shown lists: each group's header (index -1), then its rows.</summary>
         static IEnumerable<(ListView List, int Group, int Index, Cell Cell)> Rows(Page page) =>
             page.Descendants().OfType<ListView>().Where(Visible).SelectMany(list =>

@@ -37,7 +37,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.SaleDelivery.Any(d => d.Status == SaleDeliveryStatus.Approved && !string.IsNullOrEmpty(d.Number)));
 
             // Its PDF, from the delivery's own page, is saved through the phone and names the customer.
-            Books.TapRow(list.SaleDelivery[0]);
+            AppSession.TapRow(list.SaleDelivery[0]);
             page = AppSession.WaitFor<SaleDeliveryFormView>();
             form = (SaleDeliveryFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !form.IsBusy);

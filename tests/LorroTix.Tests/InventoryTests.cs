@@ -18,7 +18,7 @@ namespace LorroTix.Tests
             AppSession.Open<ProductCategoryListView>("Product Categories");
             var list = Inventory.AddCategory("Tools");
 
-            Books.TapRow(list.ProductCategory.Single());
+            AppSession.TapRow(list.ProductCategory.Single());
             var page = AppSession.WaitFor<ProductCategoryFormView>();
             AppSession.RunUntil(() => ((ProductCategoryFormViewModel)page.BindingContext).ProductCategory?.Name == "Tools");
             AppSession.Type(page, "Product Category Name", "Hand tools");
@@ -78,7 +78,7 @@ namespace LorroTix.Tests
 
             list = (ProductListViewModel)AppSession.Open<ProductListView>("Products").BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Drill"));
-            Books.TapRow(list.Products.Single());
+            AppSession.TapRow(list.Products.Single());
             page = AppSession.WaitFor<ProductFormView>();
             form = (ProductFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Product" && form.Product?.Name == "Drill" && form.SelectedProductCategory != null);
@@ -240,7 +240,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.TransferIn.Any(t => t.Status == LorroTix.Enumerations.TransferInStatus.Approved));
 
             // Its PDF, from its own page, is saved through the phone.
-            Books.TapRow(list.TransferIn.Single());
+            AppSession.TapRow(list.TransferIn.Single());
             page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
             form = (TransferInFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
@@ -276,7 +276,7 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             var list = Inventory.Warehouses("Main store", "Back store");
 
-            Books.TapRow(list.Warehouses.Single(w => w.Name == "Back store"));
+            AppSession.TapRow(list.Warehouses.Single(w => w.Name == "Back store"));
             var page = AppSession.WaitFor<WarehouseFormView>();
             var form = (WarehouseFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.Warehouse?.Name == "Back store" && form.ShowEntry);
@@ -284,7 +284,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Marked as 'Default' successfully."));
             list = (WarehouseListViewModel)AppSession.Open<WarehouseListView>("Warehouses").BindingContext;
             AppSession.RunUntil(() => list.Warehouses.Count == 2);
-            Books.TapRow(list.Warehouses.Single(w => w.Name == "Back store"));
+            AppSession.TapRow(list.Warehouses.Single(w => w.Name == "Back store"));
             form = (WarehouseFormViewModel)AppSession.WaitFor<WarehouseFormView>().BindingContext;
             AppSession.RunUntil(() => form.Warehouse?.Name == "Back store");
             Assert.True(form.Warehouse.IsDefault);

@@ -1,16 +1,12 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using LorroTix.Enumerations;
 using LorroTix.Helper;
-using LorroTix.Models;
 using LorroTix.ViewModels;
 using LorroTix.Views;
 using LorroTix.Views.Sync;
 using Syncfusion.ListView.XForms;
-using Syncfusion.SfAutoComplete.XForms;
-using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
 using Xunit;
 
@@ -63,10 +59,6 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == photo));
         }
 
-        /// <summary>Taps the row in the shown page's list.</summary>
-        public static void TapRow(object row) =>
-            AppSession.Shown.Descendants().OfType<SfListView>().First(l => (l.ItemsSource as System.Collections.IList)?.Contains(row) == true).TapItem(row);
-
         /// <summary>Asserts the server holds the document approved, for the vendor, with two lines.</summary>
         public static void Held(string route, int id, int vendor, string details)
         {
@@ -113,7 +105,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Any(v => v.Name == "Paper Mill" && !string.IsNullOrEmpty(v.Code)));
 
-            Books.TapRow(list.Vendors.Single());
+            AppSession.TapRow(list.Vendors.Single());
             page = AppSession.WaitFor<VendorFormView>();
             form = (VendorFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Vendor" && form.Vendor.Name == "Paper Mill");
@@ -200,7 +192,7 @@ namespace LorroTix.Tests
             list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Saved);
 
-            Books.TapRow(list.PurchaseInvoice[0]);
+            AppSession.TapRow(list.PurchaseInvoice[0]);
             page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             form = (PurchaseInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PurchaseInvoice?.Id > 0 && !form.IsBusy);
@@ -216,7 +208,7 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters();
             var orders = Books.PurchaseOrder(3);
-            Books.TapRow(orders.PurchaseOrder.Single());
+            AppSession.TapRow(orders.PurchaseOrder.Single());
             var page = AppSession.WaitFor<PurchaseOrderFormView>();
             var order = (PurchaseOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => order.PurchaseOrder.Id > 0 && !order.IsBusy);
@@ -230,7 +222,7 @@ namespace LorroTix.Tests
             // The receipt's bill, priced from the order.
             var receipts = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
             AppSession.RunUntil(() => receipts.PurchaseReceipt.Count == 1 && receipts.PurchaseReceipt[0].Status == PurchaseReceiptStatus.Approved);
-            Books.TapRow(receipts.PurchaseReceipt[0]);
+            AppSession.TapRow(receipts.PurchaseReceipt[0]);
             receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
             receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
             AppSession.RunUntil(() => receipt.PurchaseReceipt?.Status == PurchaseReceiptStatus.Approved && !receipt.IsBusy);
@@ -248,7 +240,7 @@ namespace LorroTix.Tests
             // The order, received, is offered and takes Completed.
             orders = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
             AppSession.RunUntil(() => orders.PurchaseOrder.Count == 1);
-            Books.TapRow(orders.PurchaseOrder.Single());
+            AppSession.TapRow(orders.PurchaseOrder.Single());
             page = AppSession.WaitFor<PurchaseOrderFormView>();
             order = (PurchaseOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => order.PurchaseOrder.Status == PurchaseOrderStatus.Received && order.ShowCompletedButton && !order.IsBusy);
@@ -263,7 +255,7 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             Books.Masters(creditLimit: 50);
             var orders = Books.PurchaseOrder(2);
-            Books.TapRow(orders.PurchaseOrder.Single());
+            AppSession.TapRow(orders.PurchaseOrder.Single());
             var orderPage = AppSession.WaitFor<PurchaseOrderFormView>();
             AppSession.RunUntil(() => ((PurchaseOrderFormViewModel)orderPage.BindingContext).PurchaseOrder.Id > 0);
             AppSession.Menu(orderPage, "Create Purchase Invoice");
@@ -282,7 +274,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 60));
 
             // Over its vendor's limit, the bill is marked sent from its page.
-            Books.TapRow(list.PurchaseInvoice[0]);
+            AppSession.TapRow(list.PurchaseInvoice[0]);
             page = AppSession.WaitFor<PurchaseInvoiceFormView>();
             form = (PurchaseInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PurchaseInvoice?.Id > 0 && !form.IsBusy);

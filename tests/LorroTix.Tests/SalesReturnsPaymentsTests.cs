@@ -127,7 +127,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Draft);
 
-            Books.TapRow(list.CustomerRefund[0]);
+            AppSession.TapRow(list.CustomerRefund[0]);
             page = AppSession.WaitFor<CustomerRefundPostView>();
             var form = (CustomerRefundPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerRefund?.Id > 0 && !form.IsBusy);
@@ -145,7 +145,7 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Save And Close");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1);
-            Books.TapRow(list.CustomerRefund[0]);
+            AppSession.TapRow(list.CustomerRefund[0]);
             page = AppSession.WaitFor<CustomerRefundPostView>();
             var form = (CustomerRefundPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => page.Descendants().OfType<SfListView>().Any(l => l.ItemsSource == form.CustomerRefund?.Attachments && l.Descendants().OfType<Label>().Any(t => t.Text == name)));

@@ -119,7 +119,7 @@ namespace LorroTix.Tests
         public void CustomerIsAddedEditedAndDeleted()
         {
             var list = AddedCustomer();
-            Books.TapRow(list.Customers.Single());
+            AppSession.TapRow(list.Customers.Single());
             var page = AppSession.WaitFor<CustomerFormView>();
             var form = (CustomerFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Customer" && form.Customer.Name == "Acme Traders");
@@ -139,7 +139,7 @@ namespace LorroTix.Tests
             AppSession.Sync();
 
             var catalogue = (LorroTix.ViewModels.Reports.ReportListViewModel)AppSession.Open<ReportListView>("All Reports").BindingContext;
-            Books.TapRow(catalogue.ReportList.Single(r => r.Title == "Customer Ledger Report"));
+            AppSession.TapRow(catalogue.ReportList.Single(r => r.Title == "Customer Ledger Report"));
             AppSession.RunUntil(() => (AppSession.Shown.BindingContext as LorroTix.ViewModels.Reports.CustomerLedgerReportFormViewModel)?.CustomerList?.Any(c => c.Name == "Acme Traders") == true);
         }
 
@@ -157,7 +157,7 @@ namespace LorroTix.Tests
             AppSession.WaitFor<CustomerCategoryListView>();
             AppSession.RunUntil(() => list.CustomerCategory.Any(c => c.Name == "Retail"));
 
-            Books.TapRow(list.CustomerCategory.Single(c => c.Name == "Retail"));
+            AppSession.TapRow(list.CustomerCategory.Single(c => c.Name == "Retail"));
             page = AppSession.WaitFor<CustomerCategoryFormView>();
             form = (CustomerCategoryFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerCategory?.Name == "Retail");
@@ -198,7 +198,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 200m));
 
             // Its PDF, from the invoice's own page, is saved through the phone.
-            Books.TapRow(list.SaleInvoice.First());
+            AppSession.TapRow(list.SaleInvoice.First());
             page = AppSession.WaitFor<SaleInvoiceFormView>();
             form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleInvoice?.Id > 0);
@@ -214,7 +214,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.SaleInvoice.Count == 2 && list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Pending && i.NetAmount == 200m));
             foreach (var action in new[] { "Mark As Sent", "Void" })
             {
-                Books.TapRow(list.SaleInvoice.Single(i => i.Status == SaleInvoiceStatus.Approved));
+                AppSession.TapRow(list.SaleInvoice.Single(i => i.Status == SaleInvoiceStatus.Approved));
                 page = AppSession.WaitFor<SaleInvoiceFormView>();
                 form = (SaleInvoiceFormViewModel)page.BindingContext;
                 AppSession.RunUntil(() => form.SaleInvoice?.Id > 0 && !form.IsBusy);
@@ -282,7 +282,7 @@ namespace LorroTix.Tests
             foreach (var (action, status) in new[] { ("Accepted", SaleQuotationStatus.Approved), ("Create Order", SaleQuotationStatus.Accepted) })
             {
                 AppSession.RunUntil(() => list.SaleQuotation.Count == 1 && list.SaleQuotation[0].Status == status);
-                Books.TapRow(list.SaleQuotation[0]);
+                AppSession.TapRow(list.SaleQuotation[0]);
                 page = AppSession.WaitFor<SaleQuotationFormView>();
                 form = (SaleQuotationFormViewModel)page.BindingContext;
                 AppSession.RunUntil(() => form.SaleQuotation.Status == status && !form.IsBusy);
@@ -308,7 +308,7 @@ namespace LorroTix.Tests
         public void SaleOrderIsApprovedAndInvoiced()
         {
             var list = Sales.ApprovedSaleOrder();
-            Books.TapRow(list.SaleOrder[0]);
+            AppSession.TapRow(list.SaleOrder[0]);
             var page = AppSession.WaitFor<SaleOrderFormView>();
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Approved && !form.IsBusy);
@@ -325,7 +325,7 @@ namespace LorroTix.Tests
             var orders = Sales.ApprovedSaleOrder();
 
             // The order's delivery, approved though no pen is in stock.
-            Books.TapRow(orders.SaleOrder[0]);
+            AppSession.TapRow(orders.SaleOrder[0]);
             var page = AppSession.WaitFor<SaleOrderFormView>();
             AppSession.RunUntil(() => ((SaleOrderFormViewModel)page.BindingContext).SaleOrder.Id > 0 && !((SaleOrderFormViewModel)page.BindingContext).IsBusy);
             AppSession.Menu(page, "Create Sale Delivery");
@@ -341,7 +341,7 @@ namespace LorroTix.Tests
             // The delivery's invoice, priced from the order.
             var deliveries = (SaleDeliveryListViewModel)AppSession.Open<SaleDeliveryListView>("Sale Deliveries").BindingContext;
             AppSession.RunUntil(() => deliveries.SaleDelivery.Count == 1 && deliveries.SaleDelivery[0].Status == SaleDeliveryStatus.Approved);
-            Books.TapRow(deliveries.SaleDelivery[0]);
+            AppSession.TapRow(deliveries.SaleDelivery[0]);
             deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
             delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
             AppSession.RunUntil(() => delivery.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !delivery.IsBusy);
@@ -359,7 +359,7 @@ namespace LorroTix.Tests
             // The order, delivered, is offered and takes Completed.
             orders = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
             AppSession.RunUntil(() => orders.SaleOrder.Count == 1);
-            Books.TapRow(orders.SaleOrder[0]);
+            AppSession.TapRow(orders.SaleOrder[0]);
             page = AppSession.WaitFor<SaleOrderFormView>();
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Delivered && !form.IsBusy);

@@ -107,7 +107,7 @@ namespace LorroTix.Tests
             Books.Held("VendorPayments", list.VendorPayment[0].Id, vendor, "VendorPaymentDetails");
 
             // Opened again, unlocked with Revise, dated a day earlier and revised.
-            Books.TapRow(list.VendorPayment[0]);
+            AppSession.TapRow(list.VendorPayment[0]);
             page = AppSession.WaitFor<VendorPaymentFormView>();
             form = (VendorPaymentFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.VendorPayment?.Id > 0 && !form.IsBusy && page.ToolbarItems.Any(t => t.Text == "Revise"));
