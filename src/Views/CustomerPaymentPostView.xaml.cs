@@ -12,6 +12,7 @@ namespace LorroTix.Views
 			InitializeComponent();
 			attachmentListView.ItemTemplate = CreateAttachmentItemTemplate();
 			listView.RightSwipeTemplate = CreateDeleteSwipeTemplate();
+			listView.ItemTemplate = CreatePaymentItemTemplate();
 			// All items are created up front, but each is added to ToolbarItems only in its
 			// platform's branch. On platforms other than iOS and Android no toolbar item is added.
 			var menu = new BindableToolbarItem();

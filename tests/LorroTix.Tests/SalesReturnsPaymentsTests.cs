@@ -77,6 +77,10 @@ namespace LorroTix.Tests
             AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<CustomerPaymentPostView>();
             var form = (CustomerPaymentPostViewModel)page.BindingContext;
+            // No customer: the form stays, its customer box showing why.
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.IsVisible && l.Text == "Customer is required."));
+            Assert.Same(page, AppSession.Shown);
             Books.Fill(page, "Asif Traders", "Add Payment Detail", (line, amount) =>
             {
                 AppSession.Choose(line, "Cash");
@@ -84,6 +88,9 @@ namespace LorroTix.Tests
                 AppSession.Type(line, "Amount", amount);
             }, "Upload Attachment", 70);
             var photo = form.CustomerPayment.Attachments.Single().Name;
+            // The line's row shows its account, amount and mode.
+            Assert.Equal(new[] { "Cash in hand", "Amount:", "70.00", "Cash" }, page.Descendants().OfType<Label>()
+                .Where(l => l.BindingContext is LorroTix.Models.CustomerPaymentDetail && l.IsVisible).Select(l => l.FormattedText?.ToString() ?? l.Text));
 
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<CustomerPaymentListView>();
