@@ -86,13 +86,14 @@ namespace LorroTix.Views
 		/// <summary>
 		/// The expense head: where it is paid from, to whom, the date, series and group, the
 		/// attachments (their button and list), and the button that opens a new line
-		/// (ExpenseDetailCommand with no item).
+		/// (ExpenseDetailCommand with no item). Pay From and Contact follow IsCustomerEnabled (locked in a
+		/// revise too), the date, series and group IsEnabled: an approved or void expense's head is locked.
 		/// </summary>
 		private View LoadListHeader()
 		{
 			var layout = new StackLayout { Padding = new Thickness(5) };
-			layout.Children.Add(CreateComboBox("Pay From", "AccountList", "Name", "SelectedAccount", "PayFromChangeCommand"));
-			layout.Children.Add(CreateComboBox("Contact", "ContactList", "Name", "SelectedContact", "ContactChangeCommand"));
+			layout.Children.Add(CreateComboBox("Pay From", "AccountList", "Name", "SelectedAccount", "PayFromChangeCommand", "IsCustomerEnabled"));
+			layout.Children.Add(CreateComboBox("Contact", "ContactList", "Name", "SelectedContact", "ContactChangeCommand", "IsCustomerEnabled"));
 
 			var exchangeRate = new Label { Style = (Style)Application.Current.Resources["LableFont"] };
 			exchangeRate.SetBinding(Label.TextProperty, new Binding("Expense.ExchangeRateMessage"));
@@ -102,11 +103,12 @@ namespace LorroTix.Views
 			var dateLayout = new SfTextInputLayout { Hint = "Date", Style = (Style)Application.Current.Resources["sftextInputLayoutStyle"] };
 			var datePicker = new DatePicker();
 			datePicker.SetBinding(DatePicker.DateProperty, new Binding("Expense.Date", BindingMode.TwoWay));
+			datePicker.SetBinding(IsEnabledProperty, new Binding("IsEnabled"));
 			dateLayout.InputView = datePicker;
 			layout.Children.Add(dateLayout);
 
-			layout.Children.Add(CreateComboBox("Series", "SeriesList", null, "SelectedSeries", "SeriesChangeCommand"));
-			layout.Children.Add(CreateComboBox("Master Group", "MasterGroupsList", "Name", "SelectedMasterGroup", "MasterGroupChangeCommand"));
+			layout.Children.Add(CreateComboBox("Series", "SeriesList", null, "SelectedSeries", "SeriesChangeCommand", "IsEnabled"));
+			layout.Children.Add(CreateComboBox("Master Group", "MasterGroupsList", "Name", "SelectedMasterGroup", "MasterGroupChangeCommand", "IsEnabled"));
 
 			layout.Children.Add(AttachmentSection.Create("Expense.Attachments", CreateAttachmentItemTemplate(), out attachmentListView));
 
@@ -116,11 +118,12 @@ namespace LorroTix.Views
 			return layout;
 		}
 
-		private static SfTextInputLayout CreateComboBox(string hint, string listPath, string displayMemberPath, string selectedPath, string changeCommandPath)
+		private static SfTextInputLayout CreateComboBox(string hint, string listPath, string displayMemberPath, string selectedPath, string changeCommandPath, string enabledPath)
 		{
 			var comboBox = new SfComboBox { DisplayMemberPath = displayMemberPath, Style = (Style)Application.Current.Resources["SfComboBoxStyle"] };
 			comboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding(listPath));
 			comboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding(selectedPath, BindingMode.TwoWay));
+			comboBox.SetBinding(IsEnabledProperty, new Binding(enabledPath));
 			var changeBehavior = new EventToCommandBehavior();
 			changeBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "SelectionChanged");
 			changeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding(changeCommandPath));

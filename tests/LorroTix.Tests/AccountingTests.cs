@@ -49,6 +49,14 @@ namespace LorroTix.Tests
             var held = AppSession.Send(System.Net.Http.HttpMethod.Get, "Expenses/" + list.Expense[0].Id);
             Assert.Equal((vendor, 1), ((int)held["ContactId"], held["ExpenseDetails"].Count()));
             Assert.StartsWith("photo-", (string)held["Attachments"].Single()["Name"]);
+
+            // Opened again, the approved expense's head can't be changed: its boxes and date are locked.
+            AppSession.TapRow(list.Expense[0]);
+            page = AppSession.WaitFor<ExpensePostView>();
+            form = (ExpensePostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.Expense?.Status == LorroTix.Enumerations.ExpenseStatus.Approved);
+            Assert.Equal(4, page.Descendants().OfType<Syncfusion.XForms.ComboBox.SfComboBox>().Count(b => !b.IsEnabled));
+            Assert.False(page.Descendants().OfType<DatePicker>().Single().IsEnabled);
         }
 
         [Fact]
