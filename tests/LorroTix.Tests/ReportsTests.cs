@@ -20,7 +20,7 @@ namespace LorroTix.Tests
     /// The documents every report of the class reads: stored once through the server, for the
     /// company the app is signed in to, then pulled into the app's local cache by its Sync page.
     /// One customer buys 4 widgets at 150 (600), pays 250, returns 1 (150) and is refunded 50;
-    /// 1 widget is delivered; an order of 2 (300); the vendor sold 10 widgets at 100 (1000);
+    /// 1 widget is delivered (to the North Site, on the Night Shift); an order of 2 (300); the vendor sold 10 widgets at 100 (1000);
     /// 80 of rent is paid from cash. A second customer has bought nothing.
     /// </summary>
     public class ReportData
@@ -33,7 +33,11 @@ namespace LorroTix.Tests
 
         public ReportData()
         {
-            AppSession.SignIn();
+            // The company keeps Detail A and B groups (turned on in the web app's settings), so the reports show their columns.
+            var account = AppSession.Account();
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1,\"Email\":\"" + account.Email + "\"," +
+                "\"EnableDetailAGroups\":true,\"DetailAGroupCaption\":\"Site\",\"EnableDetailBGroups\":true,\"DetailBGroupCaption\":\"Shift\"}", AppSession.Token(account));
+            AccessSteps.SignIn(account);
             var settings = AppContainer.Resolve<ISettingsService>();
             company = settings.ActiveCompanySetting;
             branch = settings.BranchIdSetting;
@@ -54,7 +58,10 @@ namespace LorroTix.Tests
             InvoiceNumber = (string)Approve("SaleInvoices", new { CustomerId, Date = Today, DueDate = yesterday, WarehouseId, NetAmount = 600,
                 SaleInvoiceDetails = new[] { new { ProductId, Quantity = 4, Price = 150, NetAmount = 600, WarehouseId } } })["Number"];
             Approve("CustomerPayments", new { CustomerId, Date = Today, TotalAmount = 250, CustomerPaymentDetails = new[] { new { AccountId = CashId, Amount = 250 } } });
-            Approve("SaleDeliveries", new { CustomerId, Date = Today, WarehouseId, SaleDeliveryDetails = new[] { new { ProductId, Quantity = 1, WarehouseId } } });
+            var site = Add("detailAGroups", new { Name = "North Site", IsActive = true });
+            var shift = Add("detailbgroups", new { Name = "Night Shift", IsActive = true });
+            Approve("SaleDeliveries", new { CustomerId, Date = Today, WarehouseId,
+                SaleDeliveryDetails = new[] { new { ProductId, Quantity = 1, WarehouseId, DetailAGroupId = site, DetailBGroupId = shift } } });
             Approve("SaleOrders", new { CustomerId, Date = Today, NetAmount = 300, SaleOrderDetails = new[] { new { ProductId, Quantity = 2, Price = 150, NetAmount = 300 } } });
             Approve("SaleReturns", new { CustomerId, Date = Today, WarehouseId, NetAmount = 150,
                 SaleReturnDetails = new[] { new { ProductId, Quantity = 1, Price = 150, NetAmount = 150, WarehouseId } } });
@@ -217,6 +224,10 @@ namespace LorroTix.Tests
             var report = Report<CustomerDeliveryReportFormViewModel>("Sale Delivery Report");
             var row = Filter(report, () => report.CustomerDeliveriesReportItems, DateTime.Today, "Alpha Traders", "Main Store", "Approved").Single();
             Assert.Equal(("Widget", 1m, "Main Store"), (row.ProductName, row.Quantity, row.WarehouseName));
+            // The grid's Site and Shift columns show the line's groups.
+            var cells = AppSession.Shown.FindByName<Syncfusion.SfDataGrid.XForms.SfDataGrid>("dataGrid").Descendants().OfType<Label>().Select(l => l.Text).ToList();
+            var width = cells.Count / 2; // the header row, then the line's row
+            Assert.Equal(("North Site", "Night Shift"), (cells[cells.IndexOf("Site") + width], cells[cells.IndexOf("Shift") + width]));
             Assert.Empty(Filter(report, () => report.CustomerDeliveriesReportItems, DateTime.Today.AddDays(1)));
         }
 
