@@ -147,14 +147,10 @@ namespace LorroTix.ViewModels
             set
             {
                 SetProperty(ref selectedCity, value);
-                // Clearing the city leaves the company's previous CityId and City in place.
-                // Country and time zone are handled differently: they reset the company fields to
-                // zero or null.
-                if (selectedCity != null)
-                {
-                    Company.CityId = selectedCity?.Id;
-                    Company.City = selectedCity.Name;
-                }
+                // Clearing the city (as a change of country does) clears the company's CityId and
+                // City too, as country and time zone reset theirs.
+                Company.CityId = selectedCity?.Id;
+                Company.City = selectedCity?.Name;
             }
         }
         public List<Timezone> TimeZoneList

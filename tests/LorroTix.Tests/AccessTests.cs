@@ -261,14 +261,20 @@ namespace LorroTix.Tests
         public void ANewCompanyFromTheMenuBecomesActive()
         {
             AppSession.SignIn();
+            AppSession.Open<CustomerListView>("Customers");
             AppSession.TapText(AppSession.MenuPage, "Test Company");
+            AppSession.TapText(AppSession.MenuPage, "Add New Company");
+            // Cancel leaves the form for the page the user came from.
+            AppSession.Menu(AppSession.WaitFor<CompanyFormView>(), "Cancel");
+            AppSession.WaitFor<CustomerListView>();
             AppSession.TapText(AppSession.MenuPage, "Add New Company");
             var page = AppSession.WaitFor<CompanyFormView>();
             var form = page.BindingContext;
             var company = (Company)AccessSteps.Get(form, "Company");
             AppSession.RunUntil(() => company.TimezoneId > 0);
             Assert.All((List<Timezone>)AccessSteps.Get(form, "TimeZoneList"), zone => Assert.Contains("UTC", zone.NameOffset));
-            // Picking the United Kingdom picks its time zone.
+            // Picking the United Kingdom picks its time zone, and drops the Pakistani city picked before.
+            AppSession.Choose(page, "Lahore");
             AppSession.Choose(page, "United Kingdom");
             AppSession.RunUntil(() => company.Timezone?.CountryId == company.CountryId);
             // The server refuses a company without a name; the form shows its reason and stays.
@@ -279,7 +285,9 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => AccessSteps.Settings.CompanyNameSetting == "Fresh Foods");
             AppSession.WaitFor<DashboardView>();
             Assert.StartsWith("fresh-foods", AccessSteps.Settings.ActiveCompanySetting);
-            Assert.Contains("Fresh Foods", AppSession.Send("GET", "api/companies", null));
+            var stored = Newtonsoft.Json.Linq.JArray.Parse(AppSession.Send("GET", "api/companies", null)).Single(c => (string)c["Name"] == "Fresh Foods");
+            Assert.Null((string)stored["City"]);
+            Assert.Null((int?)stored["CityId"]);
         }
 
         [Fact]
