@@ -2,14 +2,8 @@ using Xamarin.Forms;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class SaleQuotationListView : ContentPage
 	{
-		public SaleQuotationListView ()
-		{
-			InitializeComponent ();
-		}
-
 		private View CreateDeleteSwipeView ()
 		{
 			var container = new Grid {

@@ -14,6 +14,8 @@ namespace LorroTix.Views
 		{
 			// Runs first, since it creates listView.
 			InitializeComponent();
+			// A swiped row shows the delete of .3, run on the row SwipeCommand kept.
+			listView.RightSwipeTemplate = new DataTemplate(CreateDeleteSwipeView);
 			// Newest first; "Date" must name a property on the bound items.
 			listView.DataSource.SortDescriptors.Add(new SortDescriptor
 			{
