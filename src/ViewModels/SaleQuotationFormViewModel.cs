@@ -549,6 +549,8 @@ namespace LorroTix.ViewModels
 
         public ICommand MarkAsDeclinedCommand => new Command(OnMarkAsDeclined);
 
+        public ICommand MarkAsVoidCommand => new Command(OnMarkAsVoid);
+
         public ICommand CreateSaleOrderCommand => new Command(OnCreateSaleOrder);
 
         public ICommand CreateSaleInvoiceCommand => new Command(OnCreateSaleInvoice);

@@ -54,6 +54,7 @@ namespace LorroTix.Views
 
             var markAsAccepted = new BindableToolbarItem();
             var markAsDeclined = new BindableToolbarItem();
+            var markAsVoid = new BindableToolbarItem();
 
             var createSaleInvoice = new BindableToolbarItem();
             var createSaleOrder = new BindableToolbarItem();
@@ -161,6 +162,14 @@ namespace LorroTix.Views
                     markAsDeclined.Order = ToolbarItemOrder.Secondary;
                     markAsDeclined.Text = "Declined";
                     this.ToolbarItems.Add(markAsDeclined);
+
+                    // Void shares ShowAcceptedButton with Accepted and Declined: an approved or
+                    // sent quotation not yet answered can be voided.
+                    markAsVoid.SetBinding(MenuItem.CommandProperty, new Binding { Source = this.NameEntry, Path = "MarkAsVoidCommand" });
+                    markAsVoid.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding { Source = this.NameEntry, Path = "ShowAcceptedButton" });
+                    markAsVoid.Order = ToolbarItemOrder.Secondary;
+                    markAsVoid.Text = "Void";
+                    this.ToolbarItems.Add(markAsVoid);
 
                     createSaleInvoice.SetBinding(MenuItem.CommandProperty, new Binding { Source = this.NameEntry, Path = "CreateSaleInvoiceCommand" });
                     createSaleInvoice.SetBinding(BindableToolbarItem.IsVisibleProperty, new Binding { Source = this.NameEntry, Path = "ShowCreateInvoiceButton" });
