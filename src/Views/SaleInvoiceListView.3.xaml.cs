@@ -64,6 +64,15 @@ namespace LorroTix.Views
 					Padding = new Thickness(2d)
 				};
 				rootGrid.Children.Add(frame);
+
+				// Beside the delete, the payment reminder of the swiped invoice (the list's
+				// PaymentReminderCommand, which sends it for the row SwipeCommand kept).
+				var reminderTap = new TapGestureRecognizer();
+				reminderTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.PaymentReminderCommand", source: listView));
+				var reminder = new Label { Text = "Payment Reminder", TextColor = Color.White, BackgroundColor = Color.FromHex("#40DCB2"), HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
+				reminder.GestureRecognizers.Add(reminderTap);
+				rootGrid.Children.Add(new Frame { Margin = new Thickness(1d), Padding = new Thickness(1d), CornerRadius = 2f, OutlineColor = Color.White, Content = reminder }, 1, 0);
+
 				return rootGrid;
 			});
 		}
