@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using LorroTix.Enumerations;
+using System.ComponentModel.DataAnnotations;
 
 namespace LorroTix.Models
 {
@@ -81,6 +82,7 @@ namespace LorroTix.Models
 
         private int customerId;
 
+        [Range((int)1, int.MaxValue, ErrorMessage = "Customer is required.")]
         public int CustomerId
         {
             get { return customerId; }
