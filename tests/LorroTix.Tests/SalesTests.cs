@@ -180,13 +180,17 @@ namespace LorroTix.Tests
             var page = AppSession.WaitFor<SaleInvoiceFormView>();
             var form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
-            AppSession.Choose(page, "Acme Traders");
 
             Sales.AddPens<SaleInvoiceDetailFormView>(form, 3);
             // A second line is kept beside the first.
             Sales.AddPens<SaleInvoiceDetailFormView>(form, 2);
             AppSession.RunUntil(() => form.SaleInvoice.NetAmount == 200m);
             Assert.Equal(2, form.SaleInvoice.SaleInvoiceDetails.Count);
+
+            // Without a customer the page refuses it, its customer label saying why.
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == "Customer is required." && l.IsVisible));
+            AppSession.Choose(page, "Acme Traders");
 
             // No pen in stock: the server refuses, the app asks, the user allows it.
             AppSession.Menu(page, "Save And Approve");
@@ -197,12 +201,21 @@ namespace LorroTix.Tests
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 200m));
 
+            // The row's swipe offers the payment reminder beside the delete: its PDF is saved through the phone.
+            var phone = (LorroTix.Host.FileSave)Xamarin.Forms.DependencyService.Get<LorroTix.Models.ISave>();
+            var invoices = AppSession.Shown.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == list.SaleInvoice);
+            invoices.SwipeItem(list.SaleInvoice[0], -200);
+            AppSession.TapText(invoices.SwipeView, "Payment Reminder");
+            AppSession.RunUntil(() => System.IO.Path.GetFileName(phone.LastPath ?? "").StartsWith("SaleInvoice-"));
+            var reminder = Encoding.Latin1.GetString(System.IO.File.ReadAllBytes(phone.LastPath));
+            Assert.StartsWith("%PDF", reminder);
+            Assert.EndsWith("-Acme Traders.pdf", phone.LastPath);
+
             // Its PDF, from the invoice's own page, is saved through the phone.
             AppSession.TapRow(list.SaleInvoice.First());
             page = AppSession.WaitFor<SaleInvoiceFormView>();
             form = (SaleInvoiceFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleInvoice?.Id > 0);
-            var phone = (LorroTix.Host.FileSave)Xamarin.Forms.DependencyService.Get<LorroTix.Models.ISave>();
             AppSession.Menu(page, "Download PDF");
             AppSession.RunUntil(() => phone.LastPath?.Contains("SaleInvoice") == true && System.IO.File.ReadAllBytes(phone.LastPath).Length > 0);
 
@@ -277,6 +290,31 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleQuotationListView>();
             AppSession.RunUntil(() => list.SaleQuotation.Any(q => q.Status == SaleQuotationStatus.Approved && q.NetAmount == 160m));
+
+            // A copy, saved and approved beside it, is voided from its page's "Void", then swiped to its delete and deleted.
+            AppSession.TapRow(list.SaleQuotation[0]);
+            page = AppSession.WaitFor<SaleQuotationFormView>();
+            form = (SaleQuotationFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SaleQuotation.Status == SaleQuotationStatus.Approved && !form.IsBusy);
+            AppSession.Menu(page, "Copy");
+            AppSession.RunUntil(() => form.SaleQuotation.Id == 0 && form.SaleQuotation.SaleQuotationDetails.Count == 1);
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.WaitFor<SaleQuotationListView>();
+            AppSession.RunUntil(() => list.SaleQuotation.Count(q => q.Status == SaleQuotationStatus.Approved) == 2);
+            var copy = list.SaleQuotation.Max(q => q.Id);
+            AppSession.TapRow(list.SaleQuotation.Single(q => q.Id == copy));
+            page = AppSession.WaitFor<SaleQuotationFormView>();
+            form = (SaleQuotationFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SaleQuotation.Id == copy && !form.IsBusy);
+            AppSession.Menu(page, "Void");
+            AppSession.WaitFor<SaleQuotationListView>();
+            AppSession.RunUntil(() => list.SaleQuotation.Any(q => q.Id == copy && q.Status == SaleQuotationStatus.Void));
+            Assert.Equal("Void", (string)AppSession.Send(System.Net.Http.HttpMethod.Get, "SaleQuotations/" + copy)["Status"]);
+            var quotations = AppSession.Shown.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == list.SaleQuotation);
+            AppSession.RemoveLine(AppSession.Shown, list.SaleQuotation, list.SaleQuotation.IndexOf(list.SaleQuotation.Single(q => q.Id == copy)));
+            AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Sale quotation has been deleted successfully."));
+            Assert.Single(quotations.Descendants().OfType<Syncfusion.XForms.EffectsView.SfEffectsView>());
+            Assert.Single(AppSession.Send(System.Net.Http.HttpMethod.Get, "SaleQuotations?page=1&size=10")["ModelList"]);
 
             // The customer accepts it; then the order is made from it.
             foreach (var (action, status) in new[] { ("Accepted", SaleQuotationStatus.Approved), ("Create Order", SaleQuotationStatus.Accepted) })
