@@ -5,7 +5,6 @@ using LorroTix.Behaviors;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleQuotationListView : ContentPage
     {
         /// <summary>
@@ -256,16 +255,5 @@ namespace LorroTix.Views
                 }
             }
         };
-
-		/// <summary>
-		/// The list template is not attached here; LoadDataTemplate returns it for use as a
-		/// DataTemplate factory.
-		/// </summary>
-		public SaleQuotationListView ()
-		{
-			// InitializeComponent loads the compiled XAML, including its page-level Resources,
-			// which FindResource searches before falling back to the application resources.
-			InitializeComponent ();
-		}
 	}
 }

@@ -310,10 +310,14 @@ namespace LorroTix.Tests
             AppSession.WaitFor<SaleQuotationListView>();
             AppSession.RunUntil(() => list.SaleQuotation.Any(q => q.Id == copy && q.Status == SaleQuotationStatus.Void));
             Assert.Equal("Void", (string)AppSession.Send(System.Net.Http.HttpMethod.Get, "SaleQuotations/" + copy)["Status"]);
+            // Each row shows its customer, number, amount and status.
             var quotations = AppSession.Shown.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == list.SaleQuotation);
+            string[] Shown() => quotations.Descendants().OfType<Label>().Select(l => l.Text).ToArray();
+            AppSession.RunUntil(() => Shown().Count(t => t == "Acme Traders") == 2 && Shown().Contains("Void") && Shown().Contains("Approved"));
+            Assert.Contains(list.SaleQuotation.Single(q => q.Id == copy).Number, Shown());
             AppSession.RemoveLine(AppSession.Shown, list.SaleQuotation, list.SaleQuotation.IndexOf(list.SaleQuotation.Single(q => q.Id == copy)));
             AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Sale quotation has been deleted successfully."));
-            Assert.Single(quotations.Descendants().OfType<Syncfusion.XForms.EffectsView.SfEffectsView>());
+            AppSession.RunUntil(() => Shown().Count(t => t == "Acme Traders") == 1 && !Shown().Contains("Void"));
             Assert.Single(AppSession.Send(System.Net.Http.HttpMethod.Get, "SaleQuotations?page=1&size=10")["ModelList"]);
 
             // The customer accepts it; then the order is made from it.
