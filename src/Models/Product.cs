@@ -36,13 +36,25 @@ namespace LorroTix.Models
 
         public Account PurchaseDiscountAccount { get; set; }
 
-        public ObservableCollection<ProductPurchaseTax> PurchaseTaxes { get; set; }
+        private ObservableCollection<ProductPurchaseTax> purchaseTaxes;
+
+        public ObservableCollection<ProductPurchaseTax> PurchaseTaxes
+        {
+            get { return purchaseTaxes; }
+            set { SetProperty(ref purchaseTaxes, value); }
+        }
 
         public Account SalesAccount { get; set; }
 
         public Account SalesDiscountAccount { get; set; }
 
-        public ObservableCollection<ProductSaleTax> SaleTaxes { get; set; }
+        private ObservableCollection<ProductSaleTax> saleTaxes;
+
+        public ObservableCollection<ProductSaleTax> SaleTaxes
+        {
+            get { return saleTaxes; }
+            set { SetProperty(ref saleTaxes, value); }
+        }
 
         public string Series { get; set; }
 
