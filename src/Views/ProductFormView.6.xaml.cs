@@ -1,21 +1,20 @@
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 #pragma warning disable CA1006,CA1822,CA1031,RCS1213,RCS1090
 namespace LorroTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductFormView : ContentPage
     {
-        public ProductFormView()
+        /// <summary>
+        /// The purchase taxes list's swipe cells, as the sale taxes list has them: sort to the
+        /// left, delete to the right. The template factories read purchaseTaxesListView, so the
+        /// XAML must be loaded first or that field is still null.
+        /// </summary>
+        private void LoadPurchaseTaxSwipeTemplates()
         {
-            // The template factories below read purchaseTaxesListView, so the XAML must be loaded
-            // first or that field is still null.
-            InitializeComponent();
-
             // purchase taxes listview delete/sort command
-            purchaseTaxesListView.ItemTemplate = new DataTemplate(() =>
+            purchaseTaxesListView.LeftSwipeTemplate = new DataTemplate(() =>
             {
                 #region Grid
                 var tapGestureRecognizerContent = new TapGestureRecognizer();
@@ -63,7 +62,7 @@ namespace LorroTix.Views
                 return grid;
             });
 
-            purchaseTaxesListView.LeftSwipeTemplate = new DataTemplate(() =>
+            purchaseTaxesListView.RightSwipeTemplate = new DataTemplate(() =>
             {
                 #region Grid
                 var tapGestureRecognizerDelete = new TapGestureRecognizer();

@@ -34,7 +34,7 @@ namespace LorroTix.Tests
         public void ProductIsAddedWithCategoryTaxSerialsAndCustomFieldThenEditedAndDeleted()
         {
             AppSession.SignIn();
-            AppSession.Post("taxes", new { Name = "GST", Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
+            var gst = AppSession.Post("taxes", new { Name = "GST", Abbreviation = "GST", Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
             AppSession.Post("CustomFields", new { Name = "Colour", CustomFieldDetails = new[] { new { Value = 3 } } }, company: true);
             AppSession.Post("Brands", new { Name = "Bosch" }, company: true);
             AppSession.Sync();
@@ -57,13 +57,22 @@ namespace LorroTix.Tests
             AppSession.Press(page, "Has Serial Number");
             AppSession.Press(page, "Add Tax");
             AppSession.Press(page, "Add");
-            AppSession.RunUntil(() => form.Product.SaleTaxes.Count == 1);
+            // The rows the tax lists build; with a sale tax its button reads Change Tax, so Add Tax is then the purchase taxes' one.
+            string Taxes(string list) => string.Join(" ", page.FindByName<Syncfusion.ListView.XForms.SfListView>(list).Descendants().OfType<Label>().Select(l => l.Text));
+            AppSession.RunUntil(() => Taxes("saleTaxesListView") == "GST (17%) - On Sale Price");
+            AppSession.Press(page, "Add Tax");
+            var purchaseTaxes = page.FindByName<Element>("SfPurchaseTaxButton").Parent.Parent;
+            AppSession.Choose(purchaseTaxes, "Purchase Price");
+            AppSession.Press(purchaseTaxes, "Add");
+            AppSession.RunUntil(() => Taxes("purchaseTaxesListView") == "GST (17%) - On Purchase Price");
             AppSession.Choose(page, "Colour");
             AppSession.Press(page, "Add Field");
             AppSession.Menu(page, "Save");
 
             AppSession.WaitFor<ProductListView>();
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Drill" && p.SalePrice == 120m));
+            var saved = AppSession.Send(System.Net.Http.HttpMethod.Get, "products/" + list.Products.Single().Id, company: true);
+            Assert.Equal(((int)gst["Id"], (int)gst["Id"]), ((int)saved["SaleTaxes"].Single()["TaxId"], (int)saved["PurchaseTaxes"].Single()["TaxId"]));
             // The product is picked on a sale invoice's line, with its price.
             var invoices = AppSession.Open<SaleInvoiceListView>("Sale Invoices");
             AppSession.Menu(invoices, "Add");
@@ -85,7 +94,7 @@ namespace LorroTix.Tests
             Assert.Equal(("DR-1", 90m, "pcs", "Bosch"), (form.Product.Code, form.Product.PurchasePrice, form.Product.Symbol, form.SelectedBrand.Name));
             Assert.True(form.Product.HasSerialNumber);
             Assert.Equal("Tools", form.SelectedProductCategory.Name);
-            Assert.Equal("GST", form.Product.SaleTaxes.Single().Tax.Name);
+            Assert.Equal(("GST (17%) - On Sale Price", "GST (17%) - On Purchase Price"), (Taxes("saleTaxesListView"), Taxes("purchaseTaxesListView")));
             Assert.Equal(3m, form.Product.CustomFieldValues.Single().Value);
             AppSession.Type(page, "Product Name", "Cordless drill");
             AppSession.Menu(page, "Save");
