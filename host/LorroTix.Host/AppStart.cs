@@ -15,9 +15,9 @@ namespace LorroTix.Host
     public static class AppStart
     {
         /// <summary>
-        /// Sets up the platform stand-in and the head's services over dataFolder, points the app at
-        /// serverAddress, creates the app and gives it its start. Call it on the thread that then
-        /// runs the main-thread queue.
+        /// Sets up the platform stand-in and the head's services over dataFolder, points the app and
+        /// its store lookups at serverAddress, creates the app and gives it its start. Call it on the
+        /// thread that then runs the main-thread queue.
         /// </summary>
         public static App Start(string serverAddress, string dataFolder)
         {
@@ -29,7 +29,9 @@ namespace LorroTix.Host
             DependencyService.RegisterSingleton<ISave>(new FileSave(output));
             DependencyService.RegisterSingleton<IDownloader>(new FileDownloader(output));
             DependencyService.RegisterSingleton<IAppVersion>(new AppVersion());
-            new SettingsService().ServerAddressSetting = serverAddress;
+            var settings = new SettingsService();
+            settings.ServerAddressSetting = serverAddress;
+            settings.AppStoreAddressSetting = settings.PlayStoreAddressSetting = serverAddress;
             var app = new App();
             PlatformServices.LoadApplication(app);
             app.SendStart();

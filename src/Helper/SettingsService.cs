@@ -54,6 +54,8 @@ namespace LorroTix.Helper
         private const string MutipleCurrencyEnable = "MutipleCurrencyEnable";
         private const string UserEmail = "UserEmail";
         private const string ServerAddress = "ServerAddress";
+        private const string AppStoreAddress = "AppStoreAddress";
+        private const string PlayStoreAddress = "PlayStoreAddress";
 
         /// <summary>
         /// These template keys are public, unlike the others, so code outside this class can refer
@@ -170,6 +172,34 @@ namespace LorroTix.Helper
             set
             {
                 _settings.AddOrUpdateValue(ServerAddress, value);
+            }
+        }
+
+        /// <summary>
+        /// The App Store and Play Store the dashboard's version check asks; the start may point
+        /// them elsewhere. Clear leaves them as they are.
+        /// </summary>
+        public string AppStoreAddressSetting
+        {
+            get
+            {
+                return _settings.GetValueOrDefault(AppStoreAddress, "http://itunes.apple.com/");
+            }
+            set
+            {
+                _settings.AddOrUpdateValue(AppStoreAddress, value);
+            }
+        }
+
+        public string PlayStoreAddressSetting
+        {
+            get
+            {
+                return _settings.GetValueOrDefault(PlayStoreAddress, "https://play.google.com/");
+            }
+            set
+            {
+                _settings.AddOrUpdateValue(PlayStoreAddress, value);
             }
         }
 

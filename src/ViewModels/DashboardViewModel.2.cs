@@ -573,7 +573,7 @@ namespace LorroTix.ViewModels
         public string GetAppStoreVersion()
         {
 
-            string Http = _settingsService.ServerAddressSetting + "lookup?bundleId=com.example.accounts";
+            string Http = _settingsService.AppStoreAddressSetting + "lookup?bundleId=com.example.accounts";
 
             string url = string.Format(Http);
             using (WebClient wc = new WebClient())
@@ -612,7 +612,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         public string GetPlayStoreVersion()
         {
-            string url = _settingsService.ServerAddressSetting + "store/apps/details?id=com.example.invoicing&hl=en";
+            string url = _settingsService.PlayStoreAddressSetting + "store/apps/details?id=com.example.invoicing&hl=en";
 
             using (var client = new WebClient())
             {

@@ -13,6 +13,12 @@ namespace LorroTix.Services.Interface
         /// The REST server every call and download goes to, e.g. "http://127.0.0.1:5000/".
         /// </summary>
         string ServerAddressSetting { get; set; }
+        /// <summary>
+        /// The stores the dashboard's version check asks, "http://itunes.apple.com/" and
+        /// "https://play.google.com/" unless set.
+        /// </summary>
+        string AppStoreAddressSetting { get; set; }
+        string PlayStoreAddressSetting { get; set; }
         int UserIdSetting { get; set; }
         string JWTTokenSetting { get; set; }
         string ActiveCompanySetting { get; set; }
