@@ -40,5 +40,30 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => AccessSteps.Get(referral, "AvailablePointsText") != null);
             Assert.EndsWith(" 100", (string)AccessSteps.Get(referral, "AvailablePointsText"));
         }
+
+        [Fact]
+        public void EverySignUpShowsItsCurrencyInTheBonus()
+        {
+            for (var i = 0; i < 10; i++)
+            {
+                AppSession.Press(AccessSteps.Login(), "Create New Account");
+                var signup = AppSession.WaitFor<Views.SignupView>();
+                AppSession.Type(signup, "Full Name", "New User");
+                AppSession.Type(signup, "Phone", "0300 1234567");
+                AppSession.Type(signup, "Password", "Secret#1");
+                AppSession.Type(signup, "Email", "new" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.example");
+                AppSession.Press(signup, "Sign Up");
+                var form = AppSession.WaitFor<Views.CompanyFormView>();
+                // The user waits out the form's loading (on a phone its dialog holds the page) until the
+                // country's currency shows.
+                AppSession.RunUntil(() => form.Descendants().OfType<Syncfusion.XForms.ComboBox.SfComboBox>().Any(b => b.Text == "Pakistani Rupee"));
+                AppSession.Type(form, "Company Name", "Fresh Foods");
+                AppSession.Press(form, "Create Company");
+                AppSession.WaitFor<Views.DashboardView>();
+                var page = AppSession.Open<ReferralProgram>("Referral Program");
+                AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text?.StartsWith("Your current referral bonus is") == true));
+                Assert.Contains(page.Descendants().OfType<Label>(), l => l.Text == "Your current referral bonus is PKR 0");
+            }
+        }
     }
 }
