@@ -9,14 +9,28 @@ public static partial class Crud
 {
     // A document row as answered: a copy with its Customer or Vendor (from CustomerId / VendorId, as the app's
     // Contact model reads it; a credit or debit note's as Contact, and every member the app's Customer and Vendor
-    // hold as non-nullable with a value), a transfer in its warehouses' names and, an invoice, its BalanceAmount
-    // (and, marked sent, the status its enum reads).
-    // Other rows are answered as stored.
+    // hold as non-nullable with a value), its Currency (from its CurrencyId, else the company's, as the list rows and
+    // the bill's payment reminder read it; most forms send only the id), a transfer in its warehouses' names and, an
+    // invoice, its BalanceAmount (and, marked sent, the status its enum reads).
+    // A customer or vendor is answered with its category's name (CategoryName), as the customer and vendor lists
+    // show it. Other rows are answered as stored.
     static JsonObject Answered(Ctx c, string res, JsonObject row)
     {
         var f = Fam(res);
+        if (Res(res) is "customers" or "vendors")
+        {
+            var contact = Json.Clone(row);
+            Json.Set(contact, "CategoryName", NameOf(c, Single(res) + "Categories", Json.Int(row, Single(res) + "CategoryId")));
+            return contact;
+        }
         if (!f.Doc) return row;
         var r = Json.Clone(row);
+        if (Json.Int(r, "CurrencyId") > 0 || Json.Get(r, "Currency") == null) Json.Set(r, "Currency", Json.Clone(Currency(c, r)));
+        // A payment's or refund's lines carry their Account (from AccountId), which the line pages match the
+        // accounts on; the app's save sends the lines without it.
+        if (f.Name.EndsWith("Payments") || f.Name.EndsWith("Refunds"))
+            foreach (var line in Json.Objs(Json.Get(r, Single(f.Name) + "Details")))
+                if (ById(c, "accounts", Json.Int(line, "AccountId")) is { } account) Json.Set(line, "Account", Json.Clone(account));
         foreach (var (field, contacts, type) in new[] { ("CustomerId", "customers", 1), ("VendorId", "vendors", 2) })
         {
             if (Json.Int(r, field) is not int id || ById(c, contacts, id) is not { } contact) continue;

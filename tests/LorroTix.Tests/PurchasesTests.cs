@@ -31,11 +31,16 @@ namespace LorroTix.Tests
             AppSession.WaitForToast(shown, "Synchronization Completed");
         }
 
-        /// <summary>A cash account of the branch, entered on the web (before Masters, whose sync pulls it).</summary>
-        public static void CashAccount()
+        /// <summary>Asserts that the shown page's list built this row with labels (plain or formatted) showing each text.</summary>
+        public static void Shows(object row, params string[] texts) =>
+            Assert.Superset(texts.ToHashSet(), AppSession.Shown.Descendants().OfType<SfListView>().First(l => (l.ItemsSource as System.Collections.IList)?.Contains(row) == true)
+                .Descendants().OfType<Label>().Where(l => l.BindingContext == row).Select(l => l.FormattedText?.ToString() ?? l.Text).ToHashSet());
+
+        /// <summary>A cash account of the branch, entered on the web (before Masters, whose sync pulls it); returns its id.</summary>
+        public static int CashAccount(string name = "Cash in hand", string code = "1001")
         {
             var settings = new SettingsService();
-            AppSession.Post("accounts", new { Name = "Cash in hand", Code = "1001", AccountTypeId = 111, AccountGroup = 10, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false });
+            return (int)AppSession.Post("accounts", new { Name = name, Code = code, AccountTypeId = 111, AccountGroup = 10, CurrencyId = settings.CurrencyIdSetting, IsActive = true, IncludeHomeCurrency = false })["Id"];
         }
 
         /// <summary>
@@ -200,6 +205,15 @@ namespace LorroTix.Tests
             AppSession.WaitFor<PurchaseInvoiceListView>();
             AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && list.PurchaseInvoice[0].NetAmount == 150);
             Books.Held("PurchaseInvoices", list.PurchaseInvoice[0].Id, vendor, "PurchaseInvoiceDetails");
+            Books.Shows(list.PurchaseInvoice[0], "PI-00001", "Paper Mill", "PKR", "150.00");
+
+            // The list's payment reminder (swipe, its tile) sends the bill's PDF.
+            var bills = AppSession.Shown.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == list.PurchaseInvoice);
+            bills.SwipeItem(list.PurchaseInvoice[0], -200);
+            AppSession.TapText(bills.SwipeView, "Payment Reminder");
+            var phone = (LorroTix.Host.FileSave)DependencyService.Get<LorroTix.Models.ISave>();
+            AppSession.RunUntil(() => phone.LastPath?.EndsWith("PurchaseInvoice-PI-00001-Paper Mill.pdf") == true);
+            Assert.StartsWith("%PDF", System.IO.File.ReadAllText(phone.LastPath));
         }
 
         [Fact]

@@ -44,6 +44,7 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleReturnListView>();
             AppSession.RunUntil(() => list.SaleReturn.Any(r => r.Status == SaleReturnStatus.Approved && r.NetAmount == 90));
+            Books.Shows(list.SaleReturn[0], "Asif Traders", "SR-00001", "PKR", "90.00");
         }
 
         [Fact]
@@ -92,6 +93,46 @@ namespace LorroTix.Tests
             Assert.Equal(photo, (string)AppSession.Send(System.Net.Http.HttpMethod.Get, "CustomerPayments/" + list.CustomerPayment.Single().Id)["Attachments"].Single()["Name"]);
         }
 
+        [Fact]
+        public void ReceiveMoneyRevisedKeepsItsLinesAccount()
+        {
+            AppSession.SignIn();
+            Books.CashAccount();
+            var counter = Books.CashAccount("Counter Cash", "1002");
+            Books.Masters();
+            var list = (CustomerPaymentListViewModel)AppSession.Open<CustomerPaymentListView>("Receive Money").BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<CustomerPaymentPostView>();
+            Books.Fill(page, "Asif Traders", "Add Payment Detail", (line, amount) =>
+            {
+                AppSession.Choose(line, "Cash");
+                AppSession.RunUntil(() => ((CustomerPaymentDetailPostViewModel)line.BindingContext).SelectedAccount?.Name == "Cash in hand");
+                AppSession.Choose(line, "Counter Cash");
+                AppSession.Type(line, "Amount", amount);
+            }, "Upload Attachment", 70);
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.WaitFor<CustomerPaymentListView>();
+            AppSession.RunUntil(() => list.CustomerPayment.Count == 1);
+
+            // Opened again, unlocked with Revise, its line opened and saved as it is, and revised: still on Counter Cash.
+            AppSession.TapRow(list.CustomerPayment[0]);
+            page = AppSession.WaitFor<CustomerPaymentPostView>();
+            var form = (CustomerPaymentPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerPayment?.Id > 0 && !form.IsBusy && page.ToolbarItems.Any(t => t.Text == "Revise"));
+            var unlock = page.ToolbarItems.Single(t => t.Text == "Revise");
+            AppSession.Menu(page, "Revise");
+            AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == "Revise" && t != unlock) && !page.ToolbarItems.Contains(unlock));
+            AppSession.TapRow(form.CustomerPayment.CustomerPaymentDetails.Single());
+            var linePage = AppSession.WaitFor<CustomerPaymentDetailPostView>();
+            AppSession.RunUntil(() => ((CustomerPaymentDetailPostViewModel)linePage.BindingContext).SelectedAccount != null);
+            AppSession.Menu(linePage, "Save");
+            AppSession.WaitFor<CustomerPaymentPostView>();
+            AppSession.Menu(page, "Revise");
+            AppSession.WaitFor<CustomerPaymentListView>();
+            var held = AppSession.Send(System.Net.Http.HttpMethod.Get, "CustomerPayments/" + list.CustomerPayment[0].Id);
+            Assert.Equal(counter, (int)held["CustomerPaymentDetails"].Single()["AccountId"]);
+        }
+
         /// <summary>Signs in and fills a new customer refund with a cash line of this amount and a photo, on its page.</summary>
         static (CustomerRefundListViewModel List, Page Page) NewCashRefund(decimal amount)
         {
@@ -131,6 +172,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<CustomerRefundPostView>();
             var form = (CustomerRefundPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerRefund?.Id > 0 && !form.IsBusy);
+            Books.Shows(form.CustomerRefund.CustomerRefundDetails.Single(), "Cash in hand");
             AppSession.Menu(page, "Approve");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Approved && list.CustomerRefund[0].Amount == 25);
@@ -170,6 +212,7 @@ namespace LorroTix.Tests
             AppSession.Post("CustomerSettlements", new { Number = "CS-00001", Date = DateTime.Today, TotalAmount = 120, CustomerId = (int)customer["Id"] });
             var list = (CustomerSettlementListViewModel)AppSession.Open<CustomerSettlementListView>("Customer Settlements").BindingContext;
             AppSession.RunUntil(() => list.CustomerSettlement.Any(r => r.Number == "CS-00001" && r.TotalAmount == 120 && r.Customer.Name == "Acme Traders"));
+            Books.Shows(list.CustomerSettlement[0], "CS-00001", "Acme Traders", "PKR", "120.00");
             AppSession.RemoveLine(AppSession.Shown, list.CustomerSettlement, 0);
             AppSession.RunUntil(() => AppSession.Dialogs.Messages.Contains("Toast: Customer settlement has been deleted successfully."));
             AppSession.Menu(AppSession.Shown, "Add");
@@ -180,13 +223,16 @@ namespace LorroTix.Tests
         public void CreditNotesListAndDeleteOne()
         {
             AppSession.SignIn();
-            var customer = AppSession.Post("customers", new { Name = "Acme Traders", Opening = 100 });
+            var category = AppSession.Post("CustomerCategories", new { Name = "Retail" }, company: true);
+            var customer = AppSession.Post("customers", new { Name = "Acme Traders", Opening = 100, CustomerCategoryId = (int)category["Id"] });
             AppSession.Post("CreditNotes", new { Number = "CN-00001", Date = DateTime.Today, Amount = 35, CustomerId = (int)customer["Id"] });
             // The note lowers what the customer owes.
             var customers = (CustomerListViewModel)AppSession.Open<CustomerListView>("Customers").BindingContext;
             AppSession.RunUntil(() => customers.Customers.Any(c => c.Name == "Acme Traders" && c.OutstandingBalance == 65));
+            Books.Shows(customers.Customers[0], "Acme Traders", "Retail");
             var list = (CreditNoteListViewModel)AppSession.Open<CreditNoteListView>("Credit Notes").BindingContext;
             AppSession.RunUntil(() => list.CreditNote.Any(r => r.Number == "CN-00001" && r.Amount == 35 && r.Contact.Name == "Acme Traders"));
+            Books.Shows(list.CreditNote[0], "CN-00001", "Acme Traders", "PKR", "35.00");
             AppSession.RemoveLine(AppSession.Shown, list.CreditNote, 0);
             AppSession.RunUntil(() => list.NoRecordExist && AppSession.Dialogs.Messages.Contains("Toast: Credit note has been deleted successfully."));
         }

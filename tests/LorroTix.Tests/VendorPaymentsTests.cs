@@ -74,6 +74,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.PurchaseReturn.Count == 1);
             Assert.Equal(60m, list.PurchaseReturn[0].NetAmount);
             Assert.Equal(LorroTix.Enumerations.PurchaseReturnStatus.Approved, list.PurchaseReturn[0].Status);
+            Books.Shows(list.PurchaseReturn[0], "PR-00001", "Paper Mills", "PKR", "60.00");
             Books.Held("PurchaseReturns", list.PurchaseReturn[0].Id, vendor, "PurchaseReturnDetails");
             var held = AppSession.Send(HttpMethod.Get, "PurchaseReturns/" + list.PurchaseReturn[0].Id);
             Assert.Equal(("RET-7", System.DateTime.Today.AddDays(-1)), ((string)held["Reference"], (System.DateTime)held["Date"]));
@@ -158,6 +159,7 @@ namespace LorroTix.Tests
             Assert.Equal(250m, list.VendorSettlement[0].TotalAmount);
             Assert.Equal("Paper Mills", list.VendorSettlement[0].Vendor.Name);
             Assert.StartsWith("VS-", list.VendorSettlement[0].Number);
+            Books.Shows(list.VendorSettlement[0], list.VendorSettlement[0].Number, "Paper Mills", "PKR", "250.00");
 
             AppSession.RemoveLine(AppSession.Shown, list.VendorSettlement, 0);
 
@@ -174,6 +176,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.DebitNote.Count == 1);
             Assert.Equal(75m, list.DebitNote[0].Amount);
             Assert.Equal("Paper Mills", list.DebitNote[0].Contact.Name);
+            Books.Shows(list.DebitNote[0], "DN-00001", "Paper Mills", "PKR", "75.00");
 
             AppSession.RemoveLine(AppSession.Shown, list.DebitNote, 0);
         }
