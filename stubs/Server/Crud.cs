@@ -102,7 +102,7 @@ public static partial class Crud
         ("DELETE", "attachments/{id}", c => c.S.Remove(c.T("attachments"), c.Id()) ? Results.NoContent() : Http.Error(404, "No such attachment")),
         ("GET", "{res}/GetProposedNumber", c => Results.Text(Propose(c, c["res"], c.QS("series")), "text/plain")),
         ("GET", "{res}/GetSeries", c => Http.Json(new JsonArray(Series(c, c["res"]).Select(x => (JsonNode)x).ToArray()))),
-        ("GET", "{res}/Updated", c => Http.Json(Http.Array(Rows(c, c["res"]).Where(r => Since(c, c.T(c["res"]).Changed.GetValueOrDefault(Json.Int(r, "Id") ?? 0)))))),
+        ("GET", "{res}/Updated", c => Http.Json(Http.Array(Rows(c, c["res"]).Where(r => Since(c, c.T(c["res"]).Changed.GetValueOrDefault(Json.Int(r, "Id") ?? 0))).Concat(Gone(c))))),
         ("GET", "{res}/Deleted", c => Http.Json(new JsonArray(c.T(c["res"]).Deleted.Where(d => Since(c, d.At)).Select(d => (JsonNode)Json.Obj(("Id", d.Id))).ToArray()))),
         ("POST", "{res}/SaveAndApprove", c => Save(c, c["res"], null, "Approved")),
         ("PUT", "{res}/Revise", c => Save(c, c["res"], Json.Int(c.Body, "Id") ?? 0, null)),
@@ -186,6 +186,17 @@ public static partial class Crud
 
     static IEnumerable<JsonObject> Batches(Ctx c, int productId, int? warehouseId) =>
         Rows(c, "batches").Where(r => Json.Int(r, "ProductId") == productId && (warehouseId == null || Json.Get(r, "WarehouseId") == null || Json.Int(r, "WarehouseId") == warehouseId));
+
+    // The app pulls products by products/Updated alone (no Deleted): a deleted product is answered there from its
+    // deletion on, inactive and updated then, so that the phone stops offering it.
+    static IEnumerable<JsonObject> Gone(Ctx c) => Res(c["res"]) != "products" ? Enumerable.Empty<JsonObject>()
+        : c.T("products").Deleted.Where(d => Since(c, d.At)).Select(d =>
+        {
+            var row = Json.Clone(d.Row);
+            Json.Set(row, "IsActive", false);
+            Json.Set(row, "UpdatedOn", d.At);
+            return row;
+        });
 
     static bool Since(Ctx c, DateTime at) => Json.Date(c.QS("start")) is not { } start || at >= start;
 

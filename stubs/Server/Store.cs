@@ -1,5 +1,5 @@
 // Stand-in for the app's REST server: the in-memory store (users, tokens, companies, and one table of JSON
-// objects per company and resource, with change and delete times for the sync feeds).
+// objects per company and resource, with change and delete times, and the deleted rows, for the sync feeds).
 using System.Text.Json.Nodes;
 
 namespace LorroTix.Server;
@@ -16,7 +16,7 @@ public class Table
     public int[] Seq = { 1 };
     public List<JsonObject> Rows = new();
     public Dictionary<int, DateTime> Changed = new();
-    public List<(int Id, DateTime At)> Deleted = new();
+    public List<(int Id, DateTime At, JsonObject Row)> Deleted = new();
 }
 
 public class Store
@@ -59,9 +59,11 @@ public class Store
 
     public bool Remove(Table t, int id)
     {
-        if (t.Rows.RemoveAll(r => Json.Int(r, "Id") == id) == 0) return false;
+        var row = t.Rows.FirstOrDefault(r => Json.Int(r, "Id") == id);
+        if (row == null) return false;
+        t.Rows.Remove(row);
         t.Changed.Remove(id);
-        t.Deleted.Add((id, DateTime.Now));
+        t.Deleted.Add((id, DateTime.Now, row));
         return true;
     }
 }

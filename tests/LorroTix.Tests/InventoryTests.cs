@@ -93,6 +93,23 @@ namespace LorroTix.Tests
             list = (ProductListViewModel)AppSession.WaitFor<ProductListView>().BindingContext;
             AppSession.RunUntil(() => list.Products.Any(p => p.Name == "Cordless drill"));
             AppSession.RemoveLine(AppSession.Shown, list.Products, 0);
+
+            // Deleted, it is no longer offered on a sale line once the phone syncs.
+            AppSession.Sync();
+            AppSession.Menu(AppSession.Open<SaleInvoiceListView>("Sale Invoices"), "Add");
+            invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
+            invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
+            AppSession.Press(invoicePage, "Add Product Detail");
+            linePage = AppSession.WaitFor<SaleInvoiceDetailFormView>();
+            line = (SaleInvoiceDetailFormViewModel)linePage.BindingContext;
+            AppSession.RunUntil(() => !invoice.IsBusy && line.ProductList != null);
+            var products = linePage.Descendants().OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Single(b => b.DataSource == line.ProductList);
+            foreach (var name in new[] { "Drill", "Cordless drill" })
+            {
+                // Typed under either name it had on the phone, it is offered under neither.
+                products.Text = name;
+                Assert.DoesNotContain(products.Descendants().OfType<Label>(), l => l.Text == name);
+            }
         }
 
         [Fact]
