@@ -182,6 +182,7 @@ namespace LorroTix.Views
 			};
 			customer.SetBinding(SfAutoComplete.DataSourceProperty, new Binding("CustomerList"));
 			customer.SetBinding(SfAutoComplete.SelectedItemProperty, new Binding("SelectedCustomer", BindingMode.TwoWay));
+			customer.SetBinding(IsEnabledProperty, new Binding("IsCustomerEnabled"));
 			customer.Behaviors.Add(CreateCommandBehavior("SelectionChanged", "CustomerChangeCommand"));
 			customer.Behaviors.Add(CreateCommandBehavior("ValueChanged", "CustomerValueCommand"));
 			layout.Children.Add(customer);
@@ -193,6 +194,7 @@ namespace LorroTix.Views
 
 			var datePicker = new Xamarin.Forms.DatePicker();
 			datePicker.SetBinding(Xamarin.Forms.DatePicker.DateProperty, new Binding("CustomerRefund.Date", BindingMode.TwoWay));
+			datePicker.SetBinding(IsEnabledProperty, new Binding("IsEnabled"));
 			layout.Children.Add(new SfTextInputLayout { Hint = "Date", InputView = datePicker, Style = (Style)Application.Current.Resources["sftextInputLayoutStyle"] });
 
 			layout.Children.Add(CreateComboBox("Series", "SeriesList", null, "SelectedSeries", "SeriesChangeCommand"));
@@ -214,6 +216,7 @@ namespace LorroTix.Views
 			var comboBox = new SfComboBox { DisplayMemberPath = displayMemberPath, Style = (Style)Application.Current.Resources["SfComboBoxStyle"] };
 			comboBox.SetBinding(SfComboBox.DataSourceProperty, new Binding(listPath));
 			comboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding(selectedPath, BindingMode.TwoWay));
+			comboBox.SetBinding(IsEnabledProperty, new Binding("IsEnabled"));
 			comboBox.Behaviors.Add(CreateCommandBehavior("SelectionChanged", changeCommandPath));
 			return new SfTextInputLayout { Hint = hint, InputView = comboBox, Style = (Style)Application.Current.Resources["sftextInputLayoutStyle"] };
 		}

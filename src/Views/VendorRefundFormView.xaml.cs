@@ -145,6 +145,7 @@ namespace LorroTix.Views
             };
             vendor.SetBinding(SfAutoComplete.DataSourceProperty, "VendorList");
             vendor.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedVendor", BindingMode.TwoWay);
+            vendor.SetBinding(IsEnabledProperty, "IsVendorEnabled");
             vendor.Behaviors.Add(CreateCommandBehavior("SelectionChanged", "VendorChangeCommand"));
             layout.Children.Add(vendor);
 
@@ -155,6 +156,7 @@ namespace LorroTix.Views
 
             var datePicker = new DatePicker();
             datePicker.SetBinding(DatePicker.DateProperty, "VendorRefund.Date", BindingMode.TwoWay);
+            datePicker.SetBinding(IsEnabledProperty, "IsEnabled");
             layout.Children.Add(new SfTextInputLayout { Hint = "Date", InputView = datePicker, Style = (Style)FindStaticResource("sftextInputLayoutStyle") });
 
             layout.Children.Add(CreateComboBox("Series", "SeriesList", null, "SelectedSeries", "SeriesChangeCommand"));
@@ -176,6 +178,7 @@ namespace LorroTix.Views
             var comboBox = new SfComboBox { DisplayMemberPath = displayMemberPath, Style = (Style)FindStaticResource("SfComboBoxStyle") };
             comboBox.SetBinding(SfComboBox.DataSourceProperty, listPath);
             comboBox.SetBinding(SfComboBox.SelectedItemProperty, selectedPath, BindingMode.TwoWay);
+            comboBox.SetBinding(IsEnabledProperty, "IsEnabled");
             comboBox.Behaviors.Add(CreateCommandBehavior("SelectionChanged", changeCommandPath));
             return new SfTextInputLayout { Hint = hint, InputView = comboBox, Style = (Style)FindStaticResource("sftextInputLayoutStyle") };
         }

@@ -36,6 +36,10 @@ namespace LorroTix.Tests
             Assert.Superset(texts.ToHashSet(), AppSession.Shown.Descendants().OfType<SfListView>().First(l => (l.ItemsSource as System.Collections.IList)?.Contains(row) == true)
                 .Descendants().OfType<Label>().Where(l => l.BindingContext == row).Select(l => l.FormattedText?.ToString() ?? l.Text).ToHashSet());
 
+        /// <summary>Asserts that the document page's head (its contact box, date picker, series and group boxes) is locked.</summary>
+        public static void HeadLocked(Page page) =>
+            Assert.Equal(4, page.Descendants().OfType<VisualElement>().Count(v => (v is Syncfusion.SfAutoComplete.XForms.SfAutoComplete || v is Syncfusion.XForms.ComboBox.SfComboBox || v is DatePicker) && !v.IsEnabled));
+
         /// <summary>A cash account of the branch, entered on the web (before Masters, whose sync pulls it); returns its id.</summary>
         public static int CashAccount(string name = "Cash in hand", string code = "1001")
         {

@@ -183,6 +183,13 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Approve");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Approved && list.CustomerRefund[0].Amount == 25);
+
+            // Opened again, the approved refund's head (customer, date, series, group) can't be changed.
+            AppSession.TapRow(list.CustomerRefund[0]);
+            page = AppSession.WaitFor<CustomerRefundPostView>();
+            form = (CustomerRefundPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.CustomerRefund?.Status == CustomerRefundStatus.Approved && !form.IsBusy);
+            Books.HeadLocked(page);
         }
 
         [Fact]

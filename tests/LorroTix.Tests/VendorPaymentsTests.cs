@@ -147,6 +147,12 @@ namespace LorroTix.Tests
             Assert.Equal(80m, list.VendorRefund[0].TotalAmount);
             Assert.Equal(LorroTix.Enumerations.VendorRefundStatus.Approved, list.VendorRefund[0].Status);
             Books.Held("VendorRefunds", list.VendorRefund[0].Id, vendor, "VendorRefundDetails");
+
+            AppSession.TapRow(list.VendorRefund[0]);
+            page = AppSession.WaitFor<VendorRefundFormView>();
+            form = (VendorRefundFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.VendorRefund?.Status == LorroTix.Enumerations.VendorRefundStatus.Approved && !form.IsBusy);
+            Books.HeadLocked(page);
         }
 
         [Fact]
