@@ -252,6 +252,18 @@ namespace LorroTix.Tests
             return Path.GetFileName(photo);
         }
 
+        /// <summary>Taps the attachment row's options button and answers "Download" (until its toast), then taps it again and answers "Delete".</summary>
+        public static void DownloadThenDelete(Syncfusion.ListView.XForms.SfListView attachments)
+        {
+            var options = attachments.Descendants().OfType<Syncfusion.XForms.Buttons.SfButton>().Single();
+            var from = Dialogs.Messages.Count;
+            PlatformServices.ActionSheetAnswers.Enqueue("Download");
+            options.SendClicked();
+            WaitForToast(from, "File downloaded.");
+            PlatformServices.ActionSheetAnswers.Enqueue("Delete");
+            options.SendClicked();
+        }
+
         /// <summary>Types text into the page's entry captioned hint, and leaves it (its Focused, then Unfocused events).</summary>
         public static void Type(Page page, string hint, object text)
         {

@@ -165,13 +165,7 @@ namespace LorroTix.Tests
             Assert.Equal(new[] { 4m, 6m }, form.PurchaseReceipt.PurchaseReceiptDetails.Select(d => d.Quantity.Value));
 
             // The photo's row options: "Download", then "Delete".
-            var options = page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.PurchaseReceipt.Attachments).Descendants().OfType<Syncfusion.XForms.Buttons.SfButton>().Single();
-            var from = AppSession.Dialogs.Messages.Count;
-            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Download");
-            options.SendClicked();
-            AppSession.WaitForToast(from, "File downloaded.");
-            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Delete");
-            options.SendClicked();
+            AppSession.DownloadThenDelete(page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.PurchaseReceipt.Attachments));
             AppSession.RunUntil(() => form.PurchaseReceipt.Attachments.Count == 0);
 
             AppSession.Menu(page, "Save And Approve");

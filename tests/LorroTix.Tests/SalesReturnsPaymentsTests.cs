@@ -5,7 +5,6 @@ using LorroTix.Enumerations;
 using LorroTix.ViewModels;
 using LorroTix.Views;
 using Syncfusion.ListView.XForms;
-using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xunit;
 
@@ -208,13 +207,7 @@ namespace LorroTix.Tests
             var attachments = page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.CustomerRefund.Attachments);
 
             // The row's options button: "Download", then "Delete".
-            var options = attachments.Descendants().OfType<SfButton>().Single();
-            var from = AppSession.Dialogs.Messages.Count;
-            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Download");
-            options.SendClicked();
-            AppSession.WaitForToast(from, "File downloaded.");
-            LorroTix.Platform.PlatformServices.ActionSheetAnswers.Enqueue("Delete");
-            options.SendClicked();
+            AppSession.DownloadThenDelete(attachments);
             AppSession.RunUntil(() => !attachments.Descendants().OfType<Label>().Any(l => l.Text == name));
         }
 
