@@ -503,7 +503,7 @@ public static partial class Crud
         return rows;
     }
 
-    record Sold(JsonObject Doc, JsonObject Line, int ProductId, decimal Revenue, decimal Cost);
+    record Sold(JsonObject Doc, JsonObject Line, int ProductId, decimal Revenue, decimal Cost, decimal Quantity);
 
     // Unit cost: the line's purchase price, else the average over approved purchase invoices, else the product's cost.
     static decimal UnitCost(Ctx c, JsonObject line, int productId)
@@ -525,7 +525,7 @@ public static partial class Crud
         let q = Json.Dec(l, "Quantity")
         let net = Json.Key(l, "NetAmount") != null && Json.Get(l, "NetAmount") != null ? Json.Dec(l, "NetAmount") - Json.Dec(l, "TaxAmount")
             : q * Json.Dec(l, "Price") - Json.Dec(l, "DiscountAmount")
-        select new Sold(d, l, Json.Int(l, "ProductId").Value, x.Item2 * net, x.Item2 * q * UnitCost(c, l, Json.Int(l, "ProductId").Value));
+        select new Sold(d, l, Json.Int(l, "ProductId").Value, x.Item2 * net, x.Item2 * q * UnitCost(c, l, Json.Int(l, "ProductId").Value), x.Item2 * q);
 
     static JsonArray ProductProfit(Ctx c) =>
         new(Sales(c).Where(s => During(c, s.Doc) && Kept(c, s.Doc, "CustomerId") && Wanted(c.Body, "ProductId", s.ProductId)
@@ -533,6 +533,8 @@ public static partial class Crud
             .GroupBy(s => s.ProductId).OrderBy(g => NameOf(c, "products", g.Key))
             .Select(g => (JsonNode)Json.Obj(("ProductName", NameOf(c, "products", g.Key)), ("Revenue", g.Sum(s => s.Revenue)), ("Cost", g.Sum(s => s.Cost)),
                 ("Percentage", g.Sum(s => s.Revenue) == 0 ? 0 : Math.Round((g.Sum(s => s.Revenue) - g.Sum(s => s.Cost)) * 100 / g.Sum(s => s.Revenue), 2)),
+                ("ProductCategoryName", NameOf(c, "ProductCategories", Json.Int(ById(c, "products", g.Key), "ProductCategoryId"))),
+                ("Quantity", g.Sum(s => s.Quantity)), ("Symbol", Json.Str(ById(c, "products", g.Key), "Symbol")),
                 ("BranchId", c.Branch ?? 0), ("BranchName", BranchName(c, c.Branch)))).ToArray());
 
     // Revenue by sales account, cost of the goods sold, expenses by expense account; journal entries are not read.

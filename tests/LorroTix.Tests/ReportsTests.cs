@@ -130,6 +130,15 @@ namespace LorroTix.Tests
             return Show(report, () => AppSession.Press(sheet, "Apply Filter"), rows);
         }
 
+        /// <summary>The texts the shown report's grid shows, a row of them for each of its rows (the header row first), once the pager has shown a row with this text.</summary>
+        static string[][] Cells(string text)
+        {
+            var grid = AppSession.Shown.Descendants().OfType<Syncfusion.SfDataGrid.XForms.SfDataGrid>().Single();
+            string[][] rows = null;
+            AppSession.RunUntil(() => (rows = grid.Descendants().OfType<Label>().GroupBy(Grid.GetRow).Select(r => r.Select(l => l.Text).ToArray()).ToArray()).Any(r => r.Contains(text)));
+            return rows;
+        }
+
         /// <summary>Taps the shown report's Show Filter and returns the sheet it opens.</summary>
         static Syncfusion.XForms.PopupLayout.PopupView Sheet()
         {
@@ -266,6 +275,8 @@ namespace LorroTix.Tests
             // The open 200 of the invoice and the 50 refunded, both due within 30 days; then the total row.
             Assert.Equal(("Alpha Traders", 250m, 250m), (rows[0].CustomerName, rows[0].TotalAmount, rows[0].Column0));
             Assert.Equal((2, 250m), (rows.Count, rows[1].TotalAmount));
+            // The ageing columns are headed by the company's buckets.
+            Assert.Equal(new[] { "0 - 30 Days", "31 - 60 Days", "61 - 90 Days", "91 - 120 Days", "Over 120 Days" }, Cells("Alpha Traders")[0].Skip(2));
         }
 
         [Fact]
@@ -292,6 +303,9 @@ namespace LorroTix.Tests
             var rows = Filter(report, () => report.DueInvoiceReportItems, null, "Alpha Traders");
             Assert.Equal((data.InvoiceNumber, 200m, 1), (rows[0].Number, rows[0].Balance, rows[0].PassedDays));
             Assert.Equal((2, 200m), (rows.Count, rows[1].Balance));
+            // The total row shows no date.
+            var cells = Cells("Alpha Traders");
+            Assert.Equal(("Total (PKR)", ""), (cells.Last()[0], cells.Last()[Array.IndexOf(cells[0], "Date")]));
         }
 
         [Fact]
@@ -301,6 +315,7 @@ namespace LorroTix.Tests
             var rows = Filter(report, () => report.ProductLedgerReportItems, null, "Widget", "Main Store");
             Assert.Equal(new decimal[] { 10, -4, -1, 1 }, rows.Select(r => r.Quantity));
             Assert.Equal(6, rows.Last().Balance);
+            Assert.Equal(new[] { "Balance", "10 pcs", "6 pcs", "5 pcs", "6 pcs" }, Cells("Main Store").Select(r => r.Last()));
         }
 
         [Fact]
@@ -322,6 +337,8 @@ namespace LorroTix.Tests
             var row = Show(report, () => AppSession.Press(sheet, "Apply Filter"), () => report.ProductWiseProfitReportItems).Single();
             // Sold 4 less 1 returned at 150, bought at 100: the view model shows the margin on cost.
             Assert.Equal((450m, 300m, 50m), (row.Revenue, row.Cost, row.Percentage));
+            // Under its category: 3 sold, costing 300, bringing 450, 150 of gross profit.
+            Assert.Equal(new[] { "   Gadgets", "Widget 3 pcs 300 450 150 50.0%" }, Cells("Widget").Skip(1).Select(r => string.Join(" ", r)));
         }
 
         [Fact]

@@ -48,9 +48,9 @@ namespace LorroTix.Models.Reports
             set { SetProperty(ref reference, value); }
         }
 
-        private DateTime date;
+        private DateTime? date;
 
-        public DateTime Date
+        public DateTime? Date
         {
             get { return date; }
             set { SetProperty(ref date, value); }

@@ -99,5 +99,10 @@ namespace LorroTix.Models.Reports
         {
             get { return quantity.ToString("#,0.##") + " " + symbol; }
         }
+
+        public string BalanceAndSymbol
+        {
+            get { return balance.ToString("#,0.##") + " " + symbol; }
+        }
     }
 }

@@ -31,6 +31,30 @@ namespace LorroTix.Models.Reports
             set { SetProperty(ref productName, value); }
         }
 
+        private string productCategoryName;
+
+        public string ProductCategoryName
+        {
+            get { return productCategoryName; }
+            set { SetProperty(ref productCategoryName, value); }
+        }
+
+        private decimal quantity;
+
+        public decimal Quantity
+        {
+            get { return quantity; }
+            set { SetProperty(ref quantity, value); }
+        }
+
+        private string symbol;
+
+        public string Symbol
+        {
+            get { return symbol; }
+            set { SetProperty(ref symbol, value); }
+        }
+
         private decimal revenue;
 
         public decimal Revenue
@@ -53,6 +77,26 @@ namespace LorroTix.Models.Reports
         {
             get { return percentage; }
             set { SetProperty(ref percentage, value); }
+        }
+
+        public string QtyAndSymbol
+        {
+            get { return quantity.ToString("#,0.##") + " " + symbol; }
+        }
+
+        public decimal RoundCost
+        {
+            get { return decimal.Round(cost, 2); }
+        }
+
+        public decimal RoundRevenue
+        {
+            get { return decimal.Round(revenue, 2); }
+        }
+
+        public decimal RoundGrossProfit
+        {
+            get { return decimal.Round(revenue - cost, 2); }
         }
     }
 }

@@ -384,6 +384,7 @@ namespace LorroTix.ViewModels.Reports
                 {
                     ColumnNames.Add("");
                 }
+                OnPropertyChanged(nameof(ColumnNames));
                 // Every column starts hidden. The switch then shows the first ctr columns in
                 // order, so the visible columns line up with the labels added above.
                 IsColumn0Hidden = true;

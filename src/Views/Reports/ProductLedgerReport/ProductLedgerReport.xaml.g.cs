@@ -114,7 +114,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
             dataGrid.Columns.Add(new GridTextColumn {
                 HeaderFontAttribute = FontAttributes.Bold,
                 HeaderText = "Balance",
-                MappingName = "balanceAndSymbol",
+                MappingName = "BalanceAndSymbol",
                 TextAlignment = TextAlignment.Start,
             });
             stackLayout.Children.Add(dataGrid);
