@@ -2,11 +2,17 @@ using System;
 
 namespace LorroTix.Models
 {
-    public class MoneyInHandItem
+    public class MoneyInHandItem : BaseModel
     {
         public string Name { get; set; }
         public decimal Balance { get; set; }
-        public string CurrencySymbol { get; set; }
-        public string MyQuantity { get; set; }
+
+        private string myQuantity;
+
+        public string MyQuantity
+        {
+            get { return myQuantity; }
+            set { SetProperty(ref myQuantity, value); }
+        }
     }
 }
