@@ -24,6 +24,7 @@ namespace LorroTix.Views
 		{
 			// The XAML must load before ToolbarItems is changed below.
 			InitializeComponent();
+			listView.ItemTemplate = new DataTemplate(LoadPaymentItemTemplate);
 
 			// Only iOS and Android get toolbar items. Any other platform gets an empty toolbar.
 			switch (Device.RuntimePlatform)

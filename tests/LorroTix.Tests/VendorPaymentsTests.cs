@@ -99,6 +99,8 @@ namespace LorroTix.Tests
             }, "Upload Attachment", 100, 20, 50);
             AppSession.RemoveLine(page, form.VendorPayment.VendorPaymentDetails, 1);
             AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
+            // The line's row shows its account, amount and mode.
+            Books.Shows(form.VendorPayment.VendorPaymentDetails[1], "Cash in hand", "Amount:", "50.00", "Cash");
 
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<VendorPaymentListView>();
