@@ -82,6 +82,13 @@ namespace LorroTix.Tests
 
         public static object Get(object owner, string property) => owner.GetType().GetProperty(property).GetValue(owner);
 
+        /// <summary>Opens the referral page and waits until its bonus shows in this currency.</summary>
+        public static void ShowsBonusIn(string code)
+        {
+            var page = AppSession.Open<Views.ReferralProgram.ReferralProgram>("Referral Program");
+            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == "Your current referral bonus is " + code + " 0"));
+        }
+
         public static MenuViewModel Menu => ((MainViewModel)Application.Current.MainPage.BindingContext).MenuViewModel;
 
     }
@@ -130,7 +137,8 @@ namespace LorroTix.Tests
             var email = "new" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "@test.example";
             Type("Email", email);
             AppSession.Press(page, "Sign Up");
-            AppSession.WaitFor<CompanyFormView>();
+            // The form is the only way on: it offers no Cancel back to the sign-up page.
+            Assert.DoesNotContain(AppSession.WaitFor<CompanyFormView>().ToolbarItems, item => item.Text == "Cancel");
             Assert.Equal(email, AccessSteps.Settings.UserEmailSetting);
             Assert.NotEmpty(AppSession.Token((email, "Secret#1")));
         }
@@ -223,7 +231,7 @@ namespace LorroTix.Tests
             var account = AppSession.Account();
             var token = AppSession.Token(account);
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
-            AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":2}", token);
             AccessSteps.SignIn(account);
             var menu = AccessSteps.Menu;
             AppSession.RunUntil(() => menu.companies?.Count == 1);
@@ -232,11 +240,14 @@ namespace LorroTix.Tests
             // The company's name atop the menu opens the list of the others, in place of the menu's.
             AppSession.TapText(AppSession.MenuPage, "Test Company");
             Assert.False(AppSession.MenuPage.Descendants().OfType<ListView>().First(list => list.IsGroupingEnabled).IsVisible);
+            // The user declines the sync the switch offers; the new company's currency shows all the same.
+            AppSession.Dialogs.ConfirmAnswers.Enqueue(false);
             AppSession.TapRow(AppSession.MenuPage, "Second Trading");
             AppSession.RunUntil(() => AccessSteps.Settings.CompanyNameSetting == "Second Trading" && !menu.IsBusy);
             AppSession.WaitFor<DashboardView>();
             Assert.Equal(second.Slug, AccessSteps.Settings.ActiveCompanySetting);
             Assert.Equal("Test Company", menu.companies.Single().Name);
+            AccessSteps.ShowsBonusIn("USD");
         }
 
         [Fact]
@@ -296,11 +307,12 @@ namespace LorroTix.Tests
             var account = AppSession.Account();
             var token = AppSession.Token(account);
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
-            AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":1}", token);
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":2}", token);
             AccessSteps.SignIn(account);
             AppSession.TapRow(AppSession.Open<CompanyListView>("Companies"), "Second Trading");
             AppSession.WaitFor<CustomerListView>();
             Assert.Equal("Second Trading", AccessSteps.Settings.CompanyNameSetting);
+            AccessSteps.ShowsBonusIn("USD");
         }
 
         [Fact]

@@ -7,10 +7,17 @@ namespace LorroTix.Services.Helper
 {
     public class CompanySelector : ICompanySelector
     {
+        private readonly ICompanyService _companyService;
+
+        public CompanySelector(ICompanyService companyService)
+        {
+            _companyService = companyService;
+        }
+
         /// <summary>
-        /// A new currency clears its stored name, code and symbol; the sync fills them in from
-        /// the currency table. The stored branch is kept while the company has it, else the main
-        /// branch (or the first) is taken.
+        /// A new currency takes its stored name, code and symbol from the local currency table, as
+        /// the sync does; the sync fills them in when that table lacks it. The stored branch is
+        /// kept while the company has it, else the main branch (or the first) is taken.
         /// </summary>
         public Task SelectAsync(ISettingsService settingsService, Company company)
         {
@@ -22,9 +29,10 @@ namespace LorroTix.Services.Helper
             if (settingsService.CurrencyIdSetting != company.CurrencyId)
             {
                 settingsService.CurrencyIdSetting = company.CurrencyId;
-                settingsService.CurrencyNameSetting = "";
-                settingsService.CurrencyCodeSetting = "";
-                settingsService.CurrencySymbolSetting = "";
+                var currency = _companyService.GetCurrency(company.CurrencyId);
+                settingsService.CurrencyNameSetting = currency.Name ?? "";
+                settingsService.CurrencyCodeSetting = currency.Code ?? "";
+                settingsService.CurrencySymbolSetting = currency.Symbol ?? "";
             }
             settingsService.ShowCurrencySymbolSetting = company.CurrencySymbol;
             settingsService.CurrencySymbolEnableSetting = company.CurrencySymbol;
