@@ -80,7 +80,7 @@ namespace LorroTix.ViewModels
                 ShowOpenReviseButton = false;
                 ShowPendingOptionButton = false;
             }
-            else if (SaleQuotation.Id > 0 && SaleQuotation.Status == SaleQuotationStatus.Declined)
+            else if (SaleQuotation.Id > 0 && (SaleQuotation.Status == SaleQuotationStatus.Declined || SaleQuotation.Status == SaleQuotationStatus.Void))
             {
                 ShowCopyPrintButton = true;
 
@@ -608,7 +608,7 @@ namespace LorroTix.ViewModels
                         break;
                 }
             }
-            else if (SaleQuotation.Id > 0 && SaleQuotation.Status == SaleQuotationStatus.Declined)
+            else if (SaleQuotation.Id > 0 && (SaleQuotation.Status == SaleQuotationStatus.Declined || SaleQuotation.Status == SaleQuotationStatus.Void))
             {
                 var action = await Application.Current.MainPage.DisplayActionSheet("Options", "Cancel", "Copy", "Download PDF", "Send");
                 switch (action)

@@ -310,6 +310,13 @@ namespace LorroTix.Tests
             AppSession.WaitFor<SaleQuotationListView>();
             AppSession.RunUntil(() => list.SaleQuotation.Any(q => q.Id == copy && q.Status == SaleQuotationStatus.Void));
             Assert.Equal("Void", (string)AppSession.Send(System.Net.Http.HttpMethod.Get, "SaleQuotations/" + copy)["Status"]);
+            // Opened again, the void copy offers only its copy, PDF and sending, not its approval.
+            AppSession.TapRow(list.SaleQuotation.Single(q => q.Id == copy));
+            page = AppSession.WaitFor<SaleQuotationFormView>();
+            form = (SaleQuotationFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SaleQuotation.Id == copy && !form.IsBusy);
+            AppSession.RunUntil(() => string.Join(",", page.ToolbarItems.Select(t => t.Text).OrderBy(t => t)) == "Copy,Download PDF,Send");
+            list = (SaleQuotationListViewModel)AppSession.Open<SaleQuotationListView>("Sale Quotations").BindingContext;
             // Each row shows its customer, number, amount and status.
             var quotations = AppSession.Shown.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == list.SaleQuotation);
             string[] Shown() => quotations.Descendants().OfType<Label>().Select(l => l.Text).ToArray();
