@@ -416,5 +416,40 @@ namespace LorroTix.Tests
             AppSession.WaitFor<SaleOrderListView>();
             AppSession.RunUntil(() => orders.SaleOrder.Count == 1 && orders.SaleOrder[0].Status == SaleOrderStatus.Completed);
         }
+
+        [Fact]
+        public void SaleLineTaxRowsShowTheTaxNameAmountAndRate()
+        {
+            AppSession.SignIn();
+            var vat = AppSession.Post("taxes", new { Name = "Value Added Tax", Abbreviation = "VAT", Rate = 10, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
+            AppSession.Post("Products", new { Name = "Ink", Code = "I-1", IsActive = true, IsForSale = true, SalePrice = 50, Symbol = "pcs", ProductType = 1, SaleTaxes = new[] { new { TaxId = (int)vat["Id"], AppliedOn = 1, Sort = 0 } } });
+            Books.Masters();
+            TaxRow<SaleOrderListView, SaleOrderFormView, SaleOrderDetailFormView>("Sale Orders");
+            TaxRow<SaleInvoiceListView, SaleInvoiceFormView, SaleInvoiceDetailFormView>("Sale Invoices");
+            TaxRow<SaleReturnListView, SaleReturnFormView, SaleReturnDetailFormView>("Sale Returns");
+
+            // A line of one ink is saved on a new document; the form works out its 10 % tax, and the line, opened again, shows it in its tax row.
+            static void TaxRow<TList, TForm, TLine>(string menu) where TList : Page where TForm : Page where TLine : Page
+            {
+                AppSession.Open<TList>(menu);
+                AppSession.Menu(AppSession.Shown, "Add");
+                var page = AppSession.WaitFor<TForm>();
+                AppSession.Press(page, "Add Product Detail");
+                var linePage = AppSession.WaitFor<TLine>();
+                // The line page heeds a chosen product once it has loaded.
+                AppSession.RunUntil(() => ((dynamic)linePage.BindingContext).Flag == 0);
+                AppSession.Choose(linePage, "Ink");
+                string Row() => string.Join(" ", linePage.FindByName<SfListView>("saleTaxesListView").Descendants().OfType<Label>().Select(l => l.Text));
+                AppSession.RunUntil(() => Row() == "VAT SalePrice 0.00 0.00 Rate 10.00");
+                AppSession.Menu(linePage, "Save");
+                AppSession.WaitFor<TForm>();
+                // The line's row, the one row of the page's lists, is tapped.
+                System.Collections.IList Lines() => page.Descendants().OfType<SfListView>().Select(l => l.ItemsSource as System.Collections.IList).FirstOrDefault(l => l?.Count == 1);
+                AppSession.RunUntil(() => Lines() != null);
+                AppSession.TapRow(Lines()[0]);
+                linePage = AppSession.WaitFor<TLine>();
+                AppSession.RunUntil(() => Row() == "VAT SalePrice 5.00 5.00 Rate 10.00");
+            }
+        }
     }
 }
