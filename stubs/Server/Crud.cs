@@ -1,6 +1,7 @@
 // Stand-in for the app's REST server: the tenant routes. One route table, written from the app's Refit
 // interfaces (src/Api/Interface, the piece routes where two stand) and the raw URLs its view models build,
 // serves every CRUD family through the same generic handlers over the store.
+using System.Globalization;
 using System.Text.Json.Nodes;
 
 namespace LorroTix.Server;
@@ -111,7 +112,8 @@ public static partial class Crud
         ("POST", "{res}/{id}/{target}", Convert),
         ("GET", "{res}/{id}", c => Find(c, c["res"], c.Id()) is { } r ? Http.Json(Shown(c, c["res"], r)) : Http.Error(404, "Not found")),
         ("PUT", "{res}/{id}", c => Save(c, c["res"], c.Id(), null)),
-        ("DELETE", "{res}/{id}", c => Find(c, c["res"], c.Id()) != null && c.S.Remove(c.T(c["res"]), c.Id()) ? Results.NoContent() : Http.Error(404, "Not found")),
+        ("DELETE", "{res}/{id}", c => Named(c) ? Http.Error(409, "Unable to delete, data is in use.")
+            : Find(c, c["res"], c.Id()) != null && c.S.Remove(c.T(c["res"]), c.Id()) ? Results.NoContent() : Http.Error(404, "Not found")),
         ("GET", "{res}", c => ListOrPage(c, Rows(c, c["res"]))),
         ("POST", "{res}", c => Save(c, c["res"], null, null)),
     };
@@ -178,6 +180,10 @@ public static partial class Crud
     }
 
     static JsonObject Find(Ctx c, string res, int id) => Rows(c, res).FirstOrDefault(r => Json.Int(r, "Id") == id);
+
+    // A customer, vendor or product that a stored document (or a line of one) names is in use: it is not deleted.
+    static bool Named(Ctx c) => (Res(c["res"]) switch { "customers" => "CustomerId", "vendors" => "VendorId", "products" => "ProductId", _ => null }) is { } field
+        && Families.SelectMany(f => c.T(f.Name).Rows.SelectMany(d => Json.Objs(Json.Get(d, Single(f.Name) + "Details")).Prepend(d))).Any(r => Json.Int(r, field) == c.Id());
 
     static bool Active(JsonObject r) =>
         (Json.Get(r, "IsActive") ?? Json.Get(r, "Active")) is not { } n || Json.Text(n) == "true";
@@ -367,6 +373,26 @@ public static partial class Crud
                     if (Json.Key(line, k) is { } key) line.Remove(key);
             draft[to + "Details"] = lines;
         }
+        // A delivery, receipt or invoice made from a partly moved order takes what is left of each line (a line all
+        // moved drops out), its amounts in step.
+        if (OrderFamilies.FirstOrDefault(o => o.Order == Fam(c["res"]).Name) is { Order: not null } order
+            && Made(c, order.Order, order.Goods, order.Invoices, c.Id()).Moved is var moved && moved.Values.Any(q => q > 0)
+            && Json.Get(draft, to + "Details") is JsonArray left)
+        {
+            foreach (var line in Json.Objs(left).ToList())
+            {
+                var product = Json.Int(line, "ProductId") ?? 0;
+                var quantity = Json.Dec(line, "Quantity");
+                var taken = Math.Min(quantity, moved.GetValueOrDefault(product));
+                moved[product] = moved.GetValueOrDefault(product) - taken;
+                if (taken > 0 && taken == quantity) left.Remove(line);
+                else if (taken > 0)
+                    foreach (var o in Json.Objs(Json.Get(line, "Taxes")).Concat(Json.Objs(Json.Get(line, "Discounts"))).Prepend(line))
+                        foreach (var k in new[] { "Quantity", "GrossAmount", "DiscountAmount", "TaxAmount", "NetAmount" })
+                            if (Json.Get(o, k) != null) Json.Set(o, k, Json.Dec(o, k) * (quantity - taken) / quantity);
+            }
+            Totals(draft, Json.Objs(left).ToList());
+        }
         Price(c, target.Name, draft);
         Json.Set(draft, from + "Id", c.Id());
         Json.Set(draft, from + "Number", Json.Str(src, "Number"));
@@ -375,6 +401,11 @@ public static partial class Crud
         Json.Set(draft, "Status", 0);
         Json.Set(draft, "BranchId", c.Branch ?? Json.Int(src, "BranchId"));
         Json.Set(draft, "CreatedOn", DateTime.Now);
+        // The dates the target's form sets on a new one: an invoice is due its customer's or vendor's credit days
+        // after its date, an order is delivered on its date.
+        if (target.Name.EndsWith("Invoices") && DateTimeOffset.TryParse(Json.Str(draft, "Date"), CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var date))
+            Json.Set(draft, "DueDate", date.AddDays(Json.Int(ById(c, "customers", Json.Int(draft, "CustomerId")) ?? ById(c, "vendors", Json.Int(draft, "VendorId")), "CreditLimitDays") ?? 0));
+        if (target.Name == "SaleOrders") Json.Set(draft, "DeliveryDate", Json.Get(draft, "Date")?.DeepClone());
         c.S.Add(c.T(target.Name), draft);
         return Http.Json(Shown(c, target.Name, draft), 201);
     }

@@ -110,11 +110,17 @@ public static partial class Crud
             Json.Set(l, "GrossAmount", gross);
             Json.Set(l, "NetAmount", gross);
         }
+        Totals(draft, lines);
+    }
+
+    // A document's amounts from its lines' amounts, as its form adds them up.
+    static void Totals(JsonObject draft, List<JsonObject> lines)
+    {
         var lineNet = lines.Sum(l => Json.Dec(l, "NetAmount"));
         var lineTax = lines.Sum(l => Json.Dec(l, "TaxAmount"));
         Json.Set(draft, "GrossAmount", lineNet);
         Json.Set(draft, "TaxAmount", lineTax);
-        Json.Set(draft, "DiscountAmount", Json.Dec(draft, "DiscountAmount"));
+        Json.Set(draft, "DiscountAmount", Json.Dec(draft, "DiscountPercent") is > 0 and var percent ? percent / 100 * lineNet : Json.Dec(draft, "DiscountAmount"));
         Json.Set(draft, "NetAmount", lineNet - Json.Dec(draft, "DiscountAmount") + lineTax + Json.Dec(draft, "ShippingCharges") + Json.Dec(draft, "ManualRoundOff"));
     }
 
@@ -133,24 +139,14 @@ public static partial class Crud
     {
         foreach (var (order, goods, invoices, goodsCount, partly, done) in OrderFamilies)
         {
-            var link = Single(order) + "Id";
-            var via = Single(goods) + "Id";
-            var made = c.T(goods).Rows.Where(Posted).ToList();
-            var billed = c.T(invoices).Rows.Where(d => Posted(d) && (Json.Int(d, via) ?? 0) == 0).ToList();
             var t = c.T(order);
             foreach (var o in t.Rows)
             {
                 var status = Json.Str(o, "Status") is "20" ? "Approved" : Json.Str(o, "Status");
                 if (status != "Approved" && status != partly && status != done) continue;
                 var id = Json.Int(o, "Id");
-                var sent = made.Where(d => Json.Int(d, link) == id).ToList();
-                var invoiced = billed.Where(d => Json.Int(d, link) == id).ToList();
-                Dictionary<int, decimal> Quantities(IEnumerable<JsonObject> docs, string res) => docs
-                    .SelectMany(d => Json.Objs(Json.Get(d, Single(res) + "Details")))
-                    .GroupBy(l => Json.Int(l, "ProductId") ?? 0).ToDictionary(g => g.Key, g => g.Sum(l => Json.Dec(l, "Quantity")));
+                var (sent, invoiced, moved) = Made(c, order, goods, invoices, id);
                 var ordered = Quantities(new[] { o }, order);
-                var moved = Quantities(sent, goods).Concat(Quantities(invoiced, invoices))
-                    .GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Sum(p => p.Value));
                 var next = moved.Values.All(q => q == 0) ? "Approved"
                     : ordered.All(p => moved.GetValueOrDefault(p.Key) >= p.Value) ? done : partly;
                 if (next == status && Json.Int(o, goodsCount) == sent.Count && Json.Int(o, "InvoicesCount") == invoiced.Count) continue;
@@ -161,4 +157,19 @@ public static partial class Crud
             }
         }
     }
+
+    // The approved goods documents and the approved invoices made from an order straight (an invoice made from a
+    // delivery or receipt counts with that), and the quantities they moved, by product.
+    static (List<JsonObject> Sent, List<JsonObject> Invoiced, Dictionary<int, decimal> Moved) Made(Ctx c, string order, string goods, string invoices, int? id)
+    {
+        var link = Single(order) + "Id";
+        var sent = c.T(goods).Rows.Where(d => Posted(d) && Json.Int(d, link) == id).ToList();
+        var invoiced = c.T(invoices).Rows.Where(d => Posted(d) && (Json.Int(d, Single(goods) + "Id") ?? 0) == 0 && Json.Int(d, link) == id).ToList();
+        return (sent, invoiced, Quantities(sent, goods).Concat(Quantities(invoiced, invoices))
+            .GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Sum(p => p.Value)));
+    }
+
+    static Dictionary<int, decimal> Quantities(IEnumerable<JsonObject> docs, string res) => docs
+        .SelectMany(d => Json.Objs(Json.Get(d, Single(res) + "Details")))
+        .GroupBy(l => Json.Int(l, "ProductId") ?? 0).ToDictionary(g => g.Key, g => g.Sum(l => Json.Dec(l, "Quantity")));
 }

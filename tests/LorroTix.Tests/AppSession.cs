@@ -273,8 +273,8 @@ namespace LorroTix.Tests
             entry.SetValue(VisualElement.IsFocusedPropertyKey, false);
         }
 
-        /// <summary>Swipes the page's line at index to the left, taps the delete its swipe view shows and waits until the line is gone.</summary>
-        public static void RemoveLine(Page page, System.Collections.IList lines, int index)
+        /// <summary>Swipes the page's line at index to the left, taps the delete its swipe view shows and waits until the line is gone (unless kept).</summary>
+        public static void RemoveLine(Page page, System.Collections.IList lines, int index, bool kept = false)
         {
             var list = page.Descendants().OfType<Syncfusion.ListView.XForms.SfListView>().First(l => l.ItemsSource == lines);
             var count = lines.Count;
@@ -291,7 +291,7 @@ namespace LorroTix.Tests
             {
                 tap.SendTapped(delete);
             }
-            RunUntil(() => lines.Count == count - 1);
+            RunUntil(() => kept || lines.Count == count - 1);
         }
 
         /// <summary>Pulls what the server has into the app, as the Sync page's "Sync all" does.</summary>

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Net.Http;
 using LorroTix.Enumerations;
 using LorroTix.ViewModels;
 using LorroTix.Views;
@@ -44,6 +46,92 @@ namespace LorroTix.Tests
             var pdf = Sales.SavedPdf(page, "SaleDeliveries-");
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("Acme Traders", pdf);
+        }
+
+        [Fact]
+        public void SaleOrderDeliveredInTwoPartsOffersWhatIsLeftAndItsInvoiceIsDueOnTheCustomersCreditDays()
+        {
+            var orders = Sales.ApprovedSaleOrder();
+            // The customer is given 30 days' credit on the web.
+            var customer = (Newtonsoft.Json.Linq.JObject)AppSession.Send(HttpMethod.Get, "customers?page=1&size=1")["ModelList"][0];
+            customer["CreditLimitDays"] = 30;
+            AppSession.Send(HttpMethod.Put, "customers/" + customer["Id"], customer);
+
+            // Two deliveries from the order of two pens: the first, its line tapped, takes one; the second offers the one left.
+            foreach (var first in new[] { true, false })
+            {
+                orders = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
+                AppSession.RunUntil(() => orders.SaleOrder.Count == 1);
+                AppSession.TapRow(orders.SaleOrder[0]);
+                var orderPage = AppSession.WaitFor<SaleOrderFormView>();
+                var order = (SaleOrderFormViewModel)orderPage.BindingContext;
+                AppSession.RunUntil(() => order.SaleOrder.Id > 0 && !order.IsBusy);
+                AppSession.Menu(orderPage, "Create Sale Delivery");
+                var page = AppSession.WaitFor<SaleDeliveryFormView>();
+                var form = (SaleDeliveryFormViewModel)page.BindingContext;
+                AppSession.RunUntil(() => form.SaleDelivery?.Id > 0 && form.SaleDelivery.SaleDeliveryDetails?.Count == 1 && !form.IsBusy);
+                if (first)
+                {
+                    AppSession.TapRow(form.SaleDelivery.SaleDeliveryDetails[0]);
+                    var linePage = AppSession.WaitFor<SaleDeliveryDetailFormView>();
+                    // The form listens for the line once the line form has loaded.
+                    AppSession.RunUntil(() => !form.IsBusy && ((SaleDeliveryDetailFormViewModel)linePage.BindingContext).Flag == 0);
+                    AppSession.Type(linePage, "Quantity", 1);
+                    AppSession.Menu(linePage, "Save");
+                    AppSession.RunUntil(() => AppSession.Shown == page);
+                }
+                Books.Shows(form.SaleDelivery.SaleDeliveryDetails.Single(), "1 pcs");
+                AppSession.Menu(page, "Save And Approve");
+                var popup = page.FindByName<Syncfusion.XForms.PopupLayout.SfPopupLayout>("Confirmation");
+                AppSession.RunUntil(() => popup.IsOpen);
+                popup.PopupView.Accept();
+                AppSession.RunUntil(() => AppSession.Shown != page);
+            }
+
+            // A delivery's invoice, approved, is due 30 days after its date.
+            var deliveries = (SaleDeliveryListViewModel)AppSession.Open<SaleDeliveryListView>("Sale Deliveries").BindingContext;
+            AppSession.RunUntil(() => deliveries.SaleDelivery.Count(d => d.Status == SaleDeliveryStatus.Approved) == 2);
+            AppSession.TapRow(deliveries.SaleDelivery[0]);
+            var deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
+            var delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
+            AppSession.RunUntil(() => delivery.SaleDelivery?.Status == SaleDeliveryStatus.Approved && !delivery.IsBusy);
+            AppSession.Menu(deliveryPage, "Create Sale Invoice");
+            var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
+            var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
+            AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && !invoice.IsBusy);
+            AppSession.Menu(invoicePage, "Save And Approve");
+            AppSession.RunUntil(() => AppSession.Shown != invoicePage);
+            var invoices = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
+            AppSession.RunUntil(() => invoices.SaleInvoice.Count == 1 && invoices.SaleInvoice[0].Status == SaleInvoiceStatus.Approved);
+            Books.Shows(invoices.SaleInvoice[0], DateTime.Today.ToString("dd-MM-yyyy"), DateTime.Today.AddDays(30).ToString("dd-MM-yyyy"));
+        }
+
+        [Fact]
+        public void CustomerVendorAndProductThatADocumentNamesAreKeptOnDelete()
+        {
+            AppSession.SignIn();
+            Books.Masters();
+            var customer = (int)AppSession.Send(HttpMethod.Get, "customers?page=1&size=1")["ModelList"][0]["Id"];
+            var vendor = (int)AppSession.Send(HttpMethod.Get, "vendors?page=1&size=1")["ModelList"][0]["Id"];
+            var product = (int)AppSession.Send(HttpMethod.Get, "products?page=1&size=1")["ModelList"][0]["Id"];
+            // A sale invoice and a purchase order, entered on the web, name them.
+            AppSession.Post("SaleInvoices", new { CustomerId = customer, Date = DateTime.Today, SaleInvoiceDetails = new[] { new { ProductId = product, Quantity = 1 } } });
+            AppSession.Post("PurchaseOrders", new { VendorId = vendor, Date = DateTime.Today });
+
+            // Each list's row, swiped and deleted, tells the user it is in use and stays.
+            void Kept<TPage>(string menu, Func<dynamic, System.Collections.IList> rows) where TPage : Page
+            {
+                var page = AppSession.Open<TPage>(menu);
+                var lines = rows(page.BindingContext);
+                AppSession.RunUntil(() => lines.Count == 1 && !((dynamic)page.BindingContext).IsBusy);
+                var from = AppSession.Dialogs.Messages.Count;
+                AppSession.RemoveLine(page, lines, 0, kept: true);
+                AppSession.WaitForToast(from, "Unable to delete, data is in use.");
+                Assert.Equal(1, lines.Count);
+            }
+            Kept<CustomerListView>("Customers", m => m.Customers);
+            Kept<VendorListView>("Vendors", m => m.Vendors);
+            Kept<ProductListView>("Products", m => m.Products);
         }
 
         [Fact]

@@ -344,6 +344,8 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => order.SaleOrder?.SaleOrderDetails?.Count == 1);
             Assert.Equal("Acme Traders", order.SelectedCustomer?.Name);
             Assert.Equal(4m, order.SaleOrder.SaleOrderDetails[0].Quantity);
+            // Its page shows its own date (today) as its delivery date.
+            AppSession.RunUntil(() => AppSession.Shown.Descendants().OfType<DatePicker>().Count(d => d.Date == DateTime.Today) == 2);
         }
     
         [Fact]
