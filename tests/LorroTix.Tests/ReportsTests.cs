@@ -304,7 +304,7 @@ namespace LorroTix.Tests
             Assert.Equal((data.InvoiceNumber, 200m, 1), (rows[0].Number, rows[0].Balance, rows[0].PassedDays));
             Assert.Equal((2, 200m), (rows.Count, rows[1].Balance));
             // The total row shows no date.
-            var cells = Cells("Alpha Traders");
+            var cells = Cells("Total (PKR)");
             Assert.Equal(("Total (PKR)", ""), (cells.Last()[0], cells.Last()[Array.IndexOf(cells[0], "Date")]));
         }
 
@@ -315,7 +315,7 @@ namespace LorroTix.Tests
             var rows = Filter(report, () => report.ProductLedgerReportItems, null, "Widget", "Main Store");
             Assert.Equal(new decimal[] { 10, -4, -1, 1 }, rows.Select(r => r.Quantity));
             Assert.Equal(6, rows.Last().Balance);
-            Assert.Equal(new[] { "Balance", "10 pcs", "6 pcs", "5 pcs", "6 pcs" }, Cells("Main Store").Select(r => r.Last()));
+            Assert.Equal(new[] { "Balance", "10 pcs", "6 pcs", "5 pcs", "6 pcs" }, Cells("1 pcs").Select(r => r.Last()));
         }
 
         [Fact]
@@ -338,7 +338,7 @@ namespace LorroTix.Tests
             // Sold 4 less 1 returned at 150, bought at 100: the view model shows the margin on cost.
             Assert.Equal((450m, 300m, 50m), (row.Revenue, row.Cost, row.Percentage));
             // Under its category: 3 sold, costing 300, bringing 450, 150 of gross profit.
-            Assert.Equal(new[] { "   Gadgets", "Widget 3 pcs 300 450 150 50.0%" }, Cells("Widget").Skip(1).Select(r => string.Join(" ", r)));
+            Assert.Equal(new[] { "   Gadgets", "Widget 3 pcs 300 450 150 50.0%" }, Cells("50.0%").Skip(1).Select(r => string.Join(" ", r)));
         }
 
         [Fact]
