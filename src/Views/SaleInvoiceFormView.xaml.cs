@@ -28,6 +28,9 @@ namespace LorroTix.Views
             InitializeComponent();
             listView.HeaderTemplate = new DataTemplate(CreateHeaderView);
             listView.RightSwipeTemplate = new DataTemplate(LoadDeleteItemTemplate);
+            listView.ItemTemplate = new DataTemplate(LoadSaleInvoiceItemTemplate);
+            Confirmation.PopupView.HeaderTemplate = new DataTemplate(new ConfirmationTitleTemplate().LoadDataTemplate);
+            Confirmation.PopupView.ContentTemplate = new DataTemplate(new ConfirmationContentTemplate().LoadDataTemplate);
 
             // Only iOS and Android get toolbar items. On any other platform the page has no
             // toolbar actions at all.

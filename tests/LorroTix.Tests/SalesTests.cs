@@ -50,9 +50,9 @@ namespace LorroTix.Tests
 
         /// <summary>
         /// Presses the form's "Add Product Detail"; on the line page picks the pen, types the quantity
-        /// and taps Save, back to the form.
+        /// and taps Save, back to the form; returns the line page.
         /// </summary>
-        public static void AddPens<TLinePage>(ViewModelBase form, decimal quantity) where TLinePage : Page
+        public static Page AddPens<TLinePage>(ViewModelBase form, decimal quantity) where TLinePage : Page
         {
             var formPage = AppSession.Shown;
             AppSession.Press(formPage, "Add Product Detail");
@@ -67,6 +67,7 @@ namespace LorroTix.Tests
             AppSession.Type(linePage, "Quantity", quantity);
             AppSession.Menu(linePage, "Save");
             AppSession.RunUntil(() => AppSession.Shown == formPage);
+            return linePage;
         }
 
         /// <summary>Signs in with the customer and the pen; a sale order of two pens is made and approved from its form.</summary>
@@ -186,6 +187,8 @@ namespace LorroTix.Tests
             Sales.AddPens<SaleInvoiceDetailFormView>(form, 2);
             AppSession.RunUntil(() => form.SaleInvoice.NetAmount == 200m);
             Assert.Equal(2, form.SaleInvoice.SaleInvoiceDetails.Count);
+            // Each line's row shows its product, quantity, price and amount.
+            Books.Shows(form.SaleInvoice.SaleInvoiceDetails[0], "Pen", "3 pcs", "40.00", "120.00");
 
             // Without a customer the page refuses it, its customer label saying why.
             AppSession.Menu(page, "Save And Approve");
@@ -196,7 +199,8 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Save And Approve");
             var popup = page.FindByName<SfPopupLayout>("Confirmation");
             AppSession.RunUntil(() => popup.IsOpen);
-            Assert.Equal("Quantity is out of stock", form.ConfirmationPopupTitle);
+            // It shows why: its title and the pen in its grid.
+            Assert.Superset(new[] { "Quantity is out of stock", "Pen" }.ToHashSet(), popup.PopupView.Descendants().OfType<Label>().Where(l => l.IsVisible).Select(l => l.Text).ToHashSet());
             popup.PopupView.Accept();
             AppSession.WaitFor<SaleInvoiceListView>();
             AppSession.RunUntil(() => list.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 200m));
@@ -285,7 +289,8 @@ namespace LorroTix.Tests
             var form = (SaleQuotationFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
             AppSession.Choose(page, "Acme Traders");
-            Sales.AddPens<SaleQuotationDetailFormView>(form, 4);
+            // The line's page is titled.
+            Assert.Equal("Add Product Detail", Sales.AddPens<SaleQuotationDetailFormView>(form, 4).Title);
             AppSession.RunUntil(() => form.SaleQuotation.NetAmount == 160m);
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleQuotationListView>();
