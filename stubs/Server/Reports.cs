@@ -418,6 +418,7 @@ public static partial class Crud
                     ("AccountName", NameOf(c, "accounts", Json.Int(e, "AccountId"))), ("ExpenseAccountName", NameOf(c, "accounts", Json.Int(l, "AccountId"))),
                     ("Description", Json.Str(l, "Description")), ("Status", OutStatus("Expenses", e)), ("GrossAmount", gross),
                     ("TaxWithAbbreviation", tax == 0 ? "" : taxes.Length > 0 ? taxes : Num(tax)), ("NetAmount", gross + tax),
+                    ("DetailGroupAList", NameOf(c, "detailAGroups", Json.Int(l, "DetailAGroupId"))), ("DetailGroupBList", NameOf(c, "detailbgroups", Json.Int(l, "DetailBGroupId"))),
                     ("NetAmountAndCurrencyCode", Money(gross + tax, Json.Str(Currency(c, e), "Code")))));
             }
         return rows;

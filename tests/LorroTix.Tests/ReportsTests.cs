@@ -21,7 +21,7 @@ namespace LorroTix.Tests
     /// company the app is signed in to, then pulled into the app's local cache by its Sync page.
     /// One customer buys 4 widgets at 150 (600), pays 250, returns 1 (150) and is refunded 50;
     /// 1 widget is delivered (to the North Site, on the Night Shift); an order of 2 (300); the vendor sold 10 widgets at 100 (1000);
-    /// 80 of rent is paid from cash. A second customer has bought nothing.
+    /// 80 of rent (North Site, Night Shift) is paid from cash. A second customer has bought nothing.
     /// </summary>
     public class ReportData
     {
@@ -53,7 +53,7 @@ namespace LorroTix.Tests
             CashId = Account(new { Name = "Cash in hand", Code = "10001", AccountTypeId = 111, AccountClass = 1, AccountGroup = 10, CurrencyId = 1, BranchIds = new[] { branch }, IsActive = true });
             RentId = Account(new { Name = "Rent", Code = "50001", AccountTypeId = 500, AccountClass = 5, AccountGroup = 10, CurrencyId = 1, IsActive = true });
             var yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
-            Approve("PurchaseInvoices", new { VendorId, Date = Today, WarehouseId, NetAmount = 1000,
+            Approve("PurchaseInvoices", new { VendorId, Date = Today, WarehouseId, NetAmount = 1000, Reference = "Bill 7",
                 PurchaseInvoiceDetails = new[] { new { ProductId, Quantity = 10, Price = 100, NetAmount = 1000, WarehouseId } } });
             InvoiceNumber = (string)Approve("SaleInvoices", new { CustomerId, Date = Today, DueDate = yesterday, WarehouseId, NetAmount = 600,
                 SaleInvoiceDetails = new[] { new { ProductId, Quantity = 4, Price = 150, NetAmount = 600, WarehouseId } } })["Number"];
@@ -67,7 +67,7 @@ namespace LorroTix.Tests
                 SaleReturnDetails = new[] { new { ProductId, Quantity = 1, Price = 150, NetAmount = 150, WarehouseId } } });
             Approve("CustomerRefunds", new { CustomerId, Date = Today, TotalAmount = 50, CustomerRefundDetails = new[] { new { AccountId = CashId, Amount = 50 } } });
             Approve("Expenses", new { AccountId = CashId, ContactId = VendorId, Date = Today, NetAmount = 80,
-                ExpenseDetails = new[] { new { AccountId = RentId, GrossAmount = 80, Description = "Office rent" } } });
+                ExpenseDetails = new[] { new { AccountId = RentId, GrossAmount = 80, Description = "Office rent", DetailAGroupId = site, DetailBGroupId = shift } } });
 
             // The user pulls the new data into the phone with the Sync page.
             AppSession.Menu(AppSession.Open<SyncView>("Sync"), "Sync all");
@@ -265,6 +265,8 @@ namespace LorroTix.Tests
             var report = Report<ExpenseDetailReportFormViewModel>("Expense Report");
             var row = Filter(report, () => report.ExpenseDetailReportItems, null, "Cash in hand").Single();
             Assert.Equal(("Rent", "Beta Supplies", 80m), (row.ExpenseAccountName, row.ContactName, row.NetAmount));
+            var cells = Cells("Office rent");
+            Assert.Equal(("North Site", "Night Shift"), (cells[1][Array.IndexOf(cells[0], "Site")], cells[1][Array.IndexOf(cells[0], "Shift")]));
         }
 
         [Fact]
@@ -294,6 +296,8 @@ namespace LorroTix.Tests
             var rows = Filter(report, () => report.ConsolidatedLedgerReportItems, null, "Alpha Traders", "Beta Supplies");
             Assert.Equal(650m, rows.Sum(r => r.Debit));
             Assert.Equal(1400m, rows.Sum(r => r.Credit));
+            var cells = Cells("Bill 7");
+            Assert.Equal("Bill 7", cells.Single(r => r.Any(t => t?.StartsWith("Purchase Invoice") == true))[Array.IndexOf(cells[0], "Reference")]);
         }
 
         [Fact]
@@ -316,6 +320,8 @@ namespace LorroTix.Tests
             Assert.Equal(new decimal[] { 10, -4, -1, 1 }, rows.Select(r => r.Quantity));
             Assert.Equal(6, rows.Last().Balance);
             Assert.Equal(new[] { "Balance", "10 pcs", "6 pcs", "5 pcs", "6 pcs" }, Cells("Main Store").Select(r => r.Last()));
+            // A range that ends yesterday, before the moves, shows none.
+            Assert.Empty(Filter(report, () => report.ProductLedgerReportItems, DateTime.Today.AddDays(-1)));
         }
 
         [Fact]

@@ -38,6 +38,8 @@ namespace LorroTix.Models.Reports
             set { SetProperty(ref narration, value); }
         }
 
+        public string Reference { get; set; }
+
         private decimal debit;
 
         public decimal Debit

@@ -104,6 +104,9 @@ namespace LorroTix.Models.Reports
             set { SetProperty(ref taxWithAbbreviation, value); }
         }
 
+        public string DetailGroupAList { get; set; }
+        public string DetailGroupBList { get; set; }
+
         private decimal netAmount;
 
         public decimal NetAmount

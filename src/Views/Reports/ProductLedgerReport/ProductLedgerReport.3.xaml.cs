@@ -127,7 +127,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
                 dateColumns.Children.Add(CreateDateInput(0, "From Date",
                     "ProductLedgerReportParams.ValidationErrors[From]", "ProductLedgerReportParams.From"));
                 dateColumns.Children.Add(CreateDateInput(1, "To Date",
-                    "ProductLedgerReportParams.ValidationErrors[ToDate]", "ProductLedgerReportParams.ToDate"));
+                    "ProductLedgerReportParams.ValidationErrors[To]", "ProductLedgerReportParams.To"));
                 dateGrid.Children.Add(dateColumns);
                 grid.Children.Add(dateGrid);
 
