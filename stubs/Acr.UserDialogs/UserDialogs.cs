@@ -41,6 +41,9 @@ namespace Acr.UserDialogs
         /// <summary>Answers (button texts) for the next ActionSheetAsync calls, taken in order.</summary>
         public Queue<string> ActionSheetAnswers { get; } = new Queue<string>();
 
+        /// <summary>How many loading dialogs are showing.</summary>
+        public int LoadingShowing { get; private set; }
+
         /// <summary>Every message shown so far, as written to the console.</summary>
         public IReadOnlyList<string> Messages
         {
@@ -123,11 +126,14 @@ namespace Acr.UserDialogs
                 if (IsShowing)
                     return;
                 IsShowing = true;
+                owner.LoadingShowing++;
                 owner.Write("Loading", null, title);
             }
 
             public void Hide()
             {
+                if (IsShowing)
+                    owner.LoadingShowing--;
                 IsShowing = false;
             }
 

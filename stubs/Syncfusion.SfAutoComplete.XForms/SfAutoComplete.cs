@@ -104,11 +104,11 @@ namespace Syncfusion.SfAutoComplete.XForms
         static void OnSourceChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var box = (SfAutoComplete)bindable;
-            // A new source keeps the selection when it holds the item, else takes the selected position.
+            // A new source keeps the selection, at its place when it holds the item; with none selected, it takes the selected position.
             var items = box.Items;
             if (box.SelectedItem != null && items.Contains(box.SelectedItem))
                 box.SelectedIndex = items.IndexOf(box.SelectedItem);
-            else if (box.SelectedIndex >= 0 && box.SelectedIndex < items.Count)
+            else if (box.SelectedItem == null && box.SelectedIndex >= 0 && box.SelectedIndex < items.Count)
                 box.SelectedItem = items[box.SelectedIndex];
             box.ShowSuggestions();
         }

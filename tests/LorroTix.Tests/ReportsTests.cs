@@ -95,13 +95,15 @@ namespace LorroTix.Tests
 
         public ReportsTests(ReportData data) => this.data = data;
 
-        /// <summary>Opens the catalogue from the menu, taps the entry with this title and returns the report's view model.</summary>
+        /// <summary>Opens the catalogue from the menu, taps the entry with this title and returns the report's view model once it has opened.</summary>
         static TViewModel Report<TViewModel>(string title) where TViewModel : class
         {
             var page = AppSession.Open<ReportListView>("All Reports");
             var entry = ((ReportListViewModel)page.BindingContext).ReportList.Single(r => r.Title == title);
+            var loading = AppSession.Dialogs.LoadingShowing;
             page.Descendants().OfType<Syncfusion.ListView.XForms.SfListView>().Single().TapItem(entry);
-            AppSession.RunUntil(() => AppSession.Shown.BindingContext is TViewModel);
+            // The catalogue's Loading dialog stays until the report has opened and run with its defaults.
+            AppSession.RunUntil(() => AppSession.Shown.BindingContext is TViewModel && AppSession.Dialogs.LoadingShowing <= loading);
             return (TViewModel)AppSession.Shown.BindingContext;
         }
 

@@ -189,6 +189,14 @@ namespace LorroTix.Tests
             Assert.Equal(2, form.SaleInvoice.SaleInvoiceDetails.Count);
             // Each line's row shows its product, quantity, price and amount.
             Books.Shows(form.SaleInvoice.SaleInvoiceDetails[0], "Pen", "3 pcs", "40.00", "120.00");
+            // Opened again and saved, the line keeps its quantity (and goes to the end of the list).
+            AppSession.TapRow(form.SaleInvoice.SaleInvoiceDetails[0]);
+            var linePage = AppSession.WaitFor<SaleInvoiceDetailFormView>();
+            AppSession.RunUntil(() => ((SaleInvoiceDetailFormViewModel)linePage.BindingContext).Flag == 0 && !form.IsBusy);
+            AppSession.Menu(linePage, "Save");
+            AppSession.RunUntil(() => AppSession.Shown == page);
+            AppSession.RunUntil(() => form.SaleInvoice.SaleInvoiceDetails.Count == 2);
+            Books.Shows(form.SaleInvoice.SaleInvoiceDetails[1], "Pen", "3 pcs", "40.00", "120.00");
 
             // Without a customer the page refuses it, its customer label saying why.
             AppSession.Menu(page, "Save And Approve");
