@@ -30,6 +30,7 @@ namespace LorroTix.Views
             // exist when Confirmation is captured below as a binding source.
             InitializeComponent();
             attachmentListView.ItemTemplate = CreateAttachmentItemTemplate();
+            listView.ItemTemplate = new DataTemplate(CreateItemViewCell);
             // Only iOS and Android are handled. On any other platform the page gets no toolbar
             // items.
             switch (Device.RuntimePlatform)

@@ -62,6 +62,8 @@ namespace LorroTix.Tests
             AppSession.Type(page, "Reference", "RET-7");
             AppSession.RemoveLine(page, form.PurchaseReturn.PurchaseReturnDetails, 1);
             AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
+            // The kept line's row shows its product, price and net amount.
+            Books.Shows(form.PurchaseReturn.PurchaseReturnDetails[1], "A4 paper", "20.00", "40.00");
 
             // Nothing of the product is in stock: the server refuses and the app asks.
             AppSession.Menu(page, "Save And Approve");
