@@ -163,6 +163,8 @@ namespace LorroTix.Tests
             }, "Upload Attachment", 4, 5, 6);
             AppSession.RemoveLine(page, form.PurchaseReceipt.PurchaseReceiptDetails, 1);
             Assert.Equal(new[] { 4m, 6m }, form.PurchaseReceipt.PurchaseReceiptDetails.Select(d => d.Quantity.Value));
+            // The kept line's row shows its product and quantity.
+            Books.Shows(form.PurchaseReceipt.PurchaseReceiptDetails[1], "Pen", "Qty", "6 pcs");
 
             // The photo's row options: "Download", then "Delete".
             AppSession.DownloadThenDelete(page.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == form.PurchaseReceipt.Attachments));
