@@ -190,7 +190,14 @@ namespace LorroTix.Tests
                 AppSession.RunUntil(() => ((PurchaseInvoiceDetailFormViewModel)line.BindingContext).Flag == 0);
                 AppSession.Choose(line, "Pen");
                 AppSession.Type(line, "Quantity", quantity);
+                if (quantity == 2)
+                {
+                    AppSession.Choose(line, "%");
+                    AppSession.Type(line, "Discount %", 10);
+                }
             }, "Attachments", 2, 3);
+            // The first line's row shows the 10 % taken off on its page.
+            Books.Shows(form.PurchaseInvoice.PurchaseInvoiceDetails[0], "Pen", "30.00", "6", "54.00");
             var vendor = form.SelectedVendor.Id;
             AppSession.Menu(page, "Save And Close");
             AppSession.RunUntil(() => AppSession.Shown != page);
@@ -203,9 +210,9 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.PurchaseInvoice?.Id > 0 && !form.IsBusy);
             AppSession.Menu(page, "Approve");
             AppSession.WaitFor<PurchaseInvoiceListView>();
-            AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && list.PurchaseInvoice[0].NetAmount == 150);
+            AppSession.RunUntil(() => list.PurchaseInvoice.Count == 1 && list.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && list.PurchaseInvoice[0].NetAmount == 144);
             Books.Held("PurchaseInvoices", list.PurchaseInvoice[0].Id, vendor, "PurchaseInvoiceDetails");
-            Books.Shows(list.PurchaseInvoice[0], "PI-00001", "Paper Mill", "PKR", "150.00");
+            Books.Shows(list.PurchaseInvoice[0], "PI-00001", "Paper Mill", "PKR", "144.00");
 
             // The list's payment reminder (swipe, its tile) sends the bill's PDF.
             var bills = AppSession.Shown.Descendants().OfType<SfListView>().Single(l => l.ItemsSource == list.PurchaseInvoice);
