@@ -105,7 +105,7 @@ namespace LorroTix.Views
                 headingText.Spans.Add(accountSpan);
                 // Both spans sit in a single label, so the account name and instrument number run
                 // together with no separator added here.
-                instrumentSpan.SetBinding(Span.TextProperty, new Binding("InstrumentNumber"));
+                instrumentSpan.SetBinding(Span.TextProperty, new Binding("DocumentNumber"));
                 headingText.Spans.Add(instrumentSpan);
                 headingLabel.FormattedText = headingText;
                 headingStack.Children.Add(headingLabel);

@@ -89,7 +89,7 @@ namespace LorroTix.Views {
             accountSpan.SetBinding(Span.TextProperty, new Binding("Account.Name"));
             title.Spans.Add(accountSpan);
             var instrumentSpan = new Span();
-            instrumentSpan.SetBinding(Span.TextProperty, new Binding("InstrumentNumber"));
+            instrumentSpan.SetBinding(Span.TextProperty, new Binding("DocumentNumber"));
             title.Spans.Add(instrumentSpan);
             titleLabel.FormattedText = title;
             titleStack.Children.Add(titleLabel);

@@ -25,6 +25,7 @@ namespace LorroTix.Views
 			// The XAML must load before ToolbarItems is changed below.
 			InitializeComponent();
 			listView.ItemTemplate = new DataTemplate(LoadPaymentItemTemplate);
+			listView.RightSwipeTemplate = CreateDeleteSwipeTemplate();
 
 			// Only iOS and Android get toolbar items. Any other platform gets an empty toolbar.
 			switch (Device.RuntimePlatform)

@@ -153,6 +153,7 @@ namespace LorroTix.Tests
                 AppSession.Choose(line, "Cash");
                 AppSession.RunUntil(() => ((CustomerRefundDetailPostViewModel)line.BindingContext).SelectedAccount?.Name == "Cash in hand");
                 AppSession.Type(line, "Amount", value);
+                AppSession.Type(line, "Document No", "RF-" + value);
             }, "Upload Attachment", amount);
             return (list, page);
         }
@@ -178,7 +179,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<CustomerRefundPostView>();
             var form = (CustomerRefundPostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerRefund?.Id > 0 && !form.IsBusy);
-            Books.Shows(form.CustomerRefund.CustomerRefundDetails.Single(), "Cash in hand");
+            Books.Shows(form.CustomerRefund.CustomerRefundDetails.Single(), "Cash in handRF-25");
             AppSession.Menu(page, "Approve");
             AppSession.WaitFor<CustomerRefundListView>();
             AppSession.RunUntil(() => list.CustomerRefund.Count == 1 && list.CustomerRefund[0].Status == CustomerRefundStatus.Approved && list.CustomerRefund[0].Amount == 25);

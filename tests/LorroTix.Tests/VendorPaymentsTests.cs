@@ -101,6 +101,15 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.VendorPayment.TotalAmount == 150m);
             // The line's row shows its account, amount and mode.
             Books.Shows(form.VendorPayment.VendorPaymentDetails[1], "Cash in hand", "Amount:", "50.00", "Cash");
+            // Tapped, the line opens on its page; its document number shows on its row, the total in the footer.
+            var kept = form.VendorPayment.VendorPaymentDetails[1];
+            AppSession.TapRow(kept);
+            AppSession.RunUntil(() => (AppSession.Shown.BindingContext as VendorPaymentDetailFormViewModel)?.VendorPaymentDetail == kept && !form.IsBusy);
+            AppSession.Type(AppSession.Shown, "Document No", "CHQ-7");
+            AppSession.Menu(AppSession.Shown, "Save");
+            AppSession.RunUntil(() => AppSession.Shown == page);
+            Books.Shows(kept, "Cash in handCHQ-7", "50.00");
+            Assert.Contains(page.Descendants().OfType<Xamarin.Forms.Label>(), l => l.BindingContext == form && l.FormattedText?.ToString() == "150.00");
 
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<VendorPaymentListView>();
