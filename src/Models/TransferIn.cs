@@ -7,6 +7,14 @@ namespace LorroTix.Models
 {
     public class TransferIn : BaseModel
     {
+        private string comments;
+
+        public string Comments
+        {
+            get { return comments; }
+            set { SetProperty(ref comments, value); }
+        }
+
         private string currencyCode;
 
         public string CurrencyCode
@@ -62,6 +70,14 @@ namespace LorroTix.Models
         {
             get { return number; }
             set { SetProperty(ref number, value); }
+        }
+
+        private string reference;
+
+        public string Reference
+        {
+            get { return reference; }
+            set { SetProperty(ref reference, value); }
         }
 
         private string series;

@@ -260,6 +260,9 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.TransferIn.TransferInDetails.Count == 2);
             AppSession.RemoveLine(page, form.TransferIn.TransferInDetails, 1);
             Assert.Equal(("Chair", 3m), (form.TransferIn.TransferInDetails.Single().Product.Name, form.TransferIn.TransferInDetails.Single().Quantity));
+            InputView Box(string hint) => (InputView)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == hint).InputView;
+            AppSession.Type(page, "Reference", "TR-9");
+            Box("Comments").Text = "Second floor";
 
             AppSession.Menu(page, "Save And Approve");
             list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
@@ -270,6 +273,8 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
             form = (TransferInFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
+            // The reference and comments typed are the transfer's, shown again.
+            Assert.Equal(("TR-9", "Second floor"), (Box("Reference").Text, Box("Comments").Text));
             var pdf = Sales.SavedPdf(page, "TransferIns-" + form.TransferIn.Number + "-Main store-Back store.pdf");
             Assert.Contains("From: Main store", pdf);
             Assert.Contains("To: Back store", pdf);
