@@ -82,11 +82,12 @@ namespace LorroTix.Tests
 
         public static object Get(object owner, string property) => owner.GetType().GetProperty(property).GetValue(owner);
 
-        /// <summary>Opens the referral page and waits until its bonus shows in this currency.</summary>
+        /// <summary>Opens the referral page and asserts that its bonus, once shown, is in this currency.</summary>
         public static void ShowsBonusIn(string code)
         {
             var page = AppSession.Open<Views.ReferralProgram.ReferralProgram>("Referral Program");
-            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text == "Your current referral bonus is " + code + " 0"));
+            AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text?.StartsWith("Your current referral bonus is") == true));
+            Assert.Contains(page.Descendants().OfType<Label>(), l => l.Text == "Your current referral bonus is " + code + " 0");
         }
 
         public static MenuViewModel Menu => ((MainViewModel)Application.Current.MainPage.BindingContext).MenuViewModel;

@@ -60,9 +60,7 @@ namespace LorroTix.Tests
                 AppSession.Type(form, "Company Name", "Fresh Foods");
                 AppSession.Press(form, "Create Company");
                 AppSession.WaitFor<Views.DashboardView>();
-                var page = AppSession.Open<ReferralProgram>("Referral Program");
-                AppSession.RunUntil(() => page.Descendants().OfType<Label>().Any(l => l.Text?.StartsWith("Your current referral bonus is") == true));
-                Assert.Contains(page.Descendants().OfType<Label>(), l => l.Text == "Your current referral bonus is PKR 0");
+                AccessSteps.ShowsBonusIn("PKR");
             }
         }
     }

@@ -236,11 +236,8 @@ namespace LorroTix.Tests
             var row = Filter(report, () => report.CustomerDeliveriesReportItems, DateTime.Today, "Alpha Traders", "Main Store", "Approved").Single();
             Assert.Equal(("Widget", 1m, "Main Store"), (row.ProductName, row.Quantity, row.WarehouseName));
             // The grid's Site and Shift columns show the line's groups.
-            var grid = AppSession.Shown.FindByName<Syncfusion.SfDataGrid.XForms.SfDataGrid>("dataGrid");
-            var cells = new System.Collections.Generic.List<string>();
-            AppSession.RunUntil(() => (cells = grid.Descendants().OfType<Label>().Select(l => l.Text).ToList()).Contains("Widget"));
-            var width = cells.Count / 2; // the header row, then the line's row
-            Assert.Equal(("North Site", "Night Shift"), (cells[cells.IndexOf("Site") + width], cells[cells.IndexOf("Shift") + width]));
+            var cells = Cells("Widget"); // the header row, then the line's row
+            Assert.Equal(("North Site", "Night Shift"), (cells[1][Array.IndexOf(cells[0], "Site")], cells[1][Array.IndexOf(cells[0], "Shift")]));
             Assert.Empty(Filter(report, () => report.CustomerDeliveriesReportItems, DateTime.Today.AddDays(1)));
         }
 
