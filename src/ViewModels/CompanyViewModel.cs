@@ -114,18 +114,12 @@ namespace LorroTix.ViewModels
         }
 
         /// <summary>
-        /// Does nothing for a null company. The Id is stored before SelectAsync runs, and the names
-        /// are read back from settings afterwards, so they show what the selector wrote.
+        /// The side menu makes the company active, as a switch in the menu does, so the menu shows
+        /// the company, its branch and its branches.
         /// </summary>
         private async Task SelectCompany(Company selectedCompany)
         {
-            if (selectedCompany != null)
-            {
-                _settingsService.CompanyIdSetting = selectedCompany.Id;
-                await _companySelector.SelectAsync(_settingsService, selectedCompany);
-                CompanyName = _settingsService.CompanyNameSetting;
-                BranchName = _settingsService.BranchNameSetting;
-            }
+            await ((MainViewModel)Application.Current.MainPage.BindingContext).MenuViewModel.SelectCompany(selectedCompany);
         }
     }
 }

@@ -421,9 +421,6 @@ namespace LorroTix.ViewModels
                 var companyRes = await _companyService.GetAllCompanies(true);
                 AllCompanies = companyRes?.ModelList.ToObservableCollection();
                 await SelectCompany(selectedCompany);
-                // companies holds every company except the active one. AllCompanies still holds
-                // them all.
-                companies = AllCompanies.ToList().FindAll(x => x.Id != selectedCompany.Id).ToObservableCollection();
                 Visibility = true;
                 ArrowRotate = 0;
                 if (Application.Current.MainPage is MainView)
@@ -495,7 +492,7 @@ namespace LorroTix.ViewModels
             }
         }
 
-        private async Task SelectCompany(Company selectedCompany)
+        public async Task SelectCompany(Company selectedCompany)
         {
             ResponseModel<Branch> branches = null;
             if (selectedCompany != null)
@@ -514,6 +511,9 @@ namespace LorroTix.ViewModels
                 // than one branch.
                 ShowBranches = selectedCompany.Branches.Count > 1;
                 ShowBranchName = ShowBranches;
+                // companies holds every company except the active one. AllCompanies still holds
+                // them all.
+                companies = AllCompanies.ToList().FindAll(x => x.Id != selectedCompany.Id).ToObservableCollection();
                 
             }
             // The sync runs even when no company was given. In that case BranchList becomes null.
@@ -554,10 +554,6 @@ namespace LorroTix.ViewModels
                     selectedCompany = companies.FirstOrDefault();
                 }
                 await SelectCompany(selectedCompany);
-                if (AllCompanies != null)
-                {
-                    companies = AllCompanies.ToList().FindAll(x => x.Id != selectedCompany.Id).ToObservableCollection();
-                }
             }
         }
 

@@ -308,12 +308,26 @@ namespace LorroTix.Tests
             var account = AppSession.Account();
             var token = AppSession.Token(account);
             AppSession.Send("POST", "api/companies", "{\"Name\":\"Test Company\",\"CountryId\":1,\"CurrencyId\":1}", token);
-            AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":2}", token);
+            AppSession.Send("POST", "api/companies", "{\"Name\":\"Second Trading\",\"CountryId\":1,\"CurrencyId\":2,\"EnableBranch\":true," +
+                "\"Branches\":[{\"Name\":\"Head Office\",\"IsMain\":true},{\"Name\":\"North\"}]}", token);
             AccessSteps.SignIn(account);
             AppSession.TapRow(AppSession.Open<CompanyListView>("Companies"), "Second Trading");
             AppSession.WaitFor<CustomerListView>();
             Assert.Equal("Second Trading", AccessSteps.Settings.CompanyNameSetting);
+            // The side menu names the company picked and offers its two branches, as a switch in the menu does.
+            var menu = AppSession.MenuPage;
+            var changeBranch = menu.Descendants().OfType<Syncfusion.XForms.Buttons.SfButton>().Single(b => b.Text == "Change Branch");
+            Assert.Contains("Second Trading", menu.Descendants().OfType<Label>().Select(l => l.Text));
+            Assert.True(changeBranch.IsVisible);
+            AppSession.Dialogs.ActionSheetAnswers.Enqueue("Cancel");
+            AppSession.Press(menu, "Change Branch");
+            Assert.Contains("ActionSheet: Select a Branch: Head Office | North", AppSession.Dialogs.Messages);
             AccessSteps.ShowsBonusIn("USD");
+            // Back on the one-branch company, the menu names it and offers no branches.
+            AppSession.TapRow(AppSession.Open<CompanyListView>("Companies"), "Test Company");
+            AppSession.WaitFor<CustomerListView>();
+            Assert.Contains("Test Company", menu.Descendants().OfType<Label>().Select(l => l.Text));
+            Assert.False(changeBranch.IsVisible);
         }
 
         [Fact]
