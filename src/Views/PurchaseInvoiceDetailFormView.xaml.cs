@@ -20,6 +20,7 @@ namespace LorroTix.Views
             // Builds the controls declared in the markup; named elements stay null until this call
             // returns.
             InitializeComponent();
+            purchaseTaxesPopupLayout.PopupView.HeaderTemplate = new DataTemplate(LoadDataTemplate);
         }
     }
 }

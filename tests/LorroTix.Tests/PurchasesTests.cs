@@ -180,6 +180,7 @@ namespace LorroTix.Tests
         public void PurchaseInvoiceSavedWithoutApprovalIsApprovedFromItsForm()
         {
             AppSession.SignIn();
+            AppSession.Post("taxes", new { Name = "Goods and Services Tax", Abbreviation = "GST", Rate = 10, Out = true, AccountOutId = 1 }, company: true);
             Books.Masters();
             var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.Menu(AppSession.Shown, "Add");
@@ -198,6 +199,41 @@ namespace LorroTix.Tests
             }, "Attachments", 2, 3);
             // The first line's row shows the 10 % taken off on its page.
             Books.Shows(form.PurchaseInvoice.PurchaseInvoiceDetails[0], "Pen", "30.00", "6", "54.00");
+            // The second line, tapped, takes a 10 % tax on its price in its page's taxes popup: its row and the bill's footer show
+            // the 9.00 tax and a total of 153.00; tapped again and the tax swiped off, the footer shows no tax and 144.00.
+            var taxed = form.PurchaseInvoice.PurchaseInvoiceDetails[1];
+            SfListView Taxes(string button)
+            {
+                AppSession.TapRow(taxed);
+                AppSession.RunUntil(() => (AppSession.Shown.BindingContext as PurchaseInvoiceDetailFormViewModel)?.Flag == 0);
+                AppSession.Press(AppSession.Shown, button);
+                var popup = AppSession.Shown.FindByName<Syncfusion.XForms.PopupLayout.SfPopupLayout>("purchaseTaxesPopupLayout");
+                AppSession.RunUntil(() => popup.IsOpen && !((PurchaseInvoiceDetailFormViewModel)popup.BindingContext).IsBusy);
+                return popup.PopupView.Descendants().OfType<SfListView>().Single();
+            }
+            void Save()
+            {
+                AppSession.Menu(AppSession.Shown, "Save");
+                AppSession.RunUntil(() => AppSession.Shown == page);
+            }
+            string[] Footer() => page.Descendants().OfType<Label>().Where(l => l.BindingContext == form).Select(l => l.FormattedText?.ToString() ?? l.Text).ToArray();
+            var taxes = Taxes("Add Tax");
+            AppSession.Choose(taxes.Parent, "GST");
+            AppSession.Choose(taxes.Parent, "Purchase Price");
+            AppSession.Press(taxes.Parent, "Add");
+            AppSession.RunUntil(() => taxed.Taxes.Count == 1);
+            Assert.Equal(new[] { "GST", "(10%)", "On Purchase Price" }, taxes.Descendants().OfType<Label>().Select(l => l.Text));
+            Save();
+            Books.Shows(taxed, "Pen", "Tax Amount", "9.00");
+            Assert.Contains("9.00", Footer());
+            Assert.Contains("153.00", Footer());
+            taxes = Taxes("Change Tax");
+            taxes.SwipeItem(taxed.Taxes[0], -200);
+            AppSession.TapText(taxes.SwipeView, "Delete");
+            AppSession.RunUntil(() => taxed.Taxes.Count == 0);
+            Save();
+            Assert.DoesNotContain("9.00", Footer());
+            Assert.Contains("144.00", Footer());
             var vendor = form.SelectedVendor.Id;
             AppSession.Menu(page, "Save And Close");
             AppSession.RunUntil(() => AppSession.Shown != page);
