@@ -391,9 +391,18 @@ public static partial class Crud
                         foreach (var k in new[] { "Quantity", "GrossAmount", "DiscountAmount", "TaxAmount", "NetAmount" })
                             if (Json.Get(o, k) != null) Json.Set(o, k, Json.Dec(o, k) * (quantity - taken) / quantity);
             }
+            // Nothing left: an error the app shows as its toast, and nothing stored.
+            if (left.Count == 0) return Http.Error(400, "Nothing is left on this order to " + (target.Name == "SaleDeliveries" ? "deliver." : target.Name == "PurchaseReceipts" ? "receive." : "invoice."));
             Totals(draft, Json.Objs(left).ToList());
         }
         Price(c, target.Name, draft);
+        // A delivery or receipt carries its warehouse, an invoice's or bill's line its own (its line page reads the
+        // stock there), as their forms set them: the source line's or source's, else the default warehouse, else 0.
+        var warehouse = Json.Int(src, "WarehouseId") is > 0 and var w ? w : Json.Int(c.T("warehouses").Rows.FirstOrDefault(r => Json.Bool(r, "IsDefault")), "Id") ?? 0;
+        if (target.Name is "SaleDeliveries" or "PurchaseReceipts") Json.Set(draft, "WarehouseId", warehouse);
+        if (target.Name.EndsWith("Invoices"))
+            foreach (var line in Json.Objs(Json.Get(draft, to + "Details")).Where(l => !(Json.Int(l, "WarehouseId") > 0)))
+                Json.Set(line, "WarehouseId", warehouse);
         Json.Set(draft, from + "Id", c.Id());
         Json.Set(draft, from + "Number", Json.Str(src, "Number"));
         Json.Set(draft, "Number", Propose(c, target.Name, null));

@@ -88,9 +88,19 @@ namespace LorroTix.Tests
                 AppSession.RunUntil(() => AppSession.Shown != page);
             }
 
+            // All delivered, the order's Create Sale Delivery says so and makes none.
+            orders = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
+            AppSession.RunUntil(() => orders.SaleOrder.Count == 1 && orders.SaleOrder[0].Status == SaleOrderStatus.Delivered);
+            AppSession.TapRow(orders.SaleOrder[0]);
+            var delivered = AppSession.WaitFor<SaleOrderFormView>();
+            AppSession.RunUntil(() => ((SaleOrderFormViewModel)delivered.BindingContext).SaleOrder.Id > 0 && !((SaleOrderFormViewModel)delivered.BindingContext).IsBusy);
+            var shown = AppSession.Dialogs.Messages.Count;
+            AppSession.Menu(delivered, "Create Sale Delivery");
+            AppSession.WaitForToast(shown, "Nothing is left on this order to deliver.");
+
             // A delivery's invoice, approved, is due 30 days after its date.
             var deliveries = (SaleDeliveryListViewModel)AppSession.Open<SaleDeliveryListView>("Sale Deliveries").BindingContext;
-            AppSession.RunUntil(() => deliveries.SaleDelivery.Count(d => d.Status == SaleDeliveryStatus.Approved) == 2);
+            AppSession.RunUntil(() => deliveries.SaleDelivery.Count == 2 && deliveries.SaleDelivery.All(d => d.Status == SaleDeliveryStatus.Approved));
             AppSession.TapRow(deliveries.SaleDelivery[0]);
             var deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
             var delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;

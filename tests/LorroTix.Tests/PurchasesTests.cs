@@ -265,6 +265,11 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<PurchaseOrderFormView>();
             order = (PurchaseOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => order.PurchaseOrder.Status == PurchaseOrderStatus.Received && order.ShowCompletedButton && !order.IsBusy);
+            // All received, its Create Good Receiving says so and makes none.
+            var shown = AppSession.Dialogs.Messages.Count;
+            AppSession.Menu(page, "Create Good Receiving");
+            AppSession.WaitForToast(shown, "Nothing is left on this order to receive.");
+            Assert.Single(AppSession.Send(HttpMethod.Get, "PurchaseReceipts?page=1&size=10")["ModelList"]);
             AppSession.Menu(page, "Completed");
             AppSession.WaitFor<PurchaseOrderListView>();
             AppSession.RunUntil(() => orders.PurchaseOrder.Count == 1 && orders.PurchaseOrder[0].Status == PurchaseOrderStatus.Completed);

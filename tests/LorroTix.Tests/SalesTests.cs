@@ -372,15 +372,31 @@ namespace LorroTix.Tests
         public void SaleOrderIsApprovedAndInvoiced()
         {
             var list = Sales.ApprovedSaleOrder();
+            // Two warehouses entered on the web, the second the default, five pens received in the first and three
+            // in the second; pulled into the app.
+            var back = (int)AppSession.Post("warehouses", new { Name = "Back store", IsActive = true })["Id"];
+            var main = (int)AppSession.Post("warehouses", new { Name = "Main store", IsDefault = true, IsActive = true })["Id"];
+            var pen = (int)AppSession.Send(System.Net.Http.HttpMethod.Get, "products?page=1&size=1")["ModelList"][0]["Id"];
+            AppSession.Post("PurchaseReceipts/SaveAndApprove", new { Date = DateTime.Today, PurchaseReceiptDetails = new[] { new { ProductId = pen, Quantity = 5, WarehouseId = back }, new { ProductId = pen, Quantity = 3, WarehouseId = main } } });
+            AppSession.Sync();
+            list = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
+            AppSession.RunUntil(() => list.SaleOrder.Count == 1);
             AppSession.TapRow(list.SaleOrder[0]);
             var page = AppSession.WaitFor<SaleOrderFormView>();
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Approved && !form.IsBusy);
             AppSession.Menu(page, "Create Sale Invoice");
-            var invoice = (SaleInvoiceFormViewModel)AppSession.WaitFor<SaleInvoiceFormView>().BindingContext;
+            var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
+            var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
             AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && invoice.SelectedCustomer != null);
             Assert.Equal("Acme Traders", invoice.SelectedCustomer?.Name);
             Assert.Equal(2m, invoice.SaleInvoice.SaleInvoiceDetails[0].Quantity);
+            // Its line, tapped, opens on the default warehouse and the stock there.
+            AppSession.TapRow(invoice.SaleInvoice.SaleInvoiceDetails[0]);
+            var linePage = AppSession.WaitFor<SaleInvoiceDetailFormView>();
+            AppSession.RunUntil(() => ((SaleInvoiceDetailFormViewModel)linePage.BindingContext).Flag == 0 && !invoice.IsBusy);
+            AppSession.RunUntil(() => linePage.Descendants().OfType<Syncfusion.XForms.ComboBox.SfComboBox>().Any(b => b.Text == "Main store" && b.IsVisible)
+                && linePage.Descendants().OfType<Label>().Any(l => l.FormattedText?.ToString() == "Available qty: 3 pcs"));
         }
 
         [Fact]
@@ -415,6 +431,13 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && !invoice.IsBusy);
             Assert.Equal(40m, invoice.SaleInvoice.SaleInvoiceDetails[0].Price);
             Assert.Equal(80m, invoice.SaleInvoice.NetAmount);
+            // Its line, tapped, opens on the stock the delivery left (no warehouse: all of them), and is saved back.
+            AppSession.TapRow(invoice.SaleInvoice.SaleInvoiceDetails[0]);
+            var linePage = AppSession.WaitFor<SaleInvoiceDetailFormView>();
+            AppSession.RunUntil(() => ((SaleInvoiceDetailFormViewModel)linePage.BindingContext).Flag == 0 && !invoice.IsBusy);
+            AppSession.RunUntil(() => linePage.Descendants().OfType<Label>().Any(l => l.FormattedText?.ToString() == "Available qty: -2.0 pcs"));
+            AppSession.Menu(linePage, "Save");
+            AppSession.RunUntil(() => AppSession.Shown == invoicePage && invoice.SaleInvoice.NetAmount == 80m);
             AppSession.Menu(invoicePage, "Save And Approve");
             AppSession.RunUntil(() => AppSession.Shown != invoicePage);
             var invoices = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
