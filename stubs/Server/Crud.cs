@@ -373,11 +373,13 @@ public static partial class Crud
                     if (Json.Key(line, k) is { } key) line.Remove(key);
             draft[to + "Details"] = lines;
         }
-        // A delivery, receipt or invoice made from a partly moved order takes what is left of each line (a line all
-        // moved drops out), its amounts in step.
-        if (OrderFamilies.FirstOrDefault(o => o.Order == Fam(c["res"]).Name) is { Order: not null } order
-            && Made(c, order.Order, order.Goods, order.Invoices, c.Id()).Moved is var moved && moved.Values.Any(q => q > 0)
-            && Json.Get(draft, to + "Details") is JsonArray left)
+        // A delivery, receipt or invoice made from a partly moved order, and a return made from an invoice or bill
+        // partly returned (by its approved returns), takes what is left of each line (a line all moved drops out),
+        // its amounts in step.
+        var moved = OrderFamilies.FirstOrDefault(o => o.Order == Fam(c["res"]).Name) is { Order: not null } order
+            ? Made(c, order.Order, order.Goods, order.Invoices, c.Id()).Moved
+            : Quantities(c.T(target.Name).Rows.Where(d => to.EndsWith("Return") && Posted(d) && Json.Int(d, from + "Id") == c.Id()), target.Name);
+        if (moved.Values.Any(q => q > 0) && Json.Get(draft, to + "Details") is JsonArray left)
         {
             foreach (var line in Json.Objs(left).ToList())
             {

@@ -44,6 +44,37 @@ namespace LorroTix.Tests
             AppSession.WaitFor<SaleReturnListView>();
             AppSession.RunUntil(() => list.SaleReturn.Any(r => r.Status == SaleReturnStatus.Approved && r.NetAmount == 90));
             Books.Shows(list.SaleReturn[0], "Asif Traders", "SR-00001", "PKR", "90.00");
+
+            // Made from an invoice of 5 pens, a first return of 2 is approved: a second made from it offers the 3 left.
+            AppSession.Post("SaleInvoices/SaveAndApprove?allowOutOfStock=true", new
+            {
+                Date = DateTime.Today, DueDate = DateTime.Today, form.SaleReturn.CustomerId, form.SaleReturn.CurrencyId, ExchangeRate = 1m, NetAmount = 250m,
+                SaleInvoiceDetails = new[] { new { form.SaleReturn.SaleReturnDetails[0].ProductId, form.SaleReturn.SaleReturnDetails[0].Product, Quantity = 5m, Price = 50m, GrossAmount = 250m, NetAmount = 250m, Discounts = new object[0], Taxes = new object[0] } }
+            });
+            var invoices = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
+            AppSession.RunUntil(() => invoices.SaleInvoice?.Count == 1);
+            AppSession.TapRow(invoices.SaleInvoice[0]);
+            var invoice = AppSession.WaitFor<SaleInvoiceFormView>();
+            AppSession.RunUntil(() => ((SaleInvoiceFormViewModel)invoice.BindingContext).SaleInvoice?.Id > 0);
+            AppSession.Menu(invoice, "Create Sale Return");
+            page = AppSession.WaitFor<SaleReturnFormView>();
+            form = (SaleReturnFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SaleReturn?.SaleReturnDetails?.Count == 1);
+            Books.Shows(form.SaleReturn.SaleReturnDetails[0], "Pen", "Qty: 5 pcs");
+            AppSession.TapRow(form.SaleReturn.SaleReturnDetails[0]);
+            linePage = AppSession.WaitFor<SaleReturnDetailFormView>();
+            AppSession.RunUntil(() => ((SaleReturnDetailFormViewModel)linePage.BindingContext).Flags == 0);
+            AppSession.Type(linePage, "Quantity", 2);
+            AppSession.Menu(linePage, "Save");
+            AppSession.WaitFor<SaleReturnFormView>();
+            AppSession.RunUntil(() => form.SaleReturn.NetAmount == 100);
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.RunUntil(() => AppSession.Shown == invoice);
+            AppSession.Menu(invoice, "Create Sale Return");
+            page = AppSession.WaitFor<SaleReturnFormView>();
+            form = (SaleReturnFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.SaleReturn?.SaleReturnDetails?.Count == 1);
+            Books.Shows(form.SaleReturn.SaleReturnDetails[0], "Pen", "Qty: 3 pcs", "150.0");
         }
 
         [Fact]

@@ -67,10 +67,10 @@ namespace LorroTix.Tests
 
             // Nothing of the product is in stock: the server refuses and the app asks.
             AppSession.Menu(page, "Save And Approve");
-            AppSession.RunUntil(() => form.ShowConfirmationPopupGrid);
-            Assert.Equal("0", form.OutOfStockItems.First().Message);
-
             var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
+            AppSession.RunUntil(() => popup.IsOpen);
+            // It shows why: its title and the paper's row, with the quantity available.
+            Assert.Superset(new[] { "Quantity is out of stock", "A4 paper", "0" }.ToHashSet(), popup.PopupView.Descendants().OfType<Xamarin.Forms.Label>().Where(l => l.IsVisible).Select(l => l.Text).ToHashSet());
             AppSession.Press(popup.PopupView, "Yes");
             AppSession.WaitFor<PurchaseReturnListView>();
             AppSession.RunUntil(() => list.PurchaseReturn.Count == 1);
