@@ -394,7 +394,7 @@ public static partial class Crud
                             if (Json.Get(o, k) != null) Json.Set(o, k, Json.Dec(o, k) * (quantity - taken) / quantity);
             }
             // Nothing left: an error the app shows as its toast, and nothing stored.
-            if (left.Count == 0) return Http.Error(400, "Nothing is left on this order to " + (target.Name == "SaleDeliveries" ? "deliver." : target.Name == "PurchaseReceipts" ? "receive." : "invoice."));
+            if (left.Count == 0) return Http.Error(400, "Nothing is left on this " + (to.EndsWith("Return") ? "invoice to return." : target.Name == "SaleDeliveries" ? "order to deliver." : target.Name == "PurchaseReceipts" ? "order to receive." : "order to invoice."));
             Totals(draft, Json.Objs(left).ToList());
         }
         Price(c, target.Name, draft);
