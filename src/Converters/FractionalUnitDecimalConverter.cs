@@ -25,7 +25,14 @@ namespace LorroTix.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Text that is not a number becomes 0, as in DecimalConverter.
+            // Empty text gives null where the page passes "Required" (the transfer lines, whose [Required]
+            // Quantity then refuses it, as NullableDecimalConverter lets the adjustment line's); elsewhere
+            // it, like other text that is not a number, becomes 0, as in DecimalConverter: the purchase
+            // invoice's totals read a line's Quantity.Value.
+            if ((parameter as string) == "Required" && string.IsNullOrWhiteSpace(value as string))
+            {
+                return null;
+            }
             return decimal.TryParse(value as string, out var converted) ? converted : 0;
         }
     }

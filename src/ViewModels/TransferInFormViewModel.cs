@@ -980,11 +980,12 @@ namespace LorroTix.ViewModels
 
                     if (TransferIn?.TransferOutId != null)
                     {
-                        SelectedTransferOut = TransferIn.TransferOut;
                         // While this is true, the next getTransferOutDetail call returns without
                         // reloading. That keeps the saved rows from being replaced by the outgoing
-                        // transfer's lines.
+                        // transfer's lines. It is set first: the Transfer Out box's change, which
+                        // makes that call, follows at once from setting SelectedTransferOut.
                         isPageLoad = true;
+                        SelectedTransferOut = TransferIn.TransferOut;
                     }
 
                     foreach (var item in TransferIn.TransferInDetails)

@@ -10,8 +10,8 @@ public static partial class Crud
     // A document row as answered: a copy with its Customer or Vendor (from CustomerId / VendorId, as the app's
     // Contact model reads it; a credit or debit note's as Contact, and every member the app's Customer and Vendor
     // hold as non-nullable with a value), its Currency (from its CurrencyId, else the company's, as the list rows and
-    // the bill's payment reminder read it; most forms send only the id), a transfer in its warehouses' names and, an
-    // invoice, its BalanceAmount (and, marked sent, the status its enum reads).
+    // the bill's payment reminder read it; most forms send only the id), a transfer in its warehouses' names, a transfer
+    // out what was received of its lines and, an invoice, its BalanceAmount (and, marked sent, the status its enum reads).
     // A customer or vendor is answered with its category's name (CategoryName), as the customer and vendor lists
     // show it. Other rows are answered as stored.
     static JsonObject Answered(Ctx c, string res, JsonObject row)
@@ -42,6 +42,15 @@ public static partial class Crud
         }
         if (f.Name == "TransferIns")
             foreach (var end in new[] { "From", "To" }) Json.Set(r, end + "WarehouseName", NameOf(c, "warehouses", Json.Int(r, end + "Id")));
+        // A transfer out's lines carry what its approved transfer ins received of each (ReceivedQuantity, which a new
+        // transfer in copies and shows as Already Received); by product, as orders' progress counts, for the stored
+        // lines have no ids for the transfer-in lines' TransferOutDetailId to name.
+        if (f.Name == "TransferOuts")
+        {
+            var received = Quantities(c.T("TransferIns").Rows.Where(d => Posted(d) && Json.Int(d, "TransferOutId") == Json.Int(r, "Id")), "TransferIns");
+            foreach (var line in Json.Objs(Json.Get(r, "TransferOutDetails")))
+                Json.Set(line, "ReceivedQuantity", received.GetValueOrDefault(Json.Int(line, "ProductId") ?? 0));
+        }
         // An invoice's balance: its net amount less what the contact's payments, returns and notes settle of it,
         // oldest invoices first (Settle, as the invoice reports); a draft's is its net amount.
         var side = f.Name == "SaleInvoices" ? "CustomerId" : f.Name == "PurchaseInvoices" ? "VendorId" : null;

@@ -220,6 +220,7 @@ namespace LorroTix.Tests
             Inventory.Lines(page, line => ((TransferOutDetailPostViewModel)line.BindingContext).Flag == 0, line => { }, ("Chair", 3), ("Table", 1));
             AppSession.RemoveLine(page, form.TransferOut.TransferOutDetails, 1);
             Assert.Equal("Chair", form.TransferOut.TransferOutDetails.Single().Product.Name);
+            Inventory.Requantify(page, form.TransferOut.TransferOutDetails.Single(), 3);
 
             AppSession.Menu(page, "Save And Approve");
             var popup = page.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single();
@@ -260,10 +261,21 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.TransferIn.TransferInDetails.Count == 2);
             AppSession.RemoveLine(page, form.TransferIn.TransferInDetails, 1);
             Assert.Equal(("Chair", 3m), (form.TransferIn.TransferInDetails.Single().Product.Name, form.TransferIn.TransferInDetails.Single().Quantity));
+            // Two of the three chairs come in.
+            Inventory.Requantify(page, form.TransferIn.TransferInDetails.Single(), 2);
             InputView Box(string hint) => (InputView)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == hint).InputView;
             AppSession.Type(page, "Reference", "TR-9");
             Box("Comments").Text = "Second floor";
 
+            // Saved, opened again: the line keeps the 2 saved, then it is approved from there.
+            AppSession.Menu(page, "Save And Close");
+            list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
+            AppSession.RunUntil(() => list.TransferIn.Count == 1);
+            AppSession.TapRow(list.TransferIn.Single());
+            page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
+            form = (TransferInFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
+            Books.Shows(form.TransferIn.TransferInDetails.Single(), "Chair", "2 pcs");
             AppSession.Menu(page, "Save And Approve");
             list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
             AppSession.RunUntil(() => list.TransferIn.Any(t => t.Status == LorroTix.Enumerations.TransferInStatus.Approved));
@@ -273,11 +285,25 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
             form = (TransferInFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.TransferIn?.Id > 0 && !form.IsBusy);
-            // The reference and comments typed are the transfer's, shown again.
+            // The reference and comments typed are the transfer's, shown again, and the line its 2 chairs.
             Assert.Equal(("TR-9", "Second floor"), (Box("Reference").Text, Box("Comments").Text));
+            Books.Shows(form.TransferIn.TransferInDetails.Single(), "Chair", "2 pcs");
             var pdf = Sales.SavedPdf(page, "TransferIns-" + form.TransferIn.Number + "-Main store-Back store.pdf");
             Assert.Contains("From: Main store", pdf);
             Assert.Contains("To: Back store", pdf);
+
+            // A second transfer in of it shows, line by line, what was already received of what was sent.
+            AppSession.Open<LorroTix.Views.TransferIn.TransferInListView>("Transfer In");
+            AppSession.Menu(AppSession.Shown, "Add");
+            page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
+            form = (TransferInFormViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.FromWarehouseList != null && form.ToWarehouseList != null && form.SeriesList != null);
+            AppSession.Choose(page, "Main store");
+            AppSession.Choose(page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Single(l => l.Hint == "To Warehouse"), "Back store");
+            AppSession.Choose(page, (string)transferOut["Number"]);
+            AppSession.RunUntil(() => form.TransferIn.TransferInDetails.Count == 2);
+            Books.Shows(form.TransferIn.TransferInDetails[0], "Chair", "Out Quantity", "3.00", "Already Received", "2.00");
+            Books.Shows(form.TransferIn.TransferInDetails[1], "Table", "1.00", "0.00");
         }
 
         [Fact]
@@ -395,6 +421,23 @@ namespace LorroTix.Tests
                 AppSession.Menu(line, "Save");
                 AppSession.RunUntil(() => AppSession.Shown == page);
             }
+        }
+
+        /// <summary>
+        /// Taps the document page's line row; on the line page, an emptied quantity is refused on Save with
+        /// "Quantity is required.", then this quantity is typed and saved, back to the page.
+        /// </summary>
+        public static void Requantify(Page page, object row, decimal quantity)
+        {
+            AppSession.TapRow(row);
+            AppSession.RunUntil(() => AppSession.Shown != page);
+            var line = AppSession.Shown;
+            AppSession.Type(line, "Quantity", "");
+            AppSession.Menu(line, "Save");
+            AppSession.RunUntil(() => line.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().Any(l => l.HasError && l.ErrorText == "Quantity is required."));
+            AppSession.Type(line, "Quantity", quantity);
+            AppSession.Menu(line, "Save");
+            AppSession.RunUntil(() => AppSession.Shown == page);
         }
 
         /// <summary>Adds this category through the form from the category list shown; returns the list.</summary>
