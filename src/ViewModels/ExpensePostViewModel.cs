@@ -824,6 +824,8 @@ namespace LorroTix.ViewModels
                     // on the new expense.
                     this.SelectedAccount = null;
                     this.SelectedMasterGroup = null;
+                    this.SelectedContact = null;
+                    this.SelectedSeries = null;
                     this.ShowExchangeRate = false;
                     // Restores the default currency on the new expense.
                     RefreshData();

@@ -3,7 +3,7 @@
 // with IsEditableMode), a button that opens the drop-down and the drop-down itself: the items of the
 // source (DataSource, ItemsSource or ComboBoxSource) shown by DisplayMemberPath, filtered by the typed
 // text. A tap on an item selects it (SelectedItem, SelectedIndex, Text) and raises SelectionChanged
-// (with "" when the selection is cleared).
+// (with "" when the selection is cleared, which clears Text).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -158,8 +158,7 @@ namespace Syncfusion.XForms.ComboBox
             var combo = (SfComboBox)bindable;
             combo.selecting = true;
             combo.SelectedIndex = newValue == null ? -1 : combo.Items.IndexOf(newValue);
-            if (newValue != null)
-                combo.Text = combo.DisplayText(newValue);
+            combo.Text = newValue == null ? null : combo.DisplayText(newValue);
             combo.selecting = false;
             combo.Update();
             combo.SelectionChanged?.Invoke(combo, new SelectionChangedEventArgs(newValue ?? ""));

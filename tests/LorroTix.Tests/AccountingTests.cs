@@ -23,6 +23,19 @@ namespace LorroTix.Tests
             AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<ExpensePostView>();
             var form = (ExpensePostViewModel)page.BindingContext;
+            // A first expense saved with Save And New: the page starts again, its Pay From and Contact boxes empty.
+            AppSession.Choose(page, "Cash in hand");
+            AppSession.Choose(page, "Paper Mills - Vendor");
+            AppSession.Press(page, "Add Expense Line");
+            var first = AppSession.WaitFor<ExpenseDetailPostView>();
+            AppSession.Choose(first, "Office rent");
+            AppSession.Type(first, "Gross Amount", 10);
+            AppSession.Menu(first, "Save");
+            AppSession.WaitFor<ExpensePostView>();
+            AppSession.RunUntil(() => form.Expense.NetAmount == 10m);
+            AppSession.Menu(page, "Save And New");
+            AppSession.RunUntil(() => list.Expense.Count == 1);
+            Assert.Equal(("", ""), (Box(page, "Pay From"), Box(page, "Contact")));
             AppSession.Choose(page, "Cash in hand");
             // Two lines, the amount typed into the line page's field, which keeps the company's 2 decimals; the second is swiped away.
             Books.Fill(page, "Paper Mills - Vendor", "Add Expense Line", (line, amount) =>
@@ -38,26 +51,31 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Save And Approve");
             AppSession.RunUntil(() => form.ShowConfirmationPopupContent);
             Assert.Contains("less than net amount", form.ConfirmationPopupContent);
-            Assert.Empty(list.Expense);
+            Assert.Single(list.Expense);
 
             AppSession.Press(page.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single().PopupView, "Allow");
             AppSession.WaitFor<ExpenseListView>();
-            AppSession.RunUntil(() => list.Expense.Count == 1);
-            Assert.Equal(3480.40m, list.Expense[0].NetAmount);
-            Assert.Equal(LorroTix.Enumerations.ExpenseStatus.Approved, list.Expense[0].Status);
-            // The vendor, the line left and the photo picked before the first save are the expense's on the server.
-            var held = AppSession.Send(System.Net.Http.HttpMethod.Get, "Expenses/" + list.Expense[0].Id);
+            AppSession.RunUntil(() => list.Expense.Count == 2);
+            var approved = list.Expense.Single(e => e.Status == LorroTix.Enumerations.ExpenseStatus.Approved);
+            Assert.Equal(3480.40m, approved.NetAmount);
+            // The vendor picked again after Save And New, the line left and the photo picked before the first save are the expense's on the server.
+            var held = AppSession.Send(System.Net.Http.HttpMethod.Get, "Expenses/" + approved.Id);
             Assert.Equal((vendor, 1), ((int)held["ContactId"], held["ExpenseDetails"].Count()));
             Assert.StartsWith("photo-", (string)held["Attachments"].Single()["Name"]);
 
-            // Opened again, the approved expense's head can't be changed: its boxes and date are locked.
-            AppSession.TapRow(list.Expense[0]);
+            // Opened again, the approved expense shows its contact, and its head can't be changed: its boxes and date are locked.
+            AppSession.TapRow(approved);
             page = AppSession.WaitFor<ExpensePostView>();
             form = (ExpensePostViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.Expense?.Status == LorroTix.Enumerations.ExpenseStatus.Approved);
+            Assert.Equal("Paper Mills - Vendor", Box(page, "Contact"));
             Assert.Equal(4, page.Descendants().OfType<Syncfusion.XForms.ComboBox.SfComboBox>().Count(b => !b.IsEnabled));
             Assert.False(page.Descendants().OfType<DatePicker>().Single().IsEnabled);
         }
+
+        /// <summary>The text the page's combo box captioned hint shows.</summary>
+        static string Box(Page page, string hint) =>
+            page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().First(l => l.Hint == hint).InputView.Descendants().OfType<Entry>().Single().Text ?? "";
 
         [Fact]
         public void ExpenseWithoutLinesOrDeclinedBalanceIsNotSaved()
