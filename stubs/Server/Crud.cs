@@ -181,9 +181,14 @@ public static partial class Crud
 
     static JsonObject Find(Ctx c, string res, int id) => Rows(c, res).FirstOrDefault(r => Json.Int(r, "Id") == id);
 
-    // A customer, vendor or product that a stored document (or a line of one) names is in use: it is not deleted.
-    static bool Named(Ctx c) => (Res(c["res"]) switch { "customers" => "CustomerId", "vendors" => "VendorId", "products" => "ProductId", _ => null }) is { } field
-        && Families.SelectMany(f => c.T(f.Name).Rows.SelectMany(d => Json.Objs(Json.Get(d, Single(f.Name) + "Details")).Prepend(d))).Any(r => Json.Int(r, field) == c.Id());
+    // A customer or vendor (also as an expense's or a journal line's ContactId), product, bank account (by its ledger
+    // AccountId) or tax (in a line's Taxes or a product's SaleTaxes and PurchaseTaxes) that a stored document (or a line
+    // of one) names is in use: it is not deleted.
+    static bool Named(Ctx c) => (Res(c["res"]) switch { "customers" => "CustomerId", "vendors" => "VendorId", "products" => "ProductId", "bankaccounts" => "AccountId", "taxes" => "TaxId", _ => null }) is { } field
+        && (field == "AccountId" ? Json.Int(Find(c, "BankAccounts", c.Id()), field) : c.Id()) is int id
+        && Families.SelectMany(f => c.T(f.Name).Rows.SelectMany(d => Json.Objs(Json.Get(d, Single(f.Name) + "Details")).Prepend(d))).SelectMany(r => Json.Objs(Json.Get(r, "Taxes")).Prepend(r))
+            .Concat(field == "TaxId" ? c.T("products").Rows.SelectMany(p => Json.Objs(Json.Get(p, "SaleTaxes")).Concat(Json.Objs(Json.Get(p, "PurchaseTaxes")))) : new JsonObject[0])
+            .Any(r => Json.Int(r, field) == id || field is "CustomerId" or "VendorId" && Json.Int(r, "ContactId") == id);
 
     static bool Active(JsonObject r) =>
         (Json.Get(r, "IsActive") ?? Json.Get(r, "Active")) is not { } n || Json.Text(n) == "true";

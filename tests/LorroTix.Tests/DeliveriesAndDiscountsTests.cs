@@ -114,24 +114,38 @@ namespace LorroTix.Tests
             var customer = (int)AppSession.Send(HttpMethod.Get, "customers?page=1&size=1")["ModelList"][0]["Id"];
             var vendor = (int)AppSession.Send(HttpMethod.Get, "vendors?page=1&size=1")["ModelList"][0]["Id"];
             var product = (int)AppSession.Send(HttpMethod.Get, "products?page=1&size=1")["ModelList"][0]["Id"];
-            // A sale invoice and a purchase order, entered on the web, name them.
-            AppSession.Post("SaleInvoices", new { CustomerId = customer, Date = DateTime.Today, SaleInvoiceDetails = new[] { new { ProductId = product, Quantity = 1 } } });
+            var contact = Ledgers.Vendor("Paper Mills");
+            var bank = (int)AppSession.Post("accounts", new { Name = "City Bank", Code = "1002", AccountTypeId = 112, AccountGroup = 10, IsActive = true, BankAccount = new { AccountNumber = "0042-7", BankName = "City Bank" } })["Id"];
+            int Tax(string name) => (int)AppSession.Post("taxes", new { Name = name, Rate = 17, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true)["Id"];
+            var (lineTax, productTax) = (Tax("GST"), Tax("VAT"));
+            // A sale invoice (its line taxed), a purchase order and an expense (its contact, paid from the bank account), entered on the web, name them,
+            AppSession.Post("SaleInvoices", new { CustomerId = customer, Date = DateTime.Today, SaleInvoiceDetails = new[] { new { ProductId = product, Quantity = 1, Taxes = new[] { new { TaxId = lineTax } } } } });
             AppSession.Post("PurchaseOrders", new { VendorId = vendor, Date = DateTime.Today });
+            AppSession.Post("Expenses", new { ContactId = contact, AccountId = bank, Date = DateTime.Today });
+            // and the product its sale tax.
+            var pen = AppSession.Send(HttpMethod.Get, "products/" + product);
+            pen["SaleTaxes"] = Newtonsoft.Json.Linq.JArray.FromObject(new[] { new { TaxId = productTax } });
+            AppSession.Send(HttpMethod.Put, "products/" + product, pen);
 
-            // Each list's row, swiped and deleted, tells the user it is in use and stays.
-            void Kept<TPage>(string menu, Func<dynamic, System.Collections.IList> rows) where TPage : Page
+            // Each list's rows, swiped and deleted, tell the user they are in use and stay.
+            void Kept<TPage>(string menu, Func<dynamic, System.Collections.IList> rows, int count = 1) where TPage : Page
             {
                 var page = AppSession.Open<TPage>(menu);
                 var lines = rows(page.BindingContext);
-                AppSession.RunUntil(() => lines.Count == 1 && !((dynamic)page.BindingContext).IsBusy);
-                var from = AppSession.Dialogs.Messages.Count;
-                AppSession.RemoveLine(page, lines, 0, kept: true);
-                AppSession.WaitForToast(from, "Unable to delete, data is in use.");
-                Assert.Equal(1, lines.Count);
+                AppSession.RunUntil(() => lines.Count == count && !((dynamic)page.BindingContext).IsBusy);
+                for (var i = 0; i < count; i++)
+                {
+                    var from = AppSession.Dialogs.Messages.Count;
+                    AppSession.RemoveLine(page, lines, i, kept: true);
+                    AppSession.WaitForToast(from, "Unable to delete, data is in use.");
+                }
+                Assert.Equal(count, lines.Count);
             }
             Kept<CustomerListView>("Customers", m => m.Customers);
-            Kept<VendorListView>("Vendors", m => m.Vendors);
+            Kept<VendorListView>("Vendors", m => m.Vendors, 2);
             Kept<ProductListView>("Products", m => m.Products);
+            Kept<BankAccountListView>("Bank Accounts", m => m.BankAccount);
+            Kept<TaxesListView>("Taxes", m => m.Taxes, 2);
         }
 
         [Fact]
