@@ -30,8 +30,7 @@ namespace LorroTix.Views
 				DisplayMemberPath = "Abbreviation",
 				MaximumDropDownHeight = 150,
 				Style = FindStaticResource<Style>("SfAutoCompleteStyle"),
-				Watermark = "Tax",
-				ItemTemplate = new DataTemplate(LoadTaxItemTemplate)
+				Watermark = "Tax"
 			};
 			taxComboBox.SetBinding(SfAutoComplete.DataSourceProperty, "TaxList", BindingMode.TwoWay);
 			taxComboBox.SetBinding(VisualElement.IsVisibleProperty, "ShowAddTaxes", BindingMode.TwoWay);
@@ -65,8 +64,7 @@ namespace LorroTix.Views
 				DisplayMemberPath = "Description",
 				MaximumDropDownHeight = 150,
 				Style = FindStaticResource<Style>("SfAutoCompleteStyle"),
-				Watermark = "Applied On",
-				ItemTemplate = new DataTemplate(LoadAppliedOnItemTemplate)
+				Watermark = "Applied On"
 			};
 			appliedOnComboBox.SetBinding(SfAutoComplete.DataSourceProperty, "TaxAppliedOnList", BindingMode.TwoWay);
 			appliedOnComboBox.SetBinding(SfAutoComplete.SelectedItemProperty, "SelectedTaxAppliedOn", BindingMode.TwoWay);
@@ -120,10 +118,11 @@ namespace LorroTix.Views
 			grid.Children.Add(taxButton);
 			stack.Children.Add(grid);
 
-			var leftSwipeTemplate = new DataTemplate(LoadLeftSwipeTemplate);
-			var rightSwipeTemplate = new DataTemplate(LoadRightSwipeTemplate);
+			// A swipe to the right shows the sort tile (.7), one to the left the delete tile (.8).
+			var leftSwipeTemplate = CreateSaleTaxSortTemplate();
+			var rightSwipeTemplate = CreateSaleTaxItemTemplate();
 
-			var saleTaxesListView = new SfListView
+			saleTaxesListView = new SfListView
 			{
 				StyleId = "saleTaxesListView",
 				Margin = new Thickness(0.0, 20.0, 0.0, 0.0),
@@ -131,10 +130,10 @@ namespace LorroTix.Views
 				BackgroundColor = Color.Transparent,
 				IsStickyHeader = true,
 				ItemSize = Device.Idiom == TargetIdiom.Desktop ? 110 : 100,
-				SelectionMode = SelectionMode.Multiple,
+				SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple,
 				SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100 : 200,
 				SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50 : 100,
-				ItemTemplate = new DataTemplate(LoadSaleTaxItemTemplate),
+				ItemTemplate = CreateAppliedTaxTemplate(),
 				LeftSwipeTemplate = leftSwipeTemplate,
 				RightSwipeTemplate = rightSwipeTemplate
 			};
@@ -164,6 +163,10 @@ namespace LorroTix.Views
 
 			return stack;
 		}
+
+		/// <summary>The line's taxes list, set as the popup's content is built; the swipe tiles
+		/// (.7, .8) take their commands from its binding context.</summary>
+		private SfListView saleTaxesListView;
 
 		private T FindStaticResource<T>(string key)
 		{

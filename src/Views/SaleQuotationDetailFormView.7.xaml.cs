@@ -3,14 +3,8 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SaleQuotationDetailFormView : ContentPage
 	{
-		public SaleQuotationDetailFormView ()
-		{
-			InitializeComponent ();
-		}
-
 		private DataTemplate CreateSaleTaxSortTemplate ()
 		{
 			return new DataTemplate (() =>

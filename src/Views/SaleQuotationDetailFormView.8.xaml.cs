@@ -3,8 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LorroTix.Views
 {
-    [XamlFilePath("Views\\SaleQuotation\\SaleQuotationDetailFormView.xaml")]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleQuotationDetailFormView : ContentPage
     {
         private DataTemplate CreateSaleTaxItemTemplate()

@@ -15,6 +15,10 @@ namespace LorroTix.Views
             // Builds the controls declared in XAML; fields for named elements stay null until this
             // call returns.
             InitializeComponent ();
+            // The taxes popup: its title from the Designer piece, its tax pickers and the line's
+            // taxes from LoadSaleTaxesTemplate (.5).
+            saleTaxesPopupLayout.PopupView.HeaderTemplate = new DataTemplate (new TaxesPopupTitleTemplate { root = this }.LoadDataTemplate);
+            saleTaxesPopupLayout.PopupView.ContentTemplate = new DataTemplate (LoadSaleTaxesTemplate);
         }
 
         private void AutoCompleteLableFont_SelectionChanging(object sender, SelectionChangingEventArgs e)

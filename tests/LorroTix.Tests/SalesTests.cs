@@ -70,6 +70,10 @@ namespace LorroTix.Tests
             return linePage;
         }
 
+        /// <summary>The texts of the rows of the line's taxes list (saleTaxesListView) on the line page or in its taxes popup.</summary>
+        public static string TaxRows(Element root) =>
+            string.Join(" ", root.Descendants().OfType<SfListView>().Single(l => l.StyleId == "saleTaxesListView").Descendants().OfType<Label>().Select(l => l.Text));
+
         /// <summary>Signs in with the customer and the pen; a sale order of two pens is made and approved from its form.</summary>
         public static SaleOrderListViewModel ApprovedSaleOrder()
         {
@@ -291,6 +295,10 @@ namespace LorroTix.Tests
         public void SaleQuotationIsApprovedAndMadeIntoAnOrder()
         {
             Sales.SignInWithCustomerAndProduct();
+            // A sale tax, entered on the web, is pulled once the sign-in's sync is done.
+            AppSession.Post("taxes", new { Name = "Value Added Tax", Abbreviation = "VAT", Rate = 10, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
+            AppSession.RunUntil(() => !(bool)typeof(LorroTix.SQLLIteDB.SQLLiteHelper).GetField("instanceLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+            AppSession.Sync();
             var list = (SaleQuotationListViewModel)AppSession.Open<SaleQuotationListView>("Sale Quotations").BindingContext;
             AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<SaleQuotationFormView>();
@@ -300,6 +308,37 @@ namespace LorroTix.Tests
             // The line's page is titled.
             Assert.Equal("Add Product Detail", Sales.AddPens<SaleQuotationDetailFormView>(form, 4).Title);
             AppSession.RunUntil(() => form.SaleQuotation.NetAmount == 160m);
+            // The line, opened again, takes VAT on its sale price in its taxes popup, and the quotation its 10 %;
+            // opened once more, it loses the tax by its row's swipe and delete, and the quotation is as before.
+            // A total of the quotation: the amount beside the last caption that begins so.
+            string Total(string caption) => page.Descendants().OfType<Label>().Last(l => l.Text?.StartsWith(caption) == true).Parent.Descendants().OfType<Label>().Last().FormattedText?.ToString();
+            foreach (var (button, row, tax, net) in new[] { ("Add Tax", "VAT (10%) - On Sale Price", "16.00", "176.00"), ("Change Tax", "", "0.00", "160.00") })
+            {
+                AppSession.TapRow(form.SaleQuotation.SaleQuotationDetails[0]);
+                var linePage = AppSession.WaitFor<SaleQuotationDetailFormView>();
+                AppSession.RunUntil(() => ((dynamic)linePage.BindingContext).Flag == 0);
+                AppSession.Press(linePage, button);
+                var popup = linePage.Descendants().OfType<SfPopupLayout>().Single();
+                AppSession.RunUntil(() => popup.IsOpen);
+                var taxes = popup.PopupView;
+                if (button == "Add Tax")
+                {
+                    AppSession.Choose(taxes, "VAT");
+                    AppSession.Choose(taxes, "Sale Price");
+                    AppSession.Press(taxes, "Add");
+                }
+                else
+                {
+                    var rows = taxes.Descendants().OfType<SfListView>().Single();
+                    rows.SwipeItem(((System.Collections.IList)rows.ItemsSource)[0], -200);
+                    var delete = rows.SwipeView.Descendants().OfType<View>().Single(v => v.GestureRecognizers.Any());
+                    ((TapGestureRecognizer)delete.GestureRecognizers.Single()).SendTapped(delete);
+                }
+                AppSession.RunUntil(() => Sales.TaxRows(taxes) == row);
+                taxes.Accept();
+                AppSession.Menu(linePage, "Save");
+                AppSession.RunUntil(() => AppSession.Shown == page && Total("Tax: ") == tax && Total("Net (") == net);
+            }
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleQuotationListView>();
             AppSession.RunUntil(() => list.SaleQuotation.Any(q => q.Status == SaleQuotationStatus.Approved && q.NetAmount == 160m));
@@ -454,7 +493,7 @@ namespace LorroTix.Tests
                 // The line page heeds a chosen product once it has loaded.
                 AppSession.RunUntil(() => ((dynamic)linePage.BindingContext).Flag == 0);
                 AppSession.Choose(linePage, "Ink");
-                string Row() => string.Join(" ", linePage.FindByName<SfListView>("saleTaxesListView").Descendants().OfType<Label>().Select(l => l.Text));
+                string Row() => Sales.TaxRows(linePage);
                 AppSession.RunUntil(() => Row() == "VAT SalePrice 0.00 0.00 Rate 10.00");
                 AppSession.Menu(linePage, "Save");
                 AppSession.WaitFor<TForm>();
