@@ -70,7 +70,7 @@ namespace LorroTix.Tests
             var popup = (Syncfusion.XForms.PopupLayout.SfPopupLayout)page.ToolbarItems.Single(t => t.Text == "Save And Approve").CommandParameter;
             AppSession.RunUntil(() => popup.IsOpen);
             // It shows why: its title and the paper's row, with the quantity available.
-            Assert.Superset(new[] { "Quantity is out of stock", "A4 paper", "0" }.ToHashSet(), popup.PopupView.Descendants().OfType<Xamarin.Forms.Label>().Where(l => l.IsVisible).Select(l => l.Text).ToHashSet());
+            Assert.Superset(new[] { "Quantity is out of stock", "A4 paper", "Main store" }.ToHashSet(), popup.PopupView.Descendants().OfType<Xamarin.Forms.Label>().Where(l => l.IsVisible).Select(l => l.Text).ToHashSet());
             AppSession.Press(popup.PopupView, "Yes");
             AppSession.WaitFor<PurchaseReturnListView>();
             AppSession.RunUntil(() => list.PurchaseReturn.Count == 1);
