@@ -10,6 +10,8 @@ namespace LorroTix.Views
         {
             // Builds the XAML layout; named controls stay null until this runs.
             InitializeComponent();
+            // The taxes popup's title (.5); its content is the tax section in the XAML.
+            saleTaxesPopupLayout.PopupView.HeaderTemplate = new DataTemplate(TemplateBuilder);
         }
     }
 }

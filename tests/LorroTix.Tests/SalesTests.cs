@@ -500,13 +500,17 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             var vat = AppSession.Post("taxes", new { Name = "Value Added Tax", Abbreviation = "VAT", Rate = 10, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
             AppSession.Post("Products", new { Name = "Ink", Code = "I-1", IsActive = true, IsForSale = true, SalePrice = 50, Symbol = "pcs", ProductType = 1, SaleTaxes = new[] { new { TaxId = (int)vat["Id"], AppliedOn = 1, Sort = 0 } } });
+            AppSession.Post("taxes", new { Name = "Sales Tax", Abbreviation = "ST", Rate = 5, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
             Books.Masters();
-            TaxRow<SaleOrderListView, SaleOrderFormView, SaleOrderDetailFormView>("Sale Orders");
-            TaxRow<SaleInvoiceListView, SaleInvoiceFormView, SaleInvoiceDetailFormView>("Sale Invoices");
-            TaxRow<SaleReturnListView, SaleReturnFormView, SaleReturnDetailFormView>("Sale Returns");
+            TaxRow<SaleOrderListView, SaleOrderFormView, SaleOrderDetailFormView>("Sale Orders", "7.50", "5.00");
+            TaxRow<SaleInvoiceListView, SaleInvoiceFormView, SaleInvoiceDetailFormView>("Sale Invoices", "7.50");
+            TaxRow<SaleReturnListView, SaleReturnFormView, SaleReturnDetailFormView>("Sale Returns", "57.5");
 
-            // A line of one ink is saved on a new document; the form works out its 10 % tax, and the line, opened again, shows it in its tax row.
-            static void TaxRow<TList, TForm, TLine>(string menu) where TList : Page where TForm : Page where TLine : Page
+            // A line of one ink is saved on a new document; the form works out its 10 % tax, and the line, opened again, shows it in
+            // its taxes popup's row. There the user adds ST on the sale price: its row shows, and the form its tax of 7.50 (the return,
+            // which shows no tax, its net); on the order the line, opened once more, loses ST by its row's swipe and delete, and the
+            // form's tax is 5.00 again.
+            static void TaxRow<TList, TForm, TLine>(string menu, string taxed, string untaxed = null) where TList : Page where TForm : Page where TLine : Page
             {
                 AppSession.Open<TList>(menu);
                 AppSession.Menu(AppSession.Shown, "Add");
@@ -516,16 +520,53 @@ namespace LorroTix.Tests
                 // The line page heeds a chosen product once it has loaded.
                 AppSession.RunUntil(() => ((dynamic)linePage.BindingContext).Flag == 0);
                 AppSession.Choose(linePage, "Ink");
-                string Row() => Sales.TaxRows(linePage);
-                AppSession.RunUntil(() => Row() == "VAT SalePrice 0.00 0.00 Rate 10.00");
-                AppSession.Menu(linePage, "Save");
-                AppSession.WaitFor<TForm>();
-                // The line's row, the one row of the page's lists, is tapped.
-                System.Collections.IList Lines() => page.Descendants().OfType<SfListView>().Select(l => l.ItemsSource as System.Collections.IList).FirstOrDefault(l => l?.Count == 1);
-                AppSession.RunUntil(() => Lines() != null);
-                AppSession.TapRow(Lines()[0]);
-                linePage = AppSession.WaitFor<TLine>();
-                AppSession.RunUntil(() => Row() == "VAT SalePrice 5.00 5.00 Rate 10.00");
+                // The line page's taxes popup, opened by its button (Change Tax once the line has a tax), under its title.
+                PopupView Taxes()
+                {
+                    AppSession.Press(linePage, "Change Tax");
+                    var popup = linePage.Descendants().OfType<SfPopupLayout>().Single();
+                    AppSession.RunUntil(() => popup.IsOpen && !((dynamic)linePage.BindingContext).IsBusy && popup.PopupView.Descendants().OfType<Label>().Any(l => l.Text == "Sale Taxes"));
+                    return popup.PopupView;
+                }
+                void Save(PopupView taxes)
+                {
+                    taxes.Accept();
+                    AppSession.Menu(linePage, "Save");
+                    AppSession.RunUntil(() => AppSession.Shown == page);
+                }
+                void Reopen()
+                {
+                    // The line's row, the one row of the page's lists, is tapped.
+                    System.Collections.IList Lines() => page.Descendants().OfType<SfListView>().Select(l => l.ItemsSource as System.Collections.IList).FirstOrDefault(l => l?.Count == 1);
+                    AppSession.RunUntil(() => Lines() != null);
+                    AppSession.TapRow(Lines()[0]);
+                    linePage = AppSession.WaitFor<TLine>();
+                    AppSession.RunUntil(() => ((dynamic)linePage.BindingContext).Flag == 0);
+                }
+                var taxes = Taxes();
+                AppSession.RunUntil(() => Sales.TaxRows(taxes) == "VAT SalePrice 0.00 0.00 Rate 10.00");
+                Save(taxes);
+                Reopen();
+                taxes = Taxes();
+                AppSession.RunUntil(() => Sales.TaxRows(taxes) == "VAT SalePrice 5.00 5.00 Rate 10.00");
+                AppSession.Choose(taxes, "ST");
+                AppSession.Choose(taxes, "Sale Price");
+                AppSession.Press(taxes, "Add");
+                // The rows' labels, read level by level: both rows' tax, applied-on and amounts, then their rates.
+                AppSession.RunUntil(() => Sales.TaxRows(taxes) == "VAT SalePrice 5.00 5.00 ST SalePrice 0.00 0.00 Rate 10.00 Rate 5.00");
+                Save(taxes);
+                bool Shows(string text) => page.Descendants().OfType<Label>().Any(l => (l.FormattedText?.ToString() ?? l.Text) == text);
+                AppSession.RunUntil(() => Shows(taxed));
+                if (untaxed == null)
+                    return;
+                Reopen();
+                taxes = Taxes();
+                var rows = taxes.Descendants().OfType<SfListView>().Single();
+                rows.SwipeItem(((System.Collections.IList)rows.ItemsSource)[1], -200);
+                AppSession.TapText(rows.SwipeView, "Delete");
+                AppSession.RunUntil(() => Sales.TaxRows(taxes) == "VAT SalePrice 5.00 5.00 Rate 10.00");
+                Save(taxes);
+                AppSession.RunUntil(() => Shows(untaxed) && !Shows(taxed));
             }
         }
     }
