@@ -12,6 +12,8 @@ namespace LorroTix.Views
             InitializeComponent();
             // The taxes popup's title (.5); its content is the tax section in the XAML.
             saleTaxesPopupLayout.PopupView.HeaderTemplate = new DataTemplate(TemplateBuilder);
+            // The discount list's rows (.4).
+            discountListView.ItemTemplate = new DataTemplate(LoadDiscountItemTemplate);
         }
     }
 }

@@ -569,5 +569,60 @@ namespace LorroTix.Tests
                 AppSession.RunUntil(() => Shows(untaxed) && !Shows(taxed));
             }
         }
+
+        [Fact]
+        public void SaleLineDiscountsComeToTheLineTotal()
+        {
+            AppSession.SignIn();
+            AppSession.Post("Discounts", new { Name = "Trade", IsActive = true }, company: true);
+            Books.Masters();
+            // On a sale order line of four pens (200): 10 % in the line's discount box, then 6 off from its "+" page; the line's
+            // discount list shows both, and the order's row the line's discount and net.
+            var (page, linePage) = Line<SaleOrderListView, SaleOrderFormView, SaleOrderDetailFormView>("Sale Orders");
+            AppSession.Type(linePage, "Quantity", 4);
+            AppSession.Choose(linePage, "%");
+            AppSession.Type(linePage, "Discount %", 10);
+            AppSession.Press(linePage, "+");
+            var discountPage = AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>();
+            AppSession.RunUntil(() => ((MultipleDiscountViewModel)discountPage.BindingContext).DiscountList?.Count == 2);
+            AppSession.Choose(discountPage, "Trade");
+            AppSession.Choose(discountPage, "amt");
+            AppSession.Type(discountPage, "Discount in amount", 6);
+            AppSession.Menu(discountPage, "Save and Close");
+            AppSession.RunUntil(() => AppSession.Shown == linePage);
+            var discounts = linePage.Descendants().OfType<SfListView>().Single(l => l.StyleId == "discountListView");
+            AppSession.RunUntil(() => discounts.IsVisible && string.Join(" ", discounts.Descendants().OfType<Label>().Select(l => l.Text)) == "Discount 20.0 Trade 6");
+            Saved(page, linePage, "26.0", "174.00");
+            // On the quotation, invoice and return a line of one pen (50) with 10 % typed has a net of 45.
+            foreach (var (open, net) in new (Func<(Page, Page)>, string)[] { (() => Line<SaleQuotationListView, SaleQuotationFormView, SaleQuotationDetailFormView>("Sale Quotations"), "45.00"),
+                (() => Line<SaleInvoiceListView, SaleInvoiceFormView, SaleInvoiceDetailFormView>("Sale Invoices"), "45.00"), (() => Line<SaleReturnListView, SaleReturnFormView, SaleReturnDetailFormView>("Sale Returns"), "45.0") })
+            {
+                var (form, line) = open();
+                AppSession.Type(line, "Discount %", 10);
+                Saved(form, line, net);
+            }
+
+            // A new document's line page, with the pen chosen.
+            static (Page, Page) Line<TList, TForm, TLine>(string menu) where TList : Page where TForm : Page where TLine : Page
+            {
+                AppSession.Open<TList>(menu);
+                AppSession.Menu(AppSession.Shown, "Add");
+                var page = AppSession.WaitFor<TForm>();
+                AppSession.Press(page, "Add Product Detail");
+                var linePage = AppSession.WaitFor<TLine>();
+                AppSession.RunUntil(() => ((dynamic)linePage.BindingContext).Flag == 0);
+                AppSession.Choose(linePage, "Pen");
+                AppSession.RunUntil(() => linePage.Descendants().OfType<Entry>().Any(e => e.Text == "50"));
+                return (page, linePage);
+            }
+            // The line saved, the document's row of it shows these texts.
+            static void Saved(Page page, Page linePage, params string[] texts)
+            {
+                AppSession.Menu(linePage, "Save");
+                AppSession.RunUntil(() => AppSession.Shown == page);
+                var row = page.Descendants().OfType<SfListView>().Select(l => l.ItemsSource as System.Collections.IList).First(l => l?.Count == 1 && l[0].GetType().Name.EndsWith("Detail"))[0];
+                AppSession.RunUntil(() => !texts.Except(page.Descendants().OfType<Label>().Where(l => l.BindingContext == row).Select(l => l.FormattedText?.ToString() ?? l.Text)).Any());
+            }
+        }
     }
 }
