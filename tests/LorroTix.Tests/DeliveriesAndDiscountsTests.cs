@@ -177,16 +177,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => line.PurchaseOrderDetail.GrossAmount == 120);
 
             // Two discounts: 10% in the line's discount box, then 6 off from the discount button's form.
-            AppSession.Choose(linePage, "%");
-            AppSession.Type(linePage, "Discount %", 10);
-            AppSession.Press(linePage, "+");
-            var discountPage = AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>();
-            AppSession.RunUntil(() => ((MultipleDiscountViewModel)discountPage.BindingContext).DiscountList?.Count == 2);
-            AppSession.Choose(discountPage, "Trade");
-            AppSession.Choose(discountPage, "amt");
-            AppSession.Type(discountPage, "Discount in amount", 6);
-            AppSession.Menu(discountPage, "Save and Close");
-            AppSession.RunUntil(() => AppSession.Shown == linePage);
+            Sales.TwoDiscounts(linePage);
             AppSession.RunUntil(() => line.PurchaseOrderDetail.Discounts.Count == 2);
             Assert.Equal(102, line.PurchaseOrderDetail.NetAmount);
         }

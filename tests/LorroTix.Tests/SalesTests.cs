@@ -70,6 +70,34 @@ namespace LorroTix.Tests
             return linePage;
         }
 
+        /// <summary>A new document's line page, the product chosen once the page heeds it.</summary>
+        public static (Page Form, Page Line) NewLine<TList, TForm, TLine>(string menu, string product) where TList : Page where TForm : Page where TLine : Page
+        {
+            AppSession.Open<TList>(menu);
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<TForm>();
+            AppSession.Press(page, "Add Product Detail");
+            var linePage = AppSession.WaitFor<TLine>();
+            AppSession.RunUntil(() => ((dynamic)linePage.BindingContext).Flag == 0);
+            AppSession.Choose(linePage, product);
+            return (page, linePage);
+        }
+
+        /// <summary>On a line page: 10 % in its discount box, then 6 off (Trade) from its "+" page, back on the line page.</summary>
+        public static void TwoDiscounts(Page linePage)
+        {
+            AppSession.Choose(linePage, "%");
+            AppSession.Type(linePage, "Discount %", 10);
+            AppSession.Press(linePage, "+");
+            var discountPage = AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>();
+            AppSession.RunUntil(() => ((MultipleDiscountViewModel)discountPage.BindingContext).DiscountList?.Count == 2);
+            AppSession.Choose(discountPage, "Trade");
+            AppSession.Choose(discountPage, "amt");
+            AppSession.Type(discountPage, "Discount in amount", 6);
+            AppSession.Menu(discountPage, "Save and Close");
+            AppSession.RunUntil(() => AppSession.Shown == linePage);
+        }
+
         /// <summary>The texts of the rows of the line's taxes list (saleTaxesListView) on the line page or in its taxes popup.</summary>
         public static string TaxRows(Element root) =>
             string.Join(" ", root.Descendants().OfType<SfListView>().Single(l => l.StyleId == "saleTaxesListView").Descendants().OfType<Label>().Select(l => l.Text));
@@ -512,14 +540,7 @@ namespace LorroTix.Tests
             // form's tax is 5.00 again.
             static void TaxRow<TList, TForm, TLine>(string menu, string taxed, string untaxed = null) where TList : Page where TForm : Page where TLine : Page
             {
-                AppSession.Open<TList>(menu);
-                AppSession.Menu(AppSession.Shown, "Add");
-                var page = AppSession.WaitFor<TForm>();
-                AppSession.Press(page, "Add Product Detail");
-                var linePage = AppSession.WaitFor<TLine>();
-                // The line page heeds a chosen product once it has loaded.
-                AppSession.RunUntil(() => ((dynamic)linePage.BindingContext).Flag == 0);
-                AppSession.Choose(linePage, "Ink");
+                var (page, linePage) = Sales.NewLine<TList, TForm, TLine>(menu, "Ink");
                 // The line page's taxes popup, opened by its button (Change Tax once the line has a tax), under its title.
                 PopupView Taxes()
                 {
@@ -580,16 +601,7 @@ namespace LorroTix.Tests
             // discount list shows both, and the order's row the line's discount and net.
             var (page, linePage) = Line<SaleOrderListView, SaleOrderFormView, SaleOrderDetailFormView>("Sale Orders");
             AppSession.Type(linePage, "Quantity", 4);
-            AppSession.Choose(linePage, "%");
-            AppSession.Type(linePage, "Discount %", 10);
-            AppSession.Press(linePage, "+");
-            var discountPage = AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>();
-            AppSession.RunUntil(() => ((MultipleDiscountViewModel)discountPage.BindingContext).DiscountList?.Count == 2);
-            AppSession.Choose(discountPage, "Trade");
-            AppSession.Choose(discountPage, "amt");
-            AppSession.Type(discountPage, "Discount in amount", 6);
-            AppSession.Menu(discountPage, "Save and Close");
-            AppSession.RunUntil(() => AppSession.Shown == linePage);
+            Sales.TwoDiscounts(linePage);
             var discounts = linePage.Descendants().OfType<SfListView>().Single(l => l.StyleId == "discountListView");
             AppSession.RunUntil(() => discounts.IsVisible && string.Join(" ", discounts.Descendants().OfType<Label>().Select(l => l.Text)) == "Discount 20.0 Trade 6");
             Saved(page, linePage, "26.0", "174.00");
@@ -605,13 +617,7 @@ namespace LorroTix.Tests
             // A new document's line page, with the pen chosen.
             static (Page, Page) Line<TList, TForm, TLine>(string menu) where TList : Page where TForm : Page where TLine : Page
             {
-                AppSession.Open<TList>(menu);
-                AppSession.Menu(AppSession.Shown, "Add");
-                var page = AppSession.WaitFor<TForm>();
-                AppSession.Press(page, "Add Product Detail");
-                var linePage = AppSession.WaitFor<TLine>();
-                AppSession.RunUntil(() => ((dynamic)linePage.BindingContext).Flag == 0);
-                AppSession.Choose(linePage, "Pen");
+                var (page, linePage) = Sales.NewLine<TList, TForm, TLine>(menu, "Pen");
                 AppSession.RunUntil(() => linePage.Descendants().OfType<Entry>().Any(e => e.Text == "50"));
                 return (page, linePage);
             }
