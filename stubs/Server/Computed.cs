@@ -57,7 +57,7 @@ public static partial class Crud
         return rows.Select(r => { var x = Json.Clone(r); Json.Set(x, "OutstandingBalance", Balance(c, field, Json.Int(r, "Id") ?? 0)); return x; }).ToList();
     }
 
-    static string NameOf(Ctx c, string res, int? id) => Json.Str(c.T(res).Rows.FirstOrDefault(r => Json.Int(r, "Id") == id), "Name");
+    internal static string NameOf(Ctx c, string res, int? id) => Json.Str(c.T(res).Rows.FirstOrDefault(r => Json.Int(r, "Id") == id), "Name");
 
     static bool Wanted(JsonObject body, string field, int? value) => (Json.Int(body, field) ?? 0) == 0 || Json.Int(body, field) == value;
 
@@ -145,9 +145,9 @@ public static partial class Checks
                 var wanted = sign * g.Sum(l => Json.Dec(l, "Quantity"));
                 if (wanted <= 0 || wanted <= inHand) continue;
                 var name = Json.Str(c.T("products").Rows.FirstOrDefault(p => Json.Int(p, "Id") == g.Key.P), "Name") ?? "product " + g.Key.P;
-                var batch = c.T("batches").Rows.FirstOrDefault(b => g.Key.B != null && Json.Int(b, "Id") == g.Key.B);
+                var batch = Crud.ById(c, "batches", g.Key.B);
                 shortages.Add(Json.Obj(("ProductId", g.Key.P), ("ProductName", name), ("Quantity", wanted), ("QuantityInHand", inHand),
-                    ("WarehouseName", Json.Str(c.T("warehouses").Rows.FirstOrDefault(w => Json.Int(w, "Id") == g.Key.W), "Name")), ("BatchNumber", Json.Str(batch, "Number") ?? Json.Str(batch, "Name")),
+                    ("WarehouseName", Crud.NameOf(c, "warehouses", g.Key.W)), ("BatchNumber", Json.Str(batch, "Number") ?? Json.Str(batch, "Name")),
                     ("Message", "Out of stock, " + name + " available quantity is " + inHand.ToString("0.##"))));
             }
             if (shortages.Count > 0) return Http.Json(Json.Obj(("message", "Out of stock"), ("list", shortages)), 400);

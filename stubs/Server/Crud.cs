@@ -383,7 +383,8 @@ public static partial class Crud
         // its amounts in step.
         var moved = OrderFamilies.FirstOrDefault(o => o.Order == Fam(c["res"]).Name) is { Order: not null } order
             ? Made(c, order.Order, order.Goods, order.Invoices, c.Id()).Moved
-            : Quantities(c.T(target.Name).Rows.Where(d => to.EndsWith("Return") && Posted(d) && Json.Int(d, from + "Id") == c.Id()), target.Name);
+            : to.EndsWith("Return") ? Quantities(c.T(target.Name).Rows.Where(d => Posted(d) && Json.Int(d, from + "Id") == c.Id()), target.Name)
+            : new Dictionary<int, decimal>();
         if (moved.Values.Any(q => q > 0) && Json.Get(draft, to + "Details") is JsonArray left)
         {
             foreach (var line in Json.Objs(left).ToList())

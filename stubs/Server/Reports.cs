@@ -79,7 +79,7 @@ public static partial class Crud
         return !(d < Day(c.Body, "From")) && !(d > Day(c.Body, "To"));
     }
 
-    static JsonObject ById(Ctx c, string res, int? id) => id == null ? null : c.T(res).Rows.FirstOrDefault(r => Json.Int(r, "Id") == id);
+    internal static JsonObject ById(Ctx c, string res, int? id) => id == null ? null : c.T(res).Rows.FirstOrDefault(r => Json.Int(r, "Id") == id);
 
     static string ContactName(Ctx c, int? id) => NameOf(c, "customers", id) ?? NameOf(c, "vendors", id);
 
