@@ -180,6 +180,7 @@ namespace LorroTix.Tests
             Sales.TwoDiscounts(linePage);
             AppSession.RunUntil(() => line.PurchaseOrderDetail.Discounts.Count == 2);
             Assert.Equal(102, line.PurchaseOrderDetail.NetAmount);
+            Assert.True(Sales.PlusShown(linePage), "the + hid with the discount box");
         }
     }
 }

@@ -88,15 +88,27 @@ namespace LorroTix.Tests
         {
             AppSession.Choose(linePage, "%");
             AppSession.Type(linePage, "Discount %", 10);
+            TradeDiscount(linePage, "amt", "Discount in amount", 6);
+        }
+
+        /// <summary>On a line page, its "+" read shown first: the discount Trade of this type and value on the "+" page, back on the line page.</summary>
+        public static void TradeDiscount(Page linePage, string type, string hint, decimal value)
+        {
+            Assert.True(PlusShown(linePage), "the line's + is hidden");
             AppSession.Press(linePage, "+");
             var discountPage = AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>();
             AppSession.RunUntil(() => ((MultipleDiscountViewModel)discountPage.BindingContext).DiscountList?.Count == 2);
             AppSession.Choose(discountPage, "Trade");
-            AppSession.Choose(discountPage, "amt");
-            AppSession.Type(discountPage, "Discount in amount", 6);
+            AppSession.Choose(discountPage, type);
+            AppSession.Type(discountPage, hint, value);
             AppSession.Menu(discountPage, "Save and Close");
             AppSession.RunUntil(() => AppSession.Shown == linePage);
         }
+
+        /// <summary>Whether the line page's "+" and all that holds it are shown, as the user sees it (AppSession.Press presses it either way).</summary>
+        public static bool PlusShown(Page linePage) => Shown(linePage.Descendants().OfType<Syncfusion.XForms.Buttons.SfButton>().Single(b => b.Text == "+"));
+
+        static bool Shown(Element e) => e == null || !(e is VisualElement { IsVisible: false }) && Shown(e.Parent);
 
         /// <summary>The texts of the rows of the line's taxes list (saleTaxesListView) on the line page or in its taxes popup.</summary>
         public static string TaxRows(Element root) =>
@@ -598,13 +610,16 @@ namespace LorroTix.Tests
             AppSession.Post("Discounts", new { Name = "Trade", IsActive = true }, company: true);
             Books.Masters();
             // On a sale order line of four pens (200): 10 % in the line's discount box, then 6 off from its "+" page; the line's
-            // discount list shows both, and the order's row the line's discount and net.
+            // discount list shows both.
             var (page, linePage) = Line<SaleOrderListView, SaleOrderFormView, SaleOrderDetailFormView>("Sale Orders");
             AppSession.Type(linePage, "Quantity", 4);
             Sales.TwoDiscounts(linePage);
             var discounts = linePage.Descendants().OfType<SfListView>().Single(l => l.StyleId == "discountListView");
             AppSession.RunUntil(() => discounts.IsVisible && string.Join(" ", discounts.Descendants().OfType<Label>().Select(l => l.Text)) == "Discount 20.0 Trade 6");
-            Saved(page, linePage, "26.0", "174.00");
+            // The list in the box's place, the "+" stays shown: a third, 5 % (10), comes to the list; the order's row shows the line's discount and net.
+            Sales.TradeDiscount(linePage, "%", "Discount in %", 5);
+            AppSession.RunUntil(() => string.Join(" ", discounts.Descendants().OfType<Label>().Select(l => l.Text)) == "Discount 20.0 Trade 6 Trade 10.00");
+            Saved(page, linePage, "36.00", "164.00");
             // On the quotation, invoice and return a line of one pen (50) with 10 % typed has a net of 45.
             foreach (var (open, net) in new (Func<(Page, Page)>, string)[] { (() => Line<SaleQuotationListView, SaleQuotationFormView, SaleQuotationDetailFormView>("Sale Quotations"), "45.00"),
                 (() => Line<SaleInvoiceListView, SaleInvoiceFormView, SaleInvoiceDetailFormView>("Sale Invoices"), "45.00"), (() => Line<SaleReturnListView, SaleReturnFormView, SaleReturnDetailFormView>("Sale Returns"), "45.0") })
