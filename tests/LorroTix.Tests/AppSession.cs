@@ -137,7 +137,7 @@ namespace LorroTix.Tests
             }
         }
 
-        static bool Visible(Element e) => e == null || (!(e is VisualElement v) || v.IsVisible) && Visible(e.Parent);
+        public static bool Visible(Element e) => e == null || (!(e is VisualElement v) || v.IsVisible) && Visible(e.Parent);
 
         /// <summary>Taps the row, or group header, that shows this text in the page's shown list (ListView), as the user would.</summary>
         public static void TapRow(Page page, string text)
@@ -206,7 +206,7 @@ namespace LorroTix.Tests
         }
 
         static string Caption(Element e) =>
-            e is VisualElement { IsEnabled: true } ? (e as Button)?.Text ?? (e as Syncfusion.XForms.Buttons.SfButton)?.Text : null;
+            e is VisualElement { IsEnabled: true } && Visible(e) ? (e as Button)?.Text ?? (e as Syncfusion.XForms.Buttons.SfButton)?.Text : null;
 
         /// <summary>
         /// Taps the entry with this text in the drop-down of the page's combo box that lists it, or types

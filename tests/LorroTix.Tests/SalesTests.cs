@@ -91,10 +91,9 @@ namespace LorroTix.Tests
             TradeDiscount(linePage, "amt", "Discount in amount", 6);
         }
 
-        /// <summary>On a line page, its "+" read shown first: the discount Trade of this type and value on the "+" page, back on the line page.</summary>
+        /// <summary>On a line page, through its "+": the discount Trade of this type and value on the "+" page, back on the line page.</summary>
         public static void TradeDiscount(Page linePage, string type, string hint, decimal value)
         {
-            Assert.True(PlusShown(linePage), "the line's + is hidden");
             AppSession.Press(linePage, "+");
             var discountPage = AppSession.WaitFor<LorroTix.Views.MultipleDiscounts.MultipleDiscountFormView>();
             AppSession.RunUntil(() => ((MultipleDiscountViewModel)discountPage.BindingContext).DiscountList?.Count == 2);
@@ -105,10 +104,8 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => AppSession.Shown == linePage);
         }
 
-        /// <summary>Whether the line page's "+" and all that holds it are shown, as the user sees it (AppSession.Press presses it either way).</summary>
-        public static bool PlusShown(Page linePage) => Shown(linePage.Descendants().OfType<Syncfusion.XForms.Buttons.SfButton>().Single(b => b.Text == "+"));
-
-        static bool Shown(Element e) => e == null || !(e is VisualElement { IsVisible: false }) && Shown(e.Parent);
+        /// <summary>Whether the line page's "+" and all that holds it are shown, as the user sees it.</summary>
+        public static bool PlusShown(Page linePage) => AppSession.Visible(linePage.Descendants().OfType<Syncfusion.XForms.Buttons.SfButton>().Single(b => b.Text == "+"));
 
         /// <summary>The texts of the rows of the line's taxes list (saleTaxesListView) on the line page or in its taxes popup.</summary>
         public static string TaxRows(Element root) =>
