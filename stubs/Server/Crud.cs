@@ -378,12 +378,12 @@ public static partial class Crud
                     if (Json.Key(line, k) is { } key) line.Remove(key);
             draft[to + "Details"] = lines;
         }
-        // A delivery, receipt or invoice made from a partly moved order, and a return made from an invoice or bill
-        // partly returned (by its approved returns), takes what is left of each line (a line all moved drops out),
-        // its amounts in step.
+        // A delivery, receipt or invoice made from a partly moved order, an invoice or bill made from a delivery or
+        // receipt partly invoiced, and a return made from an invoice or bill partly returned (by its approved invoices
+        // or returns), takes what is left of each line (a line all moved drops out), its amounts in step.
         var moved = OrderFamilies.FirstOrDefault(o => o.Order == Fam(c["res"]).Name) is { Order: not null } order
             ? Made(c, order.Order, order.Goods, order.Invoices, c.Id()).Moved
-            : to.EndsWith("Return") ? Quantities(c.T(target.Name).Rows.Where(d => Posted(d) && Json.Int(d, from + "Id") == c.Id()), target.Name)
+            : to.EndsWith("Return") || from is "SaleDelivery" or "PurchaseReceipt" ? MadeFrom(c, target.Name, from, c.Id())
             : new Dictionary<int, decimal>();
         if (moved.Values.Any(q => q > 0) && Json.Get(draft, to + "Details") is JsonArray left)
         {
@@ -400,7 +400,7 @@ public static partial class Crud
                             if (Json.Get(o, k) != null) Json.Set(o, k, Json.Dec(o, k) * (quantity - taken) / quantity);
             }
             // Nothing left: an error the app shows as its toast, and nothing stored.
-            if (left.Count == 0) return Http.Error(400, "Nothing is left on this " + (to.EndsWith("Return") ? "invoice to return." : target.Name == "SaleDeliveries" ? "order to deliver." : target.Name == "PurchaseReceipts" ? "order to receive." : "order to invoice."));
+            if (left.Count == 0) return Http.Error(400, "Nothing is left on this " + (to.EndsWith("Return") ? "invoice to return." : from == "SaleDelivery" ? "delivery to invoice." : from == "PurchaseReceipt" ? "receipt to invoice." : target.Name == "SaleDeliveries" ? "order to deliver." : target.Name == "PurchaseReceipts" ? "order to receive." : "order to invoice."));
             Totals(draft, Json.Objs(left).ToList());
         }
         Price(c, target.Name, draft);

@@ -11,7 +11,8 @@ public static partial class Crud
     // Contact model reads it; a credit or debit note's as Contact, and every member the app's Customer and Vendor
     // hold as non-nullable with a value), its Currency (from its CurrencyId, else the company's, as the list rows and
     // the bill's payment reminder read it; most forms send only the id), a transfer in its warehouses' names, a transfer
-    // out what was received of its lines and, an invoice, its BalanceAmount (and, marked sent, the status its enum reads).
+    // out what was received of its lines, a delivery or receipt all invoiced the status Invoiced and, an invoice, its
+    // BalanceAmount (and, marked sent, the status its enum reads).
     // A customer or vendor is answered with its category's name (CategoryName), as the customer and vendor lists
     // show it. Other rows are answered as stored.
     static JsonObject Answered(Ctx c, string res, JsonObject row)
@@ -47,10 +48,17 @@ public static partial class Crud
         // lines have no ids for the transfer-in lines' TransferOutDetailId to name.
         if (f.Name == "TransferOuts")
         {
-            var received = Quantities(c.T("TransferIns").Rows.Where(d => Posted(d) && Json.Int(d, "TransferOutId") == Json.Int(r, "Id")), "TransferIns");
+            var received = MadeFrom(c, "TransferIns", "TransferOut", Json.Int(r, "Id"));
             foreach (var line in Json.Objs(Json.Get(r, "TransferOutDetails")))
                 Json.Set(line, "ReceivedQuantity", received.GetValueOrDefault(Json.Int(line, "ProductId") ?? 0));
         }
+        // A posted delivery or receipt whose quantities its posted invoices or bills cover, by product, is answered
+        // Invoiced (its forms then offer no more invoice); stored, it stays as it is, so a void of the invoice gives it
+        // back Approved.
+        if (OrderFamilies.FirstOrDefault(o => o.Goods == f.Name) is { Goods: not null } goods && Posted(r)
+            && MadeFrom(c, goods.Invoices, Single(f.Name), Json.Int(r, "Id")) is { Count: > 0 } invoiced
+            && Quantities(new[] { r }, f.Name).All(p => invoiced.GetValueOrDefault(p.Key) >= p.Value))
+            Json.Set(r, "Status", "Invoiced");
         // An invoice's balance: its net amount less what the contact's payments, returns and notes settle of it,
         // oldest invoices first (Settle, as the invoice reports); a draft's is its net amount.
         var side = f.Name == "SaleInvoices" ? "CustomerId" : f.Name == "PurchaseInvoices" ? "VendorId" : null;
@@ -177,6 +185,10 @@ public static partial class Crud
         return (sent, invoiced, Quantities(sent, goods).Concat(Quantities(invoiced, invoices))
             .GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Sum(p => p.Value)));
     }
+
+    // The quantities, by product, of the posted documents of a family made from a document (their {from}Id names it).
+    static Dictionary<int, decimal> MadeFrom(Ctx c, string res, string from, int? id) =>
+        Quantities(c.T(res).Rows.Where(d => Posted(d) && Json.Int(d, from + "Id") == id), res);
 
     static Dictionary<int, decimal> Quantities(IEnumerable<JsonObject> docs, string res) => docs
         .SelectMany(d => Json.Objs(Json.Get(d, Single(res) + "Details")))

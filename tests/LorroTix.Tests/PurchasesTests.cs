@@ -294,6 +294,16 @@ namespace LorroTix.Tests
             var bills = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.RunUntil(() => bills.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 90));
 
+            // The receipt, all billed, is listed Invoiced; opened, it offers no second bill, and the server makes none.
+            receipts = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
+            AppSession.RunUntil(() => receipts.PurchaseReceipt.Count == 1 && receipts.PurchaseReceipt[0].Status == PurchaseReceiptStatus.Invoiced);
+            Books.Shows(receipts.PurchaseReceipt[0], "Invoiced");
+            AppSession.TapRow(receipts.PurchaseReceipt[0]);
+            receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
+            receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
+            AppSession.RunUntil(() => receipt.PurchaseReceipt?.Status == PurchaseReceiptStatus.Invoiced && !receipt.IsBusy && receiptPage.ToolbarItems.All(t => t.Text != "Create Purchase Invoice"));
+            Assert.Contains("BadRequest", Assert.Throws<Xunit.Sdk.TrueException>(() => AppSession.Send(HttpMethod.Post, "PurchaseReceipts/" + receipts.PurchaseReceipt[0].Id + "/PurchaseInvoice")).Message);
+
             // The order, received, is offered and takes Completed.
             orders = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
             AppSession.RunUntil(() => orders.PurchaseOrder.Count == 1);

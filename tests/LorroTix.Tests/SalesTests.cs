@@ -509,6 +509,14 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => AppSession.Shown != invoicePage);
             var invoices = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
             AppSession.RunUntil(() => invoices.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 80m));
+            // The delivery, all invoiced, is listed Invoiced; opened, it offers no second invoice.
+            deliveries = (SaleDeliveryListViewModel)AppSession.Open<SaleDeliveryListView>("Sale Deliveries").BindingContext;
+            AppSession.RunUntil(() => deliveries.SaleDelivery.Count == 1 && deliveries.SaleDelivery[0].Status == SaleDeliveryStatus.Invoiced);
+            Books.Shows(deliveries.SaleDelivery[0], "Invoiced");
+            AppSession.TapRow(deliveries.SaleDelivery[0]);
+            deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
+            delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
+            AppSession.RunUntil(() => delivery.SaleDelivery?.Status == SaleDeliveryStatus.Invoiced && !delivery.IsBusy && deliveryPage.ToolbarItems.All(t => t.Text != "Create Sale Invoice"));
 
             // The order, delivered, is offered and takes Completed.
             orders = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
