@@ -68,9 +68,10 @@ public static partial class Crud
         { ["SalePrice"] = 1, ["PurchasePrice"] = 2, ["MaximumRetailPrice"] = 3, ["Compound"] = 4 };
 
     // Lines a conversion copies into an invoice without a price (from a delivery or a receipt) get what the invoice
-    // form reads: the price of the order (or quotation) line they came from, else the product's sale or purchase
-    // price; no discounts; the product's taxes of that side, worked out as the form does (on the price, the other
-    // price, the retail price, compound last); the line and document amounts.
+    // form reads: the price, discounts and taxes of the order (or quotation) line they came from, its amounts their
+    // share of its quantity (Scale); else the product's sale or purchase price, no discounts and the product's taxes of
+    // that side, worked out as the form does (on the price, the other price, the retail price, compound last); the
+    // line and document amounts.
     static void Price(Ctx c, string target, JsonObject draft)
     {
         var lines = Json.Objs(Json.Get(draft, Single(target) + "Details")).ToList();
@@ -83,8 +84,8 @@ public static partial class Crud
             var product = ById(c, "products", Json.Int(l, "ProductId"));
             if (Json.Get(l, "Product") == null && product != null) Json.Set(l, "Product", Json.Clone(product));
             var quantity = Json.Dec(l, "Quantity");
-            var price = orderLines.FirstOrDefault(o => Json.Int(o, "ProductId") == Json.Int(l, "ProductId")) is { } ordered
-                ? Json.Dec(ordered, "Price") : Json.Dec(product, sale ? "SalePrice" : "PurchasePrice");
+            var ordered = orderLines.FirstOrDefault(o => Json.Int(o, "ProductId") == Json.Int(l, "ProductId"));
+            var price = ordered != null ? Json.Dec(ordered, "Price") : Json.Dec(product, sale ? "SalePrice" : "PurchasePrice");
             var other = Json.Dec(product, sale ? "PurchasePrice" : "SalePrice");
             var retail = quantity * Json.Dec(product, "MaximumRetailPrice");
             var gross = quantity * price;
@@ -118,8 +119,22 @@ public static partial class Crud
             Json.Set(l, "TaxAmount", taxed - gross);
             Json.Set(l, "GrossAmount", gross);
             Json.Set(l, "NetAmount", gross);
+            if (ordered == null) continue;
+            var share = Json.Clone(ordered);
+            Scale(share, quantity / Json.Dec(ordered, "Quantity"));
+            foreach (var k in new[] { "Discounts", "Taxes", "GrossAmount", "DiscountAmount", "TaxAmount", "NetAmount" })
+                if (Json.Get(share, k) is { } v) Json.Set(l, k, v.DeepClone());
         }
         Totals(draft, lines);
+    }
+
+    // A line's amounts, and those of its taxes' and discounts' rows (an amount discount's too, which the forms take
+    // as its amount), times a factor: the share of it that a part of its quantity takes.
+    static void Scale(JsonObject line, decimal factor)
+    {
+        foreach (var o in Json.Objs(Json.Get(line, "Taxes")).Concat(Json.Objs(Json.Get(line, "Discounts"))).Prepend(line))
+            foreach (var k in new[] { "GrossAmount", "DiscountAmount", "DiscountInAmount", "TaxAmount", "NetAmount" })
+                if (Json.Get(o, k) != null) Json.Set(o, k, Json.Dec(o, k) * factor);
     }
 
     // A document's amounts from its lines' amounts, as its form adds them up.

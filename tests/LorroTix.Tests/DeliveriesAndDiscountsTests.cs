@@ -51,7 +51,18 @@ namespace LorroTix.Tests
         [Fact]
         public void SaleOrderDeliveredInTwoPartsOffersWhatIsLeftAndItsInvoiceIsDueOnTheCustomersCreditDays()
         {
-            var orders = Sales.ApprovedSaleOrder();
+            // The order's line of two pens (80) is given 10 % in its discount box and ST (5 %) on its sale price in its taxes popup.
+            var orders = Sales.ApprovedSaleOrder(line =>
+            {
+                AppSession.Type(line, "Discount %", 10);
+                AppSession.Press(line, "Add Tax");
+                var taxes = line.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single();
+                AppSession.RunUntil(() => taxes.IsOpen);
+                AppSession.Choose(taxes.PopupView, "ST");
+                AppSession.Choose(taxes.PopupView, "Sale Price");
+                AppSession.Press(taxes.PopupView, "Add");
+                taxes.PopupView.Accept();
+            }, 75.60m);
             // The customer is given 30 days' credit on the web.
             var customer = (Newtonsoft.Json.Linq.JObject)AppSession.Send(HttpMethod.Get, "customers?page=1&size=1")["ModelList"][0];
             customer["CreditLimitDays"] = 30;
@@ -109,11 +120,13 @@ namespace LorroTix.Tests
             var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
             var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
             AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && !invoice.IsBusy);
+            // Its line of one pen, half the order's, shows half its discount, tax and net.
+            Books.Shows(invoice.SaleInvoice.SaleInvoiceDetails[0], "4.00", "1.80", "36.00");
             AppSession.Menu(invoicePage, "Save And Approve");
             AppSession.RunUntil(() => AppSession.Shown != invoicePage);
             var invoices = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
             AppSession.RunUntil(() => invoices.SaleInvoice.Count == 1 && invoices.SaleInvoice[0].Status == SaleInvoiceStatus.Approved);
-            Books.Shows(invoices.SaleInvoice[0], DateTime.Today.ToString("dd-MM-yyyy"), DateTime.Today.AddDays(30).ToString("dd-MM-yyyy"));
+            Books.Shows(invoices.SaleInvoice[0], DateTime.Today.ToString("dd-MM-yyyy"), DateTime.Today.AddDays(30).ToString("dd-MM-yyyy"), "37.80");
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace LorroTix.Tests
     static class Sales
     {
         /// <summary>
-        /// Signs in; a customer and a product (none in stock) are made on the server, and the Sync
+        /// Signs in; a customer, a product (none in stock) and a sale tax (ST, 5 %) are made on the server, and the Sync
         /// page pulls them into the app's local tables the document forms pick from.
         /// </summary>
         public static (int Customer, int Product) SignInWithCustomerAndProduct()
@@ -26,17 +26,19 @@ namespace LorroTix.Tests
             AppSession.SignIn();
             var customer = AppSession.Post("customers", new { Name = "Acme Traders", Code = "C-00001", IsActive = true, CurrencyId = 1 });
             var product = AppSession.Post("products", new { Name = "Pen", Code = "P-00001", SalePrice = 40m, PurchasePrice = 25m, Symbol = "pcs", ProductType = 1, IsForSale = true, IsForPurchase = true, IsActive = true });
+            AppSession.Post("taxes", new { Name = "Sales Tax", Abbreviation = "ST", Rate = 5, In = true, Out = true, AccountInId = 1, AccountOutId = 1 }, company: true);
             var syncPage = AppSession.Open<LorroTix.Views.Sync.SyncView>("Sync");
             var sync = (SyncViewModel)syncPage.BindingContext;
-            // The sign-in's own pull may still be under way: sync again until both are in the local tables.
+            // The sign-in's own pull may still be under way: sync again until they and a sale tax are in the local tables.
             var customers = LorroTix.Bootstrap.AppContainer.Resolve<ICustomerService>();
             var products = LorroTix.Bootstrap.AppContainer.Resolve<IProductService>();
+            var taxes = LorroTix.Bootstrap.AppContainer.Resolve<ITaxesService>();
             for (var tries = 0; ; tries++)
             {
                 var local = customers.GetAllCustomers(null);
                 var pens = products.GetProductForSale("Pen");
                 AppSession.RunUntil(() => local.IsCompleted && pens.IsCompleted);
-                if (local.Result.ModelList.Count == 1 && pens.Result.ModelList.Count == 1)
+                if (local.Result.ModelList.Count == 1 && pens.Result.ModelList.Count == 1 && taxes.GetTaxesInForSale().Result.ModelList.Count == 1)
                 {
                     break;
                 }
@@ -50,9 +52,9 @@ namespace LorroTix.Tests
 
         /// <summary>
         /// Presses the form's "Add Product Detail"; on the line page picks the pen, types the quantity
-        /// and taps Save, back to the form; returns the line page.
+        /// (and does what more is given) and taps Save, back to the form; returns the line page.
         /// </summary>
-        public static Page AddPens<TLinePage>(ViewModelBase form, decimal quantity) where TLinePage : Page
+        public static Page AddPens<TLinePage>(ViewModelBase form, decimal quantity, Action<Page> more = null) where TLinePage : Page
         {
             var formPage = AppSession.Shown;
             AppSession.Press(formPage, "Add Product Detail");
@@ -65,6 +67,7 @@ namespace LorroTix.Tests
             var priced = detail.PropertyType.GetProperty("Price") != null;
             AppSession.RunUntil(() => ((dynamic)detail.GetValue(line)).Quantity == 1m && (!priced || ((dynamic)detail.GetValue(line)).Price == 40m));
             AppSession.Type(linePage, "Quantity", quantity);
+            more?.Invoke(linePage);
             AppSession.Menu(linePage, "Save");
             AppSession.RunUntil(() => AppSession.Shown == formPage);
             return linePage;
@@ -102,8 +105,8 @@ namespace LorroTix.Tests
         public static string TaxRows(Element root) =>
             string.Join(" ", root.Descendants().OfType<SfListView>().Single(l => l.StyleId == "saleTaxesListView").Descendants().OfType<Label>().Select(l => l.Text));
 
-        /// <summary>Signs in with the customer and the pen; a sale order of two pens is made and approved from its form.</summary>
-        public static SaleOrderListViewModel ApprovedSaleOrder()
+        /// <summary>Signs in with the customer and the pen; a sale order of two pens (its line given what more is given, the order coming to net) is made and approved from its form.</summary>
+        public static SaleOrderListViewModel ApprovedSaleOrder(Action<Page> more = null, decimal net = 80m)
         {
             SignInWithCustomerAndProduct();
             var list = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
@@ -112,11 +115,11 @@ namespace LorroTix.Tests
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
             AppSession.Choose(page, "Acme Traders");
-            AddPens<SaleOrderDetailFormView>(form, 2);
-            AppSession.RunUntil(() => form.SaleOrder.NetAmount == 80m);
+            AddPens<SaleOrderDetailFormView>(form, 2, more);
+            AppSession.RunUntil(() => form.SaleOrder.NetAmount == net);
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleOrderListView>();
-            AppSession.RunUntil(() => list.SaleOrder.Count == 1 && list.SaleOrder[0].Status == SaleOrderStatus.Approved && list.SaleOrder[0].NetAmount == 80m);
+            AppSession.RunUntil(() => list.SaleOrder.Count == 1 && list.SaleOrder[0].Status == SaleOrderStatus.Approved && list.SaleOrder[0].NetAmount == net);
             return list;
         }
 
