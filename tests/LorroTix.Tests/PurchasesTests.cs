@@ -181,6 +181,13 @@ namespace LorroTix.Tests
         {
             AppSession.SignIn();
             AppSession.Post("taxes", new { Name = "Goods and Services Tax", Abbreviation = "GST", Rate = 10, Out = true, AccountOutId = 1 }, company: true);
+            // Ink comes in batches B-1 and B-2 (B-1 expires first); two warehouses, added on their page.
+            var ink = (int)AppSession.Post("Products", new { Name = "Ink", Code = "I-1", IsActive = true, IsForSale = true, IsForPurchase = true, SalePrice = 50, PurchasePrice = 30, Symbol = "pcs", ProductType = 1, HasBatch = true })["Id"];
+            foreach (var days in new[] { 10, 20 })
+            {
+                AppSession.Post("batches", new { ProductId = ink, BatchDisplayName = "B-" + days / 10, ExpiryDate = DateTime.Today.AddDays(days) });
+            }
+            Inventory.Warehouses("Main store", "Back store");
             Books.Masters();
             var list = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
             AppSession.Menu(AppSession.Shown, "Add");
@@ -189,7 +196,13 @@ namespace LorroTix.Tests
             Books.Fill(page, "Paper Mill", "Add Product Detail", (line, quantity) =>
             {
                 AppSession.RunUntil(() => ((PurchaseInvoiceDetailFormViewModel)line.BindingContext).Flag == 0);
-                AppSession.Choose(line, "Pen");
+                AppSession.Choose(line, "Ink");
+                // The 2 go into B-1 (the box's own pick), the 3 into B-2 and the Back store.
+                AppSession.Choose(line, quantity == 2 ? "B-1" : "B-2");
+                if (quantity == 3)
+                {
+                    AppSession.Choose(line, "Back store");
+                }
                 AppSession.Type(line, "Quantity", quantity);
                 if (quantity == 2)
                 {
@@ -198,7 +211,7 @@ namespace LorroTix.Tests
                 }
             }, "Attachments", 2, 3);
             // The first line's row shows the 10 % taken off on its page.
-            Books.Shows(form.PurchaseInvoice.PurchaseInvoiceDetails[0], "Pen", "30.00", "6", "54.00");
+            Books.Shows(form.PurchaseInvoice.PurchaseInvoiceDetails[0], "Ink", "30.00", "6", "54.00");
             // The second line, tapped, takes a 10 % tax on its price in its page's taxes popup: its row and the bill's footer show
             // the 9.00 tax and a total of 153.00; tapped again and the tax swiped off, the footer shows no tax and 144.00.
             var taxed = form.PurchaseInvoice.PurchaseInvoiceDetails[1];
@@ -224,7 +237,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => taxed.Taxes.Count == 1);
             Assert.Equal(new[] { "GST", "(10%)", "On Purchase Price" }, taxes.Descendants().OfType<Label>().Select(l => l.Text));
             Save();
-            Books.Shows(taxed, "Pen", "Tax Amount", "9.00");
+            Books.Shows(taxed, "Ink", "Tax Amount", "9.00");
             Assert.Contains("9.00", Footer());
             Assert.Contains("153.00", Footer());
             taxes = Taxes("Change Tax");
@@ -257,6 +270,16 @@ namespace LorroTix.Tests
             var phone = (LorroTix.Host.FileSave)DependencyService.Get<LorroTix.Models.ISave>();
             AppSession.RunUntil(() => phone.LastPath?.EndsWith("PurchaseInvoice-PI-00001-Paper Mill.pdf") == true);
             Assert.StartsWith("%PDF", System.IO.File.ReadAllText(phone.LastPath));
+
+            // A sale line's stock of Ink: 2 in B-1 (its first pick), 3 in B-2, none of it in the Main store and 3 in the Back store.
+            var sale = Sales.NewLine<SaleInvoiceListView, SaleInvoiceFormView, SaleInvoiceDetailFormView>("Sale Invoices", "Ink").Line;
+            void Stock(string quantity) => AppSession.RunUntil(() => sale.Descendants().OfType<Label>().Any(l => l.FormattedText?.ToString() == "Available qty: " + quantity + " pcs"));
+            Stock("2.0");
+            foreach (var (box, quantity) in new[] { ("B-2", "3.0"), ("Main store", "0"), ("Back store", "3.0") })
+            {
+                AppSession.Choose(sale, box);
+                Stock(quantity);
+            }
         }
 
         [Fact]
