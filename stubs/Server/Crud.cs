@@ -395,9 +395,10 @@ public static partial class Crud
                 moved[product] = moved.GetValueOrDefault(product) - taken;
                 if (taken > 0 && taken == quantity) left.Remove(line);
                 else if (taken > 0)
-                    foreach (var o in Json.Objs(Json.Get(line, "Taxes")).Concat(Json.Objs(Json.Get(line, "Discounts"))).Prepend(line))
-                        foreach (var k in new[] { "Quantity", "GrossAmount", "DiscountAmount", "TaxAmount", "NetAmount" })
-                            if (Json.Get(o, k) != null) Json.Set(o, k, Json.Dec(o, k) * (quantity - taken) / quantity);
+                {
+                    Scale(line, (quantity - taken) / quantity);
+                    Json.Set(line, "Quantity", quantity - taken);
+                }
             }
             // Nothing left: an error the app shows as its toast, and nothing stored.
             if (left.Count == 0) return Http.Error(400, "Nothing is left on this " + (to.EndsWith("Return") ? "invoice to return." : from == "SaleDelivery" ? "delivery to invoice." : from == "PurchaseReceipt" ? "receipt to invoice." : target.Name == "SaleDeliveries" ? "order to deliver." : target.Name == "PurchaseReceipts" ? "order to receive." : "order to invoice."));

@@ -313,11 +313,15 @@ namespace LorroTix.Tests
             Assert.Equal(30m, bill.PurchaseInvoice.PurchaseInvoiceDetails[0].Price);
             Assert.Equal(90m, bill.PurchaseInvoice.NetAmount);
             AppSession.Menu(billPage, "Save And Approve");
-            AppSession.RunUntil(() => AppSession.Shown != billPage);
+            // Back on the receipt's page, as it was, a second bill is refused with the toast, and none is made.
+            AppSession.RunUntil(() => AppSession.Shown == receiptPage);
+            var said = AppSession.Dialogs.Messages.Count;
+            AppSession.Menu(receiptPage, "Create Purchase Invoice");
+            AppSession.WaitForToast(said, "Nothing is left on this receipt to invoice.");
             var bills = (PurchaseInvoiceListViewModel)AppSession.Open<PurchaseInvoiceListView>("Purchase Invoices").BindingContext;
-            AppSession.RunUntil(() => bills.PurchaseInvoice.Any(r => r.Status == PurchaseInvoiceStatus.Approved && r.NetAmount == 90));
+            AppSession.RunUntil(() => bills.PurchaseInvoice.Count == 1 && bills.PurchaseInvoice[0].Status == PurchaseInvoiceStatus.Approved && bills.PurchaseInvoice[0].NetAmount == 90);
 
-            // The receipt, all billed, is listed Invoiced; opened, it offers no second bill, and the server makes none.
+            // The receipt, all billed, is listed Invoiced; opened, it offers no second bill.
             receipts = (PurchaseReceiptListViewModel)AppSession.Open<PurchaseReceiptListView>("Purchase Receipts").BindingContext;
             AppSession.RunUntil(() => receipts.PurchaseReceipt.Count == 1 && receipts.PurchaseReceipt[0].Status == PurchaseReceiptStatus.Invoiced);
             Books.Shows(receipts.PurchaseReceipt[0], "Invoiced");
@@ -325,7 +329,6 @@ namespace LorroTix.Tests
             receiptPage = AppSession.WaitFor<PurchaseReceiptFormView>();
             receipt = (PurchaseReceiptFormViewModel)receiptPage.BindingContext;
             AppSession.RunUntil(() => receipt.PurchaseReceipt?.Status == PurchaseReceiptStatus.Invoiced && !receipt.IsBusy && receiptPage.ToolbarItems.All(t => t.Text != "Create Purchase Invoice"));
-            Assert.Contains("BadRequest", Assert.Throws<Xunit.Sdk.TrueException>(() => AppSession.Send(HttpMethod.Post, "PurchaseReceipts/" + receipts.PurchaseReceipt[0].Id + "/PurchaseInvoice")).Message);
 
             // The order, received, is offered and takes Completed.
             orders = (PurchaseOrderListViewModel)AppSession.Open<PurchaseOrderListView>("Purchase Orders").BindingContext;
