@@ -144,7 +144,7 @@ public static partial class Checks
                     .Where(m => m.ProductId == g.Key.P && (g.Key.W is null or 0 || m.WarehouseId == g.Key.W) && (g.Key.B == null || m.BatchId == g.Key.B)).Sum(m => m.Quantity);
                 var wanted = sign * g.Sum(l => Json.Dec(l, "Quantity"));
                 if (wanted <= 0 || wanted <= inHand) continue;
-                var name = Json.Str(c.T("products").Rows.FirstOrDefault(p => Json.Int(p, "Id") == g.Key.P), "Name") ?? "product " + g.Key.P;
+                var name = Crud.NameOf(c, "products", g.Key.P) ?? "product " + g.Key.P;
                 var batch = Crud.ById(c, "batches", g.Key.B);
                 shortages.Add(Json.Obj(("ProductId", g.Key.P), ("ProductName", name), ("Quantity", wanted), ("QuantityInHand", inHand),
                     ("WarehouseName", Crud.NameOf(c, "warehouses", g.Key.W)), ("BatchNumber", Json.Str(batch, "Number") ?? Json.Str(batch, "Name")),
