@@ -1,5 +1,6 @@
 // Stand-in for the app's REST server: what the server works out from the stored documents (stock on hand,
-// prices, serial numbers, outstanding balances) and the refusals on approval (out of stock, credit limit, cash short).
+// prices, serial numbers, outstanding balances) and the refusals on approval (out of stock, credit limit, cash short,
+// more received than sent).
 using System.Text.Json.Nodes;
 
 namespace LorroTix.Server;
@@ -127,6 +128,8 @@ public static partial class Checks
 
     // Approving a document that takes stock out is refused when a product falls short, and a sale or purchase
     // invoice when it takes the customer or vendor past the credit limit; the app resends with the flag to go on.
+    // A transfer in that takes more of a product than is left of its transfer out (less what its other posted
+    // transfer ins took) is refused, with no flag.
     public static IResult Refusal(Ctx c, string res, JsonObject row)
     {
         if (!Crud.Posted(row)) return null;
@@ -151,6 +154,16 @@ public static partial class Checks
                     ("Message", "Out of stock, " + name + " available quantity is " + inHand.ToString("0.##"))));
             }
             if (shortages.Count > 0) return Http.Json(Json.Obj(("message", "Out of stock"), ("list", shortages)), 400);
+        }
+        if (res.Equals("TransferIns", StringComparison.OrdinalIgnoreCase) && Crud.ById(c, "TransferOuts", Json.Int(row, "TransferOutId")) is { } sent)
+        {
+            var taken = Crud.Quantities(c.T("TransferIns").Rows.Where(d => Crud.Posted(d) && Json.Int(d, "TransferOutId") == Json.Int(sent, "Id") && Json.Int(d, "Id") != Json.Int(row, "Id")), "TransferIns");
+            foreach (var (product, wanted) in Crud.Quantities(new[] { row }, "TransferIns"))
+            {
+                var left = Crud.Quantities(new[] { sent }, "TransferOuts").GetValueOrDefault(product) - taken.GetValueOrDefault(product);
+                if (wanted > left)
+                    return Http.Error(400, $"{Crud.NameOf(c, "products", product) ?? "product " + product} quantity {wanted:0.##} is more than the {left:0.##} left to receive of transfer out {Json.Str(sent, "Number")}");
+            }
         }
         var (field, who, contacts) = res.ToLowerInvariant() switch
         {

@@ -82,7 +82,8 @@ public static partial class Crud
         ("GET", "batches/{productId}/BatchesByProductId", c => ListOrPage(c, Batches(c, c.Id("productId"), null))),
         ("GET", "batches/{productId}/DefaultAllBatchesByProductId", c => ListOrPage(c, Batches(c, c.Id("productId"), null))),
         ("GET", "batches/{warehouseId}/{productId}/ByProductWarehouse", c => ListOrPage(c, Batches(c, c.Id("productId"), c.Id("warehouseId")))),
-        ("GET", "TransferIns/TransferOuts/Default", c => ListOrPage(c, Rows(c, "TransferOuts").Where(r => Json.Str(r, "Status") == "Approved"))),
+        ("GET", "TransferIns/TransferOuts/Default", c => ListOrPage(c, Rows(c, "TransferOuts").Where(r => Json.Str(r, "Status") == "Approved"
+            && MadeFrom(c, "TransferIns", "TransferOut", Json.Int(r, "Id")) is var received && Quantities(new[] { r }, "TransferOuts").Any(p => received.GetValueOrDefault(p.Key) < p.Value)))),
         ("GET", "products/{productId}/ProductStock/{warehouseId}/{batchId}", ProductStock),
         ("GET", "products/{productId}/ProductStock/{warehouseId}", ProductStock),
         ("GET", "products/{id}/SalePrice", SalePrice),

@@ -60,14 +60,14 @@ public static partial class Crud
             && Quantities(new[] { r }, f.Name).All(p => invoiced.GetValueOrDefault(p.Key) >= p.Value))
             Json.Set(r, "Status", "Invoiced");
         // An invoice's balance: its net amount less what the contact's payments, returns and notes settle of it,
-        // oldest invoices first (Settle, as the invoice reports); a draft's is its net amount.
+        // oldest invoices first (Settle, as the invoice reports); a draft's is its net amount, a void one's 0.
         var side = f.Name == "SaleInvoices" ? "CustomerId" : f.Name == "PurchaseInvoices" ? "VendorId" : null;
         if (side != null)
         {
             // The app's invoice statuses have no Sent: an invoice marked sent is answered as its status reads it.
             if (Json.Str(r, "Status") == "Sent") Json.Set(r, "Status", OutStatus(f.Name, r));
             var open = Settle(c, Json.Int(r, side) ?? 0, null, field: side).All.FirstOrDefault(o => o.Res == f.Name && Json.Int(o.Doc, "Id") == Json.Int(r, "Id"));
-            Json.Set(r, "BalanceAmount", open?.Left ?? Amount(r));
+            Json.Set(r, "BalanceAmount", open?.Left ?? (IsVoid(r) ? 0 : Amount(r)));
         }
         return r;
     }
@@ -205,7 +205,7 @@ public static partial class Crud
     static Dictionary<int, decimal> MadeFrom(Ctx c, string res, string from, int? id) =>
         Quantities(c.T(res).Rows.Where(d => Posted(d) && Json.Int(d, from + "Id") == id), res);
 
-    static Dictionary<int, decimal> Quantities(IEnumerable<JsonObject> docs, string res) => docs
+    internal static Dictionary<int, decimal> Quantities(IEnumerable<JsonObject> docs, string res) => docs
         .SelectMany(d => Json.Objs(Json.Get(d, Single(res) + "Details")))
         .GroupBy(l => Json.Int(l, "ProductId") ?? 0).ToDictionary(g => g.Key, g => g.Sum(l => Json.Dec(l, "Quantity")));
 }

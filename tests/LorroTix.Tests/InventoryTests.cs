@@ -304,6 +304,22 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.TransferIn.TransferInDetails.Count == 2);
             Books.Shows(form.TransferIn.TransferInDetails[0], "Chair", "Out Quantity", "3.00", "Already Received", "2.00");
             Books.Shows(form.TransferIn.TransferInDetails[1], "Table", "1.00", "0.00");
+            // Its lines start at what was sent: the server refuses the chairs beyond the one left, and the page says so.
+            var said = AppSession.Dialogs.Messages.Count;
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.WaitForToast(said, "Chair quantity 3 is more than the 1 left to receive of transfer out " + transferOut["Number"]);
+            Inventory.Requantify(page, form.TransferIn.TransferInDetails[0], 1);
+            AppSession.Menu(page, "Save And Approve");
+            list = (TransferInListViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInListView>().BindingContext;
+            AppSession.RunUntil(() => list.TransferIn.Count(t => t.Status == LorroTix.Enumerations.TransferInStatus.Approved) == 2);
+
+            // Received in full, it is no longer offered to a new transfer in.
+            AppSession.Menu(AppSession.Shown, "Add");
+            page = AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>();
+            AppSession.Choose(page, "Main store");
+            var picker = page.Descendants().OfType<Syncfusion.XForms.ComboBox.SfComboBox>().Single(b => b.DisplayMemberPath == "Number");
+            AppSession.RunUntil(() => picker.DataSource != null);
+            Assert.DoesNotContain(picker.Descendants().OfType<Label>(), l => l.Text == (string)transferOut["Number"]);
         }
 
         [Fact]

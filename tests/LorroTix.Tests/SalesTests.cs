@@ -291,6 +291,8 @@ namespace LorroTix.Tests
                 AppSession.WaitFor<SaleInvoiceListView>();
             }
             AppSession.RunUntil(() => list.SaleInvoice.Count(i => i.Status == SaleInvoiceStatus.Void) == 1);
+            // The void one is listed with its net and no balance.
+            Books.Shows(list.SaleInvoice.Single(i => i.Status == SaleInvoiceStatus.Void), "200.00", "0.00");
         }
     
         [Fact]
