@@ -535,6 +535,7 @@ namespace LorroTix.ViewModels
                         ShowWarehouse = WarehouseList.Count > 1;
                     }
                     DiscountType();
+                    CalculateNetAmount();
                 }
                 TaxTitleChange();
                 // Cleared last, after every selection above, so the change handlers act only on

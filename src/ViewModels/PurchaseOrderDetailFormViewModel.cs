@@ -1282,6 +1282,7 @@ namespace LorroTix.ViewModels
                         }
                     }
                     DiscountType();
+                    CalculateNetAmount();
                 }
                 TaxTitleChange();
                 // These are cleared last, so the selection events raised while loading are

@@ -1465,6 +1465,7 @@ namespace LorroTix.ViewModels
                         }
                     }
                     this.DiscountType();
+                    this.CalculateNetAmount();
                 }
                 this.TaxTitleChange();
                 // Until here, the first product and discount-type selection events are skipped.

@@ -1644,6 +1644,7 @@ namespace LorroTix.ViewModels
 
                     
                     DiscountType();
+                    CalculateNetAmount();
                 }
 
                 // The gates open only after every list and selection above is set.

@@ -1149,6 +1149,7 @@ namespace LorroTix.ViewModels
                             SaleOrderDetail.discountType = "amt";
                     }
                     DiscountType();
+                    CalculateNetAmount();
                 }
                 TaxTitleChange();
                 // Cleared last, so selection events raised while loading are ignored by the

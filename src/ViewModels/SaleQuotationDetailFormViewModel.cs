@@ -1503,6 +1503,7 @@ namespace LorroTix.ViewModels
                         }
                     }
                     DiscountType();
+                    CalculateNetAmount();
 
                 }
 

@@ -1433,6 +1433,7 @@ namespace LorroTix.ViewModels
                     SelectedProduct = ProductList?.FirstOrDefault(a => a.Id == SaleReturnDetail?.ProductId);
                     MySymbol = SelectedProduct.Symbol;
                     DiscountType();
+                    CalculateNetAmount();
                 }
                 // Both flags are lowered only after every list and the edited line are in place.
                 // OnProductChange and OnDiscountTypeChange show what they hold back until then.

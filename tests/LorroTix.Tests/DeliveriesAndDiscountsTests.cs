@@ -194,6 +194,16 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => line.PurchaseOrderDetail.Discounts.Count == 2);
             Assert.Equal(102, line.PurchaseOrderDetail.NetAmount);
             Assert.True(Sales.PlusShown(linePage), "the + hid with the discount box");
+
+            // Saved, opened again from its row, the 10 % swiped off its list: the line page shows 120 less the 6 left.
+            AppSession.Menu(linePage, "Save");
+            AppSession.RunUntil(() => AppSession.Shown == page);
+            AppSession.TapRow(((PurchaseOrderFormViewModel)page.BindingContext).PurchaseOrder.PurchaseOrderDetails[0]);
+            linePage = AppSession.WaitFor<PurchaseOrderDetailFormView>();
+            line = (PurchaseOrderDetailFormViewModel)linePage.BindingContext;
+            AppSession.RunUntil(() => line.Flags == 0);
+            AppSession.RemoveLine(linePage, line.PurchaseOrderDetail.Discounts, 0);
+            AppSession.RunUntil(() => linePage.Descendants().OfType<Label>().Any(l => l.Text == "114" && AppSession.Visible(l)));
         }
     }
 }

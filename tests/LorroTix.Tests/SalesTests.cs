@@ -636,6 +636,13 @@ namespace LorroTix.Tests
                 AppSession.Type(line, "Discount %", 10);
                 Saved(form, line, net);
             }
+            // The return's line (the last) opened again from its row: 5 off from its "+" comes to its list.
+            AppSession.TapRow(((SaleReturnFormViewModel)AppSession.Shown.BindingContext).SaleReturn.SaleReturnDetails[0]);
+            var returnLine = AppSession.WaitFor<SaleReturnDetailFormView>();
+            AppSession.RunUntil(() => ((SaleReturnDetailFormViewModel)returnLine.BindingContext).Flags == 0);
+            Sales.TradeDiscount(returnLine, "amt", "Discount in amount", 5);
+            discounts = returnLine.Descendants().OfType<SfListView>().Single(l => l.StyleId == "discountListView");
+            AppSession.RunUntil(() => discounts.IsVisible && string.Join(" ", discounts.Descendants().OfType<Label>().Select(l => l.Text)) == "Discount 5.0 Trade 5");
 
             // A new document's line page, with the pen chosen.
             static (Page, Page) Line<TList, TForm, TLine>(string menu) where TList : Page where TForm : Page where TLine : Page
