@@ -818,10 +818,10 @@ namespace LorroTix.ViewModels
                 var priceDiscount = PurchaseInvoiceDetail.Discounts.Where(x => x.discountType == Enumerations.DiscountType.Price)?.FirstOrDefault();
 
                 // When a price-type row is present, the net becomes that row's stored
-                // DiscountInPrice, and the other amounts in disc are not subtracted.
+                // DiscountInPrice times the quantity, and the other amounts in disc are not subtracted.
                 if (priceDiscount != null)
                 {
-                    PurchaseInvoiceDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice);
+                    PurchaseInvoiceDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice) * (PurchaseInvoiceDetail.Quantity ?? decimal.Zero);
                 }
                 else
                 {

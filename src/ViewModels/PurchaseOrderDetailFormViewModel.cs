@@ -434,7 +434,7 @@ namespace LorroTix.ViewModels
                 var val = (PurchaseOrderDetail.Discounts.Where(x => x.discountType == Enumerations.DiscountType.Price)).FirstOrDefault();
                 if (val != null)
                 {
-                    PurchaseOrderDetail.NetAmount = Convert.ToDecimal(val.DiscountInPrice);
+                    PurchaseOrderDetail.NetAmount = Convert.ToDecimal(val.DiscountInPrice) * (PurchaseOrderDetail.Quantity ?? 0);
                 }
                 else
                 {

@@ -449,7 +449,7 @@ namespace LorroTix.ViewModels
                 var priceDiscount = PurchaseReturnDetail.Discounts.Where(x => x.discountType == LorroTix.Enumerations.DiscountType.Price).FirstOrDefault();
                 if (priceDiscount != null)
                 {
-                    PurchaseReturnDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice);
+                    PurchaseReturnDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice) * (PurchaseReturnDetail.Quantity ?? decimal.Zero);
                 }
                 else
                 {

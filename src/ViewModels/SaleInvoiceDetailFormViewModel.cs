@@ -563,7 +563,7 @@ namespace LorroTix.ViewModels
                 var dprice = SaleInvoiceDetail.Discounts.Where(x => x.discountType == Enumerations.DiscountType.Price).FirstOrDefault();
                 if (dprice != null)
                 {
-                    SaleInvoiceDetail.NetAmount = Convert.ToDecimal(dprice.DiscountInPrice);
+                    SaleInvoiceDetail.NetAmount = Convert.ToDecimal(dprice.DiscountInPrice) * (decimal)(SaleInvoiceDetail.Quantity.HasValue ? SaleInvoiceDetail.Quantity.Value : 0);
                 }
                 else
                 {

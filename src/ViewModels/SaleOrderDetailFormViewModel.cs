@@ -421,7 +421,7 @@ namespace LorroTix.ViewModels
                 // A price discount takes precedence over the summed deductions when setting net.
                 var priceDiscount = SaleOrderDetail.Discounts.FirstOrDefault(x => x.discountType == Enumerations.DiscountType.Price);
                 if (priceDiscount != null)
-                    SaleOrderDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice);
+                    SaleOrderDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice) * (SaleOrderDetail.Quantity ?? 0);
                 else
                 {
                     var sumAmount = SaleOrderDetail.GrossAmount;

@@ -555,12 +555,12 @@ namespace LorroTix.ViewModels
                 this.Height = (this.SaleQuotationDetail.Discounts.Count + 1) * 40;
                 D = this.discountAmt.Sum();
                 var dicountPrice = this.SaleQuotationDetail.Discounts.Where(x => x.discountType == LorroTix.Enumerations.DiscountType.Price).FirstOrDefault();
-                // When any price-type discount exists, NetAmount comes from its DiscountInPrice
-                // alone and TotalDiscountInAmount keeps its earlier value. Otherwise net is gross
+                // When any price-type discount exists, NetAmount is its DiscountInPrice times the
+                // quantity and TotalDiscountInAmount keeps its earlier value. Otherwise net is gross
                 // minus the sum of all computed discount amounts.
                 if (dicountPrice != null)
                 {
-                    this.SaleQuotationDetail.NetAmount = System.Convert.ToDecimal(dicountPrice.DiscountInPrice);
+                    this.SaleQuotationDetail.NetAmount = System.Convert.ToDecimal(dicountPrice.DiscountInPrice) * (this.SaleQuotationDetail.Quantity == null ? 0.0m : this.SaleQuotationDetail.Quantity.Value);
                 }
                 else
                 {

@@ -449,7 +449,7 @@ namespace LorroTix.ViewModels
                 var discountPrice = SaleReturnDetail.Discounts.Where(x => x.discountType == LorroTix.Enumerations.DiscountType.Price).FirstOrDefault();
                 if (discountPrice != null)
                 {
-                    SaleReturnDetail.NetAmount = Convert.ToDecimal(discountPrice.DiscountInPrice); ;
+                    SaleReturnDetail.NetAmount = Convert.ToDecimal(discountPrice.DiscountInPrice) * (SaleReturnDetail.Quantity ?? 0); ;
                 }
                 else
                 {

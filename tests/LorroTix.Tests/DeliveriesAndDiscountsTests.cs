@@ -204,6 +204,9 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => line.Flags == 0);
             AppSession.RemoveLine(linePage, line.PurchaseOrderDetail.Discounts, 0);
             AppSession.RunUntil(() => linePage.Descendants().OfType<Label>().Any(l => l.Text == "114" && AppSession.Visible(l)));
+            // A price of 20 from the "+" takes the place of both: 4 pens at 20.
+            Sales.TradeDiscount(linePage, "dp", "Discount in price", 20);
+            AppSession.RunUntil(() => linePage.Descendants().OfType<Label>().Any(l => l.Text == "80" && AppSession.Visible(l)));
         }
     }
 }
