@@ -535,6 +535,7 @@ namespace LorroTix.ViewModels
                         ShowWarehouse = WarehouseList.Count > 1;
                     }
                     DiscountType();
+                    CalculateNetAmount();
                 }
                 TaxTitleChange();
                 // Cleared last, after every selection above, so the change handlers act only on
@@ -817,10 +818,10 @@ namespace LorroTix.ViewModels
                 var priceDiscount = PurchaseInvoiceDetail.Discounts.Where(x => x.discountType == Enumerations.DiscountType.Price)?.FirstOrDefault();
 
                 // When a price-type row is present, the net becomes that row's stored
-                // DiscountInPrice, and the other amounts in disc are not subtracted.
+                // DiscountInPrice times the quantity, and the other amounts in disc are not subtracted.
                 if (priceDiscount != null)
                 {
-                    PurchaseInvoiceDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice);
+                    PurchaseInvoiceDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice) * (PurchaseInvoiceDetail.Quantity ?? decimal.Zero);
                 }
                 else
                 {

@@ -434,7 +434,7 @@ namespace LorroTix.ViewModels
                 var val = (PurchaseOrderDetail.Discounts.Where(x => x.discountType == Enumerations.DiscountType.Price)).FirstOrDefault();
                 if (val != null)
                 {
-                    PurchaseOrderDetail.NetAmount = Convert.ToDecimal(val.DiscountInPrice);
+                    PurchaseOrderDetail.NetAmount = Convert.ToDecimal(val.DiscountInPrice) * (PurchaseOrderDetail.Quantity ?? 0);
                 }
                 else
                 {
@@ -1282,6 +1282,7 @@ namespace LorroTix.ViewModels
                         }
                     }
                     DiscountType();
+                    CalculateNetAmount();
                 }
                 TaxTitleChange();
                 // These are cleared last, so the selection events raised while loading are

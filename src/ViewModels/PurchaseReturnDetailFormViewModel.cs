@@ -449,7 +449,7 @@ namespace LorroTix.ViewModels
                 var priceDiscount = PurchaseReturnDetail.Discounts.Where(x => x.discountType == LorroTix.Enumerations.DiscountType.Price).FirstOrDefault();
                 if (priceDiscount != null)
                 {
-                    PurchaseReturnDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice);
+                    PurchaseReturnDetail.NetAmount = Convert.ToDecimal(priceDiscount.DiscountInPrice) * (PurchaseReturnDetail.Quantity ?? decimal.Zero);
                 }
                 else
                 {
@@ -1465,6 +1465,7 @@ namespace LorroTix.ViewModels
                         }
                     }
                     this.DiscountType();
+                    this.CalculateNetAmount();
                 }
                 this.TaxTitleChange();
                 // Until here, the first product and discount-type selection events are skipped.

@@ -449,7 +449,7 @@ namespace LorroTix.ViewModels
                 var discountPrice = SaleReturnDetail.Discounts.Where(x => x.discountType == LorroTix.Enumerations.DiscountType.Price).FirstOrDefault();
                 if (discountPrice != null)
                 {
-                    SaleReturnDetail.NetAmount = Convert.ToDecimal(discountPrice.DiscountInPrice); ;
+                    SaleReturnDetail.NetAmount = Convert.ToDecimal(discountPrice.DiscountInPrice) * (SaleReturnDetail.Quantity ?? 0); ;
                 }
                 else
                 {
@@ -1433,6 +1433,7 @@ namespace LorroTix.ViewModels
                     SelectedProduct = ProductList?.FirstOrDefault(a => a.Id == SaleReturnDetail?.ProductId);
                     MySymbol = SelectedProduct.Symbol;
                     DiscountType();
+                    CalculateNetAmount();
                 }
                 // Both flags are lowered only after every list and the edited line are in place.
                 // OnProductChange and OnDiscountTypeChange show what they hold back until then.
