@@ -396,7 +396,7 @@ public static partial class Crud
                 if (taken > 0 && taken == quantity) left.Remove(line);
                 else if (taken > 0)
                 {
-                    Scale(line, (quantity - taken) / quantity);
+                    Scale(line, quantity - taken, quantity);
                     Json.Set(line, "Quantity", quantity - taken);
                 }
             }

@@ -87,12 +87,32 @@ public static partial class Crud
         var sale = target.StartsWith("Sale", StringComparison.OrdinalIgnoreCase);
         var orderLines = (sale ? new[] { "SaleOrder", "SaleQuotation" } : new[] { "PurchaseOrder" })
             .SelectMany(o => Json.Objs(Json.Get(ById(c, o + "s", Json.Int(draft, o + "Id")), o + "Details"))).ToList();
+        // Made from a delivery or receipt (the route's), the order lines are handed out in turn as Convert handed them to
+        // it: less what the order's earlier posted goods documents (a quotation's are each made from all its lines) and
+        // this one's posted invoices took, by product (a line taken in full drops out); each line takes the next of its
+        // product.
+        var family = OrderFamilies.First(o => o.Invoices == target);
+        if (Fam(c["res"]).Name == family.Goods)
+        {
+            var link = Single(family.Order) + "Id";
+            var order = Json.Int(draft, link);
+            var taken = Quantities(c.T(family.Goods).Rows.Where(d => order != null && Posted(d) && Json.Int(d, link) == order && Json.Int(d, "Id") < c.Id()), family.Goods)
+                .Concat(MadeFrom(c, target, Single(family.Goods), c.Id())).GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Sum(p => p.Value));
+            foreach (var o in orderLines.ToList())
+            {
+                var product = Json.Int(o, "ProductId") ?? 0;
+                var took = Math.Min(Json.Dec(o, "Quantity"), taken.GetValueOrDefault(product));
+                taken[product] = taken.GetValueOrDefault(product) - took;
+                if (took > 0 && took == Json.Dec(o, "Quantity")) orderLines.Remove(o);
+            }
+        }
         foreach (var l in lines.Where(l => Json.Get(l, "Price") == null))
         {
             var product = ById(c, "products", Json.Int(l, "ProductId"));
             if (Json.Get(l, "Product") == null && product != null) Json.Set(l, "Product", Json.Clone(product));
             var quantity = Json.Dec(l, "Quantity");
             var ordered = orderLines.FirstOrDefault(o => Json.Int(o, "ProductId") == Json.Int(l, "ProductId"));
+            orderLines.Remove(ordered);
             var price = ordered != null ? Json.Dec(ordered, "Price") : Json.Dec(product, sale ? "SalePrice" : "PurchasePrice");
             var other = Json.Dec(product, sale ? "PurchasePrice" : "SalePrice");
             var retail = quantity * Json.Dec(product, "MaximumRetailPrice");
@@ -129,7 +149,7 @@ public static partial class Crud
             Json.Set(l, "NetAmount", gross);
             if (ordered == null) continue;
             var share = Json.Clone(ordered);
-            Scale(share, quantity / Json.Dec(ordered, "Quantity"));
+            Scale(share, quantity, Json.Dec(ordered, "Quantity"));
             foreach (var k in new[] { "Discounts", "Taxes", "GrossAmount", "DiscountAmount", "TaxAmount", "NetAmount" })
                 if (Json.Get(share, k) is { } v) Json.Set(l, k, v.DeepClone());
         }
@@ -137,12 +157,13 @@ public static partial class Crud
     }
 
     // A line's amounts, and those of its taxes' and discounts' rows (an amount discount's too, which the forms take
-    // as its amount), times a factor: the share of it that a part of its quantity takes.
-    static void Scale(JsonObject line, decimal factor)
+    // as its amount), times a part of its quantity over the whole: the share of it that the part takes (multiplied
+    // first and divided last, so that an even share stays exact).
+    static void Scale(JsonObject line, decimal part, decimal whole)
     {
         foreach (var o in Json.Objs(Json.Get(line, "Taxes")).Concat(Json.Objs(Json.Get(line, "Discounts"))).Prepend(line))
             foreach (var k in new[] { "GrossAmount", "DiscountAmount", "DiscountInAmount", "TaxAmount", "NetAmount" })
-                if (Json.Get(o, k) != null) Json.Set(o, k, Json.Dec(o, k) * factor);
+                if (Json.Get(o, k) != null) Json.Set(o, k, Json.Dec(o, k) * part / whole);
     }
 
     // A document's amounts from its lines' amounts, as its form adds them up.

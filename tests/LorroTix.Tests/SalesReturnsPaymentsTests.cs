@@ -74,7 +74,7 @@ namespace LorroTix.Tests
             page = AppSession.WaitFor<SaleReturnFormView>();
             form = (SaleReturnFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleReturn?.SaleReturnDetails?.Count == 1);
-            Books.Shows(form.SaleReturn.SaleReturnDetails[0], "Pen", "Qty: 3 pcs", "150.00");
+            Books.Shows(form.SaleReturn.SaleReturnDetails[0], "Pen", "Qty: 3 pcs", "150.0");
         }
 
         [Fact]

@@ -114,8 +114,9 @@ namespace LorroTix.Tests
         public static string TaxRows(Element root) =>
             string.Join(" ", root.Descendants().OfType<SfListView>().Single(l => l.StyleId == "saleTaxesListView").Descendants().OfType<Label>().Select(l => l.Text));
 
-        /// <summary>Signs in with the customer and the pen; a sale order of two pens (its line given what more is given, the order coming to net) is made and approved from its form.</summary>
-        public static SaleOrderListViewModel ApprovedSaleOrder(Action<Page> more = null, decimal net = 80m)
+        /// <summary>Signs in with the customer and the pen; a sale order of two pens (its line given what more is given, and a line of one pen given what second gives
+        /// when given, the order coming to net) is made and approved from its form.</summary>
+        public static SaleOrderListViewModel ApprovedSaleOrder(Action<Page> more = null, decimal net = 80m, Action<Page> second = null)
         {
             SignInWithCustomerAndProduct();
             var list = (SaleOrderListViewModel)AppSession.Open<SaleOrderListView>("Sale Orders").BindingContext;
@@ -125,6 +126,10 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.CustomerList?.Count > 0);
             AppSession.Choose(page, "Acme Traders");
             AddPens<SaleOrderDetailFormView>(form, 2, more);
+            if (second != null)
+            {
+                AddPens<SaleOrderDetailFormView>(form, 1, second);
+            }
             AppSession.RunUntil(() => form.SaleOrder.NetAmount == net);
             AppSession.Menu(page, "Save And Approve");
             AppSession.WaitFor<SaleOrderListView>();
@@ -481,7 +486,8 @@ namespace LorroTix.Tests
         [Fact]
         public void SaleOrderDeliveredAndInvoicedIsCompleted()
         {
-            var orders = Sales.ApprovedSaleOrder();
+            // The order names the pen twice: its second line, of one pen, is given 10 % in its discount box (36).
+            var orders = Sales.ApprovedSaleOrder(net: 116m, second: line => AppSession.Type(line, "Discount %", 10));
 
             // The order's delivery, approved though no pen is in stock.
             AppSession.TapRow(orders.SaleOrder[0]);
@@ -490,7 +496,7 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Create Sale Delivery");
             var deliveryPage = AppSession.WaitFor<SaleDeliveryFormView>();
             var delivery = (SaleDeliveryFormViewModel)deliveryPage.BindingContext;
-            AppSession.RunUntil(() => delivery.SaleDelivery?.Id > 0 && delivery.SaleDelivery.SaleDeliveryDetails?.Count == 1 && !delivery.IsBusy);
+            AppSession.RunUntil(() => delivery.SaleDelivery?.Id > 0 && delivery.SaleDelivery.SaleDeliveryDetails?.Count == 2 && !delivery.IsBusy);
             AppSession.Menu(deliveryPage, "Save And Approve");
             var popup = deliveryPage.FindByName<SfPopupLayout>("Confirmation");
             AppSession.RunUntil(() => popup.IsOpen);
@@ -507,20 +513,22 @@ namespace LorroTix.Tests
             AppSession.Menu(deliveryPage, "Create Sale Invoice");
             var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
             var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;
-            AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 1 && !invoice.IsBusy);
-            Assert.Equal(40m, invoice.SaleInvoice.SaleInvoiceDetails[0].Price);
-            Assert.Equal(80m, invoice.SaleInvoice.NetAmount);
+            AppSession.RunUntil(() => invoice.SaleInvoice?.SaleInvoiceDetails?.Count == 2 && !invoice.IsBusy);
+            // Each line shows its own order line's share: two pens 80.00; one pen 4.00 off, 36.00.
+            Books.Shows(invoice.SaleInvoice.SaleInvoiceDetails[0], "2 pcs", "40.00", "80.00");
+            Books.Shows(invoice.SaleInvoice.SaleInvoiceDetails[1], "1 pcs", "40.00", "4.00", "36.00");
             // Its line, tapped, opens on the stock the delivery left (no warehouse: all of them), and is saved back.
             AppSession.TapRow(invoice.SaleInvoice.SaleInvoiceDetails[0]);
             var linePage = AppSession.WaitFor<SaleInvoiceDetailFormView>();
             AppSession.RunUntil(() => ((SaleInvoiceDetailFormViewModel)linePage.BindingContext).Flag == 0 && !invoice.IsBusy);
-            AppSession.RunUntil(() => linePage.Descendants().OfType<Label>().Any(l => l.FormattedText?.ToString() == "Available qty: -2.0 pcs"));
+            AppSession.RunUntil(() => linePage.Descendants().OfType<Label>().Any(l => l.FormattedText?.ToString() == "Available qty: -3.0 pcs"));
             AppSession.Menu(linePage, "Save");
-            AppSession.RunUntil(() => AppSession.Shown == invoicePage && invoice.SaleInvoice.NetAmount == 80m);
+            AppSession.RunUntil(() => AppSession.Shown == invoicePage && invoice.SaleInvoice.NetAmount == 116m);
             AppSession.Menu(invoicePage, "Save And Approve");
             AppSession.RunUntil(() => AppSession.Shown != invoicePage);
             var invoices = (SaleInvoiceListViewModel)AppSession.Open<SaleInvoiceListView>("Sale Invoices").BindingContext;
-            AppSession.RunUntil(() => invoices.SaleInvoice.Any(i => i.Status == SaleInvoiceStatus.Approved && i.NetAmount == 80m));
+            AppSession.RunUntil(() => invoices.SaleInvoice.Count == 1 && invoices.SaleInvoice[0].Status == SaleInvoiceStatus.Approved);
+            Books.Shows(invoices.SaleInvoice[0], "116.00");
             // The delivery, all invoiced, is listed Invoiced; opened, it offers no second invoice.
             deliveries = (SaleDeliveryListViewModel)AppSession.Open<SaleDeliveryListView>("Sale Deliveries").BindingContext;
             AppSession.RunUntil(() => deliveries.SaleDelivery.Count == 1 && deliveries.SaleDelivery[0].Status == SaleDeliveryStatus.Invoiced);
