@@ -1,12 +1,6 @@
-using Splendid.Common;
 using LorroTix.Behaviors;
 using LorroTix.Helper;
-using LorroTix.Localization;
 using LorroTix.Models;
-using LorroTix.Services.Payment;
-using LorroTix.Services.PurchaseReturn;
-using LorroTix.Views.PETTY_CASH;
-using LorroTix.Views.PurchaseReturn;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
@@ -16,11 +10,6 @@ namespace LorroTix.Views
 {
     public partial class PurchaseReturnFormView : ContentPage
     {
-        public PurchaseReturnFormView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the summary cell with stacked rows for gross, discount (percent and amount), tax,
         /// round off, the optional vendor-currency net, a separator and net. The rows are added in

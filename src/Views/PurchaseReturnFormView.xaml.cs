@@ -31,6 +31,7 @@ namespace LorroTix.Views
             InitializeComponent();
             attachmentListView.ItemTemplate = CreateAttachmentItemTemplate();
             listView.ItemTemplate = new DataTemplate(CreateItemViewCell);
+            listView.FooterTemplate = new DataTemplate(CreateSummaryCell);
             Confirmation.PopupView.HeaderTemplate = new DataTemplate(new ConfirmationTitleTemplate().LoadDataTemplate);
             Confirmation.PopupView.ContentTemplate = new DataTemplate(new ConfirmationContentTemplate().LoadDataTemplate);
             // Only iOS and Android are handled. On any other platform the page gets no toolbar

@@ -264,10 +264,10 @@ namespace LorroTix.Tests
             options.SendClicked();
         }
 
-        /// <summary>Types text into the page's entry captioned hint, and leaves it (its Focused, then Unfocused events).</summary>
+        /// <summary>Types text into the page's entry captioned hint (or showing it as its placeholder), and leaves it (its Focused, then Unfocused events).</summary>
         public static void Type(Page page, string hint, object text)
         {
-            var entry = (Entry)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().First(l => l.Hint == hint).InputView;
+            var entry = (Entry)page.Descendants().OfType<Syncfusion.XForms.TextInputLayout.SfTextInputLayout>().First(l => l.Hint == hint || (l.InputView as Entry)?.Placeholder == hint).InputView;
             entry.SetValue(VisualElement.IsFocusedPropertyKey, true);
             entry.Text = text.ToString();
             entry.SetValue(VisualElement.IsFocusedPropertyKey, false);

@@ -64,6 +64,16 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => form.PurchaseReturn.NetAmount == 60m);
             // The kept line's row shows its product, price and net amount.
             Books.Shows(form.PurchaseReturn.PurchaseReturnDetails[1], "A4 paper", "20.00", "40.00");
+            // The footer under the lines shows gross, discount (its Percent and Amount entries), tax, round off (its entry) and net;
+            // 6 typed in its discount Amount entry comes off the net, 0.50 typed in its Round Off entry is added to it.
+            string[] Footer() => new[] { "Gross:", "Discount:", "Tax:", "Round Off:", "Net (PKR):" }.Select(caption => string.Join(" ",
+                page.Descendants().OfType<Xamarin.Forms.Label>().First(l => l.BindingContext == form && AppSession.Visible(l) && l.Text?.Trim() == caption).Parent.Descendants()
+                    .Select(v => (v as Xamarin.Forms.Entry)?.Text ?? (v as Xamarin.Forms.Label)?.FormattedText?.ToString()).Where(t => t != null))).ToArray();
+            Assert.Equal(new[] { "60.00", "0", "0.00", "0", "60.00" }, Footer());
+            AppSession.Type(page, "Amount", 6);
+            Assert.Equal(new[] { "60.00", "6", "0.00", "0", "54.00" }, Footer());
+            AppSession.Type(page, "Round Off", 0.5);
+            Assert.Equal(new[] { "60.00", "6", "0.00", "0.5", "54.50" }, Footer());
 
             // Nothing of the product is in stock: the server refuses and the app asks.
             AppSession.Menu(page, "Save And Approve");
@@ -74,9 +84,9 @@ namespace LorroTix.Tests
             AppSession.Press(popup.PopupView, "Yes");
             AppSession.WaitFor<PurchaseReturnListView>();
             AppSession.RunUntil(() => list.PurchaseReturn.Count == 1);
-            Assert.Equal(60m, list.PurchaseReturn[0].NetAmount);
+            Assert.Equal(54.5m, list.PurchaseReturn[0].NetAmount);
             Assert.Equal(LorroTix.Enumerations.PurchaseReturnStatus.Approved, list.PurchaseReturn[0].Status);
-            Books.Shows(list.PurchaseReturn[0], "PR-00001", "Paper Mills", "PKR", "60.00");
+            Books.Shows(list.PurchaseReturn[0], "PR-00001", "Paper Mills", "PKR", "54.50");
             Books.Held("PurchaseReturns", list.PurchaseReturn[0].Id, vendor, "PurchaseReturnDetails");
             var held = AppSession.Send(HttpMethod.Get, "PurchaseReturns/" + list.PurchaseReturn[0].Id);
             Assert.Equal(("RET-7", System.DateTime.Today.AddDays(-1)), ((string)held["Reference"], (System.DateTime)held["Date"]));
