@@ -66,14 +66,14 @@ namespace LorroTix.Tests
             Books.Shows(form.PurchaseReturn.PurchaseReturnDetails[1], "A4 paper", "20.00", "40.00");
             // The footer under the lines shows gross, discount (its Percent and Amount entries), tax, round off (its entry) and net;
             // 6 typed in its discount Amount entry comes off the net, 0.50 typed in its Round Off entry is added to it.
-            string[] Footer() => new[] { "Gross:", "Discount:", "Tax:", "Round Off:", "Net (PKR):" }.Select(caption => string.Join(" ",
-                page.Descendants().OfType<Xamarin.Forms.Label>().First(l => l.BindingContext == form && AppSession.Visible(l) && l.Text?.Trim() == caption).Parent.Descendants()
-                    .Select(v => (v as Xamarin.Forms.Entry)?.Text ?? (v as Xamarin.Forms.Label)?.FormattedText?.ToString()).Where(t => t != null))).ToArray();
-            Assert.Equal(new[] { "60.00", "0", "0.00", "0", "60.00" }, Footer());
+            string Footer() => string.Join(" | ", new[] { "Gross:", "Discount:", "Tax:", "Round Off:", "Net (PKR):" }.Select(caption => string.Join(" ",
+                page.Descendants().OfType<Xamarin.Forms.Label>().FirstOrDefault(l => l.BindingContext == form && AppSession.Visible(l) && l.Text?.Trim() == caption)?.Parent.Descendants()
+                    .Select(v => (v as Xamarin.Forms.Entry)?.Text ?? (v as Xamarin.Forms.Label)?.FormattedText?.ToString()).Where(t => t != null) ?? new string[0])));
+            AppSession.RunUntil(() => Footer() == "60.00 | 0 | 0.00 | 0 | 60.00");
             AppSession.Type(page, "Amount", 6);
-            Assert.Equal(new[] { "60.00", "6", "0.00", "0", "54.00" }, Footer());
+            AppSession.RunUntil(() => Footer() == "60.00 | 6 | 0.00 | 0 | 54.00");
             AppSession.Type(page, "Round Off", 0.5);
-            Assert.Equal(new[] { "60.00", "6", "0.00", "0.5", "54.50" }, Footer());
+            AppSession.RunUntil(() => Footer() == "60.00 | 6 | 0.00 | 0.5 | 54.50");
 
             // Nothing of the product is in stock: the server refuses and the app asks.
             AppSession.Menu(page, "Save And Approve");
