@@ -158,9 +158,10 @@ public static partial class Checks
         if (res.Equals("TransferIns", StringComparison.OrdinalIgnoreCase) && Crud.ById(c, "TransferOuts", Json.Int(row, "TransferOutId")) is { } sent)
         {
             var taken = Crud.Quantities(c.T("TransferIns").Rows.Where(d => Crud.Posted(d) && Json.Int(d, "TransferOutId") == Json.Int(sent, "Id") && Json.Int(d, "Id") != Json.Int(row, "Id")), "TransferIns");
+            var sentQuantities = Crud.Quantities(new[] { sent }, "TransferOuts");
             foreach (var (product, wanted) in Crud.Quantities(new[] { row }, "TransferIns"))
             {
-                var left = Crud.Quantities(new[] { sent }, "TransferOuts").GetValueOrDefault(product) - taken.GetValueOrDefault(product);
+                var left = sentQuantities.GetValueOrDefault(product) - taken.GetValueOrDefault(product);
                 if (wanted > left)
                     return Http.Error(400, $"{Crud.NameOf(c, "products", product) ?? "product " + product} quantity {wanted:0.##} is more than the {left:0.##} left to receive of transfer out {Json.Str(sent, "Number")}");
             }

@@ -388,19 +388,7 @@ public static partial class Crud
             : new Dictionary<int, decimal>();
         if (moved.Values.Any(q => q > 0) && Json.Get(draft, to + "Details") is JsonArray left)
         {
-            foreach (var line in Json.Objs(left).ToList())
-            {
-                var product = Json.Int(line, "ProductId") ?? 0;
-                var quantity = Json.Dec(line, "Quantity");
-                var taken = Math.Min(quantity, moved.GetValueOrDefault(product));
-                moved[product] = moved.GetValueOrDefault(product) - taken;
-                if (taken > 0 && taken == quantity) left.Remove(line);
-                else if (taken > 0)
-                {
-                    Scale(line, quantity - taken, quantity);
-                    Json.Set(line, "Quantity", quantity - taken);
-                }
-            }
+            HandOut(Json.Objs(left), moved, line => left.Remove(line), true);
             // Nothing left: an error the app shows as its toast, and nothing stored.
             if (left.Count == 0) return Http.Error(400, "Nothing is left on this " + (to.EndsWith("Return") ? "invoice to return." : from == "SaleDelivery" ? "delivery to invoice." : from == "PurchaseReceipt" ? "receipt to invoice." : target.Name == "SaleDeliveries" ? "order to deliver." : target.Name == "PurchaseReceipts" ? "order to receive." : "order to invoice."));
             Totals(draft, Json.Objs(left).ToList());

@@ -98,13 +98,7 @@ public static partial class Crud
             var order = Json.Int(draft, link);
             var taken = Quantities(c.T(family.Goods).Rows.Where(d => order != null && Posted(d) && Json.Int(d, link) == order && Json.Int(d, "Id") < c.Id()), family.Goods)
                 .Concat(MadeFrom(c, target, Single(family.Goods), c.Id())).GroupBy(p => p.Key).ToDictionary(g => g.Key, g => g.Sum(p => p.Value));
-            foreach (var o in orderLines.ToList())
-            {
-                var product = Json.Int(o, "ProductId") ?? 0;
-                var took = Math.Min(Json.Dec(o, "Quantity"), taken.GetValueOrDefault(product));
-                taken[product] = taken.GetValueOrDefault(product) - took;
-                if (took > 0 && took == Json.Dec(o, "Quantity")) orderLines.Remove(o);
-            }
+            HandOut(orderLines, taken, o => orderLines.Remove(o), false);
         }
         foreach (var l in lines.Where(l => Json.Get(l, "Price") == null))
         {
@@ -154,6 +148,25 @@ public static partial class Crud
                 if (Json.Get(share, k) is { } v) Json.Set(l, k, v.DeepClone());
         }
         Totals(draft, lines);
+    }
+
+    // Quantities moved, by product, handed out to lines in turn: a line they take in full is dropped, and one they take
+    // a part of is left (with rest, the rest of its quantity, its amounts in step).
+    static void HandOut(IEnumerable<JsonObject> lines, Dictionary<int, decimal> moved, Action<JsonObject> drop, bool rest)
+    {
+        foreach (var line in lines.ToList())
+        {
+            var product = Json.Int(line, "ProductId") ?? 0;
+            var quantity = Json.Dec(line, "Quantity");
+            var taken = Math.Min(quantity, moved.GetValueOrDefault(product));
+            moved[product] = moved.GetValueOrDefault(product) - taken;
+            if (taken > 0 && taken == quantity) drop(line);
+            else if (taken > 0 && rest)
+            {
+                Scale(line, quantity - taken, quantity);
+                Json.Set(line, "Quantity", quantity - taken);
+            }
+        }
     }
 
     // A line's amounts, and those of its taxes' and discounts' rows (an amount discount's too, which the forms take
