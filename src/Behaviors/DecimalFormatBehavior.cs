@@ -31,8 +31,11 @@ namespace LorroTix.Behaviors
             if (behavior.AssociatedObject == null)
                 return;
         
-            // A null Text converts to 0. Text that is not a number in the current culture throws.
-            string newValueString = Convert.ToDecimal(behavior.Text).ToString(Converters.DecimalStringFormat.DecimalFormat);
+            // A null Text converts to 0. Text that is not a number in the current culture is shown as it is.
+            decimal number = 0;
+            string newValueString = behavior.Text == null || decimal.TryParse(behavior.Text, out number)
+                ? number.ToString(Converters.DecimalStringFormat.DecimalFormat)
+                : behavior.Text;
             FormattedString formattedString = new FormattedString();
 
             // The span copies the label's font size and attributes as they are now. Later font
