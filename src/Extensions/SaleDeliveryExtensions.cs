@@ -64,7 +64,7 @@ namespace LorroTix.Extensions
             {
                 var newDetail = new SaleDeliveryDetail()
                 {
-                    SaleDeliveryId = detail.SaleOrderId,
+                    SaleDeliveryId = saleDelivery.Id,
                     BatchId = detail.Product.HasBatch ? (detail.Product.BaseProductId == null ? getBatchId(detail.ProductId) : getBatchId(detail.Product.BaseProductId.Value)) : null,
                     AccountId = detail.AccountId,
                     ProductId = detail.ProductId,
@@ -95,7 +95,7 @@ namespace LorroTix.Extensions
             {
                 var newDetail = new SaleDeliveryDetail()
                 {
-                    SaleDeliveryId = detail.SaleQuotationId,
+                    SaleDeliveryId = saleDelivery.Id,
                     BatchId = detail.Product.HasBatch ? (detail.Product.BaseProductId == null ? getBatchId(detail.ProductId) : getBatchId(detail.Product.BaseProductId.Value)) : null,
                     AccountId = detail.AccountId,
                     ProductId = detail.ProductId,
