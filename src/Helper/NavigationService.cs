@@ -359,6 +359,7 @@ namespace LorroTix.Helper
 			}
 			catch (Exception ex)
 			{
+				throw;
 			}
 			return null;
 
@@ -383,6 +384,7 @@ namespace LorroTix.Helper
 			}
 			catch (Exception ex)
 			{
+				throw;
 			}
 			return null;
 		}
