@@ -596,7 +596,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                Guid _CompanyId = _settings.GetValueOrDefault(CompanyId, Guid.NewGuid());
+                Guid _CompanyId = _settings.GetValueOrDefault(CompanyId, Guid.Empty);
                 return _CompanyId;
             }
             set
