@@ -194,7 +194,7 @@ namespace LorroTix.Models.Reports
         public decimal BalanceAmountHome
         {
             get { return balanceAmountHome; }
-            set { SetProperty(ref balanceAmountHome, NetAmountHome - PaidAmountHome); }
+            set { SetProperty(ref balanceAmountHome, value); }
         }
 
         private int? masterGroupId;
