@@ -61,6 +61,7 @@ namespace LorroTix.SQLLIteDB
         /// running, any other call returns at once without doing anything. It is not queued.
         /// </summary>
         private static Boolean instanceLock = false;
+        private static readonly object instanceLockGate = new object();
         private readonly IConnectivity _connectivity = CrossConnectivity.Current;
         /// <summary>
         /// Fixed once, in UTC, when the instance is created. Every filter built by this instance
@@ -268,9 +269,19 @@ namespace LorroTix.SQLLIteDB
         public async Task Synchronization(List<string> model, Enumerations.Sync syncStatus, IProgressDialog dialog, bool branchOnly = false)
         {
             // A call made while the flag is set is dropped without waiting.
-            if (!SQLLiteHelper.instanceLock)
+            bool acquired = false;
+            lock (instanceLockGate)
             {
-                SQLLiteHelper.instanceLock = true;
+                if (!SQLLiteHelper.instanceLock)
+                {
+                    SQLLiteHelper.instanceLock = true;
+                    acquired = true;
+                }
+            }
+            if (acquired)
+            {
+                try
+                {
 
                 // Only the Both and Down modes pull here. Pushing is done by PushDataToServer.
                 if (syncStatus == Enumerations.Sync.Both || syncStatus == Enumerations.Sync.Down)
@@ -286,7 +297,12 @@ namespace LorroTix.SQLLIteDB
                         //synch company specific data
                         DisplayMessage(dialog, "Pull data from server started.");
 
-                        await PullDataFromServer(model, dialog);
+                        var pullResult = await PullDataFromServer(model, dialog);
+                        if (!pullResult.IsSuccess)
+                        {
+                            DisplayMessage(dialog, pullResult.Message ?? "Pull data from server failed.");
+                            return;
+                        }
 
                         // The currency display settings are filled in only when no name is stored
                         // yet and a positive currency id is set. Existing names are never
@@ -316,8 +332,11 @@ namespace LorroTix.SQLLIteDB
                         await PullBranchSpecificDataFromServer(model, branchOnly);
                     }
                 }
-
-                SQLLiteHelper.instanceLock = false;
+                }
+                finally
+                {
+                    SQLLiteHelper.instanceLock = false;
+                }
             }
         }
 
@@ -437,8 +456,9 @@ namespace LorroTix.SQLLIteDB
 
                                 // Vendor categories are pulled before vendors. The category date
                                 // is set to this instance's fixed _SyncDate in between, then
-                                // replaced with the current UTC time before DeleteCategories runs.
-                                // Deleted categories are therefore asked for from today's date.
+                                // replaced with the current UTC time. Deleted categories are
+                                // asked for from the date stored before this run.
+                                var previousVendorCategoryLMDate = getSettings.VendorCategoryLMDate;
                                 await _vendorCategoryService.Pull(CreateFilterModel(getSettings.VendorCategoryLMDate));
 
                                 getSettings.VendorCategoryLMDate = _SyncDate;
@@ -447,7 +467,7 @@ namespace LorroTix.SQLLIteDB
 
                                 getSettings.VendorCategoryLMDate = DateTime.Now.ToUniversalTime();
 
-                                await _vendorCategoryService.DeleteCategories(CreateFilterModel(getSettings.VendorCategoryLMDate));
+                                await _vendorCategoryService.DeleteCategories(CreateFilterModel(previousVendorCategoryLMDate));
 
                                 // VendorLMDate still holds the previous run's value here, because
                                 // it is only advanced after both vendor calls. That way deleted
@@ -636,10 +656,11 @@ namespace LorroTix.SQLLIteDB
                     {
                         // A branch change empties the local customer and category tables and
                         // clears their dates. CreateFilterModel then receives null, so the
-                        // customer pulls below are full ones. This runs inside the loop, once for
-                        // each entry in model.
+                        // customer pulls below are full ones. This runs inside the loop, on the
+                        // first entry only.
                         if (branchChanged)
                         {
+                            branchChanged = false;
                             //clear data of Customer categories because customers are branch specific
                             _db.DeleteAll<Entity.CustomerCategory>();
                             //clear data of customers because customers are branch specific
@@ -659,6 +680,7 @@ namespace LorroTix.SQLLIteDB
                                 // customers, then deletions. CustomerLMDate still holds its
                                 // previous value for both customer calls and only moves forward
                                 // once they finish.
+                                var previousCustomerCategoryLMDate = getSettings.CustomerCategoryLMDate;
                                 await _customerCategoryService.Pull(CreateFilterModel(getSettings.CustomerCategoryLMDate));
 
                                 getSettings.CustomerCategoryLMDate = _SyncDate;
@@ -667,7 +689,7 @@ namespace LorroTix.SQLLIteDB
 
                                 getSettings.CustomerCategoryLMDate = DateTime.Now;
 
-                                await _customerCategoryService.DeleteCategories(CreateFilterModel(getSettings.CustomerCategoryLMDate));
+                                await _customerCategoryService.DeleteCategories(CreateFilterModel(previousCustomerCategoryLMDate));
 
                                 await _customerService.PullDeletedCustomers(CreateFilterModel(getSettings.CustomerLMDate));
 
