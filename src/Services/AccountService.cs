@@ -259,7 +259,8 @@ namespace LorroTix.Services
             var list = _db.Table<SQLLIteDB.Entity.Account>().ToList();
             return new ResponseModel<Account>
             {
-                ModelList = list.FindAll(x => (x.AccountTypeId == 110 || x.AccountTypeId == 401 ||
+                ModelList = list.FindAll(x => x.CompanyId == _settingsService.CompanyIdSetting &&
+                                                   (x.AccountTypeId == 110 || x.AccountTypeId == 401 ||
                                                    x.AccountTypeId == 303) &&
                                                    x.CurrencyId == _settingsService.CurrencyIdSetting && !x.IncludeHomeCurrency &&
                                                    x.SystemAccount != SystemAccounts.AccountsPayable &&
@@ -291,7 +292,8 @@ namespace LorroTix.Services
             var list = _db.Table<SQLLIteDB.Entity.Account>().ToList();
             return new ResponseModel<Account>
             {
-                ModelList = list.FindAll(x => (x.AccountTypeId == 110 || x.AccountTypeId == 401 ||
+                ModelList = list.FindAll(x => x.CompanyId == _settingsService.CompanyIdSetting &&
+                                                   (x.AccountTypeId == 110 || x.AccountTypeId == 401 ||
                                                    x.AccountTypeId == 303) &&
                                                    x.CurrencyId == _settingsService.CurrencyIdSetting &&
                                                    !x.IncludeHomeCurrency).Select(x => new Account
@@ -442,9 +444,14 @@ namespace LorroTix.Services
                 _db.DeleteAll<BranchCashAccount>();
                 _db.DeleteAll<BranchBankAccount>();
             }
+            else
+            {
+                _db.Table<BranchCashAccount>().Delete(x => x.BranchId == _settingsService.BranchIdSetting);
+                _db.Table<BranchBankAccount>().Delete(x => x.BranchId == _settingsService.BranchIdSetting);
+            }
 
-            // With a last-modified date the existing link rows are kept and the server's current
-            // lists are inserted alongside them.
+            // With a last-modified date only this branch's link rows are replaced by the server's
+            // current lists.
             ResponseModel<Account> modelCash = await GetBranchCashAccountsApi();
             if (modelCash.ModelList != null && modelCash.ModelList.Count > 0)
             {
