@@ -257,15 +257,16 @@ namespace LorroTix.Services
 		    }
 		    
 		    /// <summary>
-		    /// Matches on Id only, across all companies. An Id that is not present locally is
+		    /// Matches on Id plus the current company id. An Id that is not present locally is
 		    /// skipped.
 		    /// </summary>
 		    private void DeleteCategory(int id)
 		    {
-			      SQLLIteDB.Entity.CustomerCategory saved = _db.Table<SQLLIteDB.Entity.CustomerCategory>().FirstOrDefault(x => x.Id == id);
+			      var companyId = _settingsService.CompanyIdSetting;
+			      SQLLIteDB.Entity.CustomerCategory saved = _db.Table<SQLLIteDB.Entity.CustomerCategory>().FirstOrDefault(x => x.Id == id && x.CompanyId == companyId);
 			      if (saved != null)
 			      {
-				        _db.Table<SQLLIteDB.Entity.CustomerCategory>().Delete(model => model.Id == id);
+				        _db.Table<SQLLIteDB.Entity.CustomerCategory>().Delete(model => model.Id == id && model.CompanyId == companyId);
 			      }
 		    }
 	  }

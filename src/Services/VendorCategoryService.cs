@@ -243,9 +243,9 @@ namespace LorroTix.Services
         }
         private void DeleteCategory(int id)
         {
-            // Matches by Id only, so every local row with this Id is removed, whatever its
-            // CompanyId. Each delete is its own statement.
-            var sale = _db.Table<Entity.VendorCategory>().Where(x => x.Id == id).ToList();
+            // Matches by Id plus the current company id, so rows of other companies stay. Each
+            // delete is its own statement.
+            var sale = _db.Table<Entity.VendorCategory>().Where(x => x.Id == id && x.CompanyId == _settingsService.CompanyIdSetting).ToList();
             foreach (var category in sale)
             {
                 _db.Delete(category);
