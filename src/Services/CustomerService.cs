@@ -185,9 +185,11 @@ namespace LorroTix.Services
                     }
                     else
                     {
-                        // An existing row is overwritten with the server copy. Only CompanyId is
-                        // set here; IsSync and SyncDate keep whatever the conversion produced.
+                        // An existing row is overwritten with the server copy and stored as
+                        // already synced, stamped with the caller's SyncDate.
                         item.CompanyId = model.CompanyId;
+                        item.IsSync = true;
+                        item.SyncDate = model.SyncDate;
                         _db.Update(item);
                     }
                 }
