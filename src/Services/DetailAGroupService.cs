@@ -87,8 +87,6 @@ namespace LorroTix.Services
 
         public async Task Pull()
         {
-            _db.DeleteAll<DetailAGroup>();
-
             ResponseModel<DetailAGroup> responseDataDL = await GetAllDetailAGroupAPI();
 
             // A null or empty list inserts nothing.
@@ -109,6 +107,9 @@ namespace LorroTix.Services
                     };
 
                 });
+                // Id alone is the key, so rows cached for another company would clash with these
+                // Ids: the whole table is replaced, once the server's list has arrived.
+                _db.DeleteAll<DL.DetailAGroup>();
                 _db.InsertAll(data);
             }
 

@@ -69,12 +69,12 @@ namespace LorroTix.Services
         }
         public async Task Pull()
         {
-            _db.DeleteAll<LorroTix.Models.MasterGroup>();
             var postresponse = await GetAllMasterGroupAPI();
 
-            // A null or empty response inserts nothing.
+            // A null or empty response inserts nothing and keeps the stored rows.
             if (postresponse.ModelList != null && postresponse.ModelList.Count > 0)
             {
+                _db.DeleteAll<LorroTix.Models.MasterGroup>();
                 var list = postresponse.ModelList.Select(x => new LorroTix.SQLLIteDB.Entity.MasterGroup
                 {
                     Id = x.Id,

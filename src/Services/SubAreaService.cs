@@ -71,12 +71,11 @@ namespace LorroTix.Services
         /// </summary>
         public async Task Pull()
         {
-            // Clearing runs before the request. When the response has no rows, nothing is inserted
-            // afterwards.
-            _db.DeleteAll<SubArea>();
+            // Clearing runs only once the response has rows. When it has none, the table is kept.
             ResponseModel<SubArea> response = await GetAllSubAreaAPI();
             if (response.ModelList != null && response.ModelList.Count > 0)
             {
+                _db.DeleteAll<SubArea>();
                 // The projection is lazy, so CompanyIdSetting is read while InsertAll enumerates
                 // it. GetAllSubAreas later filters on this stored value.
                 var lst = response.ModelList.Select(item => new LorroTix.SQLLIteDB.Entity.SubArea()
