@@ -70,8 +70,6 @@ namespace LorroTix.Services
 
         public async Task Pull()
         {
-            _db.DeleteAll<DetailBGroup>();
-
             ResponseModel<DetailBGroup> responseDataDL =await GetAllDetailBGroupAPI();
 
             // Nothing is inserted when the server returns null or an empty list.
@@ -93,6 +91,9 @@ namespace LorroTix.Services
                     };
 
                 });
+                   // Id alone is the key, so rows cached for another company would clash with these
+                   // Ids: the whole table is replaced, once the server's list has arrived.
+                   _db.DeleteAll<DL.DetailBGroup>();
                    _db.InsertAll(data);
             }
 
