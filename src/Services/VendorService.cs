@@ -167,9 +167,11 @@ namespace LorroTix.Services
                     }
 
                     // Update writes the converted server copy over every column of the row with
-                    // the same Id. IsSync and SyncDate are not set here, so they keep whatever the
-                    // conversion produced.
+                    // the same Id. It is marked synced with the filter's sync date, so Push will
+                    // not send it back.
                     item.CompanyId = model.CompanyId;
+                    item.IsSync = true;
+                    item.SyncDate = model.SyncDate;
                     _db.Update(item);
                 }
             }
@@ -288,6 +290,7 @@ namespace LorroTix.Services
 
                         var resultEdited = await EditVendor(new Vendor
                         {
+                            Id = item.Id,
                             Name = item.Name,
                             Code = item.Code,
                             CompanyId = model.CompanyId,
