@@ -178,6 +178,7 @@ namespace LorroTix.ViewModels
             else
             {
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
