@@ -93,6 +93,7 @@ namespace LorroTix.ViewModels
             else
             {
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -107,7 +108,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Customer Category";
                     var response = await _customerCategoryService.GetCustomerCategory(((CustomerCategory)data).Id);
-                    CustomerCategory = response?.Model;
+                    CustomerCategory = response?.Model ?? (CustomerCategory)data;
                 }
 
             }
