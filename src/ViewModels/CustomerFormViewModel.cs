@@ -191,7 +191,7 @@ namespace LorroTix.ViewModels
                     PageTitle = "Edit Customer";
                     // The Customer must be replaced before the Selected* properties are set,
                     // because their setters write into the current Customer.
-                    Customer = (await _customerService.GetCustomerById((Customer)data))?.Model;
+                    Customer = (await _customerService.GetCustomerById((Customer)data))?.Model ?? (Customer)data;
                     if (string.IsNullOrEmpty(Customer.TextField1Caption))
                     {
                         Customer.TextField1Caption = "NTN";
@@ -216,13 +216,13 @@ namespace LorroTix.ViewModels
                     }
                     if (Customer?.CustomerCategoryId != null)
                     {
-                        SelectedCustomerCategory = CustomerCategoryList?.Find(a => a.Id == Customer?.CustomerCategory.Id);
+                        SelectedCustomerCategory = CustomerCategoryList?.Find(a => a.Id == Customer?.CustomerCategoryId);
                     }
                     if (SalesGeographyEnable)
                     {
                         if (Customer.SubAreaId != null)
                         {
-                            SelectedSubArea = SubAreaList?.Find(s => s.Id == customer?.SubArea.Id);
+                            SelectedSubArea = SubAreaList?.Find(s => s.Id == Customer?.SubAreaId);
                         }
                     }
                 }
@@ -290,6 +290,7 @@ namespace LorroTix.ViewModels
             else
             {
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
