@@ -164,7 +164,7 @@ namespace LorroTix.ViewModels
                 }
                 // When the value is null, this switch runs on the previously selected mode and
                 // re-applies it.
-                switch (SelectedPaymentMode.Name)
+                switch (SelectedPaymentMode?.Name)
                 {
 
                     case "Cash":
@@ -265,7 +265,7 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelCustomerPaymentDetail()
         {
-            if (CustomerPaymentDetail.ValidateProperties())
+            if (!CustomerPaymentDetail.CustomerPaymentDetailGuid.HasValue || CustomerPaymentDetail.ValidateProperties())
             {
                 using (_dialogService.Loading("Loading"))
                 {
@@ -280,12 +280,13 @@ namespace LorroTix.ViewModels
             dialogLoading.Show();
             IsBusy = true;
             var result = false;
-            // Each mode passes its own property selectors to ValidateProperties. Cash and
-            // DirectDeposit share one set, Cheque and Draft another, and every other mode,
-            // CreditCard included, gets the plain call.
+            // Each mode passes its own property selectors to ValidateProperties. Cash, CreditCard and
+            // DirectDeposit share one set, Cheque and Draft another, and every other mode
+            // gets the plain call.
             switch (CustomerPaymentDetail.PaymentMode)
             {
                 case Enumerations.PaymentModes.Cash:
+                case Enumerations.PaymentModes.CreditCard:
                 case Enumerations.PaymentModes.DirectDeposit:
                     result = this.CustomerPaymentDetail.ValidateProperties(a => a.InstrumentNumber, a => a.InstrumentDate);
                     break;

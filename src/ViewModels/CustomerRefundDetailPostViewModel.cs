@@ -164,7 +164,7 @@ namespace LorroTix.ViewModels
 
                     // Cheque, Draft and DirectDeposit offer bank accounts and Cash offers cash
                     // accounts. Any other mode hides the account entry.
-                    switch (SelectedPaymentMode.Name)
+                    switch (SelectedPaymentMode?.Name)
                     {
                         case "Cheque":
                             {

@@ -205,8 +205,9 @@ namespace LorroTix.ViewModels
 
         async void OnCancelExpenseDetail()
         {
-            // Leaving without saving is only allowed when the current line passes validation.
-            if (ExpenseDetail.ValidateProperties())
+            // A new line (no identifier yet) can always be left; an edited line only when it
+            // passes validation.
+            if (!ExpenseDetail.ExpenseDetialGUID.HasValue || ExpenseDetail.ValidateProperties())
             {
                 using (var dlg = _dialogService.Loading("Loading"))
                 {

@@ -178,7 +178,7 @@ namespace LorroTix.ViewModels
                     this.VendorPaymentDetail.PaymentMode = (PaymentModes)Enum.Parse(typeof(PaymentModes), item.Name);
                 }
 
-                switch (this.SelectedPaymentMode.Name)
+                switch (this.SelectedPaymentMode?.Name)
                 {
                     case nameof(PaymentModes.Cheque):
                         {

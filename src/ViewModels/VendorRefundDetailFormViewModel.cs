@@ -220,7 +220,7 @@ namespace LorroTix.ViewModels
 
                 // If e.Value is null, the previously selected mode is used. The case labels must
                 // match PaymentModes names exactly, because Name is also what gets parsed above.
-                switch (SelectedPaymentMode.Name)
+                switch (SelectedPaymentMode?.Name)
                 {
                     case "Cash":
                         {
@@ -317,8 +317,9 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnCancelVendorRefundDetail()
         {
-            // Cancel navigates back only when the current line passes full validation.
-            if (VendorRefundDetail.ValidateProperties())
+            // Cancel navigates back from a new line (no Guid yet), or from an edited line only when
+            // it passes full validation.
+            if (!VendorRefundDetail.VendorRefundDetailGuid.HasValue || VendorRefundDetail.ValidateProperties())
             {
                 using (_dialogService.Loading("Loading"))
                 {
