@@ -315,6 +315,7 @@ namespace LorroTix.ViewModels
                 dialogLoading.Hide();
                 return;
             }
+            IsBusy = false;
             dialogLoading.Hide();
         }
 

@@ -249,11 +249,8 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelCustomerRefundDetail()
         {
-            if (CustomerRefundDetail.ValidateProperties())
-            {
-                using (var loading = _dialogService.Loading("Loading"))
-                    await _navigationService.NavigateBackAsync();
-            }
+            using (var loading = _dialogService.Loading("Loading"))
+                await _navigationService.NavigateBackAsync();
         }
         private async void OnSaveCustomerRefundDetail()
         {
@@ -292,6 +289,7 @@ namespace LorroTix.ViewModels
             }
             else
             {
+                    IsBusy = false;
                     dialog.Hide();
             }
         }

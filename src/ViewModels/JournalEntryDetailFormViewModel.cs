@@ -207,6 +207,7 @@ namespace LorroTix.ViewModels
             }
             else
             {
+                IsBusy = false;
                 dialog.Hide();
             }
         }

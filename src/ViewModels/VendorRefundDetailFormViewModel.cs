@@ -371,6 +371,7 @@ namespace LorroTix.ViewModels
             }
             else
             {
+                IsBusy = false;
                 pd.Hide();
                 return;
             }
