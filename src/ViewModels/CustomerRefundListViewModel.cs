@@ -168,6 +168,7 @@ namespace LorroTix.ViewModels
                 if (CustomerRefundModel.StatusCode == HttpStatusCode.Forbidden)
                 {
                     _dialogService.ShowToast(CustomerRefundModel.ResponseError);
+                    IsBusy = false;
                     return;
                 }
                 TotalRecordCount = CustomerRefundModel.RecordCount;
