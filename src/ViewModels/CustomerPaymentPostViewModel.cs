@@ -296,9 +296,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _mediaAttachmentService = mediaAttachmentService;
             _accountService = accountService;
-
-            //Subscribe the event
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
         #endregion
 
@@ -598,6 +595,8 @@ namespace LorroTix.ViewModels
                 var attachment = obj as Attachment;
                 if (attachment != null)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The URL is the company id, the branch id, then the attachment Id. The JWT
                     // goes with the request, and the outcome arrives through OnFileDownloaded.
                     var url = _settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id;
@@ -749,10 +748,11 @@ namespace LorroTix.ViewModels
         }
 
         /// <summary>
-        /// Handles the downloader event hooked up in the constructor.
+        /// Handles the downloader event hooked up by OnDownload for each download.
         /// </summary>
         private void OnFileDownloaded(object? sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");

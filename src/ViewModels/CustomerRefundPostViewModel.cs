@@ -158,17 +158,17 @@ namespace LorroTix.ViewModels
                 {
                     // Switching an already set customer to a different one drops the lines,
                     // attachments and totals. Re-selecting the same customer keeps them, which
-                    // InitializeAsync relies on. The clearing runs only when Attachments is not
-                    // null.
+                    // InitializeAsync relies on. Attachments are cleared only when the list
+                    // exists.
                     if (CustomerRefund.CustomerId > 0 && CustomerRefund.CustomerId != _selectedCustomer.Id)
                     {
+                        CustomerRefund.CustomerRefundDetails.Clear();
                         if (CustomerRefund.Attachments != null)
                         {
-                            CustomerRefund.CustomerRefundDetails.Clear();
                             CustomerRefund.Attachments.Clear();
-                            CustomerRefund.TotalAmount = 0;
-                            CustomerRefund.TotalAmountInForgienCurrency = 0;
                         }
+                        CustomerRefund.TotalAmount = 0;
+                        CustomerRefund.TotalAmountInForgienCurrency = 0;
                     }
                     CustomerRefund.CustomerId = _selectedCustomer != null ? _selectedCustomer.Id : 0;
                     if (_selectedCustomer != null)
@@ -339,7 +339,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _mediaAttachmentService = mediaAttachmentService;
             _accountService = accountService;
-            _downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
 
@@ -644,6 +643,8 @@ namespace LorroTix.ViewModels
                 var attachment = obj as Attachment;
                 if (attachment != null)
                 {
+                    _downloader.OnFileDownloaded -= OnFileDownloaded;
+                    _downloader.OnFileDownloaded += OnFileDownloaded;
                     // The path is api/{company}/{branch}/attachments/doc/{attachment id},
                     // authenticated with the stored JWT. The outcome is reported through
                     // OnFileDownloaded.
@@ -788,6 +789,7 @@ namespace LorroTix.ViewModels
 
         void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            _downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");
@@ -1148,6 +1150,7 @@ namespace LorroTix.ViewModels
             {
                 CustomerRefundDetailButtonBorderColor = CustomerRefund.CustomerRefundDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         /// <summary>
@@ -1157,6 +1160,7 @@ namespace LorroTix.ViewModels
         private bool ValidateRefundDetails()
         {
             var refundDetailsValid = false;
+            var allDetailsValid = CustomerRefund.CustomerRefundDetails.Any();
             foreach (var customerRefundDetail in CustomerRefund.CustomerRefundDetails)
             {
                 customerRefundDetail.BorderColor = "Transparent";
@@ -1190,11 +1194,12 @@ namespace LorroTix.ViewModels
 
                 if (!refundDetailsValid)
                 {
+                    allDetailsValid = false;
                     customerRefundDetail.BorderColor = "Red";
                     customerRefundDetail.DisplayError = true;
                 }
             }
-            return refundDetailsValid;
+            return allDetailsValid;
         }
 
         /// <summary>

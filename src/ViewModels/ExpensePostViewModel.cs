@@ -304,7 +304,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _mediaAttachmentService = mediaAttachmentService;
             _customerService = customerService;
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         /// <summary>
@@ -1519,6 +1518,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
                 _dialogService.ShowToast("File downloaded.");
             else
@@ -1636,8 +1636,10 @@ namespace LorroTix.ViewModels
             {
                 if (obj is Models.Attachment attachment)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The JWT setting is passed to the downloader. The outcome is reported through
-                    // OnFileDownloaded, which is subscribed in the constructor.
+                    // OnFileDownloaded, which is subscribed for this download only.
                     downloader.DownloadFile(_settingsService.ServerAddressSetting + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }

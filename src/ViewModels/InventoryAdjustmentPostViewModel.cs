@@ -251,8 +251,6 @@ namespace LorroTix.ViewModels
             _adjustmentTypesService = adjustmentTypesService;
             _currencyService = currencyService;
             _mediaAttachmentService = mediaAttachmentService;
-
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         /// <summary>

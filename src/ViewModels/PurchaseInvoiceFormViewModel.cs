@@ -47,8 +47,6 @@ namespace LorroTix.ViewModels
             this._currencyService = currencyService;
             this._mediaAttachmentService = mediaAttachmentService;
             this._productService = productService;
-            // Download results arrive asynchronously through this event.
-            this.downloader.OnFileDownloaded += this.OnFileDownloaded;
         }
 
         private readonly IPurchaseInvoiceService _purchaseInvoiceService;
@@ -1471,9 +1469,11 @@ namespace LorroTix.ViewModels
                 Attachment attachment = obj as Attachment;
                 if (attachment != null)
                 {
+                    this.downloader.OnFileDownloaded -= this.OnFileDownloaded;
+                    this.downloader.OnFileDownloaded += this.OnFileDownloaded;
                     // The download needs the active company, the branch and the JWT token.
-                    // Completion is reported through OnFileDownloaded, which the constructor
-                    // subscribes to.
+                    // Completion is reported through OnFileDownloaded, which is subscribed for
+                    // this download only.
                     this.downloader.DownloadFile(this._settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, this._settingsService.JWTTokenSetting);
                 }
             }
@@ -1614,6 +1614,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            this.downloader.OnFileDownloaded -= this.OnFileDownloaded;
             // FileSaved decides between the success and failure toasts.
             if (e.FileSaved)
             {

@@ -887,6 +887,8 @@ namespace LorroTix.ViewModels
                 if (obj is Attachment attachment)
                 {
                     var downloadUrl = _settingsService.ServerAddressSetting + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString();
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     downloader.DownloadFile(downloadUrl, attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }
@@ -1017,6 +1019,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");
@@ -1694,8 +1697,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _productService = productService;
             _mediaAttachmentService = mediaAttachmentService;
-            // Download results come back through this event as toasts.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         /// <summary>

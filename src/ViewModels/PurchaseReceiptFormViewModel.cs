@@ -234,8 +234,8 @@ namespace LorroTix.ViewModels
         }
         #endregion
         /// <summary>
-        /// Fetched when the instance is created. The constructor attaches OnFileDownloaded to it,
-        /// which reports the outcome of downloads started by OnDownload.
+        /// Fetched when the instance is created. OnDownload attaches OnFileDownloaded to it for
+        /// each download, which reports the outcome.
         /// </summary>
         private IDownloader downloader = DependencyService.Get<IDownloader>();
 
@@ -269,7 +269,6 @@ namespace LorroTix.ViewModels
             _warehouseService = warehouseService;
             _productService = productService;
             _mediaAttachmentService = mediaAttachmentService;
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
         #endregion
 
@@ -1116,6 +1115,8 @@ namespace LorroTix.ViewModels
 
                 if (attachmentToDownload != null)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The address is built from the active company, branch and attachment id, and
                     // the JWT token is passed along for authorization. The call is not awaited, so
                     // the loading dialog closes as soon as it returns. The result arrives through
@@ -1277,6 +1278,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved == true)
             {
                 _dialogService.ShowToast("File downloaded.");

@@ -216,9 +216,6 @@ namespace LorroTix.ViewModels
             _warehouseService = warehouseService;
             _customerService = customerService;
             _mediaAttachmentService = mediaAttachmentService;
-            // Downloads finish outside the command, and this handler reports each result as a
-            // toast.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         /// <summary>
@@ -763,6 +760,8 @@ namespace LorroTix.ViewModels
                 var attachment = obj as Attachment;
                 if (attachment != null)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The address is built from the active company, branch and attachment id, and
                     // the JWT is passed along. The result arrives later through OnFileDownloaded.
                     downloader.DownloadFile(_settingsService.ServerAddressSetting + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
@@ -863,6 +862,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");

@@ -353,8 +353,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _mediaAttachmentService = mediaAttachmentService;
             _productService= productService;
-            // Download results arrive through this event handler.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         #endregion
@@ -1278,6 +1276,8 @@ namespace LorroTix.ViewModels
                 Attachment attachment = obj as Attachment;
                 if (attachment != null)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The result is reported asynchronously through OnFileDownloaded. The JWT is
                     // passed so that the download is authorised.
                     downloader.DownloadFile(_settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
@@ -1406,6 +1406,7 @@ namespace LorroTix.ViewModels
         }
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");

@@ -418,9 +418,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _productService = productService;
             _mediaAttachmentService = mediaAttachmentService;
-            // Downloads finish asynchronously, and their result is reported through
-            // OnFileDownloaded rather than by OnDownload itself.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
         #endregion
 
@@ -1060,6 +1057,8 @@ namespace LorroTix.ViewModels
                 Attachment item = obj as Attachment;
                 if (item != null)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The JWT token setting is passed to the downloader, and the result arrives in
                     // OnFileDownloaded.
                     downloader.DownloadFile(_settingsService.ServerAddressSetting + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + item.Id.ToString(), item.Name, _settingsService.JWTTokenSetting);
@@ -1188,6 +1187,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");

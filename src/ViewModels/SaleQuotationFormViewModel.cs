@@ -350,8 +350,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _productService = productService;
             _mediaAttachmentService = mediaAttachmentService;
-            // Download results come back through this event and are shown as a toast.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         #endregion
@@ -867,6 +865,8 @@ namespace LorroTix.ViewModels
             {
                 if (obj is Attachment attachment)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     downloader.DownloadFile(_settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }
@@ -983,6 +983,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
                 _dialogService.ShowToast("File downloaded.");
             else

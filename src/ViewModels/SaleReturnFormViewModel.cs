@@ -52,9 +52,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _productService = productService;
             _mediaAttachmentService = mediaAttachmentService;
-            // The downloader is the global instance. Results of OnDownload come back through this
-            // event.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         private SaleReturn saleReturn;
@@ -1250,6 +1247,8 @@ namespace LorroTix.ViewModels
                 if (attachment != null)
                 {
                     var URI = _settingsService.ServerAddressSetting;
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // DownloadFile is not awaited, so the loader closes at once. The outcome
                     // arrives through OnFileDownloaded.
                     downloader.DownloadFile(URI + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
@@ -1373,6 +1372,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");

@@ -198,10 +198,6 @@ namespace LorroTix.ViewModels
             TransferIn.TransferInDetails = TransferIn.TransferInDetails ?? new ObservableCollection<TransferInDetail>();
             _warehouseService = warehouseService;
             _transferInService = transferInService;
-
-            // Shows a toast when a download finishes, whether or not the file was saved.
-            downloader.OnFileDownloaded += OnFileDownloaded;
-
         }
 
         /// <summary>

@@ -191,9 +191,6 @@ namespace LorroTix.ViewModels
 
             _warehouseService = warehouseService;
             _transferOutService = transferOutService;
-
-            // Reports the outcome of downloads raised by the platform downloader as a toast.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         #region Commands
@@ -1059,7 +1056,7 @@ namespace LorroTix.ViewModels
         
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
-            // Raised by the downloader subscribed in the constructor.
+            // Not subscribed: this page starts no attachment download.
             if (e.FileSaved)
                 _dialogService.ShowToast("File downloaded.");
             else

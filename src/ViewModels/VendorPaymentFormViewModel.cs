@@ -281,9 +281,6 @@ namespace LorroTix.ViewModels
             this._currencyService = currencyService;
             this._mediaAttachmentService = mediaAttachmentService;
             this._accountService = accountService;
-            // The handler stays attached for the life of this view model, and every download
-            // result raises a toast.
-            this.downloader.OnFileDownloaded += OnFileDownloaded;
         }
         #endregion
 
@@ -546,7 +543,7 @@ namespace LorroTix.ViewModels
         private IDownloader downloader = DependencyService.Get<IDownloader>();
         /// <summary>
         /// The download runs through the platform downloader with the JWT token from settings. The
-        /// result arrives through OnFileDownloaded, which was hooked up in the constructor.
+        /// result arrives through OnFileDownloaded, which is hooked up for each download.
         /// </summary>
         private void OnDownload(object obj)
         {
@@ -556,6 +553,8 @@ namespace LorroTix.ViewModels
                 {
                     string url = this._settingsService.ServerAddressSetting + "api/" + this._settingsService.ActiveCompanySetting +
                                     "/" + this._settingsService.BranchIdSetting + "/attachments/doc/" + attachment.Id.ToString();
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     downloader.DownloadFile(url, attachment.Name, this._settingsService.JWTTokenSetting);
                 }
             }
@@ -697,6 +696,7 @@ namespace LorroTix.ViewModels
         }
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 this._dialogService.ShowToast("File downloaded.");

@@ -76,8 +76,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _mediaAttachmentService = mediaAttachmentService;
             _accountService = accountService;
-            // Download results arrive only through this event, not from DownloadFile.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         /// <summary>
@@ -594,6 +592,8 @@ namespace LorroTix.ViewModels
                 if (attachment != null)
                 {
                     string fileUrl = _settingsService.ServerAddressSetting + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + attachment.Id.ToString();
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     downloader.DownloadFile(fileUrl, attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }
@@ -726,6 +726,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");
