@@ -507,15 +507,15 @@ namespace LorroTix.ViewModels
 
                     case Device.iOS:
                         appValue = DependencyService.Get<IAppVersion>().GetVersion();
-                        // Both store lookups download synchronously, so this continuation waits on
-                        // the network.
-                        storeValue = GetAppStoreVersion();
+                        // Both store lookups download synchronously, so they run on a worker
+                        // thread.
+                        storeValue = await Task.Run(() => GetAppStoreVersion());
 
                         break;
 
                     case Device.Android:
                         appValue = DependencyService.Get<IAppVersion>().GetVersion();
-                        storeValue = GetPlayStoreVersion();
+                        storeValue = await Task.Run(() => GetPlayStoreVersion());
 
                         break;
 
