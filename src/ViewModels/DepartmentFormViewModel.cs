@@ -72,7 +72,7 @@ namespace LorroTix.ViewModels
             var dialog = _dialogService.Loading("Loading");
             dialog.Show();
             IsBusy = true;
-            // When validation fails, only the dialog is hidden and nothing is sent.
+            // When validation fails, the dialog is hidden, IsBusy is cleared and nothing is sent.
             if (Department.ValidateProperties())
             {
                 ResponseModel<Department> responseMessage;
@@ -108,6 +108,7 @@ namespace LorroTix.ViewModels
             else
             {
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -124,9 +125,9 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Department";
                     // A fresh copy is fetched by Id instead of using the passed object. A null
-                    // response leaves Department null.
+                    // response or model falls back to the passed object.
                     var responseMessage = await _departmentService.GetDepartment(((Department)data).Id);
-                    Department = responseMessage?.Model;
+                    Department = responseMessage?.Model ?? (Department)data;
                 }
             }
         }
