@@ -72,7 +72,7 @@ namespace LorroTix.ViewModels
             var dialog = _dialogService.Loading("Loading");
             dialog.Show();
             IsBusy = true;
-            // When validation fails, only the dialog is hidden and nothing is sent.
+            // When validation fails, the dialog is hidden, IsBusy is cleared and nothing is sent.
             if (Designation.ValidateProperties())
             {
                 ResponseModel<Designation> responseMessage;
@@ -106,6 +106,7 @@ namespace LorroTix.ViewModels
             else
             {
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 

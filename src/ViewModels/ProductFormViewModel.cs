@@ -1090,6 +1090,7 @@ namespace LorroTix.ViewModels
             {
                 _dialogService.ShowToast("Please fill mandatory fields.");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 

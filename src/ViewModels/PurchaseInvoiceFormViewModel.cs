@@ -839,6 +839,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -928,6 +929,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1000,6 +1002,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1212,6 +1215,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1295,6 +1299,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 

@@ -862,6 +862,7 @@ namespace LorroTix.ViewModels
             else
             {
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
