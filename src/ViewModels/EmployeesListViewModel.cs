@@ -191,7 +191,8 @@ namespace LorroTix.ViewModels
             Employees.Clear();
             // Only this first page is reordered by Id locally. Later pages are appended in the
             // order the service returns them.
-            Employees.AddRange(item?.ModelList?.OrderBy(x => x.Id));
+            if (item?.ModelList != null)
+                Employees.AddRange(item.ModelList.OrderBy(x => x.Id));
         }
 
         private bool CanLoadMoreItems(object obj)
