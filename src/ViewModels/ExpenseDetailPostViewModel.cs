@@ -242,6 +242,7 @@ namespace LorroTix.ViewModels
             }
             else
             {
+                IsBusy = false;
                 dialog.Hide();
             }
 
