@@ -739,6 +739,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -850,6 +851,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -933,6 +935,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -1075,7 +1078,7 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = false;
                 AllowNegativeBalance = false;
-                this.Expense.Status = ExpenseStatus.Pending;
+                this.Expense.Status = ExpenseStatus.Approved;
                 // Subscribers match on this exact string.
                 MessagingCenter.Send(this, "MarkAsApprovedExpense", this.Expense);
                 await _navigationService.NavigateBackAsync();
@@ -1180,6 +1183,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -1260,6 +1264,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
             
         }
