@@ -99,12 +99,9 @@ namespace LorroTix.ViewModels
             {            
                 SetProperty(ref selectedBatch, value);
 
-                if(selectedBatch != null)
-                {
-                    // The line's batch is only overwritten when a batch is chosen.
-                    InventoryAdjustmentDetail.BatchId = selectedBatch != null ? (int?)selectedBatch.Id : 0;
-                    InventoryAdjustmentDetail.Batch = selectedBatch;
-                }
+                // The line's batch always follows the selection; clearing it stores null.
+                InventoryAdjustmentDetail.BatchId = selectedBatch?.Id;
+                InventoryAdjustmentDetail.Batch = selectedBatch;
             }
         }
 
@@ -255,6 +252,7 @@ namespace LorroTix.ViewModels
                 // Goes through the setter so the combo box shows the warehouse just chosen. The
                 // setter writes the same id back into the line.
                 SelectedWarehouse = InventoryAdjustmentDetail.Warehouse;
+                SelectedBatch = null;
 
                 if (((Product)e.Value).HasBatch)
                 {

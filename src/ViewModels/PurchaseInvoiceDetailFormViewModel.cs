@@ -215,11 +215,8 @@ namespace LorroTix.ViewModels
             set
             {
                 SetProperty(ref selectedBatch, value);
-                if (selectedBatch != null)
-                {
-                    PurchaseInvoiceDetail.BatchId = selectedBatch != null ? (int?)selectedBatch?.Id : default;
-                    PurchaseInvoiceDetail.Batch = selectedBatch;
-                }
+                PurchaseInvoiceDetail.BatchId = selectedBatch?.Id;
+                PurchaseInvoiceDetail.Batch = selectedBatch;
             }
         }
 

@@ -60,14 +60,10 @@ namespace LorroTix.ViewModels
         {
             get => selectedBatch; set
             {
-                // Setting null leaves the detail's BatchId and Batch as they were, so clearing the
-                // selection does not clear the stored batch.
+                // The detail's batch always follows the selection; clearing it stores null.
                 SetProperty(ref selectedBatch, value);
-                if (selectedBatch != null)
-                {
-                    PurchaseReceiptDetail.BatchId = selectedBatch != null ? selectedBatch.Id : 0;
-                    PurchaseReceiptDetail.Batch = selectedBatch;
-                }
+                PurchaseReceiptDetail.BatchId = selectedBatch?.Id;
+                PurchaseReceiptDetail.Batch = selectedBatch;
             }
         }
 

@@ -161,11 +161,8 @@ namespace LorroTix.ViewModels
             set
             {
                 SetProperty(ref selectedBatch, value);
-                if (selectedBatch != null)
-                {
-                    PurchaseReturnDetail.BatchId = selectedBatch != null ? selectedBatch.Id : default(int?);
-                    PurchaseReturnDetail.Batch = selectedBatch;
-                }
+                PurchaseReturnDetail.BatchId = selectedBatch?.Id;
+                PurchaseReturnDetail.Batch = selectedBatch;
             }
         }
         public List<DetailBGroup> DetailGroupBList
