@@ -152,7 +152,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         async void OnContactChange(SelectionChangedEventArgs e)
         {
-            var contactListResponse = await _contactService.GetAllContactsByFilter(true, e.ToString());
+            var contactListResponse = await _contactService.GetAllContactsByFilter(true, e.Value?.ToString());
             ContactList = contactListResponse?.ModelList;
         }
         void OnDetailAGroupChange(SelectionChangedEventArgs e)
@@ -172,16 +172,13 @@ namespace LorroTix.ViewModels
         }
 
         /// <summary>
-        /// Leaves the page only when the line passes ValidateProperties.
+        /// Leaves the page without saving the line.
         /// </summary>
         async void OnCancelExpenseDetail()
         {
-            if (JournalEntryDetail.ValidateProperties())
+            using (_dialogService.Loading("Loading"))
             {
-                using (_dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
 
