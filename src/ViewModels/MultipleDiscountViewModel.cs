@@ -256,6 +256,7 @@ namespace LorroTix.ViewModels
             {
                 dialog.Hide();
             }
+            IsBusy = false;
         }
 
         public override async Task InitializeAsync(object data)
