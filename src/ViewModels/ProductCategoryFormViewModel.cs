@@ -84,7 +84,7 @@ namespace LorroTix.ViewModels
                     // The message carries the model returned by the server, not the form's object.
                     // It is null if the response has no model.
                     MessagingCenter.Send<ProductCategoryFormViewModel, ProductCategory>(this, ProductCategory.Id > 0 ? "UpdateProductCategory" : "AddProductCategory", Result?.Model);
-                    await _navigationService.NavigateToAsync<ProductCategoryListViewModel>();
+                    await _navigationService.NavigateBackAsync();
                     dialog.Hide();
                 }
                 else
@@ -99,6 +99,7 @@ namespace LorroTix.ViewModels
             else
             {
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         public override async Task InitializeAsync(object data)
@@ -114,16 +115,15 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Product Category";
                     // The form edits the instance from the freshly fetched list, found by Id, not
-                    // the object passed in. If it is not in the list the result is null.
-                    ProductCategory = ParentCategoryList.FirstOrDefault(a => a.Id == ((ProductCategory)data).Id);
+                    // the object passed in. If it is not in the list the object passed in is used.
+                    ProductCategory = ParentCategoryList?.FirstOrDefault(a => a.Id == ((ProductCategory)data).Id) ?? (ProductCategory)data;
                     if (ProductCategory != null)
                     {
-                        ProductCategory productCategory = ParentCategoryList.Find(a => a.Id == ProductCategory?.parentCategoryId);
+                        ProductCategory productCategory = ParentCategoryList?.Find(a => a.Id == ProductCategory?.parentCategoryId);
+                        // The category is taken out of its own parent choices.
+                        ParentCategoryList = ParentCategoryList?.Where(a => a.Id != ProductCategory.Id).ToList();
                         if (productCategory != null)
                         {
-                            // The category is taken out of its own parent choices only when its
-                            // current parent is found in the list.
-                            ParentCategoryList.Remove(ProductCategory);
                             SelectedParentCategory = productCategory;
                         }
                     }
