@@ -815,6 +815,7 @@ namespace LorroTix.ViewModels
                 // colour.
                 PurchaseReturnDetailButtonBorderColor = PurchaseReturn.PurchaseReturnDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -890,6 +891,7 @@ namespace LorroTix.ViewModels
             {
                 PurchaseReturnDetailButtonBorderColor = PurchaseReturn.PurchaseReturnDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1094,6 +1096,7 @@ namespace LorroTix.ViewModels
                 {
                     PurchaseReturnDetailButtonBorderColor = PurchaseReturn.PurchaseReturnDetails.Any() ? "#4cc4ff" : "Red";
                     dialog.Hide();
+                    IsBusy = false;
                 }
             
         }
@@ -1185,6 +1188,7 @@ namespace LorroTix.ViewModels
                 {
                     PurchaseReturnDetailButtonBorderColor = PurchaseReturn.PurchaseReturnDetails.Any() ? "#4cc4ff" : "Red";
                     dialog.Hide();
+                    IsBusy = false;
                 }
             
 
@@ -1352,7 +1356,10 @@ namespace LorroTix.ViewModels
 
                         dialog.Hide();
                         IsBusy = false;
-                        _dialogService.ShowToast(response.ResponseError != null ? response.ResponseError : string.Join(",", response.Errors.ToList()));
+                        if (response.ResponseError != null || response.Errors != null)
+                        {
+                            _dialogService.ShowToast(response.ResponseError != null ? response.ResponseError : string.Join(",", response.Errors.ToList()));
+                        }
 
                     }
 
@@ -1361,6 +1368,7 @@ namespace LorroTix.ViewModels
                 {
                     PurchaseReturnDetailButtonBorderColor = PurchaseReturn.PurchaseReturnDetails.Any() ? "#4cc4ff" : "Red";
                     dialog.Hide();
+                    IsBusy = false;
                 }
             
         }
@@ -1458,6 +1466,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 Stream stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 // The stream is copied to a MemoryStream before it is handed to ISave. Example:
                 // Number 12 gives "PurchaseReturn-12.pdf".
                 MemoryStream ms = new MemoryStream();
@@ -1476,6 +1489,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 Stream stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
                 stream.CopyStream(ms);
                 // The file name also carries the vendor name, so Vendor must be set.
@@ -1491,7 +1509,12 @@ namespace LorroTix.ViewModels
         {
             var endpoint = new Uri(string.Format("/api/{0}/{1}/PurchaseReturns/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, PurchaseReturn.Id), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, endpoint);
-            var response = client.SendAsync(request).Result;
+            var response = await client.SendAsync(request);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
             return await response.Content.ReadAsStreamAsync();
         }
         private async void OnPictureTake()
