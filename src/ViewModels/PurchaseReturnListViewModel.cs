@@ -401,6 +401,7 @@ namespace LorroTix.ViewModels
                 if (result.StatusCode == System.Net.HttpStatusCode.Forbidden)
                 {
                     _dialogService.ShowToast(result.ResponseError);
+                    listview.IsBusy = false;
                     return;
                 }
                 else
