@@ -170,6 +170,8 @@ namespace LorroTix.ViewModels
         /// </summary>
         public void OnShareFreeCredit()
         {
+            if (UserProfile == null)
+                return;
             using (var dlg = _dialogService.Loading("Loading"))
             {
                 dlg.Show();
@@ -192,6 +194,8 @@ namespace LorroTix.ViewModels
         /// </summary>
         public async void OnCopyText()
         {
+            if (UserProfile == null)
+                return;
             using (var dlg = _dialogService.Loading("Loading"))
             {
                 dlg.Show();
