@@ -256,6 +256,8 @@ internal class AccountLedgerReportFormViewModel : ViewModelBase
 
         var dialog = _dialogService.Loading("Loading");
         dialog.Show();
+        try
+        {
         if (SelectedBranchIndices != null)
         {
 
@@ -273,14 +275,14 @@ internal class AccountLedgerReportFormViewModel : ViewModelBase
 
 
         var accResult = await _accountLedgerReportService.AccountLedgerReport(AccountLedgerReportParams);
-        AccountLedgerReportItems = accResult?.ModelList.ToObservableCollection();
+        AccountLedgerReportItems = accResult?.ModelList?.ToObservableCollection();
 
         decimal bal = default;
         // The running balance starts at zero and builds up in the order the service returns rows.
         // Assets and expenses grow with debits; every other class grows with credits. For an
         // asset, rows of debit 100 then credit 30 give 100, then 70. For a liability, credit 100
         // then debit 30 give the same figures.
-        foreach (var item in AccountLedgerReportItems)
+        foreach (var item in AccountLedgerReportItems ?? new ObservableCollection<AccountLedgerReportItem>())
         {
             if (BranchList != null && BranchList.Count > 0)
             {
@@ -306,8 +308,12 @@ internal class AccountLedgerReportFormViewModel : ViewModelBase
         RecordExist = AccountLedgerReportItems != null && AccountLedgerReportItems.Count > 0;
         IsBusy = true;
         MasterGroupValidateToggle = false;
-        dialog.Hide();
-        IsBusy = false;
+        }
+        finally
+        {
+            dialog.Hide();
+            IsBusy = false;
+        }
 
     }
     public override async Task InitializeAsync(object data)
@@ -319,7 +325,7 @@ internal class AccountLedgerReportFormViewModel : ViewModelBase
         // The first load runs with the default params and AccountId 0, so the action buttons start
         // hidden.
         var result = await _accountLedgerReportService.AccountLedgerReport(AccountLedgerReportParams);
-        AccountLedgerReportItems = result?.ModelList.ToObservableCollection();
+        AccountLedgerReportItems = result?.ModelList?.ToObservableCollection();
         RecordExist = AccountLedgerReportItems != null && AccountLedgerReportItems.Count > 0;
         NoRecordExist = AccountLedgerReportItems == null || AccountLedgerReportItems.Count == 0;
         var accountResult = await _accountService.GetAllTransactionAccounts();
