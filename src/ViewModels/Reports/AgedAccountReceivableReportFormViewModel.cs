@@ -259,9 +259,9 @@ namespace LorroTix.ViewModels.Reports
             }
 
             ResponseModel<AgedAccountReceivableReportItem> response = await _agedAccountReceivableReportService.AgedAccountReceivableReport(AgedAccountReceivableParams);
-            AgedAccountReceivableReportItems = response?.ModelList.ToObservableCollection();
+            AgedAccountReceivableReportItems = response?.ModelList?.ToObservableCollection();
 
-            foreach (var item in AgedAccountReceivableReportItems)
+            foreach (var item in AgedAccountReceivableReportItems ?? Enumerable.Empty<AgedAccountReceivableReportItem>())
             {
                 if (BranchList != null && BranchList.Count > 0)
                     item.BranchName = BranchList.Where(x => x.Id.Equals(item.BranchId)).FirstOrDefault()?.Name;
@@ -360,7 +360,7 @@ namespace LorroTix.ViewModels.Reports
                 // ctr ends as the header count of the last config item only. With no items it
                 // stays 0.
                 int ctr = 0;
-                if(AgedARColumnConfigItems.Count>0)
+                if(AgedARColumnConfigItems?.Count>0)
                 {
                     foreach (var item in AgedARColumnConfigItems)
                     {
@@ -487,9 +487,9 @@ namespace LorroTix.ViewModels.Reports
                 // group or branch filter), because the filter lists below have not been loaded
                 // yet.
                 ResponseModel<AgedAccountReceivableReportItem> response = await _agedAccountReceivableReportService.AgedAccountReceivableReport(AgedAccountReceivableParams);
-                AgedAccountReceivableReportItems = response != null ? response.ModelList.ToObservableCollection() : null;
+                AgedAccountReceivableReportItems = response?.ModelList != null ? response.ModelList.ToObservableCollection() : null;
 
-                foreach (var item in AgedAccountReceivableReportItems)
+                foreach (var item in AgedAccountReceivableReportItems ?? Enumerable.Empty<AgedAccountReceivableReportItem>())
                 {
                     if (BranchList != null && BranchList.Count > 0)
                         item.BranchName = BranchList.Where(x => x.Id.Equals(item.BranchId)).FirstOrDefault()?.Name;
