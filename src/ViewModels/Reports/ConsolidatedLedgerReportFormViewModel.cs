@@ -326,9 +326,9 @@ namespace LorroTix.ViewModels.Reports
                 }
 
                 // Assigning this property also runs ShowActionButtons through its setter.
-                ConsolidatedLedgerReportItems = (await _consolidatedLedgerReportService.ConsolidatedLedgerReport(ConsolidatedLedgerParams))?.ModelList.ToObservableCollection();
+                ConsolidatedLedgerReportItems = (await _consolidatedLedgerReportService.ConsolidatedLedgerReport(ConsolidatedLedgerParams))?.ModelList?.ToObservableCollection();
                 
-                foreach (var item in ConsolidatedLedgerReportItems)
+                foreach (var item in ConsolidatedLedgerReportItems ?? Enumerable.Empty<ConsolidatedLedgerReportItem>())
                 {
                     if (BranchList != null && BranchList.Count > 0)
                     {
@@ -362,7 +362,7 @@ namespace LorroTix.ViewModels.Reports
         private void SetupGridColumn()
         {
             decimal balance = 0;
-            foreach (var item in ConsolidatedLedgerReportItems)
+            foreach (var item in ConsolidatedLedgerReportItems ?? Enumerable.Empty<ConsolidatedLedgerReportItem>())
             {
                 // The running balance follows the order the service returns the rows in, starting
                 // from zero. For example, a row with debit 100 and credit 0 gives 100, and a next
