@@ -306,9 +306,9 @@ namespace LorroTix.ViewModels.Reports
             }
             var state = await _customerBalancesReportService.CustomerBalancesReport(CustomerBalancesParams);
 
-            // A null response leaves the list null, and the checks below then report that no
-            // records exist.
-            CustomerBalancesReportItems = state != null ? state.ModelList.ToObservableCollection() : null;
+            // A null response, or a failed request (no ModelList), leaves the list null, and the
+            // checks below then report that no records exist.
+            CustomerBalancesReportItems = state?.ModelList != null ? state.ModelList.ToObservableCollection() : null;
 
             if (!IsShowZero && CustomerBalancesReportItems != null)
             {
@@ -400,7 +400,7 @@ namespace LorroTix.ViewModels.Reports
 
                 var response = await _customerBalancesReportService.CustomerBalancesReport(CustomerBalancesParams);
 
-                CustomerBalancesReportItems = response != null ? response.ModelList.ToObservableCollection() : null;
+                CustomerBalancesReportItems = response?.ModelList != null ? response.ModelList.ToObservableCollection() : null;
 
                 if (CustomerBalancesReportItems != null)
                 {
