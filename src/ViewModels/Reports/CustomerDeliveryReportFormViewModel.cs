@@ -473,8 +473,8 @@ namespace LorroTix.ViewModels.Reports
 
             var response = await _customerDeliveryReportService.CustomerDeliveryReport(CustomerDeliveriesParams);
 
-            CustomerDeliveriesReportItems = response?.ModelList.ToObservableCollection();
-            foreach (var item in CustomerDeliveriesReportItems)
+            CustomerDeliveriesReportItems = response?.ModelList?.ToObservableCollection();
+            foreach (var item in CustomerDeliveriesReportItems ?? Enumerable.Empty<CustomerDeliveriesReportItem>())
             {
                 if (BranchList!=null && BranchList.Count>0)
                 {
@@ -559,8 +559,8 @@ namespace LorroTix.ViewModels.Reports
                 // It runs before the customer, warehouse, status and group lists are loaded.
                 var response = await _customerDeliveryReportService.CustomerDeliveryReport(CustomerDeliveriesParams);
 
-                CustomerDeliveriesReportItems = response?.ModelList.ToObservableCollection();
-                foreach (var item in CustomerDeliveriesReportItems)
+                CustomerDeliveriesReportItems = response?.ModelList?.ToObservableCollection();
+                foreach (var item in CustomerDeliveriesReportItems ?? Enumerable.Empty<CustomerDeliveriesReportItem>())
                 {
                     if (BranchList != null && BranchList.Count > 0)
                     {
