@@ -329,8 +329,8 @@ namespace LorroTix.ViewModels.Reports
             }
 
             var response = await _customerInvoiceReportService.CustomerInvoiceReport(CustomerInvoiceParams);
-            CustomerInvoiceReportItems = response?.ModelList.ToObservableCollection();
-            foreach (var item in CustomerInvoiceReportItems)
+            CustomerInvoiceReportItems = response?.ModelList?.ToObservableCollection();
+            foreach (var item in CustomerInvoiceReportItems ?? Enumerable.Empty<CustomerInvoiceReportItem>())
             {
                 // BranchName stays null when branches were not loaded or no branch has the item's
                 // BranchId.
@@ -396,7 +396,7 @@ namespace LorroTix.ViewModels.Reports
         /// </summary>
         private void SetBalanceColumn()
         {
-            foreach (var item in CustomerInvoiceReportItems)
+            foreach (var item in CustomerInvoiceReportItems ?? Enumerable.Empty<CustomerInvoiceReportItem>())
             {
                 item.Balance = item.NetAmount - item.PaidAmount;
             }
@@ -438,8 +438,8 @@ namespace LorroTix.ViewModels.Reports
                 // The first load runs the report with the constructor defaults and no customer,
                 // status, branch or group filter.
                 var response1 = await _customerInvoiceReportService.CustomerInvoiceReport(CustomerInvoiceParams);
-                CustomerInvoiceReportItems = response1?.ModelList.ToObservableCollection();
-                foreach (var item in CustomerInvoiceReportItems)
+                CustomerInvoiceReportItems = response1?.ModelList?.ToObservableCollection();
+                foreach (var item in CustomerInvoiceReportItems ?? Enumerable.Empty<CustomerInvoiceReportItem>())
                 {
                     if (this.BranchList != null && this.BranchList.Count > 0)
                     {
