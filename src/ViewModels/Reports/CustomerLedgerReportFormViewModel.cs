@@ -240,7 +240,7 @@ namespace LorroTix.ViewModels.Reports
                 CustomerLedgerParams.BranchIds = new List<int>().ToArray();
             }
             var list = await _customerLedgerReportService.CustomerLedgerReport(CustomerLedgerParams);
-            CustomerLedgerReportItems = list?.ModelList.ToObservableCollection();
+            CustomerLedgerReportItems = list?.ModelList?.ToObservableCollection() ?? new ObservableCollection<CustomerLedgerReportItem>();
             foreach (var item in CustomerLedgerReportItems)
             {
                 if (BranchList != null && BranchList.Count > 0)
