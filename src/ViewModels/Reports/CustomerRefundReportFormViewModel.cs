@@ -296,6 +296,8 @@ namespace LorroTix.ViewModels.Reports
         {
             var progress = _dialogService.Loading("Loading");
             progress.Show();
+            try
+            {
 
             // SelectedBranchIndices holds positions in BranchList, not branch ids, so each index
             // is mapped to its Branch.Id here. When it is null, BranchIds keeps whatever array was
@@ -317,7 +319,7 @@ namespace LorroTix.ViewModels.Reports
             var response = await _customerRefundReportService.CustomerRefundReport(this.CustomerRefundReportParams);
             // A null response leaves the collection null, and the setter still runs
             // ShowActionButtons.
-            CustomerRefundReportItems = response?.ModelList.ToObservableCollection();
+            CustomerRefundReportItems = response?.ModelList?.ToObservableCollection();
             if (CustomerRefundReportItems != null)
             {
                 foreach (var item in CustomerRefundReportItems)
@@ -336,7 +338,11 @@ namespace LorroTix.ViewModels.Reports
 
             IsBusy = true;
             MasterGroupValidateToggle = false;
-            progress.Hide();
+            }
+            finally
+            {
+                progress.Hide();
+            }
             IsBusy = false;
         }
         private void DisplayFullScreenDialog(object obj)
@@ -413,7 +419,7 @@ namespace LorroTix.ViewModels.Reports
                 else if (!EnableBranch) BranchHeight = 0;
                 // This first load uses the default one-month range with no other filters set.
                 var response = await _customerRefundReportService.CustomerRefundReport(this.CustomerRefundReportParams);
-                CustomerRefundReportItems = response?.ModelList.ToObservableCollection();
+                CustomerRefundReportItems = response?.ModelList?.ToObservableCollection();
                 if (CustomerRefundReportItems != null)
                 {
                     foreach (var item in CustomerRefundReportItems)
