@@ -203,6 +203,8 @@ namespace LorroTix.ViewModels.Reports
         {
             var progress = _dialogService.Loading("Loading");
             progress.Show();
+            try
+            {
             if (SelectedBranchIndices != null)
             {
                 var BranchSelectedIds = new List<int>();
@@ -216,7 +218,7 @@ namespace LorroTix.ViewModels.Reports
                 DueInvoiceParams.BranchIds = BranchSelectedIds.ToArray();
             }
             var result = await _dueInvoiceReportService.DueInvoiceReport(DueInvoiceParams);
-            DueInvoiceReportItems = result?.ModelList.ToObservableCollection();
+            DueInvoiceReportItems = result?.ModelList?.ToObservableCollection();
 
             if (DueInvoiceReportItems != null)
             {
@@ -253,8 +255,12 @@ namespace LorroTix.ViewModels.Reports
             }
             IsBusy = true;
             MasterGroupValidateToggle = false;
-            progress.Hide();
-            IsBusy = false;
+            }
+            finally
+            {
+                progress.Hide();
+                IsBusy = false;
+            }
         }
         private void OnPDFReport()
         {
@@ -308,7 +314,7 @@ namespace LorroTix.ViewModels.Reports
                 }
                 // The report is fetched with the default parameters set in the constructor.
                 var result_Due_Invoice = await _dueInvoiceReportService.DueInvoiceReport(DueInvoiceParams);
-                DueInvoiceReportItems = result_Due_Invoice?.ModelList.ToObservableCollection();
+                DueInvoiceReportItems = result_Due_Invoice?.ModelList?.ToObservableCollection();
                 if (DueInvoiceReportItems != null)
                 {
                     foreach (var item in DueInvoiceReportItems)
