@@ -365,6 +365,11 @@ namespace LorroTix.ViewModels.Reports
             {
 
             }
+            finally
+            {
+                progressDialog?.Dispose();
+                progressDialog = null;
+            }
         }
 
         private void OnPDFReport()
