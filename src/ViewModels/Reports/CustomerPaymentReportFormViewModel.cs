@@ -264,7 +264,7 @@ namespace LorroTix.ViewModels.Reports
 
             var resp = await _customerPaymentReportService.CustomerPaymentReport(CustomerPaymentParams);
             // A null response empties the list entirely rather than leaving the old rows.
-            CustomerPaymentReportItems = resp != null ? resp.ModelList.ToObservableCollection() : null;
+            CustomerPaymentReportItems = resp != null ? resp.ModelList?.ToObservableCollection() : null;
 
             if (CustomerPaymentReportItems != null)
             {
@@ -354,7 +354,7 @@ namespace LorroTix.ViewModels.Reports
 
                 // The first load uses the default one-month range and no other filters.
                 var resp = await _customerPaymentReportService.CustomerPaymentReport(CustomerPaymentParams);
-                CustomerPaymentReportItems = resp != null ? resp.ModelList.ToObservableCollection() : null;
+                CustomerPaymentReportItems = resp != null ? resp.ModelList?.ToObservableCollection() : null;
 
                 if (CustomerPaymentReportItems != null)
                 {

@@ -260,6 +260,8 @@ namespace LorroTix.ViewModels.Reports
         {
             var progress = _dialogService.Loading("Loading");
             progress.Show();
+            try
+            {
             // When no indices are set, BranchIds is not touched and keeps any value from an
             // earlier run.
             if (SelectedBranchIndices != null)
@@ -277,7 +279,7 @@ namespace LorroTix.ViewModels.Reports
 
             }
             var items = await _inventoryDetailReportService.InventoryDetailReport(InventoryDetailParams);
-            InventoryDetailReportItems = items?.ModelList.ToObservableCollection();
+            InventoryDetailReportItems = items?.ModelList?.ToObservableCollection();
             if (InventoryDetailReportItems != null)
             {
                 // Report rows carry only BranchId; the name comes from the loaded BranchList. With
@@ -295,8 +297,12 @@ namespace LorroTix.ViewModels.Reports
             RecordExist = InventoryDetailReportItems != null && InventoryDetailReportItems.Count > 0;
             IsBusy = true;
             MasterGroupValidateToggle = false;
+            }
+            finally
+            {
             progress.Hide();
             IsBusy = false;
+            }
         }
 
         private void OnPDFReport()
@@ -330,7 +336,7 @@ namespace LorroTix.ViewModels.Reports
                 PageTitle = "Stock On Hand Report";
                 // The first load uses the default parameters: today's date, no filters. It runs
                 // before the picker lists are loaded.
-                this.InventoryDetailReportItems = (await _inventoryDetailReportService.InventoryDetailReport(InventoryDetailParams))?.ModelList.ToObservableCollection();
+                this.InventoryDetailReportItems = (await _inventoryDetailReportService.InventoryDetailReport(InventoryDetailParams))?.ModelList?.ToObservableCollection();
                 RecordExist = (InventoryDetailReportItems != null && InventoryDetailReportItems.Count > 0);
                 var productCategories = await _productCategoryService.GetProductCategories();
                 this.ProductCategoryList = productCategories?.ModelList;

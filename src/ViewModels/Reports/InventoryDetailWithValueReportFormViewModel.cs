@@ -340,7 +340,7 @@ namespace LorroTix.ViewModels.Reports
 
             // Going through the property setter also runs ShowActionButtons; a null report or
             // model list leaves the collection null, which the loop below treats as empty.
-            InventoryDetailReportItems = stockReport?.ModelList.ToObservableCollection();
+            InventoryDetailReportItems = stockReport?.ModelList?.ToObservableCollection();
 
             foreach (var item in InventoryDetailReportItems ?? Enumerable.Empty<InventoryDetailReportItem>())
             {
@@ -408,7 +408,7 @@ namespace LorroTix.ViewModels.Reports
 
                 var stockReport = await _inventoryDetailWithValueReportService.InventoryDetailWithValueReport(InventoryDetailParams);
 
-                this.InventoryDetailReportItems = stockReport?.ModelList.ToObservableCollection();
+                this.InventoryDetailReportItems = stockReport?.ModelList?.ToObservableCollection();
 
                 RecordExist = !(InventoryDetailReportItems is null || InventoryDetailReportItems.Count == 0);
 
