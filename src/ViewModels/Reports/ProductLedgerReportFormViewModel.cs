@@ -335,6 +335,7 @@ namespace LorroTix.ViewModels.Reports
                 {
                     BatchHeight = 50;
                     HasBatch = true;
+                    SelectedBatch = null;
 
                     var productId = ((Product)e.Value).Id;
                     // A variant's batches are fetched under its base product id.
@@ -353,6 +354,11 @@ namespace LorroTix.ViewModels.Reports
                         // Null when every batch has expired, which leaves BatchId at 0.
                         SelectedBatch = FilteredBatchList.FirstOrDefault();
                     }
+                }
+                else
+                {
+                    HasBatch = false;
+                    SelectedBatch = null;
                 }
             }
             else
