@@ -316,6 +316,8 @@ namespace LorroTix.ViewModels.Reports
         {
             var progress = _dialogService.Loading("Loading");
             progress.Show();
+            try
+            {
 
             // Each selected index is a position in BranchList, so the picker must be bound to that
             // same list in the same order. When no selection list exists, the BranchIds from the
@@ -330,7 +332,7 @@ namespace LorroTix.ViewModels.Reports
                 ProductWiseProfitReportParams.BranchIds = branchIds.ToArray();
             }
             var responseProductWiseProfitReportItems = await _productWiseProfitReportService.ProductWiseProfitReport(ProductWiseProfitReportParams);
-            ProductWiseProfitReportItems = responseProductWiseProfitReportItems?.ModelList.ToObservableCollection();
+            ProductWiseProfitReportItems = responseProductWiseProfitReportItems?.ModelList?.ToObservableCollection();
 
             if (ProductWiseProfitReportItems != null)
             {
@@ -354,8 +356,12 @@ namespace LorroTix.ViewModels.Reports
             IsBusy = true;
             // Closes the filter popup once the results are in place.
             MasterGroupValidateToggle = false; //Close the Popup
-            progress.Hide();
-            IsBusy = false;
+            }
+            finally
+            {
+                progress.Hide();
+                IsBusy = false;
+            }
         }
 
         void OnPDFReport()
@@ -383,7 +389,7 @@ namespace LorroTix.ViewModels.Reports
             {
                 PageTitle = "Product Wise Profit Report";
                 var responseProductWiseProfitReportItems = await _productWiseProfitReportService.ProductWiseProfitReport(ProductWiseProfitReportParams);
-                ProductWiseProfitReportItems = responseProductWiseProfitReportItems?.ModelList.ToObservableCollection();
+                ProductWiseProfitReportItems = responseProductWiseProfitReportItems?.ModelList?.ToObservableCollection();
                 calculatePercentage();
 
                 NoRecordExist = (ProductWiseProfitReportItems == null || ProductWiseProfitReportItems.Count == 0) ? true : false;
