@@ -421,8 +421,8 @@ namespace LorroTix.ViewModels.Reports
             // already copied its id there.
             var saleOrderReport = await _saleOrderReportService.SaleOrderReport(SaleOrderReportParams);
 
-            SaleOrderReportItems = saleOrderReport?.ModelList.ToObservableCollection();
-            foreach (var item in SaleOrderReportItems)
+            SaleOrderReportItems = saleOrderReport?.ModelList?.ToObservableCollection();
+            foreach (var item in SaleOrderReportItems ?? new ObservableCollection<SaleOrderReportItem>())
             {
                 if (BranchList != null && BranchList.Count > 0)
                 {
@@ -439,7 +439,7 @@ namespace LorroTix.ViewModels.Reports
         }
         catch (Exception e)
         {
-            throw e;
+            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Error", e.Message, "OK");
         }
         finally
         {
@@ -590,8 +590,8 @@ namespace LorroTix.ViewModels.Reports
             // Branches are loaded above before this call, so branch names can be filled in on the
             // first result. This first run uses the default one-month range and no other filters.
             var saleOrderReport = await _saleOrderReportService.SaleOrderReport(SaleOrderReportParams);
-            SaleOrderReportItems = saleOrderReport?.ModelList.ToObservableCollection();
-            foreach (var item in SaleOrderReportItems)
+            SaleOrderReportItems = saleOrderReport?.ModelList?.ToObservableCollection();
+            foreach (var item in SaleOrderReportItems ?? new ObservableCollection<SaleOrderReportItem>())
             {
                 if (BranchList != null && BranchList.Count > 0)
                 {
