@@ -266,7 +266,7 @@ namespace LorroTix.ViewModels.Reports
 
         private async void OnShowReport()
         {
-            var progressDialog = _dialogService.Loading("Loading");
+            using (var progressDialog = _dialogService.Loading("Loading"))
             {
                 progressDialog.Show();
                 // When no branch indices are selected, BranchIds is left as it was and is not
@@ -283,7 +283,7 @@ namespace LorroTix.ViewModels.Reports
                 var serviceCall = await _saleReturnReportService.SaleReturnReport(SaleReturnReportParams);
 
                 // Assigning through the property also runs ShowActionButtons.
-                SaleReturnReportItems = serviceCall?.ModelList.ToObservableCollection();
+                SaleReturnReportItems = serviceCall?.ModelList?.ToObservableCollection();
 
                 if (SaleReturnReportItems != null)
                     foreach (var item in SaleReturnReportItems)
@@ -426,7 +426,7 @@ namespace LorroTix.ViewModels.Reports
                 // no customer, status, branch or group filter.
                 var reportServiceCall = await _saleReturnReportService.SaleReturnReport(SaleReturnReportParams);
 
-                SaleReturnReportItems = reportServiceCall?.ModelList.ToObservableCollection();
+                SaleReturnReportItems = reportServiceCall?.ModelList?.ToObservableCollection();
 
                 if (SaleReturnReportItems != null)
                     foreach (var item in SaleReturnReportItems)
