@@ -331,7 +331,7 @@ namespace LorroTix.ViewModels.Reports
                 var reportResponse = await _vendorLedgerReportService.VendorLedgerReport(VendorLedgerParams);
 
                 // Replacing the collection runs ShowActionButtons through the property setter.
-                VendorLedgerReportItems = reportResponse?.ModelList?.ToObservableCollection();
+                VendorLedgerReportItems = reportResponse?.ModelList?.ToObservableCollection() ?? new ObservableCollection<VendorLedgerReportItem>();
                 foreach (var item in VendorLedgerReportItems)
                 {
                     if (BranchList != null && BranchList.Count > 0)
