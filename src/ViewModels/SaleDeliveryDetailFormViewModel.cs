@@ -118,12 +118,16 @@ namespace LorroTix.ViewModels
             set
             {
                 SetProperty(ref selectedBatch, value);
-                // A null batch is never written to the line, so clearing the batch leaves the
-                // previous BatchId and Batch on SaleDeliveryDetail.
+                // Clearing the batch also clears BatchId and Batch on SaleDeliveryDetail.
                 if (selectedBatch != null)
                 {
                     this.SaleDeliveryDetail.BatchId = selectedBatch != null ? selectedBatch.Id : 0;
                     this.SaleDeliveryDetail.Batch = selectedBatch;
+                }
+                else
+                {
+                    this.SaleDeliveryDetail.BatchId = null;
+                    this.SaleDeliveryDetail.Batch = null;
                 }
             }
         }
@@ -318,6 +322,8 @@ namespace LorroTix.ViewModels
                     else
                     {
                         HasBatch = false;
+                        SelectedBatch = null;
+                        BatchList = null;
                     }
                     if (((Product)e.Value).BasePackingId.HasValue)
                     {
@@ -497,7 +503,7 @@ namespace LorroTix.ViewModels
                     }
 
                     this.SelectedProduct = this.ProductList?.Where(a => a.Id == this.SaleDeliveryDetail?.ProductId).FirstOrDefault();
-                    await this.GetStock(this.SaleDeliveryDetail.ProductId);
+                    await this.GetStock(this.SaleDeliveryDetail.Product?.BasePackingId ?? this.SaleDeliveryDetail.ProductId);
                 }
                 // This must stay after SelectedProduct is set above, because from here on product
                 // change events rebuild quantity, batch and stock.

@@ -297,12 +297,9 @@ namespace LorroTix.ViewModels
             {
                 SetProperty(ref selectedBatch, value);
 
-                // Clearing the batch leaves the previous BatchId and Batch on the detail.
-                if (selectedBatch != null)
-                {
-                    SaleInvoiceDetail.BatchId = selectedBatch != null ? selectedBatch.Id : 0;
-                    SaleInvoiceDetail.Batch = selectedBatch;
-                }
+                // The detail's batch always follows the selection; clearing it stores null.
+                SaleInvoiceDetail.BatchId = selectedBatch?.Id;
+                SaleInvoiceDetail.Batch = selectedBatch;
             }
         }
         int _TempCurrencyId;

@@ -130,13 +130,9 @@ namespace LorroTix.ViewModels
             set
             {
                 SetProperty(ref selectedBatch, value);
-                // Setting null leaves the line's BatchId and Batch unchanged, while the warehouse
-                // setter writes 0 when cleared.
-                if (selectedBatch != null)
-                {
-                    SaleReturnDetail.BatchId = selectedBatch?.Id ?? 0;
-                    SaleReturnDetail.Batch = selectedBatch;
-                }
+                // Clearing the batch stores null, while the warehouse setter writes 0 when cleared.
+                SaleReturnDetail.BatchId = selectedBatch?.Id;
+                SaleReturnDetail.Batch = selectedBatch;
             }
         }
         private List<DetailBGroup> detailGroupBList;
