@@ -404,6 +404,7 @@ namespace LorroTix.ViewModels
                     // data.
                     if (!CustomerList?.Any(a => a.Id == SaleInvoice?.CustomerId) ?? true)
                     {
+                        CustomerList = CustomerList ?? new ObservableCollection<Customer>();
                         CustomerList.Add(new Customer { Id = SaleInvoice.CustomerId, CurrencyCode = SaleInvoice.Customer.CurrencyCode, CurrencySymbol = SaleInvoice.Customer.CurrencySymbol, Name = SaleInvoice.Customer.Name });
                     }
                     // This runs with sameCustomer true, so the stored due date, discount and rate
@@ -942,9 +943,14 @@ namespace LorroTix.ViewModels
                         // obj must be the popup layout that the view passes with the command. The
                         // accept action repeats the same save with the allowance flags set.
                         var popup = obj as Syncfusion.XForms.PopupLayout.SfPopupLayout;
+                        if (popup == null)
+                        {
+                            _dialogService.ShowToast(ConfirmationPopupTitle);
+                            return;
+                        }
                         // An approved invoice can only be changed through Revise, so confirming
                         // repeats the revise request rather than save-and-approve.
-                        if (SaleInvoice.Status == SaleInvoiceStatus.Approved)
+                        if (action == "Revise" || SaleInvoice.Status == SaleInvoiceStatus.Approved)
                         {
                             popup.PopupView.AcceptCommand = new Xamarin.Forms.Command(OnConfirmReviseAllowStock);
                         }
@@ -964,7 +970,12 @@ namespace LorroTix.ViewModels
                             ShowConfirmationPopupGrid = false;
                             ShowConfirmationPopupContent = true;
                             var popup = obj as Syncfusion.XForms.PopupLayout.SfPopupLayout;
-                            if (SaleInvoice.Status == SaleInvoiceStatus.Approved)
+                            if (popup == null)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
+                            if (action == "Revise" || SaleInvoice.Status == SaleInvoiceStatus.Approved)
                             {
                                 popup.PopupView.AcceptCommand = new Xamarin.Forms.Command(OnConfirmReviseAllowCreditLimit);
                             }
@@ -987,6 +998,7 @@ namespace LorroTix.ViewModels
             {
                 SaleInvoiceDetailButtonBorderColor = SaleInvoice.SaleInvoiceDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1290,6 +1302,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 Stream streamToDownload = await GetPdfStreamAsync();
+                if (streamToDownload == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
                 streamToDownload.CopyStream(ms);
                 // A "/" in the customer name would act as a path separator in the file name, so it
@@ -1305,6 +1322,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 Stream streamToDownload = await GetPdfStreamAsync();
+                if (streamToDownload == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
                 streamToDownload.CopyStream(ms);
                 DependencyService.Get<ISave>().Send("SaleInvoice-" + SaleInvoice.Number + "-" + SaleInvoice.Customer.Name.Replace("/", "-") + ".pdf", "application/pdf", ms);
@@ -1326,6 +1348,11 @@ namespace LorroTix.ViewModels
                         + SaleInvoice.BalanceAmount.ToString(DecimalStringFormat.DecimalFormat) + " against the invoice number " + SaleInvoice.Number
                         + ".\nPlease clear your outstandings at earliest.\n" + _settingsService.CompanyNameSetting + ".";
                     Stream streamToSend = await GetPdfStreamAsync();
+                    if (streamToSend == null)
+                    {
+                        IsBusy = false;
+                        return;
+                    }
                     MemoryStream ms = new MemoryStream();
                     streamToSend.CopyStream(ms);
                     DependencyService.Get<ISave>().SendPaymentReminder("SaleInvoice-" + SaleInvoice.Number + "-" + SaleInvoice.Customer.Name.Replace("/", "-") + ".pdf", "application/pdf", ms, "Payment reminder for Invoice " + SaleInvoice.Number + ".", message);
@@ -1730,7 +1757,13 @@ namespace LorroTix.ViewModels
                 false, 
                 PageSize.A4), UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, feedUrl);
-            return await client.SendAsync(request).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(request);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
     }
     #endregion
