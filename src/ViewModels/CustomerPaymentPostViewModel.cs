@@ -616,6 +616,11 @@ namespace LorroTix.ViewModels
                 var contentType = "application/pdf";
 
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
 
                 // The response is copied into a memory stream before it is handed to the platform
                 // saver.
@@ -637,6 +642,11 @@ namespace LorroTix.ViewModels
                 var contentType = "application/pdf";
 
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
 
                 // Same memory copy as the PDF download, but handed to the send action.
                 var memoryStream = new MemoryStream();
@@ -656,7 +666,13 @@ namespace LorroTix.ViewModels
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
 
-            var result = await client.SendAsync(requestMessage).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            var result = await response.Content.ReadAsStreamAsync();
 
             return result;
         }

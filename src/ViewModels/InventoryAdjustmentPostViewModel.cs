@@ -901,6 +901,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 var pdfStream = await GetPdfStreamAsync();
+                if (pdfStream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
 
                 var pdf = new MemoryStream();
                 pdfStream.CopyStream(pdf);
@@ -921,6 +926,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 var pdfStream = await GetPdfStreamAsync();
+                if (pdfStream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
 
                 var pdf = new MemoryStream();
                 pdfStream.CopyStream(pdf);
@@ -938,7 +948,13 @@ namespace LorroTix.ViewModels
             // offered only when Id is above zero.
             Uri u = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/inventoryAdjustments/{InventoryAdjustment.Id}/Pdf", UriKind.Relative);
             HttpRequestMessage mes = new HttpRequestMessage(HttpMethod.Get, u);
-            return await client.SendAsync(mes).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(mes);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
 
         void OnMarkAsApproved(object obj)

@@ -1491,6 +1491,11 @@ namespace LorroTix.ViewModels
                 this.IsBusy = true;
                 
                 Stream inStream = await this.GetPdfStreamAsync();
+                if (inStream == null)
+                {
+                    this.IsBusy = false;
+                    return;
+                }
                 // The response stream is copied into memory before saving, so the platform saver
                 // gets a complete buffer.
                 MemoryStream outNSStream = new MemoryStream();
@@ -1508,6 +1513,11 @@ namespace LorroTix.ViewModels
             {
                 this.IsBusy = true;
                 Stream inStream = await this.GetPdfStreamAsync();
+                if (inStream == null)
+                {
+                    this.IsBusy = false;
+                    return;
+                }
                 MemoryStream outNSStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(inStream, outNSStream);
                 DependencyService.Get<ISave>().Send("PurchaseInvoice-" + this.PurchaseInvoice.Number + "-" + this.PurchaseInvoice.Vendor.Name + ".pdf", "application/pdf", outNSStream);
@@ -1528,6 +1538,11 @@ namespace LorroTix.ViewModels
                     // be non-null.
                     string message = "Dear " + this.PurchaseInvoice.Vendor.Name + ",\nYou have owed the amount of " + this.PurchaseInvoice.Currency.Code + " " + this.PurchaseInvoice.BalanceAmount.ToString(DecimalStringFormat.DecimalFormat) + " against the invoice number " + this.PurchaseInvoice.Number + ".\nPlease clear your outstandings at earliest." + "\n" + this._settingsService.CompanyNameSetting + ".";
                     Stream inStream = await this.GetPdfStreamAsync();
+                    if (inStream == null)
+                    {
+                        this.IsBusy = false;
+                        return;
+                    }
                     MemoryStream outNSStream = new MemoryStream();
                     StreamToMemoryStream.CopyStream(inStream, outNSStream);
                     DependencyService.Get<ISave>().SendPaymentReminder("PurchaseInvoice-" + this.PurchaseInvoice.Number + "-" + this.PurchaseInvoice.Vendor.Name + ".pdf", "application/pdf", outNSStream, "Payment reminder for Invoice " + this.PurchaseInvoice.Number + ".", message);
@@ -2008,7 +2023,13 @@ namespace LorroTix.ViewModels
             // The PDF template id from settings is appended to the templateid query value.
             Uri requestUri = new Uri(string.Format("/api/{0}/{1}/PurchaseInvoices/{2}/Pdf?templateid=", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting, this.PurchaseInvoice.Id) + this._settingsService.PurchaseInvoicePdfTemplateId.ToString(), UriKind.Relative);
             HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Get, requestUri);
-            return await this.client.SendAsync(requestMessage).Result.Content.ReadAsStreamAsync();
+            var response = await this.client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                this._dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
     }
 }

@@ -243,6 +243,11 @@ namespace LorroTix.ViewModels
                         IsBusy = true;
                         var message = $"Dear {paymentReminderRecord.Vendor.Name},\nYou have owed the amount of {paymentReminderRecord.Currency.Code} {paymentReminderRecord.BalanceAmount} against the invoice number {paymentReminderRecord.Number}.\nPlease clear your outstandings at earliest.\n{_settingsService.CompanyNameSetting}.";
                         var pdfStream = await GetPdfStreamAsync(paymentReminderRecord.Id);
+                        if (pdfStream == null)
+                        {
+                            IsBusy = false;
+                            return;
+                        }
 
                         // The PDF is copied into a memory stream before it goes to the platform
                         // save service.
@@ -263,7 +268,13 @@ namespace LorroTix.ViewModels
             // "/api/{company}/PurchaseInvoices/42/Pdf/False/False/A4".
             var uri = new Uri(string.Format("/api/{0}/PurchaseInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, purchaseInvoiceId, false, false, Enumerations.PageSize.A4), UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await client.SendAsync(requestMessage).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
 
         async void OnSwipe(SwipingEventArgs e)

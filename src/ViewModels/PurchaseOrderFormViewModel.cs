@@ -906,6 +906,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Save("PurchaseOrder-" + PurchaseOrder.Number + "-" + PurchaseOrder.Vendor.Name + ".pdf", "application/pdf", memoryStream);
@@ -921,6 +926,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Send("PurchaseOrder-" + PurchaseOrder.Number + "-" + PurchaseOrder.Vendor.Name + ".pdf", "application/pdf", memoryStream);
@@ -935,7 +945,13 @@ namespace LorroTix.ViewModels
                                 PurchaseOrder.Id,
                                 _settingsService.PurchaseOrderPdfTemplateId), UriKind.Relative);
             var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await client.SendAsync(httpRequestMessage).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(httpRequestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
         /// <summary>
         /// The photo is uploaded at once, linked to the order Id, which is 0 for an unsaved order.

@@ -1139,6 +1139,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 var temp = await GetPdfStreamAsync();
+                if (temp == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
                 temp.CopyStream(ms);
                 DependencyService.Get<ISave>().Save("PurchaseReceipt-" + PurchaseReceipt.Number + "-" + PurchaseReceipt.Vendor.Name + ".pdf", "application/pdf", ms);
@@ -1157,6 +1162,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 var temp = await GetPdfStreamAsync();
+                if (temp == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
                 temp.CopyStream(ms);
                 DependencyService.Get<ISave>().Send("PurchaseReceipt-" + PurchaseReceipt.Number + "-" + PurchaseReceipt.Vendor.Name + ".pdf", "application/pdf", ms);
@@ -1175,7 +1185,13 @@ namespace LorroTix.ViewModels
 
             HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Get, uri);
 
-            var stream = client.SendAsync(message).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(message);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            var stream = response.Content.ReadAsStreamAsync();
             return await stream;
         }
 

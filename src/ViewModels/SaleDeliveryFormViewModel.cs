@@ -1153,6 +1153,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 Stream stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
 
                 StreamToMemoryStream.CopyStream(stream, ms);
@@ -1172,6 +1177,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 Stream stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, ms);
 
@@ -1190,7 +1200,13 @@ namespace LorroTix.ViewModels
             var uri = new Uri(String.Format("/api/{0}/{1}/SaleDeliveries/{2}/Pdf/{3}/{4}/{5}", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleDelivery.Id, false, PageSize.A4Small, _settingsService.SaleDeliveryPdfTemplateId), UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
             Stream result = null;
-            return result = await (client.SendAsync(requestMessage).Result).Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return result = await response.Content.ReadAsStreamAsync();
         }
 
         /// <summary>

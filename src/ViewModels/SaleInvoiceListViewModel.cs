@@ -252,6 +252,11 @@ namespace LorroTix.ViewModels
             var Url = new Uri(string.Format("/api/{0}/SaleInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, saleInvoiceId, false, false, Enumerations.PageSize.A4), UriKind.Relative);
             var Request = new HttpRequestMessage(HttpMethod.Get, Url);
             var response = await client.SendAsync(Request);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
             return await response.Content.ReadAsStreamAsync();
         }
 
@@ -272,6 +277,11 @@ namespace LorroTix.ViewModels
                         string messageBody = string.Format("Dear {0},\nYou have owed the amount of {1} {2} against the invoice number {3}.\nPlease clear your outstandings at earliest.\n{4}.",
                                                         paymentReminderRecord.Customer.Name, paymentReminderRecord.Currency.Code, paymentReminderRecord.BalanceAmount, paymentReminderRecord.Number, _settingsService.CompanyNameSetting);
                         var stream = await GetPdfStreamAsync(paymentReminderRecord.Id);
+                        if (stream == null)
+                        {
+                            IsBusy = false;
+                            return;
+                        }
                         // The PDF is copied into a MemoryStream before it is passed on as the
                         // attachment to the platform ISave service.
                         MemoryStream memoryStream = new MemoryStream();

@@ -1073,6 +1073,11 @@ namespace LorroTix.ViewModels
 
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 // The PDF is copied into a MemoryStream before it is handed to ISave.
                 var ms = new MemoryStream();
                 Extensions.StreamToMemoryStream.CopyStream(stream, ms);
@@ -1089,6 +1094,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var ms = new MemoryStream();
                 Extensions.StreamToMemoryStream.CopyStream(stream, ms);
                 DependencyService.Get<ISave>().Send("SaleOrder-" + SaleOrder.Number + "-" + SaleOrder.Customer.Name.Replace("/", "-") + ".pdf", "application/pdf", ms);
@@ -1101,7 +1111,13 @@ namespace LorroTix.ViewModels
             // template id held in the settings.
             Uri uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/SaleOrders/{SaleOrder.Id}/Pdf/{_settingsService.SaleOrderPdfTemplateId}", UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await client.SendAsync(request).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(request);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
         private async void OnPictureTake()
         {

@@ -879,6 +879,11 @@ namespace LorroTix.ViewModels
            
                 IsBusy = true;
                 var Stream = await GetPdfStreamAsync();
+                if (Stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 // The response is copied into memory before it is handed to the platform saver.
                 var memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(Stream, memoryStream);
@@ -897,6 +902,11 @@ namespace LorroTix.ViewModels
            
                 IsBusy = true;
                 var Stream = await GetPdfStreamAsync();
+                if (Stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(Stream, memoryStream);
                 DependencyService.Get<ISave>().Send("SaleQuotation-" + SaleQuotation.Number + "-" + SaleQuotation.Customer.Name.Replace("/", "-") + ".pdf", "application/pdf", memoryStream);
@@ -909,8 +919,13 @@ namespace LorroTix.ViewModels
             // The template id from settings is passed as the templateId query value.
             var Uri = new Uri(string.Format("/api/{0}/{1}/SaleQuotations/{2}/Pdf?templateId=", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleQuotation.Id) + _settingsService.SaleQuotationPdfTemplateId.ToString(), UriKind.Relative);
             var RequestMessage = new HttpRequestMessage(HttpMethod.Get, Uri);
-            var responsestream = client.SendAsync(RequestMessage);
-            return await responsestream.Result.Content.ReadAsStreamAsync();
+            var responsestream = await client.SendAsync(RequestMessage);
+            if (!responsestream.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await responsestream.Content.ReadAsStreamAsync();
         }
         private async void OnPictureTake()
         {
@@ -974,9 +989,13 @@ namespace LorroTix.ViewModels
             }
             catch (Exception ex)
             {
-                if (ex.Message.ToLower().Contains("Storage permission(s) are required"))
+                if (ex.Message.ToLower().Contains("storage permission(s) are required"))
                 {
                     _dialogService.ShowToast(ex.Message);
+                }
+                else
+                {
+                    _dialogService.ShowToast("Unable to add the attachment.");
                 }
             }          
         }
@@ -1039,9 +1058,13 @@ namespace LorroTix.ViewModels
             }
             catch (Exception ex)
             {
-                if (ex.Message.ToLower().Contains("Storage permission(s) are required"))
+                if (ex.Message.ToLower().Contains("storage permission(s) are required"))
                 {
                     _dialogService.ShowToast(ex.Message);
+                }
+                else
+                {
+                    _dialogService.ShowToast("Unable to add the attachment.");
                 }
             }          
         }
@@ -1368,6 +1391,7 @@ namespace LorroTix.ViewModels
                     // A red border marks an empty line list.
                     SaleQuotationDetailButtonBorderColor = SaleQuotation.SaleQuotationDetails.Any() ? "#4cc4ff" : "Red";
                     dialog.Hide();
+                    IsBusy = false;
                 }
             }
         }

@@ -1262,6 +1262,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream1 = new MemoryStream();
                 stream.CopyStream(memoryStream1);
                 // A "/" in the customer name would act as a path separator in the file name, so it
@@ -1277,6 +1282,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream1 = new MemoryStream();
                 stream.CopyStream(memoryStream1);
                 DependencyService.Get<ISave>().Send("SaleReturn-" + SaleReturn.Number + "-" + SaleReturn.Customer.Name.Replace("/", "-") + ".pdf", "application/pdf", memoryStream1);
@@ -1290,7 +1300,12 @@ namespace LorroTix.ViewModels
             // appended after "templateId=".
             var myUri = new Uri(string.Format("/api/{0}/{1}/SaleReturns/{2}/Pdf?templateId=", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleReturn.Id) + _settingsService.SaleReturnPdfTemplateId.ToString(), UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, myUri);
-            HttpResponseMessage response = client.SendAsync(request).Result;
+            HttpResponseMessage response = await client.SendAsync(request);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
             return await response.Content.ReadAsStreamAsync();
         }
 

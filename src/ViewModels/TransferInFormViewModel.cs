@@ -813,6 +813,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 // The response stream is copied into memory before it is handed to ISave.
                 var memoryStream = new MemoryStream();
                 stream.CopyStream(memoryStream);
@@ -828,6 +833,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var memoryStream = new MemoryStream();
                 stream.CopyStream(memoryStream);
                 DependencyService.Get<ISave>().Send("TransferIns-" + TransferIn.Number + "-" + TransferIn.FromWarehouseName + "-" + TransferIn.ToWarehouseName + ".pdf", "application/pdf", memoryStream);
@@ -840,7 +850,13 @@ namespace LorroTix.ViewModels
             // For company 3, branch 7 and Id 42 the path is "/api/3/7/TransferIns/42/Pdf".
             var uriString = new System.Uri(string.Format("/api/{0}/{1}/TransferIns/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, TransferIn.Id), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, uriString);
-            var response = await client.SendAsync(request).Result.Content.ReadAsStreamAsync();
+            var httpResponse = await client.SendAsync(request);
+            if (!httpResponse.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            var response = await httpResponse.Content.ReadAsStreamAsync();
             return response;
 
         }

@@ -868,6 +868,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 var response = await GetPdfStreamAsync();
+                if (response == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
 
                 MemoryStream stream = new MemoryStream();
                 response.CopyStream(stream);
@@ -887,6 +892,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 var response = await GetPdfStreamAsync();
+                if (response == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
 
                 MemoryStream stream = new MemoryStream();
                 response.CopyStream(stream);
@@ -903,7 +913,12 @@ namespace LorroTix.ViewModels
             // order.
             var url = new Uri(string.Format("/api/{0}/{1}/TransferOuts/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, TransferOut.Id), UriKind.Relative);
             var httpRequesrMessage = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
-            var response = client.SendAsync(httpRequesrMessage).Result;
+            var response = await client.SendAsync(httpRequesrMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
             return await response.Content.ReadAsStreamAsync();
         }
 

@@ -609,6 +609,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Save($"VendorRefund-{VendorRefund.Number}-{VendorRefund.Vendor.Name}.pdf", "application/pdf", memoryStream);
@@ -622,6 +627,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Send($"VendorRefund-{VendorRefund.Number}-{VendorRefund.Vendor.Name}.pdf", "application/pdf", memoryStream);
@@ -633,7 +643,12 @@ namespace LorroTix.ViewModels
         {
             var uri = new Uri(string.Format($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/VendorRefunds/{VendorRefund.Id}/Pdf/{false}/{PageSize.A4Small}"), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, uri);
-            var response = client.SendAsync(request).Result;
+            var response = await client.SendAsync(request);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
             return await response.Content.ReadAsStreamAsync();
         }
 
@@ -717,7 +732,7 @@ namespace LorroTix.ViewModels
             }
             catch (Exception ex)
             {
-                if (ex.Message.ToLower().Contains("Storage permission(s) are required"))
+                if (ex.Message.ToLower().Contains("storage permission(s) are required"))
                 {
                     _dialogService.ShowToast(ex.Message);
                 }
@@ -805,7 +820,7 @@ namespace LorroTix.ViewModels
             }
             catch (Exception ex)
             {
-                if (ex.Message.ToLower().Contains("Storage permission(s) are required"))
+                if (ex.Message.ToLower().Contains("storage permission(s) are required"))
                 {
                     _dialogService.ShowToast(ex.Message);
                 }

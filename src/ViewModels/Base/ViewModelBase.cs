@@ -1331,6 +1331,11 @@ namespace LorroTix.ViewModels.Base
 			{
 				IsBusy = true;
 				var pdfstreem = await GetReportPdfStreamAsync(reportName, reportParams);
+				if (pdfstreem == null)
+				{
+					IsBusy = false;
+					return;
+				}
 				// The response stream is copied into memory before it is handed on, so the
 				// platform save code gets its own stream rather than the network one.
 				var memoryStream = new MemoryStream();
@@ -1343,7 +1348,8 @@ namespace LorroTix.ViewModels.Base
 
 		/// <summary>
 		/// Posts reportParams serialized as JSON to the report endpoint for the active company and
-		/// branch. The raw response body is returned as a stream, whatever the status code.
+		/// branch. The response body is returned as a stream; a failure status shows a toast and
+		/// returns null.
 		/// </summary>
 		async Task<Stream> GetReportPdfStreamAsync(string reportName, object reportParams)
 		{
@@ -1353,7 +1359,13 @@ namespace LorroTix.ViewModels.Base
 			var request = new HttpRequestMessage(HttpMethod.Post, uri);
 			var stringcontent = new StringContent(JsonConvert.SerializeObject(reportParams), Encoding.UTF8, "application/json");
 			request.Content = stringcontent;
-			return await client.SendAsync(request).Result.Content.ReadAsStreamAsync();
+			var response = await client.SendAsync(request);
+			if (!response.IsSuccessStatusCode)
+			{
+				_dialogService.ShowToast("Unable to get the PDF.");
+				return null;
+			}
+			return await response.Content.ReadAsStreamAsync();
 		}
 
 		/// <summary>
@@ -1394,6 +1406,11 @@ namespace LorroTix.ViewModels.Base
 			{
 				IsBusy = true;
 				var pdfstreem = await GetReportPdfStreamAsync(reportName, reportParams);
+				if (pdfstreem == null)
+				{
+					IsBusy = false;
+					return;
+				}
 				var memoryStream = new MemoryStream();
 				StreamToMemoryStream.CopyStream(pdfstreem, memoryStream);
 				DependencyService.Get<ISave>().Send(fileName + ".pdf", "application/pdf", memoryStream);
