@@ -101,11 +101,8 @@ namespace LorroTix.ViewModels
         #region Functions
         async void OnCancelStockMovementDetail()
         {
-            if (StockMovementDetail.ValidateProperties())
-            {
-                using (var dlg = _dialogService.Loading("Loading"))
-                    await _navigationService.NavigateBackAsync();
-            }
+            using (var dlg = _dialogService.Loading("Loading"))
+                await _navigationService.NavigateBackAsync();
         }
 
         async void OnSaveStockMovementDetail()
