@@ -287,11 +287,11 @@ namespace LorroTix.ViewModels
 
                 if (data != null)
                 {
-                    // Editing reloads the full movement by Id rather than using the list item
+                    // Editing reloads the full movement by Id, falling back to the list item
                     // passed in. It must be assigned before the warehouses below, whose setters
                     // write into it.
                     ResponseModel<StockMovement> stockMovementResponse = await _stockMovementService.GetStockMovement(((StockMovement)data).Id);
-                    StockMovement = stockMovementResponse?.Model;
+                    StockMovement = stockMovementResponse?.Model ?? (StockMovement)data;
                     SelectedFromWarehouse = FromWarehouseList?.Find(a => a.Id == StockMovement?.FromId);
                     // Both pickers are filled from the same warehouse list.
                     SelectedToWarehouse = FromWarehouseList?.Find(a => a.Id == StockMovement?.ToId);
