@@ -142,12 +142,12 @@ namespace LorroTix.ViewModels
             var response = await _stockMovementService.GetAllStockMovement(1, PageSize, OrderBy, ascSorting, filter);
             // RecordCount is the server total across all pages. It decides whether more pages can
             // load.
-            TotalRecordCount = response.RecordCount;
+            TotalRecordCount = response?.RecordCount ?? 0;
             NoRecordExist = TotalRecordCount == 0;
             StockMovements.Clear();
             // The page is sorted by date, newest first, again on the client. A null ModelList
             // leaves the list empty.
-            StockMovements.AddRange(response?.ModelList?.OrderByDescending(x => x.Date));
+            StockMovements.AddRange(response?.ModelList?.OrderByDescending(x => x.Date) ?? Enumerable.Empty<StockMovement>());
         }
 
         async void OnDeleteStockMovement(object obj)
