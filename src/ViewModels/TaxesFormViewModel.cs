@@ -174,12 +174,14 @@ namespace LorroTix.ViewModels
                 else
                 {
                     dialog.Hide();
+                    IsBusy = false;
                     _dialogService.ShowToast("Please select at least 1 account.");
                 }
             }
             else
             {
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -276,12 +278,12 @@ namespace LorroTix.ViewModels
                 AccountOutList = accounts;
                 AccountInList = accounts;
                 // A non-null argument is the tax tapped in the list. It is reloaded by Id, so the
-                // form edits the server copy.
+                // form edits the server copy (the tapped tax when no copy comes back).
                 if (data != null)
                 {
                     PageTitle = "Edit Tax";
                     var tax = await _taxService.GetTaxes(((Models.Tax)data).Id);
-                    Tax = tax?.Model;
+                    Tax = tax?.Model ?? (Models.Tax)data;
                     if (Tax?.AccountInId != null)
                     {
                         // ShowEntry must be set before SelectedAccountIn so the setter keeps the
