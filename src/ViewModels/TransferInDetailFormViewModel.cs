@@ -239,12 +239,9 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelTransferInDetail()
         {
-            if (TransferInDetail.ValidateProperties())
+            using (_dialogService.Loading("Loading"))
             {
-                using (_dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
 
@@ -273,6 +270,7 @@ namespace LorroTix.ViewModels
             }
             else
             {
+                IsBusy = false;
                 dlg.Hide();
             }
         }
