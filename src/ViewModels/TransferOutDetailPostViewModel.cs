@@ -156,13 +156,10 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelTransferOutDetail()
         {
-            if (TransferOutDetail.ValidateProperties())
+            using (var dialog = _dialogService.Loading("Loading"))
             {
-                using (var dialog = _dialogService.Loading("Loading"))
-                {
 
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
 
         }
