@@ -103,6 +103,7 @@ namespace LorroTix.ViewModels
             else
             {
                 dialog.Hide();
+                IsBusy = false;
                 return;
             }
         }
