@@ -209,7 +209,10 @@ namespace LorroTix.ViewModels
                 }
             }
             else
+            {
                 dialog.Hide();
+                IsBusy = false;
+            }
 
         }
         #endregion
@@ -259,10 +262,10 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Vendor";
                     var result = await _vendorService.GetVendorById((Vendor)data);
-                    // Vendor is replaced by the server copy here, so the caption defaults set
-                    // above are lost and are reapplied below only where the server left them
-                    // empty.
-                    Vendor = result?.Model;
+                    // Vendor is replaced by the server copy here (or by the vendor passed in when
+                    // no copy comes back), so the caption defaults set above are lost and are
+                    // reapplied below only where the server left them empty.
+                    Vendor = result?.Model ?? (Vendor)data;
                     if (string.IsNullOrEmpty(Vendor.TextField1Caption))
                     {
                         Vendor.TextField1Caption = "NTN";
@@ -289,7 +292,7 @@ namespace LorroTix.ViewModels
                     }
                     if (Vendor?.VendorCategoryId != null)
                     {
-                        SelectedVendorCategory = VendorCategoryList?.Find(a => a.Id == Vendor?.VendorCategory.Id);
+                        SelectedVendorCategory = VendorCategoryList?.Find(a => a.Id == Vendor?.VendorCategoryId);
                     }
 
                 }
