@@ -664,6 +664,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 Stream stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream myStream = new MemoryStream();
                 stream.CopyStream(myStream);
 
@@ -684,6 +689,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 Stream stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream myStream = new MemoryStream();
                 stream.CopyStream(myStream);
 
@@ -701,7 +711,13 @@ namespace LorroTix.ViewModels
             var uri = new Uri(string.Format("/api/{0}/{1}/CustomerRefunds/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, CustomerRefund.Id), UriKind.Relative);
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await client.SendAsync(requestMessage).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
 
         /// <summary>

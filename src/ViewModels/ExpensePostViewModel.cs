@@ -987,6 +987,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Save($"Expense-{Expense.Number}-{Expense.Account.Name}.pdf", "application/pdf", memoryStream);
@@ -1003,6 +1008,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Send($"Expense-{Expense.Number}-{Expense.Account.Name}.pdf", "application/pdf", memoryStream);
@@ -1018,7 +1028,12 @@ namespace LorroTix.ViewModels
         {
             var uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/Expenses/{Expense.Id}/Pdf", UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            var response = client.SendAsync(requestMessage).Result;
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
             return await response.Content.ReadAsStreamAsync();
         }
 

@@ -569,6 +569,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var ms = new MemoryStream();
                 stream.CopyStream(ms);
                 DependencyService.Get<ISave>().Save("VendorPayments-" + VendorPayment.Number + "-" + VendorPayment.Vendor.Name + ".pdf", "application/pdf", ms);
@@ -586,6 +591,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var ms = new MemoryStream();
                 stream.CopyStream(ms);
                 DependencyService.Get<ISave>().Send("VendorPayments-" + VendorPayment.Number + "-" + VendorPayment.Vendor.Name + ".pdf", "application/pdf", ms);
@@ -607,7 +617,12 @@ namespace LorroTix.ViewModels
                 Method = HttpMethod.Get
             };
 
-            var response = client.SendAsync(requestMessage).Result;
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
 
             return await response.Content.ReadAsStreamAsync();
         }
@@ -954,6 +969,7 @@ namespace LorroTix.ViewModels
                 // the empty list.
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         private async void OnSaveAndNewVendorPayment()
@@ -1040,6 +1056,7 @@ namespace LorroTix.ViewModels
             {
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         private async void OnSaveAndContinueVendorPayment()
@@ -1126,6 +1143,7 @@ namespace LorroTix.ViewModels
             {
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         /// <summary>
@@ -1229,6 +1247,7 @@ namespace LorroTix.ViewModels
             {
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         private async void OnReviseVendorPayment()
@@ -1299,6 +1318,7 @@ namespace LorroTix.ViewModels
             {
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -1338,6 +1358,7 @@ namespace LorroTix.ViewModels
         private bool ValidatePaymentDetails()
         {
             bool vallidated = false;
+            bool allValidated = vendorPayment.VendorPaymentDetails.Any();
             foreach (var vendorPaymentDetails in vendorPayment.VendorPaymentDetails)
             {
                 vendorPaymentDetails.BorderColor = "Transparent";
@@ -1356,9 +1377,10 @@ namespace LorroTix.ViewModels
                 {
                     vendorPaymentDetails.BorderColor = "Red";
                     vendorPaymentDetails.DisplayError = true;
+                    allValidated = false;
                 }
             }
-            return vallidated;
+            return allValidated;
         }
         /// <summary>
         /// After the server accepts the change, the status becomes Void locally and the same object
@@ -1458,7 +1480,7 @@ namespace LorroTix.ViewModels
                     {
                         this.SelectedCurrency = this.CurrencyList?.Find(a => a.Id == this.VendorPayment?.CurrencyId);
                     }
-                    if (this.VendorPayment?.MasterGroupId != null)
+                    if (this.VendorPayment?.MasterGroupId != null && this.MasterGroupsList != null)
                     {
                         this.SelectedMasterGroup = this.MasterGroupsList.Find(a => a.Id == this.VendorPayment?.MasterGroupId);
                     }
