@@ -339,7 +339,7 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             var order_validColl = false;
             // The properties listed are the ones the mode change clears for these modes.
-            if (VendorRefundDetail.PaymentMode == PaymentModes.Cash || VendorRefundDetail.PaymentMode == PaymentModes.DirectDeposit)
+            if (VendorRefundDetail.PaymentMode == PaymentModes.Cash || VendorRefundDetail.PaymentMode == PaymentModes.DirectDeposit || VendorRefundDetail.PaymentMode == PaymentModes.CreditCard)
             {
                 order_validColl = VendorRefundDetail.ValidateProperties(a => a.InstrumentNumber, a => a.InstrumentDate);
             }
@@ -351,7 +351,7 @@ namespace LorroTix.ViewModels
             }
             else
             {
-                // Any other mode, CreditCard included, is validated on all properties.
+                // Any other mode is validated on all properties.
                 order_validColl = VendorRefundDetail.ValidateProperties();
             }
 
