@@ -152,11 +152,14 @@ namespace LorroTix.ViewModels
             // The response status is not checked here; RecordCount and the list are used as
             // returned.
             var response = await _VendorSettlementService.GetAllVendorSettlement(1, PageSize, OrderBy, false, filter);
-            TotalRecordCount = response.RecordCount;
+            TotalRecordCount = response?.RecordCount ?? 0;
             NoRecordExist = TotalRecordCount == 0;
             // Pages added by scrolling are dropped and replaced by page 1.
             VendorSettlement.Clear();
-            VendorSettlement.AddRange(response?.ModelList?.OrderByDescending(x => x.Date));
+            if (response?.ModelList != null)
+            {
+                VendorSettlement.AddRange(response.ModelList.OrderByDescending(x => x.Date));
+            }
             IsBusy = false;
         }
 
