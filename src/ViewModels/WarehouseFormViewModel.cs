@@ -191,6 +191,7 @@ namespace LorroTix.ViewModels
             else
             {
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -220,7 +221,7 @@ namespace LorroTix.ViewModels
                     // data is the tapped Warehouse, and a fresh copy is fetched from the server by
                     // it.
                     var warehouseResponse = await _warehouseService.GetWarehouseById((Warehouse)data);
-                    Warehouse = warehouseResponse?.Model;
+                    Warehouse = warehouseResponse?.Model ?? (Warehouse)data;
                     ShowEntry = Warehouse.IsDefault ? false : true;
                     // Find returns null when the Id is not in the list, and that leaves the
                     // country fields unchanged.
