@@ -88,7 +88,7 @@ namespace LorroTix.Views
 				HeaderFontAttribute = FontAttributes.Bold
 			});
 
-			dataGrid.Columns.Add(CreateAgingColumn("ColumnNames[0]", "Column0", "IsColumn1Hidden", decimalConverter));
+			dataGrid.Columns.Add(CreateAgingColumn("ColumnNames[0]", "Column0", "IsColumn0Hidden", decimalConverter));
 			dataGrid.Columns.Add(CreateAgingColumn("ColumnNames[1]", "Column1", "IsColumn1Hidden", decimalConverter));
 			dataGrid.Columns.Add(CreateAgingColumn("ColumnNames[2]", "Column2", "IsColumn2Hidden", decimalConverter));
 			dataGrid.Columns.Add(CreateAgingColumn("ColumnNames[3]", "Column3", "IsColumn3Hidden", decimalConverter));
