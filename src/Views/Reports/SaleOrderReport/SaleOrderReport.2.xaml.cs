@@ -108,6 +108,7 @@ namespace LorroTix.Views.Reports.SaleOrderReport
                 DisplayBinding = new Binding("Date", converter: GetConverter("UtcToLocalDateTimeConverter"), stringFormat: "{0:MM-dd-yyyy}"),
                 HeaderFontAttribute = FontAttributes.Bold,
                 HeaderText = "Date",
+                MappingName = "Date",
                 TextAlignment = TextAlignment.Start
             };
             dataGrid.Columns.Add(dateColumn);
@@ -117,6 +118,7 @@ namespace LorroTix.Views.Reports.SaleOrderReport
                 DisplayBinding = new Binding("DeliveryDate", converter: GetConverter("UtcToLocalDateTimeConverter"), stringFormat: "{0:MM-dd-yyyy}"),
                 HeaderFontAttribute = FontAttributes.Bold,
                 HeaderText = "Delivery Date",
+                MappingName = "DeliveryDate",
                 TextAlignment = TextAlignment.Start
             };
             dataGrid.Columns.Add(deliveryDateColumn);
@@ -134,6 +136,7 @@ namespace LorroTix.Views.Reports.SaleOrderReport
                 DisplayBinding = new Binding("Status", converter: GetConverter("EnumDescriptionConverter")),
                 HeaderFontAttribute = FontAttributes.Bold,
                 HeaderText = "Status",
+                MappingName = "Status",
                 TextAlignment = TextAlignment.Center
             };
             dataGrid.Columns.Add(statusColumn);
