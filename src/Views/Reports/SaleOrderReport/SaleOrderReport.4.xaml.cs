@@ -16,6 +16,8 @@ namespace LorroTix.Views.Reports.SaleOrderReport
     { 
         public SaleOrderReport()
         {
+            InitializeComponent();
+
             // Columns appear left to right in the order they are added, and each MappingName must
             // match a property name on the row objects or the column has nothing to show.
             DataGridSaleOrderReport.Columns.Add(new GridSwitchColumn()
