@@ -127,10 +127,10 @@ namespace LorroTix.Views
 				{
 					Style = (Style)GetTemplateResource("TaxLableFont")
 				};
-				// Rate is shown as stored, not multiplied by 100, and rounded to a whole number
-				// with group separators: 17 shows "(17%)" and 1500 shows "(1,500%)". Because "#"
-				// prints no digits for zero, a rate of 0 shows as "(%)".
-				rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,#}%)"));
+				// Rate is shown as stored, not multiplied by 100, with up to two decimals and
+				// group separators: 17 shows "(17%)", 7.5 shows "(7.5%)" and 1500 shows "(1,500%)".
+				// A rate of 0 shows as "(0%)".
+				rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,0.##}%)"));
 				taxLayout.Children.Add(rateLabel);
 
 				verticalLayout.Children.Add(taxLayout);

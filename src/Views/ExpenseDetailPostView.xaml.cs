@@ -85,7 +85,7 @@ namespace LorroTix.Views
                     abbreviationLabel.SetBinding(Label.TextProperty, new Binding("Tax.Abbreviation"));
                     taxLayout.Children.Add(abbreviationLabel);
                     var rateLabel = new Label();
-                    rateLabel.SetBinding(Label.TextProperty, new Binding("TaxRate", stringFormat: "({0:#,#}%)"));
+                    rateLabel.SetBinding(Label.TextProperty, new Binding("TaxRate", stringFormat: "({0:#,0.##}%)"));
                     taxLayout.Children.Add(rateLabel);
                     return taxLayout;
                 })

@@ -20,9 +20,9 @@ namespace LorroTix.Views
                 {
                     Style = (Style)FindStaticResource("TaxLableFont")
                 };
-                // The "#,#" format drops fractional digits and prints an empty string for zero, so
-                // a 0% rate shows as "(%) -" and 7.5 shows as 8.
-                rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,#}%) -"));
+                // The "#,0.##" format keeps up to two decimals and always prints a digit, so a 0%
+                // rate shows as "(0%) -" and 7.5 shows as 7.5.
+                rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,0.##}%) -"));
 
                 var appliedOnLabel = new Label
                 {

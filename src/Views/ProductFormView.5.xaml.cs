@@ -20,9 +20,9 @@ namespace LorroTix.Views
             {
                 Style = (Style)GetResource("TaxLableFont")
             };
-            // The format "#,#" drops the fraction and groups thousands, so a rate of 12.5 shows as
-            // "(13%) -", and a rate of 0 shows as "(%) -", because '#' prints no lone zero.
-            rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,#}%) -"));
+            // The format "#,0.##" keeps up to two decimals and groups thousands, so a rate of 12.5
+            // shows as "(12.5%) -", and a rate of 0 shows as "(0%) -".
+            rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,0.##}%) -"));
 
             var appliedOnLabel = new Label
             {

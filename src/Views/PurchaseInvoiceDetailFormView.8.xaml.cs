@@ -49,9 +49,9 @@ namespace LorroTix.Views
 			taxAbbreviationLabel.SetBinding(Label.TextProperty, "Tax.Abbreviation");
 
 			var taxRateLabel = new Label { Style = FindResource("TaxLableFont") as Style };
-			// "#,#" prints a rate of 1250 as "(1,250%) -", but a rate of 0 prints as "(%) -"
-			// because that format shows no zero digit.
-			taxRateLabel.SetBinding(Label.TextProperty, "Tax.Rate", stringFormat: "({0:#,#}%) -");
+			// "#,0.##" prints a rate of 1250 as "(1,250%) -", 7.5 as "(7.5%) -" and 0 as
+			// "(0%) -".
+			taxRateLabel.SetBinding(Label.TextProperty, "Tax.Rate", stringFormat: "({0:#,0.##}%) -");
 
 			var appliedOnLabel = new Label { Style = FindResource("TaxLableFont") as Style };
 			appliedOnLabel.SetBinding(Label.TextProperty, "AppliedOn",

@@ -66,9 +66,9 @@ namespace LorroTix.Views
             taxStack.Children.Add(abbreviationLabel);
 
             var rateLabel = new Label { Style = (Style)FindResource("TaxLableFont") };
-            // The "#,#" format prints nothing for a rate of zero, so a 0% tax shows as "(%) -"; a
-            // rate of 1234.5 shows as "(1,235%) -", since the fraction is rounded away.
-            rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,#}%) -"));
+            // The "#,0.##" format always prints a digit, so a 0% tax shows as "(0%) -"; a rate of
+            // 1234.5 shows as "(1,234.5%) -", keeping up to two decimals.
+            rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,0.##}%) -"));
             taxStack.Children.Add(rateLabel);
 
             var appliedOnLabel = new Label { Style = (Style)FindResource("TaxLableFont") };

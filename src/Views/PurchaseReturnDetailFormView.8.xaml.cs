@@ -54,10 +54,9 @@ namespace LorroTix.Views
 				abbreviationLabel.SetBinding(Label.TextProperty, new Binding("Tax.Abbreviation"));
 
 				var rateLabel = new Label { Style = taxLabelStyle };
-				// Format "#,#" drops the fraction and groups thousands, so a rate of 17.5 shows as
-				// "(18%) -", and a rate of 0 shows as "(%) -" because "#" prints no digit for
-				// zero.
-				rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,#}%) -"));
+				// Format "#,0.##" keeps up to two decimals and groups thousands, so a rate of 17.5
+				// shows as "(17.5%) -", and a rate of 0 shows as "(0%) -".
+				rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,0.##}%) -"));
 
 				var appliedOnLabel = new Label { Style = taxLabelStyle };
 				// When the converter resource is missing the cast gives null and the raw enum name

@@ -33,10 +33,9 @@ namespace LorroTix.Views
             {
                 Style = (Style)LookupStaticResource("TaxLableFont")
             };
-            // Custom format "#,#" drops decimals with rounding and adds group separators: a rate
-            // of 12.5 shows "(13%) -", 1250 shows "(1,250%) -"; a rate of 0 shows "(%) -" because
-            // neither digit placeholder is required.
-            rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,#}%) -"));
+            // Custom format "#,0.##" keeps up to two decimals and adds group separators: a rate
+            // of 12.5 shows "(12.5%) -", 1250 shows "(1,250%) -"; a rate of 0 shows "(0%) -".
+            rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,0.##}%) -"));
 
             var appliedOnLabel = new Label
             {

@@ -75,9 +75,9 @@ namespace LorroTix.Views
 				{
 					Style = FindResource("TaxLableFont") as Style
 				};
-					// The "#,#" format drops the fractional part and, for a rate of zero, prints
-					// nothing, so a 0 rate shows "(%) -" and 7.5 shows "(8%) -".
-					nestedLable1.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,#}%) -"));
+					// The "#,0.##" format keeps up to two decimal places and always prints at least
+					// one digit, so a 0 rate shows "(0%) -" and 7.5 shows "(7.5%) -".
+					nestedLable1.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,0.##}%) -"));
 					stackl1.Children.Add(nestedLable1);
 
 				Label nestedLable2 = new Label

@@ -16,10 +16,10 @@ namespace LorroTix.Views
                 abbreviationLabel.SetBinding(Label.TextProperty, new Binding("Tax.Abbreviation"));
 
                 var rateLabel = new Label { Style = (Style)LookupResource("TaxLableFont") };
-                // Format "#,#" prints no digits for zero, so a 0% rate shows as "(%) -"; 1500
-                // shows as "(1,500%) -". The value is used as a percentage directly, not
-                // multiplied by 100.
-                rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,#}%) -"));
+                // Format "#,0.##" keeps up to two decimals and always prints a digit, so a 0% rate
+                // shows as "(0%) -"; 1500 shows as "(1,500%) -". The value is used as a percentage
+                // directly, not multiplied by 100.
+                rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,0.##}%) -"));
 
                 var appliedOnLabel = new Label { Style = (Style)LookupResource("TaxLableFont") };
                 appliedOnLabel.SetBinding(Label.TextProperty, new Binding(

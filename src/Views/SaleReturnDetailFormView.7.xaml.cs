@@ -28,10 +28,9 @@ namespace LorroTix.Views
                 {
                     Style = GetResource<Style>("TaxLableFont")
                 };
-                // The format "#,#" adds group separators and drops decimals, so a rate of 12.5
-                // shows as "(13%) -" and a rate of 0 shows as "(%) -" because "#" emits no digit
-                // for zero.
-                rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,#}%) -"));
+                // The format "#,0.##" adds group separators and keeps up to two decimals, so a
+                // rate of 12.5 shows as "(12.5%) -" and a rate of 0 shows as "(0%) -".
+                rateLabel.SetBinding(Label.TextProperty, new Binding("Tax.Rate", stringFormat: "({0:#,0.##}%) -"));
 
                 var appliedOnLabel = new Label
                 {
