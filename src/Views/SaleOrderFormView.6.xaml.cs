@@ -20,9 +20,12 @@ namespace LorroTix.Views
 {
 	public partial class SaleOrderFormView : ContentPage
 	{
+		private string _docEntry;
+
 public SaleOrderFormView (string DOC_ENTRY)
 		{
 			InitializeComponent ();
+			_docEntry = DOC_ENTRY;
 			string ICON = "cloud,gear,cloud-upload,cloud-download,edit,delete,apply,undo,cancel";
 			for ( int i = 0; i < GridButtons.Children.Count; i++ )
 			{
@@ -58,7 +61,7 @@ public SaleOrderFormView (string DOC_ENTRY)
 			var maskdate = now.ToString("d/M/yyyy");
 			MaskDate.Text = maskdate;
 			// BindingContext must already be a SaleOrderFormViewModel, or this throws.
-			vm.load("0");
+			vm.load(_docEntry ?? "0");
 			var modus = vm.modus;//Get MODUS edit or new
 			GridButtons.Children.CreateButtonsActivity(ICON,modus);
 			// Assumes GridButtons has at least nine children.
