@@ -13,7 +13,6 @@ namespace LorroTix.Views
     	using CalculationEngine;
 	using System.Dynamic;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SaleQuotationFormView : ContentPage
     {
 	}
