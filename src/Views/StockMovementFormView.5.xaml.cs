@@ -45,7 +45,7 @@ namespace LorroTix.Views
                 deleteTap.SetBinding(TapGestureRecognizer.CommandProperty,
                     new Binding("BindingContext.DeleteCommand", source: listView));
                 deleteTap.SetBinding(TapGestureRecognizer.CommandParameterProperty,
-                    new Binding(".", source: listView));
+                    new Binding("."));
 
                 var contentGrid = new Grid
                 {
@@ -54,10 +54,10 @@ namespace LorroTix.Views
                     HorizontalOptions = LayoutOptions.Fill,
                     VerticalOptions = LayoutOptions.Fill
                 };
-                // Both recognizers sit on the same grid, so a single tap anywhere on the card
-                // raises the detail command and the delete command.
+                // The detail recognizer sits on the card grid and the delete recognizer on the
+                // delete icon grid, so each command is raised only from its own target.
                 contentGrid.GestureRecognizers.Add(detailTap);
-                contentGrid.GestureRecognizers.Add(deleteTap);
+                deleteGrid.GestureRecognizers.Add(deleteTap);
                 contentGrid.Children.Add(deleteGrid);
 
                 var frame = new Frame
