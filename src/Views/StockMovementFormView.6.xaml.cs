@@ -64,7 +64,7 @@ namespace LorroTix.Views
                 Label product_name = new Label()
                 {                    
                     LineBreakMode = LineBreakMode.WordWrap,
-                    Style = (Style)Application.Current.Resources["HeadingLableFont"],
+                    Style = (Xamarin.Forms.Style)Application.Current.Resources["HeadingLableFont"],
                     TextColor = Color.Gray
                 };
 
@@ -89,7 +89,7 @@ namespace LorroTix.Views
                 Label lbl_qtyname = new Label()
                 {
                     LineBreakMode = LineBreakMode.NoWrap,
-                    Style = (Style)Application.Current.Resources["LableFont"],
+                    Style = (Xamarin.Forms.Style)Application.Current.Resources["LableFont"],
                     Text = "Qty:",
                     TextColor = Color.Green
                 };
@@ -100,7 +100,7 @@ namespace LorroTix.Views
                 Label lbl_qtynum = new Label()
                 {
                     LineBreakMode = LineBreakMode.NoWrap,
-                    Style = (Style)Application.Current.Resources["LableFont"],
+                    Style = (Xamarin.Forms.Style)Application.Current.Resources["LableFont"],
                 };
                 // Quantity is shown with thousands separators and always two decimals, using the
                 // current culture's separators; 1234.5 shows as "1,234.50", and 0 as "0.00".
