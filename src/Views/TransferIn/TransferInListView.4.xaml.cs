@@ -246,15 +246,16 @@ namespace LorroTix.Views.TransferIn
             {
             };
 
-            // This text is fixed when the template runs and is bound to nothing, so it shows the
-            // device's current date, not the transfer's date.
-            item6_valueStackLayout.Children.Add(new Label()
+            // This text is bound to the transfer's date, shifted from UTC to local time before
+            // formatting.
+            var item6DateLabel = new Label()
             {
                 FontSize = 16,
                 Style = (Style)Application.Current.Resources["LableFont"],
-                Text = DateTime.Now.Date.ToString("dd-MM-yyyy"),
                 TextColor = Color.OrangeRed,
-            });
+            };
+            item6DateLabel.SetBinding(Label.TextProperty, new Binding(nameof(ORDER_HDR.Date), converter: new UtcToLocalDateTimeConverter(), stringFormat: "{0:dd-MM-yyyy}"));
+            item6_valueStackLayout.Children.Add(item6DateLabel);
 
             //totalLabel
             var totalLabel = new Label
