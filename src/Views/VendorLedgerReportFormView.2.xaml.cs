@@ -78,6 +78,7 @@ namespace LorroTix.Views
             {
                 TextAlignment = TextAlignment.Start,
                 HeaderText = "Date",
+                MappingName = "Date",
                 DisplayBinding = new Binding("Date", converter: utcToLocalDateTimeConverter, stringFormat: "{0:MM-dd-yyyy}"),
                 HeaderFontAttribute = FontAttributes.Bold
             };
@@ -119,21 +120,21 @@ namespace LorroTix.Views
             masterGroupColumn.HeaderFontAttribute = FontAttributes.Bold;
             dataGrid.Columns.Add(masterGroupColumn);
 
-            var debitColumn = new GridTextColumn();
+            var debitColumn = new GridTextColumn { MappingName = "DebitGuest" };
             debitColumn.SetBinding(GridColumn.HeaderTextProperty, new Binding("DebitHeader"));
             debitColumn.DisplayBinding = new Binding("DebitGuest", converter: decimalConverter, stringFormat: "{0:#,#0.00}");
             debitColumn.TextAlignment = TextAlignment.End;
             debitColumn.HeaderFontAttribute = FontAttributes.Bold;
             dataGrid.Columns.Add(debitColumn);
 
-            var creditColumn = new GridTextColumn();
+            var creditColumn = new GridTextColumn { MappingName = "CreditGuest" };
             creditColumn.SetBinding(GridColumn.HeaderTextProperty, new Binding("CreditHeader"));
             creditColumn.DisplayBinding = new Binding("CreditGuest", converter: decimalConverter, stringFormat: "{0:#,#0.00}");
             creditColumn.TextAlignment = TextAlignment.End;
             creditColumn.HeaderFontAttribute = FontAttributes.Bold;
             dataGrid.Columns.Add(creditColumn);
 
-            var balanceColumn = new GridTextColumn();
+            var balanceColumn = new GridTextColumn { MappingName = "Balance" };
             balanceColumn.SetBinding(GridColumn.HeaderTextProperty, new Binding("BalanceHeader"));
             balanceColumn.DisplayBinding = new Binding("Balance", converter: decimalConverter, stringFormat: "{0:#,#0.00}");
             balanceColumn.TextAlignment = TextAlignment.End;
