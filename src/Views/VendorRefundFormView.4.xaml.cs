@@ -23,6 +23,7 @@ namespace LorroTix.Views
     {
         public VendorRefundFormView(  bool bAddItem )
         {
+            InitializeComponent();
 
             // With no current status the title is left as it was; otherwise it reads like
             // "<status> Vendor Refund FORM".
@@ -139,12 +140,12 @@ namespace LorroTix.Views
              var listView = this.FindByName < Syncfusion.ListView.XForms.SfListView > ("listView");
  
              var context = this.BindingContext as VendorRefundFormViewModel;
-             if (context != null)
+             if (context != null && listView?.SelectedItem is Item selectedItem)
              {
  
                  // This needs a selected line that is an Item; its ID opens the detail in refund
                  // mode.
-                 var yourPage = new VendorRefundDetailView(((Item)listView.SelectedItem).ID, StringEnumConverter.vendor_REFUND);
+                 var yourPage = new VendorRefundDetailView(selectedItem.ID, StringEnumConverter.vendor_REFUND);
                  this.Navigation.PushModalAsync(yourPage);
              }
          }
