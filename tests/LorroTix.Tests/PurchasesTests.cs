@@ -104,6 +104,10 @@ namespace LorroTix.Tests
         public void VendorAddedShowsInTheListAndEditsAndDeletes()
         {
             AppSession.SignIn();
+            // A vendor category entered on the web, which the app holds once synced (after the sign-in's sync).
+            var category = (int)AppSession.Post("VendorCategories", new { Name = "Stationers" }, company: true)["Id"];
+            AppSession.RunUntil(() => !(bool)typeof(LorroTix.SQLLIteDB.SQLLiteHelper).GetField("instanceLock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+            AppSession.Sync();
             var list = (VendorListViewModel)AppSession.Open<VendorListView>("Vendors").BindingContext;
             AppSession.Menu(AppSession.Shown, "Add");
             var page = AppSession.WaitFor<VendorFormView>();
@@ -113,11 +117,15 @@ namespace LorroTix.Tests
             AppSession.Menu(page, "Save");
             AppSession.WaitFor<VendorListView>();
             AppSession.RunUntil(() => list.Vendors.Any(v => v.Name == "Paper Mill" && !string.IsNullOrEmpty(v.Code)));
+            // The web files it under the category, stored by its id alone: the form opens with it picked.
+            var filed = AppSession.Send(HttpMethod.Get, "vendors/" + list.Vendors.Single().Id);
+            filed["VendorCategoryId"] = category;
+            AppSession.Send(HttpMethod.Put, "vendors/" + filed["Id"], filed);
 
             AppSession.TapRow(list.Vendors.Single());
             page = AppSession.WaitFor<VendorFormView>();
             form = (VendorFormViewModel)page.BindingContext;
-            AppSession.RunUntil(() => form.PageTitle == "Edit Vendor" && form.Vendor.Name == "Paper Mill");
+            AppSession.RunUntil(() => form.PageTitle == "Edit Vendor" && form.Vendor.Name == "Paper Mill" && form.SelectedVendorCategory?.Id == category);
             AppSession.Type(page, "Vendor Name", "Paper Mill Ltd");
             AppSession.Menu(page, "Save");
             AppSession.WaitFor<VendorListView>();
