@@ -170,6 +170,27 @@ namespace LorroTix.Tests
             Assert.Equal(counter, (int)held["CustomerPaymentDetails"].Single()["AccountId"]);
         }
 
+        [Fact]
+        public void ReceiveMoneyByCreditCardIsApproved()
+        {
+            AppSession.SignIn();
+            AppSession.Post("accounts", new { Name = "City Bank", Code = "1010", AccountTypeId = 112, AccountGroup = 10, CurrencyId = new LorroTix.Helper.SettingsService().CurrencyIdSetting, IsActive = true });
+            Books.Masters();
+            var list = (CustomerPaymentListViewModel)AppSession.Open<CustomerPaymentListView>("Receive Money").BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<CustomerPaymentPostView>();
+            // The card mode clears and hides the instrument number and date: its line saves without them.
+            Books.Fill(page, "Asif Traders", "Add Payment Detail", (line, amount) =>
+            {
+                AppSession.Choose(line, "Credit Card");
+                AppSession.RunUntil(() => ((CustomerPaymentDetailPostViewModel)line.BindingContext).SelectedAccount?.Name == "City Bank");
+                AppSession.Type(line, "Amount", amount);
+            }, "Upload Attachment", 30);
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.WaitFor<CustomerPaymentListView>();
+            AppSession.RunUntil(() => list.CustomerPayment.Any(r => r.Status == CustomerPaymentStatus.Approved && r.Amount == 30));
+        }
+
         /// <summary>Signs in and fills a new customer refund with a cash line of this amount and a photo, on its page.</summary>
         static (CustomerRefundListViewModel List, Page Page) NewCashRefund(decimal amount)
         {
