@@ -203,6 +203,27 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void InventoryAdjustmentLineDropsTheBatchOfAProductItNoLongerHolds()
+        {
+            AppSession.SignIn();
+            var ink = (int)AppSession.Post("products", new { Name = "Ink", Code = "P-1", TrackInventory = true, HasBatch = true, PurchasePrice = 30, Symbol = "pcs" }, company: true)["Id"];
+            AppSession.Post("batches", new { ProductId = ink, BatchDisplayName = "B-1", ExpiryDate = DateTime.Today.AddDays(10) });
+            AppSession.Post("products", new { Name = "Case", Code = "P-2", TrackInventory = true, PurchasePrice = 10, Symbol = "pcs" }, company: true);
+            Inventory.Warehouses("Main store");
+            AppSession.Open<InventoryAdjustmentListView>("Inventory Adjustments");
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<InventoryAdjustmentPostView>();
+            var form = (InventoryAdjustmentPostViewModel)page.BindingContext;
+            // Ink takes its batch B-1; Case, chosen in its place, has no batches, so the line keeps none.
+            Inventory.Lines(page, line => ((InventoryAdjustmentDetailPostViewModel)line.BindingContext).WarehouseList != null, line =>
+            {
+                AppSession.RunUntil(() => ((InventoryAdjustmentDetailPostViewModel)line.BindingContext).SelectedBatch != null);
+                AppSession.Choose(line, "Case");
+            }, ("Ink", 1));
+            Assert.Equal(("Case", (int?)null), (form.InventoryAdjustment.InventoryAdjustmentDetails.Single().Product.Name, form.InventoryAdjustment.InventoryAdjustmentDetails.Single().BatchId));
+        }
+
+        [Fact]
         public void TransferOutShortOfStockIsApprovedAfterTheUserAllowsIt()
         {
             AppSession.SignIn();
