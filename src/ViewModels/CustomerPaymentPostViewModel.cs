@@ -296,9 +296,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _mediaAttachmentService = mediaAttachmentService;
             _accountService = accountService;
-
-            //Subscribe the event
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
         #endregion
 
@@ -598,6 +595,8 @@ namespace LorroTix.ViewModels
                 var attachment = obj as Attachment;
                 if (attachment != null)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The URL is the company id, the branch id, then the attachment Id. The JWT
                     // goes with the request, and the outcome arrives through OnFileDownloaded.
                     var url = _settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id;
@@ -617,6 +616,11 @@ namespace LorroTix.ViewModels
                 var contentType = "application/pdf";
 
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
 
                 // The response is copied into a memory stream before it is handed to the platform
                 // saver.
@@ -638,6 +642,11 @@ namespace LorroTix.ViewModels
                 var contentType = "application/pdf";
 
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
 
                 // Same memory copy as the PDF download, but handed to the send action.
                 var memoryStream = new MemoryStream();
@@ -657,7 +666,13 @@ namespace LorroTix.ViewModels
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
 
-            var result = await client.SendAsync(requestMessage).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            var result = await response.Content.ReadAsStreamAsync();
 
             return result;
         }
@@ -749,10 +764,11 @@ namespace LorroTix.ViewModels
         }
 
         /// <summary>
-        /// Handles the downloader event hooked up in the constructor.
+        /// Handles the downloader event hooked up by OnDownload for each download.
         /// </summary>
         private void OnFileDownloaded(object? sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");

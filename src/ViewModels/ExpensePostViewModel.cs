@@ -304,7 +304,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _mediaAttachmentService = mediaAttachmentService;
             _customerService = customerService;
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         /// <summary>
@@ -740,6 +739,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -851,6 +851,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -934,6 +935,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -985,6 +987,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Save($"Expense-{Expense.Number}-{Expense.Account.Name}.pdf", "application/pdf", memoryStream);
@@ -1001,6 +1008,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Send($"Expense-{Expense.Number}-{Expense.Account.Name}.pdf", "application/pdf", memoryStream);
@@ -1016,7 +1028,12 @@ namespace LorroTix.ViewModels
         {
             var uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/Expenses/{Expense.Id}/Pdf", UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            var response = client.SendAsync(requestMessage).Result;
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
             return await response.Content.ReadAsStreamAsync();
         }
 
@@ -1076,7 +1093,7 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = false;
                 AllowNegativeBalance = false;
-                this.Expense.Status = ExpenseStatus.Pending;
+                this.Expense.Status = ExpenseStatus.Approved;
                 // Subscribers match on this exact string.
                 MessagingCenter.Send(this, "MarkAsApprovedExpense", this.Expense);
                 await _navigationService.NavigateBackAsync();
@@ -1181,6 +1198,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -1261,6 +1279,7 @@ namespace LorroTix.ViewModels
             {
                 ExpenseDetailButtonBorderColor = this.Expense.ExpenseDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
             
         }
@@ -1519,6 +1538,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
                 _dialogService.ShowToast("File downloaded.");
             else
@@ -1636,8 +1656,10 @@ namespace LorroTix.ViewModels
             {
                 if (obj is Models.Attachment attachment)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The JWT setting is passed to the downloader. The outcome is reported through
-                    // OnFileDownloaded, which is subscribed in the constructor.
+                    // OnFileDownloaded, which is subscribed for this download only.
                     downloader.DownloadFile(_settingsService.ServerAddressSetting + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }

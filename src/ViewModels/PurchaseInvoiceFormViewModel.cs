@@ -47,8 +47,6 @@ namespace LorroTix.ViewModels
             this._currencyService = currencyService;
             this._mediaAttachmentService = mediaAttachmentService;
             this._productService = productService;
-            // Download results arrive asynchronously through this event.
-            this.downloader.OnFileDownloaded += this.OnFileDownloaded;
         }
 
         private readonly IPurchaseInvoiceService _purchaseInvoiceService;
@@ -841,6 +839,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -930,6 +929,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1002,6 +1002,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1214,6 +1215,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1297,6 +1299,7 @@ namespace LorroTix.ViewModels
             {
                 this.PurchaseInvoiceDetailButtonBorderColor = (this.PurchaseInvoice.PurchaseInvoiceDetails.Any<PurchaseInvoiceDetail>() ? "#4cc4ff" : "Red");
                 dialog.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1471,9 +1474,11 @@ namespace LorroTix.ViewModels
                 Attachment attachment = obj as Attachment;
                 if (attachment != null)
                 {
+                    this.downloader.OnFileDownloaded -= this.OnFileDownloaded;
+                    this.downloader.OnFileDownloaded += this.OnFileDownloaded;
                     // The download needs the active company, the branch and the JWT token.
-                    // Completion is reported through OnFileDownloaded, which the constructor
-                    // subscribes to.
+                    // Completion is reported through OnFileDownloaded, which is subscribed for
+                    // this download only.
                     this.downloader.DownloadFile(this._settingsService.ServerAddressSetting + string.Format("api/{0}/{1}/attachments/doc/", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, this._settingsService.JWTTokenSetting);
                 }
             }
@@ -1486,6 +1491,11 @@ namespace LorroTix.ViewModels
                 this.IsBusy = true;
                 
                 Stream inStream = await this.GetPdfStreamAsync();
+                if (inStream == null)
+                {
+                    this.IsBusy = false;
+                    return;
+                }
                 // The response stream is copied into memory before saving, so the platform saver
                 // gets a complete buffer.
                 MemoryStream outNSStream = new MemoryStream();
@@ -1503,6 +1513,11 @@ namespace LorroTix.ViewModels
             {
                 this.IsBusy = true;
                 Stream inStream = await this.GetPdfStreamAsync();
+                if (inStream == null)
+                {
+                    this.IsBusy = false;
+                    return;
+                }
                 MemoryStream outNSStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(inStream, outNSStream);
                 DependencyService.Get<ISave>().Send("PurchaseInvoice-" + this.PurchaseInvoice.Number + "-" + this.PurchaseInvoice.Vendor.Name + ".pdf", "application/pdf", outNSStream);
@@ -1523,6 +1538,11 @@ namespace LorroTix.ViewModels
                     // be non-null.
                     string message = "Dear " + this.PurchaseInvoice.Vendor.Name + ",\nYou have owed the amount of " + this.PurchaseInvoice.Currency.Code + " " + this.PurchaseInvoice.BalanceAmount.ToString(DecimalStringFormat.DecimalFormat) + " against the invoice number " + this.PurchaseInvoice.Number + ".\nPlease clear your outstandings at earliest." + "\n" + this._settingsService.CompanyNameSetting + ".";
                     Stream inStream = await this.GetPdfStreamAsync();
+                    if (inStream == null)
+                    {
+                        this.IsBusy = false;
+                        return;
+                    }
                     MemoryStream outNSStream = new MemoryStream();
                     StreamToMemoryStream.CopyStream(inStream, outNSStream);
                     DependencyService.Get<ISave>().SendPaymentReminder("PurchaseInvoice-" + this.PurchaseInvoice.Number + "-" + this.PurchaseInvoice.Vendor.Name + ".pdf", "application/pdf", outNSStream, "Payment reminder for Invoice " + this.PurchaseInvoice.Number + ".", message);
@@ -1614,6 +1634,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            this.downloader.OnFileDownloaded -= this.OnFileDownloaded;
             // FileSaved decides between the success and failure toasts.
             if (e.FileSaved)
             {
@@ -2002,7 +2023,13 @@ namespace LorroTix.ViewModels
             // The PDF template id from settings is appended to the templateid query value.
             Uri requestUri = new Uri(string.Format("/api/{0}/{1}/PurchaseInvoices/{2}/Pdf?templateid=", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting, this.PurchaseInvoice.Id) + this._settingsService.PurchaseInvoicePdfTemplateId.ToString(), UriKind.Relative);
             HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Get, requestUri);
-            return await this.client.SendAsync(requestMessage).Result.Content.ReadAsStreamAsync();
+            var response = await this.client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                this._dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
     }
 }

@@ -887,6 +887,8 @@ namespace LorroTix.ViewModels
                 if (obj is Attachment attachment)
                 {
                     var downloadUrl = _settingsService.ServerAddressSetting + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString();
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     downloader.DownloadFile(downloadUrl, attachment.Name, _settingsService.JWTTokenSetting);
                 }
             }
@@ -904,6 +906,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Save("PurchaseOrder-" + PurchaseOrder.Number + "-" + PurchaseOrder.Vendor.Name + ".pdf", "application/pdf", memoryStream);
@@ -919,6 +926,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var memoryStream = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, memoryStream);
                 DependencyService.Get<ISave>().Send("PurchaseOrder-" + PurchaseOrder.Number + "-" + PurchaseOrder.Vendor.Name + ".pdf", "application/pdf", memoryStream);
@@ -933,7 +945,13 @@ namespace LorroTix.ViewModels
                                 PurchaseOrder.Id,
                                 _settingsService.PurchaseOrderPdfTemplateId), UriKind.Relative);
             var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await client.SendAsync(httpRequestMessage).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(httpRequestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
         /// <summary>
         /// The photo is uploaded at once, linked to the order Id, which is 0 for an unsaved order.
@@ -1017,6 +1035,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");
@@ -1694,8 +1713,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _productService = productService;
             _mediaAttachmentService = mediaAttachmentService;
-            // Download results come back through this event as toasts.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         /// <summary>

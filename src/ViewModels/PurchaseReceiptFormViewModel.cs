@@ -234,8 +234,8 @@ namespace LorroTix.ViewModels
         }
         #endregion
         /// <summary>
-        /// Fetched when the instance is created. The constructor attaches OnFileDownloaded to it,
-        /// which reports the outcome of downloads started by OnDownload.
+        /// Fetched when the instance is created. OnDownload attaches OnFileDownloaded to it for
+        /// each download, which reports the outcome.
         /// </summary>
         private IDownloader downloader = DependencyService.Get<IDownloader>();
 
@@ -269,7 +269,6 @@ namespace LorroTix.ViewModels
             _warehouseService = warehouseService;
             _productService = productService;
             _mediaAttachmentService = mediaAttachmentService;
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
         #endregion
 
@@ -1116,6 +1115,8 @@ namespace LorroTix.ViewModels
 
                 if (attachmentToDownload != null)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The address is built from the active company, branch and attachment id, and
                     // the JWT token is passed along for authorization. The call is not awaited, so
                     // the loading dialog closes as soon as it returns. The result arrives through
@@ -1138,6 +1139,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 var temp = await GetPdfStreamAsync();
+                if (temp == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
                 temp.CopyStream(ms);
                 DependencyService.Get<ISave>().Save("PurchaseReceipt-" + PurchaseReceipt.Number + "-" + PurchaseReceipt.Vendor.Name + ".pdf", "application/pdf", ms);
@@ -1156,6 +1162,11 @@ namespace LorroTix.ViewModels
                 IsBusy = true;
 
                 var temp = await GetPdfStreamAsync();
+                if (temp == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
                 temp.CopyStream(ms);
                 DependencyService.Get<ISave>().Send("PurchaseReceipt-" + PurchaseReceipt.Number + "-" + PurchaseReceipt.Vendor.Name + ".pdf", "application/pdf", ms);
@@ -1174,7 +1185,13 @@ namespace LorroTix.ViewModels
 
             HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Get, uri);
 
-            var stream = client.SendAsync(message).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(message);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            var stream = response.Content.ReadAsStreamAsync();
             return await stream;
         }
 
@@ -1277,6 +1294,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved == true)
             {
                 _dialogService.ShowToast("File downloaded.");

@@ -216,9 +216,6 @@ namespace LorroTix.ViewModels
             _warehouseService = warehouseService;
             _customerService = customerService;
             _mediaAttachmentService = mediaAttachmentService;
-            // Downloads finish outside the command, and this handler reports each result as a
-            // toast.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         /// <summary>
@@ -763,6 +760,8 @@ namespace LorroTix.ViewModels
                 var attachment = obj as Attachment;
                 if (attachment != null)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The address is built from the active company, branch and attachment id, and
                     // the JWT is passed along. The result arrives later through OnFileDownloaded.
                     downloader.DownloadFile(_settingsService.ServerAddressSetting + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
@@ -863,6 +862,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");
@@ -1153,6 +1153,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 Stream stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
 
                 StreamToMemoryStream.CopyStream(stream, ms);
@@ -1172,6 +1177,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 Stream stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream ms = new MemoryStream();
                 StreamToMemoryStream.CopyStream(stream, ms);
 
@@ -1190,7 +1200,13 @@ namespace LorroTix.ViewModels
             var uri = new Uri(String.Format("/api/{0}/{1}/SaleDeliveries/{2}/Pdf/{3}/{4}/{5}", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleDelivery.Id, false, PageSize.A4Small, _settingsService.SaleDeliveryPdfTemplateId), UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
             Stream result = null;
-            return result = await (client.SendAsync(requestMessage).Result).Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return result = await response.Content.ReadAsStreamAsync();
         }
 
         /// <summary>

@@ -418,9 +418,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _productService = productService;
             _mediaAttachmentService = mediaAttachmentService;
-            // Downloads finish asynchronously, and their result is reported through
-            // OnFileDownloaded rather than by OnDownload itself.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
         #endregion
 
@@ -1060,6 +1057,8 @@ namespace LorroTix.ViewModels
                 Attachment item = obj as Attachment;
                 if (item != null)
                 {
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // The JWT token setting is passed to the downloader, and the result arrives in
                     // OnFileDownloaded.
                     downloader.DownloadFile(_settingsService.ServerAddressSetting + $"api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/attachments/doc/" + item.Id.ToString(), item.Name, _settingsService.JWTTokenSetting);
@@ -1074,6 +1073,11 @@ namespace LorroTix.ViewModels
 
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 // The PDF is copied into a MemoryStream before it is handed to ISave.
                 var ms = new MemoryStream();
                 Extensions.StreamToMemoryStream.CopyStream(stream, ms);
@@ -1090,6 +1094,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var ms = new MemoryStream();
                 Extensions.StreamToMemoryStream.CopyStream(stream, ms);
                 DependencyService.Get<ISave>().Send("SaleOrder-" + SaleOrder.Number + "-" + SaleOrder.Customer.Name.Replace("/", "-") + ".pdf", "application/pdf", ms);
@@ -1102,7 +1111,13 @@ namespace LorroTix.ViewModels
             // template id held in the settings.
             Uri uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/SaleOrders/{SaleOrder.Id}/Pdf/{_settingsService.SaleOrderPdfTemplateId}", UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await client.SendAsync(request).Result.Content.ReadAsStreamAsync();
+            var response = await client.SendAsync(request);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
+            return await response.Content.ReadAsStreamAsync();
         }
         private async void OnPictureTake()
         {
@@ -1188,6 +1203,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");

@@ -52,9 +52,6 @@ namespace LorroTix.ViewModels
             _currencyService = currencyService;
             _productService = productService;
             _mediaAttachmentService = mediaAttachmentService;
-            // The downloader is the global instance. Results of OnDownload come back through this
-            // event.
-            downloader.OnFileDownloaded += OnFileDownloaded;
         }
 
         private SaleReturn saleReturn;
@@ -1250,6 +1247,8 @@ namespace LorroTix.ViewModels
                 if (attachment != null)
                 {
                     var URI = _settingsService.ServerAddressSetting;
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     // DownloadFile is not awaited, so the loader closes at once. The outcome
                     // arrives through OnFileDownloaded.
                     downloader.DownloadFile(URI + String.Format("api/{0}/{1}/attachments/doc/", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting) + attachment.Id.ToString(), attachment.Name, _settingsService.JWTTokenSetting);
@@ -1263,6 +1262,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream1 = new MemoryStream();
                 stream.CopyStream(memoryStream1);
                 // A "/" in the customer name would act as a path separator in the file name, so it
@@ -1278,6 +1282,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 MemoryStream memoryStream1 = new MemoryStream();
                 stream.CopyStream(memoryStream1);
                 DependencyService.Get<ISave>().Send("SaleReturn-" + SaleReturn.Number + "-" + SaleReturn.Customer.Name.Replace("/", "-") + ".pdf", "application/pdf", memoryStream1);
@@ -1291,7 +1300,12 @@ namespace LorroTix.ViewModels
             // appended after "templateId=".
             var myUri = new Uri(string.Format("/api/{0}/{1}/SaleReturns/{2}/Pdf?templateId=", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleReturn.Id) + _settingsService.SaleReturnPdfTemplateId.ToString(), UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, myUri);
-            HttpResponseMessage response = client.SendAsync(request).Result;
+            HttpResponseMessage response = await client.SendAsync(request);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
             return await response.Content.ReadAsStreamAsync();
         }
 
@@ -1373,6 +1387,7 @@ namespace LorroTix.ViewModels
 
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 _dialogService.ShowToast("File downloaded.");

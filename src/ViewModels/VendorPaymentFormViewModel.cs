@@ -281,9 +281,6 @@ namespace LorroTix.ViewModels
             this._currencyService = currencyService;
             this._mediaAttachmentService = mediaAttachmentService;
             this._accountService = accountService;
-            // The handler stays attached for the life of this view model, and every download
-            // result raises a toast.
-            this.downloader.OnFileDownloaded += OnFileDownloaded;
         }
         #endregion
 
@@ -546,7 +543,7 @@ namespace LorroTix.ViewModels
         private IDownloader downloader = DependencyService.Get<IDownloader>();
         /// <summary>
         /// The download runs through the platform downloader with the JWT token from settings. The
-        /// result arrives through OnFileDownloaded, which was hooked up in the constructor.
+        /// result arrives through OnFileDownloaded, which is hooked up for each download.
         /// </summary>
         private void OnDownload(object obj)
         {
@@ -556,6 +553,8 @@ namespace LorroTix.ViewModels
                 {
                     string url = this._settingsService.ServerAddressSetting + "api/" + this._settingsService.ActiveCompanySetting +
                                     "/" + this._settingsService.BranchIdSetting + "/attachments/doc/" + attachment.Id.ToString();
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
+                    downloader.OnFileDownloaded += OnFileDownloaded;
                     downloader.DownloadFile(url, attachment.Name, this._settingsService.JWTTokenSetting);
                 }
             }
@@ -570,6 +569,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var ms = new MemoryStream();
                 stream.CopyStream(ms);
                 DependencyService.Get<ISave>().Save("VendorPayments-" + VendorPayment.Number + "-" + VendorPayment.Vendor.Name + ".pdf", "application/pdf", ms);
@@ -587,6 +591,11 @@ namespace LorroTix.ViewModels
             {
                 IsBusy = true;
                 var stream = await GetPdfStreamAsync();
+                if (stream == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var ms = new MemoryStream();
                 stream.CopyStream(ms);
                 DependencyService.Get<ISave>().Send("VendorPayments-" + VendorPayment.Number + "-" + VendorPayment.Vendor.Name + ".pdf", "application/pdf", ms);
@@ -608,7 +617,12 @@ namespace LorroTix.ViewModels
                 Method = HttpMethod.Get
             };
 
-            var response = client.SendAsync(requestMessage).Result;
+            var response = await client.SendAsync(requestMessage);
+            if (!response.IsSuccessStatusCode)
+            {
+                _dialogService.ShowToast("Unable to get the PDF.");
+                return null;
+            }
 
             return await response.Content.ReadAsStreamAsync();
         }
@@ -697,6 +711,7 @@ namespace LorroTix.ViewModels
         }
         private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
+            downloader.OnFileDownloaded -= OnFileDownloaded;
             if (e.FileSaved)
             {
                 this._dialogService.ShowToast("File downloaded.");
@@ -954,6 +969,7 @@ namespace LorroTix.ViewModels
                 // the empty list.
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         private async void OnSaveAndNewVendorPayment()
@@ -1040,6 +1056,7 @@ namespace LorroTix.ViewModels
             {
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         private async void OnSaveAndContinueVendorPayment()
@@ -1126,6 +1143,7 @@ namespace LorroTix.ViewModels
             {
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         /// <summary>
@@ -1229,6 +1247,7 @@ namespace LorroTix.ViewModels
             {
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
         }
         private async void OnReviseVendorPayment()
@@ -1299,6 +1318,7 @@ namespace LorroTix.ViewModels
             {
                 this.VendorPaymentDetailButtonBorderColor = this.VendorPayment.VendorPaymentDetails.Any() ? "#4cc4ff" : "Red";
                 dialog.Hide();
+                IsBusy = false;
             }
 
         }
@@ -1338,6 +1358,7 @@ namespace LorroTix.ViewModels
         private bool ValidatePaymentDetails()
         {
             bool vallidated = false;
+            bool allValidated = vendorPayment.VendorPaymentDetails.Any();
             foreach (var vendorPaymentDetails in vendorPayment.VendorPaymentDetails)
             {
                 vendorPaymentDetails.BorderColor = "Transparent";
@@ -1356,9 +1377,10 @@ namespace LorroTix.ViewModels
                 {
                     vendorPaymentDetails.BorderColor = "Red";
                     vendorPaymentDetails.DisplayError = true;
+                    allValidated = false;
                 }
             }
-            return vallidated;
+            return allValidated;
         }
         /// <summary>
         /// After the server accepts the change, the status becomes Void locally and the same object
@@ -1458,7 +1480,7 @@ namespace LorroTix.ViewModels
                     {
                         this.SelectedCurrency = this.CurrencyList?.Find(a => a.Id == this.VendorPayment?.CurrencyId);
                     }
-                    if (this.VendorPayment?.MasterGroupId != null)
+                    if (this.VendorPayment?.MasterGroupId != null && this.MasterGroupsList != null)
                     {
                         this.SelectedMasterGroup = this.MasterGroupsList.Find(a => a.Id == this.VendorPayment?.MasterGroupId);
                     }

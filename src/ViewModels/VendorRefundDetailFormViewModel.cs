@@ -220,7 +220,7 @@ namespace LorroTix.ViewModels
 
                 // If e.Value is null, the previously selected mode is used. The case labels must
                 // match PaymentModes names exactly, because Name is also what gets parsed above.
-                switch (SelectedPaymentMode.Name)
+                switch (SelectedPaymentMode?.Name)
                 {
                     case "Cash":
                         {
@@ -317,8 +317,9 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnCancelVendorRefundDetail()
         {
-            // Cancel navigates back only when the current line passes full validation.
-            if (VendorRefundDetail.ValidateProperties())
+            // Cancel navigates back from a new line (no Guid yet), or from an edited line only when
+            // it passes full validation.
+            if (!VendorRefundDetail.VendorRefundDetailGuid.HasValue || VendorRefundDetail.ValidateProperties())
             {
                 using (_dialogService.Loading("Loading"))
                 {
@@ -338,7 +339,7 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             var order_validColl = false;
             // The properties listed are the ones the mode change clears for these modes.
-            if (VendorRefundDetail.PaymentMode == PaymentModes.Cash || VendorRefundDetail.PaymentMode == PaymentModes.DirectDeposit)
+            if (VendorRefundDetail.PaymentMode == PaymentModes.Cash || VendorRefundDetail.PaymentMode == PaymentModes.DirectDeposit || VendorRefundDetail.PaymentMode == PaymentModes.CreditCard)
             {
                 order_validColl = VendorRefundDetail.ValidateProperties(a => a.InstrumentNumber, a => a.InstrumentDate);
             }
@@ -350,7 +351,7 @@ namespace LorroTix.ViewModels
             }
             else
             {
-                // Any other mode, CreditCard included, is validated on all properties.
+                // Any other mode is validated on all properties.
                 order_validColl = VendorRefundDetail.ValidateProperties();
             }
 
@@ -370,6 +371,7 @@ namespace LorroTix.ViewModels
             }
             else
             {
+                IsBusy = false;
                 pd.Hide();
                 return;
             }
