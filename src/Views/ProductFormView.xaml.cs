@@ -16,7 +16,8 @@ namespace LorroTix.Views
             saleTaxesListView.LeftSwipeTemplate = new DataTemplate(LoadDataTemplate);
             saleTaxesListView.RightSwipeTemplate = new DataTemplate(LoadDeleteDataTemplate);
             saleTaxesPopupLayout.PopupView.HeaderTemplate = CreateTaxesPopupHeaderTemplate();
-            // The purchase taxes list, as the sale taxes one: its cells from .10, its swipe cells from .6.
+            // The purchase taxes list, as the sale taxes one: its cells from the TaxCell piece, its swipe cells
+            // from the PurchaseTaxSwipes piece.
             purchaseTaxesListView.ItemTemplate = CreateAppliedTaxTemplate();
             LoadPurchaseTaxSwipeTemplates();
             purchaseTaxesPopupLayout.PopupView.HeaderTemplate = CreateTaxesPopupHeaderTemplate();

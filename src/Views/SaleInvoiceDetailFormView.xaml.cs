@@ -10,9 +10,9 @@ namespace LorroTix.Views
         {
             // Builds the XAML layout; named controls stay null until this runs.
             InitializeComponent();
-            // The taxes popup's title (.5); its content is the tax section in the XAML.
+            // The taxes popup's title (TaxesPopupHeader piece); its content is the tax section in the XAML.
             saleTaxesPopupLayout.PopupView.HeaderTemplate = new DataTemplate(TemplateBuilder);
-            // The discount list's rows (.4).
+            // The discount list's rows (DiscountCell piece).
             discountListView.ItemTemplate = new DataTemplate(LoadDiscountItemTemplate);
         }
     }

@@ -16,7 +16,7 @@ namespace LorroTix.Views
             // Builds the controls declared in this page's XAML; named elements stay null until it
             // returns, so setup that uses them must follow it.
             InitializeComponent();
-            // The taxes popup's title (.5); its content is the tax section in the XAML.
+            // The taxes popup's title (TaxesPopupHeader piece); its content is the tax section in the XAML.
             saleTaxesPopupLayout.PopupView.HeaderTemplate = CreateTaxesPopupHeaderTemplate();
         }
         private void AutoCompleteLableFont_SelectionChanging(object sender, Syncfusion.SfAutoComplete.XForms.SelectionChangingEventArgs e)

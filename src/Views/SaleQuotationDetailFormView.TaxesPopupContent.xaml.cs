@@ -118,7 +118,8 @@ namespace LorroTix.Views
 			grid.Children.Add(taxButton);
 			stack.Children.Add(grid);
 
-			// A swipe to the right shows the sort tile (.7), one to the left the delete tile (.8).
+			// A swipe to the right shows the sort tile (TaxSortSwipe piece), one to the left the
+			// delete tile (TaxDeleteSwipe piece).
 			var leftSwipeTemplate = CreateSaleTaxSortTemplate();
 			var rightSwipeTemplate = CreateSaleTaxItemTemplate();
 
@@ -165,7 +166,7 @@ namespace LorroTix.Views
 		}
 
 		/// <summary>The line's taxes list, set as the popup's content is built; the swipe tiles
-		/// (.7, .8) take their commands from its binding context.</summary>
+		/// (TaxSortSwipe, TaxDeleteSwipe pieces) take their commands from its binding context.</summary>
 		private SfListView saleTaxesListView;
 
 		private T FindStaticResource<T>(string key)

@@ -16,7 +16,7 @@ namespace LorroTix.Views
             // call returns.
             InitializeComponent ();
             // The taxes popup: its title from the Designer piece, its tax pickers and the line's
-            // taxes from LoadSaleTaxesTemplate (.5).
+            // taxes from LoadSaleTaxesTemplate (TaxesPopupContent piece).
             saleTaxesPopupLayout.PopupView.HeaderTemplate = new DataTemplate (new TaxesPopupTitleTemplate { root = this }.LoadDataTemplate);
             saleTaxesPopupLayout.PopupView.ContentTemplate = new DataTemplate (LoadSaleTaxesTemplate);
         }

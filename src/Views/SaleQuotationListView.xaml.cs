@@ -14,9 +14,9 @@ namespace LorroTix.Views
 		{
 			// Runs first, since it creates listView.
 			InitializeComponent();
-			// A swiped row shows the delete of .3, run on the row SwipeCommand kept.
+			// A swiped row shows the delete of the DeleteSwipe piece, run on the row SwipeCommand kept.
 			listView.RightSwipeTemplate = new DataTemplate(CreateDeleteSwipeView);
-			// Each row is the card of .4: customer, dates, number, amount and status.
+			// Each row is the card of the RowCell piece: customer, dates, number, amount and status.
 			listView.ItemTemplate = new DataTemplate(LoadDataTemplate);
 			// Newest first; "Date" must name a property on the bound items.
 			listView.DataSource.SortDescriptors.Add(new SortDescriptor

@@ -21,7 +21,7 @@ namespace LorroTix.Views
             // Builds the controls declared in the XAML; named elements stay null until this
             // returns, so touch them only afterwards.
             InitializeComponent();
-            // The taxes popup's title (.4); its content is the tax section in the XAML.
+            // The taxes popup's title (TaxesPopupHeader piece); its content is the tax section in the XAML.
             saleTaxesPopupLayout.PopupView.HeaderTemplate = CreateTaxesPopupHeaderTemplate();
         }
     }

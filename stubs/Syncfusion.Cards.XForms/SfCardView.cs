@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.Cards.XForms, namespace Syncfusion.XForms.Cards: SfCardView, the card
-// around each dashboard figure (Views/DashboardView.2.xaml.cs, DashboardView.3.xaml.cs): a content
+// around each dashboard figure (Views/DashboardView.Layout.xaml.cs, DashboardView.KpiCard.xaml.cs): a content
 // view with the shadow settings those pages give it. With no renderer here nothing draws the shadow.
 using Xamarin.Forms;
 

@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.Expander.XForms, namespace Syncfusion.XForms.Expander: SfExpander, the
-// collapsible sections of Views/EmployeeFormView.2.xaml.cs. It stacks its Header over its Content
+// collapsible sections of Views/EmployeeFormView.xaml.cs. It stacks its Header over its Content
 // and shows the Content only while IsExpanded; a tap on the header toggles IsExpanded.
 using Xamarin.Forms;
 

@@ -13,8 +13,9 @@ namespace LorroTix.Views.Reports.CustomerLedger
         public CustomerLedgerReportFormView()
         {
             InitializeComponent();
-            // The filter sheet takes the header of .3 and the form of .4, in place of the XAML's form of
-            // another program (branch ledger, store, guest), which binds nothing this view model has.
+            // The filter sheet takes the header of the GridStyleAndFilterHeader piece and the form of the
+            // FilterForm piece, in place of the XAML's form of another program (branch ledger, store,
+            // guest), which binds nothing this view model has.
             FullScreenDialog.PopupView.HeaderTemplate = FilterHeaderTemplate;
             FullScreenDialog.PopupView.ContentTemplate = new DataTemplate(new FilterFormTemplate { root = this }.LoadDataTemplate);
             // AlternationCount 2 makes every second row use the alternate row style, giving the
