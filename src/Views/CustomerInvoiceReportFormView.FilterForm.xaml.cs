@@ -13,7 +13,7 @@ namespace LorroTix.Views {
 
 	public partial class CustomerInvoiceReportFormView : ContentPage {
 
-		private sealed partial class gi
+		private sealed partial class FilterFormTemplate
 		{
 			// The page, whose resources FindResource looks in first.
 			internal object root;

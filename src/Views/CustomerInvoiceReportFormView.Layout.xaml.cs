@@ -196,7 +196,7 @@ namespace LorroTix.Views
 				AppearanceMode = AppearanceMode.TwoButton,
 				DeclineButtonText = "Cancel",
 				HeaderTemplate = new DataTemplate(CreateFilterHeader),
-				ContentTemplate = new DataTemplate(new gi { root = this }.LoadDataTemplate)
+				ContentTemplate = new DataTemplate(new FilterFormTemplate { root = this }.LoadDataTemplate)
 			};
 			// Pressing "Apply Filter" runs ShowReportCommand; "Cancel" binds no command.
 			popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");

@@ -56,7 +56,7 @@ namespace LorroTix.Views
 
 			RightSwipeTemplate = CreateDeleteTemplate();
 			listView.RightSwipeTemplate = RightSwipeTemplate;
-			listView.ItemTemplate = new DataTemplate(new bz().LoadDataTemplate);
+			listView.ItemTemplate = new DataTemplate(new ExpenseLineTemplate().LoadDataTemplate);
 			listView.FooterTemplate = new DataTemplate(LoadListFooter);
 
 			var popupView = new PopupView

@@ -7,7 +7,7 @@ namespace LorroTix.Views
 {
     public partial class ExpensePostView : ContentPage
     {
-        private sealed partial class bz
+        private sealed partial class ExpenseLineTemplate
         {
             /// <summary>
             /// Builds one expense card per call, so each list row gets its own view tree and its

@@ -12,7 +12,7 @@ namespace LorroTix.Views
 {
     public partial class InventoryAdjustmentPostView : ContentPage
     {
-        private sealed partial class la
+        private sealed partial class HeaderFormTemplate
         {
             internal object LoadDataTemplate()
             {

@@ -46,7 +46,7 @@ namespace LorroTix.Views
                 SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50d : 100d
             };
             listView.SetBinding(SfListView.ItemsSourceProperty, "InventoryAdjustment.InventoryAdjustmentDetails");
-            listView.HeaderTemplate = new DataTemplate(new la().LoadDataTemplate);
+            listView.HeaderTemplate = new DataTemplate(new HeaderFormTemplate().LoadDataTemplate);
 
             var swipeBehavior = new EventToCommandBehavior();
             swipeBehavior.SetBinding(EventToCommandBehavior.CommandProperty, "SwipeCommand");

@@ -6,7 +6,7 @@ using LorroTix.Behaviors;
 namespace LorroTix.Views {
 	public partial class PurchaseOrderFormView : ContentPage {
 
-		private sealed partial class ep {
+		private sealed partial class OrderLineTemplate {
 
 			/// <summary>
 			/// Builds one order-line card for the list: a framed grid with product details on the

@@ -24,7 +24,7 @@ namespace LorroTix.Views
             // The list's templates are built in code: header, delete swipe, line card and totals.
             listView.HeaderTemplate = CreateHeaderTemplate();
             listView.RightSwipeTemplate = CreateDeleteSwipeTemplate();
-            listView.ItemTemplate = new DataTemplate(new ep().LoadDataTemplate);
+            listView.ItemTemplate = new DataTemplate(new OrderLineTemplate().LoadDataTemplate);
             listView.FooterTemplate = new DataTemplate(OnLoadDataTemplate);
             InitializeToolbar();
 		}

@@ -4,9 +4,9 @@ namespace LorroTix.Views
 {
     public partial class SaleInvoiceDetailFormView : ContentPage
     {
-        private sealed partial class hv
+        private sealed partial class SaleTaxSwipeTemplates
         {
-            internal sealed class hz
+            internal sealed class SortSwipeTemplate
             {
                 internal object[] parentValues;
                 internal SaleInvoiceDetailFormView root;
@@ -73,7 +73,7 @@ namespace LorroTix.Views
                 }
             }
 
-            internal sealed partial class ia
+            internal sealed partial class EmptyTemplate
             {
                 internal object[] parentValues;
                 internal SaleInvoiceDetailFormView root;

@@ -50,8 +50,8 @@ namespace LorroTix.Views
             RightSwipeTemplate = CreateSwipeTemplate(listView);
             listView.RightSwipeTemplate = RightSwipeTemplate;
 
-            listView.ItemTemplate = new DataTemplate(new mc().LoadDataTemplate);
-            listView.FooterTemplate = new DataTemplate(new md().LoadDataTemplate);
+            listView.ItemTemplate = new DataTemplate(new RefundLineTemplate().LoadDataTemplate);
+            listView.FooterTemplate = new DataTemplate(new TotalsTemplate().LoadDataTemplate);
 
             Content = listView;
         }

@@ -9,7 +9,7 @@ namespace LorroTix.Views
 
     public partial class VendorRefundFormView : ContentPage
     {
-        private sealed partial class mc
+        private sealed partial class RefundLineTemplate
         {
             internal object LoadDataTemplate()
             {

@@ -15,7 +15,7 @@ namespace LorroTix.Views
 
 	public partial class VendorRefundFormView : global::Xamarin.Forms.ContentPage 
 	{
-		private sealed partial class md
+		private sealed partial class TotalsTemplate
 		{
 			/// <summary>
 			/// Builds one cell for the totals list: a vertical stack with the foreign-currency

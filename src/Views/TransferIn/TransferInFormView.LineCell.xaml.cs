@@ -6,7 +6,7 @@ namespace LorroTix.Views.TransferIn
 
     public partial class TransferInFormView : ContentPage
     {
-        private sealed partial class mw
+        private sealed partial class TransferLineTemplate
         {
             internal object LoadDataTemplate()
             {

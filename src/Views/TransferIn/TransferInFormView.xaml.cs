@@ -219,7 +219,7 @@ namespace LorroTix.Views.TransferIn
 			RightSwipeTemplate = CreateDeleteSwipeTemplate();
 			listView.RightSwipeTemplate = RightSwipeTemplate;
 
-			listView.ItemTemplate = new DataTemplate(new mw().LoadDataTemplate);
+			listView.ItemTemplate = new DataTemplate(new TransferLineTemplate().LoadDataTemplate);
 
 			rootLayout.Children.Add(listView);
 

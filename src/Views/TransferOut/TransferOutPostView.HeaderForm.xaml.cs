@@ -9,7 +9,7 @@ namespace LorroTix.Views.TransferOut
 
     public partial class TransferOutPostView : ContentPage
     {
-        private sealed partial class mo
+        private sealed partial class HeaderFormTemplate
         {
             /// <summary>
             /// Builds the whole transfer form in code and returns the ScrollView as the template

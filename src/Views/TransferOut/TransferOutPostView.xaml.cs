@@ -216,7 +216,7 @@ namespace LorroTix.Views.TransferOut
             listView.SwipeOffset = Device.Idiom == TargetIdiom.Phone ? 100d : 200d;
             listView.SwipeThreshold = Device.Idiom == TargetIdiom.Phone ? 50d : 100d;
 
-            ((Xamarin.Forms.Internals.IDataTemplate)headerTemplate).LoadTemplate = new mo().LoadDataTemplate;
+            ((Xamarin.Forms.Internals.IDataTemplate)headerTemplate).LoadTemplate = new HeaderFormTemplate().LoadDataTemplate;
             listView.SetValue(listview.SfListView.HeaderTemplateProperty, headerTemplate);
 
             var swipeBehavior = new EventToCommandBehavior();

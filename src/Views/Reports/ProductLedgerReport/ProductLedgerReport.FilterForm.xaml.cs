@@ -9,7 +9,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
     
     public partial class ProductLedgerReport : global::Xamarin.Forms.ContentPage {
 
-        private sealed partial class nv {
+        private sealed partial class FilterFormTemplate {
 
             // The page, whose resources GetStaticResource looks in first.
             internal VisualElement root;

@@ -141,7 +141,7 @@ namespace LorroTix.Views.Reports.ProductLedgerReport {
             popupView.SetValue(PopupView.DeclineButtonTextProperty, "Cancel");
 
             popupView.SetValue(PopupView.HeaderTemplateProperty, CreateFilterHeaderTemplate());
-            popupView.SetValue(PopupView.ContentTemplateProperty, new DataTemplate(new nv { root = this }.LoadDataTemplate));
+            popupView.SetValue(PopupView.ContentTemplateProperty, new DataTemplate(new FilterFormTemplate { root = this }.LoadDataTemplate));
 
             FullScreenDialog.SetValue(SfPopupLayout.PopupViewProperty, popupView);
             stackLayout.Children.Add(FullScreenDialog);

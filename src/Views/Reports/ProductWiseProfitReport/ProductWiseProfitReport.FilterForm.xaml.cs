@@ -10,7 +10,7 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
 {
     public partial class ProductWiseProfitReport : ContentPage
     {
-        private sealed partial class nq
+        private sealed partial class FilterFormTemplate
         {
             // The page, whose resources FindResource looks in first.
             internal VisualElement root;

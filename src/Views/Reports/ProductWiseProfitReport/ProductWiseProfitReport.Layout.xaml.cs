@@ -104,7 +104,7 @@ namespace LorroTix.Views.Reports.ProductWiseProfitReport
                 AppearanceMode = AppearanceMode.TwoButton,
                 DeclineButtonText = "Cancel",
                 HeaderTemplate = CreateFilterHeaderTemplate(),
-                ContentTemplate = new DataTemplate(new nq { root = this }.LoadDataTemplate)
+                ContentTemplate = new DataTemplate(new FilterFormTemplate { root = this }.LoadDataTemplate)
             };
             popupView.SetBinding(PopupView.AcceptCommandProperty, "ShowReportCommand");
             FullScreenDialog.PopupView = popupView;

@@ -16,7 +16,7 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 { 
 	public partial class SaleReturnReport : ContentPage
 	{
-		private sealed partial class ng
+		private sealed partial class FilterFormTemplate
 		{
 			// The page, whose resources GetResource looks in first.
 			internal object root;

@@ -173,7 +173,7 @@ namespace LorroTix.Views.Reports.SaleReturnReport
 			popupView.DeclineButtonText = "Cancel";
 
 			popupView.HeaderTemplate = CreateFilterHeaderTemplate();
-			popupView.ContentTemplate = new DataTemplate(new ng { root = this }.LoadDataTemplate);
+			popupView.ContentTemplate = new DataTemplate(new FilterFormTemplate { root = this }.LoadDataTemplate);
 
 			FullScreenDialog.PopupView = popupView;
 			stackLayout.Children.Add(FullScreenDialog);
