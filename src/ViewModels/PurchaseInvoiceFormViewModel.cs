@@ -436,19 +436,19 @@ namespace LorroTix.ViewModels
                         decimal d = decimal.Round((item.Quantity != null) ? item.Quantity.Value : decimal.Zero, item.Product.FractionalUnit ? 2 : 0);
                         purchaseInvoiceDetail.MyQuantity = d.ToString() + " " + item.Product.Symbol;
                         PurchaseInvoiceDetail purchaseInvoiceDetail2 = item;
-                        decimal? num;
+                        decimal? discountAmount;
                         if (item.Discounts.Count <= 0)
                         {
                             d = default(decimal);
-                            num = d;
+                            discountAmount = d;
                         }
                         else
                         {
                             // Only discounts applied on the gross amount make up the line discount
                             // shown.
-                            num = item.Discounts.Where((PurchaseInvoiceDetailDiscount discount) => discount.AppliedOn == DiscountAppliedOn.GrossAmount).Sum((PurchaseInvoiceDetailDiscount t) => t.DiscountAmount);
+                            discountAmount = item.Discounts.Where((PurchaseInvoiceDetailDiscount discount) => discount.AppliedOn == DiscountAppliedOn.GrossAmount).Sum((PurchaseInvoiceDetailDiscount t) => t.DiscountAmount);
                         }
-                        purchaseInvoiceDetail2.DiscountAmount = num;
+                        purchaseInvoiceDetail2.DiscountAmount = discountAmount;
                     }
                     // The attachment list height is sized from the number of attachments.
                     // Attachments must be non-null for a loaded invoice.
@@ -1177,12 +1177,12 @@ namespace LorroTix.ViewModels
                     // which is then deserialized into the item list.
                     if (response.ResponseError != null && response.ResponseError.Contains("\"message\":\"Out of stock"))
                     {
-                        OutOfStockErrorModel obj2 = JsonConvert.DeserializeObject<OutOfStockErrorModel>(response.ResponseError);
+                        OutOfStockErrorModel errors = JsonConvert.DeserializeObject<OutOfStockErrorModel>(response.ResponseError);
                         this.ConfirmationPopupTitle = "Quantity is out of stock";
                         this.ShowConfirmationPopupGrid = true;
                         this.ShowConfirmationPopupContent = false;
                         this.ConfirmationPopupContent = "Are you sure to allow negative inventory?";
-                        this.OutOfStockItems = obj2.List.ToList<OutOfStockItem>();
+                        this.OutOfStockItems = errors.List.ToList<OutOfStockItem>();
                         foreach (OutOfStockItem item in this.OutOfStockItems)
                         {
                             // Only the available quantity is kept. For example, "Out of stock,
@@ -1866,9 +1866,8 @@ namespace LorroTix.ViewModels
         /// </summary>
         private void CalculateTotalAmount()
         {
-            // num2 is the percent divisor and num is the 1 used in the MRP-inclusive formula.
-            int num2 = 100;
-            int num = 1;
+            int percentDivisor = 100;
+            int inclusiveFactor = 1;
             this.PurchaseInvoice.GrossAmount = decimal.Zero;
             this.PurchaseInvoice.NetAmount = decimal.Zero;
             this.PurchaseInvoice.NetInForgienCurrency = decimal.Zero;
@@ -1914,16 +1913,16 @@ namespace LorroTix.ViewModels
                 if (item.Taxes != null)
                 {
                     item.Taxes = (item.Taxes ?? new ObservableCollection<PurchaseInvoiceDetailTax>());
-                    decimal num3 = item.Quantity.Value * item.Price.Value;
-                    decimal num4 = default(decimal);
+                    decimal grossAmount = item.Quantity.Value * item.Price.Value;
+                    decimal baseAmount = default(decimal);
                     foreach (PurchaseInvoiceDetailTax tax in item.Taxes.Where((PurchaseInvoiceDetailTax t) => t.AppliedOn != LorroTix.Enumerations.PurchaseTaxAppliedOn.Compound))
                     {
-                        num4 = num3;
+                        baseAmount = grossAmount;
                         tax.TaxRate = tax?.Tax?.Rate;
                         switch (tax.AppliedOn)
                         {
                             case LorroTix.Enumerations.PurchaseTaxAppliedOn.PurchasePrice:
-                                num4 = item.Quantity.Value * item.Price.Value;
+                                baseAmount = item.Quantity.Value * item.Price.Value;
                                 
                                 // With discount type "dp" and a positive DiscountInPrice, the tax
                                 // base becomes quantity × discounted price instead of quantity ×
@@ -1938,29 +1937,29 @@ namespace LorroTix.ViewModels
                                     {
                                         DiscountInPrice = item.DiscountInPrice;
                                         decimal zero5 = default(decimal);
-                                        num4 = (DiscountInPrice.GetValueOrDefault() > zero5 & DiscountInPrice.HasValue) ? (Convert.ToDecimal(item.DiscountInPrice) * (item.Quantity ?? decimal.Zero)) : decimal.Zero;
+                                        baseAmount = (DiscountInPrice.GetValueOrDefault() > zero5 & DiscountInPrice.HasValue) ? (Convert.ToDecimal(item.DiscountInPrice) * (item.Quantity ?? decimal.Zero)) : decimal.Zero;
                                     }
                                 }
                                 
                                 // Purchase-price tax is charged on the amount after gross-applied
                                 // line discounts. For example, quantity 2 at price 50 with a 10
                                 // discount and a 5% tax gives (100 - 10) * 5 / 100 = 4.5.
-                                tax.TaxAmount = ((num4 - item.DiscountAmount.Value) * tax.TaxRate) / (decimal)num2;
+                                tax.TaxAmount = ((baseAmount - item.DiscountAmount.Value) * tax.TaxRate) / (decimal)percentDivisor;
                                 break;
                             case LorroTix.Enumerations.PurchaseTaxAppliedOn.SalePrice:
                                 
-                                num4 = item.Quantity.Value * item.SalePrice.Value;
-                                tax.TaxAmount = num4 * tax.TaxRate / (decimal)num2;
+                                baseAmount = item.Quantity.Value * item.SalePrice.Value;
+                                tax.TaxAmount = baseAmount * tax.TaxRate / (decimal)percentDivisor;
                                 break;
                             case LorroTix.Enumerations.PurchaseTaxAppliedOn.MaximumRetailPrice:
                                
-                                num4 = item.Quantity.Value * item.MaximumRetailPrice;
+                                baseAmount = item.Quantity.Value * item.MaximumRetailPrice;
                                 if (item.IsMRPExclusiveTax)
                                 {
-                                    tax.TaxAmount = num4 * tax.TaxRate / (decimal)num2;
+                                    tax.TaxAmount = baseAmount * tax.TaxRate / (decimal)percentDivisor;
                                 }
                                 else {
-                                    tax.TaxAmount = num4 - num4 / (tax.TaxRate / (decimal)num2 + (decimal)num);
+                                    tax.TaxAmount = baseAmount - baseAmount / (tax.TaxRate / (decimal)percentDivisor + (decimal)inclusiveFactor);
                                 }
                                 break;
                         }
@@ -1968,20 +1967,20 @@ namespace LorroTix.ViewModels
                     // Compound taxes are charged on the line amount after gross discounts plus all
                     // non-compound taxes. For example, 100 - 10 + 4.5 = 94.5, and a 10% compound
                     // tax then adds 9.45.
-                    decimal? taxableAmount = (num3 - item.DiscountAmount) + item.Taxes.Where((PurchaseInvoiceDetailTax t) => t.AppliedOn != LorroTix.Enumerations.PurchaseTaxAppliedOn.Compound).Sum((PurchaseInvoiceDetailTax t) => t.TaxAmount);
+                    decimal? taxableAmount = (grossAmount - item.DiscountAmount) + item.Taxes.Where((PurchaseInvoiceDetailTax t) => t.AppliedOn != LorroTix.Enumerations.PurchaseTaxAppliedOn.Compound).Sum((PurchaseInvoiceDetailTax t) => t.TaxAmount);
                     foreach (PurchaseInvoiceDetailTax purchaseInvoiceDetailTax in item.Taxes.Where((PurchaseInvoiceDetailTax t) => t.AppliedOn == LorroTix.Enumerations.PurchaseTaxAppliedOn.Compound))
                     {
                         purchaseInvoiceDetailTax.TaxRate = purchaseInvoiceDetailTax?.Tax?.Rate;
-                        purchaseInvoiceDetailTax.TaxAmount = ((taxableAmount * purchaseInvoiceDetailTax.TaxRate) / (decimal)num2);
+                        purchaseInvoiceDetailTax.TaxAmount = ((taxableAmount * purchaseInvoiceDetailTax.TaxRate) / (decimal)percentDivisor);
                         // Each compound tax raises the base for the next one, so the order of the
                         // Taxes collection changes the result. Continuing the example, the next
                         // compound tax is charged on 103.95.
                         taxableAmount += purchaseInvoiceDetailTax.TaxAmount;
                     }
-                    decimal num5 = num3;
+                    decimal num5 = grossAmount;
                     decimal discountAmount = item.DiscountAmount.GetValueOrDefault();
-                    decimal num6 = num5 - discountAmount;
-                    item.GrossAmount = num3;
+                    decimal netAmount = num5 - discountAmount;
+                    item.GrossAmount = grossAmount;
                     // The line discount is overwritten with the sum of every discount, whatever
                     // its AppliedOn. This happens after tax and net were worked out from the
                     // gross-only sum.
@@ -1989,19 +1988,19 @@ namespace LorroTix.ViewModels
                     item.TaxAmount = item.Taxes.Sum(t => t.TaxAmount ?? decimal.Zero);
                     // The line net excludes tax. For example, 100 - 10 = 90. Tax is carried
                     // separately in TaxAmount and added once at header level.
-                    item.NetAmount = num6;
+                    item.NetAmount = netAmount;
                 }
             }
-            foreach (PurchaseInvoiceDetail item2 in this.PurchaseInvoice.PurchaseInvoiceDetails)
+            foreach (PurchaseInvoiceDetail detail in this.PurchaseInvoice.PurchaseInvoiceDetails)
             {
                 // The header gross is the sum of line nets, so line discounts are already taken
                 // off before any header discount.
-                this.PurchaseInvoice.GrossAmount += item2.NetAmount ?? 0;
+                this.PurchaseInvoice.GrossAmount += detail.NetAmount ?? 0;
             }
             this.PurchaseInvoice.TaxAmount = this.PurchaseInvoice.PurchaseInvoiceDetails.Sum((PurchaseInvoiceDetail x) => x.TaxAmount);
             // A header percent greater than zero overrides any typed discount amount. For example,
             // 10% of a gross of 200 gives 20. A null or zero percent keeps the existing amount.
-            this.PurchaseInvoice.DiscountAmount = (this.PurchaseInvoice.DiscountPercent > new decimal(0)) ? (this.PurchaseInvoice.DiscountPercent / new decimal(num2)) * this.PurchaseInvoice.GrossAmount : this.PurchaseInvoice.DiscountAmount;
+            this.PurchaseInvoice.DiscountAmount = (this.PurchaseInvoice.DiscountPercent > new decimal(0)) ? (this.PurchaseInvoice.DiscountPercent / new decimal(percentDivisor)) * this.PurchaseInvoice.GrossAmount : this.PurchaseInvoice.DiscountAmount;
             PurchaseInvoice purchaseInvoice = this.PurchaseInvoice;
             decimal num7 = this.PurchaseInvoice.GrossAmount;
             decimal? discountAmount2 = this.PurchaseInvoice.DiscountAmount;

@@ -344,7 +344,7 @@ namespace LorroTix.ViewModels
         {
             // 100 is the percent divisor. With quantity 3 and price 20, gross is 60, and 10% gives
             // a net of 54.
-            int loop = 100;
+            int percentDivisor = 100;
             SaleOrderDetail.GrossAmount = (SaleOrderDetail.Quantity ?? 0) * (SaleOrderDetail.Price ?? 0);
             SaleOrderDetail.NetAmount = SaleOrderDetail.GrossAmount;
             if (SaleOrderDetail.Discounts == null || SaleOrderDetail.Discounts.Count == 0)
@@ -358,12 +358,12 @@ namespace LorroTix.ViewModels
             {
                 IsDiscountButtonEnable = true;
                 DiscButtonTextColor = "White";
-                var result = (SaleOrderDetail.DiscountInPercent / (decimal)loop);
+                var result = (SaleOrderDetail.DiscountInPercent / (decimal)percentDivisor);
                 SaleOrderDetail.NetAmount = SaleOrderDetail.GrossAmount - ((SaleOrderDetail.GrossAmount) * (result ?? 0));
                 // These are the remaining percent and remaining amount, not the discount itself.
                 // For 10% on 60 they hold 90 and 54, and OnAddDiscount passes them on to the
                 // multiple-discount page.
-                TotalDiscountInPercent = (decimal)loop - SaleOrderDetail.DiscountInPercent;
+                TotalDiscountInPercent = (decimal)percentDivisor - SaleOrderDetail.DiscountInPercent;
                 TotalDiscountInAmount = SaleOrderDetail.NetAmount;
             }
             if (SaleOrderDetail.discountType == "amt" && SaleOrderDetail.DiscountInAmount > 0)
@@ -394,7 +394,7 @@ namespace LorroTix.ViewModels
                 {
                     if (sd.discountType == Enumerations.DiscountType.Percent && sd.DiscountInPercent > 0)
                     {
-                        var result = (sd.DiscountInPercent / (decimal)loop);
+                        var result = (sd.DiscountInPercent / (decimal)percentDivisor);
                         var TotalDiscountAmount = SaleOrderDetail.GrossAmount * (result ?? 0);
                         discountAmt.Add(TotalDiscountAmount);
                         continue;
@@ -414,7 +414,7 @@ namespace LorroTix.ViewModels
                 }
                 // Sum over nullable decimals skips nulls, so only percent discounts reduce this
                 // 100.
-                TotalDiscountInPercent = (decimal)loop - SaleOrderDetail.Discounts.Sum(o => o.DiscountInPercent);
+                TotalDiscountInPercent = (decimal)percentDivisor - SaleOrderDetail.Discounts.Sum(o => o.DiscountInPercent);
                 // One 40-unit row for each discount plus one more. Two discounts give 120.
                 Height = (SaleOrderDetail.Discounts.Count + 1) * 40;
                 var totalDiscount = discountAmt.Sum();
@@ -456,7 +456,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         public void getDiscountFromTextbox()
         {
-            int loop = 100;
+            int percentDivisor = 100;
             SaleOrderDetailDiscount discount = new SaleOrderDetailDiscount();
             discount.SaleOrderDetailId = SaleOrderDetail.Id;
             if (SaleOrderDetail.discountType == "%" && SaleOrderDetail.DiscountInPercent > 0)
@@ -464,7 +464,7 @@ namespace LorroTix.ViewModels
                 discount.DiscountInPercent = SaleOrderDetail.DiscountInPercent;
                 discount.discountType = Enumerations.DiscountType.Percent;
                 discount.Sort = 0;
-                var result = (SaleOrderDetail.DiscountInPercent / (decimal)loop);
+                var result = (SaleOrderDetail.DiscountInPercent / (decimal)percentDivisor);
                 discount.DiscountAmount = SaleOrderDetail.GrossAmount * (result ?? 0);
                 discount.Discount = DiscountList.Find(x => x.IsDefault == true);
                 discount.DiscountId = discount.Discount.Id;
@@ -703,7 +703,7 @@ namespace LorroTix.ViewModels
                 // repeated adds do not stack callbacks.
                 MessagingCenter.Subscribe<MultipleDiscountViewModel, MultipleDiscount>(this, MessagingConstants.AddMultipleDiscount, async (sender, arg) =>
                 {
-                    int loop = 100;
+                    int percentDivisor = 100;
                     MessagingCenter.Unsubscribe<MultipleDiscountViewModel, MultipleDiscount>(this, MessagingConstants.AddMultipleDiscount);
                     await _navigationService.NavigateBackAsync();
                     if (arg.SelectedDiscounts.Count != 0)
@@ -720,7 +720,7 @@ namespace LorroTix.ViewModels
                                 {
                                     discount.DiscountInPercent = discountModel.DiscountInPercent;
                                     discount.discountType = Enumerations.DiscountType.Percent;
-                                    var result = (discountModel.DiscountInPercent / (decimal)loop);
+                                    var result = (discountModel.DiscountInPercent / (decimal)percentDivisor);
                                     discount.DiscountAmount = SaleOrderDetail.GrossAmount * (result ?? 0);
                                     discount.Sort = 0;
                                     discount.Discount = discountModel.Discount;

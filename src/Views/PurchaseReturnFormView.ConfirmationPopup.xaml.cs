@@ -49,12 +49,12 @@ namespace LorroTix.Views
 
             internal object LoadDataTemplate()
             {
-                GridTextColumn __GridTextColumn1;
-                GridTextColumn __GridTextColumn2;
-                GridTextColumn __GridTextColumn3;
-                GridTextColumn __GridTextColumn4;
-                GridTextColumn __GridTextColumn5;
-                global::Syncfusion.SfDataGrid.XForms.SfDataGrid __sfDataGrid = new global::Syncfusion.SfDataGrid.XForms.SfDataGrid();
+                GridTextColumn productNameColumn;
+                GridTextColumn warehouseNameColumn;
+                GridTextColumn batchNumberColumn;
+                GridTextColumn serialNumberColumn;
+                GridTextColumn messageColumn;
+                global::Syncfusion.SfDataGrid.XForms.SfDataGrid dataGrid = new global::Syncfusion.SfDataGrid.XForms.SfDataGrid();
                 global::Xamarin.Forms.StackLayout stack = new global::Xamarin.Forms.StackLayout();
                 global::Xamarin.Forms.Internals.NameScope namescope = new global::Xamarin.Forms.Internals.NameScope();
                 global::Xamarin.Forms.Internals.NameScope.SetNameScope(stack, namescope);
@@ -62,9 +62,9 @@ namespace LorroTix.Views
                 // A StyleId that is already set is kept; "stack" is only a default.
                 if (((global::Xamarin.Forms.Element) stack).StyleId == null)
                     ((global::Xamarin.Forms.Element) stack).StyleId = "stack";
-                ((global::Xamarin.Forms.Internals.INameScope) namescope).RegisterName("dataGrid", __sfDataGrid);
-                if (__sfDataGrid.StyleId == null)
-                    __sfDataGrid.StyleId = "dataGrid";
+                ((global::Xamarin.Forms.Internals.INameScope) namescope).RegisterName("dataGrid", dataGrid);
+                if (dataGrid.StyleId == null)
+                    dataGrid.StyleId = "dataGrid";
                 stack.Padding = new global::Xamarin.Forms.Thickness(20.0, 10.0, 5.0, 5.0);
                 stack.BackgroundColor = global::Xamarin.Forms.Color.White;
                 // Horizontal, so the label sits to the right of the grid rather than below it.
@@ -72,43 +72,43 @@ namespace LorroTix.Views
                 global::Xamarin.Forms.StackLayout stackLayout = stack;
                 // Only the five columns below are shown; each MappingName must match a property
                 // name on the OutOfStockItems elements.
-                __sfDataGrid.AutoGenerateColumns = false;
+                dataGrid.AutoGenerateColumns = false;
                 // Star sizing shares the available width across the five columns instead of sizing
                 // each to its content.
-                __sfDataGrid.ColumnSizer = global::Syncfusion.SfDataGrid.XForms.ColumnSizer.Star;
+                dataGrid.ColumnSizer = global::Syncfusion.SfDataGrid.XForms.ColumnSizer.Star;
                 // Visibility comes from its own flag rather than from the item count, so an empty
                 // OutOfStockItems can still show a grid with only headers.
-                __sfDataGrid.SetBinding(global::Xamarin.Forms.VisualElement.IsVisibleProperty, "ShowConfirmationPopupGrid");
-                __sfDataGrid.SetBinding(global::Syncfusion.SfDataGrid.XForms.SfDataGrid.ItemsSourceProperty, "OutOfStockItems");
-                __GridTextColumn1 = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
-                __GridTextColumn1.HeaderText = "Product Name";
-                __GridTextColumn1.MappingName = "ProductName";
-                __sfDataGrid.Columns.Add(__GridTextColumn1);
-                __GridTextColumn2 = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
-                __GridTextColumn2.HeaderText = "Warehouse Name";
-                __GridTextColumn2.MappingName = "WarehouseName";
-                __sfDataGrid.Columns.Add(__GridTextColumn2);
-                __GridTextColumn3 = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
-                __GridTextColumn3.HeaderText = "Batch Number";
-                __GridTextColumn3.MappingName = "BatchNumber";
-                __sfDataGrid.Columns.Add(__GridTextColumn3);
-                __GridTextColumn4 = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
-                __GridTextColumn4.HeaderText = "Serial Number";
-                __GridTextColumn4.MappingName = "SerialNumber";
-                __sfDataGrid.Columns.Add(__GridTextColumn4);
+                dataGrid.SetBinding(global::Xamarin.Forms.VisualElement.IsVisibleProperty, "ShowConfirmationPopupGrid");
+                dataGrid.SetBinding(global::Syncfusion.SfDataGrid.XForms.SfDataGrid.ItemsSourceProperty, "OutOfStockItems");
+                productNameColumn = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
+                productNameColumn.HeaderText = "Product Name";
+                productNameColumn.MappingName = "ProductName";
+                dataGrid.Columns.Add(productNameColumn);
+                warehouseNameColumn = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
+                warehouseNameColumn.HeaderText = "Warehouse Name";
+                warehouseNameColumn.MappingName = "WarehouseName";
+                dataGrid.Columns.Add(warehouseNameColumn);
+                batchNumberColumn = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
+                batchNumberColumn.HeaderText = "Batch Number";
+                batchNumberColumn.MappingName = "BatchNumber";
+                dataGrid.Columns.Add(batchNumberColumn);
+                serialNumberColumn = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
+                serialNumberColumn.HeaderText = "Serial Number";
+                serialNumberColumn.MappingName = "SerialNumber";
+                dataGrid.Columns.Add(serialNumberColumn);
                 // This column sets no HeaderText.
-                __GridTextColumn5 = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
-                __GridTextColumn5.MappingName = "Message";
-                __sfDataGrid.Columns.Add(__GridTextColumn5);
-                stackLayout.Children.Add(__sfDataGrid);
-                global::Xamarin.Forms.Label __label1 = new global::Xamarin.Forms.Label();
-                __label1.BackgroundColor = global::Xamarin.Forms.Color.White;
-                __label1.FontSize = (double) new global::Xamarin.Forms.FontSizeConverter().ConvertFromInvariantString("16");
+                messageColumn = new global::Syncfusion.SfDataGrid.XForms.GridTextColumn();
+                messageColumn.MappingName = "Message";
+                dataGrid.Columns.Add(messageColumn);
+                stackLayout.Children.Add(dataGrid);
+                global::Xamarin.Forms.Label messageLabel = new global::Xamarin.Forms.Label();
+                messageLabel.BackgroundColor = global::Xamarin.Forms.Color.White;
+                messageLabel.FontSize = (double) new global::Xamarin.Forms.FontSizeConverter().ConvertFromInvariantString("16");
                 // Shown or hidden independently of the grid.
-                __label1.SetBinding(global::Xamarin.Forms.VisualElement.IsVisibleProperty, "ShowConfirmationPopupContent");
-                __label1.SetBinding(global::Xamarin.Forms.Label.TextProperty, "ConfirmationPopupContent");
-                __label1.TextColor = global::Xamarin.Forms.Color.Gray;
-                stackLayout.Children.Add(__label1);
+                messageLabel.SetBinding(global::Xamarin.Forms.VisualElement.IsVisibleProperty, "ShowConfirmationPopupContent");
+                messageLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "ConfirmationPopupContent");
+                messageLabel.TextColor = global::Xamarin.Forms.Color.Gray;
+                stackLayout.Children.Add(messageLabel);
                 return stackLayout;
             }
         }

@@ -437,8 +437,8 @@ namespace LorroTix.ViewModels.Reports
 
                 // The first load runs the report with the constructor defaults and no customer,
                 // status, branch or group filter.
-                var response1 = await _customerInvoiceReportService.CustomerInvoiceReport(CustomerInvoiceParams);
-                CustomerInvoiceReportItems = response1?.ModelList?.ToObservableCollection();
+                var reportResponse = await _customerInvoiceReportService.CustomerInvoiceReport(CustomerInvoiceParams);
+                CustomerInvoiceReportItems = reportResponse?.ModelList?.ToObservableCollection();
                 foreach (var item in CustomerInvoiceReportItems ?? Enumerable.Empty<CustomerInvoiceReportItem>())
                 {
                     if (this.BranchList != null && this.BranchList.Count > 0)
@@ -467,8 +467,8 @@ namespace LorroTix.ViewModels.Reports
                 }
 
 
-                var response2 = await _customerService.GetAllCustomers(default, default);
-                CustomerList = response2?.ModelList.ToObservableCollection();
+                var customersResponse = await _customerService.GetAllCustomers(default, default);
+                CustomerList = customersResponse?.ModelList.ToObservableCollection();
 
                 // Only statuses whose numeric value is above 10 are offered in the picker.
                 StatusList = EnumHelper.GetItems<SaleInvoiceStatus>().ToList().Where(x => (int)(SaleInvoiceStatus)x.Value > 10).ToList();
@@ -476,8 +476,8 @@ namespace LorroTix.ViewModels.Reports
 
                 if (this.MasterGroupEnable)
                 {
-                    var response3 = await _masterGroupService.GetAllMasterGroup();
-                    MasterGroupsList = response3?.ModelList;
+                    var masterGroupsResponse = await _masterGroupService.GetAllMasterGroup();
+                    MasterGroupsList = masterGroupsResponse?.ModelList;
                     // The master group row height is set to 0 when groups are disabled, so the row
                     // collapses.
                     this.MasterGroupHeight = 60;
