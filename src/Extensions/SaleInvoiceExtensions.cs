@@ -131,7 +131,7 @@ namespace LorroTix.Extensions
                     SaleInvoiceId = saleQuotationDetail.SaleQuotationId,
                     ProductId = saleQuotationDetail.ProductId,
                     Product = products.Single(t => t.Id == saleQuotationDetail.ProductId),
-                    BatchId = (saleQuotationDetail.Product.HasBatch && saleQuotationDetail.Product.BaseProductId != null ? getBatchId(saleQuotationDetail.Product.BaseProductId.Value) : saleQuotationDetail.Product.HasBatch ? getBatchId(saleQuotationDetail.ProductId) : (int?)null),
+                    BatchId = (saleQuotationDetail.Product.HasBatch && saleQuotationDetail.Product.BaseProductId != null ? getBatchId(saleQuotationDetail.Product.BaseProductId.Value) : saleQuotationDetail.Product.HasBatch ? getBatchId(saleQuotationDetail.ProductId) : null),
                     WarehouseId = warehouseId,
                     AccountId = saleQuotationDetail.AccountId,
                     Description = saleQuotationDetail.Description,
@@ -219,7 +219,7 @@ namespace LorroTix.Extensions
                     SaleInvoiceId = saleOrderDetail.SaleOrderId,
                     ProductId = saleOrderDetail.ProductId,
                     Product = products.Single(t => t.Id == saleOrderDetail.ProductId),
-                    BatchId = (saleOrderDetail.Product.HasBatch && saleOrderDetail.Product.BaseProductId != null ? getBatchId(saleOrderDetail.Product.BaseProductId.Value) : saleOrderDetail.Product.HasBatch ? getBatchId(saleOrderDetail.ProductId) : (int?)null),
+                    BatchId = (saleOrderDetail.Product.HasBatch && saleOrderDetail.Product.BaseProductId != null ? getBatchId(saleOrderDetail.Product.BaseProductId.Value) : saleOrderDetail.Product.HasBatch ? getBatchId(saleOrderDetail.ProductId) : null),
                     WarehouseId = warehouseId,
                     AccountId = saleOrderDetail.AccountId,
                     Description = saleOrderDetail.Description,
@@ -383,7 +383,7 @@ namespace LorroTix.Extensions
                 {
                     // The batch rule matches the one used in the quotation and order copies: the
                     // base product's batch first, then the product's own, else null.
-                    detail.BatchId = productDetail.HasBatch && productDetail.BaseProductId != null ? getBatchId(productDetail.BaseProductId.Value) : productDetail.HasBatch ? getBatchId(productDetail.Id) : (int?)null;
+                    detail.BatchId = productDetail.HasBatch && productDetail.BaseProductId != null ? getBatchId(productDetail.BaseProductId.Value) : productDetail.HasBatch ? getBatchId(productDetail.Id) : null;
                     detail.Product = products.Single(t => t.Id == orderDetail.ProductId);
                     detail.WarehouseId = warehouseId;
                     detail.Price = orderDetail.Price;
@@ -484,7 +484,7 @@ namespace LorroTix.Extensions
                 if (quoteDetail != null)
                 {
                     detail.Product = products.Single(t => t.Id == quoteDetail.ProductId);
-                    detail.BatchId = productDetail.HasBatch && productDetail.BaseProductId != null ? getBatchId(productDetail.BaseProductId.Value) : productDetail.HasBatch ? getBatchId(productDetail.Id) : (int?)null;
+                    detail.BatchId = productDetail.HasBatch && productDetail.BaseProductId != null ? getBatchId(productDetail.BaseProductId.Value) : productDetail.HasBatch ? getBatchId(productDetail.Id) : null;
                     detail.WarehouseId = warehouseId;
                     detail.Price = quoteDetail.Price;
                     detail.PurchasePrice = products.Single(t => t.Id == quoteDetail.ProductId).PurchasePrice / saleInvoice.ExchangeRate;

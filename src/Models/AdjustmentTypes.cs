@@ -15,7 +15,7 @@ namespace LorroTix.Models
 
         private int accountId;
 
-        [Range((int)1, int.MaxValue, ErrorMessage = "Account is required.")]
+        [Range(1, int.MaxValue, ErrorMessage = "Account is required.")]
         public int AccountId
         {
             get { return accountId; }

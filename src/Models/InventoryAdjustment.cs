@@ -17,7 +17,7 @@ namespace LorroTix.Models
 
         private int adjustmentTypeId;
 
-        [Range((int)1, int.MaxValue, ErrorMessage = "Adjustment type is required.")]
+        [Range(1, int.MaxValue, ErrorMessage = "Adjustment type is required.")]
         public int AdjustmentTypeId
         {
             get { return adjustmentTypeId; }

@@ -153,7 +153,7 @@ namespace LorroTix.Models
 
         private int warehouseId;
 
-        [Range((int)1, int.MaxValue, ErrorMessage = "Warehouse is required.")]
+        [Range(1, int.MaxValue, ErrorMessage = "Warehouse is required.")]
         public int WarehouseId
         {
             get { return warehouseId; }

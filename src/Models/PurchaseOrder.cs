@@ -234,7 +234,7 @@ namespace LorroTix.Models
 
         private int vendorId;
 
-        [Range((int)1, int.MaxValue, ErrorMessage = "Vendor is required.")]
+        [Range(1, int.MaxValue, ErrorMessage = "Vendor is required.")]
         public int VendorId
         {
             get { return vendorId; }

@@ -161,7 +161,7 @@ namespace LorroTix.Services
 						            {
 							              Id = item.Id,
 							              Name = item.Name,
-							              ContactType = (int)item.ContactType,
+							              ContactType = item.ContactType,
 							              CompanyId = model.CompanyId,
 							              IsSync = true,
 							              SyncDate = model.SyncDate,
@@ -171,7 +171,7 @@ namespace LorroTix.Services
 					          {
 						            savedEntity.Id = item.Id;
 						            savedEntity.Name = item.Name;
-						            savedEntity.ContactType = (int)item.ContactType;
+						            savedEntity.ContactType = item.ContactType;
 						            savedEntity.CompanyId = model.CompanyId;
 						            savedEntity.IsSync = true;
 						            savedEntity.SyncDate = model.SyncDate;

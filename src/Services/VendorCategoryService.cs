@@ -143,7 +143,7 @@ namespace LorroTix.Services
                         {
                             Id = item.Id,
                             Name = item.Name,
-                            ContactType = (int)(item.ContactType),
+                            ContactType = item.ContactType,
                             CompanyId = model.CompanyId,
                             IsSync = true,
                             SyncDate = model.SyncDate
@@ -156,7 +156,7 @@ namespace LorroTix.Services
                         sale.Id = item.Id;
                         sale.Name = item.Name;
                         // ContactType is stored as its integer value.
-                        sale.ContactType = (int)(item.ContactType);
+                        sale.ContactType = item.ContactType;
                         sale.CompanyId = model.CompanyId;
                         sale.IsSync = true;
                         sale.SyncDate = model.SyncDate;

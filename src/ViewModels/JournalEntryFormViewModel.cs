@@ -221,7 +221,7 @@ namespace LorroTix.ViewModels
         public override async Task InitializeAsync(object data)
         {
             // Currencies are loaded first so the default currency lookup below can find a match.
-            CurrencyList = (await _currencyService.GetAllCurrency() as ResponseModel<Currency>)?.ModelList;
+            CurrencyList = (await _currencyService.GetAllCurrency())?.ModelList;
             using (var dlg = _dialogService.Loading("Loading"))
             {
                 PageTitle = "Add Journal Entry";
@@ -234,7 +234,7 @@ namespace LorroTix.ViewModels
                 
                 // The proposed number is set on the fresh entry. In edit mode it is discarded when
                 // the loaded entry replaces JournalEntry.
-                JournalEntry.Number = (await _JournalEntryService.GetProposedNumber() as ResponseModel<JournalEntry>)?.JsonResult;
+                JournalEntry.Number = (await _JournalEntryService.GetProposedNumber())?.JsonResult;
                 if (data != null)
                 {
                     PageTitle = "Edit Journal Entry";

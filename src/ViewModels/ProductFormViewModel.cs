@@ -214,7 +214,7 @@ namespace LorroTix.ViewModels
                 SetProperty(ref selectedBrand, value);
                 if (selectedBrand != null)
                 {
-                    Product.BrandId = selectedBrand != null ? selectedBrand.Id : (int?)null;
+                    Product.BrandId = selectedBrand != null ? selectedBrand.Id : null;
                     Product.Brand = selectedBrand;
                 }
             }

@@ -206,7 +206,7 @@ namespace LorroTix.ViewModels
         {
             if (e != null)
             {
-                var arg = e as SwipingEventArgs;
+                var arg = e;
                 // Stores the swiped product's Id, not its position in the list. The delete step
                 // looks the product up by this Id.
                 ItemIndex = ((Product)arg.ItemData).Id;
@@ -243,7 +243,7 @@ namespace LorroTix.ViewModels
             listview.IsBusy = true;
             // Page numbers start at 1 and follow from how many items are loaded. For example, 60
             // loaded items with a PageSize of 30 request page 3.
-            int DisplayIndex = (int)(Products.Count / PageSize) + 1;
+            int DisplayIndex = (Products.Count / PageSize) + 1;
             var response = await _productService.GetAllProduct(DisplayIndex, PageSize, OrderBy, ascSorting, filter);
             try
             {

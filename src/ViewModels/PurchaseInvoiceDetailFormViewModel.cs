@@ -748,7 +748,7 @@ namespace LorroTix.ViewModels
             {
                 IsDiscountButtonEnable = true;
                 DiscButtonTextColor = "White";
-                PurchaseInvoiceDetail.NetAmount = PurchaseInvoiceDetail.GrossAmount - (PurchaseInvoiceDetail.GrossAmount * ((Decimal?)(PurchaseInvoiceDetail.DiscountInPercent / TotalDiscountMultiplier)) ?? decimal.Zero);
+                PurchaseInvoiceDetail.NetAmount = PurchaseInvoiceDetail.GrossAmount - (PurchaseInvoiceDetail.GrossAmount * (PurchaseInvoiceDetail.DiscountInPercent / TotalDiscountMultiplier) ?? decimal.Zero);
                 TotalDiscountInPercent = TotalDiscountMultiplier - PurchaseInvoiceDetail.DiscountInPercent;
                 TotalDiscountInAmount = PurchaseInvoiceDetail.NetAmount;
             }
@@ -1029,7 +1029,7 @@ namespace LorroTix.ViewModels
                         if (discount.Any())
                         {
                             PurchaseInvoiceDetail.Discounts[0] = discount1;
-                            PurchaseInvoiceDetail.NetAmount = PurchaseInvoiceDetail.GrossAmount - (PurchaseInvoiceDetail.GrossAmount * ((Decimal?)(discount1.DiscountInPercent / TotalDiscountMultiplier)) ?? decimal.Zero);
+                            PurchaseInvoiceDetail.NetAmount = PurchaseInvoiceDetail.GrossAmount - (PurchaseInvoiceDetail.GrossAmount * (discount1.DiscountInPercent / TotalDiscountMultiplier) ?? decimal.Zero);
                         }
 
                         if (!PurchaseInvoiceDetail.Discounts.Where(o => o.DiscountId == discount1.DiscountId).Any())
@@ -1248,7 +1248,7 @@ namespace LorroTix.ViewModels
                                 {
                                     discount.DiscountInPercent = tempDiscount.DiscountInPercent;
                                     discount.discountType = Enumerations.DiscountType.Percent;
-                                    discount.DiscountAmount = PurchaseInvoiceDetail.GrossAmount * (Decimal?)(tempDiscount.DiscountInPercent / TotalDiscountMultiplier);
+                                    discount.DiscountAmount = PurchaseInvoiceDetail.GrossAmount * (tempDiscount.DiscountInPercent / TotalDiscountMultiplier);
                                     discount.Sort = (int)Enumerations.DiscountType.Percent;
                                     discount.Discount = tempDiscount.Discount;
                                     discount.DiscountId = tempDiscount.Discount.Id;

@@ -1944,22 +1944,22 @@ namespace LorroTix.ViewModels
                                 // Purchase-price tax is charged on the amount after gross-applied
                                 // line discounts. For example, quantity 2 at price 50 with a 10
                                 // discount and a 5% tax gives (100 - 10) * 5 / 100 = 4.5.
-                                tax.TaxAmount = ((baseAmount - item.DiscountAmount.Value) * tax.TaxRate) / (decimal)percentDivisor;
+                                tax.TaxAmount = ((baseAmount - item.DiscountAmount.Value) * tax.TaxRate) / percentDivisor;
                                 break;
                             case LorroTix.Enumerations.PurchaseTaxAppliedOn.SalePrice:
                                 
                                 baseAmount = item.Quantity.Value * item.SalePrice.Value;
-                                tax.TaxAmount = baseAmount * tax.TaxRate / (decimal)percentDivisor;
+                                tax.TaxAmount = baseAmount * tax.TaxRate / percentDivisor;
                                 break;
                             case LorroTix.Enumerations.PurchaseTaxAppliedOn.MaximumRetailPrice:
                                
                                 baseAmount = item.Quantity.Value * item.MaximumRetailPrice;
                                 if (item.IsMRPExclusiveTax)
                                 {
-                                    tax.TaxAmount = baseAmount * tax.TaxRate / (decimal)percentDivisor;
+                                    tax.TaxAmount = baseAmount * tax.TaxRate / percentDivisor;
                                 }
                                 else {
-                                    tax.TaxAmount = baseAmount - baseAmount / (tax.TaxRate / (decimal)percentDivisor + (decimal)inclusiveFactor);
+                                    tax.TaxAmount = baseAmount - baseAmount / (tax.TaxRate / percentDivisor + inclusiveFactor);
                                 }
                                 break;
                         }
@@ -1971,7 +1971,7 @@ namespace LorroTix.ViewModels
                     foreach (PurchaseInvoiceDetailTax purchaseInvoiceDetailTax in item.Taxes.Where((PurchaseInvoiceDetailTax t) => t.AppliedOn == LorroTix.Enumerations.PurchaseTaxAppliedOn.Compound))
                     {
                         purchaseInvoiceDetailTax.TaxRate = purchaseInvoiceDetailTax?.Tax?.Rate;
-                        purchaseInvoiceDetailTax.TaxAmount = ((taxableAmount * purchaseInvoiceDetailTax.TaxRate) / (decimal)percentDivisor);
+                        purchaseInvoiceDetailTax.TaxAmount = ((taxableAmount * purchaseInvoiceDetailTax.TaxRate) / percentDivisor);
                         // Each compound tax raises the base for the next one, so the order of the
                         // Taxes collection changes the result. Continuing the example, the next
                         // compound tax is charged on 103.95.

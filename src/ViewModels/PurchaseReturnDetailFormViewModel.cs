@@ -1409,12 +1409,12 @@ namespace LorroTix.ViewModels
 
                     if (PurchaseReturnDetail?.DetailBGroupId != null && this.DetailGroupBEnable)
                     {
-                        this.SelectedDetailGroupB = DetailGroupBList.Find(a => ((int)a.Id == PurchaseReturnDetail?.DetailBGroupId));
+                        this.SelectedDetailGroupB = DetailGroupBList.Find(a => (a.Id == PurchaseReturnDetail?.DetailBGroupId));
                     }
 
                     if (PurchaseReturnDetail?.DetailAGroupId != null && this.DetailGroupAEnable)
                     {
-                        this.SelectedDetailGroupA = DetailGroupAList.Find(a => ((int)a.Id == PurchaseReturnDetail?.DetailAGroupId));
+                        this.SelectedDetailGroupA = DetailGroupAList.Find(a => (a.Id == PurchaseReturnDetail?.DetailAGroupId));
                     }
                     // Product search can return a list without the edited product, so it is added
                     // to keep it selectable. When ProductList is null the check is false and

@@ -428,19 +428,19 @@ namespace LorroTix.ViewModels
                                 }
 
                                 // Example: (200 − 20) × 5 / 100 = 9.
-                                tax.TaxAmount = ((baseAmount - purchaseReturnDetail.DiscountAmount) * tax.TaxRate / (decimal)percentDivisor);
+                                tax.TaxAmount = ((baseAmount - purchaseReturnDetail.DiscountAmount) * tax.TaxRate / percentDivisor);
                                 break;
                             case PurchaseTaxAppliedOn.SalePrice:
                                 // Sale-price and MRP taxes ignore line discounts. SalePrice must
                                 // have a value.
                                 baseAmount = purchaseReturnDetail.Quantity.Value * purchaseReturnDetail.SalePrice.Value;
-                                tax.TaxAmount = (baseAmount * tax.TaxRate / (decimal)percentDivisor);
+                                tax.TaxAmount = (baseAmount * tax.TaxRate / percentDivisor);
                                 break;
                             case PurchaseTaxAppliedOn.MaximumRetailPrice:
                                 baseAmount = purchaseReturnDetail.Quantity.Value * purchaseReturnDetail.MaximumRetailPrice;
                                 if (purchaseReturnDetail.IsMRPExclusiveTax)
                                 {
-                                    tax.TaxAmount = (baseAmount * tax.TaxRate / (decimal)percentDivisor);
+                                    tax.TaxAmount = (baseAmount * tax.TaxRate / percentDivisor);
                                 }
                                 else
                                 {
@@ -448,7 +448,7 @@ namespace LorroTix.ViewModels
                                     // already contains it. Example: a base of 118 at 18% gives 118
                                     // − 118 / 1.18 = 118 − 100 = 18. The exclusive branch would
                                     // give 118 × 18 / 100 = 21.24.
-                                    tax.TaxAmount = baseAmount - baseAmount / (tax.TaxRate / (decimal)percentDivisor + (decimal)inclusiveFactor);
+                                    tax.TaxAmount = baseAmount - baseAmount / (tax.TaxRate / percentDivisor + inclusiveFactor);
                                 }
 
                                 break;
@@ -490,7 +490,7 @@ namespace LorroTix.ViewModels
 
             // A positive percent overrides any typed amount; otherwise the existing amount stays.
             // Example: a gross of 180 at 5% gives 9.
-            PurchaseReturn.DiscountAmount = PurchaseReturn.DiscountPercent > 0 ? (((PurchaseReturn.DiscountPercent / (decimal)percentDivisor) * PurchaseReturn.GrossAmount)) : PurchaseReturn.DiscountAmount;
+            PurchaseReturn.DiscountAmount = PurchaseReturn.DiscountPercent > 0 ? (((PurchaseReturn.DiscountPercent / percentDivisor) * PurchaseReturn.GrossAmount)) : PurchaseReturn.DiscountAmount;
             // Example: 180 − 9 discount + 0.22 round-off + 9 tax = 180.22.
             PurchaseReturn.NetAmount = PurchaseReturn.GrossAmount - (PurchaseReturn.DiscountAmount.HasValue ? (PurchaseReturn.DiscountAmount.Value) : (decimal.Zero)) + PurchaseReturn.ManualRoundOff + PurchaseReturn.TaxAmount;
             // Up to this point totals are in the return's currency. NetInForgienCurrency keeps

@@ -289,7 +289,7 @@ namespace LorroTix.ViewModels
                         // 0 otherwise. For example, 3.456 with Symbol "kg" gives "3.46 kg", a null
                         // Quantity gives "0 kg", and decimal.Round rounds midpoints to even, so
                         // 2.5 with no fractional unit shows "2".
-                        arg.MyQuantity = decimal.Round((decimal)(arg.Quantity.HasValue ? arg.Quantity.Value : 0), arg.Product.FractionalUnit ? 2 : 0).ToString() + " " + arg.Product.Symbol;
+                        arg.MyQuantity = decimal.Round((arg.Quantity.HasValue ? arg.Quantity.Value : 0), arg.Product.FractionalUnit ? 2 : 0).ToString() + " " + arg.Product.Symbol;
                         SaleDelivery.SaleDeliveryDetails.Add(arg);
                         SaleDeliveryDetailButtonBorderColor = SaleDelivery.SaleDeliveryDetails.Any() ? "#4cc4ff" : "Red";
                     });
@@ -551,7 +551,7 @@ namespace LorroTix.ViewModels
                             // Rebuild the display quantity for each line of the returned model.
                             foreach (var item in SaleDelivery.SaleDeliveryDetails)
                             {
-                                item.MyQuantity = decimal.Round((decimal)(item.Quantity.HasValue ? item.Quantity.Value : 0), item.Product.FractionalUnit ? 2 : 0).ToString() + " " + item.Product.Symbol;
+                                item.MyQuantity = decimal.Round((item.Quantity.HasValue ? item.Quantity.Value : 0), item.Product.FractionalUnit ? 2 : 0).ToString() + " " + item.Product.Symbol;
                                 SaleDeliveryDetailButtonBorderColor = SaleDelivery.SaleDeliveryDetails.Any() ? "#4cc4ff" : "Red";
                             }
                             ShowActionButtons();
@@ -1045,7 +1045,7 @@ namespace LorroTix.ViewModels
 
                     foreach (var item in SaleDelivery.SaleDeliveryDetails)
                     {
-                        item.MyQuantity = decimal.Round((decimal)(item.Quantity.HasValue ? item.Quantity.Value : 0), item.Product.FractionalUnit ? 2 : 0).ToString() + " " + item.Product.Symbol;
+                        item.MyQuantity = decimal.Round((item.Quantity.HasValue ? item.Quantity.Value : 0), item.Product.FractionalUnit ? 2 : 0).ToString() + " " + item.Product.Symbol;
                     }
 
                     Height = SetHieghtRequest(SaleDelivery.Attachments.Count);
@@ -1090,7 +1090,7 @@ namespace LorroTix.ViewModels
             SaleDelivery.SaleDeliveryDetails = SaleDelivery.SaleDeliveryDetails ?? new ObservableCollection<SaleDeliveryDetail>();
             foreach (var item in SaleDelivery.SaleDeliveryDetails)
             {
-                item.MyQuantity = decimal.Round((decimal)(item.Quantity.HasValue ? item.Quantity.Value : 0), item.Product.FractionalUnit ? 2 : 0).ToString() + " " + item.Product.Symbol;
+                item.MyQuantity = decimal.Round((item.Quantity.HasValue ? item.Quantity.Value : 0), item.Product.FractionalUnit ? 2 : 0).ToString() + " " + item.Product.Symbol;
                 SaleDeliveryDetailButtonBorderColor = SaleDelivery.SaleDeliveryDetails.Any() ? "#4cc4ff" : "Red";
             }
             Height = 0;

@@ -482,7 +482,7 @@ namespace LorroTix.ViewModels
         public void CalculateNetAmount()
         {
             int Discounthundered = 100;
-            SaleInvoiceDetail.GrossAmount = (decimal)(SaleInvoiceDetail.Quantity == null ? 0 : SaleInvoiceDetail.Quantity.Value) * (decimal)SaleInvoiceDetail.Price.GetValueOrDefault();
+            SaleInvoiceDetail.GrossAmount = (SaleInvoiceDetail.Quantity == null ? 0 : SaleInvoiceDetail.Quantity.Value) * SaleInvoiceDetail.Price.GetValueOrDefault();
             SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.GrossAmount;
             if (SaleInvoiceDetail.Discounts == null)
             {
@@ -500,7 +500,7 @@ namespace LorroTix.ViewModels
                 DiscButtonTextColor = "White";
                 decimal? amt = SaleInvoiceDetail.DiscountInPercent / Discounthundered;
 
-                SaleInvoiceDetail.NetAmount = (decimal)SaleInvoiceDetail.GrossAmount - ((decimal)SaleInvoiceDetail.GrossAmount * (amt.HasValue ? amt.Value : 0));
+                SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.GrossAmount - (SaleInvoiceDetail.GrossAmount * (amt.HasValue ? amt.Value : 0));
                 TotalDiscountInPercent = Discounthundered - SaleInvoiceDetail.DiscountInPercent;
                 TotalDiscountInAmount = SaleInvoiceDetail.NetAmount;
             }
@@ -508,14 +508,14 @@ namespace LorroTix.ViewModels
             {
                 IsDiscountButtonEnable = true;
                 DiscButtonTextColor = "White";
-                SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.DiscountInAmount > 0 ? Convert.ToDecimal((decimal)SaleInvoiceDetail.GrossAmount - SaleInvoiceDetail.DiscountInAmount) : (decimal)SaleInvoiceDetail.GrossAmount;
+                SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.DiscountInAmount > 0 ? Convert.ToDecimal(SaleInvoiceDetail.GrossAmount - SaleInvoiceDetail.DiscountInAmount) : SaleInvoiceDetail.GrossAmount;
                 TotalDiscountInAmount = SaleInvoiceDetail.NetAmount;
             }
             else if (SaleInvoiceDetail.discountType == "dp" && SaleInvoiceDetail.DiscountInPrice > 0)
             {
                 IsDiscountButtonEnable = true;
                 DiscButtonTextColor = "White";
-                SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.DiscountInPrice > 0 ? Convert.ToDecimal(SaleInvoiceDetail.DiscountInPrice) * (decimal)(SaleInvoiceDetail.Quantity != null ? SaleInvoiceDetail.Quantity.Value : 0) : (decimal)SaleInvoiceDetail.GrossAmount;
+                SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.DiscountInPrice > 0 ? Convert.ToDecimal(SaleInvoiceDetail.DiscountInPrice) * (SaleInvoiceDetail.Quantity != null ? SaleInvoiceDetail.Quantity.Value : 0) : SaleInvoiceDetail.GrossAmount;
             }
             if (SaleInvoiceDetail.Discounts.Count > 1)
                 IsDiscountListVisible = true;
@@ -545,7 +545,7 @@ namespace LorroTix.ViewModels
                     else if (d.discountType == Enumerations.DiscountType.Price && d.DiscountInPrice > 0)
                     {
                         SaleInvoiceDetail.DiscountInPrice = d.DiscountInPrice;
-                        decimal amount = Convert.ToDecimal(d.DiscountInPrice) * (decimal)(SaleInvoiceDetail.Quantity.HasValue ? SaleInvoiceDetail.Quantity.Value : 0);
+                        decimal amount = Convert.ToDecimal(d.DiscountInPrice) * (SaleInvoiceDetail.Quantity.HasValue ? SaleInvoiceDetail.Quantity.Value : 0);
                         discountAmt.Add(amount);
                        
                     }
@@ -560,11 +560,11 @@ namespace LorroTix.ViewModels
                 var dprice = SaleInvoiceDetail.Discounts.Where(x => x.discountType == Enumerations.DiscountType.Price).FirstOrDefault();
                 if (dprice != null)
                 {
-                    SaleInvoiceDetail.NetAmount = Convert.ToDecimal(dprice.DiscountInPrice) * (decimal)(SaleInvoiceDetail.Quantity.HasValue ? SaleInvoiceDetail.Quantity.Value : 0);
+                    SaleInvoiceDetail.NetAmount = Convert.ToDecimal(dprice.DiscountInPrice) * (SaleInvoiceDetail.Quantity.HasValue ? SaleInvoiceDetail.Quantity.Value : 0);
                 }
                 else
                 {
-                    SaleInvoiceDetail.NetAmount = (decimal)SaleInvoiceDetail.GrossAmount - disc;
+                    SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.GrossAmount - disc;
                     TotalDiscountInAmount = SaleInvoiceDetail.NetAmount;
 
                 }
@@ -582,7 +582,7 @@ namespace LorroTix.ViewModels
             // shown.
             if (SaleInvoiceDetail.NetAmount < 0)
             {
-                SaleInvoiceDetail.NetAmount = (decimal)SaleInvoiceDetail.GrossAmount;
+                SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.GrossAmount;
                 SaleInvoiceDetail.DiscountInPercent = 0;
                 SaleInvoiceDetail.DiscountInAmount = 0;
                 SaleInvoiceDetail.DiscountInPrice = 0;
@@ -626,7 +626,7 @@ namespace LorroTix.ViewModels
                     if (SaleInvoiceDetail.Discounts.Any(o => o.DiscountId == discount.DiscountId))
                     {
                         SaleInvoiceDetail.Discounts[0] = discount;
-                        SaleInvoiceDetail.NetAmount = (decimal)SaleInvoiceDetail.GrossAmount - ((decimal)SaleInvoiceDetail.GrossAmount * (amt.HasValue ? amt.Value : 0));
+                        SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.GrossAmount - (SaleInvoiceDetail.GrossAmount * (amt.HasValue ? amt.Value : 0));
                     }
 
                     if (!SaleInvoiceDetail.Discounts.Any(o => o.DiscountId == discount.DiscountId))
@@ -654,7 +654,7 @@ namespace LorroTix.ViewModels
                     if (SaleInvoiceDetail.Discounts.Any(o => o.DiscountId == discount.DiscountId))
                     {
                         SaleInvoiceDetail.Discounts[0] = discount;
-                        SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.DiscountInAmount > 0 ? Convert.ToDecimal((decimal)SaleInvoiceDetail.GrossAmount - SaleInvoiceDetail.DiscountInAmount) : (decimal)SaleInvoiceDetail.GrossAmount;
+                        SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.DiscountInAmount > 0 ? Convert.ToDecimal(SaleInvoiceDetail.GrossAmount - SaleInvoiceDetail.DiscountInAmount) : SaleInvoiceDetail.GrossAmount;
                     }
 
                     if (!SaleInvoiceDetail.Discounts.Any(o => o.DiscountId == discount.DiscountId))
@@ -670,7 +670,7 @@ namespace LorroTix.ViewModels
                 SaleInvoiceDetail.Discounts.Clear();
                 discount.DiscountInPrice = SaleInvoiceDetail.DiscountInPrice;
                 discount.discountType = Enumerations.DiscountType.Price;
-                discount.DiscountAmount = Convert.ToDecimal(SaleInvoiceDetail.DiscountInPrice) * (decimal)(SaleInvoiceDetail.Quantity.HasValue ? SaleInvoiceDetail.Quantity.Value : 0);
+                discount.DiscountAmount = Convert.ToDecimal(SaleInvoiceDetail.DiscountInPrice) * (SaleInvoiceDetail.Quantity.HasValue ? SaleInvoiceDetail.Quantity.Value : 0);
                 discount.Sort = 0;
                 discount.Discount = DiscountList.Find(x => x.IsDefault == true);
                 discount.DiscountId = discount.Discount.Id;
@@ -678,7 +678,7 @@ namespace LorroTix.ViewModels
                 discount.DiscountInPercent = null;
                 discount.AppliedOn = DiscountAppliedOn.GrossAmount;
                 SaleInvoiceDetail.Discounts.Add(discount);
-                SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.DiscountInPrice > 0 ? Convert.ToDecimal(SaleInvoiceDetail.DiscountInPrice) * (decimal)(SaleInvoiceDetail.Quantity != null ? SaleInvoiceDetail.Quantity.Value : 0) : (decimal)SaleInvoiceDetail.GrossAmount;
+                SaleInvoiceDetail.NetAmount = SaleInvoiceDetail.DiscountInPrice > 0 ? Convert.ToDecimal(SaleInvoiceDetail.DiscountInPrice) * (SaleInvoiceDetail.Quantity != null ? SaleInvoiceDetail.Quantity.Value : 0) : SaleInvoiceDetail.GrossAmount;
             }
             // Setting the textbox value back to 0 removes the single entry. The net then returns
             // to quantity times price.

@@ -358,12 +358,12 @@ namespace LorroTix.ViewModels
             {
                 IsDiscountButtonEnable = true;
                 DiscButtonTextColor = "White";
-                var result = (SaleOrderDetail.DiscountInPercent / (decimal)percentDivisor);
+                var result = (SaleOrderDetail.DiscountInPercent / percentDivisor);
                 SaleOrderDetail.NetAmount = SaleOrderDetail.GrossAmount - ((SaleOrderDetail.GrossAmount) * (result ?? 0));
                 // These are the remaining percent and remaining amount, not the discount itself.
                 // For 10% on 60 they hold 90 and 54, and OnAddDiscount passes them on to the
                 // multiple-discount page.
-                TotalDiscountInPercent = (decimal)percentDivisor - SaleOrderDetail.DiscountInPercent;
+                TotalDiscountInPercent = percentDivisor - SaleOrderDetail.DiscountInPercent;
                 TotalDiscountInAmount = SaleOrderDetail.NetAmount;
             }
             if (SaleOrderDetail.discountType == "amt" && SaleOrderDetail.DiscountInAmount > 0)
@@ -394,7 +394,7 @@ namespace LorroTix.ViewModels
                 {
                     if (sd.discountType == Enumerations.DiscountType.Percent && sd.DiscountInPercent > 0)
                     {
-                        var result = (sd.DiscountInPercent / (decimal)percentDivisor);
+                        var result = (sd.DiscountInPercent / percentDivisor);
                         var TotalDiscountAmount = SaleOrderDetail.GrossAmount * (result ?? 0);
                         discountAmt.Add(TotalDiscountAmount);
                         continue;
@@ -414,7 +414,7 @@ namespace LorroTix.ViewModels
                 }
                 // Sum over nullable decimals skips nulls, so only percent discounts reduce this
                 // 100.
-                TotalDiscountInPercent = (decimal)percentDivisor - SaleOrderDetail.Discounts.Sum(o => o.DiscountInPercent);
+                TotalDiscountInPercent = percentDivisor - SaleOrderDetail.Discounts.Sum(o => o.DiscountInPercent);
                 // One 40-unit row for each discount plus one more. Two discounts give 120.
                 Height = (SaleOrderDetail.Discounts.Count + 1) * 40;
                 var totalDiscount = discountAmt.Sum();
@@ -464,7 +464,7 @@ namespace LorroTix.ViewModels
                 discount.DiscountInPercent = SaleOrderDetail.DiscountInPercent;
                 discount.discountType = Enumerations.DiscountType.Percent;
                 discount.Sort = 0;
-                var result = (SaleOrderDetail.DiscountInPercent / (decimal)percentDivisor);
+                var result = (SaleOrderDetail.DiscountInPercent / percentDivisor);
                 discount.DiscountAmount = SaleOrderDetail.GrossAmount * (result ?? 0);
                 discount.Discount = DiscountList.Find(x => x.IsDefault == true);
                 discount.DiscountId = discount.Discount.Id;
@@ -720,7 +720,7 @@ namespace LorroTix.ViewModels
                                 {
                                     discount.DiscountInPercent = discountModel.DiscountInPercent;
                                     discount.discountType = Enumerations.DiscountType.Percent;
-                                    var result = (discountModel.DiscountInPercent / (decimal)percentDivisor);
+                                    var result = (discountModel.DiscountInPercent / percentDivisor);
                                     discount.DiscountAmount = SaleOrderDetail.GrossAmount * (result ?? 0);
                                     discount.Sort = 0;
                                     discount.Discount = discountModel.Discount;

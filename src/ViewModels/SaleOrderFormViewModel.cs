@@ -461,7 +461,7 @@ namespace LorroTix.ViewModels
                             // A price discount is the gap between the line gross and quantity
                             // times the discounted unit price. For example, a gross of 1000 with
                             // 10 units at 90 gives 1000 - 900 = 100.
-                            discount.DiscountAmount = item.GrossAmount - (decimal?)(item.Quantity * discount.DiscountInPrice.Value);
+                            discount.DiscountAmount = item.GrossAmount - (item.Quantity * discount.DiscountInPrice.Value);
                             break;
                     }
                 }
@@ -493,7 +493,7 @@ namespace LorroTix.ViewModels
                                 // missing quantity or price taken as zero. For example, 10 units
                                 // at 100 gives a base of 1000, and after a 100 discount, a 5
                                 // percent tax comes to 45.
-                                grossAmount = ((decimal)(item.Quantity ?? 0) * (decimal)(item.Price ?? 0));
+                                grossAmount = ((item.Quantity ?? 0) * (item.Price ?? 0));
                                 // For a line whose discountType is "dp", the base becomes the
                                 // discounted unit price times quantity, provided that price is
                                 // above zero. For example, 10 units at 90 gives 900.
@@ -509,11 +509,11 @@ namespace LorroTix.ViewModels
                             case SaleTaxAppliedOn.PurchasePrice:
                                 // Purchase-price tax is charged on quantity times purchase price,
                                 // and no discount is taken off first.
-                                grossAmount = ((decimal)(item.Quantity ?? 0) * (decimal)(item.PurchasePrice ?? 0));
+                                grossAmount = ((item.Quantity ?? 0) * (item.PurchasePrice ?? 0));
                                 tax.TaxAmount = grossAmount * (decimal)tax.TaxRate / 100;
                                 break;
                             case SaleTaxAppliedOn.MaximumRetailPrice:
-                                grossAmount = ((decimal)(item.Quantity ?? 0) * item.MaximumRetailPrice);
+                                grossAmount = ((item.Quantity ?? 0) * item.MaximumRetailPrice);
                                 // When the MRP is exclusive, the tax is added on top: an MRP total
                                 // of 1000 at 18 percent gives 180.
                                 if (item.IsMRPExclusiveTax)
@@ -532,7 +532,7 @@ namespace LorroTix.ViewModels
                     }
                     // The taxable amount is the line gross less the line discount. For example,
                     // 1000 - 100 gives 900.
-                    TaxableAmount = item.GrossAmount - (decimal?)(item.DiscountAmount);
+                    TaxableAmount = item.GrossAmount - item.DiscountAmount;
                     decimal? TotalBeforeCompound = TaxableAmount + item.Taxes.Where(t => t.AppliedOn != SaleTaxAppliedOn.Compound).Sum(t => t.TaxAmount);
                     // Compound taxes are applied in Sort order, and each one is charged on the
                     // running total, which includes the earlier compound taxes. Changing Sort
@@ -1672,7 +1672,7 @@ namespace LorroTix.ViewModels
             // When the customer has credit days, the copy's delivery date is today plus those
             // days. For example, 30 gives a date 30 days from today.
             if (SaleOrder.Customer != null && SaleOrder.Customer.CreditLimitDays.HasValue)
-                copiedSaleOrder.DeliveryDate = DateTime.Now.Date.AddDays((double)SaleOrder.Customer.CreditLimitDays.Value);
+                copiedSaleOrder.DeliveryDate = DateTime.Now.Date.AddDays(SaleOrder.Customer.CreditLimitDays.Value);
             // Assigning the order also recomputes the action buttons through the setter.
             SaleOrder = copiedSaleOrder;
             IsEnabled = true;

@@ -82,7 +82,7 @@ namespace LorroTix.ViewModels
                 SetProperty(ref this.selectedDetailGroupB, value);
                 // Selecting a group writes its id and object straight onto the current line.
                 // Assigning null clears both.
-                this.SaleQuotationDetail.DetailBGroupId = this.selectedDetailGroupB == null ? null : (int?)this.selectedDetailGroupB.Id;
+                this.SaleQuotationDetail.DetailBGroupId = this.selectedDetailGroupB == null ? null : this.selectedDetailGroupB.Id;
                 this.SaleQuotationDetail.DetailBGroup = this.selectedDetailGroupB == null ? null : selectedDetailGroupB;
 
             }
@@ -117,7 +117,7 @@ namespace LorroTix.ViewModels
                 SetProperty(ref this.selectedDetailGroupA, value);
                 // Same write-through as group B; a new SaleQuotationDetail instance does not pick
                 // up the current selection until it is set again.
-                this.SaleQuotationDetail.DetailAGroupId = this.SelectedDetailGroupA == null ? null : (int?)this.SelectedDetailGroupA.Id;
+                this.SaleQuotationDetail.DetailAGroupId = this.SelectedDetailGroupA == null ? null : this.SelectedDetailGroupA.Id;
                 this.SaleQuotationDetail.DetailAGroup = this.SelectedDetailGroupA == null ? null : this.selectedDetailGroupA;
 
 
@@ -480,9 +480,9 @@ namespace LorroTix.ViewModels
                 {
                     this.IsDiscountButtonEnable = true;
                     this.DiscButtonTextColor = "White";
-                    decimal? dp = this.SaleQuotationDetail.DiscountInPercent / (decimal)percent;
+                    decimal? dp = this.SaleQuotationDetail.DiscountInPercent / percent;
                     this.SaleQuotationDetail.NetAmount = this.SaleQuotationDetail.GrossAmount - this.SaleQuotationDetail.GrossAmount * (dp == null ? 0.0m : dp.Value);
-                    this.TotalDiscountInPercent = ((decimal)percent - this.SaleQuotationDetail.DiscountInPercent);
+                    this.TotalDiscountInPercent = (percent - this.SaleQuotationDetail.DiscountInPercent);
                     this.TotalDiscountInAmount = this.SaleQuotationDetail.NetAmount;
                 }
             }
@@ -523,7 +523,7 @@ namespace LorroTix.ViewModels
                     if (discount.discountType == LorroTix.Enumerations.DiscountType.Percent && discount.DiscountInPercent > 0)
                     {
 
-                        decimal? percentValue = discount.DiscountInPercent / (decimal)percent;
+                        decimal? percentValue = discount.DiscountInPercent / percent;
 
                         D = this.SaleQuotationDetail.GrossAmount * (percentValue == null ? 0.0m : percentValue.Value);
                         this.discountAmt.Add(D);
@@ -607,7 +607,7 @@ namespace LorroTix.ViewModels
             {
                 if ((this.SaleQuotationDetail.DiscountInPercent > 0) && (this.SaleQuotationDetail.DiscountInPercent != null))
                 {
-                    decimal? dp = this.SaleQuotationDetail.DiscountInPercent / (decimal)percent;
+                    decimal? dp = this.SaleQuotationDetail.DiscountInPercent / percent;
                     discounts.DiscountInPercent = this.SaleQuotationDetail.DiscountInPercent;
                     discounts.discountType = LorroTix.Enumerations.DiscountType.Percent;
                     discounts.Sort = 0;
@@ -939,7 +939,7 @@ namespace LorroTix.ViewModels
                                 {
                                     discounts.DiscountInPercent = element.DiscountInPercent;
                                     discounts.discountType = LorroTix.Enumerations.DiscountType.Percent;
-                                    decimal? dp = element.DiscountInPercent / (decimal)percent;
+                                    decimal? dp = element.DiscountInPercent / percent;
                                     discounts.DiscountAmount = this.SaleQuotationDetail.GrossAmount * (dp == null ? 0.0m : dp.Value);
                                     discounts.Sort = 0;
                                     discounts.Discount = element.Discount;

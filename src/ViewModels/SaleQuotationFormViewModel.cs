@@ -1206,7 +1206,7 @@ namespace LorroTix.ViewModels
                     // The line form receives the line, an exchange rate forced to 1 when not
                     // positive, the currency id, and the customer id or null when no customer is
                     // set.
-                    var OtherData = new Tuple<SaleQuotationDetail, decimal?, int, int?>((SaleQuotationDetail)selectedProduct, SaleQuotation?.ExchangeRate > 0 ? SaleQuotation?.ExchangeRate : 1, SaleQuotation.CurrencyId, SaleQuotation?.CustomerId > 0 ? SaleQuotation?.CustomerId : null);
+                    var OtherData = new Tuple<SaleQuotationDetail, decimal?, int, int?>(selectedProduct, SaleQuotation?.ExchangeRate > 0 ? SaleQuotation?.ExchangeRate : 1, SaleQuotation.CurrencyId, SaleQuotation?.CustomerId > 0 ? SaleQuotation?.CustomerId : null);
                     await _navigationService.NavigateToAsync<SaleQuotationDetailFormViewModel>(OtherData);
                     // The subscription is made after navigation. The handler unsubscribes itself
                     // first, so each opened line form delivers at most one result.
@@ -1714,7 +1714,7 @@ namespace LorroTix.ViewModels
                     // customer, so the selection below can find it.
                     if (CustomerList?.Any(a => a.Id == SaleQuotation?.CustomerId) != true)
                     {
-                        CustomerList.Add(new Customer { Id = (int)SaleQuotation.CustomerId, CurrencyCode = SaleQuotation.Customer.CurrencyCode, CurrencySymbol = SaleQuotation.Customer.CurrencySymbol, Name = SaleQuotation.Customer.Name });
+                        CustomerList.Add(new Customer { Id = SaleQuotation.CustomerId, CurrencyCode = SaleQuotation.Customer.CurrencyCode, CurrencySymbol = SaleQuotation.Customer.CurrencySymbol, Name = SaleQuotation.Customer.Name });
                     }
                     // The customer must be set before the currency. Its setter picks the
                     // customer's currency, and the currency step below then restores the

@@ -147,7 +147,7 @@ namespace LorroTix.ViewModels
                     {
                         dlg.Show();
                         IsBusy = true;
-                        ResponseModel<TransferOut> responseModel = await _transferOutService.DeleteTransferOut((int)transferSelected.Id);
+                        ResponseModel<TransferOut> responseModel = await _transferOutService.DeleteTransferOut(transferSelected.Id);
                         // Only 204 counts as a successful delete. Every other status shows the
                         // in-use message.
                         if (responseModel.StatusCode == HttpStatusCode.NoContent)

@@ -60,8 +60,8 @@ namespace LorroTix.Views
                 global::Xamarin.Forms.Internals.NameScope.SetNameScope(stack, namescope);
                 ((global::Xamarin.Forms.Internals.INameScope) namescope).RegisterName("stack", stack);
                 // A StyleId that is already set is kept; "stack" is only a default.
-                if (((global::Xamarin.Forms.Element) stack).StyleId == null)
-                    ((global::Xamarin.Forms.Element) stack).StyleId = "stack";
+                if (stack.StyleId == null)
+                    stack.StyleId = "stack";
                 ((global::Xamarin.Forms.Internals.INameScope) namescope).RegisterName("dataGrid", dataGrid);
                 if (dataGrid.StyleId == null)
                     dataGrid.StyleId = "dataGrid";

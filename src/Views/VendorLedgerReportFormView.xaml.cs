@@ -21,7 +21,7 @@ namespace LorroTix.Views
             // A count of 2 makes every other row take the alternating row style, which gives the
             // striped grid.
             dataGrid.AlternationCount = 2;
-            dataGrid.GridStyle = new CustomsStyle() as DataGridStyle;
+            dataGrid.GridStyle = new CustomsStyle();
 
             // All three items are built on every platform, but only the ones for the running
             // platform are added; other platforms get no toolbar items.

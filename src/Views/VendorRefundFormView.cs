@@ -102,7 +102,7 @@ namespace LorroTix.Views
 				// The converter must be resolved and assigned before ProvideValue on the binding
 				// below, because the binding captures Converter at that moment; setting it
 				// afterwards would leave the built binding without it.
-				foreignTotalExtension.Converter = (global::Xamarin.Forms.IValueConverter)((global::Xamarin.Forms.Xaml.IMarkupExtension)foreignConverterResource).ProvideValue (foreignConverterServices);
+				foreignTotalExtension.Converter = (global::Xamarin.Forms.IValueConverter)foreignConverterResource.ProvideValue (foreignConverterServices);
 				foreignTotalExtension.Path = "VendorRefund.TotalAmountInForgienCurrency";
 				var foreignTotalBinding = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)foreignTotalExtension).ProvideValue (null);
 				// The amount is bound to the behavior rather than straight to the label's Text, so
@@ -135,7 +135,7 @@ namespace LorroTix.Views
 				localTotalExtension.Mode = global::Xamarin.Forms.BindingMode.TwoWay;
 				localConverterResource = new global::Xamarin.Forms.Xaml.StaticResourceExtension {Key = "DecimalConverter", };
 				var localConverterServices = CreateConverterServiceProvider (new object[] { localTotalExtension, localTotalFormat, localTotalLabel, localTotalRow, totalsStack, totalsGrid, frame, cellGrid, cell }, nameScope, 517, 90);
-				localTotalExtension.Converter = (global::Xamarin.Forms.IValueConverter)((global::Xamarin.Forms.Xaml.IMarkupExtension)localConverterResource).ProvideValue (localConverterServices);
+				localTotalExtension.Converter = (global::Xamarin.Forms.IValueConverter)localConverterResource.ProvideValue (localConverterServices);
 				// Same converter and behavior as the foreign amount, so both totals go through
 				// identical formatting.
 				localTotalExtension.Path = "VendorRefund.TotalAmount";

@@ -90,7 +90,7 @@ namespace Syncfusion.XForms.Buttons
         // Unchecked, checked, then (three-state only) indeterminate, and round again.
         protected override void OnClicked()
         {
-            IsChecked = IsChecked == false ? true : IsChecked == true && IsThreeState ? (bool?)null : false;
+            IsChecked = IsChecked == false ? true : IsChecked == true && IsThreeState ? null : false;
         }
     }
 

@@ -27,7 +27,7 @@ namespace Syncfusion.XForms.TextInputLayout
         private static BindableProperty Create<T>(string name, T defaultValue = default(T), bool update = false)
         {
             return BindableProperty.Create(name, typeof(T), typeof(SfTextInputLayout), defaultValue,
-                propertyChanged: update ? (b, o, n) => ((SfTextInputLayout)b).Update() : (BindableProperty.BindingPropertyChangedDelegate)null);
+                propertyChanged: update ? (b, o, n) => ((SfTextInputLayout)b).Update() : null);
         }
 
         public static readonly BindableProperty InputViewProperty = Create<View>(nameof(InputView), update: true);

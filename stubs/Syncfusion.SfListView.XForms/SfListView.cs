@@ -79,7 +79,7 @@ namespace Syncfusion.ListView.XForms
         private static BindableProperty Create<T>(string name, T defaultValue = default(T), BindingMode mode = BindingMode.OneWay, bool rebuild = false)
         {
             return BindableProperty.Create(name, typeof(T), typeof(SfListView), defaultValue, mode,
-                propertyChanged: rebuild ? (b, o, n) => ((SfListView)b).Rebuild() : (BindableProperty.BindingPropertyChangedDelegate)null);
+                propertyChanged: rebuild ? (b, o, n) => ((SfListView)b).Rebuild() : null);
         }
 
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(SfListView), null,

@@ -56,7 +56,7 @@ namespace LorroTix.Api.Core
 
         public Task<ResponseModel<T>> PostAsync<T>(Task<HttpResponseMessage> request, ReturnType returnType = ReturnType.Model)
         {
-            return ReadAsync<T>(request, returnType == ReturnType.ModelList ? (Action<ResponseModel<T>, string>)ReadList : ReadModel);
+            return ReadAsync<T>(request, returnType == ReturnType.ModelList ? ReadList : ReadModel);
         }
 
         public Task<ResponseModel<TResult>> PostAsync<TRequest, TResult>(Task<HttpResponseMessage> request)

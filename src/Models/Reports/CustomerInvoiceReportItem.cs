@@ -35,7 +35,7 @@ namespace LorroTix.Models.Reports
         /// <summary>
         /// The range starts at 1, so the default 0 fails validation with "Customer is required."
         /// </summary>
-        [Range((int)1, int.MaxValue, ErrorMessage = "Customer is required.")]
+        [Range(1, int.MaxValue, ErrorMessage = "Customer is required.")]
         public int CustomerId
         {
             get { return customerId; }

@@ -27,7 +27,7 @@ namespace LorroTix.Models.Reports.Parameters
 
         private int accountId;
 
-        [Range((int)1, int.MaxValue, ErrorMessage = "Account is required.")]
+        [Range(1, int.MaxValue, ErrorMessage = "Account is required.")]
         public int AccountId
         {
             get { return accountId; }

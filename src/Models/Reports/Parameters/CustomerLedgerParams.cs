@@ -27,7 +27,7 @@ namespace LorroTix.Models.Reports.Parameters
 
         private int customerId;
 
-        [Range((int)1, int.MaxValue, ErrorMessage = "Customer is required.")]
+        [Range(1, int.MaxValue, ErrorMessage = "Customer is required.")]
         public int CustomerId
         {
             get { return customerId; }

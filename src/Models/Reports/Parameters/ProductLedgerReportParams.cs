@@ -27,7 +27,7 @@ namespace LorroTix.Models.Reports.Parameters
 
         private int productId;
 
-        [Range((int)1, int.MaxValue, ErrorMessage = "Product is required.")]
+        [Range(1, int.MaxValue, ErrorMessage = "Product is required.")]
         public int ProductId
         {
             get { return productId; }

@@ -27,7 +27,7 @@ namespace LorroTix.Models.Reports.Parameters
 
         private int vendorId;
 
-        [Range((int)1, int.MaxValue, ErrorMessage = "Vendor is required.")]
+        [Range(1, int.MaxValue, ErrorMessage = "Vendor is required.")]
         public int VendorId
         {
             get { return vendorId; }
