@@ -151,8 +151,7 @@ namespace LorroTix.Helper
             get
             {
                 // Returns "" both when no user was ever stored and after Clear.
-                string _userName = _settings.GetValueOrDefault(UserName, "");
-                return _userName;
+                return _settings.GetValueOrDefault(UserName, "");
             }
             set
             {
@@ -212,8 +211,7 @@ namespace LorroTix.Helper
             get
             {
                 // 0 both when no user was ever stored and after Clear.
-                int _userId = _settings.GetValueOrDefault(UserId, 0);
-                return _userId;
+                return _settings.GetValueOrDefault(UserId, 0);
             }
             set
             {
@@ -231,8 +229,7 @@ namespace LorroTix.Helper
             {
                 // An empty string, never null, when no token is stored. Callers checking for a
                 // token must test for empty.
-                string _JWTToken = _settings.GetValueOrDefault(JWTToken, "");
-                return _JWTToken;
+                return _settings.GetValueOrDefault(JWTToken, "");
             }
             set
             {
@@ -250,8 +247,7 @@ namespace LorroTix.Helper
             {
                 // 0 when never set and after Clear. The unit of this value is decided by whoever
                 // sets it.
-                int _tokenExpireIn = _settings.GetValueOrDefault(TokenExpireIn, 0);
-                return _tokenExpireIn;
+                return _settings.GetValueOrDefault(TokenExpireIn, 0);
             }
             set
             {
@@ -265,8 +261,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _ActiveCompany = _settings.GetValueOrDefault(ActiveCompany, "");
-                return _ActiveCompany;
+                return _settings.GetValueOrDefault(ActiveCompany, "");
             }
             set
             {
@@ -277,8 +272,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _CurrencySymbol = _settings.GetValueOrDefault(CurrencySymbol, "");
-                return _CurrencySymbol;
+                return _settings.GetValueOrDefault(CurrencySymbol, "");
             }
             set
             {
@@ -289,8 +283,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _CurrencyCode = _settings.GetValueOrDefault(CurrencyCode, "");
-                return _CurrencyCode;
+                return _settings.GetValueOrDefault(CurrencyCode, "");
             }
             set
             {
@@ -302,8 +295,7 @@ namespace LorroTix.Helper
             get
             {
                 // 0 when never set and after Clear.
-                int _CurrencyId = _settings.GetValueOrDefault(CurrencyId, 0);
-                return _CurrencyId;
+                return _settings.GetValueOrDefault(CurrencyId, 0);
             }
             set
             {
@@ -314,8 +306,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _CurrencyName = _settings.GetValueOrDefault(CurrencyName, "");
-                return _CurrencyName;
+                return _settings.GetValueOrDefault(CurrencyName, "");
             }
             set
             {
@@ -331,8 +322,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _ShowCurrencySymbol = _settings.GetValueOrDefault(ShowCurrencySymbol, false);
-                return _ShowCurrencySymbol;
+                return _settings.GetValueOrDefault(ShowCurrencySymbol, false);
             }
             set
             {
@@ -343,8 +333,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _EnableBranch = _settings.GetValueOrDefault(EnableBranch, false);
-                return _EnableBranch;
+                return _settings.GetValueOrDefault(EnableBranch, false);
             }
             set
             {
@@ -359,8 +348,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                int _BranchId = _settings.GetValueOrDefault(BranchId, 0);
-                return _BranchId;
+                return _settings.GetValueOrDefault(BranchId, 0);
             }
             set
             {
@@ -371,8 +359,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _BranchName = _settings.GetValueOrDefault(BranchName, "");
-                return _BranchName;
+                return _settings.GetValueOrDefault(BranchName, "");
             }
             set
             {
@@ -384,8 +371,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _MasterGroupEnable = _settings.GetValueOrDefault(MasterGroupEnable, false);
-                return _MasterGroupEnable;
+                return _settings.GetValueOrDefault(MasterGroupEnable, false);
             }
             set
             {
@@ -396,8 +382,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _SalesGeographyEnable = _settings.GetValueOrDefault(SalesGeographyEnable, false);
-                return _SalesGeographyEnable;
+                return _settings.GetValueOrDefault(SalesGeographyEnable, false);
             }
             set
             {
@@ -408,8 +393,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _MultipleDiscountEnable = _settings.GetValueOrDefault(MultipleDiscountEnable, false);
-                return _MultipleDiscountEnable;
+                return _settings.GetValueOrDefault(MultipleDiscountEnable, false);
             }
             set
             {
@@ -420,8 +404,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _SalesmansOnOrderEnable = _settings.GetValueOrDefault(SalesmansOnOrderEnable, false);
-                return _SalesmansOnOrderEnable;
+                return _settings.GetValueOrDefault(SalesmansOnOrderEnable, false);
             }
             set
             {
@@ -432,8 +415,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _OrderBookersOnOrderEnable = _settings.GetValueOrDefault(OrderBookersOnOrderEnable, false);
-                return _OrderBookersOnOrderEnable;
+                return _settings.GetValueOrDefault(OrderBookersOnOrderEnable, false);
             }
             set
             {
@@ -444,8 +426,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _DeliveryPersonsOnOrderEnable = _settings.GetValueOrDefault(DeliveryPersonsOnOrderEnable, false);
-                return _DeliveryPersonsOnOrderEnable;
+                return _settings.GetValueOrDefault(DeliveryPersonsOnOrderEnable, false);
             }
             set
             {
@@ -461,8 +442,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _DimensionEnable = _settings.GetValueOrDefault(DimensionEnable, false);
-                return _DimensionEnable;
+                return _settings.GetValueOrDefault(DimensionEnable, false);
             }
             set
             {
@@ -476,8 +456,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _ProjectEnable = _settings.GetValueOrDefault(ProjectEnable, false);
-                return _ProjectEnable;
+                return _settings.GetValueOrDefault(ProjectEnable, false);
             }
             set
             {
@@ -491,8 +470,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _ProjectCaption = _settings.GetValueOrDefault(ProjectCaption, "");
-                return _ProjectCaption;
+                return _settings.GetValueOrDefault(ProjectCaption, "");
             }
             set
             {
@@ -503,8 +481,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _MasterGroupCaption = _settings.GetValueOrDefault(MasterGroupCaption, "");
-                return _MasterGroupCaption;
+                return _settings.GetValueOrDefault(MasterGroupCaption, "");
             }
             set
             {
@@ -518,8 +495,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _DimensionCaption = _settings.GetValueOrDefault(DimensionCaption, "");
-                return _DimensionCaption;
+                return _settings.GetValueOrDefault(DimensionCaption, "");
             }
             set
             {
@@ -530,8 +506,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _TextField1Caption = _settings.GetValueOrDefault(TextField1Caption, "");
-                return _TextField1Caption;
+                return _settings.GetValueOrDefault(TextField1Caption, "");
             }
             set
             {
@@ -542,8 +517,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _TextField2Caption = _settings.GetValueOrDefault(TextField2Caption, "");
-                return _TextField2Caption;
+                return _settings.GetValueOrDefault(TextField2Caption, "");
             }
             set
             {
@@ -557,8 +531,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _CurrencySymbolEnable = _settings.GetValueOrDefault(CurrencySymbolEnable, false);
-                return _CurrencySymbolEnable;
+                return _settings.GetValueOrDefault(CurrencySymbolEnable, false);
             }
             set
             {
@@ -569,8 +542,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _MutipleCurrencyEnable = _settings.GetValueOrDefault(MutipleCurrencyEnable, false);
-                return _MutipleCurrencyEnable;
+                return _settings.GetValueOrDefault(MutipleCurrencyEnable, false);
             }
             set
             {
@@ -581,8 +553,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _CompanyName = _settings.GetValueOrDefault(CompanyName, "");
-                return _CompanyName;
+                return _settings.GetValueOrDefault(CompanyName, "");
             }
             set
             {
@@ -596,8 +567,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                Guid _CompanyId = _settings.GetValueOrDefault(CompanyId, Guid.Empty);
-                return _CompanyId;
+                return _settings.GetValueOrDefault(CompanyId, Guid.Empty);
             }
             set
             {
@@ -613,8 +583,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                string _UserEmail = _settings.GetValueOrDefault(UserEmail, "");
-                return _UserEmail;
+                return _settings.GetValueOrDefault(UserEmail, "");
             }
             set
             {
@@ -630,8 +599,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _IsTokenValid = _settings.GetValueOrDefault("IsTokenValid", false);
-                return _IsTokenValid;
+                return _settings.GetValueOrDefault("IsTokenValid", false);
             }
             set
             {
@@ -645,8 +613,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                var _SaleQuotationsTerms = _settings.GetValueOrDefault("SaleQuotationsTerms", "");
-                return _SaleQuotationsTerms;
+                return _settings.GetValueOrDefault("SaleQuotationsTerms", "");
             }
             set
             {
@@ -657,8 +624,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                var _SaleInvoiceComments = _settings.GetValueOrDefault("SaleInvoiceComments", "");
-                return _SaleInvoiceComments;
+                return _settings.GetValueOrDefault("SaleInvoiceComments", "");
             }
             set
             {
@@ -673,8 +639,7 @@ namespace LorroTix.Helper
         {
             get
             {
-                bool _IsMasterGroupRequired = _settings.GetValueOrDefault("IsMasterGroupRequired", false);
-                return _IsMasterGroupRequired;
+                return _settings.GetValueOrDefault("IsMasterGroupRequired", false);
             }
             set
             {

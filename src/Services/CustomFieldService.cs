@@ -32,8 +32,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customFieldEndPoint.RemoteRequestAsync(customFieldEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllCustomFieldsPaginated(page, PageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, filter, reqid.Token));
             customFieldEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetAsyncPaginatedList<CustomField>(request);
-            return response;
+            return await _genericRepository.GetAsyncPaginatedList<CustomField>(request);
         }
         /// <summary>
         /// Returns the full, unpaged list of custom fields for the active company.
@@ -43,8 +42,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customFieldEndPoint.RemoteRequestAsync(customFieldEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllCustomFields(_settingsService.ActiveCompanySetting, reqid.Token));
             customFieldEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetAsyncList<CustomField>(request);
-            return response;
+            return await _genericRepository.GetAsyncList<CustomField>(request);
         }
 
         /// <summary>
@@ -56,8 +54,7 @@ namespace LorroTix.Services
             var request = customFieldEndPoint.RemoteRequestAsync(customFieldEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteCustomFieldById(_settingsService.ActiveCompanySetting, id, reqid.Token));
             customFieldEndPoint.runningTasks.Add(request.Id, reqid);
 
-            var response = await _genericRepository.DeleteAsync<CustomField>(request);
-            return response;
+            return await _genericRepository.DeleteAsync<CustomField>(request);
         }
     }
 }

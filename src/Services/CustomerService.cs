@@ -51,8 +51,7 @@ namespace LorroTix.Services
             // further down filter on CompanyIdSetting instead.
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter, showOutstanding, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetAsyncPaginatedList<Customer>(request);
-            return response;
+            return await _genericRepository.GetAsyncPaginatedList<Customer>(request);
         }
 
         public async Task<ResponseModel<Customer>> AddCustomer(Customer model)
@@ -60,8 +59,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).AddCustomer(model, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.PostAsync<Customer>(request, ReturnType.Model);
-            return response;
+            return await _genericRepository.PostAsync<Customer>(request, ReturnType.Model);
         }
 
         public async Task<ResponseModel<Customer>> EditCustomer(Customer model)
@@ -69,8 +67,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditCustomer(model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.PutAsync<Customer>(request, ReturnType.Model);
-            return response;
+            return await _genericRepository.PutAsync<Customer>(request, ReturnType.Model);
         }
 
         public async Task<ResponseModel<Customer>> GetProposedNumber()
@@ -78,8 +75,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetJsonResultAsync<Customer>(request);
-            return response;
+            return await _genericRepository.GetJsonResultAsync<Customer>(request);
         }
 
         public async Task<ResponseModel<string>> GetSeries()
@@ -87,8 +83,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.PostAsync<string>(request, ReturnType.ModelList);
-            return response;
+            return await _genericRepository.PostAsync<string>(request, ReturnType.ModelList);
         }
 
         public async Task<ResponseModel<Customer>> GetAllDefaultCustomers()
@@ -96,8 +91,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllDefaultCustomers(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetAsyncList<Customer>(request);
-            return response;
+            return await _genericRepository.GetAsyncList<Customer>(request);
         }
 
         public async Task<ResponseModel<Customer>> DeleteCustomers(int id)
@@ -106,8 +100,7 @@ namespace LorroTix.Services
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteCustomer(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
 
-            var response = await _genericRepository.DeleteAsync<Customer>(request);
-            return response;
+            return await _genericRepository.DeleteAsync<Customer>(request);
         }
 
         public async Task<ResponseModel<Customer>> GetCustomerById(Customer model)
@@ -115,8 +108,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerById(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetAsync<Customer>(request);
-            return response;
+            return await _genericRepository.GetAsync<Customer>(request);
         }
 
         public async Task<ResponseModel<Customer>> GetCustomerByDefault(int? currencyId)
@@ -125,8 +117,7 @@ namespace LorroTix.Services
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerDefault(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, currencyId, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
 
-            var response = await _genericRepository.GetAsyncList<Customer>(request);
-            return response;
+            return await _genericRepository.GetAsyncList<Customer>(request);
         }
 
         public async Task<ResponseModel<Customer>> GetAllCustomersApi(int? currencyId)
@@ -134,8 +125,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetAllCustomers(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, currencyId, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetAsyncList<Customer>(request);
-            return response;
+            return await _genericRepository.GetAsyncList<Customer>(request);
         }
         /// <summary>
         /// Lists the customers the server deleted since filter.Start. The list is not paged.
@@ -145,8 +135,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).Deleted(filter.Start, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetAsyncList<DeletedEntity>(request);
-            return response;
+            return await _genericRepository.GetAsyncList<DeletedEntity>(request);
         }
 
         /// <summary>
@@ -157,8 +146,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = customerEndPoint.RemoteRequestAsync(customerEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).Updated(filter.Start, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, reqid.Token));
             customerEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetAsyncList<Customer>(request);
-            return response;
+            return await _genericRepository.GetAsyncList<Customer>(request);
         }
 
         /// <summary>

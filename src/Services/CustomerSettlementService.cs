@@ -33,8 +33,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = CustomerSettlementEndPoint.RemoteRequestAsync(CustomerSettlementEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetCustomerSettlementPaginated(page, pageSize, orderBy, ascsorting, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, filter));
             CustomerSettlementEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.GetAsyncPaginatedList<CustomerSettlement>(request);
-            return response;
+            return await _genericRepository.GetAsyncPaginatedList<CustomerSettlement>(request);
         }
         /// <summary>
         /// The settlement is removed on the server only. The caller gets back the repository's
@@ -45,8 +44,7 @@ namespace LorroTix.Services
             var reqid = new CancellationTokenSource();
             var request = CustomerSettlementEndPoint.RemoteRequestAsync(CustomerSettlementEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).DeleteCustomerSettlement(_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, id));
             CustomerSettlementEndPoint.runningTasks.Add(request.Id, reqid);
-            var response = await _genericRepository.DeleteAsync<CustomerSettlement>(request);
-            return response;
+            return await _genericRepository.DeleteAsync<CustomerSettlement>(request);
         }
     }
 }

@@ -51,8 +51,7 @@ namespace LorroTix.Services
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             // ReturnType.Model makes the repository read the response as one SaleDelivery, not a
             // list.
-            var result = await _genericRepository.PostAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
-            return result;
+            return await _genericRepository.PostAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
         }
         public async Task<ResponseModel<SaleDelivery>> DeleteSaleDeliveries(int id)
         {
@@ -74,8 +73,7 @@ namespace LorroTix.Services
                              (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetProposedNumber
                              (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
-            var result = await _genericRepository.GetJsonResultAsync<SaleDelivery>(task);
-            return result;
+            return await _genericRepository.GetJsonResultAsync<SaleDelivery>(task);
         }
         /// <summary>
         /// The response is unwrapped by PostAsync with ReturnType.ModelList, so the result holds a
@@ -88,8 +86,7 @@ namespace LorroTix.Services
                              (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSeries
                              (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
-            var result = await _genericRepository.PostAsync<string>(task, Enumerations.ReturnType.ModelList);
-            return result;
+            return await _genericRepository.PostAsync<string>(task, Enumerations.ReturnType.ModelList);
         }
         /// <summary>
         /// Only model.Id is sent, so the other fields of the model play no part. The model must not
@@ -102,8 +99,7 @@ namespace LorroTix.Services
                                 (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSaleDeliveryById
                                 (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
-            var result = await _genericRepository.GetAsync<SaleDelivery>(task);
-            return result;
+            return await _genericRepository.GetAsync<SaleDelivery>(task);
         }
         public async Task<ResponseModel<SaleDelivery>> EditSaleDelivery(SaleDelivery model)
         {
@@ -114,8 +110,7 @@ namespace LorroTix.Services
                              (SaleDeliveryEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).EditSaleDelivery
                 (model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
-            var result = await _genericRepository.PutAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
-            return result;
+            return await _genericRepository.PutAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
         }
         /// <summary>
         /// allowOutOfStock defaults to false and is forwarded unchanged, so a caller must ask for
@@ -129,9 +124,7 @@ namespace LorroTix.Services
                 (model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
-            var result = await _genericRepository.PostAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
-
-            return result;
+            return await _genericRepository.PostAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
         }
         /// <summary>
         /// Same flags as the add-and-approve call, but the existing document is also addressed by
@@ -145,8 +138,7 @@ namespace LorroTix.Services
                 (model, allowOutOfStock, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
-            var result = await _genericRepository.PutAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
-            return result;
+            return await _genericRepository.PutAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
         }
         /// <summary>
         /// No separate id is passed here. The document to revise is identified only through the
@@ -160,8 +152,7 @@ namespace LorroTix.Services
                 (model, allowOutOfStock, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleDeliveryEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
-            var result = await _genericRepository.PutAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
-            return result;
+            return await _genericRepository.PutAsync<SaleDelivery>(task, Enumerations.ReturnType.Model);
         }
         /// <summary>
         /// Takes a delivery id and returns the SaleInvoice built from it, not a SaleDelivery.

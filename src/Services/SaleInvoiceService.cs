@@ -49,9 +49,7 @@ namespace LorroTix.Services
             var body = JsonConvert.SerializeObject(model);
             // The created invoice is read back as a single model, so the caller gets the values as
             // the server stored them.
-            var result = await _genericRepository.PostAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
-
-            return result;
+            return await _genericRepository.PostAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
         }
         public async Task<ResponseModel<SaleInvoice>> DeleteSaleInvoices(int id)
         {
@@ -71,8 +69,7 @@ namespace LorroTix.Services
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             // The proposed number arrives inside a SaleInvoice read by GetJsonResultAsync, not as
             // a bare value.
-            var result = await _genericRepository.GetJsonResultAsync<SaleInvoice>(task);
-            return result;
+            return await _genericRepository.GetJsonResultAsync<SaleInvoice>(task);
         }
         public async Task<ResponseModel<string>> GetSeries()
         {
@@ -82,8 +79,7 @@ namespace LorroTix.Services
                              (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             // Read as a list of strings through PostAsync with ReturnType.ModelList.
-            var result = await _genericRepository.PostAsync<string>(task, Enumerations.ReturnType.ModelList);
-            return result;
+            return await _genericRepository.PostAsync<string>(task, Enumerations.ReturnType.ModelList);
         }
         /// <summary>
         /// Only model.Id is used. The model must be non-null, and its other fields are ignored.
@@ -95,8 +91,7 @@ namespace LorroTix.Services
                                 (SaleInvoiceEndPoint.api.GetApi(Fusillade.Priority.UserInitiated).GetSaleInvoiceById
                                 (_settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, model.Id, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
-            var result = await _genericRepository.GetAsync<SaleInvoice>(task);
-            return result;
+            return await _genericRepository.GetAsync<SaleInvoice>(task);
         }
         public async Task<ResponseModel<SaleInvoice>> EditSaleInvoice(SaleInvoice model)
         {
@@ -108,8 +103,7 @@ namespace LorroTix.Services
                 (model, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
-            var result = await _genericRepository.PutAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
-            return result;
+            return await _genericRepository.PutAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
         }
         /// <summary>
         /// allowOutOfStock and allowCreditLimit both default to false. Each is forwarded on its
@@ -123,9 +117,7 @@ namespace LorroTix.Services
                 (model, allowOutOfStock, allowCreditLimit, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
-            var result = await _genericRepository.PostAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
-
-            return result;
+            return await _genericRepository.PostAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
         }
         /// <summary>
         /// Like add-and-approve, plus model.Id as the separate id of the invoice being updated.
@@ -138,8 +130,7 @@ namespace LorroTix.Services
                 (model, allowOutOfStock, allowCreditLimit, model.Id, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
-            var result = await _genericRepository.PutAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
-            return result;
+            return await _genericRepository.PutAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
         }
         /// <summary>
         /// Carries the same two flags, but no separate id is sent. The invoice is identified by the
@@ -153,8 +144,7 @@ namespace LorroTix.Services
                 (model, allowOutOfStock, allowCreditLimit, _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, cts.Token));
             SaleInvoiceEndPoint.runningTasks.Add(task.Id, cts);
             var body = JsonConvert.SerializeObject(model);
-            var result = await _genericRepository.PutAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
-            return result;
+            return await _genericRepository.PutAsync<SaleInvoice>(task, Enumerations.ReturnType.Model);
         }
 
         #endregion

@@ -672,9 +672,7 @@ namespace LorroTix.ViewModels
                 _dialogService.ShowToast("Unable to get the PDF.");
                 return null;
             }
-            var result = await response.Content.ReadAsStreamAsync();
-
-            return result;
+            return await response.Content.ReadAsStreamAsync();
         }
 
         private async void OnPictureTake()

@@ -370,9 +370,8 @@ namespace LorroTix.ViewModels
 
                 if (hasData)
                 {
-                    var arResult = result;
 
-                    if (arResult.Count > 0)
+                    if (result.Count > 0)
                     {
                         // Only the first aging row is read. Label N is paired with ColumnN, up to
                         // ten buckets. With six labels, Column0 to Column5 are shown and the rest
@@ -382,7 +381,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[0],
-                                Amount = arResult[0].Column0
+                                Amount = result[0].Column0
                             });
                         }
                         if (ColumnNames.Count > 1)
@@ -390,7 +389,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[1],
-                                Amount = arResult[0].Column1
+                                Amount = result[0].Column1
                             });
                         }
                         if (ColumnNames.Count > 2)
@@ -398,7 +397,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[2],
-                                Amount = arResult[0].Column2
+                                Amount = result[0].Column2
                             });
                         }
                         if (ColumnNames.Count > 3)
@@ -406,7 +405,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[3],
-                                Amount = arResult[0].Column3
+                                Amount = result[0].Column3
                             });
                         }
                         if (ColumnNames.Count > 4)
@@ -414,7 +413,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[4],
-                                Amount = arResult[0].Column4
+                                Amount = result[0].Column4
                             });
                         }
                         if (ColumnNames.Count > 5)
@@ -422,7 +421,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[5],
-                                Amount = arResult[0].Column5
+                                Amount = result[0].Column5
                             });
                         }
                         if (ColumnNames.Count > 6)
@@ -430,7 +429,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[6],
-                                Amount = arResult[0].Column6
+                                Amount = result[0].Column6
                             });
                         }
                         if (ColumnNames.Count > 7)
@@ -438,7 +437,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[7],
-                                Amount = arResult[0].Column7
+                                Amount = result[0].Column7
                             });
                         }
                         if (ColumnNames.Count > 8)
@@ -446,7 +445,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[8],
-                                Amount = arResult[0].Column8
+                                Amount = result[0].Column8
                             });
                         }
                         if (ColumnNames.Count > 9)
@@ -454,7 +453,7 @@ namespace LorroTix.ViewModels
                             AccountReceivableItem.Add(new ARAgingModel
                             {
                                 Days = ColumnNames[9],
-                                Amount = arResult[0].Column9
+                                Amount = result[0].Column9
                             });
                         }
                     }

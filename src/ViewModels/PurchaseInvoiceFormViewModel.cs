@@ -384,11 +384,10 @@ namespace LorroTix.ViewModels
                         this.IsVendorEnabled = false;
                         this.IsDetailEnabled = false;
                     }
-                    var vendorsList = this.VendorList;
                     // When the invoice's vendor is not in the loaded list, a minimal entry is
                     // added so that SelectedVendor can find it. Because that is a reload of the
                     // same vendor, the missing credit days and discount are never used.
-                    if (vendorsList == null || !vendorsList.Any((Vendor a) => a.Id == this.PurchaseInvoice?.VendorId))
+                    if (this.VendorList == null || !this.VendorList.Any((Vendor a) => a.Id == this.PurchaseInvoice?.VendorId))
                     {
                         this.VendorList.Add(new Vendor
                         {
@@ -398,14 +397,12 @@ namespace LorroTix.ViewModels
                             Name = this.PurchaseInvoice.Vendor.Name
                         });
                     }
-                    var vendorsList2 = this.VendorList;
                     // This assignment runs the vendor setter, which sets ShowExchangeRate. The
                     // conversion check below depends on that value.
-                    this.SelectedVendor = ((vendorsList2 != null) ? vendorsList2.FirstOrDefault((Vendor a) => a.Id == this.PurchaseInvoice?.VendorId) : null);
+                    this.SelectedVendor = this.VendorList?.FirstOrDefault((Vendor a) => a.Id == this.PurchaseInvoice?.VendorId);
                     if (this.MasterGroupEnable)
                     {
-                        var purchaseInvoice = this.PurchaseInvoice;
-                        if (((purchaseInvoice != null) ? purchaseInvoice.MasterGroupId : null) != null)
+                        if (this.PurchaseInvoice?.MasterGroupId != null)
                         {
                             // This runs only when the group list was loaded, which happens under
                             // the same MasterGroupEnable condition.
@@ -429,13 +426,11 @@ namespace LorroTix.ViewModels
                         // Each pass overwrites IsValidForm, so only the last line's Taxes decides
                         // it.
                         this.IsValidForm = (item.Taxes != null);
-                        PurchaseInvoiceDetail purchaseInvoiceDetail = item;
                         // Quantities are shown with 2 decimals for fractional units and 0
                         // otherwise. For example, 2.5 of a whole unit rounds to 2, because
                         // decimal.Round rounds half to even.
                         decimal d = decimal.Round((item.Quantity != null) ? item.Quantity.Value : decimal.Zero, item.Product.FractionalUnit ? 2 : 0);
-                        purchaseInvoiceDetail.MyQuantity = d.ToString() + " " + item.Product.Symbol;
-                        PurchaseInvoiceDetail purchaseInvoiceDetail2 = item;
+                        item.MyQuantity = d.ToString() + " " + item.Product.Symbol;
                         decimal? discountAmount;
                         if (item.Discounts.Count <= 0)
                         {
@@ -448,7 +443,7 @@ namespace LorroTix.ViewModels
                             // shown.
                             discountAmount = item.Discounts.Where((PurchaseInvoiceDetailDiscount discount) => discount.AppliedOn == DiscountAppliedOn.GrossAmount).Sum((PurchaseInvoiceDetailDiscount t) => t.DiscountAmount);
                         }
-                        purchaseInvoiceDetail2.DiscountAmount = discountAmount;
+                        item.DiscountAmount = discountAmount;
                     }
                     // The attachment list height is sized from the number of attachments.
                     // Attachments must be non-null for a loaded invoice.
@@ -735,8 +730,7 @@ namespace LorroTix.ViewModels
                         Detail?.ItemData as PurchaseInvoiceDetail,
                         (this.PurchaseInvoice != null && this.PurchaseInvoice.ExchangeRate > 0m) ? (this.PurchaseInvoice?.ExchangeRate) : new decimal?(1),
                         this.PurchaseInvoice?.PurchaseReceiptId);
-                    var purchaseInvoiceDetail = d;
-                    await this._navigationService.NavigateToAsync<PurchaseInvoiceDetailFormViewModel>(purchaseInvoiceDetail);
+                    await this._navigationService.NavigateToAsync<PurchaseInvoiceDetailFormViewModel>(d);
                     // The subscription starts after navigation. The handler unsubscribes first, so
                     // only one reply is handled per tap.
                     MessagingCenter.Subscribe<PurchaseInvoiceDetailFormViewModel, PurchaseInvoiceDetail>(this, MessagingConstants.UpdatePurchaseInvoiceDetailList, async delegate (PurchaseInvoiceDetailFormViewModel sender, PurchaseInvoiceDetail arg)
@@ -750,9 +744,8 @@ namespace LorroTix.ViewModels
                         {
                             this.PurchaseInvoice.PurchaseInvoiceDetails.Remove(item);
                         }
-                        PurchaseInvoiceDetail purchaseInvoiceDetail3 = arg;
                         decimal roundedQuantity = decimal.Round((arg.Quantity != null) ? arg.Quantity.Value : decimal.Zero, arg.Product.FractionalUnit ? 2 : 0);
-                        purchaseInvoiceDetail3.MyQuantity = roundedQuantity.ToString() + " " + arg.Product.Symbol;
+                        arg.MyQuantity = roundedQuantity.ToString() + " " + arg.Product.Symbol;
                         this.PurchaseInvoice.PurchaseInvoiceDetails.Add(arg);
                         // A non-empty line list restores the normal border. An empty one shows it
                         // in red.
@@ -1932,12 +1925,10 @@ namespace LorroTix.ViewModels
                                 {
                                     
                                     decimal? DiscountInPrice = item.DiscountInPrice;
-                                    decimal zero4 = default(decimal);
-                                    if (DiscountInPrice.GetValueOrDefault() > zero4 & DiscountInPrice.HasValue)
+                                    if (DiscountInPrice.GetValueOrDefault() > decimal.Zero & DiscountInPrice.HasValue)
                                     {
                                         DiscountInPrice = item.DiscountInPrice;
-                                        decimal zero5 = default(decimal);
-                                        baseAmount = (DiscountInPrice.GetValueOrDefault() > zero5 & DiscountInPrice.HasValue) ? (Convert.ToDecimal(item.DiscountInPrice) * (item.Quantity ?? decimal.Zero)) : decimal.Zero;
+                                        baseAmount = (DiscountInPrice.GetValueOrDefault() > decimal.Zero & DiscountInPrice.HasValue) ? (Convert.ToDecimal(item.DiscountInPrice) * (item.Quantity ?? decimal.Zero)) : decimal.Zero;
                                     }
                                 }
                                 
@@ -1977,9 +1968,8 @@ namespace LorroTix.ViewModels
                         // compound tax is charged on 103.95.
                         taxableAmount += purchaseInvoiceDetailTax.TaxAmount;
                     }
-                    decimal num5 = grossAmount;
                     decimal discountAmount = item.DiscountAmount.GetValueOrDefault();
-                    decimal netAmount = num5 - discountAmount;
+                    decimal netAmount = grossAmount - discountAmount;
                     item.GrossAmount = grossAmount;
                     // The line discount is overwritten with the sum of every discount, whatever
                     // its AppliedOn. This happens after tax and net were worked out from the
@@ -2001,12 +1991,9 @@ namespace LorroTix.ViewModels
             // A header percent greater than zero overrides any typed discount amount. For example,
             // 10% of a gross of 200 gives 20. A null or zero percent keeps the existing amount.
             this.PurchaseInvoice.DiscountAmount = (this.PurchaseInvoice.DiscountPercent > new decimal(0)) ? (this.PurchaseInvoice.DiscountPercent / new decimal(percentDivisor)) * this.PurchaseInvoice.GrossAmount : this.PurchaseInvoice.DiscountAmount;
-            PurchaseInvoice purchaseInvoice = this.PurchaseInvoice;
-            decimal num7 = this.PurchaseInvoice.GrossAmount;
-            decimal? discountAmount2 = this.PurchaseInvoice.DiscountAmount;
             // The header total is gross - discount + tax + manual round-off. For example, 200 - 20
             // + 18 + 0.5 = 198.5.
-            purchaseInvoice.NetAmount = num7 - ((discountAmount2 != null) ? discountAmount2.GetValueOrDefault() : decimal.Zero) + this.PurchaseInvoice.TaxAmount + this.PurchaseInvoice.ManualRoundOff;
+            this.PurchaseInvoice.NetAmount = this.PurchaseInvoice.GrossAmount - (this.PurchaseInvoice.DiscountAmount ?? decimal.Zero) + this.PurchaseInvoice.TaxAmount + this.PurchaseInvoice.ManualRoundOff;
             if (this.ShowExchangeRate)
             {
                 // For a foreign-currency invoice the computed total is in the invoice currency. It

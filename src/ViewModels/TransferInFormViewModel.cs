@@ -856,8 +856,7 @@ namespace LorroTix.ViewModels
                 _dialogService.ShowToast("Unable to get the PDF.");
                 return null;
             }
-            var response = await httpResponse.Content.ReadAsStreamAsync();
-            return response;
+            return await httpResponse.Content.ReadAsStreamAsync();
 
         }
 

@@ -156,10 +156,9 @@ namespace LorroTix.Views
 			{
 				// The static resource lookup searches the cell-level parents, nearest first, then
 				// the application resources.
-				var allParents = parents;
 				// The target property is BindingExtension.Converter, which tells the static
 				// resource lookup what it is providing a value for.
-				var valueTargetProvider = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider (allParents, global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty (typeof (global::Xamarin.Forms.Xaml.BindingExtension), "Converter"), nameScope);
+				var valueTargetProvider = new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider (parents, global::System.Reflection.RuntimeReflectionExtensions.GetRuntimeProperty (typeof (global::Xamarin.Forms.Xaml.BindingExtension), "Converter"), nameScope);
 				var serviceProvider = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider ();
 				serviceProvider.Add (typeof (global::Xamarin.Forms.Xaml.IProvideValueTarget), valueTargetProvider);
 				serviceProvider.Add (typeof (global::Xamarin.Forms.Xaml.IReferenceProvider), valueTargetProvider);
