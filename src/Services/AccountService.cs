@@ -324,7 +324,7 @@ namespace LorroTix.Services
             var list = _db.Table<SQLLIteDB.Entity.Account>().ToList();
             return new ResponseModel<Account>
             {
-                ModelList = list.FindAll(x => x.AccountGroup == 10 && !x.IncludeHomeCurrency).Where(x => x.CompanyId == _settingsService.CompanyIdSetting).Select(x => new Account
+                ModelList = list.FindAll(x => x.AccountGroup == (int)AccountGroups.Transactional && !x.IncludeHomeCurrency).Where(x => x.CompanyId == _settingsService.CompanyIdSetting).Select(x => new Account
                 {
                     Name = x.Name,
                     Id = x.Id,

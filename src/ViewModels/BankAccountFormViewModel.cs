@@ -54,7 +54,7 @@ namespace LorroTix.ViewModels
                 {
                     Account.ParentAccountId = _selectedAccount.Id;
                     Account.AccountTypeId = 112;
-                    Account.AccountGroup = 10;
+                    Account.AccountGroup = (int)AccountGroups.Transactional;
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace LorroTix.ViewModels
             // group 10 and tied to the current BranchId only.
             Account.BankAccount = BankAccount;
             Account.AccountClass = AccountClasses.Assets;
-            Account.AccountGroup = 10;
+            Account.AccountGroup = (int)AccountGroups.Transactional;
             Account.BranchIds = new int[] { BranchId };
             // Both objects are validated before the check, so each one records its own errors.
             var bln = Account.ValidateProperties();

@@ -1357,12 +1357,12 @@ namespace LorroTix.ViewModels
 
                     // A status above 10 drops the Edit title. A status of 20 or more also locks
                     // the form and the customer field.
-                    if ((int)CustomerPayment.Status > 10)
+                    if (CustomerPayment.Status > CustomerPaymentStatus.Pending)
                     {
                         PageTitle = "Receive Money";
                     }
 
-                    if ((int)CustomerPayment.Status >= 20)
+                    if (CustomerPayment.Status >= CustomerPaymentStatus.Approved)
                     {
                         IsEnabled = false;
                         IsCustomerEnabled = false;

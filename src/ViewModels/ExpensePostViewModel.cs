@@ -59,7 +59,7 @@ namespace LorroTix.ViewModels
             // one condition gets the earliest set of buttons. OnDisplayActionSheetCommand uses the
             // same conditions in the same order to pick its menu, so change both together. Expense
             // must not be null, because Id is read first.
-            if (this.Expense.Id > 0 && (int)this.Expense.Status > 10 && (int)this.Expense.Status < 40)
+            if (this.Expense.Id > 0 && this.Expense.Status > ExpenseStatus.Pending && this.Expense.Status < ExpenseStatus.Void)
             {
                 this.ShowOptionButton = false;
                 this.ShowSaveButton = false;
@@ -77,7 +77,7 @@ namespace LorroTix.ViewModels
                 this.ShowCopyPrintButton = true;
                 this.ShowPendingOptionButton = false;
             }
-            else if (this.Expense.Id > 0 && (int)this.Expense.Status >= 10)
+            else if (this.Expense.Id > 0 && this.Expense.Status >= ExpenseStatus.Pending)
             {
                 this.ShowOptionButton = true;
                 this.ShowSaveButton = true;
@@ -427,7 +427,7 @@ namespace LorroTix.ViewModels
             else
             {
                 // These conditions and their order match ShowActionButtons.
-                if (this.Expense.Id > 0 && (int)this.Expense.Status > 10 && (int)this.Expense.Status < 40)
+                if (this.Expense.Id > 0 && this.Expense.Status > ExpenseStatus.Pending && this.Expense.Status < ExpenseStatus.Void)
                 {
                     var result = await App.Current.MainPage.DisplayActionSheet("Options", "Cancel", "Revise", "Void", "Copy", "Download PDF", "Send");
                     switch (result)
@@ -469,7 +469,7 @@ namespace LorroTix.ViewModels
                             break;
                     }
                 }
-                else if (this.Expense.Id > 0 && (int)this.Expense.Status >= 10)
+                else if (this.Expense.Id > 0 && this.Expense.Status >= ExpenseStatus.Pending)
                 {
                     var result = await App.Current.MainPage.DisplayActionSheet("Options", "Cancel", "Save And Close", "Save And New", "Save And Continue Edit", "Save And Approve", "Approve", "Copy", "Download PDF", "Send");
                     switch (result)
@@ -1404,7 +1404,7 @@ namespace LorroTix.ViewModels
                     this.IsCustomerEnabled = true;
                     // Expenses with a status of 20 or above open read-only, with both the fields
                     // and the customer locked.
-                    if ((int)this.Expense.Status >= 20)
+                    if (this.Expense.Status >= ExpenseStatus.Approved)
                     {
                         PageTitle = "Expense";
                         this.IsEnabled = false;

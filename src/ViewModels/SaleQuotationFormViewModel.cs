@@ -158,7 +158,7 @@ namespace LorroTix.ViewModels
                 ShowReviseButton = false;
                 ShowPendingOptionButton = false;
             }
-            else if (SaleQuotation.Id > 0 && SaleQuotation.Status == 0)
+            else if (SaleQuotation.Id > 0 && SaleQuotation.Status == SaleQuotationStatus.Draft)
             {
                 ShowSaveButton = true;
                 ShowPendingOptionButton = true;
@@ -744,7 +744,7 @@ namespace LorroTix.ViewModels
                         break;
                 }
             }
-            else if (SaleQuotation.Id > 0 && SaleQuotation.Status == 0)
+            else if (SaleQuotation.Id > 0 && SaleQuotation.Status == SaleQuotationStatus.Draft)
             {
                 var action = await Application.Current.MainPage.DisplayActionSheet("Options", "Cancel", "Save And Close", "Save And New", "Save And Continue Edit", "Save And Approve", "Pending", "Approve", "Copy", "Download PDF", "Send");
                 switch (action)
@@ -1723,11 +1723,11 @@ namespace LorroTix.ViewModels
                     SelectedCustomer = CustomerList?.FirstOrDefault(a => a.Id == SaleQuotation?.CustomerId);
                     // Status values above 10 change the title, and at 20 or above the form is
                     // read-only.
-                    if ((int)SaleQuotation.Status > 10)
+                    if (SaleQuotation.Status > SaleQuotationStatus.Pending)
                     {
                         PageTitle = "Sale Quotation";
                     }
-                    if ((int)SaleQuotation.Status >= 20)
+                    if (SaleQuotation.Status >= SaleQuotationStatus.Approved)
                     {
                         IsEnabled = false;
                         IsCustomerEnabled = false;

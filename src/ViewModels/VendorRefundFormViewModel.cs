@@ -110,7 +110,7 @@ namespace LorroTix.ViewModels
         /// </summary>
         void ShowActionButtons()
         {
-            if (this.VendorRefund.Id > 0 && (int)this.VendorRefund.Status > 10 && (int)this.VendorRefund.Status < 50)
+            if (this.VendorRefund.Id > 0 && this.VendorRefund.Status > VendorRefundStatus.Pending && this.VendorRefund.Status < VendorRefundStatus.Void)
             {
                 this.ShowOptionButton = false;
                 this.ShowSaveButton = false;
@@ -128,7 +128,7 @@ namespace LorroTix.ViewModels
                 this.ShowCopyPrintButton = true;
                 this.ShowPendingOptionButton = false;
             }
-            else if (this.VendorRefund.Id > 0 && (int)this.VendorRefund.Status >= 10)
+            else if (this.VendorRefund.Id > 0 && this.VendorRefund.Status >= VendorRefundStatus.Pending)
             {
                 this.ShowOptionButton = true;
                 this.ShowSaveButton = true;
@@ -363,7 +363,7 @@ namespace LorroTix.ViewModels
                         break;
                 }
             }
-            else if (this.VendorRefund.Id > 0 && (int)this.VendorRefund.Status > 10 && (int)this.VendorRefund.Status < 50)
+            else if (this.VendorRefund.Id > 0 && this.VendorRefund.Status > VendorRefundStatus.Pending && this.VendorRefund.Status < VendorRefundStatus.Void)
             {
                 string action = await Application.Current.MainPage.DisplayActionSheet("Options", "Cancel", "Revise", "Void", "Download PDF", "Send");
                 switch (action)
@@ -401,7 +401,7 @@ namespace LorroTix.ViewModels
 
                 }
             }
-            else if (this.VendorRefund.Id > 0 && (int)this.VendorRefund.Status >= 10)
+            else if (this.VendorRefund.Id > 0 && this.VendorRefund.Status >= VendorRefundStatus.Pending)
             {
                 string action = await Application.Current.MainPage.DisplayActionSheet("Options", "Cancel", "Save And Close", "Save And New", "Save And Continue Edit", "Save And Approve", "Approve", "Download PDF", "Send");
                 switch (action)
@@ -1341,13 +1341,13 @@ namespace LorroTix.ViewModels
                             CurrencyId = VendorRefund.CurrencyId
                         });
                     }
-                    if ((int)VendorRefund.Status > 10)
+                    if (VendorRefund.Status > VendorRefundStatus.Pending)
                     {
                         PageTitle = "Vendor Refund";
                     }
                     // Status 20 and above makes the form and the vendor read-only. Status above 10
                     // already changed the title.
-                    if ((int)VendorRefund.Status >= 20)
+                    if (VendorRefund.Status >= VendorRefundStatus.Approved)
                     {
                         IsEnabled = false;
                         IsVendorEnabled = false;

@@ -583,7 +583,7 @@ namespace LorroTix.ViewModels.Reports
                 WarehouseList = warehouses?.ModelList;
                 // Keeps only statuses whose integer value is greater than 10. The rest are never
                 // offered as a filter.
-                StatusList = EnumHelper.GetItems<SaleDeliveryStatus>().ToList().Where(x => (int)(SaleDeliveryStatus)x.Value > 10).ToList();
+                StatusList = EnumHelper.GetItems<SaleDeliveryStatus>().ToList().Where(x => (SaleDeliveryStatus)x.Value > SaleDeliveryStatus.Pending).ToList();
 
                 // Each group list is fetched only when its group is enabled, at height 60. A
                 // disabled group gets height 0 and its list stays null.

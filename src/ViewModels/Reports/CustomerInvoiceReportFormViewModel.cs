@@ -471,7 +471,7 @@ namespace LorroTix.ViewModels.Reports
                 CustomerList = customersResponse?.ModelList.ToObservableCollection();
 
                 // Only statuses whose numeric value is above 10 are offered in the picker.
-                StatusList = EnumHelper.GetItems<SaleInvoiceStatus>().ToList().Where(x => (int)(SaleInvoiceStatus)x.Value > 10).ToList();
+                StatusList = EnumHelper.GetItems<SaleInvoiceStatus>().ToList().Where(x => (SaleInvoiceStatus)x.Value > SaleInvoiceStatus.Pending).ToList();
 
 
                 if (this.MasterGroupEnable)

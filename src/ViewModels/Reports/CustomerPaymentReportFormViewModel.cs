@@ -399,7 +399,7 @@ namespace LorroTix.ViewModels.Reports
 
                 // Only statuses whose value is above 10 are offered as filter choices.
                 StatusList = EnumHelper.GetItems<CustomerPaymentStatus>().ToList()
-                    .Where(x => (int)(CustomerPaymentStatus)x.Value > 10).ToList();
+                    .Where(x => (CustomerPaymentStatus)x.Value > CustomerPaymentStatus.Pending).ToList();
 
                 if (MasterGroupEnable)
                 {

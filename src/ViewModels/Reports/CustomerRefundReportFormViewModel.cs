@@ -436,7 +436,7 @@ namespace LorroTix.ViewModels.Reports
                 CustomerList = customers?.ModelList.ToObservableCollection();
 
                 // Only statuses whose numeric value is above 10 are offered as filters.
-                StatusList = LorroTix.Models.EnumHelper.GetItems<CustomerRefundStatus>().ToList().Where(x => (int)(CustomerRefundStatus)x.Value > 10).ToList();
+                StatusList = LorroTix.Models.EnumHelper.GetItems<CustomerRefundStatus>().ToList().Where(x => (CustomerRefundStatus)x.Value > CustomerRefundStatus.Pending).ToList();
 
 
                 if (MasterGroupEnable)

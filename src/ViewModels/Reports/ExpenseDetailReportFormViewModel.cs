@@ -446,7 +446,7 @@ namespace LorroTix.ViewModels.Reports
                 // Only statuses whose numeric value is above 10 are offered. Unboxing through
                 // object to int only works while ExpenseStatus has int as its underlying type;
                 // otherwise it throws InvalidCastException.
-                StatusList = EnumHelper.GetItems<ExpenseStatus>().ToList().Where(x => (int)(object)x.Value > 10).ToList();
+                StatusList = EnumHelper.GetItems<ExpenseStatus>().ToList().Where(x => (ExpenseStatus)x.Value > ExpenseStatus.Pending).ToList();
 
                 // A height of 60 shows the group picker row and 0 hides it. The list is only
                 // fetched when the group level is enabled.

@@ -608,7 +608,7 @@ namespace LorroTix.ViewModels.Reports
 
             // Only status values above 10 are offered. A value of 10 is left out and 11 is kept.
             // Choosing nothing leaves Status null, so the report is not filtered by status.
-            StatusList = EnumHelper.GetItems<Enumerations.SaleOrderStatus>().ToList().Where(x => (int)x.Value > 10).ToList();
+            StatusList = EnumHelper.GetItems<Enumerations.SaleOrderStatus>().ToList().Where(x => (Enumerations.SaleOrderStatus)x.Value > Enumerations.SaleOrderStatus.Pending).ToList();
 
             if (MasterGroupEnable)
             {

@@ -441,7 +441,7 @@ namespace LorroTix.ViewModels.Reports
                 var customerServiceCall = await _customerService.GetAllCustomers(null);
                 CustomerList = customerServiceCall?.ModelList.ToObservableCollection();
                 // Only statuses whose numeric value is above 10 are offered in the filter.
-                StatusList = EnumHelper.GetItems<SaleReturnStatus>().ToList().Where(x => (int)x.Value > 10).ToList();
+                StatusList = EnumHelper.GetItems<SaleReturnStatus>().ToList().Where(x => (SaleReturnStatus)x.Value > SaleReturnStatus.Pending).ToList();
                 // A height of 0 hides the group filter row and 50 shows it. Groups are fetched
                 // only when the feature is enabled.
                 if(MasterGroupEnable == true)
