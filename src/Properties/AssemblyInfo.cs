@@ -1,4 +1,4 @@
 using System.Runtime.CompilerServices;
 
-// The job tests drive the app's view models, most of which are internal.
+// The tests drive the app's view models, most of which are internal.
 [assembly: InternalsVisibleTo("LorroTix.Tests")]
