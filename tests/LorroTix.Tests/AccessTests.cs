@@ -94,7 +94,7 @@ namespace LorroTix.Tests
 
     }
 
-    /// <summary>Jobs A: sign-in, sign-up, password request, main page, menu, companies, retry, update, notice, sync.</summary>
+    /// <summary>Sign-in, sign-up, password request, main page, menu, companies, retry, update, notice, sync.</summary>
     public class AccessTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LorroTix.Tests
 {
-    /// <summary>Jobs E 35-41: expenses, bank accounts, bank deposits, fund transfers, journal entries, chart of accounts, taxes.</summary>
+    /// <summary>Expenses, bank accounts, bank deposits, fund transfers, journal entries, chart of accounts, taxes.</summary>
     public class AccountingTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LorroTix.Tests
 {
-    /// <summary>Job B (12): the dashboard's figures, worked out by the server from the invoices saved.</summary>
+    /// <summary>The dashboard's figures, worked out by the server from the invoices saved.</summary>
     public class DashboardTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace LorroTix.Tests
 {
-    /// <summary>Jobs 17 (sale deliveries) and 52 (multiple discounts on a line).</summary>
+    /// <summary>Sale deliveries and multiple discounts on a line.</summary>
     public class DeliveriesAndDiscountsTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LorroTix.Tests
 {
-    /// <summary>Jobs F: products and their categories, brands, warehouses, adjustment types, stock documents.</summary>
+    /// <summary>Products and their categories, brands, warehouses, adjustment types, stock documents.</summary>
     public class InventoryTests
     {
         [Fact]

@@ -97,7 +97,7 @@ namespace LorroTix.Tests
         }
     }
 
-    /// <summary>Jobs 25-29: vendors, vendor categories, purchase orders, receipts and invoices.</summary>
+    /// <summary>Vendors, vendor categories, purchase orders, receipts and invoices.</summary>
     public class PurchasesTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace LorroTix.Tests
 {
-    /// <summary>Job I: the referral programme.</summary>
+    /// <summary>The referral programme.</summary>
     public class ReferralTests
     {
         [Fact]

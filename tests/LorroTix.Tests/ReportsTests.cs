@@ -85,7 +85,7 @@ namespace LorroTix.Tests
     }
 
     /// <summary>
-    /// Jobs H (59-78): the report catalogue and each report, opened as the user opens it, its
+    /// The report catalogue and each report, opened as the user opens it, its
     /// filters picked on its filter sheet and Apply Filter tapped, and the rows it shows checked
     /// against the documents of ReportData.
     /// </summary>

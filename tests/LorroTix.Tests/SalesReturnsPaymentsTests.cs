@@ -10,7 +10,7 @@ using Xunit;
 
 namespace LorroTix.Tests
 {
-    /// <summary>Jobs 19-24: sale returns, receive money, customer refunds, settlements, credit notes, recurring invoices.</summary>
+    /// <summary>Sale returns, receive money, customer refunds, settlements, credit notes, recurring invoices.</summary>
     public class SalesReturnsPaymentsTests
     {
         [Fact]

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace LorroTix.Tests
 {
-    /// <summary>Shared steps of the sales job tests.</summary>
+    /// <summary>Shared steps of the sales tests.</summary>
     static class Sales
     {
         /// <summary>
@@ -147,7 +147,7 @@ namespace LorroTix.Tests
         }
     }
 
-    /// <summary>Jobs C (13-18): customers, customer categories and the sale documents.</summary>
+    /// <summary>Customers, customer categories and the sale documents.</summary>
     public class SalesTests
     {
         /// <summary>Signs in and adds the customer Acme Traders in the customer form; the list shows it with its code.</summary>

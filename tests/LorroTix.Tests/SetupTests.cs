@@ -34,7 +34,7 @@ namespace LorroTix.Tests
         }
     }
 
-    /// <summary>Jobs G: employees, departments, designations, custom fields, master/detail groups, regions.</summary>
+    /// <summary>Employees, departments, designations, custom fields, master/detail groups, regions.</summary>
     public class SetupTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LorroTix.Tests
 {
-    /// <summary>Shared steps of the purchase and accounting job tests.</summary>
+    /// <summary>Shared steps of the purchase and accounting tests.</summary>
     static class Ledgers
     {
         /// <summary>Signs in and waits for the sync the app starts after it.</summary>
@@ -37,7 +37,7 @@ namespace LorroTix.Tests
             (int)AppSession.Post("vendors", new { Name = name, CurrencyId = new SettingsService().CurrencyIdSetting, IsActive = true })["Id"];
     }
 
-    /// <summary>Jobs D 30-34: purchase returns, vendor payments, vendor refunds, vendor settlements, debit notes.</summary>
+    /// <summary>Purchase returns, vendor payments, vendor refunds, vendor settlements, debit notes.</summary>
     public class VendorPaymentsTests
     {
         [Fact]
