@@ -140,9 +140,9 @@ namespace LorroTix.ViewModels
             Account.AccountGroup = (int)AccountGroups.Transactional;
             Account.BranchIds = new int[] { BranchId };
             // Both objects are validated before the check, so each one records its own errors.
-            var bln = Account.ValidateProperties();
-            var bln1 = Account.BankAccount.ValidateProperties();
-            if (bln && bln1)
+            var accountValid = Account.ValidateProperties();
+            var bankAccountValid = Account.BankAccount.ValidateProperties();
+            if (accountValid && bankAccountValid)
             {
                 ResponseModel<Account> dynamicResponse;
                 // A positive BankAccount Id means editing; zero or less means adding.

@@ -1007,10 +1007,10 @@ namespace LorroTix.ViewModels
                 // none. It always uses SelectedProduct's own Id, never the base packing id.
                 if (customerid != 0)
                 {
-                    var data2 = (await _productService.GetProductLastSellingPrice(SelectedProduct?.Id, customerid).ConfigureAwait(true)).Model;
-                    if (data2 != null) 
+                    var lastSellingPrice = (await _productService.GetProductLastSellingPrice(SelectedProduct?.Id, customerid).ConfigureAwait(true)).Model;
+                    if (lastSellingPrice != null) 
                     {
-                        LastPrice = data2.Price;
+                        LastPrice = lastSellingPrice.Price;
                     }
                     else
                     {
@@ -1460,8 +1460,8 @@ namespace LorroTix.ViewModels
                 SerialNumberButtonColor = "#fc0f03";
                 SerialNumberTextColor = "White";
                 FractionalUnitDecimalConverter.FractionalUnit = false;
-                var data1 = await _warehouseService.GetWarehouses().ConfigureAwait(true);
-                WarehouseList = data1?.ModelList;
+                var warehouseResponse = await _warehouseService.GetWarehouses().ConfigureAwait(true);
+                WarehouseList = warehouseResponse?.ModelList;
 
                 //select default warehouse
                 if (WarehouseList.Count > 0)
@@ -1492,13 +1492,13 @@ namespace LorroTix.ViewModels
                 }
                 if (DetailGroupAEnable)
                 {
-                    var data2 = await _detailAGroupService.GetAllDetailAGroup().ConfigureAwait(true);
-                    DetailGroupAList = data2?.ModelList;
+                    var detailAGroupResponse = await _detailAGroupService.GetAllDetailAGroup().ConfigureAwait(true);
+                    DetailGroupAList = detailAGroupResponse?.ModelList;
                 }
                 if (DetailGroupBEnable)
                 {
-                    var data3 = await _detailBGroupService.GetAllDetailBGroup().ConfigureAwait(true);
-                    DetailGroupBList = data3?.ModelList;
+                    var detailBGroupResponse = await _detailBGroupService.GetAllDetailBGroup().ConfigureAwait(true);
+                    DetailGroupBList = detailBGroupResponse?.ModelList;
                 }
 
 
