@@ -40,7 +40,6 @@ namespace LorroTix.ViewModels
         AdjustmentTypes selectedAdjustmentType;
 
         string inventoryAdjustmentDetailButtonBorderColor;
-        IDownloader downloader = DependencyService.Get<IDownloader>();
 
         List<MasterGroup> masterGroupsList;
         MasterGroup selectedMasterGroup;
@@ -1086,21 +1085,6 @@ namespace LorroTix.ViewModels
 
                 // Guarantees a non-null line collection for binding, validation and totals.
                 InventoryAdjustment.InventoryAdjustmentDetails = InventoryAdjustment?.InventoryAdjustmentDetails ?? new ObservableCollection<InventoryAdjustmentDetail>();
-            }
-        }
-
-        /// <summary>
-        /// Reports the result of a download raised by the platform downloader.
-        /// </summary>
-        void OnFileDownloaded(object sender, DownloadEventArgs e)
-        {
-            if (e.FileSaved)
-            {
-                _dialogService.ShowToast("File downloaded.");
-            }
-            else
-            {
-                _dialogService.ShowToast("Error while downloading the file.");
             }
         }
         #endregion

@@ -27,7 +27,6 @@ namespace LorroTix.ViewModels
     {
         private readonly IWarehouseService _warehouseService;
         private readonly ITransferInService _transferInService;
-        private IDownloader downloader = DependencyService.Get<IDownloader>();
         /// <summary>
         /// -1 means no row is chosen for deletion.
         /// </summary>
@@ -1007,17 +1006,6 @@ namespace LorroTix.ViewModels
                     }
 
                 }
-            }
-        }
-        private void OnFileDownloaded(object sender, DownloadEventArgs e)
-        {
-            if (e.FileSaved)
-            {
-                _dialogService.ShowToast("File downloaded.");
-            }
-            else
-            {
-                _dialogService.ShowToast("Error while downloading the file.");
             }
         }
     }

@@ -37,8 +37,6 @@ namespace LorroTix.ViewModels
         private readonly IWarehouseService _warehouseService;
         private TransferOut transferOut;
 
-        IDownloader downloader = DependencyService.Get<IDownloader>();     
-
         public int ItemIndex { get; set; }
 
         public TransferOut TransferOut
@@ -1067,15 +1065,6 @@ namespace LorroTix.ViewModels
                     }
                 }
             }
-        }
-        
-        private void OnFileDownloaded(object sender, DownloadEventArgs e)
-        {
-            // Not subscribed: this page starts no attachment download.
-            if (e.FileSaved)
-                _dialogService.ShowToast("File downloaded.");
-            else
-                _dialogService.ShowToast("Error while downloading the file.");
         }
         #endregion
     }
