@@ -666,13 +666,7 @@ namespace LorroTix.ViewModels
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
 
-            var response = await client.SendAsync(requestMessage);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
         }
 
         private async void OnPictureTake()

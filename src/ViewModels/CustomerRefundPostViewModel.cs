@@ -711,13 +711,7 @@ namespace LorroTix.ViewModels
             var uri = new Uri(string.Format("/api/{0}/{1}/CustomerRefunds/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, CustomerRefund.Id), UriKind.Relative);
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            var response = await client.SendAsync(requestMessage);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
         }
 
         /// <summary>

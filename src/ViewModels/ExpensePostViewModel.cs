@@ -1028,13 +1028,7 @@ namespace LorroTix.ViewModels
         {
             var uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/Expenses/{Expense.Id}/Pdf", UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            var response = await client.SendAsync(requestMessage);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
         }
 
         /// <summary>

@@ -947,13 +947,7 @@ namespace LorroTix.ViewModels
             // offered only when Id is above zero.
             Uri u = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/inventoryAdjustments/{InventoryAdjustment.Id}/Pdf", UriKind.Relative);
             HttpRequestMessage mes = new HttpRequestMessage(HttpMethod.Get, u);
-            var response = await client.SendAsync(mes);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(mes));
         }
 
         void OnMarkAsApproved(object obj)

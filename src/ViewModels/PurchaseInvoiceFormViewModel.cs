@@ -2009,13 +2009,7 @@ namespace LorroTix.ViewModels
             // The PDF template id from settings is appended to the templateid query value.
             Uri requestUri = new Uri(string.Format("/api/{0}/{1}/PurchaseInvoices/{2}/Pdf?templateid=", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting, this.PurchaseInvoice.Id) + this._settingsService.PurchaseInvoicePdfTemplateId.ToString(), UriKind.Relative);
             HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Get, requestUri);
-            var response = await this.client.SendAsync(requestMessage);
-            if (!response.IsSuccessStatusCode)
-            {
-                this._dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await this.ReadPdfStreamAsync(await this.client.SendAsync(requestMessage));
         }
     }
 }

@@ -268,13 +268,7 @@ namespace LorroTix.ViewModels
             // "/api/{company}/PurchaseInvoices/42/Pdf/False/False/A4".
             var uri = new Uri(string.Format("/api/{0}/PurchaseInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, purchaseInvoiceId, false, false, Enumerations.PageSize.A4), UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            var response = await client.SendAsync(requestMessage);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
         }
 
         async void OnSwipe(SwipingEventArgs e)

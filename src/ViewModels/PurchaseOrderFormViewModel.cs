@@ -945,13 +945,7 @@ namespace LorroTix.ViewModels
                                 PurchaseOrder.Id,
                                 _settingsService.PurchaseOrderPdfTemplateId), UriKind.Relative);
             var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            var response = await client.SendAsync(httpRequestMessage);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(httpRequestMessage));
         }
         /// <summary>
         /// The photo is uploaded at once, linked to the order Id, which is 0 for an unsaved order.

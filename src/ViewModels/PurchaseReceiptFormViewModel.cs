@@ -1185,13 +1185,7 @@ namespace LorroTix.ViewModels
 
             HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Get, uri);
 
-            var response = await client.SendAsync(message);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            var stream = response.Content.ReadAsStreamAsync();
+            var stream = ReadPdfStreamAsync(await client.SendAsync(message));
             return await stream;
         }
 

@@ -1509,13 +1509,7 @@ namespace LorroTix.ViewModels
         {
             var endpoint = new Uri(string.Format("/api/{0}/{1}/PurchaseReturns/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, PurchaseReturn.Id), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, endpoint);
-            var response = await client.SendAsync(request);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(request));
         }
         private async void OnPictureTake()
         {

@@ -1757,13 +1757,7 @@ namespace LorroTix.ViewModels
                 false, 
                 PageSize.A4), UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, feedUrl);
-            var response = await client.SendAsync(request);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(request));
         }
     }
     #endregion

@@ -251,13 +251,7 @@ namespace LorroTix.ViewModels
             // the A4 page size.
             var Url = new Uri(string.Format("/api/{0}/SaleInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, saleInvoiceId, false, false, Enumerations.PageSize.A4), UriKind.Relative);
             var Request = new HttpRequestMessage(HttpMethod.Get, Url);
-            var response = await client.SendAsync(Request);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(Request));
         }
 
         private async void OnPaymentReminderSaleInvoice(object obj)

@@ -1111,13 +1111,7 @@ namespace LorroTix.ViewModels
             // template id held in the settings.
             Uri uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/SaleOrders/{SaleOrder.Id}/Pdf/{_settingsService.SaleOrderPdfTemplateId}", UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, uri);
-            var response = await client.SendAsync(request);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(request));
         }
         private async void OnPictureTake()
         {

@@ -919,13 +919,7 @@ namespace LorroTix.ViewModels
             // The template id from settings is passed as the templateId query value.
             var Uri = new Uri(string.Format("/api/{0}/{1}/SaleQuotations/{2}/Pdf?templateId=", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleQuotation.Id) + _settingsService.SaleQuotationPdfTemplateId.ToString(), UriKind.Relative);
             var RequestMessage = new HttpRequestMessage(HttpMethod.Get, Uri);
-            var responsestream = await client.SendAsync(RequestMessage);
-            if (!responsestream.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await responsestream.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(RequestMessage));
         }
         private async void OnPictureTake()
         {

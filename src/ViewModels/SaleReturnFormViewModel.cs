@@ -1300,13 +1300,7 @@ namespace LorroTix.ViewModels
             // appended after "templateId=".
             var myUri = new Uri(string.Format("/api/{0}/{1}/SaleReturns/{2}/Pdf?templateId=", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleReturn.Id) + _settingsService.SaleReturnPdfTemplateId.ToString(), UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, myUri);
-            HttpResponseMessage response = await client.SendAsync(request);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(request));
         }
 
         private async void OnPictureTake()

@@ -911,13 +911,7 @@ namespace LorroTix.ViewModels
             // order.
             var url = new Uri(string.Format("/api/{0}/{1}/TransferOuts/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, TransferOut.Id), UriKind.Relative);
             var httpRequesrMessage = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
-            var response = await client.SendAsync(httpRequesrMessage);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(httpRequesrMessage));
         }
 
         /// <summary>

@@ -617,14 +617,7 @@ namespace LorroTix.ViewModels
                 Method = HttpMethod.Get
             };
 
-            var response = await client.SendAsync(requestMessage);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
         }
         private async void OnPictureTake()
         {

@@ -643,13 +643,7 @@ namespace LorroTix.ViewModels
         {
             var uri = new Uri(string.Format($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/VendorRefunds/{VendorRefund.Id}/Pdf/{false}/{PageSize.A4Small}"), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, uri);
-            var response = await client.SendAsync(request);
-            if (!response.IsSuccessStatusCode)
-            {
-                _dialogService.ShowToast("Unable to get the PDF.");
-                return null;
-            }
-            return await response.Content.ReadAsStreamAsync();
+            return await ReadPdfStreamAsync(await client.SendAsync(request));
         }
 
         async void OnPictureTake()

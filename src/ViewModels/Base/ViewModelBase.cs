@@ -1347,6 +1347,19 @@ namespace LorroTix.ViewModels.Base
 		}
 
 		/// <summary>
+		/// The body of a PDF request's response, or null, with a toast, when the server refused it.
+		/// </summary>
+		protected async Task<Stream> ReadPdfStreamAsync(HttpResponseMessage response)
+		{
+			if (!response.IsSuccessStatusCode)
+			{
+				_dialogService.ShowToast("Unable to get the PDF.");
+				return null;
+			}
+			return await response.Content.ReadAsStreamAsync();
+		}
+
+		/// <summary>
 		/// Posts reportParams serialized as JSON to the report endpoint for the active company and
 		/// branch. The response body is returned as a stream; a failure status shows a toast and
 		/// returns null.
@@ -1359,13 +1372,7 @@ namespace LorroTix.ViewModels.Base
 			var request = new HttpRequestMessage(HttpMethod.Post, uri);
 			var stringcontent = new StringContent(JsonConvert.SerializeObject(reportParams), Encoding.UTF8, "application/json");
 			request.Content = stringcontent;
-			var response = await client.SendAsync(request);
-			if (!response.IsSuccessStatusCode)
-			{
-				_dialogService.ShowToast("Unable to get the PDF.");
-				return null;
-			}
-			return await response.Content.ReadAsStreamAsync();
+			return await ReadPdfStreamAsync(await client.SendAsync(request));
 		}
 
 		/// <summary>
