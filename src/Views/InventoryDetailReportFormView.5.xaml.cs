@@ -19,11 +19,14 @@ namespace LorroTix.Views
 
         protected override void OnBindingContextChanged()
         {
-            // The handler is attached on every binding context change. The context is expected to
-            // be an InventoryDetailReportForm.
+            // The handler is attached on every binding context change that sets an
+            // InventoryDetailReportForm; a cleared context or one of another type is left alone.
             InventoryDetailReportForm reportForm = BindingContext as InventoryDetailReportForm;
 
-            reportForm.NeedRefreshChanged += ReportForm_NeedRefreshChanged;
+            if (reportForm != null)
+            {
+                reportForm.NeedRefreshChanged += ReportForm_NeedRefreshChanged;
+            }
 
             base.OnBindingContextChanged();
         }
