@@ -140,7 +140,11 @@ namespace LorroTix.ViewModels
         private async Task GetDebitNoteData()
         {
             IsBusy = true;
+            var sentFilter = filter;
             var DebitNoteDetails = await _DebitNoteService.GetAllDebitNote(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
 
             // NoRecordExist is used to show the no record label in the list, when no record is found.
             NoRecordExist = (TotalRecordCount = DebitNoteDetails.RecordCount) == 0;
