@@ -278,7 +278,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             // Always requests page 1 with the current filter; pages are 1-based.
+            var sentFilter = filter;
             var dynamicResponse = await _adjustmentTypesService.GetAllAdjustmentTypes(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = dynamicResponse.RecordCount;
             // The empty state follows the server total, not the number of items returned.
             NoRecordExist = TotalRecordCount == 0;

@@ -130,7 +130,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             // Page numbers start at 1.
+            var sentFilter = filter;
             var Result = await _BankAccountService.GetAllBankAccount(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On 403 the server's error text is shown, and the list, count and NoRecordExist

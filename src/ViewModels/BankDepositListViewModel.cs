@@ -138,7 +138,11 @@ namespace LorroTix.ViewModels
         private async Task GetBankDepositData()
         {
             IsBusy = true;
+            var sentFilter = filter;
             var Result = await _BankDepositService.GetAllBankDeposit(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             // RecordCount is the total across all pages and bounds CanLoadMoreItems.
             TotalRecordCount = Result.RecordCount;
             NoRecordExist = TotalRecordCount == 0;

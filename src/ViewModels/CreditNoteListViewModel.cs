@@ -104,7 +104,11 @@ namespace LorroTix.ViewModels
         private async Task GetCreditNoteData()
         {
             IsBusy = true;
+            var sentFilter = filter;
             var items = await _CreditNoteService.GetAllCreditNote(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = items.RecordCount;
             // True when the server reports no matching records at all.
             NoRecordExist = TotalRecordCount == 0;

@@ -213,7 +213,11 @@ namespace LorroTix.ViewModels
         {
             // The status code is not checked here. RecordCount is read from the response directly,
             // so a null response throws before the list changes.
+            var sentFilter = filter;
             var response = await _customFieldService.GetAllCustomFieldPaginated(1, PageSize, OrderBy, false, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = response.RecordCount;
             // NoRecordExist follows the server's total, not the number of items added.
             NoRecordExist = TotalRecordCount == 0;

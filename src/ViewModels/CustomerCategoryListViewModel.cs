@@ -125,7 +125,11 @@ namespace LorroTix.ViewModels
         {
                 IsBusy = true;
                 // Always requests page 1, so any reload drops the pages added by scrolling.
+                var sentFilter = filter;
                 var response = await _customerCategoryService.GetAllCustomerCategory(1, PageSize, OrderBy, ascSorting, filter);
+                // A reply for a filter that has changed since is dropped; the search for the new
+                // filter fills the list.
+                if (sentFilter != filter) return;
 
             try
             {

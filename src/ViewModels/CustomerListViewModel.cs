@@ -210,7 +210,11 @@ namespace LorroTix.ViewModels
         {
             // This always asks for page 1. The page is re-sorted by Id on the device, whatever
             // order the server used.
+            var sentFilter = filter;
             var response = await _customerService.GetAllCustomer(1, PageSize, OrderBy, false, filter, true);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden the server's error text is shown and the current list stays.

@@ -188,7 +188,11 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // Always fetches page 1, and the list is cleared below. This resets paging, so the
             // page-number arithmetic starts again from PageSize rows.
+            var sentFilter = filter;
             var result = await _CustomerPaymentService.GetAllCustomerPayment(1, PageSize, OrderBy, false, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden the current rows and TotalRecordCount are kept and only the

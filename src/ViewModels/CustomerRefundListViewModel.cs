@@ -159,7 +159,11 @@ namespace LorroTix.ViewModels
             IsBusy = true;
 
             //load data
+            var sentFilter = filter;
             ResponseModel<CustomerRefund> CustomerRefundModel = await _CustomerRefundService.GetAllCustomerRefund(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
 
             try
             {

@@ -94,7 +94,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             // Always page 1, so the list is rebuilt from the start rather than extended.
+            var sentFilter = filter;
             var GetCustomerSettlement = await _CustomerSettlementService.GetAllCustomerSettlement(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = GetCustomerSettlement.RecordCount;
             NoRecordExist = TotalRecordCount == 0;
             CustomerSettlement.Clear();

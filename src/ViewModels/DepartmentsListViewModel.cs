@@ -163,7 +163,11 @@ namespace LorroTix.ViewModels
         /// <summary>To get the data from the pagination querying service.</summary>
         private async Task GetDepartmentsData()
         {
+            var sentFilter = filter;
             var DepartmentsDetails = await _departmentsService.GetAllDepartment(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
 
             // NoRecordExist is used to show the no record label in the list, when no record is found.
             NoRecordExist = (TotalRecordCount = DepartmentsDetails.RecordCount) == 0;

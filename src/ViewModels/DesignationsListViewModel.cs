@@ -153,7 +153,11 @@ namespace LorroTix.ViewModels
         private async Task GetDesignationData()
         {
             // This always asks for page 1, so every reload drops any pages appended by scrolling.
+            var sentFilter = filter;
             var response = await _designationsService.GetAllDesignation(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = response.RecordCount;
             // The empty-state flag follows the server total, not the rows held.
             NoRecordExist = (TotalRecordCount == 0);

@@ -185,7 +185,11 @@ namespace LorroTix.ViewModels
 
             // Always requests page 1 and replaces the list, so any reload drops pages added by
             // scrolling. It uses the current filter.
+            var sentFilter = filter;
             var item = await _employeesService.GetAllEmployees(1, PageSize, OrderBy, false, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = item.RecordCount;
             NoRecordExist = TotalRecordCount == 0;
             Employees.Clear();

@@ -147,7 +147,11 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // A reload always starts again from page 1. Paging then continues from whatever count
             // this leaves in the list.
+            var sentFilter = filter;
             var data = await _expenseService.GetAllExpense(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             //Check if authentication token has expired
             try
             {

@@ -108,8 +108,12 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // Always fetches page 1 and replaces the list. The record count it returns drives
             // CanLoadMoreItems.
+            var sentFilter = filter;
             var response = await _FundTransferService.GetAllFundTransfer(1,
                    PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = response.RecordCount;
             NoRecordExist = TotalRecordCount == 0 ? true : false;
             FundTransfer.Clear();

@@ -143,8 +143,12 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // Always requests page 1 and replaces the collection, so pages loaded by scrolling are
             // dropped.
+            var sentFilter = filter;
             var response = await _JournalEntryService.GetAllJournalEntry(1,
                 PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = response.RecordCount;
             NoRecordExist = TotalRecordCount == 0;
             JournalEntry.Clear();

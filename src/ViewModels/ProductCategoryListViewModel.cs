@@ -131,7 +131,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
 
+            var sentFilter = filter;
             var list = await _productCategoryService.GetAllProductCategory(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
 
             try
             {

@@ -120,7 +120,11 @@ namespace LorroTix.ViewModels
 
             // Always fetches page 1, and the result replaces the whole list below, so this also
             // resets paging.
+            var sentFilter = filter;
             var response = await _productService.GetAllProduct(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
 
             try
             {

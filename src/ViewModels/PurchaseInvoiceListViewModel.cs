@@ -146,7 +146,11 @@ namespace LorroTix.ViewModels
         async Task GetPurchaseInvoiceData()
         {
             IsBusy = true;
+            var sentFilter = filter;
             var result = await _purchaseInvoiceService.GetAllPurchaseInvoice(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden only the server message is shown, and the old list and

@@ -206,7 +206,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             // Always requests page 1, so a reload replaces the list instead of extending it.
+            var sentFilter = filter;
             var response = await _purchaseOrderService.GetAllPurchaseOrder(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden the current rows and the total stay as they were, and only the

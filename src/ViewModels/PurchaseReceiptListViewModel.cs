@@ -130,7 +130,11 @@ namespace LorroTix.ViewModels
         private async Task GetPurchaseReceiptData()
         {
             IsBusy = true;
+            var sentFilter = filter;
             var model = await _PurchaseReceiptService.GetAllPurchaseReceipt(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden only the error is shown; the list and the stored total keep their

@@ -219,7 +219,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             //Get the list of Purchase Return
+            var sentFilter = filter;
             var result = await _PurchaseReturnService.GetAllPurchaseReturn(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden the list and TotalRecordCount stay as they were; only the server's

@@ -129,7 +129,11 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // This always requests page 1 with the current filter. The false argument asks for
             // descending order, newest first.
+            var sentFilter = filter;
             var SaleDeliveryResponse = await _SaleDeliveryService.GetAllSaleDelivery(1, PageSize, OrderBy, false, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden, the list and TotalRecordCount keep their previous values.

@@ -163,7 +163,11 @@ namespace LorroTix.ViewModels
             try
             {
                 IsBusy = true;
+                var sentFilter = filter;
                 var result = await _saleInvoiceService.GetAllSaleInvoice(1, PageSize, OrderBy, ascSorting, filter);
+                // A reply for a filter that has changed since is dropped; the search for the new
+                // filter fills the list.
+                if (sentFilter != filter) return;
                 // On Forbidden the list and the total stay as they were and only the server's
                 // error text is shown.
                 if (result.StatusCode == HttpStatusCode.Forbidden)

@@ -156,7 +156,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             // Always fetches page 1, so any reload resets paging to the first ten orders.
+            var sentFilter = filter;
             ResponseModel<SaleOrder> responsemodel = await _saleOrderService.GetAllSaleOrder(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden, the server's error is shown and the current rows and total count

@@ -224,7 +224,11 @@ namespace LorroTix.ViewModels
             // Every reload asks for page 1 only and the list is cleared below, so pages loaded by
             // scrolling are dropped. The request sits outside the try, so only errors while
             // processing the response are swallowed.
+            var sentFilter = filter;
             var response = await _saleQuotationService.GetAllSaleQuotation(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // A Forbidden response shows the server's error and leaves the list and

@@ -172,7 +172,11 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // Always asks for page 1 with the current filter. The result replaces the whole list,
             // so pages already loaded by scrolling are dropped.
+            var sentFilter = filter;
             var responsecount = await _SaleReturnService.GetAllSaleReturn(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             
             try
             {

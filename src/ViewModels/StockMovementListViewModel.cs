@@ -139,7 +139,11 @@ namespace LorroTix.ViewModels
         {
             // Always page 1. The list is cleared and refilled here, and later pages come from
             // LoadMoreItems.
+            var sentFilter = filter;
             var response = await _stockMovementService.GetAllStockMovement(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             // RecordCount is the server total across all pages. It decides whether more pages can
             // load.
             TotalRecordCount = response?.RecordCount ?? 0;

@@ -211,7 +211,11 @@ namespace LorroTix.ViewModels
             
             // Always asks for page 1 and replaces the collection, which resets paging for the
             // current filter.
+            var sentFilter = filter;
             var list = await _taxesService.GetAllTaxesPaginated(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 if (list.StatusCode == HttpStatusCode.Forbidden)

@@ -207,7 +207,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             // Always asks for page 1 with the current filter, sorted by date descending.
+            var sentFilter = filter;
             var response = await _transferInService.GetAllTransferIns(1, PageSize, OrderBy, false, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden the server's error is shown and the current list is left as it is.

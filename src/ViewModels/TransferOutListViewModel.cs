@@ -194,7 +194,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             // Always requests page 1, so each call replaces the list rather than extending it.
+            var sentFilter = filter;
             ResponseModel<TransferOut> responseModel = await _transferOutService.GetAllTransferOuts(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // A Forbidden response shows the service's error text and leaves the current list

@@ -139,7 +139,11 @@ namespace LorroTix.ViewModels
         private async Task GetVendorCategoryData()
         {
             IsBusy = true;
+            var sentFilter = filter;
             var response = await _vendorCategoryService.GetAllVendorCategory(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
 
             // The server total drives both the empty-state flag and CanLoadMoreItems.
             TotalRecordCount = response.RecordCount;

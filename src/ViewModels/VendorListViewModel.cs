@@ -257,7 +257,11 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // Always requests page 1 and replaces the whole list, which restarts paging from the
             // top.
+            var sentFilter = filter;
             var vendors = await _vendorService.GetAllVendor(1, PageSize, OrderBy, ascSorting, filter, false);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = vendors.RecordCount;
             // The empty state comes from the server's total for the current filter, not from this
             // page's size.

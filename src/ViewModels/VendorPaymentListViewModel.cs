@@ -186,7 +186,11 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // This always requests page 1, so every reload restarts paging from the top with the
             // current filter.
+            var sentFilter = filter;
             ResponseModel<VendorPayment> _VendorPaymentList = await _VendorPaymentService.GetAllVendorPayment(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden the server's error text is shown and the current list and counts

@@ -154,7 +154,11 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // Always fetches page 1 only. Any pages added by scrolling are dropped by the Clear
             // below.
+            var sentFilter = filter;
             var responseModel = await _VendorRefundService.GetAllVendorRefund(1, PageSize, OrderBy, false, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden only the server's message is shown; the list and TotalRecordCount

@@ -151,7 +151,11 @@ namespace LorroTix.ViewModels
             IsBusy = true;
             // The response status is not checked here; RecordCount and the list are used as
             // returned.
+            var sentFilter = filter;
             var response = await _VendorSettlementService.GetAllVendorSettlement(1, PageSize, OrderBy, false, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             TotalRecordCount = response?.RecordCount ?? 0;
             NoRecordExist = TotalRecordCount == 0;
             // Pages added by scrolling are dropped and replaced by page 1.

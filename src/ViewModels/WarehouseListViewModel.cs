@@ -238,7 +238,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             // This always fetches page 1 and replaces the whole list, which resets paging.
+            var sentFilter = filter;
             ResponseModel<Warehouse> Warehousees = await _warehouseService.GetAllWarehouse(1, PageSize, OrderBy, false, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // A Forbidden response shows the server's error and leaves the list, the total and
