@@ -170,7 +170,11 @@ namespace LorroTix.ViewModels
         {
             IsBusy = true;
             // Always fetches page 1, so every reload restarts paging from the top.
+            var sentFilter = filter;
             ResponseModel<LorroTix.Models.InventoryAdjustment> responseModel = await _inventoryAdjustmentService.GetAllInventoryAdjustment(1, PageSize, OrderBy, ascSorting, filter);
+            // A reply for a filter that has changed since is dropped; the search for the new
+            // filter fills the list.
+            if (sentFilter != filter) return;
             try
             {
                 // On Forbidden, the server's error is shown and the current list and count stay as
