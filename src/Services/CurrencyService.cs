@@ -17,8 +17,8 @@ using Currency = LorroTix.Models.Currency;
 namespace LorroTix.Services
 {
     /// <summary>
-    /// Mirrors currencies into SQLite per company and serves the app's currency list from that
-    /// local copy.
+    /// Mirrors currencies into SQLite and serves the app's currency list from that local copy. The
+    /// server's list has no company segment, so every company reads the same rows.
     /// </summary>
     class CurrencyService : ICurrencyService
     {
@@ -52,9 +52,9 @@ namespace LorroTix.Services
         {
             var responseModel = new ResponseModel<Currency>();
 
-            // Only rows tagged with the current CompanyIdSetting are returned. Currencies pulled
-            // under another company stay hidden until pulled again for this one.
-            responseModel.ModelList = _db.Table<SQLLIteDB.Entity.Currency>().Where(x => x.CompanyId == _settingsService.CompanyIdSetting).Select(x => new Currency()
+            // Every stored row is returned, whichever company pulled it last, as the rows are the
+            // same for every company.
+            responseModel.ModelList = _db.Table<SQLLIteDB.Entity.Currency>().Select(x => new Currency()
             {
                 Name = x.Name,
                 Id = x.Id,
@@ -106,9 +106,8 @@ namespace LorroTix.Services
                     else
                     {
                         cur.Name = item.Name;
-                        // Overwriting CompanyId moves an existing currency to the company being
-                        // pulled. For example, pulling company 1 and then company 2 leaves the row
-                        // tagged 2 and invisible to company 1.
+                        // Overwriting CompanyId tags an existing currency with the company being
+                        // pulled; GetAllCurrency serves it to every company all the same.
                         cur.CompanyId = model.CompanyId;
                         cur.Symbol = item.Symbol;
                         cur.IsDefault = item.IsDefault;

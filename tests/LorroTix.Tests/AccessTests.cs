@@ -249,6 +249,9 @@ namespace LorroTix.Tests
             Assert.Equal(second.Slug, AccessSteps.Settings.ActiveCompanySetting);
             Assert.Equal("Test Company", menu.companies.Single().Name);
             AccessSteps.ShowsBonusIn("USD");
+            // The currencies synced under the first company are offered to the second one's forms too.
+            AppSession.Menu(AppSession.Open<CustomerListView>("Customers"), "Add");
+            AppSession.Choose(AppSession.WaitFor<CustomerFormView>(), "US Dollar");
         }
 
         [Fact]
