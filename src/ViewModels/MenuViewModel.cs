@@ -233,11 +233,10 @@ namespace LorroTix.ViewModels
                     var _branch = await UserDialogs.Instance.ActionSheetAsync("Select a Branch", "Ok", "Cancel", null, branchRes);
                     if (!string.IsNullOrEmpty(_branch))
                     {
-                        // Picking the sheet's Ok or Cancel button sets the branch back to the
-                        // first one in BranchList.
+                        // Picking the sheet's Ok or Cancel button keeps the branch as it is.
                         if (_branch == "Cancel" || _branch == "Ok")
                         {
-                            _settingsService.BranchIdSetting = BranchList.FirstOrDefault().Id;
+                            return;
                         }
                         else
                         {

@@ -270,6 +270,13 @@ namespace LorroTix.Tests
             AppSession.WaitFor<DashboardView>();
             Assert.Equal("North", AccessSteps.Settings.BranchNameSetting);
             Assert.Equal(menu.BranchList.Single(b => b.Name == "North").Id, AccessSteps.Settings.BranchIdSetting);
+            // Cancelling the branch sheet keeps North: its deposits still show.
+            AppSession.Post("BankDeposits", new { Date = "2026-02-01", TotalAmount = 1200m, FullBankInfo = "City Bank 0042", Status = "Approved" });
+            AppSession.Dialogs.ActionSheetAnswers.Enqueue("Cancel");
+            AppSession.Press(AppSession.MenuPage, "Change Branch");
+            var deposits = (BankDepositListViewModel)AppSession.Open<BankDepositListView>("Bank Deposits").BindingContext;
+            AppSession.RunUntil(() => deposits.BankDeposit.Count == 1);
+            Assert.Equal("North", AccessSteps.Settings.BranchNameSetting);
         }
 
         [Fact]
