@@ -206,6 +206,7 @@ namespace LorroTix.ViewModels
             CountryList = (await _countryService.GetAllCountry())?.ModelList;
             CurrencyList = (await _currencyService.GetAllCurrency())?.ModelList;
             DepartmentList = (await _departmentsService.GetDepartments())?.ModelList;
+            DesignationList = (await _designationsService.GetDesignations())?.ModelList;
 
             using (var dlg = _dialogService.Loading("Loading"))
             {

@@ -54,6 +54,16 @@ namespace LorroTix.Tests
             SetupSteps.SearchAndDelete<CustomFieldsListView>("Custom Fields", "CustomFields", "CustomField", "CustomField has been deleted successfully.");
 
         [Fact]
+        public void TheEmployeeFormOffersTheDesignations()
+        {
+            AppSession.SignIn();
+            AppSession.Post("Designations", new { Name = "Store Keeper" }, company: true);
+            var page = AccessSteps.Show<EmployeesFormViewModel, EmployeeFormView>();
+            AppSession.Choose(page, "Store Keeper");
+            Assert.Equal("Store Keeper", ((EmployeesFormViewModel)page.BindingContext).Employee.Designation.Name);
+        }
+
+        [Fact]
         public void TheEmployeeListLoadsTheNextPage()
         {
             AppSession.SignIn();
