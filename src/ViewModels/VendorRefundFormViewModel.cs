@@ -990,12 +990,12 @@ namespace LorroTix.ViewModels
                         switch (action)
                         {
                             case "SaveAndClose":
-                                MessagingCenter.Send(this, VendorRefund.Id > 0 ? MessagingConstants.AddVendorRefund : MessagingConstants.UpdateVendorRefund, response?.Model);
+                                MessagingCenter.Send(this, VendorRefund.Id > 0 ? MessagingConstants.UpdateVendorRefund : MessagingConstants.AddVendorRefund, response?.Model);
                                 await _navigationService.NavigateBackAsync();
                                 break;
 
                             case "SaveAndNew":
-                                MessagingCenter.Send(this, VendorRefund.Id > 0 ? MessagingConstants.AddVendorRefund : MessagingConstants.UpdateVendorRefund, response?.Model);
+                                MessagingCenter.Send(this, VendorRefund.Id > 0 ? MessagingConstants.UpdateVendorRefund : MessagingConstants.AddVendorRefund, response?.Model);
 
                                 // This must run before the replacement below, because the new
                                 // refund reuses this collection.
@@ -1031,7 +1031,7 @@ namespace LorroTix.ViewModels
                                 break;
 
                             case "SaveAndContinue":
-                                MessagingCenter.Send(this, VendorRefund.Id > 0 ? MessagingConstants.AddVendorRefund : MessagingConstants.UpdateVendorRefund, response?.Model);
+                                MessagingCenter.Send(this, VendorRefund.Id > 0 ? MessagingConstants.UpdateVendorRefund : MessagingConstants.AddVendorRefund, response?.Model);
                                 PageTitle = "Edit Vendor Refund";
                                 // The date entered on the form is kept across the swap to the
                                 // server model.
@@ -1094,7 +1094,7 @@ namespace LorroTix.ViewModels
                                 AllowOutOfStock = false;
                                 AllowCreditLimit = false;
 
-                                MessagingCenter.Send(this, VendorRefund.Id > 0 ? MessagingConstants.AddVendorRefund : MessagingConstants.UpdateVendorRefund, response?.Model);
+                                MessagingCenter.Send(this, VendorRefund.Id > 0 ? MessagingConstants.UpdateVendorRefund : MessagingConstants.AddVendorRefund, response?.Model);
                                 // The status is copied from the server response before going back.
                                 VendorRefund.Status = response.Model.Status;
                                 await _navigationService.NavigateBackAsync();
