@@ -1332,7 +1332,7 @@ namespace LorroTix.ViewModels
                 {
                     var result = await _customerPaymentService.GetCustomerPayment(((CustomerPayment)data).Id);
 
-                    CustomerPayment = result?.Model;
+                    CustomerPayment = result?.Model ?? (CustomerPayment)data;
 
                     // The stored customer may be missing from the loaded list. Adding it lets the
                     // autocomplete show it as selected.

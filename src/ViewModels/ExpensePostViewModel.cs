@@ -1371,7 +1371,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Expense";
                     ResponseModel<Expense> httpResult = await _expenseService.GetExpense((data as Expense).Id);
-                    this.Expense = httpResult?.Model;
+                    this.Expense = httpResult?.Model ?? (Expense)data;
                     // This runs the SelectedAccount setter, which also resets CurrencyId from the
                     // account and recalculates totals. The currency is then reselected from the
                     // stored CurrencyId.

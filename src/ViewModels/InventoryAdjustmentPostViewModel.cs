@@ -1048,7 +1048,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Stock Adjustment";
                     var inventoryAdjustmentResponse = await _inventoryAdjustmentService.GetInventoryAdjustment(((InventoryAdjustment)data).Id);
-                    InventoryAdjustment = inventoryAdjustmentResponse?.Model;
+                    InventoryAdjustment = inventoryAdjustmentResponse?.Model ?? (InventoryAdjustment)data;
 
                     // Anything past Pending gets a plain title, and Approved or later is
                     // read-only.

@@ -364,7 +364,7 @@ namespace LorroTix.ViewModels
                 {
                     this.PageTitle = "Edit Purchase Invoice";
                     var invoice = await this._purchaseInvoiceService.GetPurchaseInvoiceById((PurchaseInvoice)data);
-                    this.PurchaseInvoice = invoice?.Model;
+                    this.PurchaseInvoice = invoice?.Model ?? (PurchaseInvoice)data;
                     // Statuses ordered after Saved are shown without "Edit" in the title.
                     if (this.PurchaseInvoice.Status > PurchaseInvoiceStatus.Saved)
                     {

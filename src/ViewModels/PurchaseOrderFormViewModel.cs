@@ -1736,7 +1736,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Purchase Order";
                     var purchaseOrder = await _purchaseOrderService.GetPurchaseOrder(((PurchaseOrder)data).Id);
-                    PurchaseOrder = purchaseOrder?.Model;
+                    PurchaseOrder = purchaseOrder?.Model ?? (PurchaseOrder)data;
                     // A vendor missing from the fetched list is added from the order's own vendor
                     // data, so the picker can still show it.
                     if (!VendorList?.Any(a => a.Id == PurchaseOrder?.VendorId) == true)

@@ -1428,7 +1428,7 @@ namespace LorroTix.ViewModels
                     PageTitle = "Edit Good Receivings";
 
                     ResponseModel<PurchaseReceipt> purchaseReceiptResponse = await _purchaseReceiptService.GetPurchaseReceiptById((PurchaseReceipt)data);
-                    PurchaseReceipt = purchaseReceiptResponse?.Model;
+                    PurchaseReceipt = purchaseReceiptResponse?.Model ?? (PurchaseReceipt)data;
                     // From Approved on, the entry area is hidden.
                     if (PurchaseReceipt.Status >= PurchaseReceiptStatus.Approved)
                     {

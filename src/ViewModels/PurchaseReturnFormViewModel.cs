@@ -1786,7 +1786,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Purchase Return";
                     var responseModel = await _purchaseReturnService.GetPurchaseReturnById((PurchaseReturn)data);
-                    PurchaseReturn = responseModel?.Model;
+                    PurchaseReturn = responseModel?.Model ?? (PurchaseReturn)data;
                     if (PurchaseReturn.Status >= PurchaseReturnStatus.Approved)
                     {
                         ShowEntry = false;

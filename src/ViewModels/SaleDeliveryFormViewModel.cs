@@ -1014,7 +1014,7 @@ namespace LorroTix.ViewModels
                     PageTitle = "Edit Sale Delivery";
                     ShowEntry = true;
                     var resultPosOrderResult = await _saleDeliveryService.GetSaleDeliveryById((SaleDelivery)data);
-                    SaleDelivery = resultPosOrderResult?.Model;
+                    SaleDelivery = resultPosOrderResult?.Model ?? (SaleDelivery)data;
 
                     // The customer list may not contain the delivery's customer, so an entry is
                     // added from the embedded Customer. Without it, the autocomplete could not

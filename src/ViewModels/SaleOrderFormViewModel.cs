@@ -1829,9 +1829,9 @@ namespace LorroTix.ViewModels
                 if (data != null)
                 {
                     PageTitle = "Edit Sale Order";
-                    // An edited order is reloaded from the server by Id. Only the Id of the object
-                    // passed in is used.
-                    SaleOrder = (await _saleOrderService.GetSaleOrder(((SaleOrder)data).Id))?.Model;
+                    // An edited order is reloaded from the server by Id. The object passed in is
+                    // kept when the server returns none.
+                    SaleOrder = (await _saleOrderService.GetSaleOrder(((SaleOrder)data).Id))?.Model ?? (SaleOrder)data;
                     // When the order's customer is not in the loaded list, a minimal entry is
                     // added so the picker can still show it.
                     if (!CustomerList.Any(a => a.Id == SaleOrder.CustomerId))

@@ -1703,7 +1703,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Sale Quotation";
                     var response = await _saleQuotationService.GetSaleQuotation(((SaleQuotation)data).Id);
-                    SaleQuotation = response?.Model;
+                    SaleQuotation = response?.Model ?? (SaleQuotation)data;
                     // A customer missing from the loaded list is added from the quotation's own
                     // customer, so the selection below can find it.
                     if (CustomerList?.Any(a => a.Id == SaleQuotation?.CustomerId) != true)

@@ -1125,7 +1125,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Sale Return";
                     var SaleReturnResult = await _saleReturnService.GetSaleReturnById((SaleReturn)data);
-                    SaleReturn = SaleReturnResult?.Model;
+                    SaleReturn = SaleReturnResult?.Model ?? (SaleReturn)data;
                     // Approved and later statuses are read-only.
                     if (SaleReturn.Status >= SaleReturnStatus.Approved)
                     {

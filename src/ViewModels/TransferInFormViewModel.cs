@@ -964,7 +964,7 @@ namespace LorroTix.ViewModels
                     PageTitle = "Edit Transfer In";
                     ShowEntry = true;
                     var response = await _transferInService.GetTransferIn((TransferIn)data);
-                    TransferIn = response?.Model;
+                    TransferIn = response?.Model ?? (TransferIn)data;
                     // Approved and later statuses open read-only.
                     if (TransferIn.Status >= TransferInStatus.Approved)
                     {

@@ -1025,10 +1025,10 @@ namespace LorroTix.ViewModels
                     PageTitle = "Edit Transfer Out";
                     ShowEntry = true;
 
-                    // Only the document passed in is used to request the full record from the
-                    // server.
+                    // The document passed in is used to request the full record from the server,
+                    // and stays shown when the server returns none.
                     var transferOutResponse = await _transferOutService.GetTransferOut((TransferOut)data);
-                    TransferOut = transferOutResponse?.Model;
+                    TransferOut = transferOutResponse?.Model ?? (TransferOut)data;
 
                     // Approved or later documents open read-only, which also blocks deleting
                     // lines.

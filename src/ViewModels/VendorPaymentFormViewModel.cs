@@ -1434,9 +1434,10 @@ namespace LorroTix.ViewModels
                 if (data != null)
                 {
                     this.PageTitle = "Edit Make Payments";
-                    // The full record is fetched by Id. The passed object supplies only the Id.
+                    // The full record is fetched by Id. The passed object is kept when the server
+                    // returns none.
                     var response = await _vendorPaymentService.GetVendorPayment(((VendorPayment)data).Id);
-                    this.VendorPayment = response?.Model;
+                    this.VendorPayment = response?.Model ?? (VendorPayment)data;
                     // A vendor that is missing from the list returned by GetAllVendors is added
                     // from the payment's own data, so the picker can still show the saved vendor.
                     if (this.VendorList?.Any(a => a.Id == this.VendorPayment?.VendorId) == false)

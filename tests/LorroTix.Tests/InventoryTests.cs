@@ -253,6 +253,29 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void TransferOutDeletedOnTheWebStillOpensFromTheList()
+        {
+            AppSession.SignIn();
+            var chair = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            var warehouses = Inventory.Warehouses("Main store", "Back store").Warehouses;
+            var sent = AppSession.Post("TransferOuts", new
+            {
+                Date = DateTime.Today,
+                FromId = warehouses.Single(w => w.Name == "Main store").Id,
+                ToId = warehouses.Single(w => w.Name == "Back store").Id,
+                TransferOutDetails = new[] { new { ProductId = (int)chair["Id"], Product = chair, Quantity = 3, SalePrice = 80, NetAmount = 240 } }
+            });
+            var list = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
+            AppSession.RunUntil(() => list.TransferOut.Count == 1);
+            // Deleted on the web after the list loaded, it opens as the list shows it.
+            AppSession.Send(System.Net.Http.HttpMethod.Delete, "TransferOuts/" + sent["Id"]);
+            AppSession.TapRow(list.TransferOut.Single());
+            var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
+            AppSession.RunUntil(() => form.SelectedToWarehouse?.Name == "Back store");
+            Books.Shows(form.TransferOut.TransferOutDetails.Single(), "Chair", "Qty: 3 pcs");
+        }
+
+        [Fact]
         public void TransferInReceivesAnApprovedTransferOut()
         {
             AppSession.SignIn();
