@@ -1169,6 +1169,7 @@ namespace LorroTix.ViewModels
                     // button turns red only when the list is empty.
                     CustomerPaymentDetailButtonBorderColor = CustomerPayment.CustomerPaymentDetails.Any() ? "#4cc4ff" : "Red";
                     dialog.Hide();
+                    IsBusy = false;
                 }
             }
         }

@@ -847,6 +847,7 @@ namespace LorroTix.ViewModels
                     // blocks saving.
                     InventoryAdjustmentDetailButtonBorderColor = InventoryAdjustment.InventoryAdjustmentDetails.Any() ? "#4cc4ff" : "Red";
                     dlg.Hide();
+                    IsBusy = false;
                 }
             }
         }

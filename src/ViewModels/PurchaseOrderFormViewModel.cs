@@ -1502,10 +1502,11 @@ namespace LorroTix.ViewModels
             }
             else
             {
-                // On failed validation or no lines, only the border colour is updated here;
-                // per-line errors were already marked by ValidatePurchaseOrderDetail.
+                // On failed validation or no lines, the border colour is updated and the busy state
+                // ends; per-line errors were already marked by ValidatePurchaseOrderDetail.
                 PurchaseOrderDetailButtonBorderColor = PurchaseOrder.PurchaseOrderDetails.Any() ? "#4cc4ff" : "Red";
                 dlg.Hide();
+                IsBusy = false;
             }
         }
         /// <summary>

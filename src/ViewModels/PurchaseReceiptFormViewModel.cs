@@ -988,6 +988,7 @@ namespace LorroTix.ViewModels
                 {
                     PurchaseReceiptDetailButtonBorderColor = PurchaseReceipt.PurchaseReceiptDetails.Any() ? "#4cc4ff" : "Red";
                     dlg.Hide();
+                    IsBusy = false;
 
                 }
             }

@@ -634,6 +634,7 @@ namespace LorroTix.ViewModels
                 // when there are some.
                 SaleDeliveryDetailButtonBorderColor = SaleDelivery.SaleDeliveryDetails.Any() ? "#4cc4ff" : "Red";
                 dlg.Hide();
+                IsBusy = false;
             }
         }
 

@@ -1555,6 +1555,7 @@ namespace LorroTix.ViewModels
             {
                 SaleOrderDetailButtonBorderColor = SaleOrder.SaleOrderDetails.Any() ? "#4cc4ff" : "Red";
                 dlg.Hide();
+                IsBusy = false;
             }
         }
 

@@ -1015,6 +1015,7 @@ namespace LorroTix.ViewModels
                 {
                     SaleReturnDetailButtonBorderColor = SaleReturn.SaleReturnDetails.Any() ? "#4cc4ff" : "Red";
                     loader.Hide();
+                    IsBusy = false;
                 }
             }
         }

@@ -771,6 +771,7 @@ namespace LorroTix.ViewModels
                 TransferInDetailButtonBorderColor = TransferIn.TransferInDetails.Any() ? "#4cc4ff" : "Red";
 
                 dlg.Hide();
+                IsBusy = false;
             }
         }
         /// <summary>

@@ -803,10 +803,11 @@ namespace LorroTix.ViewModels
                 }
                 else
                 {
-                    // A failed validation only refreshes the missing-lines colour; the lines and
-                    // fields already show their own errors.
+                    // A failed validation refreshes the missing-lines colour and ends the busy state;
+                    // the lines and fields already show their own errors.
                     TransferOutDetailButtonBorderColor = TransferOut.TransferOutDetails.Any() ? "#4cc4ff" : "Red";
                     dlg.Hide();
+                    IsBusy = false;
                 }
                 
             }
