@@ -520,13 +520,10 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelInventoryAdjustmentDetail()
         {
-            // The page closes only when the line validates; otherwise it stays open.
-            if (this.InventoryAdjustmentDetail.ValidateProperties())
+            // The page closes without saving the line.
+            using (var dlg = _dialogService.Loading("Loading"))
             {
-                using (var dlg = _dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
 

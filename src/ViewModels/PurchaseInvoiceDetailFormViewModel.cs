@@ -1346,16 +1346,13 @@ namespace LorroTix.ViewModels
         }
 
         /// <summary>
-        /// Leaves the screen only when the line passes validation.
+        /// Leaves the screen without saving the line.
         /// </summary>
         private async void OnCancelPurchaseInvoiceDetail()
         {
-            if (PurchaseInvoiceDetail.ValidateProperties())
+            using (var dlg = _dialogService.Loading("Loading"))
             {
-                using (var dlg = _dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
 

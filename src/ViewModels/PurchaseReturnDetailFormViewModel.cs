@@ -803,12 +803,9 @@ namespace LorroTix.ViewModels
         #region Cancel Method
         async void OnCancelPurchaseReturnDetail()
         {
-            if (PurchaseReturnDetail.ValidateProperties())
+            using (_dialogService.Loading("Loading"))
             {
-                using (_dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
 

@@ -291,11 +291,8 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelVendorPaymentDetail()
         {
-            if (VendorPaymentDetail.ValidateProperties())
-            {
-                using (_dialogService.Loading("Loading"))
-                    await _navigationService.NavigateBackAsync();
-            }
+            using (_dialogService.Loading("Loading"))
+                await _navigationService.NavigateBackAsync();
         }
 
         private void OnSaveVendorPaymentDetail()
