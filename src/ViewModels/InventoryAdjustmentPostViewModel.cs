@@ -814,6 +814,11 @@ namespace LorroTix.ViewModels
                             // The popup layout arrives as obj. Only the approve and revise paths
                             // pass it.
                             SfPopupLayout confirmationPopup = (obj as SfPopupLayout);
+                            if (confirmationPopup == null)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             // Accepting always retries as SaveAndApprove with AllowOutOfStock set,
                             // whatever actionType started this save.
                             confirmationPopup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
@@ -828,6 +833,11 @@ namespace LorroTix.ViewModels
                             ShowConfirmationPopupGrid = false;
                             ShowConfirmationPopupContent = true;
                             SfPopupLayout confirmationPopup = (obj as SfPopupLayout);
+                            if (confirmationPopup == null)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             confirmationPopup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowCreditLimit);
                             confirmationPopup.PopupView.IsFullScreen = true;
                             confirmationPopup.Show();
