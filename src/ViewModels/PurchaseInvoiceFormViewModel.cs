@@ -1095,8 +1095,8 @@ namespace LorroTix.ViewModels
         }
 
         /// <summary>
-        /// Only the credit-limit check is overridden here. An out-of-stock error would still
-        /// prompt.
+        /// Only the credit-limit check is overridden here. An out-of-stock error on the retry,
+        /// which carries no popup, is shown as a toast.
         /// </summary>
         private void OnConfirmSaveAndApproveAllowCreditLimit(object obj)
         {
@@ -1181,6 +1181,11 @@ namespace LorroTix.ViewModels
                             // Only the available quantity is kept. For example, "Out of stock,
                             // Widget available quantity is 3" becomes "3".
                             item.Message = item.Message.Replace("Out of stock, " + item.ProductName + " available quantity is ", "");
+                        }
+                        if (sfPopupLayout == null)
+                        {
+                            this._dialogService.ShowToast(this.ConfirmationPopupTitle);
+                            return;
                         }
                         // Accepting sets both allowances, so a credit-limit error cannot follow on
                         // the retry.
@@ -1267,6 +1272,11 @@ namespace LorroTix.ViewModels
                         foreach (OutOfStockItem item in this.OutOfStockItems)
                         {
                             item.Message = item.Message.Replace("Out of stock, " + item.ProductName + " available quantity is ", "");
+                        }
+                        if (sfPopupLayout == null)
+                        {
+                            this._dialogService.ShowToast(this.ConfirmationPopupTitle);
+                            return;
                         }
                         sfPopupLayout.PopupView.AcceptCommand = new Command(this.OnConfirmReviseAllowStock);
                         sfPopupLayout.PopupView.IsFullScreen = true;

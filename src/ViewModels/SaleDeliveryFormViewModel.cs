@@ -596,10 +596,16 @@ namespace LorroTix.ViewModels
                             // the full message stays.
                             item.Message = item.Message.Replace($"Out of stock, {item.ProductName} available quantity is ", "");
                         }
-                        // Here obj must be the SfPopupLayout that came through SaveCommand's tuple
-                        // or the action sheet. Accepting always retries as SaveAndApprove with
-                        // AllowOutOfStock set, whatever action failed.
+                        // Here obj is the SfPopupLayout that came through SaveCommand's tuple or
+                        // the action sheet; a retry from the popup carries none, and the title is
+                        // shown as a toast instead. Accepting always retries as SaveAndApprove
+                        // with AllowOutOfStock set, whatever action failed.
                         SfPopupLayout popup = obj as SfPopupLayout;
+                        if (popup == null)
+                        {
+                            _dialogService.ShowToast(ConfirmationPopupTitle);
+                            return;
+                        }
                         popup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
                         popup.PopupView.IsFullScreen = true;
                         popup.Show();
@@ -613,6 +619,11 @@ namespace LorroTix.ViewModels
                         // Accepting the credit limit prompt also retries as SaveAndApprove, this
                         // time with AllowCreditLimit set.
                         SfPopupLayout popup = obj as SfPopupLayout;
+                        if (popup == null)
+                        {
+                            _dialogService.ShowToast(ConfirmationPopupTitle);
+                            return;
+                        }
                         popup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowCreditLimit);
                         popup.PopupView.IsFullScreen = true;
                         popup.Show();

@@ -990,6 +990,11 @@ namespace LorroTix.ViewModels
                                 // Bolt available quantity is 3" becomes "3".
                                 item.Message = item.Message.Replace("Out of stock, " + item.ProductName + " available quantity is ", "");
                             }
+                            if (obj is not SfPopupLayout)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             (obj as SfPopupLayout).PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
                             (obj as SfPopupLayout).PopupView.IsFullScreen = true;
                             (obj as SfPopupLayout).Show(false);
@@ -1000,6 +1005,11 @@ namespace LorroTix.ViewModels
                             ConfirmationPopupContent = saleReturnResult.ResponseError + " Are you sure to continue?";
                             ShowConfirmationPopupGrid = false;
                             ShowConfirmationPopupContent = true;
+                            if (obj is not SfPopupLayout)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             (obj as SfPopupLayout).PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowCreditLimit);
                             (obj as SfPopupLayout).PopupView.IsFullScreen = true;
                             (obj as SfPopupLayout).Show(false);
@@ -1030,7 +1040,8 @@ namespace LorroTix.ViewModels
         }
         private void OnConfirmSaveAndApproveAllowCreditLimit(object obj)
         {
-            // Only the credit-limit override is set. A stock error on the retry prompts again.
+            // Only the credit-limit override is set. A stock error on the retry, which carries
+            // no popup, is shown as a toast.
             AllowCreditLimit = true;
             OnSave("SaveAndApprove", obj);
         }

@@ -739,9 +739,14 @@ namespace LorroTix.ViewModels
                             // stock, Bolt available quantity is 5" becomes "5".
                             item.Message = item.Message.Replace("Out of stock, " + item.ProductName + " available quantity is ", "");
                         }
-                        // This branch needs obj to be the SfPopupLayout that shows the
-                        // confirmation.
+                        // obj is the SfPopupLayout that shows the confirmation. A retry from the
+                        // popup carries none, and the title is shown as a toast instead.
                         var popupLayout = obj as SfPopupLayout;
+                        if (popupLayout == null)
+                        {
+                            _dialogService.ShowToast(ConfirmationPopupTitle);
+                            return;
+                        }
                         popupLayout.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
                         popupLayout.PopupView.IsFullScreen = true;
                         popupLayout.Show(false); // Open the PopupLayout
@@ -753,6 +758,11 @@ namespace LorroTix.ViewModels
                         ShowConfirmationPopupGrid = false;
                         ShowConfirmationPopupContent = true;
                         var popupLayout = obj as SfPopupLayout;
+                        if (popupLayout == null)
+                        {
+                            _dialogService.ShowToast(ConfirmationPopupTitle);
+                            return;
+                        }
                         popupLayout.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowCreditLimit);
                         popupLayout.PopupView.IsFullScreen = true;
                         popupLayout.Show(false); // Open the PopupLayout

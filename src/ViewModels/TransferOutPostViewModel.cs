@@ -775,6 +775,11 @@ namespace LorroTix.ViewModels
                                 item.Message = item.Message.Replace("Out of stock, " + item.ProductName + " available quantity is ", "");
                             }
 
+                            if (res == null)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             // Accepting always re-runs the save as SaveAndApprove with
                             // out-of-stock allowed, whatever action started it.
                             res.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
@@ -791,6 +796,11 @@ namespace LorroTix.ViewModels
                             ShowConfirmationPopupGrid = false;
                             ShowConfirmationPopupContent = true;
 
+                            if (res == null)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             // Accepting re-runs SaveAndApprove with the credit-limit flag set.
                             res.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowCreditLimit);
                             res.PopupView.IsFullScreen = true;
