@@ -1169,6 +1169,7 @@ namespace LorroTix.ViewModels
                     // button turns red only when the list is empty.
                     CustomerPaymentDetailButtonBorderColor = CustomerPayment.CustomerPaymentDetails.Any() ? "#4cc4ff" : "Red";
                     dialog.Hide();
+                    IsBusy = false;
                 }
             }
         }
@@ -1332,7 +1333,7 @@ namespace LorroTix.ViewModels
                 {
                     var result = await _customerPaymentService.GetCustomerPayment(((CustomerPayment)data).Id);
 
-                    CustomerPayment = result?.Model;
+                    CustomerPayment = result?.Model ?? (CustomerPayment)data;
 
                     // The stored customer may be missing from the loaded list. Adding it lets the
                     // autocomplete show it as selected.

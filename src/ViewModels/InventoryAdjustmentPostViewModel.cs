@@ -814,6 +814,11 @@ namespace LorroTix.ViewModels
                             // The popup layout arrives as obj. Only the approve and revise paths
                             // pass it.
                             SfPopupLayout confirmationPopup = (obj as SfPopupLayout);
+                            if (confirmationPopup == null)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             // Accepting always retries as SaveAndApprove with AllowOutOfStock set,
                             // whatever actionType started this save.
                             confirmationPopup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
@@ -828,6 +833,11 @@ namespace LorroTix.ViewModels
                             ShowConfirmationPopupGrid = false;
                             ShowConfirmationPopupContent = true;
                             SfPopupLayout confirmationPopup = (obj as SfPopupLayout);
+                            if (confirmationPopup == null)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             confirmationPopup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowCreditLimit);
                             confirmationPopup.PopupView.IsFullScreen = true;
                             confirmationPopup.Show();
@@ -847,6 +857,7 @@ namespace LorroTix.ViewModels
                     // blocks saving.
                     InventoryAdjustmentDetailButtonBorderColor = InventoryAdjustment.InventoryAdjustmentDetails.Any() ? "#4cc4ff" : "Red";
                     dlg.Hide();
+                    IsBusy = false;
                 }
             }
         }
@@ -1048,7 +1059,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Stock Adjustment";
                     var inventoryAdjustmentResponse = await _inventoryAdjustmentService.GetInventoryAdjustment(((InventoryAdjustment)data).Id);
-                    InventoryAdjustment = inventoryAdjustmentResponse?.Model;
+                    InventoryAdjustment = inventoryAdjustmentResponse?.Model ?? (InventoryAdjustment)data;
 
                     // Anything past Pending gets a plain title, and Approved or later is
                     // read-only.

@@ -1502,10 +1502,11 @@ namespace LorroTix.ViewModels
             }
             else
             {
-                // On failed validation or no lines, only the border colour is updated here;
-                // per-line errors were already marked by ValidatePurchaseOrderDetail.
+                // On failed validation or no lines, the border colour is updated and the busy state
+                // ends; per-line errors were already marked by ValidatePurchaseOrderDetail.
                 PurchaseOrderDetailButtonBorderColor = PurchaseOrder.PurchaseOrderDetails.Any() ? "#4cc4ff" : "Red";
                 dlg.Hide();
+                IsBusy = false;
             }
         }
         /// <summary>
@@ -1736,7 +1737,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Purchase Order";
                     var purchaseOrder = await _purchaseOrderService.GetPurchaseOrder(((PurchaseOrder)data).Id);
-                    PurchaseOrder = purchaseOrder?.Model;
+                    PurchaseOrder = purchaseOrder?.Model ?? (PurchaseOrder)data;
                     // A vendor missing from the fetched list is added from the order's own vendor
                     // data, so the picker can still show it.
                     if (!VendorList?.Any(a => a.Id == PurchaseOrder?.VendorId) == true)

@@ -596,10 +596,16 @@ namespace LorroTix.ViewModels
                             // the full message stays.
                             item.Message = item.Message.Replace($"Out of stock, {item.ProductName} available quantity is ", "");
                         }
-                        // Here obj must be the SfPopupLayout that came through SaveCommand's tuple
-                        // or the action sheet. Accepting always retries as SaveAndApprove with
-                        // AllowOutOfStock set, whatever action failed.
+                        // Here obj is the SfPopupLayout that came through SaveCommand's tuple or
+                        // the action sheet; a retry from the popup carries none, and the title is
+                        // shown as a toast instead. Accepting always retries as SaveAndApprove
+                        // with AllowOutOfStock set, whatever action failed.
                         SfPopupLayout popup = obj as SfPopupLayout;
+                        if (popup == null)
+                        {
+                            _dialogService.ShowToast(ConfirmationPopupTitle);
+                            return;
+                        }
                         popup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
                         popup.PopupView.IsFullScreen = true;
                         popup.Show();
@@ -613,6 +619,11 @@ namespace LorroTix.ViewModels
                         // Accepting the credit limit prompt also retries as SaveAndApprove, this
                         // time with AllowCreditLimit set.
                         SfPopupLayout popup = obj as SfPopupLayout;
+                        if (popup == null)
+                        {
+                            _dialogService.ShowToast(ConfirmationPopupTitle);
+                            return;
+                        }
                         popup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowCreditLimit);
                         popup.PopupView.IsFullScreen = true;
                         popup.Show();
@@ -634,6 +645,7 @@ namespace LorroTix.ViewModels
                 // when there are some.
                 SaleDeliveryDetailButtonBorderColor = SaleDelivery.SaleDeliveryDetails.Any() ? "#4cc4ff" : "Red";
                 dlg.Hide();
+                IsBusy = false;
             }
         }
 
@@ -1014,7 +1026,7 @@ namespace LorroTix.ViewModels
                     PageTitle = "Edit Sale Delivery";
                     ShowEntry = true;
                     var resultPosOrderResult = await _saleDeliveryService.GetSaleDeliveryById((SaleDelivery)data);
-                    SaleDelivery = resultPosOrderResult?.Model;
+                    SaleDelivery = resultPosOrderResult?.Model ?? (SaleDelivery)data;
 
                     // The customer list may not contain the delivery's customer, so an entry is
                     // added from the embedded Customer. Without it, the autocomplete could not

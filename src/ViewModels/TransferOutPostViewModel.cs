@@ -775,6 +775,11 @@ namespace LorroTix.ViewModels
                                 item.Message = item.Message.Replace("Out of stock, " + item.ProductName + " available quantity is ", "");
                             }
 
+                            if (res == null)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             // Accepting always re-runs the save as SaveAndApprove with
                             // out-of-stock allowed, whatever action started it.
                             res.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
@@ -791,6 +796,11 @@ namespace LorroTix.ViewModels
                             ShowConfirmationPopupGrid = false;
                             ShowConfirmationPopupContent = true;
 
+                            if (res == null)
+                            {
+                                _dialogService.ShowToast(ConfirmationPopupTitle);
+                                return;
+                            }
                             // Accepting re-runs SaveAndApprove with the credit-limit flag set.
                             res.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowCreditLimit);
                             res.PopupView.IsFullScreen = true;
@@ -803,10 +813,11 @@ namespace LorroTix.ViewModels
                 }
                 else
                 {
-                    // A failed validation only refreshes the missing-lines colour; the lines and
-                    // fields already show their own errors.
+                    // A failed validation refreshes the missing-lines colour and ends the busy state;
+                    // the lines and fields already show their own errors.
                     TransferOutDetailButtonBorderColor = TransferOut.TransferOutDetails.Any() ? "#4cc4ff" : "Red";
                     dlg.Hide();
+                    IsBusy = false;
                 }
                 
             }
@@ -1025,10 +1036,10 @@ namespace LorroTix.ViewModels
                     PageTitle = "Edit Transfer Out";
                     ShowEntry = true;
 
-                    // Only the document passed in is used to request the full record from the
-                    // server.
+                    // The document passed in is used to request the full record from the server,
+                    // and stays shown when the server returns none.
                     var transferOutResponse = await _transferOutService.GetTransferOut((TransferOut)data);
-                    TransferOut = transferOutResponse?.Model;
+                    TransferOut = transferOutResponse?.Model ?? (TransferOut)data;
 
                     // Approved or later documents open read-only, which also blocks deleting
                     // lines.
