@@ -218,10 +218,10 @@ namespace LorroTix.ViewModels
                 if (data != null)
                 {
                     PageTitle = "Edit Employee";
-                    // The passed object must be an Employees, and only the copy fetched from the
-                    // server is edited.
+                    // The passed object must be an Employees. The copy fetched from the server is
+                    // edited, or the passed object when the server returns none.
                     var response = (await _EmployeeService.GetEmployeeById((Employees)data));
-                    Employee = response?.Model;
+                    Employee = response?.Model ?? (Employees)data;
 
 
                     if (Employee.Id > 0)

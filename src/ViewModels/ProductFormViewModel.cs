@@ -590,10 +590,10 @@ namespace LorroTix.ViewModels
                 {
                     //Load Product
                     PageTitle = "Edit Product";
-                    // GetProduct reloads the full record; the object passed in is only used as the
-                    // key.
+                    // GetProduct reloads the full record; the object passed in is the key, and is
+                    // kept when the server returns none.
                     var model = await _productService.GetProduct((Product)data);
-                    Product = model?.Model;
+                    Product = model?.Model ?? (Product)data;
 
                     await GetVariant(Product.Id);
 

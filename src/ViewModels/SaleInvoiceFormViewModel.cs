@@ -382,7 +382,7 @@ namespace LorroTix.ViewModels
                 if (data != null)
                 {
                     PageTitle = "Edit Sale Invoice";
-                    SaleInvoice = (await _saleInvoiceService.GetSaleInvoiceById((SaleInvoice)data))?.Model;
+                    SaleInvoice = (await _saleInvoiceService.GetSaleInvoiceById((SaleInvoice)data))?.Model ?? (SaleInvoice)data;
                     if (SaleInvoice.Status > SaleInvoiceStatus.Pending)
                     {
                         PageTitle = "Sale Invoice";

@@ -291,8 +291,11 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelVendorPaymentDetail()
         {
-            using (_dialogService.Loading("Loading"))
-                await _navigationService.NavigateBackAsync();
+            if (VendorPaymentDetail.ValidateProperties())
+            {
+                using (_dialogService.Loading("Loading"))
+                    await _navigationService.NavigateBackAsync();
+            }
         }
 
         private void OnSaveVendorPaymentDetail()
