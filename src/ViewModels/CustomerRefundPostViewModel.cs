@@ -1325,9 +1325,10 @@ namespace LorroTix.ViewModels
                 if (data != null)
                 {
                     PageTitle = "Edit Customer Refund";
-                    // Only the Id of the passed refund is used; the full record is fetched again.
+                    // The full record is fetched again by the passed refund's Id; the passed refund
+                    // is kept when the server returns none.
                     var responseModelGetById = await _customerRefundService.GetCustomerRefund(((CustomerRefund)data).Id);
-                    CustomerRefund = responseModelGetById?.Model;
+                    CustomerRefund = responseModelGetById?.Model ?? (CustomerRefund)data;
 
                     // The refund's customer may be absent from the list loaded first. It is added
                     // from the refund's own data so the selection below finds it.

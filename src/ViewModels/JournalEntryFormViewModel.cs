@@ -239,7 +239,7 @@ namespace LorroTix.ViewModels
                 {
                     PageTitle = "Edit Journal Entry";
                     var model = await _JournalEntryService.GetJournalEntryById((JournalEntry)data);
-                    JournalEntry = model?.Model;
+                    JournalEntry = model?.Model ?? (JournalEntry)data;
                     if (MasterGroupEnable && JournalEntry?.MasterGroupId != null)
                     {
                        // The lookup is by id within the list loaded above, which exists only when

@@ -1319,7 +1319,7 @@ namespace LorroTix.ViewModels
                     PageTitle = "Edit Vendor Refund";
                     var vendorRefund = await _vendorRefundService.GetVendorRefund((data as VendorRefund).Id);
 
-                    VendorRefund = vendorRefund?.Model;
+                    VendorRefund = vendorRefund?.Model ?? (VendorRefund)data;
 
                     // A vendor missing from the list is added from the refund's own data, so the
                     // selection below can find it.
