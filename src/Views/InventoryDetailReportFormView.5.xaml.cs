@@ -46,9 +46,9 @@ namespace LorroTix.Views
             // The row height is set on every refresh, so it holds whatever the grid was using
             // before.
             dataGrid.RowHeight = 45;
-            // Assigning the items directly takes the place of the PagedSource binding set when the
-            // page was built.
-            dataGrid.ItemsSource = component.ReportItems;
+            // The items go to the pager, so the grid keeps its PagedSource binding and shows them a
+            // page at a time.
+            dataPager.Source = component.ReportItems;
         }
 
         private void SetGridColumnPropreties(List<LorroTix.Data.Definition.DefinitionColumn> definitionColumns)
@@ -57,6 +57,10 @@ namespace LorroTix.Views
             {
                 foreach (GridColumn column in dataGrid.Columns)
                 {
+                    // A column shown through a DisplayBinding, such as Quantity, has no mapping name
+                    // to match by; it keeps the styling it was built with.
+                    if (column.MappingName == null)
+                        continue;
                     // A header alignment of Start or End is kept; any other value becomes Center.
                     // The chosen value is applied only in the name branch and is overwritten in
                     // the other branches.
