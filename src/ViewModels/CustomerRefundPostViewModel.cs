@@ -711,7 +711,7 @@ namespace LorroTix.ViewModels
             var uri = new Uri(string.Format("/api/{0}/{1}/CustomerRefunds/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, CustomerRefund.Id), UriKind.Relative);
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
+            return await ReadPdfStreamAsync(client.SendAsync(requestMessage));
         }
 
         /// <summary>

@@ -1028,7 +1028,7 @@ namespace LorroTix.ViewModels
         {
             var uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/Expenses/{Expense.Id}/Pdf", UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
+            return await ReadPdfStreamAsync(client.SendAsync(requestMessage));
         }
 
         /// <summary>

@@ -2019,7 +2019,7 @@ namespace LorroTix.ViewModels
             // The PDF template id from settings is appended to the templateid query value.
             Uri requestUri = new Uri(string.Format("/api/{0}/{1}/PurchaseInvoices/{2}/Pdf?templateid=", this._settingsService.ActiveCompanySetting, this._settingsService.BranchIdSetting, this.PurchaseInvoice.Id) + this._settingsService.PurchaseInvoicePdfTemplateId.ToString(), UriKind.Relative);
             HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Get, requestUri);
-            return await this.ReadPdfStreamAsync(await this.client.SendAsync(requestMessage));
+            return await this.ReadPdfStreamAsync(this.client.SendAsync(requestMessage));
         }
     }
 }

@@ -272,7 +272,7 @@ namespace LorroTix.ViewModels
             // "/api/{company}/PurchaseInvoices/42/Pdf/False/False/A4".
             var uri = new Uri(string.Format("/api/{0}/PurchaseInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, purchaseInvoiceId, false, false, Enumerations.PageSize.A4), UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
+            return await ReadPdfStreamAsync(client.SendAsync(requestMessage));
         }
 
         async void OnSwipe(SwipingEventArgs e)

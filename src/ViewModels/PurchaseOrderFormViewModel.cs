@@ -945,7 +945,7 @@ namespace LorroTix.ViewModels
                                 PurchaseOrder.Id,
                                 _settingsService.PurchaseOrderPdfTemplateId), UriKind.Relative);
             var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await ReadPdfStreamAsync(await client.SendAsync(httpRequestMessage));
+            return await ReadPdfStreamAsync(client.SendAsync(httpRequestMessage));
         }
         /// <summary>
         /// The photo is uploaded at once, linked to the order Id, which is 0 for an unsaved order.

@@ -1186,7 +1186,7 @@ namespace LorroTix.ViewModels
 
             HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Get, uri);
 
-            var stream = ReadPdfStreamAsync(await client.SendAsync(message));
+            var stream = ReadPdfStreamAsync(client.SendAsync(message));
             return await stream;
         }
 

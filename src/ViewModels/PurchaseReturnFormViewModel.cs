@@ -1509,7 +1509,7 @@ namespace LorroTix.ViewModels
         {
             var endpoint = new Uri(string.Format("/api/{0}/{1}/PurchaseReturns/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, PurchaseReturn.Id), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, endpoint);
-            return await ReadPdfStreamAsync(await client.SendAsync(request));
+            return await ReadPdfStreamAsync(client.SendAsync(request));
         }
         private async void OnPictureTake()
         {

@@ -1212,7 +1212,7 @@ namespace LorroTix.ViewModels
             var uri = new Uri(String.Format("/api/{0}/{1}/SaleDeliveries/{2}/Pdf/{3}/{4}/{5}", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleDelivery.Id, false, PageSize.A4Small, _settingsService.SaleDeliveryPdfTemplateId), UriKind.Relative);
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, uri);
             Stream result = null;
-            return result = await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
+            return result = await ReadPdfStreamAsync(client.SendAsync(requestMessage));
         }
 
         /// <summary>

@@ -1757,7 +1757,7 @@ namespace LorroTix.ViewModels
                 false, 
                 PageSize.A4), UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, feedUrl);
-            return await ReadPdfStreamAsync(await client.SendAsync(request));
+            return await ReadPdfStreamAsync(client.SendAsync(request));
         }
     }
     #endregion

@@ -255,7 +255,7 @@ namespace LorroTix.ViewModels
             // the A4 page size.
             var Url = new Uri(string.Format("/api/{0}/SaleInvoices/{1}/Pdf/{2}/{3}/{4}", _settingsService.ActiveCompanySetting, saleInvoiceId, false, false, Enumerations.PageSize.A4), UriKind.Relative);
             var Request = new HttpRequestMessage(HttpMethod.Get, Url);
-            return await ReadPdfStreamAsync(await client.SendAsync(Request));
+            return await ReadPdfStreamAsync(client.SendAsync(Request));
         }
 
         private async void OnPaymentReminderSaleInvoice(object obj)

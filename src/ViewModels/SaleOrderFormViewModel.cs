@@ -1111,7 +1111,7 @@ namespace LorroTix.ViewModels
             // template id held in the settings.
             Uri uri = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/SaleOrders/{SaleOrder.Id}/Pdf/{_settingsService.SaleOrderPdfTemplateId}", UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await ReadPdfStreamAsync(await client.SendAsync(request));
+            return await ReadPdfStreamAsync(client.SendAsync(request));
         }
         private async void OnPictureTake()
         {

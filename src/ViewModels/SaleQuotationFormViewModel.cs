@@ -919,7 +919,7 @@ namespace LorroTix.ViewModels
             // The template id from settings is passed as the templateId query value.
             var Uri = new Uri(string.Format("/api/{0}/{1}/SaleQuotations/{2}/Pdf?templateId=", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleQuotation.Id) + _settingsService.SaleQuotationPdfTemplateId.ToString(), UriKind.Relative);
             var RequestMessage = new HttpRequestMessage(HttpMethod.Get, Uri);
-            return await ReadPdfStreamAsync(await client.SendAsync(RequestMessage));
+            return await ReadPdfStreamAsync(client.SendAsync(RequestMessage));
         }
         private async void OnPictureTake()
         {

@@ -1312,7 +1312,7 @@ namespace LorroTix.ViewModels
             // appended after "templateId=".
             var myUri = new Uri(string.Format("/api/{0}/{1}/SaleReturns/{2}/Pdf?templateId=", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, SaleReturn.Id) + _settingsService.SaleReturnPdfTemplateId.ToString(), UriKind.Relative);
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, myUri);
-            return await ReadPdfStreamAsync(await client.SendAsync(request));
+            return await ReadPdfStreamAsync(client.SendAsync(request));
         }
 
         private async void OnPictureTake()

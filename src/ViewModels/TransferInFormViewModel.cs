@@ -860,7 +860,7 @@ namespace LorroTix.ViewModels
             // For company 3, branch 7 and Id 42 the path is "/api/3/7/TransferIns/42/Pdf".
             var uriString = new System.Uri(string.Format("/api/{0}/{1}/TransferIns/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, TransferIn.Id), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, uriString);
-            return await ReadPdfStreamAsync(await client.SendAsync(request));
+            return await ReadPdfStreamAsync(client.SendAsync(request));
 
         }
 

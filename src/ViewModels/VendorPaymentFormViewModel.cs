@@ -617,7 +617,7 @@ namespace LorroTix.ViewModels
                 Method = HttpMethod.Get
             };
 
-            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
+            return await ReadPdfStreamAsync(client.SendAsync(requestMessage));
         }
         private async void OnPictureTake()
         {

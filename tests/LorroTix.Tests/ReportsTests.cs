@@ -182,6 +182,34 @@ namespace LorroTix.Tests
             Assert.Contains("Sale Invoice " + data.InvoiceNumber, text);
         }
         [Fact]
+        public void CustomerLedgerPdfWithTheServerOutOfReachSaysSoAndEndsBusy()
+        {
+            var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");
+            Filter(report, () => report.CustomerLedgerReportItems, null, "Alpha Traders");
+            // The phone loses the server: the address it uses answers nothing.
+            var settings = AppContainer.Resolve<ISettingsService>();
+            var server = settings.ServerAddressSetting;
+            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            settings.ServerAddressSetting = "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port + "/";
+            closed.Stop();
+            try
+            {
+                // Its PDF, downloaded or sent, is refused with a toast, and the report is not left busy.
+                foreach (var action in new[] { "Download PDF", "Send" })
+                {
+                    var from = AppSession.Dialogs.Messages.Count;
+                    AppSession.Menu(AppSession.Shown, action);
+                    AppSession.WaitForToast(from, "Unable to get the PDF.");
+                    AppSession.RunUntil(() => !report.IsBusy);
+                }
+            }
+            finally
+            {
+                settings.ServerAddressSetting = server;
+            }
+        }
+        [Fact]
         public void CustomerLedgerRunsOnlyForACustomerAndAnOrderedRange()
         {
             var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");

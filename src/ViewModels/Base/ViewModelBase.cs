@@ -1360,9 +1360,28 @@ namespace LorroTix.ViewModels.Base
 		}
 
 		/// <summary>
+		/// The body of a PDF request's response, or null, with the same toast, when the request
+		/// failed (the server could not be reached) or the server refused it.
+		/// </summary>
+		protected async Task<Stream> ReadPdfStreamAsync(Task<HttpResponseMessage> request)
+		{
+			HttpResponseMessage response;
+			try
+			{
+				response = await request;
+			}
+			catch (Exception)
+			{
+				_dialogService.ShowToast("Unable to get the PDF.");
+				return null;
+			}
+			return await ReadPdfStreamAsync(response);
+		}
+
+		/// <summary>
 		/// Posts reportParams serialized as JSON to the report endpoint for the active company and
-		/// branch. The response body is returned as a stream; a failure status shows a toast and
-		/// returns null.
+		/// branch. The response body is returned as a stream; a failed request or a failure status
+		/// shows a toast and returns null.
 		/// </summary>
 		async Task<Stream> GetReportPdfStreamAsync(string reportName, object reportParams)
 		{
@@ -1372,7 +1391,7 @@ namespace LorroTix.ViewModels.Base
 			var request = new HttpRequestMessage(HttpMethod.Post, uri);
 			var stringcontent = new StringContent(JsonConvert.SerializeObject(reportParams), Encoding.UTF8, "application/json");
 			request.Content = stringcontent;
-			return await ReadPdfStreamAsync(await client.SendAsync(request));
+			return await ReadPdfStreamAsync(client.SendAsync(request));
 		}
 
 		/// <summary>
