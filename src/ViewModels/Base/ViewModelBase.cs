@@ -1403,11 +1403,13 @@ namespace LorroTix.ViewModels.Base
 			var objList = new List<T>();
 			var uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/" + url, UriKind.Relative);
 
-			var res = await client.GetAsync(uri).Result.Content.ReadAsStringAsync();
-			// Only a body containing '[' is deserialized. Any other body, such as an error object
-			// or an empty reply, yields an empty list rather than an exception. A non-array body
-			// that happens to contain '[' is still passed to the deserializer.
-			if (res.Contains("["))
+			var response = await client.GetAsync(uri);
+			var res = await response.Content.ReadAsStringAsync();
+			// Only a successful body containing '[' is deserialized. An error reply, whatever its
+			// body, or any other body, such as an empty reply, yields an empty list rather than an
+			// exception. A non-array body that happens to contain '[' is still passed to the
+			// deserializer.
+			if (response.IsSuccessStatusCode && res.Contains("["))
 			{
 
 				objList = JsonConvert.DeserializeObject<List<T>>(res);
