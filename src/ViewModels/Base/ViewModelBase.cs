@@ -1360,9 +1360,28 @@ namespace LorroTix.ViewModels.Base
 		}
 
 		/// <summary>
+		/// The body of a PDF request's response, or null, with the same toast, when the request
+		/// failed (the server could not be reached) or the server refused it.
+		/// </summary>
+		protected async Task<Stream> ReadPdfStreamAsync(Task<HttpResponseMessage> request)
+		{
+			HttpResponseMessage response;
+			try
+			{
+				response = await request;
+			}
+			catch (Exception)
+			{
+				_dialogService.ShowToast("Unable to get the PDF.");
+				return null;
+			}
+			return await ReadPdfStreamAsync(response);
+		}
+
+		/// <summary>
 		/// Posts reportParams serialized as JSON to the report endpoint for the active company and
-		/// branch. The response body is returned as a stream; a failure status shows a toast and
-		/// returns null.
+		/// branch. The response body is returned as a stream; a failed request or a failure status
+		/// shows a toast and returns null.
 		/// </summary>
 		async Task<Stream> GetReportPdfStreamAsync(string reportName, object reportParams)
 		{
@@ -1372,7 +1391,7 @@ namespace LorroTix.ViewModels.Base
 			var request = new HttpRequestMessage(HttpMethod.Post, uri);
 			var stringcontent = new StringContent(JsonConvert.SerializeObject(reportParams), Encoding.UTF8, "application/json");
 			request.Content = stringcontent;
-			return await ReadPdfStreamAsync(await client.SendAsync(request));
+			return await ReadPdfStreamAsync(client.SendAsync(request));
 		}
 
 		/// <summary>
@@ -1384,11 +1403,13 @@ namespace LorroTix.ViewModels.Base
 			var objList = new List<T>();
 			var uri = new Uri("/api/" + _settingsService.ActiveCompanySetting + "/" + url, UriKind.Relative);
 
-			var res = await client.GetAsync(uri).Result.Content.ReadAsStringAsync();
-			// Only a body containing '[' is deserialized. Any other body, such as an error object
-			// or an empty reply, yields an empty list rather than an exception. A non-array body
-			// that happens to contain '[' is still passed to the deserializer.
-			if (res.Contains("["))
+			var response = await client.GetAsync(uri);
+			var res = await response.Content.ReadAsStringAsync();
+			// Only a successful body containing '[' is deserialized. An error reply, whatever its
+			// body, or any other body, such as an empty reply, yields an empty list rather than an
+			// exception. A non-array body that happens to contain '[' is still passed to the
+			// deserializer.
+			if (response.IsSuccessStatusCode && res.Contains("["))
 			{
 
 				objList = JsonConvert.DeserializeObject<List<T>>(res);
