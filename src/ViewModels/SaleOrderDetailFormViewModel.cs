@@ -834,11 +834,8 @@ namespace LorroTix.ViewModels
         }
         async void OnCancelSaleOrderDetail()
         {
-            if (SaleOrderDetail.ValidateProperties())
-            {
-                using (var dlg = _dialogService.Loading("Loading"))
-                    await _navigationService.NavigateBackAsync();
-            }
+            using (var dlg = _dialogService.Loading("Loading"))
+                await _navigationService.NavigateBackAsync();
         }
         void OnSaveSaleOrderDetail()
         {
