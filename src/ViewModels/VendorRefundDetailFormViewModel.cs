@@ -317,14 +317,10 @@ namespace LorroTix.ViewModels
         /// </summary>
         private async void OnCancelVendorRefundDetail()
         {
-            // Cancel navigates back from a new line (no Guid yet), or from an edited line only when
-            // it passes full validation.
-            if (!VendorRefundDetail.VendorRefundDetailGuid.HasValue || VendorRefundDetail.ValidateProperties())
+            // Cancel navigates back without saving the line, new or edited.
+            using (_dialogService.Loading("Loading"))
             {
-                using (_dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
         /// <summary>  
