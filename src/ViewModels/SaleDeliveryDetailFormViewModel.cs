@@ -242,14 +242,10 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelSaleDeliveryDetail()
         {
-            // Leaving the page is allowed only when the line validates, the same check that saving
-            // uses.
-            if (this.SaleDeliveryDetail.ValidateProperties())
+            // Leaves the page without saving the line.
+            using (var dlg = this._dialogService.Loading("Loading"))
             {
-                using (var dlg = this._dialogService.Loading("Loading"))
-                {
-                    await this._navigationService.NavigateBackAsync();
-                }
+                await this._navigationService.NavigateBackAsync();
             }
         }
 
