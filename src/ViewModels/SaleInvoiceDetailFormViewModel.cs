@@ -1090,17 +1090,13 @@ namespace LorroTix.ViewModels
 
 
         /// <summary>
-        /// Leaves the page only when the detail validates.
+        /// Leaves the page without saving the detail.
         /// </summary>
         async void OnCancelSaleInvoiceDetail()
         {
-            bool isValidate = SaleInvoiceDetail.ValidateProperties();
-            if (isValidate == true)
+            using (_dialogService.Loading("Loading"))
             {
-                using (_dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
 
