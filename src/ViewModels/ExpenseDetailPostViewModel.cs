@@ -205,14 +205,10 @@ namespace LorroTix.ViewModels
 
         async void OnCancelExpenseDetail()
         {
-            // A new line (no identifier yet) can always be left; an edited line only when it
-            // passes validation.
-            if (!ExpenseDetail.ExpenseDetialGUID.HasValue || ExpenseDetail.ValidateProperties())
+            // A line, new or edited, is left without saving.
+            using (var dlg = _dialogService.Loading("Loading"))
             {
-                using (var dlg = _dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
 
 

@@ -830,13 +830,10 @@ namespace LorroTix.ViewModels
         private async void OnCancelPurchaseOrderDetail()
         {
 
-            // Going back happens only when the line passes validation.
-            if (PurchaseOrderDetail.ValidateProperties())
+            // Going back happens without saving the line.
+            using (_dialogService.Loading("Loading"))
             {
-                using (_dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
         private async void OnSavePurchaseOrderDetail()

@@ -301,13 +301,10 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelPurchaseReceiptDetail()
         {
-            // Navigation back only happens when the detail passes validation.
-            if (PurchaseReceiptDetail.ValidateProperties())
+            // Navigation back happens without saving the detail.
+            using (_dialogService.Loading("Loading"))
             {
-                using (_dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
 

@@ -1078,13 +1078,10 @@ namespace LorroTix.ViewModels
 
         async private void OnCancelSaleQuotationDetail()
         {
-            // Navigation back happens only when the line passes ValidateProperties.
-            if (this.SaleQuotationDetail.ValidateProperties())
+            // Navigation back happens without saving the line.
+            using (var dlg = this._dialogService.Loading("Loading"))
             {
-                using (var dlg = this._dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
         async private void OnSaveSaleQuotationDetail()

@@ -931,13 +931,10 @@ namespace LorroTix.ViewModels
         }
         private async void OnCancelSaleReturnDetail()
         {
-            // Cancel leaves the page only when the line validates. The line is not sent back.
-            if (SaleReturnDetail.ValidateProperties())
+            // Cancel leaves the page. The line is not sent back.
+            using (_dialogService.Loading("Loading"))
             {
-                using (_dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }  
+                await _navigationService.NavigateBackAsync();
             }
         }
         private void OnSaveSaleReturnDetail()
