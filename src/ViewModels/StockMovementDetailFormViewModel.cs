@@ -113,8 +113,9 @@ namespace LorroTix.ViewModels
             if (StockMovementDetail.ValidateProperties())
             {
                 IsBusy = false;
-                // A GUID is given only once, on the first save. The movement form matches on it to
-                // replace an edited line instead of adding a second copy.
+                // A new line is given its GUID on its first save (an opened line has it already).
+                // The movement form matches on it to replace an edited line instead of adding a
+                // second copy.
                 if (!stockMovementDetail.StockMovementDetialGUID.HasValue)
                 {
                     stockMovementDetail.StockMovementDetialGUID = Guid.NewGuid();
@@ -145,9 +146,14 @@ namespace LorroTix.ViewModels
                 if (data != null)
                 {
                     //set the data
-                    StockMovementDetail = (StockMovementDetail)data;
+                    // The form edits a copy, so leaving without saving keeps the movement's line
+                    // as it was. The line is given its GUID here if it has none, so the movement
+                    // form can match the saved copy to it.
+                    var line = (StockMovementDetail)data;
+                    line.StockMovementDetialGUID = line.StockMovementDetialGUID ?? Guid.NewGuid();
+                    StockMovementDetail = new StockMovementDetail { Id = line.Id, Description = line.Description, Product = line.Product, ProductId = line.ProductId, Quantity = line.Quantity, StockMovementDetialGUID = line.StockMovementDetialGUID };
                     // StockMovementDetail is replaced before SelectedProduct is set, so the setter
-                    // writes into the edited line. The match is by Id, so the instance from
+                    // writes into the copy. The match is by Id, so the instance from
                     // ProductList replaces the line's own Product object. With no match, ProductId
                     // becomes 0.
                     SelectedProduct = ProductList?.Find(a => a.Id == StockMovementDetail?.Product?.Id);
