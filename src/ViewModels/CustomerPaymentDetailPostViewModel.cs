@@ -265,12 +265,10 @@ namespace LorroTix.ViewModels
 
         private async void OnCancelCustomerPaymentDetail()
         {
-            if (!CustomerPaymentDetail.CustomerPaymentDetailGuid.HasValue || CustomerPaymentDetail.ValidateProperties())
+            // Cancel navigates back without saving the line, new or edited.
+            using (_dialogService.Loading("Loading"))
             {
-                using (_dialogService.Loading("Loading"))
-                {
-                    await _navigationService.NavigateBackAsync();
-                }
+                await _navigationService.NavigateBackAsync();
             }
         }
         private void OnSaveCustomerPaymentDetail()
