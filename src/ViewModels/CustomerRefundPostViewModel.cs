@@ -1378,7 +1378,7 @@ namespace LorroTix.ViewModels
                         CustomerRefund.TotalAmountInForgienCurrency = CustomerRefund.TotalAmount;
                         CustomerRefund.TotalAmount = CustomerRefund.TotalAmountInForgienCurrency * CustomerRefund.ExchangeRate;
                     }
-                    Height = SetHieghtRequest(CustomerRefund.Attachments.Count);
+                    Height = SetHieghtRequest(CustomerRefund.Attachments?.Count ?? 0);
                 }
                 else
                 {

@@ -1404,9 +1404,9 @@ namespace LorroTix.ViewModels
                         this.IsEnabled = false;
                         this.IsCustomerEnabled = false;
                     }
-                    // Expense.Attachments must be non-null here, because its count sizes the
-                    // attachment area.
-                    this.Height = SetHieghtRequest(this.Expense.Attachments.Count);
+                    // Its count sizes the attachment area; an expense kept from the list has no
+                    // attachment list, which counts as none.
+                    this.Height = SetHieghtRequest(this.Expense.Attachments?.Count ?? 0);
                 }
                 else
                 {

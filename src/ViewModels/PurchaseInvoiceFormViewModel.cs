@@ -446,8 +446,8 @@ namespace LorroTix.ViewModels
                         item.DiscountAmount = discountAmount;
                     }
                     // The attachment list height is sized from the number of attachments.
-                    // Attachments must be non-null for a loaded invoice.
-                    this.Height = base.SetHieghtRequest(this.PurchaseInvoice.Attachments.Count);
+                    // An invoice kept from the list has no attachment list, which counts as none.
+                    this.Height = base.SetHieghtRequest(this.PurchaseInvoice.Attachments?.Count ?? 0);
                 }
                 else
                 {

@@ -1786,8 +1786,8 @@ namespace LorroTix.ViewModels
                         item.DiscountAmount = item.Discounts.Count > 0 ? item.Discounts.Where(d => d.AppliedOn == DiscountAppliedOn.GrossAmount).Sum(t => t.DiscountAmount) : 0; ;
                         item.MyQuantity = decimal.Round((item.Quantity != null ? (decimal)item.Quantity : 0), item.Product.FractionalUnit ? 2 : 0) + " " + item.Product.Symbol;
                     }
-                    // Attachments must not be null for a loaded order.
-                    Height = SetHieghtRequest(PurchaseOrder.Attachments.Count);
+                    // An order kept from the list has no attachment list, which counts as none.
+                    Height = SetHieghtRequest(PurchaseOrder.Attachments?.Count ?? 0);
                 }
                 else
                 {

@@ -1486,8 +1486,8 @@ namespace LorroTix.ViewModels
 
                     }
 
-                    // Attachments must not be null on a loaded receipt.
-                    Height = SetHieghtRequest(PurchaseReceipt.Attachments.Count);
+                    // A receipt kept from the list has no attachment list, which counts as none.
+                    Height = SetHieghtRequest(PurchaseReceipt.Attachments?.Count ?? 0);
                 }
                 else
                 {

@@ -1842,8 +1842,8 @@ namespace LorroTix.ViewModels
                         item.MyQuantity = decimal.Round((item.Quantity.HasValue ? item.Quantity.Value : decimal.Zero), item.Product.FractionalUnit ? 2 : 0).ToString() + " " + item.Product.Symbol;
                         item.DiscountAmount = item.Discounts.Count > 0 ? item.Discounts.Where((PurchaseReturnDetailDiscount d) => d.AppliedOn == DiscountAppliedOn.GrossAmount).Sum((PurchaseReturnDetailDiscount t) => t.DiscountAmount) : decimal.Zero;
                     }
-                    // Attachments must be non-null here.
-                    Height = SetHieghtRequest(PurchaseReturn.Attachments.Count);
+                    // A return kept from the list has no attachment list, which counts as none.
+                    Height = SetHieghtRequest(PurchaseReturn.Attachments?.Count ?? 0);
                 }
                 else
                 {

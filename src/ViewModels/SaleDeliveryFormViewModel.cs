@@ -1060,7 +1060,7 @@ namespace LorroTix.ViewModels
                         item.MyQuantity = decimal.Round((item.Quantity.HasValue ? item.Quantity.Value : 0), item.Product.FractionalUnit ? 2 : 0).ToString() + " " + item.Product.Symbol;
                     }
 
-                    Height = SetHieghtRequest(SaleDelivery.Attachments.Count);
+                    Height = SetHieghtRequest(SaleDelivery.Attachments?.Count ?? 0);
                 }
             }
         }

@@ -440,7 +440,7 @@ namespace LorroTix.ViewModels
                         // matches the totals before any recompute.
                         detail.DiscountAmount = detail.Discounts.Count > 0 ? detail.Discounts.Where(d => d.AppliedOn == DiscountAppliedOn.GrossAmount).Sum(t => t.DiscountAmount) : 0;
                     }
-                    Height = SetHieghtRequest(SaleInvoice.Attachments.Count);
+                    Height = SetHieghtRequest(SaleInvoice.Attachments?.Count ?? 0);
                 }
                 else
                 {

@@ -1747,8 +1747,8 @@ namespace LorroTix.ViewModels
                         SaleQuotationDetailItem.MyQuantity = decimal.Round(SaleQuotationDetailItem.Quantity.HasValue ? SaleQuotationDetailItem.Quantity.Value : 0, SaleQuotationDetailItem.Product.FractionalUnit ? 2 : 0).ToString() + " " + SaleQuotationDetailItem.Product.Symbol;
                         SaleQuotationDetailItem.DiscountAmount = SaleQuotationDetailItem.Discounts.Count > 0 ? SaleQuotationDetailItem.Discounts.Where(d => d.AppliedOn == DiscountAppliedOn.GrossAmount).Sum(t => t.DiscountAmount) : 0;
                     }
-                    // Attachments must be non-null on a loaded quotation.
-                    Height = SetHieghtRequest(SaleQuotation.Attachments.Count);
+                    // A quotation kept from the list has no attachment list, which counts as none.
+                    Height = SetHieghtRequest(SaleQuotation.Attachments?.Count ?? 0);
                 }
                 else
                 {

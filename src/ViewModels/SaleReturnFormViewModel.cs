@@ -1193,8 +1193,8 @@ namespace LorroTix.ViewModels
                         detail.MyQuantity = decimal.Round(detail.Quantity.HasValue ? detail.Quantity.Value : 0, detail.Product.FractionalUnit ? 2 : 0) + " " + detail.Product.Symbol;
                         detail.DiscountAmount = detail.Discounts.Where(d => d.AppliedOn == DiscountAppliedOn.GrossAmount).Sum(t => t.DiscountAmount);
                     }
-                    // Attachments must be non-null for an edited record.
-                    Height = SetHieghtRequest(SaleReturn.Attachments.Count);
+                    // A return kept from the list has no attachment list, which counts as none.
+                    Height = SetHieghtRequest(SaleReturn.Attachments?.Count ?? 0);
                 }
                 else
                 {

@@ -1486,7 +1486,7 @@ namespace LorroTix.ViewModels
                         this.VendorPayment.TotalAmountInForgienCurrency = this.VendorPayment.TotalAmount;
                         this.VendorPayment.TotalAmount = this.VendorPayment.TotalAmountInForgienCurrency * this.VendorPayment.ExchangeRate;
                     }
-                    this.Height = SetHieghtRequest(VendorPayment.Attachments.Count);
+                    this.Height = SetHieghtRequest(VendorPayment.Attachments?.Count ?? 0);
                 }
                 else
                 {

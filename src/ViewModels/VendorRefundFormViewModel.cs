@@ -1362,7 +1362,7 @@ namespace LorroTix.ViewModels
 
                     // Totals are recomputed only after the vendor setter has set ShowExchangeRate.
                     CalculateTotalAmount();
-                    Height = SetHieghtRequest(VendorRefund.Attachments.Count);
+                    Height = SetHieghtRequest(VendorRefund.Attachments?.Count ?? 0);
                 }
                 else
                 {

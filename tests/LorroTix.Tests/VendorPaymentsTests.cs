@@ -179,6 +179,36 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void VendorRefundDeletedOnTheWebStillOpensFromTheList()
+        {
+            Ledgers.SignIn();
+            var vendor = Ledgers.Vendor("Paper Mills");
+            AppSession.Sync();
+            var made = VendorRefundOnTheWeb(vendor, null);
+            var list = (VendorRefundListViewModel)AppSession.Open<VendorRefundListView>("Vendor Refunds").BindingContext;
+            AppSession.RunUntil(() => list.VendorRefund.Count == 1);
+            // Deleted on the web after the list loaded, it opens as the list shows it, which carries no attachment list.
+            AppSession.Send(HttpMethod.Delete, "VendorRefunds/" + made["Id"]);
+            AppSession.TapRow(list.VendorRefund.Single());
+            var form = (VendorRefundFormViewModel)AppSession.WaitFor<VendorRefundFormView>().BindingContext;
+            // The list stays busy until the form has finished loading.
+            AppSession.RunUntil(() => !list.IsBusy && form.SelectedVendor?.Name == "Paper Mills" && form.VendorRefund.VendorRefundDetails.Count == 1);
+        }
+
+        /// <summary>A pending vendor refund of 80 received in cash, made on the server as the web app makes it.</summary>
+        static Newtonsoft.Json.Linq.JObject VendorRefundOnTheWeb(int vendor, int? masterGroup)
+        {
+            var settings = new SettingsService();
+            var cash = Ledgers.Account("Cash in hand", 111, 1);
+            return AppSession.Post("VendorRefunds", new
+            {
+                Date = System.DateTime.Today, VendorId = vendor, Vendor = new { Id = vendor, Name = "Paper Mills" }, CurrencyId = settings.CurrencyIdSetting,
+                ExchangeRate = 1m, TotalAmount = 80m, MasterGroupId = masterGroup,
+                VendorRefundDetails = new[] { new { AccountId = cash, Account = new { Id = cash, Name = "Cash in hand" }, Amount = 80m, PaymentMode = 1 } }
+            });
+        }
+
+        [Fact]
         public void VendorSettlementsListAndDelete()
         {
             Ledgers.SignIn();
