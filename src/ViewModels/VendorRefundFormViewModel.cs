@@ -1354,7 +1354,7 @@ namespace LorroTix.ViewModels
                     // again from the vendor, so the vendor's currency wins. VendorId already
                     // matches, so lines and attachments are kept.
                     SelectedVendor = VendorList?.FirstOrDefault(a => a.Id == VendorRefund?.VendorId);
-                    if (VendorRefund?.MasterGroupId != null)
+                    if (MasterGroupEnable && VendorRefund?.MasterGroupId != null)
                     {
                         // MasterGroupsList is only loaded when MasterGroupEnable is set.
                         SelectedMasterGroup = MasterGroupsList.Find(a => a.Id == VendorRefund?.MasterGroupId);

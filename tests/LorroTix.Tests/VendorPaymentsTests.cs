@@ -195,6 +195,23 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => !list.IsBusy && form.SelectedVendor?.Name == "Paper Mills" && form.VendorRefund.VendorRefundDetails.Count == 1);
         }
 
+        [Fact]
+        public void VendorRefundWithAMasterGroupOpensWhileMasterGroupsAreOff()
+        {
+            Ledgers.SignIn();
+            var vendor = Ledgers.Vendor("Paper Mills");
+            AppSession.Sync();
+            // Made on the web in a master group, when the company still had them turned on.
+            var group = (int)AppSession.Post("masterGroups", new { Name = "North", IsActive = true })["Id"];
+            VendorRefundOnTheWeb(vendor, group);
+            var list = (VendorRefundListViewModel)AppSession.Open<VendorRefundListView>("Vendor Refunds").BindingContext;
+            AppSession.RunUntil(() => list.VendorRefund.Count == 1);
+            AppSession.TapRow(list.VendorRefund.Single());
+            var form = (VendorRefundFormViewModel)AppSession.WaitFor<VendorRefundFormView>().BindingContext;
+            AppSession.RunUntil(() => !list.IsBusy && form.SelectedVendor?.Name == "Paper Mills" && form.VendorRefund.TotalAmount == 80m);
+            Assert.Null(form.SelectedMasterGroup);
+        }
+
         /// <summary>A pending vendor refund of 80 received in cash, made on the server as the web app makes it.</summary>
         static Newtonsoft.Json.Linq.JObject VendorRefundOnTheWeb(int vendor, int? masterGroup)
         {
