@@ -740,10 +740,10 @@ namespace LorroTix.ViewModels
                                     CurrencyCode = _settingsService.CurrencyCodeSetting
                                 };
 
-                                // Must follow the new document's assignment, because this setter
-                                // writes a null MasterGroupId onto whatever InventoryAdjustment
-                                // currently is.
+                                // Must follow the new document's assignment, because these setters
+                                // write onto whatever InventoryAdjustment currently is.
                                 SelectedMasterGroup = null;
+                                SelectedAdjustmentType = null;
                                 InventoryAdjustment.InventoryAdjustmentDetails = InventoryAdjustment.InventoryAdjustmentDetails ?? new ObservableCollection<InventoryAdjustmentDetail>();
                                 Height = 0;
                                 ShowActionButtons();

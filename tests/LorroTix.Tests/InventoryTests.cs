@@ -203,6 +203,29 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void InventoryAdjustmentSavedWithSaveAndNewStartsWithNoAdjustmentType()
+        {
+            AppSession.SignIn();
+            var opening = (int)AppSession.Post("AdjustmentTypes", new { Name = "Opening stock", IsActive = true }, company: true)["Id"];
+            AppSession.Post("products", new { Name = "Case", Code = "P-2", TrackInventory = true, PurchasePrice = 10, Symbol = "pcs" }, company: true);
+            Inventory.Warehouses("Main store");
+            var list = (InventoryAdjustmentListViewModel)AppSession.Open<InventoryAdjustmentListView>("Inventory Adjustments").BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<InventoryAdjustmentPostView>();
+            var form = (InventoryAdjustmentPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.AdjustmentTypesList != null && form.InventoryAdjustment.Number != null);
+            AppSession.Choose(page, "Opening stock");
+            Inventory.Lines(page, line => ((InventoryAdjustmentDetailPostViewModel)line.BindingContext).WarehouseList != null, line => AppSession.Choose(line, "Main store"), ("Case", 1));
+            AppSession.Menu(page, "Save And New");
+            AppSession.RunUntil(() => list.InventoryAdjustment.Count == 1 && form.InventoryAdjustment.Id == 0 && !form.InventoryAdjustment.InventoryAdjustmentDetails.Any());
+            // The new adjustment starts with its Adjustment Type box empty, and the type chosen again is its own.
+            var box = page.Descendants().OfType<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>().Single(b => b.Watermark == "Adjustment Type");
+            Assert.Null(box.SelectedItem);
+            AppSession.Choose(page, "Opening stock");
+            Assert.Equal(opening, form.InventoryAdjustment.AdjustmentTypeId);
+        }
+
+        [Fact]
         public void InventoryAdjustmentLineDropsTheBatchOfAProductItNoLongerHolds()
         {
             AppSession.SignIn();
