@@ -958,7 +958,7 @@ namespace LorroTix.ViewModels
             // offered only when Id is above zero.
             Uri u = new Uri($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/inventoryAdjustments/{InventoryAdjustment.Id}/Pdf", UriKind.Relative);
             HttpRequestMessage mes = new HttpRequestMessage(HttpMethod.Get, u);
-            return await ReadPdfStreamAsync(await client.SendAsync(mes));
+            return await ReadPdfStreamAsync(client.SendAsync(mes));
         }
 
         void OnMarkAsApproved(object obj)

@@ -1875,8 +1875,8 @@ namespace LorroTix.ViewModels
                         // and is 0 when the line has none.
                         item.DiscountAmount = item.Discounts.Count > 0 ? item.Discounts.Where(d => d.AppliedOn == DiscountAppliedOn.GrossAmount).Sum(t => t.DiscountAmount) : 0;
                     }
-                    // Attachments must be non-null for an order loaded from the server.
-                    Height = SetHieghtRequest(SaleOrder.Attachments.Count);
+                    // An order kept from the list has no attachment list, which counts as none.
+                    Height = SetHieghtRequest(SaleOrder.Attachments?.Count ?? 0);
 
                 }
                 else

@@ -643,7 +643,7 @@ namespace LorroTix.ViewModels
         {
             var uri = new Uri(string.Format($"/api/{_settingsService.ActiveCompanySetting}/{_settingsService.BranchIdSetting}/VendorRefunds/{VendorRefund.Id}/Pdf/{false}/{PageSize.A4Small}"), UriKind.Relative);
             var request = new HttpRequestMessage(HttpMethod.Get, uri);
-            return await ReadPdfStreamAsync(await client.SendAsync(request));
+            return await ReadPdfStreamAsync(client.SendAsync(request));
         }
 
         async void OnPictureTake()
