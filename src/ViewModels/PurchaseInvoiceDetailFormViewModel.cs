@@ -787,6 +787,7 @@ namespace LorroTix.ViewModels
                         if (tempDiscount.DiscountInPercent > 0)
                         {
                             discAmt = PurchaseInvoiceDetail.GrossAmount * (Decimal)(tempDiscount.DiscountInPercent / TotalDiscountMultiplier);
+                            tempDiscount.DiscountAmount = discAmt;
                             discountAmt.Add(discAmt);
                         }
 
@@ -802,6 +803,7 @@ namespace LorroTix.ViewModels
                         {
                             PurchaseInvoiceDetail.DiscountInPrice = tempDiscount.DiscountInPrice;
                             discAmt = Convert.ToDecimal(tempDiscount.DiscountInPrice) * PurchaseInvoiceDetail.Quantity ?? decimal.Zero;
+                            tempDiscount.DiscountAmount = discAmt;
                             discountAmt.Add(discAmt);
                         }
                 }

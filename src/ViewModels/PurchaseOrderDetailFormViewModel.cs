@@ -397,6 +397,7 @@ namespace LorroTix.ViewModels
                         {
                             var discValue = (discount.DiscountInPercent / percentBase);
                             var discount1 = (PurchaseOrderDetail.GrossAmount * (discValue.HasValue ? discValue.Value : 0));
+                            discount.DiscountAmount = discount1;
                             discountAmt.Add(discount1);
 
                         }
@@ -418,6 +419,7 @@ namespace LorroTix.ViewModels
                         {
                             PurchaseOrderDetail.DiscountInPrice = discount.DiscountInPrice;
                             var discount1 = Convert.ToDecimal(discount.DiscountInPrice) * (PurchaseOrderDetail.Quantity ?? 0);
+                            discount.DiscountAmount = discount1;
                             discountAmt.Add(discount1);
 
                         }

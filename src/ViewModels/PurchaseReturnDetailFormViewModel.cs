@@ -419,6 +419,7 @@ namespace LorroTix.ViewModels
 
                         decimal? discountrate = discount.DiscountInPercent / discountRate;
                         discountAmount = PurchaseReturnDetail.GrossAmount * (discountrate ?? decimal.Zero);
+                        discount.DiscountAmount = discountAmount;
                         discountAmt.Add(discountAmount);
                     }
 
@@ -431,6 +432,7 @@ namespace LorroTix.ViewModels
                     {
                         PurchaseReturnDetail.DiscountInPrice = discount.DiscountInPrice;
                         discountAmount = Convert.ToDecimal(discount.DiscountInPrice) * (PurchaseReturnDetail.Quantity ?? decimal.Zero);
+                        discount.DiscountAmount = discountAmount;
                         discountAmt.Add(discountAmount);
                     }
 

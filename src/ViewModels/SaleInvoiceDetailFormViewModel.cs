@@ -532,6 +532,7 @@ namespace LorroTix.ViewModels
                     if (d.discountType == Enumerations.DiscountType.Percent && d.DiscountInPercent > 0)
                     {
                         decimal amt = (decimal)(SaleInvoiceDetail.GrossAmount * (d.DiscountInPercent / Discounthundered));
+                        d.DiscountAmount = amt;
                         discountAmt.Add(amt);
 
                     }
@@ -546,6 +547,7 @@ namespace LorroTix.ViewModels
                     {
                         SaleInvoiceDetail.DiscountInPrice = d.DiscountInPrice;
                         decimal amount = Convert.ToDecimal(d.DiscountInPrice) * (SaleInvoiceDetail.Quantity.HasValue ? SaleInvoiceDetail.Quantity.Value : 0);
+                        d.DiscountAmount = amount;
                         discountAmt.Add(amount);
                        
                     }

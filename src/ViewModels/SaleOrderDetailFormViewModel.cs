@@ -396,6 +396,7 @@ namespace LorroTix.ViewModels
                     {
                         var result = (sd.DiscountInPercent / percentDivisor);
                         var TotalDiscountAmount = SaleOrderDetail.GrossAmount * (result ?? 0);
+                        sd.DiscountAmount = TotalDiscountAmount;
                         discountAmt.Add(TotalDiscountAmount);
                         continue;
                     }
@@ -409,6 +410,7 @@ namespace LorroTix.ViewModels
                     {
                         SaleOrderDetail.DiscountInPrice = sd.DiscountInPrice;
                         var TotalDiscountAmount = (Convert.ToDecimal(sd.DiscountInPrice)) * (SaleOrderDetail.Quantity ?? 0);
+                        sd.DiscountAmount = TotalDiscountAmount;
                         discountAmt.Add(TotalDiscountAmount);
                     }
                 }

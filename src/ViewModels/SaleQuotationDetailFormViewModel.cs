@@ -526,6 +526,7 @@ namespace LorroTix.ViewModels
                         decimal? percentValue = discount.DiscountInPercent / percent;
 
                         D = this.SaleQuotationDetail.GrossAmount * (percentValue == null ? 0.0m : percentValue.Value);
+                        discount.DiscountAmount = D;
                         this.discountAmt.Add(D);
 
                     }
@@ -542,6 +543,7 @@ namespace LorroTix.ViewModels
                     {
                         this.SaleQuotationDetail.DiscountInPrice = discount.DiscountInPrice;
                         D = System.Convert.ToDecimal((discount.DiscountInPrice <= 0) || (discount.DiscountInPrice == null) ? this.SaleQuotationDetail.GrossAmount : System.Convert.ToDecimal(discount.DiscountInPrice) * (this.SaleQuotationDetail.Quantity == null ? 0.0m : this.SaleQuotationDetail.Quantity.Value));
+                        discount.DiscountAmount = D;
                         this.discountAmt.Add(D);
 
 

@@ -421,6 +421,7 @@ namespace LorroTix.ViewModels
                         // discounts left. Example: 10 and 5 percent on 150 give 15 + 7.5 = 22.5.
                         decimal? discountValue = discount.DiscountInPercent / hundredValue;
                         decimal discou = SaleReturnDetail.GrossAmount * (discountValue ?? 0);
+                        discount.DiscountAmount = discou;
                         discountAmt.Add(discou);
                     }
                     else if (discount.discountType == LorroTix.Enumerations.DiscountType.Amount && discount.DiscountInAmount > 0)
@@ -432,6 +433,7 @@ namespace LorroTix.ViewModels
                     {
                         SaleReturnDetail.DiscountInPrice = discount.DiscountInPrice;
                         decimal discou = Convert.ToDecimal(discount.DiscountInPrice) * (SaleReturnDetail.Quantity ?? 0);
+                        discount.DiscountAmount = discou;
                         discountAmt.Add(discou);
                     }
                 }

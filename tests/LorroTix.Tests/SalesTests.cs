@@ -653,6 +653,12 @@ namespace LorroTix.Tests
             Sales.TradeDiscount(returnLine, "amt", "Discount in amount", 5);
             discounts = returnLine.Descendants().OfType<SfListView>().Single(l => l.StyleId == "discountListView");
             AppSession.RunUntil(() => discounts.IsVisible && string.Join(" ", discounts.Descendants().OfType<Label>().Select(l => l.Text)) == "Discount 5.0 Trade 5");
+            // An invoice line of four pens (200) given 10 % and 6 off, then cut to two pens (100): its row shows 10 + 6 off and a net of 84.
+            var (invoice, invoiceLine) = Line<SaleInvoiceListView, SaleInvoiceFormView, SaleInvoiceDetailFormView>("Sale Invoices");
+            AppSession.Type(invoiceLine, "Quantity", 4);
+            Sales.TwoDiscounts(invoiceLine);
+            AppSession.Type(invoiceLine, "Quantity", 2);
+            Saved(invoice, invoiceLine, "16.0", "84.00");
 
             // A new document's line page, with the pen chosen.
             static (Page, Page) Line<TList, TForm, TLine>(string menu) where TList : Page where TForm : Page where TLine : Page
