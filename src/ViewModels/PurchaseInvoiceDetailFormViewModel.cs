@@ -1561,6 +1561,8 @@ namespace LorroTix.ViewModels
 
                         if (PurchaseInvoiceDetail.Discounts.Count == 0)
                         {
+                            PurchaseInvoiceDetail.DiscountInPercent = decimal.Zero;
+                            PurchaseInvoiceDetail.DiscountInAmount = decimal.Zero;
                             Height = 0;
                             IsDiscountButtonEnable = false;
                             DiscButtonTextColor = "Black";

@@ -1038,6 +1038,8 @@ namespace LorroTix.ViewModels
                         }
                         if (PurchaseOrderDetail.Discounts.Count == 0)
                         {
+                            PurchaseOrderDetail.DiscountInPercent = 0;
+                            PurchaseOrderDetail.DiscountInAmount = 0;
                             Height = 0;
                             IsDiscountButtonEnable = false;
                             DiscButtonTextColor = "Black";

@@ -1196,6 +1196,8 @@ namespace LorroTix.ViewModels
                         }
                         if (PurchaseReturnDetail.Discounts.Count == 0)
                         {
+                            PurchaseReturnDetail.DiscountInPercent = decimal.Zero;
+                            PurchaseReturnDetail.DiscountInAmount = decimal.Zero;
                             Height = 0;
                             IsDiscountButtonEnable = false;
                             DiscButtonTextColor = "Black";

@@ -1305,6 +1305,8 @@ namespace LorroTix.ViewModels
 
                         if (SaleInvoiceDetail.Discounts.Count == 0)
                         {
+                            SaleInvoiceDetail.DiscountInPercent = 0;
+                            SaleInvoiceDetail.DiscountInAmount = 0;
                             Height = 0;
                             IsDiscountButtonEnable = false;
                             DiscButtonTextColor = "Black";                          

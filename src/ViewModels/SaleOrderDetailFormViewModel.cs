@@ -626,6 +626,8 @@ namespace LorroTix.ViewModels
                         }
                         if (SaleOrderDetail.Discounts.Count == 0)
                         {
+                            SaleOrderDetail.DiscountInPercent = 0;
+                            SaleOrderDetail.DiscountInAmount = 0;
                             Height = 0;
                             IsDiscountButtonEnable = false;
                             DiscButtonTextColor = "Black";

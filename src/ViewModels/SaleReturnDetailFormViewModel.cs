@@ -1117,6 +1117,8 @@ namespace LorroTix.ViewModels
                         }
                         if (SaleReturnDetail.Discounts.Count == 0)
                         {
+                            SaleReturnDetail.DiscountInPercent = 0;
+                            SaleReturnDetail.DiscountInAmount = 0;
                             // A height of 0 collapses the discount list.
                             Height = 0;
                             IsDiscountButtonEnable = false;
