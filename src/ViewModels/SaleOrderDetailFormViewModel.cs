@@ -396,6 +396,7 @@ namespace LorroTix.ViewModels
                     {
                         var result = (sd.DiscountInPercent / percentDivisor);
                         var TotalDiscountAmount = SaleOrderDetail.GrossAmount * (result ?? 0);
+                        sd.DiscountAmount = TotalDiscountAmount;
                         discountAmt.Add(TotalDiscountAmount);
                         continue;
                     }
@@ -409,6 +410,7 @@ namespace LorroTix.ViewModels
                     {
                         SaleOrderDetail.DiscountInPrice = sd.DiscountInPrice;
                         var TotalDiscountAmount = (Convert.ToDecimal(sd.DiscountInPrice)) * (SaleOrderDetail.Quantity ?? 0);
+                        sd.DiscountAmount = TotalDiscountAmount;
                         discountAmt.Add(TotalDiscountAmount);
                     }
                 }
@@ -624,6 +626,8 @@ namespace LorroTix.ViewModels
                         }
                         if (SaleOrderDetail.Discounts.Count == 0)
                         {
+                            SaleOrderDetail.DiscountInPercent = 0;
+                            SaleOrderDetail.DiscountInAmount = 0;
                             Height = 0;
                             IsDiscountButtonEnable = false;
                             DiscButtonTextColor = "Black";
