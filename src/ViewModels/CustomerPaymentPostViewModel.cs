@@ -919,9 +919,10 @@ namespace LorroTix.ViewModels
 
                             var data = CustomerPayment.CustomerPaymentDetails?.ToList()?.Find(a => a.CustomerPaymentDetailGuid == arg.CustomerPaymentDetailGuid);
 
-                            // This tests the tap argument, not the found line. A new line is only
-                            // appended, while an edited one is removed and appended at the end.
-                            if (customerPaymentDetail != null)
+                            // The line with the same Guid is removed first, so an edited line moves
+                            // to the end and a new line already added by the handler subscribed on
+                            // Save And Continue is not appended twice.
+                            if (data != null)
                             {
                                 CustomerPayment.CustomerPaymentDetails.Remove(data);
                             }

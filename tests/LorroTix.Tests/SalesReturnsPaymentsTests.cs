@@ -171,6 +171,41 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void ReceiveMoneySavedAndContinuedTakesANewLineOnce()
+        {
+            AppSession.SignIn();
+            Books.CashAccount();
+            Books.Masters();
+            var list = (CustomerPaymentListViewModel)AppSession.Open<CustomerPaymentListView>("Receive Money").BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<CustomerPaymentPostView>();
+            var form = (CustomerPaymentPostViewModel)page.BindingContext;
+            Action<Page, decimal> cash = (line, amount) =>
+            {
+                AppSession.Choose(line, "Cash");
+                AppSession.RunUntil(() => ((CustomerPaymentDetailPostViewModel)line.BindingContext).SelectedAccount?.Name == "Cash in hand");
+                AppSession.Type(line, "Amount", amount);
+            };
+            Books.Fill(page, "Asif Traders", "Add Payment Detail", cash, "Upload Attachment", 70);
+            var said = AppSession.Dialogs.Messages.Count;
+            AppSession.Menu(page, "Save And Continue Edit");
+            AppSession.WaitForToast(said, "Record has been saved successfully");
+            AppSession.RunUntil(() => form.CustomerPayment.Id > 0 && !form.IsBusy);
+
+            // A second line added after saving shows once, and the payment is approved for both.
+            AppSession.Press(page, "Add Payment Detail");
+            AppSession.RunUntil(() => AppSession.Shown != page);
+            var second = AppSession.Shown;
+            cash(second, 30);
+            AppSession.Menu(second, "Save");
+            AppSession.RunUntil(() => AppSession.Shown == page);
+            Assert.Equal(new[] { 70m, 30m }, form.CustomerPayment.CustomerPaymentDetails.Select(d => d.Amount));
+            AppSession.Menu(page, "Save And Approve");
+            AppSession.WaitFor<CustomerPaymentListView>();
+            AppSession.RunUntil(() => list.CustomerPayment.Any(r => r.Status == CustomerPaymentStatus.Approved && r.Amount == 100));
+        }
+
+        [Fact]
         public void ReceiveMoneyByCreditCardIsApproved()
         {
             AppSession.SignIn();
