@@ -986,7 +986,7 @@ namespace LorroTix.ViewModels
                     // run after TransferIn is replaced above.
                     if (TransferIn?.FromId != null)
                     {
-                        SelectedFromWarehouse = FromWarehouseList.Find(a => a.Id == TransferIn?.FromId);
+                        SelectedFromWarehouse = FromWarehouseList?.Find(a => a.Id == TransferIn?.FromId);
                     }
                     if (TransferIn?.ToId != null)
                     {

@@ -1058,8 +1058,8 @@ namespace LorroTix.ViewModels
                     if (TransferOut?.ToId != null)
                     {
                         // Find returns null when the stored warehouse is not in the loaded list,
-                        // which clears ToId.
-                        SelectedToWarehouse = ToWarehouseList.Find(a => a.Id == (TransferOut?.ToId));
+                        // and no list comes back when the server call fails; either clears ToId.
+                        SelectedToWarehouse = ToWarehouseList?.Find(a => a.Id == (TransferOut?.ToId));
                     }
 
                     foreach (var od in TransferOut.TransferOutDetails)

@@ -276,6 +276,56 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void TransferOutOpensFromTheListWhenTheServerIsOutOfReach()
+        {
+            AppSession.SignIn();
+            var chair = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            var warehouses = Inventory.Warehouses("Main store", "Back store").Warehouses;
+            AppSession.Post("TransferOuts", new
+            {
+                Date = DateTime.Today,
+                FromId = warehouses.Single(w => w.Name == "Main store").Id,
+                ToId = warehouses.Single(w => w.Name == "Back store").Id,
+                TransferOutDetails = new[] { new { ProductId = (int)chair["Id"], Product = chair, Quantity = 3, SalePrice = 80, NetAmount = 240 } }
+            });
+            var list = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
+            AppSession.RunUntil(() => list.TransferOut.Count == 1);
+            // The connection drops after the list loaded: no warehouse list comes back, and the
+            // transfer still opens as the list shows it, from the warehouses stored on the phone.
+            new LorroTix.Helper.SettingsService().ServerAddressSetting = "http://127.0.0.1:1/";
+            AppSession.TapRow(list.TransferOut.Single());
+            var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Edit Transfer Out" && form.TransferOut.TransferOutDetails?.SingleOrDefault()?.MyQuantity != null);
+            Assert.Equal("Main store", form.SelectedFromWarehouse?.Name);
+            Books.Shows(form.TransferOut.TransferOutDetails.Single(), "Chair", "Qty: 3 pcs");
+        }
+
+        [Fact]
+        public void TransferInOpensFromTheListWhenTheServerIsOutOfReach()
+        {
+            AppSession.SignIn();
+            var chair = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            var warehouses = Inventory.Warehouses("Main store", "Back store").Warehouses;
+            AppSession.Post("TransferIns", new
+            {
+                Date = DateTime.Today,
+                FromId = warehouses.Single(w => w.Name == "Main store").Id,
+                ToId = warehouses.Single(w => w.Name == "Back store").Id,
+                TransferInDetails = new[] { new { ProductId = (int)chair["Id"], Product = chair, Quantity = 2, SalePrice = 80, NetAmount = 160 } }
+            });
+            var list = (TransferInListViewModel)AppSession.Open<LorroTix.Views.TransferIn.TransferInListView>("Transfer In").BindingContext;
+            AppSession.RunUntil(() => list.TransferIn.Count == 1);
+            // The connection drops after the list loaded: no list of the company's warehouses comes
+            // back, and the transfer still opens as the list shows it, to the warehouse stored on the phone.
+            new LorroTix.Helper.SettingsService().ServerAddressSetting = "http://127.0.0.1:1/";
+            AppSession.TapRow(list.TransferIn.Single());
+            var form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Edit Transfer In" && form.TransferIn.TransferInDetails?.SingleOrDefault()?.MyQuantity != null);
+            Assert.Equal("Back store", form.SelectedToWarehouse?.Name);
+            Books.Shows(form.TransferIn.TransferInDetails.Single(), "Chair", "2 pcs");
+        }
+
+        [Fact]
         public void TransferInReceivesAnApprovedTransferOut()
         {
             AppSession.SignIn();
