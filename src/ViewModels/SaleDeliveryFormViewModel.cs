@@ -597,16 +597,19 @@ namespace LorroTix.ViewModels
                             item.Message = item.Message.Replace($"Out of stock, {item.ProductName} available quantity is ", "");
                         }
                         // Here obj is the SfPopupLayout that came through SaveCommand's tuple or
-                        // the action sheet; a retry from the popup carries none, and the title is
-                        // shown as a toast instead. Accepting always retries as SaveAndApprove
-                        // with AllowOutOfStock set, whatever action failed.
+                        // the action sheet, or that an accepted popup's retry kept; without one
+                        // the title is shown as a toast instead. Accepting retries the action that
+                        // failed, Revise or SaveAndApprove, with AllowOutOfStock set.
                         SfPopupLayout popup = obj as SfPopupLayout;
                         if (popup == null)
                         {
                             _dialogService.ShowToast(ConfirmationPopupTitle);
                             return;
                         }
-                        popup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
+                        if (action == "Revise")
+                            popup.PopupView.AcceptCommand = new Command(() => OnConfirmReviseAllowStock(popup));
+                        else
+                            popup.PopupView.AcceptCommand = new Command(() => OnConfirmSaveAndApproveAllowStock(popup));
                         popup.PopupView.IsFullScreen = true;
                         popup.Show();
                     }

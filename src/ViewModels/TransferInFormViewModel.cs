@@ -724,7 +724,8 @@ namespace LorroTix.ViewModels
                     IsBusy = false;
                     // The out-of-stock case is recognised by a substring of the raw JSON error
                     // body, which is then deserialized into the item list. Accepting the popup
-                    // repeats SaveAndApprove with AllowOutOfStock set.
+                    // repeats the action that failed, Revise or SaveAndApprove, with
+                    // AllowOutOfStock set.
                     if (response.ResponseError != null && response.ResponseError.Contains("\"message\":\"Out of stock"))
                     {
                         OutOfStockErrorModel outOfStockErrorModel = Newtonsoft.Json.JsonConvert.DeserializeObject<OutOfStockErrorModel>(response.ResponseError);
@@ -739,15 +740,18 @@ namespace LorroTix.ViewModels
                             // stock, Bolt available quantity is 5" becomes "5".
                             item.Message = item.Message.Replace("Out of stock, " + item.ProductName + " available quantity is ", "");
                         }
-                        // obj is the SfPopupLayout that shows the confirmation. A retry from the
-                        // popup carries none, and the title is shown as a toast instead.
+                        // obj is the SfPopupLayout that shows the confirmation, which the retry
+                        // from the popup keeps. Without one the title is shown as a toast instead.
                         var popupLayout = obj as SfPopupLayout;
                         if (popupLayout == null)
                         {
                             _dialogService.ShowToast(ConfirmationPopupTitle);
                             return;
                         }
-                        popupLayout.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
+                        if (actionType == "Revise")
+                            popupLayout.PopupView.AcceptCommand = new Command(() => OnConfirmReviseAllowStock(popupLayout));
+                        else
+                            popupLayout.PopupView.AcceptCommand = new Command(() => OnConfirmSaveAndApproveAllowStock(popupLayout));
                         popupLayout.PopupView.IsFullScreen = true;
                         popupLayout.Show(false); // Open the PopupLayout
                     }
@@ -816,6 +820,11 @@ namespace LorroTix.ViewModels
         {
             this.AllowCreditLimit = true;
             this.OnSave("SaveAndApprove", obj);
+        }
+        private void OnConfirmReviseAllowStock(object obj)
+        {
+            this.AllowOutOfStock = true;
+            this.OnSave("Revise", obj);
         }
         private async void OnPDFTransferIn()
         {

@@ -780,9 +780,13 @@ namespace LorroTix.ViewModels
                                 _dialogService.ShowToast(ConfirmationPopupTitle);
                                 return;
                             }
-                            // Accepting always re-runs the save as SaveAndApprove with
-                            // out-of-stock allowed, whatever action started it.
-                            res.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
+                            // Accepting re-runs the action that was refused, Revise or
+                            // SaveAndApprove, with out-of-stock allowed and this popup layout kept
+                            // for any prompt the retry brings.
+                            if (actionType == "Revise")
+                                res.PopupView.AcceptCommand = new Command(() => OnConfirmReviseAllowStock(res));
+                            else
+                                res.PopupView.AcceptCommand = new Command(() => OnConfirmSaveAndApproveAllowStock(res));
                             res.PopupView.IsFullScreen = true;
                             res.Show();
                         }
@@ -864,6 +868,12 @@ namespace LorroTix.ViewModels
             AllowCreditLimit = true;
 
             OnSave("SaveAndApprove", obj);
+        }
+
+        private void OnConfirmReviseAllowStock(object obj)
+        {
+            AllowOutOfStock = true;
+            OnSave("Revise", obj);
         }
 
         /// <summary>

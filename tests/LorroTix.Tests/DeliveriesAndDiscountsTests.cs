@@ -46,6 +46,20 @@ namespace LorroTix.Tests
             var pdf = Sales.SavedPdf(page, "SaleDeliveries-");
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("Acme Traders", pdf);
+
+            // Unlocked with Revise and revised: still short, and once the user allows it, the
+            // delivery is revised (the list is told so), not approved anew.
+            var revised = new System.Collections.Generic.List<LorroTix.Models.SaleDelivery>();
+            MessagingCenter.Subscribe<SaleDeliveryFormViewModel, LorroTix.Models.SaleDelivery>(revised, "ReviseSaleDelivery", (sender, d) => revised.Add(d));
+            var unlock = page.ToolbarItems.Single(t => t.Text == "Revise");
+            AppSession.Menu(page, "Revise");
+            AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == "Revise" && t != unlock) && !page.ToolbarItems.Contains(unlock));
+            AppSession.Menu(page, "Revise");
+            popup = page.FindByName<Syncfusion.XForms.PopupLayout.SfPopupLayout>("Confirmation");
+            AppSession.RunUntil(() => popup.IsOpen);
+            popup.PopupView.Accept();
+            AppSession.WaitFor<SaleDeliveryListView>();
+            Assert.Equal(5m, Assert.Single(revised).SaleDeliveryDetails.Single().Quantity);
         }
 
         [Fact]

@@ -250,6 +250,26 @@ namespace LorroTix.Tests
             popup.PopupView.Accept();
             list = (TransferOutListViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutListView>().BindingContext;
             AppSession.RunUntil(() => list.TransferOut.Any(t => t.Status == LorroTix.Enumerations.TransferOutStatus.Approved));
+
+            // Opened again, unlocked with Revise, raised to 4 and revised: still short, and once the
+            // user allows it, the transfer is revised (the list is told so), not approved anew.
+            var revised = new System.Collections.Generic.List<LorroTix.Models.TransferOut>();
+            MessagingCenter.Subscribe<TransferOutPostViewModel, LorroTix.Models.TransferOut>(revised, "ReviseTransferOut", (sender, t) => revised.Add(t));
+            AppSession.TapRow(list.TransferOut.Single());
+            page = AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
+            form = (TransferOutPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.TransferOut?.Id > 0 && page.ToolbarItems.Any(t => t.Text == "Revise"));
+            var unlock = page.ToolbarItems.Single(t => t.Text == "Revise");
+            AppSession.Menu(page, "Revise");
+            AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == "Revise" && t != unlock) && !page.ToolbarItems.Contains(unlock));
+            Inventory.Requantify(page, form.TransferOut.TransferOutDetails.Single(), 4);
+            AppSession.Menu(page, "Revise");
+            popup = page.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single();
+            AppSession.RunUntil(() => popup.IsOpen);
+            popup.PopupView.Accept();
+            list = (TransferOutListViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutListView>().BindingContext;
+            Assert.Equal(4m, Assert.Single(revised).TransferOutDetails.Single().Quantity);
+            AppSession.RunUntil(() => list.TransferOut.Single().Status == LorroTix.Enumerations.TransferOutStatus.Approved);
         }
 
         [Fact]
