@@ -273,6 +273,26 @@ namespace LorroTix.Tests
             popup.PopupView.Accept();
             list = (TransferOutListViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutListView>().BindingContext;
             AppSession.RunUntil(() => list.TransferOut.Any(t => t.Status == LorroTix.Enumerations.TransferOutStatus.Approved));
+
+            // Opened again, unlocked with Revise, raised to 4 and revised: still short, and once the
+            // user allows it, the transfer is revised (the list is told so), not approved anew.
+            var revised = new System.Collections.Generic.List<LorroTix.Models.TransferOut>();
+            MessagingCenter.Subscribe<TransferOutPostViewModel, LorroTix.Models.TransferOut>(revised, "ReviseTransferOut", (sender, t) => revised.Add(t));
+            AppSession.TapRow(list.TransferOut.Single());
+            page = AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>();
+            form = (TransferOutPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.TransferOut?.Id > 0 && page.ToolbarItems.Any(t => t.Text == "Revise"));
+            var unlock = page.ToolbarItems.Single(t => t.Text == "Revise");
+            AppSession.Menu(page, "Revise");
+            AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == "Revise" && t != unlock) && !page.ToolbarItems.Contains(unlock));
+            Inventory.Requantify(page, form.TransferOut.TransferOutDetails.Single(), 4);
+            AppSession.Menu(page, "Revise");
+            popup = page.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single();
+            AppSession.RunUntil(() => popup.IsOpen);
+            popup.PopupView.Accept();
+            list = (TransferOutListViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutListView>().BindingContext;
+            Assert.Equal(4m, Assert.Single(revised).TransferOutDetails.Single().Quantity);
+            AppSession.RunUntil(() => list.TransferOut.Single().Status == LorroTix.Enumerations.TransferOutStatus.Approved);
         }
 
         [Fact]
@@ -296,6 +316,56 @@ namespace LorroTix.Tests
             var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
             AppSession.RunUntil(() => form.SelectedToWarehouse?.Name == "Back store");
             Books.Shows(form.TransferOut.TransferOutDetails.Single(), "Chair", "Qty: 3 pcs");
+        }
+
+        [Fact]
+        public void TransferOutOpensFromTheListWhenTheServerIsOutOfReach()
+        {
+            AppSession.SignIn();
+            var chair = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            var warehouses = Inventory.Warehouses("Main store", "Back store").Warehouses;
+            AppSession.Post("TransferOuts", new
+            {
+                Date = DateTime.Today,
+                FromId = warehouses.Single(w => w.Name == "Main store").Id,
+                ToId = warehouses.Single(w => w.Name == "Back store").Id,
+                TransferOutDetails = new[] { new { ProductId = (int)chair["Id"], Product = chair, Quantity = 3, SalePrice = 80, NetAmount = 240 } }
+            });
+            var list = (TransferOutListViewModel)AppSession.Open<LorroTix.Views.TransferOut.TransferOutListView>("Transfer Out").BindingContext;
+            AppSession.RunUntil(() => list.TransferOut.Count == 1);
+            // The connection drops after the list loaded: no warehouse list comes back, and the
+            // transfer still opens as the list shows it, from the warehouses stored on the phone.
+            new LorroTix.Helper.SettingsService().ServerAddressSetting = "http://127.0.0.1:1/";
+            AppSession.TapRow(list.TransferOut.Single());
+            var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Edit Transfer Out" && form.TransferOut.TransferOutDetails?.SingleOrDefault()?.MyQuantity != null);
+            Assert.Equal("Main store", form.SelectedFromWarehouse?.Name);
+            Books.Shows(form.TransferOut.TransferOutDetails.Single(), "Chair", "Qty: 3 pcs");
+        }
+
+        [Fact]
+        public void TransferInOpensFromTheListWhenTheServerIsOutOfReach()
+        {
+            AppSession.SignIn();
+            var chair = AppSession.Post("products", new { Name = "Chair", Code = "P-1", TrackInventory = true, SalePrice = 80, Symbol = "pcs" }, company: true);
+            var warehouses = Inventory.Warehouses("Main store", "Back store").Warehouses;
+            AppSession.Post("TransferIns", new
+            {
+                Date = DateTime.Today,
+                FromId = warehouses.Single(w => w.Name == "Main store").Id,
+                ToId = warehouses.Single(w => w.Name == "Back store").Id,
+                TransferInDetails = new[] { new { ProductId = (int)chair["Id"], Product = chair, Quantity = 2, SalePrice = 80, NetAmount = 160 } }
+            });
+            var list = (TransferInListViewModel)AppSession.Open<LorroTix.Views.TransferIn.TransferInListView>("Transfer In").BindingContext;
+            AppSession.RunUntil(() => list.TransferIn.Count == 1);
+            // The connection drops after the list loaded: no list of the company's warehouses comes
+            // back, and the transfer still opens as the list shows it, to the warehouse stored on the phone.
+            new LorroTix.Helper.SettingsService().ServerAddressSetting = "http://127.0.0.1:1/";
+            AppSession.TapRow(list.TransferIn.Single());
+            var form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
+            AppSession.RunUntil(() => form.PageTitle == "Edit Transfer In" && form.TransferIn.TransferInDetails?.SingleOrDefault()?.MyQuantity != null);
+            Assert.Equal("Back store", form.SelectedToWarehouse?.Name);
+            Books.Shows(form.TransferIn.TransferInDetails.Single(), "Chair", "2 pcs");
         }
 
         [Fact]
