@@ -666,7 +666,7 @@ namespace LorroTix.ViewModels
 
             var requestMessage = new HttpRequestMessage(HttpMethod.Get, url);
 
-            return await ReadPdfStreamAsync(await client.SendAsync(requestMessage));
+            return await ReadPdfStreamAsync(client.SendAsync(requestMessage));
         }
 
         private async void OnPictureTake()
@@ -1382,7 +1382,7 @@ namespace LorroTix.ViewModels
                     // Totals are computed after the customer setter has decided ShowExchangeRate.
                     CalculateTotalAmount();
 
-                    Height = SetHieghtRequest(CustomerPayment.Attachments.Count);
+                    Height = SetHieghtRequest(CustomerPayment.Attachments?.Count ?? 0);
 
                 }
                 else

@@ -819,9 +819,12 @@ namespace LorroTix.ViewModels
                                 _dialogService.ShowToast(ConfirmationPopupTitle);
                                 return;
                             }
-                            // Accepting always retries as SaveAndApprove with AllowOutOfStock set,
-                            // whatever actionType started this save.
-                            confirmationPopup.PopupView.AcceptCommand = new Command(OnConfirmSaveAndApproveAllowStock);
+                            // Accepting retries the action that was refused, Revise or
+                            // SaveAndApprove, with AllowOutOfStock set and this popup layout kept.
+                            if (actionType == "Revise")
+                                confirmationPopup.PopupView.AcceptCommand = new Command(() => OnConfirmReviseAllowStock(confirmationPopup));
+                            else
+                                confirmationPopup.PopupView.AcceptCommand = new Command(() => OnConfirmSaveAndApproveAllowStock(confirmationPopup));
                             confirmationPopup.PopupView.IsFullScreen = true;
                             confirmationPopup.Show();
                             return;
@@ -893,6 +896,12 @@ namespace LorroTix.ViewModels
             AllowOutOfStock = true;
             AllowOutOfStock = true;
             OnSave("SaveAndApprove", obj);
+        }
+
+        void OnConfirmReviseAllowStock(object obj)
+        {
+            AllowOutOfStock = true;
+            OnSave("Revise", obj);
         }
 
         /// <summary>

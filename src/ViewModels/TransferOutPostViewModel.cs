@@ -932,7 +932,7 @@ namespace LorroTix.ViewModels
             // order.
             var url = new Uri(string.Format("/api/{0}/{1}/TransferOuts/{2}/Pdf", _settingsService.ActiveCompanySetting, _settingsService.BranchIdSetting, TransferOut.Id), UriKind.Relative);
             var httpRequesrMessage = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, url);
-            return await ReadPdfStreamAsync(await client.SendAsync(httpRequesrMessage));
+            return await ReadPdfStreamAsync(client.SendAsync(httpRequesrMessage));
         }
 
         /// <summary>
