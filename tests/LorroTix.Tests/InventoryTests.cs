@@ -247,6 +247,46 @@ namespace LorroTix.Tests
         }
 
         [Fact]
+        public void InventoryAdjustmentShortOfStockIsRevisedAfterTheUserAllowsIt()
+        {
+            AppSession.SignIn();
+            AppSession.Post("AdjustmentTypes", new { Name = "Opening stock", IsActive = true }, company: true);
+            AppSession.Post("products", new { Name = "Bolt", Code = "P-1", TrackInventory = true, PurchasePrice = 10, Symbol = "pcs" }, company: true);
+            Inventory.Warehouses("Main store");
+            var list = (InventoryAdjustmentListViewModel)AppSession.Open<InventoryAdjustmentListView>("Inventory Adjustments").BindingContext;
+            AppSession.Menu(AppSession.Shown, "Add");
+            var page = AppSession.WaitFor<InventoryAdjustmentPostView>();
+            var form = (InventoryAdjustmentPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.AdjustmentTypesList != null && form.InventoryAdjustment.Number != null);
+            AppSession.Choose(page, "Opening stock");
+            Inventory.Lines(page, line => ((InventoryAdjustmentDetailPostViewModel)line.BindingContext).WarehouseList != null, line => AppSession.Choose(line, "Main store"), ("Bolt", 2));
+            AppSession.Menu(page, "Save And Approve");
+            list = (InventoryAdjustmentListViewModel)AppSession.WaitFor<InventoryAdjustmentListView>().BindingContext;
+            AppSession.RunUntil(() => list.InventoryAdjustment.Any(a => a.Status == LorroTix.Enumerations.InventoryAdjustmentStatus.Approved));
+
+            // Opened again, unlocked with Revise and changed to take 5 Bolt out, with none in hand but
+            // what it brought in: refused for stock, and once the user allows it, the adjustment is
+            // revised (the list is told so), not updated and approved anew.
+            var revised = new System.Collections.Generic.List<LorroTix.Models.InventoryAdjustment>();
+            MessagingCenter.Subscribe<InventoryAdjustmentPostViewModel, LorroTix.Models.InventoryAdjustment>(revised, "ReviseInventoryAdjustment", (sender, a) => revised.Add(a));
+            AppSession.TapRow(list.InventoryAdjustment.Single());
+            page = AppSession.WaitFor<InventoryAdjustmentPostView>();
+            form = (InventoryAdjustmentPostViewModel)page.BindingContext;
+            AppSession.RunUntil(() => form.InventoryAdjustment?.Id > 0 && page.ToolbarItems.Any(t => t.Text == "Revise"));
+            var unlock = page.ToolbarItems.Single(t => t.Text == "Revise");
+            AppSession.Menu(page, "Revise");
+            AppSession.RunUntil(() => page.ToolbarItems.Any(t => t.Text == "Revise" && t != unlock) && !page.ToolbarItems.Contains(unlock));
+            Inventory.Requantify(page, form.InventoryAdjustment.InventoryAdjustmentDetails.Single(), -5, line => ((InventoryAdjustmentDetailPostViewModel)line.BindingContext).IsEdit);
+            AppSession.Menu(page, "Revise");
+            var popup = page.Descendants().OfType<Syncfusion.XForms.PopupLayout.SfPopupLayout>().Single();
+            AppSession.RunUntil(() => popup.IsOpen);
+            popup.PopupView.Accept();
+            list = (InventoryAdjustmentListViewModel)AppSession.WaitFor<InventoryAdjustmentListView>().BindingContext;
+            Assert.Equal(-5m, Assert.Single(revised).InventoryAdjustmentDetails.Single().Quantity);
+            AppSession.RunUntil(() => list.InventoryAdjustment.Single().Status == LorroTix.Enumerations.InventoryAdjustmentStatus.Approved);
+        }
+
+        [Fact]
         public void TransferOutShortOfStockIsApprovedAfterTheUserAllowsIt()
         {
             AppSession.SignIn();
@@ -577,13 +617,14 @@ namespace LorroTix.Tests
         }
 
         /// <summary>
-        /// Taps the document page's line row; on the line page, an emptied quantity is refused on Save with
-        /// "Quantity is required.", then this quantity is typed and saved, back to the page.
+        /// Taps the document page's line row; on the line page, once ready holds (if given), an emptied
+        /// quantity is refused on Save with "Quantity is required.", then this quantity is typed and saved,
+        /// back to the page.
         /// </summary>
-        public static void Requantify(Page page, object row, decimal quantity)
+        public static void Requantify(Page page, object row, decimal quantity, Func<Page, bool> ready = null)
         {
             AppSession.TapRow(row);
-            AppSession.RunUntil(() => AppSession.Shown != page);
+            AppSession.RunUntil(() => AppSession.Shown != page && (ready == null || ready(AppSession.Shown)));
             var line = AppSession.Shown;
             AppSession.Type(line, "Quantity", "");
             AppSession.Menu(line, "Save");
