@@ -1347,21 +1347,8 @@ namespace LorroTix.ViewModels.Base
 		}
 
 		/// <summary>
-		/// The body of a PDF request's response, or null, with a toast, when the server refused it.
-		/// </summary>
-		protected async Task<Stream> ReadPdfStreamAsync(HttpResponseMessage response)
-		{
-			if (!response.IsSuccessStatusCode)
-			{
-				_dialogService.ShowToast("Unable to get the PDF.");
-				return null;
-			}
-			return await response.Content.ReadAsStreamAsync();
-		}
-
-		/// <summary>
-		/// The body of a PDF request's response, or null, with the same toast, when the request
-		/// failed (the server could not be reached) or the server refused it.
+		/// The body of a PDF request's response, or null, with a toast, when the request failed
+		/// (the server could not be reached) or the server refused it.
 		/// </summary>
 		protected async Task<Stream> ReadPdfStreamAsync(Task<HttpResponseMessage> request)
 		{
@@ -1372,10 +1359,14 @@ namespace LorroTix.ViewModels.Base
 			}
 			catch (Exception)
 			{
+				response = null;
+			}
+			if (response?.IsSuccessStatusCode != true)
+			{
 				_dialogService.ShowToast("Unable to get the PDF.");
 				return null;
 			}
-			return await ReadPdfStreamAsync(response);
+			return await response.Content.ReadAsStreamAsync();
 		}
 
 		/// <summary>
