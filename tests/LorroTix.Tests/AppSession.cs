@@ -294,6 +294,25 @@ namespace LorroTix.Tests
             RunUntil(() => kept || lines.Count == count - 1);
         }
 
+        /// <summary>A port of 127.0.0.1 that nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>Points the app at this server address, by default one that answers nothing, as when the phone loses its server; returns the address it had.</summary>
+        public static string PointServerAt(string address = null)
+        {
+            var settings = new SettingsService();
+            var had = settings.ServerAddressSetting;
+            settings.ServerAddressSetting = address ?? "http://127.0.0.1:" + FreePort() + "/";
+            return had;
+        }
+
         /// <summary>Pulls what the server has into the app, as the Sync page's "Sync all" does.</summary>
         public static void Sync()
         {
@@ -339,10 +358,7 @@ namespace LorroTix.Tests
             }
             var configuration = AppContext.BaseDirectory.Contains(Path.DirectorySeparatorChar + "Release" + Path.DirectorySeparatorChar) ? "Release" : "Debug";
             var dll = Path.Combine(root, "stubs", "Server", "bin", configuration, "net10.0", "LorroTix.Server.dll");
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = FreePort();
             var address = "http://127.0.0.1:" + port;
             var process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --urls " + address) { RedirectStandardOutput = true, UseShellExecute = false });
             // The server logs every request: its output is read (and dropped) so that a full pipe never stops it.

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using LorroTix.Api.Core;
@@ -25,7 +24,7 @@ namespace LorroTix.Tests
 
         static Task<HttpResponseMessage> Answer(HttpStatusCode status, string body)
         {
-            var port = FreePort();
+            var port = AppSession.FreePort();
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
@@ -43,15 +42,6 @@ namespace LorroTix.Tests
                 listener.Stop();
             });
             return new HttpClient().GetAsync($"http://127.0.0.1:{port}/api/acme/1/Rows");
-        }
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
         [Fact]
@@ -95,7 +85,7 @@ namespace LorroTix.Tests
         [Fact]
         public async Task NoServerLandsInErrorsWithoutThrowing()
         {
-            var result = await new GenericRepository().GetAsync<Row>(new HttpClient().GetAsync($"http://127.0.0.1:{FreePort()}/api/acme/1/Rows/1"));
+            var result = await new GenericRepository().GetAsync<Row>(new HttpClient().GetAsync($"http://127.0.0.1:{AppSession.FreePort()}/api/acme/1/Rows/1"));
             Assert.Equal((HttpStatusCode)0, result.StatusCode);
             Assert.NotEmpty(result.Errors);
         }

@@ -375,7 +375,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.TransferOut.Count == 1);
             // The connection drops after the list loaded: no warehouse list comes back, and the
             // transfer still opens as the list shows it, from the warehouses stored on the phone.
-            new LorroTix.Helper.SettingsService().ServerAddressSetting = "http://127.0.0.1:1/";
+            AppSession.PointServerAt();
             AppSession.TapRow(list.TransferOut.Single());
             var form = (TransferOutPostViewModel)AppSession.WaitFor<LorroTix.Views.TransferOut.TransferOutPostView>().BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Transfer Out" && form.TransferOut.TransferOutDetails?.SingleOrDefault()?.MyQuantity != null);
@@ -400,7 +400,7 @@ namespace LorroTix.Tests
             AppSession.RunUntil(() => list.TransferIn.Count == 1);
             // The connection drops after the list loaded: no list of the company's warehouses comes
             // back, and the transfer still opens as the list shows it, to the warehouse stored on the phone.
-            new LorroTix.Helper.SettingsService().ServerAddressSetting = "http://127.0.0.1:1/";
+            AppSession.PointServerAt();
             AppSession.TapRow(list.TransferIn.Single());
             var form = (TransferInFormViewModel)AppSession.WaitFor<LorroTix.Views.TransferIn.TransferInFormView>().BindingContext;
             AppSession.RunUntil(() => form.PageTitle == "Edit Transfer In" && form.TransferIn.TransferInDetails?.SingleOrDefault()?.MyQuantity != null);

@@ -187,12 +187,7 @@ namespace LorroTix.Tests
             var report = Report<CustomerLedgerReportFormViewModel>("Customer Ledger Report");
             Filter(report, () => report.CustomerLedgerReportItems, null, "Alpha Traders");
             // The phone loses the server: the address it uses answers nothing.
-            var settings = AppContainer.Resolve<ISettingsService>();
-            var server = settings.ServerAddressSetting;
-            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            closed.Start();
-            settings.ServerAddressSetting = "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port + "/";
-            closed.Stop();
+            var server = AppSession.PointServerAt();
             try
             {
                 // Its PDF, downloaded or sent, is refused with a toast, and the report is not left busy.
@@ -206,7 +201,7 @@ namespace LorroTix.Tests
             }
             finally
             {
-                settings.ServerAddressSetting = server;
+                AppSession.PointServerAt(server);
             }
         }
         [Fact]

@@ -472,12 +472,7 @@ namespace LorroTix.Tests
             var form = (SaleOrderFormViewModel)page.BindingContext;
             AppSession.RunUntil(() => form.SaleOrder.Status == SaleOrderStatus.Approved && !form.IsBusy);
             // With the server out of reach, its PDF, downloaded or sent, is refused with a toast, and the order is not left busy.
-            var settings = new LorroTix.Helper.SettingsService();
-            var server = settings.ServerAddressSetting;
-            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            closed.Start();
-            settings.ServerAddressSetting = "http://127.0.0.1:" + ((System.Net.IPEndPoint)closed.LocalEndpoint).Port + "/";
-            closed.Stop();
+            var server = AppSession.PointServerAt();
             foreach (var action in new[] { "Download PDF", "Send" })
             {
                 var from = AppSession.Dialogs.Messages.Count;
@@ -485,7 +480,7 @@ namespace LorroTix.Tests
                 AppSession.WaitForToast(from, "Unable to get the PDF.");
                 AppSession.RunUntil(() => !form.IsBusy);
             }
-            settings.ServerAddressSetting = server;
+            AppSession.PointServerAt(server);
             AppSession.Menu(page, "Create Sale Invoice");
             var invoicePage = AppSession.WaitFor<SaleInvoiceFormView>();
             var invoice = (SaleInvoiceFormViewModel)invoicePage.BindingContext;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -61,7 +60,7 @@ namespace LorroTix.Tests
 
         public SyncAndServiceTests()
         {
-            var port = FreePort();
+            var port = AppSession.FreePort();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
             Task.Run(Serve);
@@ -86,15 +85,6 @@ namespace LorroTix.Tests
                 await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
                 context.Response.Close();
             }
-        }
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
         public void Dispose() => listener.Stop();
